@@ -1,0 +1,22 @@
+namespace Com.Tordanex.Okhttp.Digest.Fromhttpclient {
+	// Metadata.xml XPath interface reference: path="/api/package[@name='com.tordanex.okhttp.digest.fromhttpclient']/interface[@name='HeaderValueParser']"
+	[global::Android.Runtime.Register ("com/tordanex/okhttp/digest/fromhttpclient/HeaderValueParser", "", "Com.Tordanex.Okhttp.Digest.Fromhttpclient.IHeaderValueParserInvoker")]
+	public interface IHeaderValueParser : global::Android.Runtime.IJavaObject, global::Java.Interop.IJavaPeerable {
+
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tordanex.okhttp.digest.fromhttpclient']/interface[@name='HeaderValueParser']/method[@name='parseElements' and count(parameter)=2 and parameter[1][@type='com.tordanex.okhttp.digest.fromhttpclient.CharArrayBuffer'] and parameter[2][@type='com.tordanex.okhttp.digest.fromhttpclient.ParserCursor']]"
+		[global::Android.Runtime.Register ("parseElements", "(Lcom/tordanex/okhttp/digest/fromhttpclient/CharArrayBuffer;Lcom/tordanex/okhttp/digest/fromhttpclient/ParserCursor;)[Lcom/tordanex/okhttp/digest/fromhttpclient/HeaderElement;", "GetParseElements_Lcom_tordanex_okhttp_digest_fromhttpclient_CharArrayBuffer_Lcom_tordanex_okhttp_digest_fromhttpclient_ParserCursor_Handler:Com.Tordanex.Okhttp.Digest.Fromhttpclient.IHeaderValueParserInvoker, OkHttp.Digest")]
+		IHeaderElement[] ParseElements (global::Com.Tordanex.Okhttp.Digest.Fromhttpclient.CharArrayBuffer p0, global::Com.Tordanex.Okhttp.Digest.Fromhttpclient.ParserCursor p1);
+
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tordanex.okhttp.digest.fromhttpclient']/interface[@name='HeaderValueParser']/method[@name='parseHeaderElement' and count(parameter)=2 and parameter[1][@type='com.tordanex.okhttp.digest.fromhttpclient.CharArrayBuffer'] and parameter[2][@type='com.tordanex.okhttp.digest.fromhttpclient.ParserCursor']]"
+		[global::Android.Runtime.Register ("parseHeaderElement", "(Lcom/tordanex/okhttp/digest/fromhttpclient/CharArrayBuffer;Lcom/tordanex/okhttp/digest/fromhttpclient/ParserCursor;)Lcom/tordanex/okhttp/digest/fromhttpclient/HeaderElement;", "GetParseHeaderElement_Lcom_tordanex_okhttp_digest_fromhttpclient_CharArrayBuffer_Lcom_tordanex_okhttp_digest_fromhttpclient_ParserCursor_Handler:Com.Tordanex.Okhttp.Digest.Fromhttpclient.IHeaderValueParserInvoker, OkHttp.Digest")]
+		IHeaderElement ParseHeaderElement (global::Com.Tordanex.Okhttp.Digest.Fromhttpclient.CharArrayBuffer p0, global::Com.Tordanex.Okhttp.Digest.Fromhttpclient.ParserCursor p1);
+
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tordanex.okhttp.digest.fromhttpclient']/interface[@name='HeaderValueParser']/method[@name='parseNameValuePair' and count(parameter)=2 and parameter[1][@type='com.tordanex.okhttp.digest.fromhttpclient.CharArrayBuffer'] and parameter[2][@type='com.tordanex.okhttp.digest.fromhttpclient.ParserCursor']]"
+		[global::Android.Runtime.Register ("parseNameValuePair", "(Lcom/tordanex/okhttp/digest/fromhttpclient/CharArrayBuffer;Lcom/tordanex/okhttp/digest/fromhttpclient/ParserCursor;)Lcom/tordanex/okhttp/digest/fromhttpclient/NameValuePair;", "GetParseNameValuePair_Lcom_tordanex_okhttp_digest_fromhttpclient_CharArrayBuffer_Lcom_tordanex_okhttp_digest_fromhttpclient_ParserCursor_Handler:Com.Tordanex.Okhttp.Digest.Fromhttpclient.IHeaderValueParserInvoker, OkHttp.Digest")]
+		INameValuePair ParseNameValuePair (global::Com.Tordanex.Okhttp.Digest.Fromhttpclient.CharArrayBuffer p0, global::Com.Tordanex.Okhttp.Digest.Fromhttpclient.ParserCursor p1);
+
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.tordanex.okhttp.digest.fromhttpclient']/interface[@name='HeaderValueParser']/method[@name='parseParameters' and count(parameter)=2 and parameter[1][@type='com.tordanex.okhttp.digest.fromhttpclient.CharArrayBuffer'] and parameter[2][@type='com.tordanex.okhttp.digest.fromhttpclient.ParserCursor']]"
+		[global::Android.Runtime.Register ("parseParameters", "(Lcom/tordanex/okhttp/digest/fromhttpclient/CharArrayBuffer;Lcom/tordanex/okhttp/digest/fromhttpclient/ParserCursor;)[Lcom/tordanex/okhttp/digest/fromhttpclient/NameValuePair;", "GetParseParameters_Lcom_tordanex_okhttp_digest_fromhttpclient_CharArrayBuffer_Lcom_tordanex_okhttp_digest_fromhttpclient_ParserCursor_Handler:Com.Tordanex.Okhttp.Digest.Fromhttpclient.IHeaderValueParserInvoker, OkHttp.Digest")]
+		INameValuePair[] ParseParameters (global::Com.Tordanex.Okhttp.Digest.Fromhttpclient.CharArrayBuffer p0, global::Com.Tordanex.Okhttp.Digest.Fromhttpclient.ParserCursor p1);
+	}
+}

@@ -1,0 +1,50 @@
+using AlveMex.App.Helpers;
+using Xamarin.Forms;
+using Xamarin.Forms.Extended;
+
+namespace AlveMex.App.PropertyControllers
+{
+	class ButtonTypePropertyController : PropertyControllerBase
+	{
+		public ButtonTypePropertyController(BindableProperty property) : base(property, true)
+		{
+		}
+
+		/// <summary>
+		/// Unknown enum values fall back to "Normal", matching Convert's fallback so a round trip
+		/// stays consistent.
+		/// </summary>
+		protected override object ConvertBack(object value)
+		{
+			switch ((ButtonType)value)
+			{
+				case ButtonType.Normal:
+					return "Normal";
+				case ButtonType.Repeat:
+					return "Repeat";
+				case ButtonType.Toggle:
+					return "Toggle";
+				default:
+					return "Normal";
+			}
+		}
+
+		/// <summary>
+		/// Matching is case-sensitive; unrecognised or null text gives Normal.
+		/// </summary>
+		protected override object Convert(object value)
+		{
+			switch ((string)value)
+			{
+				case "Normal":
+					return ButtonType.Normal;
+				case "Repeat":
+					return ButtonType.Repeat;
+				case "Toggle":
+					return ButtonType.Toggle;
+				default:
+					return ButtonType.Normal;
+			}
+		}
+	}
+}

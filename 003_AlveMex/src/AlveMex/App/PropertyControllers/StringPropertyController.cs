@@ -1,0 +1,16 @@
+namespace AlveMex.App.PropertyControllers
+{
+    using AlveMex.Forms.Core.AlveMexExtensions;
+    using Xamarin.Forms;
+
+    /// <summary>
+    /// Passes strings through using the base class conversions, with the base flag set to true.
+    /// </summary>
+    internal class StringPropertyController : PropertyControllerBase
+    {
+        public StringPropertyController(BindableProperty property)
+            : base(property, true)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlveMex.Communication
+{
+    internal class Constants
+    {
+        public const string ListSeparator = "\r";
+    }
+}

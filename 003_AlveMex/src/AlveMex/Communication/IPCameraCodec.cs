@@ -1,0 +1,12 @@
+namespace AlveMex.Communication
+{
+    /// <summary>
+    /// MJPEG is value 0 and so the default codec.
+    /// </summary>
+    internal enum IPCameraCodec
+    {
+        MJPEG,
+        JPEG,
+        FFmpeg,
+    }
+}

@@ -1,0 +1,11 @@
+namespace AlveMex.Communication
+{
+    /// <summary>
+    /// Routing is value 0 and so the default connect method.
+    /// </summary>
+    internal enum KnxConnectMethod
+    {
+        Routing,
+        Tunneling
+    }
+}

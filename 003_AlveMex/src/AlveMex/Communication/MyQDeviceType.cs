@@ -1,0 +1,12 @@
+namespace AlveMex.Communication
+{
+    /// <summary>
+    /// none is value 0 and stands for no device type.
+    /// </summary>
+    internal enum MyQDeviceType
+    {
+        none,
+        garage,
+        light,
+    }
+}

@@ -1,0 +1,12 @@
+namespace AlveMex.Communication
+{
+    /// <summary>
+    /// Device is the first member, so it is the default value.
+    /// </summary>
+    internal enum WinkControlType
+    {
+        Device,
+        Group,
+        Scene
+    }
+}

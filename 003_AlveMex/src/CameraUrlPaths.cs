@@ -1,0 +1,367 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Known URL path patterns for camera MJPEG streams and still snapshots, built once into a single
+/// shared array.
+/// </summary>
+internal static class CameraUrlPaths
+{
+    private static NamedPage[] allPaths;
+
+    /// <summary>
+    /// Bracketed tokens such as [channel], [username], [password], [width] and [height] are kept as
+    /// literal text in these entries.
+    /// </summary>
+    static CameraUrlPaths()
+    {
+        // Entries are kept in list order and may repeat across the two lists, for example
+        // "snapshot.cgi" and "video.cgi". They are told apart only by the mode attached below.
+        var mjpegPaths = new string[] {
+            "axis-cgi/mjpg/video.cgi",
+            "cgi-bin/cgistream.cgi?cmd=getmjstream",
+            "video1.mjpg",
+            "video/mjpg.cgi",
+            "video.mjpg",
+            "mjpg/video.mjpg",
+            "mjpeg",
+            "videostream.cgi",
+            "getdata.cgi",
+            "cgi/mjpg/mjpeg.cgi",
+            "img/mjpeg.cgi",
+            "img/video.mjpeg",
+            "mjpeg.cgi",
+            "video.cgi",
+            "cgi/mjpg/mjpg.cgi",
+            "ISAPI/Streaming/channels/[channel]/httpPreview",
+            "nphMotionJpeg?Resolution=[width]x[height]&Quality=Motion",
+            "video.jpg",
+            "control/faststream.jpg?stream=full",
+            "videofeed",
+            "video",
+            "mjpg/[channel]/video.mjpg",
+            "stw-cgi/video.cgi?msubmenu=stream&action=view",
+            "cgi-bin/videostream.cgi?user=[username]&pwd=[password]",
+            "user/videostream.cgi",
+            "img/mjpeg.jpg",
+            "",
+            "cgi-bin/mjpeg",
+            "?action=stream",
+            "cgi-bin/cmd/system?get_stream&user=[username]&pwd=[password]",
+            "cgi-bin/video.jpg",
+            "cgi-bin/video.cgi?msubmenu=mjpg",
+            "live?codec=mjpeg&camera=[channel]",
+            "image",
+            "stream.jpg",
+            "cgi-bin/sf.cgi",
+            "channel2",
+            "image.cgi",
+            "view2.cgi?profile=5",
+            "live/mjpeg",
+            "cgi-bin/camera",
+            "goform/video2",
+            "ipcam/stream.cgi?nowprofileid=2",
+            "now.jpg?snap=spush",
+            "cgi-bin/nphcontinuousserverpush",
+            "cgi-bin/stream?video",
+            "goform/stream?cmd=get&channel=[channel]",
+            "cgi-bin/viewer/video.jpg",
+            "ipcam/mjpeg.cgi",
+            "cgi-bin/fwstream.cgi?serverid=0&appkey=0x331287e3&cameraid=[channel]&portid=0&pausetime=1&fwcgiver=0x0001",
+            "?action=appletvstream",
+            "-wvhttp-01-/getoneshot?image_size=[width]x[height]&frame_count=0",
+            "-wvhttp-01-/video.cgi",
+            "video[channel].mjpg",
+            "cgi-bin/jpeg?connect=start&vmdinfo=none&uid=9&ch=[channel]&resolution=",
+            "api/mjpegvideo.cgi?inputnumber=1&streamnumber=[channel]",
+            "image.jpg?type=motion",
+            "cgi/sf.cgi",
+            "getimage",
+            "cgi-bin/still.cgi",
+            "mjpegstreamer.cgi",
+            "media/?action=stream",
+            "?&audio=yes&chopimage=yes&stream=yes&wantimage=[channel].jpg&sendemptyimages=no",
+            "snapshot.cgi",
+            "api/video?encode=jpeg&framerate=2&boundary=on",
+            "getimage[channel]",
+            "mjpg/video.cgi",
+            "cgi-bin/getimage.cgi?motion=1",
+            "cgi-bin/getstream.cgi",
+            "ipcam/mjpegcif.cgi",
+            "nph-mjpeg.cgi",
+            "liveimg.cgi?serverpush=1&jpeg=1&stream=[channel]",
+            "public/video.cgi?ch=[channel]",
+            "getstream.cgi?10&10&&&10&0&0&0&0",
+            "video[username].mjpg",
+            "cgi-bin/fullsize.jpg?camera=[channel]&clock=on&motion=0",
+            "snapshot.html",
+            "display_pic.cgi?cam=[channel]&res=hi",
+            "mjpeg[channel]?res=half&x1=0&y1=0",
+            "cgi-bin/net_jpeg.cgi?ch=0",
+            "faststream.jpg?stream=full&fps=0",
+            "user/cgi-bin/getstream.cgi?10&&&&0&0&0&0&0",
+            "cgi-bin/webapp.cgi?mode=8&id=[username]&pw=[password]&ver=3000&ch=[channel]",
+            "fullsize.push?camera=[channel]",
+            "[channel]/video.cgi",
+            "cgi-bin/guest/video?format=mjpeg",
+            "cgi-bin/hugesize.jpg?camera=[channel]&clock=on&motion=0",
+            "cgi-bin/halfsize.jpg?camera=[channel]&clock=on&motion=0",
+            "mjpg/[channel]",
+            "hugesize.push?camera=[channel]",
+            "cgi-bin/nph-update_4ch.cgi?ch=[channel]",
+            "api/jpegcontrol.php?framerate=10",
+            "image[channel]",
+            "stream?uri=video.pro[channel]",
+            "current[channel].mjpg",
+            "screen.mjpg",
+            "cgi-bin/pusher.cgi",
+            "image.mjpg",
+            "jpeg.fcgi?mode=real&si=[username]&mon=1&ch=[channel]&width=[width]&height=[height]&quality=7&fps=0",
+            "cgi-bin/image/mjpeg.cgi?id=[username]&passwd=[password]",
+            "cgi-bin/stream/nph-stream.cgi?id=[username]&pw=[password]&streamtype=mjpeg&truenph=1",
+            "goform/video",
+            "media/mjpeg.php?multipart=true&id=[channel]",
+            "channel[channel]",
+            "cgi-bin/mjpegstream?cam=[channel]",
+            "stream2",
+            "camera.push?camera=[channel]",
+            "video.mjpeg",
+            "[username]/java/mjpeg?camera=[channel]&motion=0",
+            "operator/get_video.cgi?channel=1&video=0",
+            "cgi-usr/nph-video",
+            "cgi-bin/nph-video",
+            "cgi-bin/stream_jpeg.cgi?channel=[channel]&fps=1&multipart=1",
+            "jpeg/1/jpeg.php",
+            "command/image.cgi?grant=user&channelno=[channel]",
+            "admin/cgi-bin/getstream.cgi?10&&&&&0&0&0&0",
+            "video1enc1.mjpg",
+            "video1enc2.mjpg",
+            "cmd=live&codec=mjpeg&id=[channel]"
+        };
+
+        // Paths here are tagged as snapshots, though some of them also appear in the stream list.
+        var snapshotPaths = new string[] {
+            "snapshot.cgi",
+            "snapshot.jpg",
+            "jpg/image.jpg",
+            "stw-cgi/video.cgi?msubmenu=snapshot&action=view",
+            "cgi-bin/snapshot.cgi?loginuse=[username]&loginpas=[password]",
+            "img/snapshot.cgi",
+            "cgi-bin/CGIProxy.fcgi?cmd=snapPicture2&usr=[username]&pwd=[password]&",
+            "image.jpg",
+            "cgi-bin/video.jpg",
+            "cgi-bin/viewer/video.jpg",
+            "snap.jpg",
+            "tmpfs/auto.jpg",
+            "image/jpeg.cgi",
+            "cgi-bin/net_jpeg.cgi?ch=[channel]",
+            "axis-cgi/jpg/image.cgi?camera=1&resolution=320x240&compression=25",
+            "cgi-bin/guest/video.cgi?media=jpeg&channel=[channel]",
+            "snapshotjpeg",
+            "cgi-bin/encoder?user=[username]&pwd=[password]&snapshot",
+            "cgi-bin/camera",
+            "cgi/jpg/image.cgi",
+            "dms",
+            "cgi-bin/jpg/image.cgi",
+            "cgi/snapshot.cgi?action=getdata&channel.[channel].capture=true&channel.[channel].resolution=1",
+            "shot.jpg",
+            "snapshot/view[channel].jpg",
+            "oneshotimage.jpg",
+            "goform/capture",
+            "cgi-bin/view/image?pro_[channel]",
+            "jpg/1/image.jpg",
+            "cgi-bin/video_snapshot.cgi?user=[username]&pwd=[password]",
+            "cgi-bin/jpg/image",
+            "jpeg/camimg.jpg",
+            "cgi-bin/webra_fcgi.fcgi?api=get_jpeg_raw&chno=[channel]",
+            "image.cgi",
+            "_gcvimage.jpg",
+            "jpeg/vga.jpg",
+            "img.jpg",
+            "cgi-bin/video.cgi?msubmenu=jpg",
+            "jpeg/qvga.jpg",
+            "image?res=half&x0=0&y0=0&x1=1600&y1=1200&quality=15&doublescan=0&ssn=1340443365044&id=1340443379230",
+            "video.cgi",
+            "getimage.cgi",
+            "dms.jpg",
+            "cgi-bin/jpeg",
+            "record/current.jpg",
+            "cgi-bin/mobile_snapshot.cgi?user=[username]&pwd=[password]",
+            "current[channel].jpg",
+            "cgi-bin/image.jpg",
+            "image/[channel].jpg",
+            "now.jpg",
+            "out.jpg?id=0.5",
+            "jpeg",
+            "getdata.cgi",
+            "goform/video2",
+            "cgi-bin/admin/snapshot.cgi",
+            "stillimg[channel].jpg",
+            "tmp/snap.jpg",
+            "imagep/picture.jpg",
+            "cgi-bin/wappaint?camera_no=[channel]&animation=0&name=[username]&password=[password]&pic_size=2",
+            "-wvhttp-01-/getoneshot?image_size=[width]x[height]",
+            "cgi-bin/getimage",
+            "still.jpg",
+            "snapshot",
+            "stillimg.jpg",
+            "config/jpeg.cgi",
+            "getstream.cgi",
+            "ipcam/jpeg.cgi",
+            "java.jpg",
+            "images1full",
+            "loginfree.jpg",
+            "nvc-cgi/operator/snapshot.fcgi?channel=[channel]&name=snapshot&resolution=custom&quality=70&width=[width]&height=[height]",
+            "cgi-bin/media.cgi?action=getsnapshot",
+            "img/video.jpg",
+            "snap",
+            "jpeg.cgi",
+            "cgi-bin/animate.cgi?[channel]",
+            "temp/image.jpg",
+            "__live.jpg?&&&",
+            "capture[channel].jpg",
+            "image[channel]?res=half&x1=0&y1=0",
+            "fullsize.jpg?camera=1",
+            "pda.cgi?[username]&page=image&cam=[channel]",
+            "liveimg.cgi",
+            "cgi-bin/jpg.cgi?refresh=0&channel=[channel]&id=[username]&pass=[password]&resolution=[width]x[height]&oldbrowser=1",
+            "ipcam/jpegcif.cgi",
+            "operator/get_jpeg.cgi",
+            "images/stream_[channel].jpg",
+            "images/webcam.jpg",
+            "ivop.get?action=live&thread_id=",
+            "mobile/channel[channel].jpg",
+            "mjpeg.cgi?user=[username]&password=[password]&channel=[channel]&snapshot=on",
+            "image[channel].jpg",
+            "showimg_pda.cgi?cam=[channel]",
+            "video.jpg",
+            "oneshotimage[channel]",
+            "live/mjpeg",
+            "jpeg/pull",
+            "getvideo.cgi?cookie=",
+            "?action=snapshot",
+            "[channel].jpg",
+            "ISAPI/Streaming/channels/[channel]/picture",
+            "-wvhttp-01-/getliveimage",
+            "jstream.cgi?chid=[channel]&cnt=0",
+            "ch[channel]/oneshotimage.jpg",
+            "netcam.jpg",
+            "live?camera=[channel]&framerate=5",
+            "screen.jpg",
+            "[username]/cam[channel].jpg",
+            "cam_1.jpg",
+            "cam[channel].jpg",
+            "api/video?encode=jpeg",
+            "getimage",
+            "cgi-bin/stilljpeg",
+            "video?submenu=jpg",
+            "api.htm?op.liveimage=1",
+            "hugesize.jpg?camera=[channel]",
+            "cgi-bin/image640x480.jpg",
+            "cgi-bin/viewer/snapshot.jpg?resolution=[width]x[height]",
+            "special/cam[channel].jpg",
+            "image/qvga.jpg",
+            "usr/yoics[channel].jpg",
+            "cgi-bin/getstream.cgi",
+            "cgi-bin/checkimage.cgi?uid=[username]&cam=[channel]",
+            "images[channel]sif",
+            "[channel]",
+            "cgi-bin/getimage.cgi?motion=0",
+            "media/still.jpg",
+            "cgi-usr/image",
+            "cgi-bin/hugesize.jpg?camera=[channel]&clock=on",
+            "image/0.jpg",
+            "image/[channel]",
+            "snapshot_ch0[channel].jpg",
+            "dsr-cgi/getdsrimage.cgi?camera=[channel]&username=[username]&password=[password]&adfa=1",
+            "getcam",
+            "cgi-bin/video[channel].jpg?size=2&quality=3",
+            "m/camera[channel].jpg",
+            "webcam.jpg",
+            "stillimg1.jpg",
+            "stillimg2.jpg",
+            "open?chn=[channel]+usr=[username]+key=[password]",
+            "snapshot_3gp.jpg",
+            "images[channel]full",
+            "jpeg/img.jpg",
+            "jpeg.fcgi?mode=real&si=[username]&mon=1&ch=[channel]&width=[width]&height=[height]&quality=7&fps=0",
+            "pic01/images.jpg",
+            "cgi-bin/stream/nph-stream.cgi?id=[username]&pw=[password]&streamtype=jpeg&truenph=1",
+            "cgi-bin/image320x240.jpg",
+            "cgi-bin/mjpegstream?cam=[channel]&single=1",
+            "treeproxy/cam[channel].jpg",
+            "camera.jpg?camera=[channel]",
+            "op?sid=0+type=203+busid=0+devid=0+chanid=[channel]",
+            "viewdevice.jsp?deviceid=[channel]",
+            "capture_normal.jpg",
+            "pull.web?[channel]",
+            "cgi-bin/fwstream.cgi",
+            "reports/camimage?height=480&width=640&cam=[channel]&live=&annotate=",
+            "snapshot[channel].jpg",
+            "[username]/javascript/jpg?camera=[channel]&motion=1",
+            "cgi-bin/guest/video?format=jpeg",
+            "webclisession/image_req0?camera=[channel]",
+            "pic[channel]-9999.jpg",
+            "ieidvr?ch=[username]&card=0",
+            "cgi-usr/nph-image",
+            "cgi-bin/stream?video",
+            "snapshot_ch[channel].jpg",
+            "cgi-bin/grabjpeg?06678",
+            "cgi-bin/stream_jpeg.cgi?channel=[channel]&fps=1&multipart=0",
+            "getjpeg.cgi?[username]&ch[channel]",
+            "jpg/image.cgi?date=1&clock=1&resolution=[width]x[height]",
+            "cgistart?page=single&resolution=640x480&quality=standard&language=0",
+            "view/camera.cgi?uid=[username]&ch=[channel]",
+            "cgi-bin/cameraid?uid=",
+            "vid.cgi?id=[username]&doc=[password]&nc=0",
+            "shot.asp",
+            "snapshot/snapshot.esp?stream=videoport&type=jpeg&channel=[channel]",
+            "video/pull-[channel]"
+        };
+
+        // All stream paths are added before any snapshot path, so indexes into the combined array
+        // keep that order.
+        var list = new List<NamedPage>();
+
+        foreach (string item in mjpegPaths)
+        {
+            list.Add(new NamedPage(item, ValueMode.MjpegStream));
+        }
+
+        foreach (string item in snapshotPaths)
+        {
+            list.Add(new NamedPage(item, ValueMode.Snapshot));
+        }
+
+        SetAll(list.ToArray());
+    }
+    /// <summary>
+    /// Returns the shared array itself and not a copy, so a caller that writes into it changes what
+    /// every later caller sees.
+    /// </summary>
+    public static NamedPage[] GetAll()
+    {
+        return allPaths;
+    }
+
+    private static void SetAll(NamedPage[] paths)
+    {
+        allPaths = paths;
+    }
+
+    /// <summary>
+    /// Wraps one path in both modes, stream first and then snapshot, so a single path can be tried
+    /// either way. A null path becomes an empty string.
+    /// </summary>
+    internal static NamedPage[] GetVariants(string path)
+    {
+        if (path == null)
+        {
+            path = string.Empty;
+        }
+
+        return new NamedPage[] {
+            new NamedPage(path, ValueMode.MjpegStream),
+            new NamedPage(path, ValueMode.Snapshot),
+        };
+    }
+}

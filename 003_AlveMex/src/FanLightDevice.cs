@@ -1,0 +1,362 @@
+using System;
+using System.Collections.Generic;
+using AlveMex.App;
+using AlveMex.Data;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using AlveMex.App.Views;
+using Xamarin.Forms.Extended;
+using Xamarin.Essentials;
+using Newtonsoft.Json.Linq;
+using System.Collections;
+using Device = AlveMex.Data.Device;
+
+/// <summary>
+/// Speaks two JSON formats. One is a "switches" array with outlet 0 for the light, 1 for the fan,
+/// and 2 and 3 encoding speed. The other is a "light"/"fan"/"speed" object, chosen once ProcessJson
+/// sees those keys.
+/// </summary>
+internal sealed class FanLightDevice : UpnpEntity
+{
+    private int fanSpeed;
+    private string lightState;
+    private string fanState;
+    /// <summary>
+    /// Set by any light, fan or speed key and never cleared.
+    /// </summary>
+    private bool usesFanLightFormat;
+
+    public FanLightDevice(string id, string name, DeviceContext context)
+      : base(id, name, context)
+    {
+    }
+
+    public override bool IsSupported => true;
+
+    internal override IEnumerable<Device> GetDevices()
+    {
+      foreach (ph item in this.GetItems())
+      {
+        yield return (Device) item.hhv();
+        // In the light/fan format only the first item is exposed as a device.
+        if (this.usesFanLightFormat)
+          break;
+      }
+    }
+
+    /// <summary>
+    /// Light/fan format: a switch on outlet 0 maps to "light" and a switch on outlet 1 maps to
+    /// "fan". Low, Medium and High turn the fan on with speed 1, 2 or 3. Any other combination
+    /// throws NotSupportedException.
+    /// </summary>
+    internal override JObject BuildJsonWithDefaults(string id, int outlet, string propertyName, string value)
+    {
+      if (!this.usesFanLightFormat)
+        return base.BuildJsonWithDefaults(id, outlet, propertyName, value);
+      if (outlet == 0)
+      {
+        if (propertyName == "switch")
+          return new JObject()
+          {
+            ["light"] = (JToken) value
+          };
+        throw new NotSupportedException();
+      }
+      if (outlet == 1)
+      {
+        switch (propertyName)
+        {
+          case "switch":
+            return new JObject()
+            {
+              ["fan"] = (JToken) value
+            };
+          case "fanSpeed":
+            if (value == "Off")
+              return new JObject()
+              {
+                ["fan"] = (JToken) "off"
+              };
+            break;
+          default:
+            throw new NotSupportedException();
+        }
+        if (value == "Low")
+          return new JObject()
+          {
+            ["fan"] = (JToken) "on",
+            ["speed"] = (JToken) 1
+          };
+        if (value == "Medium")
+          return new JObject()
+          {
+            ["fan"] = (JToken) "on",
+            ["speed"] = (JToken) 2
+          };
+        if (value == "High")
+          return new JObject()
+          {
+            ["fan"] = (JToken) "on",
+            ["speed"] = (JToken) 3
+          };
+        throw new NotSupportedException();
+      }
+      throw new NotSupportedException();
+    }
+
+    /// <summary>
+    /// Switch format: every command resends all four outlets, carrying the current light, fan and
+    /// speed bits with only the changed value replaced.
+    /// </summary>
+    internal override JObject BuildJson(string id, int outlet, string propertyName, string value)
+    {
+      string light = this.lightState;
+      string fan = this.fanState;
+      string str1;
+      string str2;
+      // Speed bits on outlets 2 and 3: 1 is off/off, 2 is on/off, 3 is off/on. An unknown speed
+      // also gives off/off, the same as Low.
+      switch (this.fanSpeed)
+      {
+        case 1:
+          str1 = "off";
+          str2 = "off";
+          break;
+        case 2:
+          str1 = "on";
+          str2 = "off";
+          break;
+        case 3:
+          str1 = "off";
+          str2 = "on";
+          break;
+        default:
+          str1 = "off";
+          str2 = "off";
+          break;
+      }
+      if (outlet == 0)
+      {
+        if (propertyName == "switch")
+          return this.BuildSwitches(value, fan, str1, str2);
+        throw new NotSupportedException();
+      }
+      if (outlet == 1)
+      {
+        switch (propertyName)
+        {
+          case "switch":
+            return this.BuildSwitches(light, value, str1, str2);
+          case "fanSpeed":
+            if (value == "Off")
+              return this.BuildSwitches(light, "off", str1, str2);
+            break;
+          default:
+            throw new NotSupportedException();
+        }
+        // For example, Medium with the light on sends on, on, on, off.
+        if (value == "Low")
+          return this.BuildSwitches(light, "on", "off", "off");
+        if (value == "Medium")
+          return this.BuildSwitches(light, "on", "on", "off");
+        if (value == "High")
+          return this.BuildSwitches(light, "on", "off", "on");
+        throw new NotSupportedException();
+      }
+      throw new NotSupportedException();
+    }
+
+    private JObject BuildSwitches(string outlet0, string outlet1, string outlet2, string outlet3)
+    {
+      JArray jarray = new JArray();
+      jarray.Add((JToken) new JObject()
+      {
+        ["switch"] = (JToken) outlet0,
+        ["outlet"] = (JToken) 0
+      });
+      jarray.Add((JToken) new JObject()
+      {
+        ["switch"] = (JToken) outlet1,
+        ["outlet"] = (JToken) 1
+      });
+      jarray.Add((JToken) new JObject()
+      {
+        ["switch"] = (JToken) outlet2,
+        ["outlet"] = (JToken) 2
+      });
+      jarray.Add((JToken) new JObject()
+      {
+        ["switch"] = (JToken) outlet3,
+        ["outlet"] = (JToken) 3
+      });
+      return new JObject()
+      {
+        ["switches"] = (JToken) jarray
+      };
+    }
+
+    internal override void ProcessJson(JObject json)
+    {
+      base.ProcessJson(json);
+      JToken jtoken1;
+      // A "switches" array returns early, so light, fan or speed keys in the same message are
+      // ignored and the format flag is left alone.
+      if (json.TryGetValue("switches", out jtoken1) && jtoken1 is JArray jarray)
+      {
+        Dictionary<int, string> dictionary = new Dictionary<int, string>();
+        foreach (JToken jtoken2 in jarray)
+        {
+          int index = (int) jtoken2["outlet"];
+          string str = (string) jtoken2["switch"];
+          // A later entry for the same outlet overwrites an earlier one.
+          dictionary[index] = str;
+        }
+        string light;
+        if (dictionary.TryGetValue(0, out light))
+          this.lightState = light;
+        string fan;
+        if (dictionary.TryGetValue(1, out fan))
+          this.fanState = fan;
+        string str1;
+        string str2;
+        // Speed changes only when both bit outlets are present and form a known pair; on/on keeps
+        // the previous speed.
+        if (dictionary.TryGetValue(2, out str1) && dictionary.TryGetValue(3, out str2))
+        {
+          if (str1 == "off" && str2 == "off")
+          {
+            this.fanSpeed = 1;
+            return;
+          }
+          if (str1 == "on" && str2 == "off")
+          {
+            this.fanSpeed = 2;
+            return;
+          }
+          if (str1 == "off" && str2 == "on")
+          {
+            this.fanSpeed = 3;
+            return;
+          }
+        }
+        return;
+      }
+      JToken jtoken3;
+      if (json.TryGetValue("light", out jtoken3))
+      {
+        this.usesFanLightFormat = true;
+        this.lightState = (string) jtoken3;
+      }
+      JToken jtoken4;
+      if (json.TryGetValue("fan", out jtoken4))
+      {
+        this.usesFanLightFormat = true;
+        this.fanState = (string) jtoken4;
+      }
+      JToken jtoken5;
+      if (!json.TryGetValue("speed", out jtoken5))
+        return;
+      this.usesFanLightFormat = true;
+      // Expected to be 1 to 3. Any other number leaves Refresh showing no speed label.
+      this.fanSpeed = (int) jtoken5;
+    }
+
+    /// <summary>
+    /// Mirrors a sent value into local state so Refresh shows it without a new ProcessJson.
+    /// </summary>
+    internal override void OnValueSet(string id, int outlet, string propertyName, string value)
+    {
+      base.OnValueSet(id, outlet, propertyName, value);
+      if (outlet == 0)
+      {
+        if (propertyName != "switch")
+          return;
+        this.lightState = value;
+      }
+      else
+      {
+        if (outlet != 1)
+          return;
+        switch (propertyName)
+        {
+          case "switch":
+            this.fanState = value;
+            return;
+          case "fanSpeed":
+            // Off only turns the fan off and keeps the last speed for the next on. Unrecognised
+            // values change nothing.
+            if (!(value == "Off"))
+            {
+              if (value == "Low")
+              {
+                this.fanState = "on";
+                this.fanSpeed = 1;
+                return;
+              }
+              if (value == "Medium")
+              {
+                this.fanState = "on";
+                this.fanSpeed = 2;
+                return;
+              }
+              if (value == "High")
+              {
+                this.fanState = "on";
+                this.fanSpeed = 3;
+                return;
+              }
+              return;
+            }
+            this.fanState = "off";
+            return;
+          default:
+            return;
+        }
+      }
+    }
+
+    internal override void Refresh()
+    {
+      base.Refresh();
+      foreach (DeviceProperty2 property in this.GetItems())
+      {
+        if (property.gcc() == 0)
+        {
+          if (property.c() == "switch")
+            property.d(this.lightState);
+        }
+        else if (property.gcc() == 1)
+        {
+          switch (property.c())
+          {
+            case "switch":
+              property.d(this.fanState);
+              continue;
+            case "fanSpeed":
+              // Reports Off whenever the fan is not "on", whatever speed is stored.
+              if (!(this.fanState == "on"))
+              {
+                property.d("Off");
+                continue;
+              }
+              switch (this.fanSpeed)
+              {
+                case 1:
+                  property.d("Low");
+                  continue;
+                case 2:
+                  property.d("Medium");
+                  continue;
+                case 3:
+                  property.d("High");
+                  continue;
+                default:
+                  continue;
+              }
+            default:
+              continue;
+          }
+        }
+      }
+    }
+}

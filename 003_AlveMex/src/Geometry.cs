@@ -1,0 +1,45 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Extended;
+
+[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = false, Inherited = false)]
+sealed class AssemblyFlagAttribute : Attribute
+{
+	private bool isCompactFramework;
+	private bool isBackward;
+
+	/// <summary>
+	/// The constructor argument only sets the default flag; Enabled always starts true.
+	/// </summary>
+	public AssemblyFlagAttribute(bool enabledByDefault)
+	{
+		isCompactFramework = enabledByDefault;
+		isBackward = true;
+	}
+
+	public bool IsEnabledByDefault()
+	{
+		return isCompactFramework;
+	}
+
+	public bool Enabled
+	{
+		get { return isBackward; }
+		set { isBackward = value; }
+	}
+}
+
+
+/// <summary>
+/// Every shape starts with transparent fill and stroke until a binding supplies a color.
+/// </summary>
+abstract class ShapeStyleBase : BindableRenderer
+{
+	public ShapeStyleBase(Shape shape) : base(shape)
+	{
+		this.SetValue("Fill", new ColorBinding(Shape.FillColorProperty, Color.Transparent));
+		this.SetValue("Stroke", new ColorBinding(Shape.StrokeColorProperty, Color.Transparent));
+		// Stroke thickness gets a setter with no default value, unlike fill and stroke.
+		this.SetValue("StrokeThickness", new ThicknessStyleSetter(Shape.StrokeThicknessProperty));
+	}
+}

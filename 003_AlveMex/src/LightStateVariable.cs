@@ -1,0 +1,117 @@
+using Newtonsoft.Json.Linq;
+using System;
+
+/// <summary>
+/// Light state. Commands become JSON messages, and replies and applied values update cached
+/// brightness, switch state and hex color, which Refresh copies into the properties.
+/// </summary>
+internal sealed class LightStateVariable : UpnpEntity
+{
+    private int brightness;
+    private string switchState;
+    private string color;
+
+    public LightStateVariable(string id, string name, DeviceContext context) : base(id, name, context)
+    {
+    }
+
+    internal override JObject BuildJson(string deviceId, int channel, string attribute, string value)
+    {
+        switch (attribute)
+        {
+            // The hex RGB value is split into its channels and sent with mode and light_type both
+            // set to 1.
+            case "color":
+                int red, green, blue;
+                ColorConversion.ParseHexRgb(value, out red, out green, out blue);
+                return new JObject
+                {
+                    ["mode"] = 1,
+                    ["colorR"] = red,
+                    ["colorG"] = green,
+                    ["colorB"] = blue,
+                    ["light_type"] = 1
+                };
+            case "level":
+                return new JObject
+                {
+                    ["mode"] = 1,
+                    ["bright"] = int.Parse(value)
+                };
+            case "switch":
+                return new JObject
+                {
+                    ["switch"] = value
+                };
+            default:
+                // Unknown attributes throw here, whereas ApplyValue and Refresh ignore them.
+                throw new NotSupportedException();
+        }
+    }
+
+    internal override void ProcessJson(JObject json)
+    {
+        base.ProcessJson(json);
+
+        JToken brightToken;
+        // Keys missing from a reply leave the cached values as they were.
+        if (json.TryGetValue("bright", out brightToken))
+        {
+            brightness = (int)brightToken;
+        }
+
+        JToken switchToken;
+        if (json.TryGetValue("switch", out switchToken))
+        {
+            switchState = (string)switchToken;
+        }
+
+        JToken redToken, greenToken, blueToken;
+        // The color changes only when all three channels are present, so a partial reply keeps the
+        // previous color.
+        if (json.TryGetValue("colorR", out redToken) && json.TryGetValue("colorG", out greenToken) && json.TryGetValue("colorB", out blueToken))
+        {
+            color = ColorConversion.RgbToHex((int)redToken, (int)greenToken, (int)blueToken);
+        }
+    }
+
+    internal override void ApplyValue(string deviceId, int channel, string attribute, string value)
+    {
+        // Unknown attributes reach only the base class.
+        base.ApplyValue(deviceId, channel, attribute, value);
+        switch (attribute)
+        {
+            case "color":
+                color = value;
+                break;
+            case "level":
+                brightness = int.Parse(value);
+                break;
+            case "switch":
+                switchState = value;
+                break;
+        }
+    }
+
+    internal override void Refresh()
+    {
+        base.Refresh();
+        foreach (DeviceProperty2 property in GetItems())
+        {
+            switch (property.GetAttributeName())
+            {
+                case "color":
+                    property.SetValue(color);
+                    break;
+                case "level":
+                    // Brightness shows "0" until it is set, and color and switch show null until
+                    // they are known.
+                    property.SetValue(brightness.ToString());
+                    break;
+                case "switch":
+                    property.SetValue(switchState);
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,1228 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using AlveMex.Data;
+using AlveMex.Upnp;
+
+internal sealed class NetAudioSource : IActionContext, IMediaServer
+{
+	private AvReceiver device;
+
+	private string sourceName;
+
+	private string secondaryName;
+
+	private string powerStatus;
+
+	private double volumeLevel = -80.0;
+
+	private DateTime sourceChangedAt = default(DateTime);
+
+	private string sourceKey = "NET";
+
+	private string standbyState;
+
+	private string secondaryTitle;
+
+	private string primaryLine;
+
+	private string resumeText;
+
+	private string trackSubtitle;
+
+	private string logoUrl;
+
+	private string powerFlag;
+
+	private string shuffleOptions;
+
+	private string playMode;
+
+	private string transportControls;
+
+	private string powerMode;
+
+	private string mediaType;
+
+	private string shuffleMode;
+
+	private string sourceIcon;
+
+	private string detailLine;
+
+	private string volumePercent;
+
+	private static readonly string[] BrowsableSources = new string[15]
+	{
+		"SIRIUS",
+		"SIRIUSXM",
+		"RHAPSODY",
+		"PANDORA",
+		"NAPSTER",
+		"LASTFM",
+		"IRADIO",
+		"SERVER",
+		"FAVORITES",
+		"USB/IPOD",
+		"USB",
+		"USB2",
+		"IPD",
+		"TUNER",
+		"HDRADIO"
+	};
+
+	public event EventHandler NameChanged;
+
+	public event EventHandler Refreshed;
+
+	public event EventHandler<ChangeEventArgs> Changed;
+
+	public bool IsLocked
+	{
+		get
+		{
+			return false;
+		}
+	}
+
+	public bool IsActive
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	public NetAudioSource(AvReceiver device, string name)
+	{
+		SetDevice(device);
+		SetSourceName(name);
+	}
+
+	public bool HasMultipleInputs(string a)
+	{
+		// True only for network sources browsed deeper than level one.
+		if (GetDevice().fkk(GetSourceKey()) && GetCurrentIndex() > 1)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public bool CanBrowse()
+	{
+		return false;
+	}
+
+	public bool IsStreaming()
+	{
+		return false;
+	}
+
+	public string GetFallbackName()
+	{
+		return null;
+	}
+
+	public string Id
+	{
+		get
+		{
+			return GetDevice().Id + "." + GetSourceName();
+		}
+	}
+
+	public bool IsDeviceOnline
+	{
+		get
+		{
+			return GetDevice().IsDeviceOnline;
+		}
+	}
+
+	public int GetLastPageIndex()
+	{
+		// Clamped so an empty or unreported page count gives 0, not -1.
+		return Math.Max(GetDevice().fkf().fic() - 1, 0);
+	}
+
+	public int GetItemCount()
+	{
+		return GetDevice().fkf().fia();
+	}
+
+	public int GetCurrentIndex()
+	{
+		return GetDevice().fkf().fid();
+	}
+
+	public AvReceiver GetDevice()
+	{
+		return device;
+	}
+
+	private void SetDevice(AvReceiver a)
+	{
+		device = a;
+	}
+
+	public string GetSourceName()
+	{
+		return sourceName;
+	}
+
+	private void SetSourceName(string a)
+	{
+		sourceName = a;
+	}
+
+	public string GetSecondaryName()
+	{
+		return secondaryName;
+	}
+
+	public void SetSecondaryName(string a)
+	{
+		secondaryName = a;
+	}
+
+	public bool HasSecondaryName()
+	{
+		return !string.IsNullOrEmpty(GetSecondaryName());
+	}
+
+	public string GetPowerStatus()
+	{
+		return powerStatus;
+	}
+
+	public void SetPowerStatus(string a)
+	{
+		powerStatus = a;
+	}
+
+	public double GetVolumeLevel()
+	{
+		return volumeLevel;
+	}
+
+	public void SetVolumeLevel(double a)
+	{
+		volumeLevel = a;
+	}
+
+	public string GetSourceKey()
+	{
+		return sourceKey;
+	}
+
+	public void SetSourceKey(string a)
+	{
+		// The timestamp moves only on a real change, which BrowseAsync's 25-second rule relies on.
+		if (sourceKey != a)
+		{
+			sourceChangedAt = DateTime.Now;
+		}
+		sourceKey = a;
+	}
+
+	public string GetStandbyState()
+	{
+		return standbyState;
+	}
+
+	public void SetStandbyState(string a)
+	{
+		standbyState = a;
+	}
+
+	public string GetSecondaryTitle()
+	{
+		return secondaryTitle;
+	}
+
+	public void SetSecondaryTitle(string a)
+	{
+		secondaryTitle = a;
+	}
+
+	public string GetPrimaryLine()
+	{
+		return primaryLine;
+	}
+
+	public void SetPrimaryLine(string a)
+	{
+		primaryLine = a;
+	}
+
+	public string GetResumeText()
+	{
+		return resumeText;
+	}
+
+	public void SetResumeText(string a)
+	{
+		resumeText = a;
+	}
+
+	public string GetTrackSubtitle()
+	{
+		return trackSubtitle;
+	}
+
+	public void SetTrackSubtitle(string a)
+	{
+		trackSubtitle = a;
+	}
+
+	public string GetLogoUrl()
+	{
+		return logoUrl;
+	}
+
+	public void SetLogoUrl(string a)
+	{
+		logoUrl = a;
+	}
+
+	public string GetPowerFlag()
+	{
+		return powerFlag;
+	}
+
+	public void SetPowerFlag(string a)
+	{
+		powerFlag = a;
+	}
+
+	public string GetShuffleOptions()
+	{
+		return shuffleOptions;
+	}
+
+	public void SetShuffleOptions(string a)
+	{
+		shuffleOptions = a;
+	}
+
+	public string GetPlayMode()
+	{
+		return playMode;
+	}
+
+	public void SetPlayMode(string a)
+	{
+		playMode = a;
+	}
+
+	public string GetTransportControls()
+	{
+		return transportControls;
+	}
+
+	public void SetTransportControls(string a)
+	{
+		transportControls = a;
+	}
+
+	public string GetPowerMode()
+	{
+		return powerMode;
+	}
+
+	public void SetPowerMode(string a)
+	{
+		powerMode = a;
+	}
+
+	public string GetMediaType()
+	{
+		return mediaType;
+	}
+
+	public void SetMediaType(string a)
+	{
+		mediaType = a;
+	}
+
+	public string GetShuffleMode()
+	{
+		return shuffleMode;
+	}
+
+	public void SetShuffleMode(string a)
+	{
+		shuffleMode = a;
+	}
+
+	public string GetSourceIcon()
+	{
+		return sourceIcon;
+	}
+
+	public void SetSourceIcon(string a)
+	{
+		sourceIcon = a;
+	}
+
+	public string GetDetailLine()
+	{
+		return detailLine;
+	}
+
+	public void SetDetailLine(string a)
+	{
+		detailLine = a;
+	}
+
+	public string GetVolumePercent()
+	{
+		return volumePercent;
+	}
+
+	public void SetVolumePercent(string a)
+	{
+		volumePercent = a;
+	}
+
+	public void RefreshState()
+	{
+		SetPrimaryLine(ComputePrimaryLine());
+		SetResumeText(ComputeResumeText());
+		SetTrackSubtitle(ComputeTrackSubtitle());
+		SetLogoUrl(GetDevice().bhh);
+		SetPowerFlag(ComputePowerFlag());
+		SetShuffleOptions(ComputeShuffleOptions());
+		SetPlayMode(ComputePlayMode());
+		SetTransportControls(ComputeTransportControls());
+		SetPowerMode(ComputePowerMode());
+		SetMediaType(ComputeMediaType());
+		SetShuffleMode(ComputeShuffleMode());
+		SetSourceIcon(GetDevice().i(GetSourceKey()));
+		SetDetailLine(ComputeDetailLine());
+		SetVolumePercent(ComputeVolumePercent());
+	}
+
+	private string ComputeVolumePercent()
+	{
+		double level = GetVolumeLevel();
+		// Maps the dB level linearly onto 0..100 over a span of 98 dB starting at -80. For
+		// example, -80 gives 0, -31 gives 50 and +18 gives 100. The cast truncates toward zero, so
+		// -40.5 gives 40. Levels above +18 give more than 100, and levels below -80 give a
+		// negative number.
+		return ((int)(100.0 * (level + 80.0) / 98.0)).ToString();
+	}
+
+	private int ParseLeadingNumber(string a)
+	{
+		// Throws if the text before the first dot is not an integer. A null argument throws too.
+		return int.Parse(a.Split('.')[0]);
+	}
+
+	private string ComputeDetailLine()
+	{
+		if (GetDevice().fkk(GetSourceKey()))
+		{
+			return GetDevice().fkf().D();
+		}
+		if (GetDevice().fkp(GetSourceKey()))
+		{
+			return string.Format("{0} {1} {2}", GetDevice().fkd().e(), GetDevice().fkd().d(), GetDevice().fkd().h());
+		}
+		if (GetDevice().fky(GetSourceKey()))
+		{
+			return string.Format("{0} {1}", GetDevice().fke().c(), GetDevice().fke().b());
+		}
+		return string.Empty;
+	}
+
+	internal string ComputeShuffleMode()
+	{
+		return GetDevice().fkf().C()?.ToLower() ?? string.Empty;
+	}
+
+	internal string ComputeMediaType()
+	{
+		return GetDevice().fkf().B()?.ToLower() ?? string.Empty;
+	}
+
+	private string ComputePowerMode()
+	{
+		if (GetStandbyState() == "ON")
+		{
+			return "on";
+		}
+		if (GetStandbyState() == "OFF")
+		{
+			return "standby";
+		}
+		return string.Empty;
+	}
+
+	private string ComputeTransportControls()
+	{
+		if (GetDevice().fkk(GetSourceKey()))
+		{
+			switch (GetSourceKey())
+			{
+			case "FLICKR":
+				return string.Empty;
+			case "PANDORA":
+				return "stop, pause, play, next";
+			case "SIRIUSXM":
+				return "stop, play, next, previous";
+			case "IRADIO":
+				return "stop, play";
+			case "SPOTIFY":
+			case "SERVER":
+			case "FAVORITES":
+			case "RHAPSODY":
+			case "NAPSTER":
+			case "BT":
+			case "LASTFM":
+			case "USB/IPOD":
+			case "USB":
+			case "USB2":
+			case "IPD":
+				return "stop, pause, play, next, previous";
+			default:
+				return string.Empty;
+			}
+		}
+		if (GetDevice().fkp(GetSourceKey()))
+		{
+			return "next, previous";
+		}
+		if (GetDevice().fky(GetSourceKey()))
+		{
+			return "next, previous";
+		}
+		return string.Empty;
+	}
+
+	private string ComputePlayMode()
+	{
+		if (GetDevice().fkk(GetSourceKey()))
+		{
+			return GetDevice().fkf().z()?.ToLower() ?? string.Empty;
+		}
+		return string.Empty;
+	}
+
+	private FontSymbol GetSourceIconSymbol(string a)
+	{
+		switch (a)
+		{
+		case "PHONO":
+			return FontSymbol.Turntable;
+		case "CD":
+		case "DVD":
+		case "BD":
+		case "CDR":
+			return FontSymbol.Disc;
+		case "TV":
+			return FontSymbol.Tv;
+		case "SAT/CBL":
+		case "SAT":
+		case "MPLAY":
+		case "VCR":
+			return FontSymbol.Satellite;
+		case "GAME":
+			return FontSymbol.Gamepad;
+		case "V.AUX":
+			return FontSymbol.Video;
+		case "TUNER":
+			return FontSymbol.Radio;
+		case "HDRADIO":
+			return FontSymbol.HdRadio;
+		case "SIRIUS":
+		case "SIRIUSXM":
+			return FontSymbol.SiriusXm;
+		case "SPOTIFY":
+			return FontSymbol.Spotify;
+		case "PANDORA":
+			return FontSymbol.Pandora;
+		case "NAPSTER":
+		case "RHAPSODY":
+			return FontSymbol.Napster;
+		case "LASTFM":
+			return FontSymbol.LastFm;
+		case "FLICKR":
+			return FontSymbol.Photo;
+		case "IRADIO":
+			return FontSymbol.Cloud;
+		case "SERVER":
+			return FontSymbol.Server;
+		case "FAVORITES":
+			return FontSymbol.Heart;
+		case "AUX1":
+		case "AUX2":
+		case "AUX3":
+		case "AUX4":
+		case "AUX5":
+		case "AUX6":
+		case "AUX7":
+			return FontSymbol.Cable;
+		case "NET":
+		case "NET/USB":
+			return FontSymbol.Globe;
+		case "BT":
+		case "MXPORT":
+			return FontSymbol.Bluetooth;
+		case "USB/IPOD":
+		case "USB":
+		case "USB2":
+		case "IPD":
+			return FontSymbol.Usb;
+		default:
+			return FontSymbol.Music;
+		}
+	}
+
+	private string ComputeShuffleOptions()
+	{
+		if (GetDevice().fkk(GetSourceKey()))
+		{
+			switch (GetSourceKey())
+			{
+			case "FLICKR":
+			case "PANDORA":
+			case "SIRIUSXM":
+			case "IRADIO":
+				return string.Empty;
+			case "SPOTIFY":
+			case "SERVER":
+			case "FAVORITES":
+			case "RHAPSODY":
+			case "NAPSTER":
+			case "BT":
+			case "LASTFM":
+			case "USB/IPOD":
+			case "USB":
+			case "USB2":
+			case "IPD":
+				return "shuffle,repeat,repeatone";
+			default:
+				return string.Empty;
+			}
+		}
+		return string.Empty;
+	}
+
+	private string ComputePowerFlag()
+	{
+		if (GetPowerStatus() != null)
+		{
+			// Any status other than "OFF" counts as powered, including unknown values. Only a null
+			// status gives null.
+			switch (GetPowerStatus().ToUpper())
+			{
+			default:
+				return "true";
+			case "OFF":
+				return "false";
+			case "ON":
+				return "true";
+			}
+		}
+		return null;
+	}
+
+	private string ComputeTrackSubtitle()
+	{
+		if (GetDevice().fkk(GetSourceKey()))
+		{
+			return GetDevice().fkf().x();
+		}
+		if (GetDevice().fkp(GetSourceKey()))
+		{
+			string text = GetDevice().fkd().b();
+			string text2 = GetDevice().fkd().l();
+			if (!string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(text2))
+			{
+				return string.Format("{0} - {1}", text, text2);
+			}
+			if (!string.IsNullOrEmpty(text))
+			{
+				return text;
+			}
+			if (!string.IsNullOrEmpty(text2))
+			{
+				return text2;
+			}
+			return string.Empty;
+		}
+		return string.Empty;
+	}
+
+	private string ComputeResumeText()
+	{
+		if (GetDevice().fkk(GetSourceKey()))
+		{
+			// A "yes" flag gives the device text and null gives null. Any other value gives an
+			// empty string.
+			switch (GetDevice().fkf().u())
+			{
+			case "yes":
+				return GetDevice().fkf().w();
+			default:
+				return string.Empty;
+			case null:
+				break;
+			}
+			return null;
+		}
+		return string.Empty;
+	}
+
+	private string ComputePrimaryLine()
+	{
+		if (GetDevice().fkk(GetSourceKey()))
+		{
+			return GetDevice().fkf().t();
+		}
+		if (GetDevice().fkp(GetSourceKey()))
+		{
+			return string.Empty;
+		}
+		if (GetDevice().fky(GetSourceKey()))
+		{
+			return string.Empty;
+		}
+		return string.Empty;
+	}
+
+	public void RaiseSourceChanged(EventArgs a)
+	{
+		NameChanged?.Invoke(this, a);
+	}
+
+	public void RaiseNameChanged(string a)
+	{
+		Changed?.Invoke(this, new ChangeEventArgs(ChangeKind.Updated, a));
+	}
+
+	private async Task ScrollToLineAsync(int line, CancellationToken token)
+	{
+		int offset = GetDevice().fkf().a();
+		// Adds the device-reported offset to the last page index to get the line the cursor is on
+		// now. Direction 1 scrolls toward lower lines and 0 toward higher ones.
+		int current = GetLastPageIndex() + offset;
+		int distance = Math.Abs(line - current);
+		int direction = 0;
+		if (line < current)
+		{
+			direction = 1;
+		}
+		// A zero distance sends nothing, so scrolling to the current line costs no request.
+		if (distance > 0)
+		{
+			string value = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<tx><cmd id=\"1\">SetNetAudioLineScroll</cmd><direction>" + direction + "</direction><value>" + distance + "</value></tx>";
+			await GetDevice().a(this, "/goform/AppCommand.xml", value, token);
+		}
+	}
+
+	private void ApplyItemType(IMediaObject a, string b)
+	{
+		switch (b)
+		{
+		case "0":
+			a.MediaType = MediaType.Container;
+			a.FontIcon = FontSymbol.Folder;
+			break;
+		case "1":
+			a.MediaType = MediaType.Audio;
+			a.FontIcon = FontSymbol.Music;
+			break;
+		case "2":
+			a.MediaType = MediaType.Audio;
+			a.FontIcon = FontSymbol.Music;
+			break;
+		case "3":
+			a.MediaType = MediaType.Image;
+			a.FontIcon = FontSymbol.Photo;
+			break;
+		default:
+			a.MediaType = MediaType.Unknown;
+			a.FontIcon = FontSymbol.Headphones;
+			break;
+		}
+	}
+
+	private bool HasPendingItems(MediaBrowserItemCollection a, int b, int c)
+	{
+		for (int i = b; i < b + c; i++)
+		{
+			if (i < a.Items.Count && a.Items[i].Title == "Loading...")
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public void OnItemsCollected(MediaBrowserItemCollection a)
+	{
+	}
+
+	public async Task LoadPageAsync(MediaBrowserItemCollection items, int start, int count, CancellationToken token)
+	{
+		// The device lists its entries seven lines at a time. Start is rounded down to a page
+		// boundary, and count grows by the same amount so the requested range is still covered.
+		// For example, start 10 with count 5 becomes start 7 with count 8.
+		int linesPerPage = 7;
+		int remainder = start % linesPerPage;
+		start -= remainder;
+		count += remainder;
+		string currentSource = GetSourceKey();
+		// Returns without any device traffic for non-network sources, or when every slot in the
+		// range already holds a real title and not the placeholder.
+		if (!GetDevice().fkk(currentSource) || !HasPendingItems(items, start, count))
+		{
+			return;
+		}
+		// The list is only trusted while the collection still has as many slots as the device
+		// reports entries. If the device's count changes, paging stops and a refresh is requested.
+		Func<bool> isComplete = () => items.Items.Count == GetItemCount();
+		int index = start;
+		while (true)
+		{
+			int attemptCount = 0;
+			// Scrolls until the device's top line matches the wanted index. It retries with a 250
+			// ms pause from the second try onward, and throws after five scroll attempts.
+			while (index != GetLastPageIndex() && isComplete())
+			{
+				if (attemptCount > 4)
+				{
+					throw new Exception("D+M Scroll Error");
+				}
+				if (attemptCount > 0)
+				{
+					await Task.Delay(250, token);
+				}
+				await EnsurePoweredOnAsync(token);
+				// Powering on may have changed the list, so the scroll is skipped here. The loop
+				// condition then sees the mismatch and the loop exits.
+				if (!isComplete())
+				{
+					continue;
+				}
+				await ScrollToLineAsync(index, token);
+				await GetDevice().b(this, token);
+				attemptCount++;
+			}
+			if (!isComplete())
+			{
+				// Raises a whole-list refresh ("*") only once per collection, and UpdatePending
+				// suppresses repeats. The method then returns without filling slots.
+				if (!items.UpdatePending)
+				{
+					items.UpdatePending = true;
+					RaiseNameChanged("*");
+				}
+				return;
+			}
+			index = GetLastPageIndex();
+			for (int i = 0; i < linesPerPage; i++)
+			{
+				string title = GetDevice().fkn(i);
+				string itemType = GetDevice().b(i);
+				// The slot is the device's top line plus the row offset. The ResourceUri keeps
+				// this absolute line so PlayMediaAsync can scroll back to it.
+				index = GetLastPageIndex() + i;
+				if (index < items.Items.Count)
+				{
+					items.Items[index].Title = title;
+					ApplyItemType(items.Items[index], itemType);
+					items.Items[index].ResourceUri = "netusbList:" + index;
+				}
+			}
+			index++;
+			// Stops after the page that reaches past the requested range or past the end of the
+			// device list. Otherwise it loops and scrolls to the next page.
+			if (!(index < start + count) || !(index < GetItemCount()))
+			{
+				return;
+			}
+		}
+	}
+
+	private async Task EnsurePoweredOnAsync(CancellationToken token)
+	{
+		// Only when net audio does not report "true" does it power the device on, send NS92 and
+		// poll up to five times for readiness.
+		if (GetDevice().fkf().b() != "true")
+		{
+			await GetDevice().g(token);
+			await GetDevice().a(this, "/goform/formiPhoneAppDirect.xml?NS92", token);
+			await RetryAsync(GetNetAudioReady, "true", 5, token);
+		}
+	}
+
+	private async Task RetryAsync(Func<string> getValue, string expected, int attempts, CancellationToken token)
+	{
+		await GetDevice().a(getValue, expected, () => GetDevice().b(this, token), attempts, token);
+	}
+
+	private async Task RetryValueAsync(Func<string> getValue, string expected, int attempts, CancellationToken token)
+	{
+		await GetDevice().a(getValue, expected, () => GetDevice().a(this, token), attempts, token);
+	}
+
+	private async Task WaitForIndexAsync(int index, int previousCount, CancellationToken token)
+	{
+		await RetryAsync(GetCurrentIndexText, index.ToString(), 5, token);
+		DateTime startedAt = DateTime.Now;
+		int attemptCount = 0;
+		// After the depth matches, it polls for up to two seconds until the item count differs
+		// from the count before navigation. The count may legitimately stay the same, and then the
+		// full two seconds pass.
+		while (GetItemCount() == previousCount && DateTime.Now.Subtract(startedAt).TotalSeconds < 2.0)
+		{
+			if (attemptCount > 0)
+			{
+				await Task.Delay(200, token);
+			}
+			attemptCount++;
+			await GetDevice().b(this, token);
+		}
+	}
+
+	private async Task SwitchSourceAsync(string source, CancellationToken token)
+	{
+		string text = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<tx><cmd id=\"1\">SetNetAudio</cmd><value>stop</value></tx>";
+		// The stop command is sent twice before the input changes.
+		await GetDevice().a(this, "/goform/AppCommand.xml", text, token);
+		await GetDevice().a(this, "/goform/AppCommand.xml", text, token);
+		await SelectZoneInputAsync(source, token);
+		await GetDevice().b(this, token);
+	}
+
+	public async Task<MediaBrowserItemCollection> BrowseAsync(string id, CancellationToken token)
+	{
+		MediaBrowserItemCollection mediaBrowserItemCollection = MediaBrowserItemCollection.Create();
+		string[] items = id.Split('.');
+		string text = items[0];
+		if (GetDevice().fky(text) || GetDevice().fkp(text))
+		{
+			string current = GetSourceKey();
+			// The whole id is compared here rather than the prefix, so a tuner id with extra
+			// segments does not trigger an input switch.
+			if ((GetDevice().fky(id) || GetDevice().fkp(id)) && id != current)
+			{
+				await SelectZoneInputAsync(id, token);
+			}
+			foreach (KeyValuePair<string, string> item in await GetDevice().fkq(token))
+			{
+				mediaBrowserItemCollection.Items.Add(CreatePresetItem("tunerPreset", item.Key, item.Value));
+			}
+			return mediaBrowserItemCollection;
+		}
+		if (GetDevice().fkk(text))
+		{
+			string currentPlayer = GetSourceKey();
+			if (text != currentPlayer)
+			{
+				// A switch away from NET is skipped if NET was selected less than 25 seconds ago.
+				// In that case the requested source is assumed to be taking over, and no new
+				// switch command is sent.
+				if (currentPlayer != "NET" || DateTime.Now.Subtract(sourceChangedAt).TotalSeconds > 25.0)
+				{
+					await SwitchSourceAsync(text, token);
+				}
+				currentPlayer = text;
+				// After changing source the list always starts at its root, so any deeper path
+				// segments in the id are dropped.
+				items = new string[1]
+				{
+					text
+				};
+			}
+			await EnsurePoweredOnAsync(token);
+			// Id segments are source.level.line. Level equal to the current index plus 1 opens a
+			// line. Any lower level goes back one step only, not straight to that level.
+			if (text == currentPlayer && items.Length >= 2)
+			{
+				int level = int.Parse(items[1]);
+				int previousCount = GetItemCount();
+				// The target depth is computed before the command. WaitForIndexAsync then waits
+				// for the depth to be reached and for the item count to change.
+				if (items.Length == 3 && level == GetCurrentIndex() + 1)
+				{
+					int target = GetCurrentIndex() + 1;
+					await ScrollToLineAsync(int.Parse(items[2]), token);
+					await GetDevice().a(this, "/goform/formiPhoneAppNetAudioCommand.xml?CurRight", token);
+					await WaitForIndexAsync(target, previousCount, token);
+				}
+				else if (level < GetCurrentIndex())
+				{
+					int target = GetCurrentIndex() - 1;
+					await GetDevice().a(this, "/goform/formiPhoneAppDirect.xml?NS92", token);
+					await WaitForIndexAsync(target, previousCount, token);
+				}
+			}
+			// One "Loading..." placeholder is created per device entry, and LoadPageAsync later
+			// replaces them page by page.
+			for (int i = 0; i < GetItemCount(); i++)
+			{
+				mediaBrowserItemCollection.Items.Add(CreatePlaceholderItem(currentPlayer, i.ToString(), i.ToString()));
+			}
+			int position = GetLastPageIndex();
+			// Aligns the initial view to the start of its seven-line page. For example, 17 becomes
+			// 14.
+			position -= position % 7;
+			mediaBrowserItemCollection.InitialPosition = position;
+			mediaBrowserItemCollection.CustomTitle = GetDevice().fkf().F();
+			GetDevice().a(GetItemCount());
+			GetDevice().b(GetDevice().fkf().F());
+		}
+		return mediaBrowserItemCollection;
+	}
+
+	private IMediaObject CreatePresetItem(string a, string b, string c)
+	{
+		MediaObject mediaObject = new MediaObject();
+		mediaObject.Title = c;
+		mediaObject.Id = b;
+		mediaObject.ResourceUri = string.Format("{0}:{1}", a, b);
+		mediaObject.MediaType = MediaType.Audio;
+		mediaObject.FontIcon = FontSymbol.Antenna;
+		return mediaObject;
+	}
+
+	private IMediaObject CreatePlaceholderItem(string a, string b, string c)
+	{
+		return new MediaObject
+		{
+			Title = "Loading...",
+			Id = $"{a}.{GetCurrentIndex() + 1}.{b}",
+			ParentId = $"{a}.{GetCurrentIndex()}",
+			MediaType = MediaType.Unknown
+		};
+	}
+
+	private string GetSourcePrefix(string a)
+	{
+		if (a == null)
+		{
+			return null;
+		}
+		return a.Split('.')[0];
+	}
+
+	public async Task<IMediaObject> GetMediaObjectAsync(string id, CancellationToken token)
+	{
+		// "*" stands for the current source, which matches the refresh id raised from
+		// LoadPageAsync.
+		if (id == "*")
+		{
+			id = GetSourceKey();
+		}
+		string currentPlayer = GetSourceKey();
+		string text = GetSourcePrefix(id);
+		if (GetDevice().fkk(text))
+		{
+			// A source that is not current reports its root depth without contacting the device.
+			if (text != currentPlayer)
+			{
+				return new MediaObject
+				{
+					ParentId = $"{text}.{0}",
+					Id = $"{text}.{1}"
+				};
+			}
+			await EnsurePoweredOnAsync(token);
+		}
+		return new MediaObject
+		{
+			ParentId = $"{currentPlayer}.{GetCurrentIndex() - 1}",
+			Id = $"{currentPlayer}.{GetCurrentIndex()}"
+		};
+	}
+
+	private async Task SelectZoneInputAsync(string input, CancellationToken token)
+	{
+		ZoneFunction inputFunction;
+		ZoneFunction iconFunction;
+		string command;
+		switch (GetSourceName())
+		{
+		// Zone 1 uses the SI prefix. Zones 2 and 3 use Z2 and Z3 followed by the input code.
+		case "1":
+			inputFunction = ZoneFunction.MainZoneInput;
+			iconFunction = ZoneFunction.MainZoneInputIcon;
+			command = "SI" + input;
+			break;
+		case "2":
+			inputFunction = ZoneFunction.Zone2Input;
+			iconFunction = ZoneFunction.Zone2InputIcon;
+			command = "Z2" + input;
+			break;
+		case "3":
+			inputFunction = ZoneFunction.Zone3Input;
+			iconFunction = ZoneFunction.Zone3InputIcon;
+			command = "Z3" + input;
+			break;
+		default:
+			// Only source names "1", "2" and "3" map to zones. Any other name throws.
+			throw new NotSupportedException();
+		}
+		// The zone settings are updated before the command is confirmed so the UI switches at
+		// once. If sending fails or the source key never matches within 15 polls, the catch puts
+		// back the previous input and icon.
+		GetDevice().fkc();
+		foreach (ZoneSetting item in GetDevice().fgq())
+		{
+			if (item.a() == inputFunction)
+			{
+				item.d(input);
+			}
+			else if (item.a() == iconFunction)
+			{
+				item.d(GetDevice().i(input));
+			}
+		}
+		try
+		{
+			await GetDevice().a(this, string.Format("/goform/formiPhoneAppDirect.xml?{0}", command), token);
+			await RetryValueAsync(ReadSourceKey, input, 15, token);
+		}
+		catch
+		{
+			foreach (ZoneSetting item2 in GetDevice().fgq())
+			{
+				if (item2.a() == inputFunction)
+				{
+					item2.d(GetSourceKey());
+				}
+				else if (item2.a() == iconFunction)
+				{
+					item2.d(GetSourceIcon());
+				}
+			}
+		}
+	}
+
+	public async Task PlayMediaAsync(string serverId, IActionContext context, IMediaObject container, IMediaObject item, int index)
+	{
+		CancellationToken cancellationToken = GetDevice().fgo();
+		string resourceUri = item.ResourceUri;
+		if (resourceUri.StartsWith("tunerPreset:"))
+		{
+			string value = resourceUri.Replace("tunerPreset:", "");
+			if (GetDevice().c())
+			{
+				await GetDevice().a(this, string.Format("/goform/formiPhoneAppDirect.xml?TPHD{0}", value), cancellationToken);
+			}
+			else
+			{
+				await GetDevice().a(this, string.Format("/goform/formiPhoneAppDirect.xml?TPAN{0}", value), cancellationToken);
+			}
+		}
+		else if (resourceUri.StartsWith("netusbList:"))
+		{
+			// The line is absolute and was written by LoadPageAsync as "netusbList:" plus its
+			// index.
+			int line = int.Parse(resourceUri.Replace("netusbList:", ""));
+			await EnsurePoweredOnAsync(cancellationToken);
+			await ScrollToLineAsync(line, cancellationToken);
+			await GetDevice().a(this, "/goform/formiPhoneAppNetAudioCommand.xml?CurRight", cancellationToken);
+		}
+		else
+		{
+			// Any ResourceUri without a known prefix is taken as an input code and selected on
+			// this zone.
+			await SelectZoneInputAsync(resourceUri, cancellationToken);
+		}
+		GetDevice().fkh();
+	}
+
+	private void AddSourceItem(MediaBrowserItemCollection a, string b, string c)
+	{
+		MediaObject mediaObject = new MediaObject();
+		mediaObject.Title = b;
+		mediaObject.ResourceUri = c;
+		mediaObject.FontIcon = GetSourceIconSymbol(c);
+		// Only browsable sources get an Id and server, so the browser can open them. Other inputs
+		// are plain playable items whose ResourceUri is the input code.
+		if (Enumerable.Contains(BrowsableSources, c))
+		{
+			mediaObject.MediaType = MediaType.Container;
+			mediaObject.Id = c;
+			mediaObject.Server = Id;
+		}
+		else
+		{
+			mediaObject.MediaType = MediaType.Audio;
+		}
+		a.Items.Add(mediaObject);
+	}
+
+	public Task<MediaBrowserItemCollection> GetSourceListAsync(CancellationToken a)
+	{
+		// NET is hidden only when fkg is true. FLICKR and IPD are never listed here.
+		string[] array = (GetDevice().fkg() ? new string[3] { "FLICKR", "IPD", "NET" } : new string[2] { "FLICKR", "IPD" });
+		MediaBrowserItemCollection mediaBrowserItemCollection = MediaBrowserItemCollection.Create();
+		List<string> list = Enumerable.ToList((IEnumerable<string>)AvReceiver.bgr);
+		// HDRADIO is inserted at position 8 of the known-input order. The list must hold at least
+		// 8 entries, or Insert throws.
+		list.Insert(8, "HDRADIO");
+		foreach (string item in list)
+		{
+			if (GetDevice().fka().ContainsKey(item) && !Enumerable.Contains(array, item))
+			{
+				AddSourceItem(mediaBrowserItemCollection, GetDevice().fka()[item], item);
+			}
+		}
+		// Inputs the device reports that are not in the known order are appended afterwards in the
+		// device's own order, minus the excluded ones.
+		foreach (KeyValuePair<string, string> item2 in GetDevice().fka())
+		{
+			if (!list.Contains(item2.Key) && !Enumerable.Contains(array, item2.Key))
+			{
+				AddSourceItem(mediaBrowserItemCollection, item2.Value, item2.Key);
+			}
+		}
+		return Task.FromResult(mediaBrowserItemCollection);
+	}
+
+	public string GetActionLabel(IActionContext a, string b)
+	{
+		return "PlayNow";
+	}
+
+	public ItemSelection ResolveSourceInfo(ItemSelection a)
+	{
+		if (GetDevice().fkk(GetSourceKey()))
+		{
+			return new ItemSelection(Id, GetSourceKey());
+		}
+		if (GetDevice().fky(GetSourceKey()))
+		{
+			return new ItemSelection(Id, GetSourceKey());
+		}
+		if (GetDevice().fkp(GetSourceKey()))
+		{
+			return new ItemSelection(Id, GetSourceKey());
+		}
+		return a;
+	}
+
+	private string GetNetAudioReady()
+	{
+		return GetDevice().fkf().b();
+	}
+
+	private string GetCurrentIndexText()
+	{
+		return GetDevice().fkf().fid().ToString();
+	}
+
+	private string ReadSourceKey()
+	{
+		return GetSourceKey();
+	}
+}

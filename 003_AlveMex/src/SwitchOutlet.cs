@@ -1,0 +1,135 @@
+using AlveMex.Data;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+
+sealed class SwitchOutlet : UpnpEntity
+{
+    private readonly int number;
+    private readonly Dictionary<int, string> switchStates;
+
+
+    public SwitchOutlet(string name, string identity, DeviceContext context, int number)
+        : base(name, identity, context)
+    {
+        this.number = number;
+        this.switchStates = new Dictionary<int, string>();
+    }
+
+
+    internal int GetName()
+    {
+        return number;
+    }
+
+
+    private Dictionary<int, string> GetSwitchStates()
+    {
+        return this.switchStates;
+    }
+
+
+    public override bool IsSupported()
+    {
+        return true;
+    }
+
+
+    internal override JObject BuildJson(string id, int index, string property, string value)
+    {
+        if (property == "switch")
+        {
+            JArray switches = new JArray();
+            // Sending every known outlet in key order means the command keeps the other outlets as
+            // they are and changes only the requested one.
+            foreach (var entry in this.GetSwitchStates().OrderBy(item => item.Key))
+            {
+                int outlet = entry.Key;
+                string state = outlet == index ? value : entry.Value;
+                switches.Add(new JObject
+                {
+                    ["switch"] = state,
+                    ["outlet"] = outlet
+                });
+            }
+            // With no status received yet, no outlet states are known, so the command names just
+            // the requested outlet.
+            if (switches.Count == 0)
+            {
+                switches.Add(new JObject
+                {
+                    ["switch"] = value,
+                    ["outlet"] = index
+                });
+            }
+            return new JObject
+            {
+                ["switches"] = switches
+            };
+        }
+        // Only the "switch" property can be built into a command; any other property throws.
+        throw new NotSupportedException();
+    }
+
+
+    internal override void UpdateState(string id, int index, string property, string value)
+    {
+        base.UpdateState(id, index, property, value);
+        if (property == "switch")
+        {
+            // A later status message may overwrite this, since ProcessJson writes into the same
+            // map.
+            this.GetSwitchStates()[index] = value;
+        }
+    }
+
+
+    internal override void ProcessJson(JObject json)
+    {
+        base.ProcessJson(json);
+        JArray array;
+        int outlet;
+        string state;
+        JToken token;
+        if (json.TryGetValue("switches", out token))
+        {
+            array = token as JArray;
+            if (array != null)
+            {
+                foreach (JToken item in array)
+                {
+                    // Both casts assume each entry has "outlet" and "switch"; a repeated outlet
+                    // number overwrites the earlier one.
+                    outlet = (int)item["outlet"];
+                    state = (string)item["switch"];
+                    this.GetSwitchStates()[outlet] = state;
+                }
+            }
+        }
+    }
+
+
+    internal override void Refresh()
+    {
+        base.Refresh();
+        foreach (DeviceProperty2 property in this.GetItems())
+        {
+            if (property.GetPropertyType() == "switch")
+            {
+                string state;
+                // An outlet with no reported state gets its value cleared, so old values don't
+                // linger after a status that omits it.
+                if (this.GetSwitchStates() != null && this.GetSwitchStates().TryGetValue(property.GetIndex(), out state))
+                {
+                    property.SetValue(state);
+                }
+                else
+                {
+                    property.ClearValue();
+                }
+            }
+        }
+    }
+}

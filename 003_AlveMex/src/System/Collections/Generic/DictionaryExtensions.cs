@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+
+namespace System.Collections.Generic
+{
+    static class DictionaryExtensions
+    {
+        public static bool TryGetString<T, U>(this Dictionary<T, U> dict, T key, out string value)
+        {
+            // A value stored as null or as a non-string type also yields false.
+            if (dict.TryGetValue(key, out U v) && v is string s)
+            {
+                value = s;
+                return true;
+            }
+            value = null;
+            return false;
+        }
+
+        public static bool TryAdd<T, U>(this Dictionary<T, U> dict, T key, U value) where U: class
+        {
+            // Null key returns false rather than throwing; an existing entry keeps its value.
+            if (key != null && !dict.ContainsKey(key))
+            {
+                dict.Add(key, value);
+                return true;
+            }
+            return false;
+        }
+
+        public static U Get<T, U>(this Dictionary<T, U> dict, T key) where U : class
+        {
+            if(key != null)
+            {
+                dict.TryGetValue(key, out U value);
+                return value;
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        public static U Get<T, U>(this Dictionary<T, U> dict, T key, Func<U> defaultValue) where U : class
+        {
+            if (key != null)
+            {
+                // The factory runs only for a missing key and its result is stored, even null; a
+                // null key skips both.
+                if (!dict.TryGetValue(key, out U value))
+                {
+                    value = defaultValue();
+                    dict.Add(key, value);
+                }
+                return value;
+            }
+            else
+            {
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using AlveMex.Data;
+
+internal sealed class TemperatureAlarmVariable : ActionHandlerBase
+{
+    public TemperatureAlarmVariable(string address) : base(address) { }
+    /// <summary>
+    /// Answers only for "temperature_alarm". When the state is "on" the result is the device_class
+    /// attribute, which is null when there are no attributes. Any other state is returned as is.
+    /// </summary>
+    protected override bool TryGetAlarmValue(string attributeName, out object result)
+    {
+        if (attributeName == "temperature_alarm")
+        {
+            switch (Value())
+            {
+                case "on":
+                    result = (string)Attributes()?["device_class"];
+                    break;
+                default:
+                    result = Value();
+                    break;
+            }
+            return (true);
+        }
+        result = null;
+        return false;
+    }
+}

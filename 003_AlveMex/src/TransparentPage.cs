@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+internal sealed class TransparentPage : ContentPage
+{
+    public TransparentPage()
+    {
+        // Transparent background with no navigation bar or back button.
+        base.BackgroundColor = Color.Transparent;
+
+        NavigationPage.SetHasNavigationBar(this, false);
+        NavigationPage.SetHasBackButton(this, false);
+        PageNavigationHelper.a(this, false);
+    }
+}

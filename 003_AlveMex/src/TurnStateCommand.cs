@@ -1,0 +1,23 @@
+using System.Security.Cryptography;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using AlveMex.Data;
+using System;
+
+internal sealed class TurnStateCommand : ActionHandlerBase
+{
+	public TurnStateCommand(string name) : base(name) { }
+
+	public override async Task SendTurnAsync(HomeAssistantVariableItem target, string stateName, CancellationToken cancellationToken)
+	{
+		// Only the "state" attribute is supported, sent as "turn_" plus the state name, for
+		// example "turn_on"; any other attribute throws NotSupportedException.
+		if (target.Attribute() == "state")
+		{
+			await a("turn_" + stateName, cancellationToken);
+			return;
+		}
+		throw new NotSupportedException();
+	}
+}

@@ -1,0 +1,32 @@
+using Jint;
+using System;
+using System.Xml.Linq;
+using System.Net.Http;
+using Jint.Native;
+using Jint.Runtime;
+using Newtonsoft.Json;
+using Jint.Native.Object;
+
+/// <summary>
+/// XML functions available to scripts.
+/// </summary>
+internal sealed class XmlScriptParser
+{
+	/// <summary>
+	/// Parses XML string.
+	/// </summary>
+	public object parse (string a)
+	{
+		// Any parse failure is rethrown as a script exception whose object carries only a
+		// "message" property, so scripts can catch it like a native error.
+		try {
+			XElement root = XDocument.Parse (a).Root;
+			return (ScriptXmlNode.ToNode (root));
+		} catch (Exception ex) {
+			// The error object must be extensible, or Put would not add the "message" property.
+			ObjectInstance err = new ObjectInstance (PluginProc.engine) { Extensible = true };
+			err.Put ("message", ex.Message, false);
+			throw new JavaScriptException ((JsValue)err);
+		}
+	}
+}

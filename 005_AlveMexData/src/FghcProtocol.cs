@@ -1,0 +1,11 @@
+namespace AlveMex.Data
+{
+    /// <summary>
+    /// Names and values match DoorbirdProtocol: HTTP is 0, HTTPS is 1.
+    /// </summary>
+    public enum FghcProtocol
+    {
+        HTTP,
+        HTTPS,
+    }
+}

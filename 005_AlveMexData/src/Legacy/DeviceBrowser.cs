@@ -1,0 +1,25 @@
+using System.Xml.Serialization;
+
+namespace AlveMex.Data.Legacy
+{
+    /// <summary>
+    /// Lists devices, filtered by the DeviceTypes, Group and Room text attributes.
+    /// </summary>
+    public class DeviceBrowser : BaseControl1
+    {
+        [XmlAttribute]
+        public string DeviceTypes { get; set; }
+        [XmlAttribute]
+        public string Group { get; set; }
+        [XmlAttribute]
+        public string Room { get; set; }
+
+        [XmlElement("DeviceBrowser.Visibility")]
+        public override VisibilityProperty Visibility { get; set; }
+        /// <summary>
+        /// Uses the PageBrowser appearance type rather than DeviceBrowserAppearance.
+        /// </summary>
+        [XmlElement("DeviceBrowser.Appearance")]
+        public PageBrowserAppearanceProperty Appearance { get; set; }
+    }
+}

@@ -1,0 +1,50 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace App.Converters {
+    [global::ICSharpCode.WpfDesign.PropertyGrid.TypeEditorAttribute(typeof(global::AlveMex.Controls.TriggersCollection))]
+    public sealed partial class TriggersCollectionEditor : UserControl {
+        /// <summary>
+        /// Registered as the type editor for TriggersCollection. Surface and Popup are built from
+        /// the XAML and are only set after InitializeComponent runs.
+        /// </summary>
+        public TriggersCollectionEditor() {
+            InitializeComponent();
+        }
+
+        private void OnFirstActionButtonClick(object sender, RoutedEventArgs e) {
+            Surface.bbx();
+        }
+
+        private void OnSecondActionButtonClick(object sender, RoutedEventArgs e) {
+            Surface.bby();
+        }
+
+        private void OnThirdActionButtonClick(object sender, RoutedEventArgs e) {
+            Surface.bbz();
+        }
+
+        private void OnAddDataTriggerClick(object sender, RoutedEventArgs e) {
+            // The four add handlers differ only in the trigger type they pass to Surface.bbt.
+            Surface.bbt(typeof(global::AlveMex.Controls.DataTrigger));
+            // The popup is closed after the add call, so it does not stay open over the list once
+            // a type is picked.
+            Popup.IsOpen = false;
+        }
+
+        private void OnAddEventTriggerClick(object sender, RoutedEventArgs e) {
+            Surface.bbt(typeof(global::AlveMex.Controls.EventTrigger));
+            Popup.IsOpen = false;
+        }
+
+        private void OnAddMultiDataTriggerClick(object sender, RoutedEventArgs e) {
+            Surface.bbt(typeof(global::AlveMex.Controls.MultiDataTrigger));
+            Popup.IsOpen = false;
+        }
+
+        private void OnAddTriggerClick(object sender, RoutedEventArgs e) {
+            Surface.bbt(typeof(global::AlveMex.Controls.Trigger));
+            Popup.IsOpen = false;
+        }
+    }
+}

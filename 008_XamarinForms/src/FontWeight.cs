@@ -1,0 +1,16 @@
+namespace Xamarin.Forms
+{
+    /// <summary>
+    /// Ordered from lightest to heaviest, so comparing the numeric values ranks weights.
+    /// </summary>
+    public enum FontWeight
+    {
+        Thin,
+        Light,
+        Normal,
+        Medium,
+        SemiBold,
+        Bold,
+        Black
+    }
+}

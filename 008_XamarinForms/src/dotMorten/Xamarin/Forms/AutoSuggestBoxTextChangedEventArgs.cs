@@ -1,0 +1,30 @@
+using System;
+
+namespace dotMorten.Xamarin.Forms {
+
+    /// <summary>
+    /// Lets handlers tell typing apart from code-driven or suggestion-driven text changes.
+    /// </summary>
+    public enum AutoSuggestionBoxTextChangeReason
+    {
+        UserInput,
+        ProgrammaticChange,
+        SuggestionChosen
+    }
+
+    public sealed class AutoSuggestBoxTextChangedEventArgs : System.EventArgs
+	{
+        internal AutoSuggestBoxTextChangedEventArgs(AutoSuggestionBoxTextChangeReason reason) 
+        {
+            Reason = reason;
+        }
+
+        public bool CheckCurrent() { return true; }
+
+
+        public AutoSuggestionBoxTextChangeReason Reason
+        {
+            get;
+        }
+	}
+}

@@ -1,0 +1,15 @@
+using System.Windows.Shapes;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.WPF;
+using FExtended = Xamarin.Forms.Extended;
+
+/// <summary>
+/// Rectangle shape; all colour and stroke handling comes from ShapeRenderer.
+/// </summary>
+internal sealed class RectangleRenderer : ShapeRenderer
+{
+    protected override Shape CreateShape()
+    {
+        return new System.Windows.Shapes.Rectangle();
+    }
+}
