@@ -1,6 +1,5 @@
 using System.IO;
 using System.Xml.Serialization;
-using AlveMex.Data.Xml;
 
 namespace AlveMex.Data
 {

@@ -122,6 +122,7 @@ namespace AlveMex.Data
         [XmlArrayItem(typeof(InsteonVariable))]
         [XmlArrayItem(typeof(RussoundVariable))]
         [XmlArrayItem(typeof(TuyaVariable))]
+        [XmlArrayItem(typeof(DoorbirdVariable))]
         public ExtendedObservableCollection<BaseDeviceVariable> Variables { get; set; } = new ExtendedObservableCollection<BaseDeviceVariable>();
 
         /// <summary>

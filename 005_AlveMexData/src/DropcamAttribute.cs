@@ -10,5 +10,8 @@ namespace AlveMex.Data
         snapshot_time,
         snapshot_type,
         snapshot_url,
+        StreamUrl,
+        AudioInputEnabled,
+        PublicShareUrl,
     }
 }

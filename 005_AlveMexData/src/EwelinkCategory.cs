@@ -1,10 +1,11 @@
 namespace AlveMex.Data
 {
     /// <summary>
-    /// device is the only member, so it is also the default.
+    /// device is 0 and so the default.
     /// </summary>
     public enum EwelinkCategory
     {
         device,
+        None,
     }
 }

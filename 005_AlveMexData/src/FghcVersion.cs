@@ -7,5 +7,6 @@ namespace AlveMex.Data
     {
         HC2,
         HC3,
+        HCL,
     }
 }

@@ -141,5 +141,9 @@ namespace AlveMex.Data
         /// also land on 129, leaving two names sharing the value and making ToString ambiguous.
         /// </summary>
         TheAlveMex = 129,
+        /// <summary>
+        /// No symbol.
+        /// </summary>
+        None,
     }
 }

@@ -67,6 +67,19 @@ namespace AlveMex.Data
 			}
 		}
 
+		/// <summary>
+		/// The title of the page that shows this collection: its DisplayName, like Title.
+		/// </summary>
+		[XmlIgnore]
+		[Browsable(false)]
+		public string PageTitle
+		{
+			get
+			{
+				return displayName;
+			}
+		}
+
 		[XmlIgnore]
 		[Browsable(false)]
 		public INameAndIcon IconSource
@@ -106,6 +119,7 @@ namespace AlveMex.Data
 			if (propertyName == nameof(DisplayName))
 			{
 				OnPropertyChanged(nameof(Title));
+				OnPropertyChanged(nameof(PageTitle));
 			}
 			else if (propertyName == nameof(Icon))
 			{

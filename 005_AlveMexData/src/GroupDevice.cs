@@ -21,7 +21,23 @@ namespace AlveMex.Data
 			}
 			set
 			{
-				SetProperty(ref deviceName, value);
+				if (SetProperty(ref deviceName, value))
+				{
+					OnPropertyChanged(nameof(Name));
+				}
+			}
+		}
+
+		/// <summary>
+		/// The device name under the name devices use; not saved twice.
+		/// </summary>
+		[XmlIgnore]
+		[Browsable(false)]
+		public string Name
+		{
+			get
+			{
+				return DeviceName;
 			}
 		}
 

@@ -22,5 +22,13 @@ namespace AlveMex.Data
 
         [XmlAttribute]
         public string Content { get; set; }
+
+        /// <summary>
+        /// All members are values or strings, so a member-wise copy is independent of the original.
+        /// </summary>
+        public HttpStatusRequest Copy()
+        {
+            return (HttpStatusRequest)MemberwiseClone();
+        }
     }
 }

@@ -44,6 +44,11 @@ namespace AlveMex.Data
         [XmlAttribute]
         public string VideoURI { get { return videoURI; } set { SetProperty(ref videoURI, value); } }
         /// <summary>
+        /// The stream decoder is chosen from Protocol at run time; Codec is kept but not shown.
+        /// </summary>
+        [XmlAttribute]
+        public string Codec { get; set; }
+        /// <summary>
         /// OnvifUrl is not saved.
         /// </summary>
         [XmlIgnore]

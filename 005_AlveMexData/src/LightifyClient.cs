@@ -27,5 +27,7 @@ namespace AlveMex.Data
         public string URI { get; set; } = DefaultURI;
         [XmlAttribute]
         public string RedirectURI { get; set; } = DefaultRedirectURI;
+        [XmlAttribute]
+        public string Password { get; set; }
     }
 }

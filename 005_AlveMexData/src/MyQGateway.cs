@@ -19,6 +19,9 @@ namespace AlveMex.Data
         [XmlAttribute]
         [Editor(EditorType.Unavailable)]
         public string Account { get { return account; } set { SetProperty(ref account, value); } }
+        private string password;
+        [XmlAttribute]
+        public string Password { get { return password; } set { SetProperty(ref password, value); } }
     }
 
     /// <summary>

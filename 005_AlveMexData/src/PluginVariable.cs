@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using Newtonsoft.Json;
-using SharedCode;
 
 namespace AlveMex.Data {
 

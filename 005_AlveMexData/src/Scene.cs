@@ -96,19 +96,19 @@ namespace AlveMex.Data
         public TriggersOperator TriggersOperator { get; set; }
 
         [XmlArray]
-        public ObservableCollection<Trigger> Triggers { get; set; }
+        public ObservableCollection<X.Trigger> Triggers { get; set; }
 
         [XmlArray]
-        [XmlArrayItem(typeof(Trigger), ElementName = "Condition")]
+        [XmlArrayItem(typeof(X.Trigger), ElementName = "Condition")]
         [Browsable(false)]
-        public ObservableCollection<Trigger> Conditions { get; set; }
+        public ObservableCollection<X.Trigger> Conditions { get; set; }
 
         [XmlArray]
-        [XmlArrayItem(typeof(DataAction))]
-        [XmlArrayItem(typeof(DelayAction))]
-        [XmlArrayItem(typeof(MethodAction))]
-        [XmlArrayItem(typeof(PropertyAction))]
-        [XmlArrayItem(typeof(ScriptAction))]
+        [XmlArrayItem(typeof(X.DataAction))]
+        [XmlArrayItem(typeof(X.DelayAction))]
+        [XmlArrayItem(typeof(X.MethodAction))]
+        [XmlArrayItem(typeof(X.PropertyAction))]
+        [XmlArrayItem(typeof(X.ScriptAction))]
         public ObservableCollection<Data.X.ActionBase> Actions { get; set; }
     }
 }

@@ -3,6 +3,7 @@ namespace AlveMex.Controls;
 using AlveMex.Controls.WPF;
 using System.Windows;
 using System.Collections.ObjectModel;
+using BarVisible = AlveMex.Data.BarVisible;
 
 /// <summary>
 /// Carries the page title, background image, bar settings and the app-bar command lists, most of

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using TriggerBase = AlveMex.Data.TriggerBase;
 
 namespace AlveMex.Controls
 {

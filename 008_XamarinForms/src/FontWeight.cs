@@ -6,11 +6,13 @@ namespace Xamarin.Forms
     public enum FontWeight
     {
         Thin,
+        Ultralight,
         Light,
-        Normal,
+        Regular,
         Medium,
-        SemiBold,
+        Semibold,
         Bold,
+        Heavy,
         Black
     }
 }

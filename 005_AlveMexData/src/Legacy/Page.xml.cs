@@ -6,7 +6,7 @@ namespace AlveMex.Data.Legacy
     /// The root element name and namespace must match the saved file exactly, or XmlSerializer
     /// rejects the document; View and AlveMexPage share the app's own XAML namespace.
     /// </summary>
-    [XmlRootAttribute(ElementName="View", Namespace="http://schemas.panelapp.example/winfx/2015/xaml", IsNullable=false)]
+    [XmlRootAttribute(ElementName="View", Namespace="http://schemas.thealvemex.com/winfx/2015/xaml", IsNullable=false)]
     public class View : PageControl
     {
     }
@@ -15,7 +15,7 @@ namespace AlveMex.Data.Legacy
     /// Shares the element name "Page" with SystemPage; only the namespace tells them apart, so a
     /// serializer built for one type will not read files written for the other.
     /// </summary>
-    [XmlRootAttribute(ElementName="Page", Namespace="http://schemas.panelapp.example/winfx/2015/xaml", IsNullable=false)]
+    [XmlRootAttribute(ElementName="Page", Namespace="http://schemas.thealvemex.com/winfx/2015/xaml", IsNullable=false)]
     public class AlveMexPage : PageControl
     {
     }
@@ -41,35 +41,35 @@ namespace AlveMex.Data.Legacy
         /// this list is rejected as an unknown child on read and cannot be written. Keep this list
         /// the same as the one on StackPanel.Items so the same controls are allowed at both levels.
         /// </summary>
-        [XmlElement(typeof(Button), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(Canvas), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(Grid), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(StackPanel), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(WrapPanel), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(ComboBox), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(GridView), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(ImageButton), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(Image), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(Label), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(HyperlinkButton), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(DigitalClock), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(Rectangle), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(Ellipse), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(Slider), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(ToggleSwitch), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(TextBox), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(WebVideo), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(WebImage), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(WebBrowser), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(PageBrowser), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(MediaBrowser), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(MediaElement), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(MjpegView), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(DeviceBrowser), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(ColorWheel), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(ColorPicker), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(ColorTemperaturePicker), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
-        [XmlElement(typeof(RadioButton), Namespace="http://schemas.panelapp.example/winfx/2015/xaml")]
+        [XmlElement(typeof(Button), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(Canvas), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(Grid), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(StackPanel), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(WrapPanel), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(ComboBox), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(GridView), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(ImageButton), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(Image), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(Label), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(HyperlinkButton), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(DigitalClock), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(Rectangle), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(Ellipse), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(Slider), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(ToggleSwitch), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(TextBox), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(WebVideo), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(WebImage), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(WebBrowser), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(PageBrowser), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(MediaBrowser), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(MediaElement), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(MjpegView), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(DeviceBrowser), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(ColorWheel), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(ColorPicker), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(ColorTemperaturePicker), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
+        [XmlElement(typeof(RadioButton), Namespace="http://schemas.thealvemex.com/winfx/2015/xaml")]
         public BaseControl1 Content {
             get;
             set;

@@ -6,7 +6,7 @@ namespace Xamarin.Forms.Extended
 	/// Text is the content property, so text written between the XAML tags sets Text.
 	/// </summary>
 	[ContentProperty("Text")]
-	public class ExtendedLabel : View, IExtendedFontElement, ILineHeightElement, IDecorableTextElement
+	public class ExtendedLabel : View, IExtendedFontElement, IDecorableTextElement
     {
         public static readonly BindableProperty FontFamilyProperty = ExtendedFontElement.FontFamilyProperty;
 
@@ -19,7 +19,7 @@ namespace Xamarin.Forms.Extended
 																						   declaringType: typeof(ExtendedLabel),
 																						   defaultValue: 14d,
 																						   defaultBindingMode: BindingMode.TwoWay,
-																						   propertyChanged: (bindable, oldvalue, newvalue) => ((ExtendedLabel)bindable).InvalidateMeasureInternal(InvalidationTrigger.MeasureChanged));
+																						   propertyChanged: (bindable, oldvalue, newvalue) => ((ExtendedLabel)bindable).InvalidateMeasure());
 
 		public static readonly BindableProperty FontStyleProperty = ExtendedFontElement.FontStyleProperty;
 
@@ -49,14 +49,14 @@ namespace Xamarin.Forms.Extended
 		                            propertyChanged: OnTextPropertyChanged);
 
         /// <summary>
-        /// Font family, style, weight, decorations and line height come from shared elements, and
-        /// their changes arrive through the interface methods below.
+        /// Font family, style, weight and decorations come from shared elements, and their changes
+        /// arrive through the interface methods below. Line height is declared here.
         /// </summary>
-        public static readonly BindableProperty TextDecorationsProperty = DecorableTextElement.TextDecorationsProperty;
+        public static readonly BindableProperty TextDecorationsProperty = Label.TextDecorationsProperty;
 
-		public static readonly BindableProperty TextTrimmingProperty = BindableProperty.Create("TextTrimming", typeof(TextTrimming), typeof(ExtendedLabel), TextTrimming.None, BindingMode.TwoWay, propertyChanged: (bindable, oldvalue, newvalue) => ((ExtendedLabel)bindable).InvalidateMeasureInternal(InvalidationTrigger.MeasureChanged));
+		public static readonly BindableProperty TextTrimmingProperty = BindableProperty.Create("TextTrimming", typeof(TextTrimming), typeof(ExtendedLabel), TextTrimming.None, BindingMode.TwoWay, propertyChanged: (bindable, oldvalue, newvalue) => ((ExtendedLabel)bindable).InvalidateMeasure());
 
-		public static readonly BindableProperty LineHeightProperty = LineHeightElement.LineHeightProperty;
+		public static readonly BindableProperty LineHeightProperty = BindableProperty.Create(nameof(LineHeight), typeof(double), typeof(ExtendedLabel), -1d, propertyChanged: (bindable, oldvalue, newvalue) => ((ExtendedLabel)bindable).OnLineHeightChanged((double)oldvalue, (double)newvalue));
 
 		public static readonly BindableProperty TextWrappingProperty = BindableProperty.Create(propertyName: "TextWrapping",
                                                             returnType: typeof(TextWrapping),
@@ -65,7 +65,7 @@ namespace Xamarin.Forms.Extended
                                                             defaultBindingMode: BindingMode.TwoWay,
                                                             propertyChanged: (bindable, oldvalue, newvalue) =>
                                                             {
-                                                                ((ExtendedLabel)bindable)?.InvalidateMeasureInternal(InvalidationTrigger.MeasureChanged);
+                                                                ((ExtendedLabel)bindable)?.InvalidateMeasure();
                                                             });
 
 		/// <summary>
@@ -144,27 +144,27 @@ namespace Xamarin.Forms.Extended
         /// </summary>
         void IExtendedFontElement.OnFontFamilyChanged(string oldValue, string newValue)
         {
-            InvalidateMeasureInternal(InvalidationTrigger.MeasureChanged);
+            InvalidateMeasure();
         }
 
         void IExtendedFontElement.OnFontStyleChanged(FontStyle oldValue, FontStyle newValue)
         {
-            InvalidateMeasureInternal(InvalidationTrigger.MeasureChanged);
+            InvalidateMeasure();
         }
 
         void IExtendedFontElement.OnFontWeightChanged(FontWeight oldValue, FontWeight newValue)
         {
-            InvalidateMeasureInternal(InvalidationTrigger.MeasureChanged);
+            InvalidateMeasure();
         }
 
-		void ILineHeightElement.OnLineHeightChanged(double oldValue, double newValue)
+		void OnLineHeightChanged(double oldValue, double newValue)
         {
-            InvalidateMeasureInternal(InvalidationTrigger.MeasureChanged);
+            InvalidateMeasure();
         }
 
 		private static void OnTextPropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            ((ExtendedLabel)bindable).InvalidateMeasureInternal(InvalidationTrigger.MeasureChanged);
+            ((ExtendedLabel)bindable).InvalidateMeasure();
         }
 	}
 }

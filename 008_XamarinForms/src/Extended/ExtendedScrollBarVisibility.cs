@@ -7,6 +7,7 @@ namespace Xamarin.Forms.Extended
     {
         Hidden,
         Visible,
-        Disabled
+        Disabled,
+        Default
     }
 }
