@@ -1,6 +1,8 @@
 using AlveMex.Forms.Platform.WPF;
 using Xamarin.Forms.Platform.WPF;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Extended.ComboBox), typeof(ComboBoxRenderer))]
+
 /// <summary>
 /// Drop-down picker renderer over a native FormsComboBox.
 /// </summary>

@@ -2,6 +2,8 @@ using AlveMex.Forms.Platform.WPF;
 using System.Windows;
 using Xamarin.Forms.Platform.WPF;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Extended.GridView), typeof(GridViewRenderer))]
+
 /// <summary>
 /// Grid picker renderer that lays items out in a fixed number of columns over a native
 /// FormsListView.

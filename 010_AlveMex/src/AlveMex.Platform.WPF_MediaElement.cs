@@ -3,6 +3,8 @@ using System.Windows.Controls;
 
 using Xamarin.Forms.Platform.WPF;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Extended.MediaElement), typeof(MediaElementRenderer))]
+
 /// <summary>
 /// Media renderer hosting either a frame-based image view or a URI media player inside a
 /// ContentControl, switching with the source type.

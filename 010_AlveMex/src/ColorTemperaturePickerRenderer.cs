@@ -7,6 +7,8 @@ using Xamarin.Forms.Extended;
 using Xamarin.Forms.Platform.WPF;
 using WColorTemperaturePicker = AlveMex.Controls.WPF.ColorTemperaturePicker;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Extended.ColorTemperaturePicker), typeof(ColorTemperaturePickerRenderer))]
+
 /// <summary>
 /// Bridges the temperature picker; _temperature records the last value sent from the native control
 /// so it is not echoed back.

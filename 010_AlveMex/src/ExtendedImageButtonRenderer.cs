@@ -12,6 +12,8 @@ using Xamarin.Forms.Platform.WPF;
 using WButton = AlveMex.Controls.WPF.ButtonWithBorderRadius;
 using XButton = Xamarin.Forms.Extended.ExtendedImageButton;
 
+[assembly: ExportRenderer(typeof(XButton), typeof(ExtendedImageButtonRenderer))]
+
 /// <summary>
 /// Renders the extended image button as a WPF button whose content is a tintable image, and raises
 /// pressed, released, clicked and canceled on the element.

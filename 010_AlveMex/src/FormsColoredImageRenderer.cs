@@ -11,6 +11,8 @@ using Xamarin.Forms.Platform.WPF;
 using Color = Xamarin.Forms.Color;
 using ImageSource = Xamarin.Forms.ImageSource;
 
+[assembly: ExportRenderer(typeof(ColoredImage), typeof(FormsColoredImageRenderer))]
+
 /// <summary>
 /// Renderer that shows a ColoredImage and, when an image colour is set, tints it through the native
 /// control's Foreground.

@@ -4,6 +4,8 @@ using Xamarin.Forms.Extended;
 using Xamarin.Forms.Platform.WPF;
 using FExtended = Xamarin.Forms.Extended;
 
+[assembly: ExportRenderer(typeof(RadioButton), typeof(RadioButtonRenderer))]
+
 /// <summary>
 /// Maps the extended radio button to a WPF RadioButton and keeps IsChecked in sync both ways.
 /// </summary>

@@ -3,6 +3,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.WPF;
 using FExtended = Xamarin.Forms.Extended;
 
+[assembly: ExportRenderer(typeof(FExtended.Rectangle), typeof(RectangleRenderer))]
+
 /// <summary>
 /// Rectangle shape; all colour and stroke handling comes from ShapeRenderer.
 /// </summary>

@@ -8,6 +8,8 @@ using Xamarin.Forms.Platform.WPF;
 using PhoneSlider = Xamarin.Forms.Slider;
 using NativeSlider = AlveMex.Controls.WPF.CustomSlider;
 
+[assembly: ExportRenderer(typeof(ExtendedSlider), typeof(SliderRenderer))]
+
 /// <summary>
 /// Slider renderer that writes every value change back to the element but raises the element's
 /// "changed by renderer" event only after a drag ends or after a key.

@@ -7,6 +7,8 @@ using WinBrush = System.Windows.Media.Brush;
 using WpfApplication = System.Windows.Application;
 using Page = Xamarin.Forms.Page;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.TabbedPage), typeof(TabbedPageRenderer))]
+
 internal sealed class TabbedPageRenderer : MultiPageRenderer<Xamarin.Forms.TabbedPage>
 {
     protected override System.Windows.Controls.Control CreateControl()

@@ -4,6 +4,9 @@ using System.Windows.Data;
 using AlveMex.Forms.Platform.WPF;
 using Xamarin.Forms.Extended;
 using Xamarin.Forms.Platform.WPF;
+using Selector = System.Windows.Controls.Primitives.Selector;
+
+[assembly: ExportRenderer(typeof(TopTabbedPage), typeof(TopTabbedPageRenderer))]
 
 /// <summary>
 /// Hosts a top tab control whose selection and pages bind to the element through the data context.

@@ -123,7 +123,7 @@ sealed partial class VideoFrameImage : System.Windows.Controls.Image, IImageLayo
                 // block that thread until cancellation.
                 Task.Run(TryOpenVideoStream);
                 break;
-            case VideoCodec.JPG:
+            case VideoCodec.MJPEG:
                 _h264decode = true;
                 break;
             default:

@@ -1,6 +1,8 @@
 using System.ComponentModel;
 using Xamarin.Forms.Platform.WPF;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Extended.ExtendedSwitch), typeof(SwitchRenderer))]
+
 /// <summary>
 /// Toggle switch renderer over a BindableToggleButton, kept in sync with the element's IsToggled
 /// and OnColor.

@@ -17,6 +17,10 @@ using AlveMex.Forms.Platform.WPF;
 using Size = Xamarin.Forms.Size;
 using Stretch = System.Windows.Media.Stretch;
 
+[assembly: ExportRenderer(typeof(ExtendedImage), typeof(ExtendedImageRenderer))]
+[assembly: ExportRenderer(typeof(ColorWheel), typeof(ColorWheelRenderer))]
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Extended.Ellipse), typeof(EllipseShapeRenderer))]
+
 internal sealed class MediaPlayerElement : System.Windows.Controls.MediaElement, IImageLayout
 {
 	private bool _autoPlay;
@@ -509,7 +513,7 @@ internal sealed class ElementStyle
 		set { _fontFamily = value; }
 	}
 
-	public double GetMinHeight()
+	public double GetWidth()
 	{
 		return _minHeight;
 	}
@@ -519,7 +523,7 @@ internal sealed class ElementStyle
 		_minHeight = value;
 	}
 
-	public double GetMaxHeight()
+	public double GetHeight()
 	{
 		return _maxHeight;
 	}

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Data;
 using Xamarin.Forms;
+using IValueConverter = System.Windows.Data.IValueConverter;
 
 namespace AlveMex.Forms.Platform.WPF
 {

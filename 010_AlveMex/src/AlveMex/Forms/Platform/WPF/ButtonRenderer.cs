@@ -11,6 +11,8 @@ using FontFamilyConverter = System.Windows.Media.FontFamilyConverter;
 using FontWeight = System.Windows.FontWeight;
 using VisualElement = Xamarin.Forms.VisualElement;
 
+[assembly: ExportRenderer(typeof(ExtendedButton), typeof(AlveMex.Forms.Platform.WPF.ButtonRenderer))]
+
 namespace AlveMex.Forms.Platform.WPF
 {
 #pragma warning disable CS0612

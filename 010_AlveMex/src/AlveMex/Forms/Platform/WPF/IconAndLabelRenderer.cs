@@ -8,6 +8,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Xamarin.Forms.Platform.WPF;
 
+[assembly: ExportRenderer(typeof(XFormsControl), typeof(AlveMex.Forms.Platform.WPF.IconAndLabelRenderer))]
+
 namespace AlveMex.Forms.Platform.WPF
 {
 	/// <summary>

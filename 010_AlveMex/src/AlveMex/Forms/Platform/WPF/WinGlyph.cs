@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace AlveMex.Forms.Platform.WPF
+{
+    /// <summary>
+    /// Text block that shows a font glyph.
+    /// </summary>
+    public class WinGlyph : TextBlock
+    {
+    }
+}
