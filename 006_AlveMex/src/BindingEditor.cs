@@ -26,7 +26,7 @@ public sealed class BindingEditor : PropertyEditorBase
 
     private void OnBrowseClick(object sender, RoutedEventArgs e)
     {
-        new ValuePickerDialog
+        new AlveMex.Designer.Dialogs.BindingDialog
         {
             // Literal values and element bindings are hidden, so only the remaining picker options
             // apply here.

@@ -127,7 +127,7 @@ public sealed class DeviceGroupPropertyEditor : PropertyEditorBase
     private void OnButtonClick(object sender, RoutedEventArgs e)
     {
         // The dialog result is not used; the dialog itself writes through PropertyNode.
-        new ValuePickerDialog
+        new AlveMex.Designer.Dialogs.BindingDialog
         {
             ValueControl = new ComboBoxBase
             {
@@ -194,7 +194,7 @@ public sealed class TextPropertyEditor : PropertyEditorBase
 
     private void OnButtonClick(object sender, RoutedEventArgs e)
     {
-        new ValuePickerDialog
+        new AlveMex.Designer.Dialogs.BindingDialog
         {
             MultiBindingVisibility = Visibility.Visible,
             ValueControl = new TextBox

@@ -22,7 +22,7 @@ public sealed class BrushEditor : PropertyEditorBase
     void BrushEditor_ButtonClick(object sender, RoutedEventArgs e)
     {
         // Opens a modal brush picker bound to this editor, with resource choices shown.
-        new ValuePickerDialog
+        new AlveMex.Designer.Dialogs.BindingDialog
         {
             // Owner is set so the dialog stays centred on and above the main window.
             ResourceVisibility = Visibility.Visible,

@@ -611,7 +611,7 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 	private void ShowListEditor(IList list)
 	{
 		var window = new ListEditorWindow();
-		window.SetItems(list);
+		window.Actions = list;
 		window.ShowDialog();
 	}
 

@@ -23,7 +23,7 @@ public sealed class EventNameComboBox : ComboBoxBase
 
     private void OnGotFocus(object sender, RoutedEventArgs e)
     {
-        var name = DesignerHost.GetSelectedComponentType();
+        var name = XamlDesignService.GetSelectedType();
         var items = new List<string>();
         // An app bar button offers only Click, without the focus events every other type gets.
         if (name == typeof(AppBarButton))

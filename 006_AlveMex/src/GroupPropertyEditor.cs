@@ -18,7 +18,7 @@ using ICSharpCode.WpfDesign.PropertyGrid;
          }
          private void OnMouseDoubleClick(object sender,System.Windows.RoutedEventArgs e) {
                   // Modal picker listing the current group names; the dialog result is ignored.
-                  new ValuePickerDialog(){ValueControl=new ComboBoxBase(){ItemsSource=AlveMex.AppViewModel.Current.GetGroupNames()},ValueProperty=ComboBox.TextProperty,Owner=System.Windows.Application.Current.MainWindow,DataContext=this,PropertyNode=DataContext as PropertyNode}.ShowDialog().GetValueOrDefault();
+                  new AlveMex.Designer.Dialogs.BindingDialog(){ValueControl=new ComboBoxBase(){ItemsSource=AlveMex.AppViewModel.Current.GetGroupNames()},ValueProperty=ComboBox.TextProperty,Owner=System.Windows.Application.Current.MainWindow,DataContext=this,PropertyNode=DataContext as PropertyNode}.ShowDialog().GetValueOrDefault();
          }
 }
 #pragma warning restore 1591

@@ -20,7 +20,7 @@ public sealed class IconPropertyEditor : PropertyEditorBase
     public IconPropertyEditor()
     {
         IsReadOnly = false;
-        IconChanged += OnIconChanged;
+        ButtonClick += OnIconChanged;
         GotFocus += OnGotFocus;
 
         // Two-way binding with PropertyChanged trigger pushes each value change straight back to
@@ -52,7 +52,7 @@ public sealed class IconPropertyEditor : PropertyEditorBase
     private void OnIconChanged(object sender, RoutedEventArgs e)
     {
         var icons = AppViewModel.Current.GetAvailableIcons();
-        var editor = new ValuePickerDialog
+        var editor = new AlveMex.Designer.Dialogs.BindingDialog
         {
             ValueControl = new ComboBoxBase
             {

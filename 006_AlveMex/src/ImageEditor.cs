@@ -37,7 +37,7 @@ public sealed class ImageEditor : PropertyEditorBase
     {
         // Offers the file names of the application's images as choices.
         var names = AlveMex.AppViewModel.Current.ImageNames.Select(x => x.FileName);
-        new ValuePickerDialog
+        new AlveMex.Designer.Dialogs.BindingDialog
         {
             ValueControl = new ComboBoxBase
             {

@@ -5,7 +5,7 @@ using App.Converters; using AlveMex; using AlveMex.Controls; using ICSharpCode.W
 /// shared NavigatePages array itself.
 /// </summary>
 [PropertyEditor(typeof(PageBrowser), "Page")]
-public sealed class PageBrowserEditor : PropertyEditorBase { public PageBrowserEditor() { IsReadOnly = true; Click += (a, e) => { new ValuePickerDialog { ValueControl = new ComboBoxBase { ItemsSource = (string[])AppViewModel.Current.NavigatePages.Clone() }, ValueProperty = ComboBox.TextProperty, Owner = Application.Current.MainWindow, DataContext = this, PropertyNode = DataContext as ICSharpCode.WpfDesign.PropertyGrid.PropertyNode }.ShowDialog(); }; SetBinding(PropertyEditorBase.ValueProperty, new Binding(StringTable.Get(1892158035)) { Mode = BindingMode.TwoWay, Converter = new BindingValueConverter(this) }); } }
+public sealed class PageBrowserEditor : PropertyEditorBase { public PageBrowserEditor() { IsReadOnly = true; ButtonClick += (a, e) => { new AlveMex.Designer.Dialogs.BindingDialog { ValueControl = new ComboBoxBase { ItemsSource = (string[])AppViewModel.Current.NavigatePages.Clone() }, ValueProperty = ComboBox.TextProperty, Owner = Application.Current.MainWindow, DataContext = this, PropertyNode = DataContext as ICSharpCode.WpfDesign.PropertyGrid.PropertyNode }.ShowDialog(); }; SetBinding(PropertyEditorBase.ValueProperty, new Binding(StringTable.Get(1892158035)) { Mode = BindingMode.TwoWay, Converter = new BindingValueConverter(this) }); } }
 /// <summary>
 /// Wheel input is passed to the base scroll handling only when the modifiers are not exactly Ctrl,
 /// so Ctrl+wheel never scrolls here. The style is looked up by the ScrollViewer type key, so this

@@ -24,7 +24,7 @@ public sealed class SetterPropertyEditor : ComboBoxBase
     private void OnGotFocus(object sender, RoutedEventArgs e)
     {
         List<string> list = new List<string>();
-        var type = DesignerHost.GetSelectedComponentType();
+        var type = XamlDesignService.GetSelectedType();
 
         if (type != null)
         {

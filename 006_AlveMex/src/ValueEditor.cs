@@ -12,7 +12,7 @@ public sealed class ValueEditor : PropertyEditorBase
     {
         // Unlike the binding editor, a setter value may also be typed directly.
         IsReadOnly = false;
-        BrowseClick += OnBrowseClick;
+        ButtonClick += OnBrowseClick;
         SetBinding(ValueProperty, new Binding("ats")
         {
             Mode = BindingMode.TwoWay,
@@ -22,7 +22,7 @@ public sealed class ValueEditor : PropertyEditorBase
 
     private void OnBrowseClick(object sender, RoutedEventArgs e)
     {
-        var editor = new ValuePickerDialog
+        var editor = new AlveMex.Designer.Dialogs.BindingDialog
         {
             ResourceVisibility = Visibility.Visible,
             ValueControl = new TextBox(),

@@ -84,9 +84,9 @@ namespace AlveMex
 
                 switch (page.Type)
                 {
-                    case NewPageType.TilePage:
+                    case NewPageType.Tile:
                         var s = new XmlSerializer(typeof(AlveMexTilePage));
-                        SerializeToFile(s, newFilePath, new AlveMexTilePage()
+                        WriteXmlFile(s, newFilePath, new AlveMexTilePage()
                         {
                             DesignWidth = "800",
                             DesignHeight = "600",
@@ -96,7 +96,7 @@ namespace AlveMex
                         break;
                     case NewPageType.ContentPage:
                         var s2 = new XmlSerializer(typeof(AlveMexContentPage));
-                        SerializeToFile(s2, newFilePath, new AlveMexContentPage()
+                        WriteXmlFile(s2, newFilePath, new AlveMexContentPage()
                         {
                             Title = "New Content Page",
                             Content = new Grid()
@@ -104,7 +104,7 @@ namespace AlveMex
                         break;
                     case NewPageType.TabbedPage:
                         var s3 = new XmlSerializer(typeof(TabbedPage));
-                        SerializeToFile(s3, newFilePath, new TabbedPage()
+                        WriteXmlFile(s3, newFilePath, new TabbedPage()
                         {
                             Title = "New Tabbed Page",
                             Tabs = new System.Collections.ObjectModel.ObservableCollection<Tab>()
@@ -256,9 +256,10 @@ namespace AlveMex
         public void EditResources()
         {
             var dlg = new ListEditorWindow();
-            dlg.ValueTypes = new Dictionary<string, Type>();
-            dlg.ValueTypes.Add("Brush", typeof(SolidColorBrush));
-            dlg.Resources = Brushes;
+            dlg.UseDropDownAddItemButton = true;
+            dlg.AvailableActionTypes = new Dictionary<string, Type>();
+            dlg.AvailableActionTypes.Add("Brush", typeof(SolidColorBrush));
+            dlg.Actions = Brushes;
             dlg.ShowDialog();
         }
 

@@ -270,7 +270,7 @@ namespace AlveMex
                 }
                 // The designer is unloaded before the project directory is deleted, since it works
                 // from page files inside that directory.
-                DesignerHost.UnloadDesigner();
+                XamlDesignService.Unload();
                 if (ProjectDirectory != null)
                 {
                     // Deletion failures are ignored so that the rest of the state is still reset
@@ -392,11 +392,11 @@ namespace AlveMex
         {
             SelectedBottomTab = null;
             SelectedTopTab = null;
-            DesignerHost.ClearSelection();
+            XamlDesignService.ClearSelection();
             if (currentPageName != null)
             {
                 SavePage(currentPageName);
-                DesignerHost.UnloadDesigner();
+                XamlDesignService.Unload();
                 currentPageName = null;
             }
         }
@@ -857,13 +857,13 @@ namespace AlveMex
             {
                 this.Devices.Version = AppInfo.VersionString;
                 this.WriteXmlFile(new XmlSerializer(typeof(Data.ResourceDictionary)), Path.Combine(this.ProjectDirectory, StringTable.Get(1892156594)), this.CurrentResources);
-                ClipboardSerializer.SaveToFile<Data.DesignerSettings>(this.Project, ProjectDirectory, StringTable.Get(1892156549));
-                ClipboardSerializer.SaveToFile<Data.Devices>(this.Devices, ProjectDirectory, StringTable.Get(1892156770));
-                ClipboardSerializer.SaveToFile<Data.Groups>(this.CurrentGroups, ProjectDirectory, StringTable.Get(1892156784));
-                ClipboardSerializer.SaveToFile<Data.PageReferences>(this.CurrentPages, ProjectDirectory, StringTable.Get(1892156743));
-                ClipboardSerializer.SaveToFile<Data.VoiceCommands>(this.VoiceCommands, ProjectDirectory, StringTable.Get(1892156759));
-                ClipboardSerializer.SaveToFile<Data.Scenes>(this.CurrentScenes, ProjectDirectory, StringTable.Get(1892156735));
-                ClipboardSerializer.SaveToFile<Data.Shortcuts>(this.CurrentShortcuts, ProjectDirectory, StringTable.Get(1892156686));
+                Designer.SerializationHelper.Serialize<Data.DesignerSettings>(this.Project, ProjectDirectory, StringTable.Get(1892156549));
+                Designer.SerializationHelper.Serialize<Data.Devices>(this.Devices, ProjectDirectory, StringTable.Get(1892156770));
+                Designer.SerializationHelper.Serialize<Data.Groups>(this.CurrentGroups, ProjectDirectory, StringTable.Get(1892156784));
+                Designer.SerializationHelper.Serialize<Data.PageReferences>(this.CurrentPages, ProjectDirectory, StringTable.Get(1892156743));
+                Designer.SerializationHelper.Serialize<Data.VoiceCommands>(this.VoiceCommands, ProjectDirectory, StringTable.Get(1892156759));
+                Designer.SerializationHelper.Serialize<Data.Scenes>(this.CurrentScenes, ProjectDirectory, StringTable.Get(1892156735));
+                Designer.SerializationHelper.Serialize<Data.Shortcuts>(this.CurrentShortcuts, ProjectDirectory, StringTable.Get(1892156686));
             }
         }
         /// <summary>
@@ -876,9 +876,9 @@ namespace AlveMex
             if (File.Exists(pagePath))
             {
                 using (Stream stream = new FileStream(pagePath, FileMode.Create))
-                using (XmlWriter writer = XmlWriter.Create(stream, ClipboardSerializer.CreateWriterSettings()))
+                using (XmlWriter writer = XmlWriter.Create(stream, Designer.SerializationHelper.CreateXmlWriterSettings()))
                 {
-                    DesignerHost.SaveDesigner(writer);
+                    XamlDesignService.Save(writer);
                 }
             }
         }

@@ -66,14 +66,14 @@ namespace AlveMex
 
 		public void OpenContentPage(string pageName)
 		{
-			DesignerHost.ClearSelection();
+			XamlDesignService.ClearSelection();
 
 			// The open page is saved before the designer is unloaded, otherwise its edits would be
 			// lost.
 			if (currentPageName != null)
 			{
 				SavePage(currentPageName);
-				DesignerHost.UnloadDesigner();
+				XamlDesignService.Unload();
 				currentPageName = null;
 				CollectGarbage();
 			}
@@ -90,14 +90,14 @@ namespace AlveMex
 				// Resources are refreshed before loading so the page resolves the current brush
 				// keys.
 				UpdateResources();
-				DesignerHost.LoadDesigner(rd);
+				XamlDesignService.Load(rd);
 				currentPageName = pageName;
 				OnDesignChanged(EventArgs.Empty);
 			}
 
 			// If the file does not exist, these flags reflect whatever the designer holds at this
 			// point.
-			rootControl = DesignerHost.GetDesignSurface()?.DesignContext?.RootItem?.View;
+			rootControl = XamlDesignService.GetDesignSurface()?.DesignContext?.RootItem?.View;
 			isXamlControl = rootControl is Tile;
 			IsContentPageLoaded = rootControl is AlveMex.Controls.ContentPage;
 			IsXamlControl = isXamlControl;
@@ -107,7 +107,7 @@ namespace AlveMex
 			{
 				BindingOperations.SetBinding(this, PrimaryCommandsProperty, new Binding(nameof(DesignerDockWindow.PrimaryCommands))
 				{
-					Source = DesignerHost.GetDesignSurface()
+					Source = XamlDesignService.GetDesignSurface()
 				});
 			}
 		}
@@ -175,7 +175,7 @@ namespace AlveMex
 			{
 				BindingOperations.SetBinding(this, TitleProperty, new Binding(nameof(GroupCollection.PageTitle))
 				{
-					Source = DesignerHost.GetDesignSurface()
+					Source = XamlDesignService.GetDesignSurface()
 				});
 			}
 
@@ -223,13 +223,13 @@ namespace AlveMex
 		{
 			MultiBinding multiBinding = new MultiBinding() { Converter = converter };
 
-			if (DesignerHost.IsLoaded)
+			if (XamlDesignService.IsLoaded)
 			{
 				// The design surface exposes each property with a prefix. For a dp named
 				// IsAppBarVisible the path is CurrentDesignSurfaceIsAppBarVisible.
 				multiBinding.Bindings.Add(new Binding(nameof(App.DesignerExtensions.CurrentDesignSurface) + dp.Name)
 				{
-					Source = DesignerHost.GetDesignSurface()
+					Source = XamlDesignService.GetDesignSurface()
 				});
 			}
 
@@ -267,7 +267,7 @@ namespace AlveMex
 			else
 			{
 				ResetSelectedObject();
-				DesignerHost.SelectRootItem();
+				XamlDesignService.SelectRoot();
 				SetXamlIsFocused(false);
 			}
 		}
@@ -406,7 +406,7 @@ namespace AlveMex
 			return StartPage != null;
 		}
 
-		private void AddAppBarButtonCommand(object parameter)
+		private void OnAddAppBarButtonCommand(object parameter)
 		{
 			AddAppBarButton();
 		}
@@ -421,27 +421,27 @@ namespace AlveMex
 			AddNewPage(Pages, true, true);
 		}
 
-		private void CloseCommand(object parameter)
+		private void OnCloseCommand(object parameter)
 		{
 			Close(true);
 		}
 
-		private void DeleteBottomTabCommand(object parameter)
+		private void OnDeleteBottomTabCommand(object parameter)
 		{
 			DeleteBottomTab();
 		}
 
-		private void DeleteTopTabCommand(object parameter)
+		private void OnDeleteTopTabCommand(object parameter)
 		{
 			DeleteTopTab();
 		}
 
-		private void DeleteNavigationItemCommand(object parameter)
+		private void OnDeleteNavigationItemCommand(object parameter)
 		{
 			DeleteNavigationItem(SelectedNavigationItem);
 		}
 
-		private void DeleteAppBarButtonCommand(object parameter)
+		private void OnDeleteAppBarButtonCommand(object parameter)
 		{
 			DeleteAppBarButton();
 		}
@@ -451,37 +451,37 @@ namespace AlveMex
 			ShowHelp();
 		}
 
-		private void NewProjectCommand(object parameter)
+		private void OnNewProjectCommand(object parameter)
 		{
 			NewProject();
 		}
 
-		private void OpenProjectCommand(object parameter)
+		private void OnOpenProjectCommand(object parameter)
 		{
 			OpenProject();
 		}
 
-		private void SaveCommand(object parameter)
+		private void OnSaveCommand(object parameter)
 		{
 			Save();
 		}
 
-		private void SaveAsCommand(object parameter)
+		private void OnSaveAsCommand(object parameter)
 		{
 			SaveAs(null);
 		}
 
-		private void StartDebuggingCommand(object parameter)
+		private void OnStartDebuggingCommand(object parameter)
 		{
 			StartDebugging();
 		}
 
-		private void StopDebuggingCommand(object parameter)
+		private void OnStopDebuggingCommand(object parameter)
 		{
 			StopDebugging();
 		}
 
-		private void QuickPublishCommand(object parameter)
+		private void OnQuickPublishCommand(object parameter)
 		{
 			QuickPublish();
 		}

@@ -225,26 +225,24 @@ namespace AlveMex
             ApplicationTitle = "AlveMex Window";
             AddTabCommand = new RelayCommand(AddNewTabCommand, CanAddNewTab);
             AddMenuItemCommand = new RelayCommand(AddNewMenuItemCommand, CanSelectStartPage);
-            AddAppBarButtonCommand = new RelayCommand(AddAppBarButtonCommand, CanDesignContentPage);
-            // The ?? assignment creates each CanExecute delegate on the first construction and
-            // stores it in DelegateCache, and later instances reuse that same delegate. The
-            // predicates are bound to DelegateCache.Instance, not to this view model, so their
-            // answers come from whatever state that instance reads.
-            OpenViewCommand = new RelayCommand(AddNewPageCommand, DelegateCache.ObjectPredicate1 ?? (DelegateCache.ObjectPredicate1 = DelegateCache.Instance.CanAddNewPage));
-            CloseCommand = new RelayCommand(CloseCommand, DelegateCache.ObjectPredicate2 ?? (DelegateCache.ObjectPredicate2 = DelegateCache.Instance.CanClose));
-            DeleteBottomTabCommand = new RelayCommand(DeleteBottomTabCommand, DelegateCache.ObjectPredicate3 ?? (DelegateCache.ObjectPredicate3 = DelegateCache.Instance.CanDeleteBottomTab));
-            DeleteTopTabCommand = new RelayCommand(DeleteTopTabCommand, DelegateCache.ObjectPredicate4 ?? (DelegateCache.ObjectPredicate4 = DelegateCache.Instance.CanDeleteTopTab));
-            DeleteNavigationItemCommand = new RelayCommand(DeleteNavigationItemCommand, DelegateCache.ObjectPredicate5 ?? (DelegateCache.ObjectPredicate5 = DelegateCache.Instance.CanDeleteNavigationItem));
-            DeleteAppBarButtonCommand = new RelayCommand(DeleteAppBarButtonCommand, DelegateCache.ObjectPredicate6 ?? (DelegateCache.ObjectPredicate6 = DelegateCache.Instance.CanDeleteAppBarButton));
-            HelpCommand = new RelayCommand(ShowHelpCommand, DelegateCache.ObjectPredicate7 ?? (DelegateCache.ObjectPredicate7 = DelegateCache.Instance.CanShowHelp));
-            NewProjectCommand = new RelayCommand(NewProjectCommand, DelegateCache.ObjectPredicate8 ?? (DelegateCache.ObjectPredicate8 = DelegateCache.Instance.CanCreateNewProject));
-            OpenProjectCommand = new RelayCommand(OpenProjectCommand, DelegateCache.ObjectPredicate9 ?? (DelegateCache.ObjectPredicate9 = DelegateCache.Instance.CanOpenProject));
-            SaveCommand = new RelayCommand(SaveCommand, DelegateCache.ObjectPredicate10 ?? (DelegateCache.ObjectPredicate10 = DelegateCache.Instance.CanSave));
-            SaveAsCommand = new RelayCommand(SaveAsCommand, DelegateCache.ObjectPredicate11 ?? (DelegateCache.ObjectPredicate11 = DelegateCache.Instance.CanSaveAs));
-            StartDebuggingCommand = new RelayCommand(StartDebuggingCommand, DelegateCache.ObjectPredicate12 ?? (DelegateCache.ObjectPredicate12 = DelegateCache.Instance.CanStartDebugging));
-            StopDebuggingCommand = new RelayCommand(StopDebuggingCommand, DelegateCache.ObjectPredicate13 ?? (DelegateCache.ObjectPredicate13 = DelegateCache.Instance.CanStopDebugging));
-            QuickPublishCommand = new RelayCommand(QuickPublishCommand, DelegateCache.ObjectPredicate14 ?? (DelegateCache.ObjectPredicate14 = DelegateCache.Instance.CanQuickPublish));
-            ClearLogCommand = new RelayCommand(CloseWindowCommand, DelegateCache.ObjectPredicate15 ?? (DelegateCache.ObjectPredicate15 = DelegateCache.Instance.CanClearLog));
+            AddAppBarButtonCommand = new RelayCommand(OnAddAppBarButtonCommand, CanDesignContentPage);
+            // These CanExecute predicates read no state of the view model, so the commands below
+            // are always enabled.
+            OpenViewCommand = new RelayCommand(AddNewPageCommand, _ => true);
+            CloseCommand = new RelayCommand(OnCloseCommand, _ => true);
+            DeleteBottomTabCommand = new RelayCommand(OnDeleteBottomTabCommand, _ => true);
+            DeleteTopTabCommand = new RelayCommand(OnDeleteTopTabCommand, _ => true);
+            DeleteNavigationItemCommand = new RelayCommand(OnDeleteNavigationItemCommand, _ => true);
+            DeleteAppBarButtonCommand = new RelayCommand(OnDeleteAppBarButtonCommand, _ => true);
+            HelpCommand = new RelayCommand(ShowHelpCommand, _ => true);
+            NewProjectCommand = new RelayCommand(OnNewProjectCommand, _ => true);
+            OpenProjectCommand = new RelayCommand(OnOpenProjectCommand, _ => true);
+            SaveCommand = new RelayCommand(OnSaveCommand, _ => true);
+            SaveAsCommand = new RelayCommand(OnSaveAsCommand, _ => true);
+            StartDebuggingCommand = new RelayCommand(OnStartDebuggingCommand, _ => true);
+            StopDebuggingCommand = new RelayCommand(OnStopDebuggingCommand, _ => true);
+            QuickPublishCommand = new RelayCommand(OnQuickPublishCommand, _ => true);
+            ClearLogCommand = new RelayCommand(CloseWindowCommand, _ => true);
             // The check result is kept in SupportsWindowsRuntime, and the runtime assemblies are
             // loaded only when the check passed.
             SupportsWindowsRuntime = CheckWindowsRuntimeSupport();
@@ -258,7 +256,7 @@ namespace AlveMex
             Current = this;
             // Subscribing as the last step means undo notifications can reach this instance only
             // after every collection and command above exists.
-            DesignerHost.AddUndoStackChanged(OnUndoStackChanged);
+            XamlDesignService.IsDirtySet += OnUndoStackChanged;
         }
 
         public Color[] ThemeColors

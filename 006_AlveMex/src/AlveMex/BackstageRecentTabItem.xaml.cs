@@ -21,9 +21,9 @@ namespace AlveMex
         {
             if (sender is System.Windows.Controls.Button elem)
             {
-                // Each button's DataContext is its list entry; a non-RecentItem entry makes this
+                // Each button's DataContext is its list entry; a non-RecentFileEntry entry makes this
                 // cast throw.
-                var item = (RecentItem)elem.DataContext;
+                var item = (global::App.Converters.RecentFileEntry)elem.DataContext;
                 // Without a subscriber the click is silently ignored.
                 RecentFileClicked?.Invoke(this, item.Path);
             }

@@ -119,12 +119,12 @@ namespace AlveMex
                     // protected again.
                     try
                     {
-                        password = PasswordProtector.UnProtectString(password);
+                        password = Cryptography.Crypto.DecryptString(password);
                     }
                     catch
                     {
                         // If didn't work, then unencrypted or from another computer
-                        ViewModel.Project.FtpPassword = PasswordProtector.ProtectString(password);
+                        ViewModel.Project.FtpPassword = Cryptography.Crypto.EncryptString(password);
                     }
                     request.Credentials = new NetworkCredential(ViewModel.Project.FtpUsername, password);
                 }

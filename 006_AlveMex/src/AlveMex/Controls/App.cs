@@ -1,6 +1,6 @@
 using AlveMex.App;
 using AlveMex.Data;
-using AlveMex.Designer.Converters;
+using App.Converters;
 using AlveMex.Forms.Platform.WPF;
 using AlveMex.Forms.Platform.Windows;
 using System;

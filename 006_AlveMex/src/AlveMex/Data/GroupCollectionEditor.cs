@@ -43,7 +43,7 @@ namespace AlveMex.Data
         {
             // Throws rather than returning false, so the caller has to catch this to report the
             // message.
-            if (String.IsNullOrEmpty(((GroupCollection)EditObject).DisplayName))
+            if (string.IsNullOrEmpty(((GroupCollection)EditObject).DisplayName))
             {
                 throw new Exception("Display Name cannot be empty.");
             }

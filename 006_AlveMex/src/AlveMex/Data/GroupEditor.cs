@@ -42,7 +42,7 @@ namespace AlveMex.Data
         public override Task<bool> Save(CancellationToken cancellationToken)
         {
             // Throws rather than returning false; the caller has to surface the message.
-            if (String.IsNullOrEmpty(((Group)EditObject).DisplayName))
+            if (string.IsNullOrEmpty(((Group)EditObject).DisplayName))
             {
                 throw new Exception("Display Name cannot be empty.");
             }

@@ -39,9 +39,9 @@ namespace AlveMex.Data
         {
             // A whitespace-only name is reset to empty before throwing, so the field shows blank
             // instead of the spaces.
-            if (String.IsNullOrWhiteSpace(_newPage.FileName))
+            if (string.IsNullOrWhiteSpace(_newPage.FileName))
             {
-                _newPage.FileName = String.Empty;
+                _newPage.FileName = string.Empty;
                 throw new Exception("Please enter a name!");
             }
 
@@ -49,7 +49,7 @@ namespace AlveMex.Data
             // blank-name check.
             if (_currentPages.Contains(_newPage.FileName))
             {
-                throw new Exception(String.Format("The file '{0}' already exists.  Please enter a new name.", _newPage.FileName));
+                throw new Exception(string.Format("The file '{0}' already exists.  Please enter a new name.", _newPage.FileName));
             }
 
             return base.PrepareSave(cancellationToken);

@@ -43,7 +43,7 @@ namespace AlveMex.Data
         public override Task<bool> Save(CancellationToken cancellationToken)
         {
             // Throws instead of returning false; the caller has to catch this to show the message.
-            if (String.IsNullOrEmpty(((Scene)EditObject).DisplayName))
+            if (string.IsNullOrEmpty(((Scene)EditObject).DisplayName))
             {
                 throw new Exception("Display Name cannot be empty.");
             }

@@ -1,4 +1,4 @@
-using AlveMex.Designer.Converters;
+using App.Converters;
 using System;
 using System.Windows;
 using System.Windows.Controls;

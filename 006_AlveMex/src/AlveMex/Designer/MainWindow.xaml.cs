@@ -240,7 +240,7 @@ namespace AlveMex.Designer
 
             if (ViewModel.Close(false))
             {
-                MRUManager.SaveItemsToXml();
+                global::App.Converters.RecentFileList.SaveSettings();
                 Properties.Settings.Default.MainWindowPlacement = WindowPlacement.GetPlacement(this);
                 // A layout that fails to serialize keeps the previously stored layout, but the
                 // remaining settings are still saved.
@@ -269,7 +269,7 @@ namespace AlveMex.Designer
         private void DXRibbonWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // Recent items are restored before any startup file loads.
-            MRUManager.RestoreItemsFromXml();
+            global::App.Converters.RecentFileList.LoadFromSettings();
             Xamarin.Essentials.AppInfo.WPFVersion = "4.5.0.0";
             // A startup file name, when present, is opened once the window has loaded.
             if (System.Windows.Application.Current.Properties["StartupFileName"] != null)

@@ -4,10 +4,11 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using ICSharpCode.WpfDesign.Designer.Services;
 using ICSharpCode.WpfDesign.PropertyGrid;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace App.Converters
 {
-    [TypeEditor(typeof(BarVisible))]
+    [TypeEditor(typeof(AlveMex.Data.BarVisible))]
     public sealed partial class BarVisibilityComboBox : ComboBox
     {
         /// <summary>

@@ -31,7 +31,7 @@ namespace App.Converters
             {
                 return node.Value?.ToString();
             }
-            else if (DataContext is PropertyValueNode valueNode)
+            else if (DataContext is PropertyEditorControl valueNode)
             {
                 return valueNode.Value?.ToString();
             }
@@ -52,7 +52,7 @@ namespace App.Converters
                 node.Value = value;
                 return;
             }
-            else if (DataContext is PropertyValueNode valueNode)
+            else if (DataContext is PropertyEditorControl valueNode)
             {
                 valueNode.Value = value;
                 return;

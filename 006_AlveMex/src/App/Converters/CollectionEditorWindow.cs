@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ICSharpCode.WpfDesign;
 using ICSharpCode.WpfDesign.PropertyGrid;
-using ICSharpCode.WpfDesign.Designer.Controls;
 using AlveMex.Data.X;
 using AlveMex.Data;
 
@@ -23,7 +22,7 @@ namespace App.Converters
     [PropertyEditorAttribute(typeof(TabbedPage), "SecondaryCommands")]
     [PropertyEditorAttribute(typeof(Plugin), "Settings")]
     [PropertyEditorAttribute(typeof(Scene), "Triggers")]
-    [PropertyEditorAttribute(typeof(ActionBase), "Conditions")]
+    [PropertyEditorAttribute(typeof(AlveMex.Data.X.ActionBase), "Conditions")]
     [PropertyEditorAttribute(typeof(TabbedPage), "Triggers")]
     [PropertyEditorAttribute(typeof(Tab), "Triggers")]
     [PropertyEditorAttribute(typeof(TabbedPage), "PrimaryCommands")]

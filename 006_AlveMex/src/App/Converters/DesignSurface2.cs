@@ -10,17 +10,17 @@ using ICSharpCode.WpfDesign.Designer.Xaml;
 using ICSharpCode.WpfDesign.PropertyGrid;
 using System.Windows;
 using System.Windows.Markup;
-using ICSharpCode.WpfDesign.Designer.PropertyGrid.Editors;
 using System.Collections;
+using App.Converters;
 
 
-namespace App.Converters
+namespace AlveMex.Designer.PropertyGrid
 {
     /// <summary>
     /// Property panel that places each property into one of the eleven groups below and hides any
     /// property whose name has no group, or whose group is the event-handler key.
     /// </summary>
-    public sealed class DesignSurface2 : ICSharpCode.WpfDesign.Designer.PropertyGrid.PropertyGridView
+    public sealed class XamlPropertyGrid : ICSharpCode.WpfDesign.Designer.PropertyGrid.PropertyGridView
     {
         /// <summary>
         /// Several group titles share a string id with a property name in the name-to-group map, so
@@ -40,7 +40,7 @@ namespace App.Converters
 
         private static Dictionary<string, FilterResult> categoryKeyMap;
 
-        public DesignSurface2()
+        public XamlPropertyGrid()
         {
             this.behavior_cat.IsExpanded = true;
             this.layout_cat.IsExpanded = true;
@@ -197,12 +197,12 @@ namespace App.Converters
         #endregion
 
         /// <summary>指定名のオブジェクトが持つ、カテゴリ分類されたプロパティ名を返す.</summary>
-        public static IEnumerable<string> GetPropertyNames(string xaml_object_name)
+        public static IEnumerable<string> GetElementProperties(string xaml_object_name)
         {
             // Returns an empty list, never null, when there is no name scope or the name is not
             // found.
             var list = new List<string>();
-            NameScope ns = DesignerHost.GetNameScope();
+            NameScope ns = XamlDesignService.GetNameScope();
             if (ns != null)
             {
                 object obj = ns.FindName(xaml_object_name);
@@ -217,7 +217,7 @@ namespace App.Converters
                         // so color properties are left out of this list.
                         if (propertyInfo.Name == StringTable.GetString(1892169239))
                             continue;
-                        switch (DesignSurface2.MapNameToCategoryKey(propertyInfo.Name))
+                        switch (XamlPropertyGrid.MapNameToCategoryKey(propertyInfo.Name))
                         {
                             case FilterResult.no:
                                 continue;

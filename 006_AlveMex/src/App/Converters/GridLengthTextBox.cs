@@ -21,7 +21,7 @@ namespace App.Converters
             base.OnPreviewKeyDown(e);
             if (e.Key == Key.Subtract)
             {
-                EditorKeyHandler.yc(this, e);
+                EditorKeyHandler.InsertHyphen(this, e);
             }
         }
 

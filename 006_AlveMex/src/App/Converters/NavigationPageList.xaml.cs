@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using ICSharpCode.WpfDesign.PropertyGrid;
 using AlveMex;
 using AlveMex.Data;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace App.Converters {
     [PropertyEditor(typeof(PageControlBase),(nameof(PageControlBase.IsAppBarVisible)))]

@@ -125,7 +125,7 @@ namespace App.Converters
                 var item = CollectionHelpers.iu(objects);
                 if (objects.Length > 0 && item != null)
                 {
-                    Clipboard.SetText(ClipboardSerializer.yy(new ClipboardData
+                    Clipboard.SetText(AlveMex.Designer.SerializationHelper.Serialize(new ClipboardData
                     {
                         Location = GetViewModel().ProjectDirectory,
                         Items = objects,
@@ -169,7 +169,7 @@ namespace App.Converters
                 {
                     if (!Clipboard.ContainsFileDropList())
                     {
-                        ClipboardData clipboardData = ClipboardSerializer.bpi();
+                        ClipboardData clipboardData = AlveMex.Designer.SerializationHelper.DeserializeClipboardData();
 
                         if (clipboardData != null)
                         {

@@ -110,7 +110,7 @@ namespace App.Converters{
 				var selectedItems = TreeView.Selection.Select(a => a.DataContext).ToArray();
 				var selectedNode = selectedItems.FirstOrDefault();
 				if (selectedItems.Length != 0 && selectedNode != null)
-					Clipboard.SetText(ClipboardSerializer.Serializer(new ClipboardData() { Location = AppModel.ProjectDirectory, Items = selectedItems }));
+					Clipboard.SetText(AlveMex.Designer.SerializationHelper.Serialize(new ClipboardData() { Location = AppModel.ProjectDirectory, Items = selectedItems }));
 			}
 			catch (Exception ex)
 			{
@@ -142,7 +142,7 @@ namespace App.Converters{
 				// as copied tabs.
 				if(container != null && !Clipboard.ContainsFileDropList())
 				{
-					var clipboard = ClipboardSerializer.DeSerializerClipData() ;
+					var clipboard = AlveMex.Designer.SerializationHelper.DeserializeClipboardData() ;
 					if(clipboard != null)
 						foreach (var item in clipboard.Items)
 						{

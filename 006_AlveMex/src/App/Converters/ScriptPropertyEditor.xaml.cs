@@ -28,7 +28,7 @@ namespace App.Converters
                 return node.Value?.ToString();
             }
 
-            if (DataContext is PropertyValueNode d)
+            if (DataContext is PropertyEditorControl d)
             {
                 return d.Value?.ToString();
             }
@@ -40,11 +40,11 @@ namespace App.Converters
         {
             if (DataContext is PropertyNode node)
             {
-                // PropertyNode values are wrapped in a Script, while PropertyValueNode values
+                // PropertyNode values are wrapped in a Script, while PropertyEditorControl values
                 // below are stored as the plain string.
                 node.Value = new AlveMex.Controls.Script(text);
             }
-            else if (DataContext is PropertyValueNode d)
+            else if (DataContext is PropertyEditorControl d)
             {
                 d.Value = text;
             }
@@ -58,7 +58,7 @@ namespace App.Converters
         {
             var ok = true;
 
-            var dialog = new ScriptEditorDialog
+            var dialog = new ScriptEditorWindow
             {
                 Owner = Application.Current.MainWindow,
                 Text = GetScriptText(),

@@ -14,7 +14,7 @@ namespace App.Converters
 
         private void OnEditClick(object sender, RoutedEventArgs e)
         {
-            var node = DataContext as PropertyValueNode;
+            var node = DataContext as PropertyEditorControl;
             var statusRequest = node.Value as HttpStatusRequest;
 
             object editObject;

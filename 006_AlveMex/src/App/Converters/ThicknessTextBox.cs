@@ -26,7 +26,7 @@ namespace App.Converters
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
             base.OnPreviewKeyDown(e);
-            if (e.Key == Key.Subtract) EditorKeyHandler.yc(this, e);
+            if (e.Key == Key.Subtract) EditorKeyHandler.InsertHyphen(this, e);
         }
 
         /// <summary>

@@ -189,7 +189,7 @@ namespace App.Converters
 
             if (property is not null)
             {
-                if (!ReturnTypeMap.auc.TryGetValue(property.ReturnType, out var value))
+                if (!AlveMex.Designer.PropertyGrid.Editors.FlatCollectionEditor.TypeMappings.TryGetValue(property.ReturnType, out var value))
                 {
                     value = GetElementType(property.ReturnType);
                 }

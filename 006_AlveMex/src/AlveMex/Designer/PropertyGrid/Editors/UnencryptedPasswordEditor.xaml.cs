@@ -29,7 +29,7 @@ namespace AlveMex.Designer.PropertyGrid.Editors
     [PropertyEditor(typeof(Onvif), nameof(Onvif.Password))]
     public partial class UnencryptedPasswordEditor : ContentControl
     {
-        private PropertyItem propertyItem;
+        private global::App.Converters.PropertyEditorControl propertyItem;
         private BaseDeviceSource device = null;
 
         public UnencryptedPasswordEditor()
@@ -41,10 +41,10 @@ namespace AlveMex.Designer.PropertyGrid.Editors
         {
             // Each new DataContext rebinds the editor; both references are reset so a stale item
             // or device is never written to.
-            propertyItem = DataContext as PropertyItem;
+            propertyItem = DataContext as global::App.Converters.PropertyEditorControl;
             if (propertyItem != null)
             {
-                device = propertyItem.PropertyGrid.SelectedObject as BaseDeviceSource;
+                device = propertyItem.GetBoundEditor().SelectedObject as BaseDeviceSource;
                 // A non-string or null value shows as an empty box rather than failing.
                 PasswordBox.Password = propertyItem.Value as string;
             }

@@ -1,0 +1,737 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml;
+using System.Xml.Serialization;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Media;
+using AlveMex.Data;
+using AlveMex.Designer.Data;
+
+namespace AlveMex
+{
+    /// <summary>
+    /// The part of the view model that holds its state: the CLR wrappers of the dependency
+    /// properties registered in AppViewModel.cs, the commands, and the shared instance.
+    /// </summary>
+    public partial class AppViewModel
+    {
+        /// <summary>The most recently constructed view model (set at the end of the constructor).</summary>
+        public static AppViewModel Current
+        {
+            get { return currentInstance; }
+            private set { currentInstance = value; }
+        }
+
+        public PublishManager PublishManager
+        {
+            get { return publishManager; }
+            private set { publishManager = value; }
+        }
+
+        public ObservableCollection<FileLocation> Views
+        {
+            get { return views; }
+            set { views = value; }
+        }
+
+        public RelayCommand AddTabCommand
+        {
+            get { return addTabCommand; }
+            private set { addTabCommand = value; }
+        }
+
+        public RelayCommand AddMenuItemCommand
+        {
+            get { return addMenuItemCommand; }
+            private set { addMenuItemCommand = value; }
+        }
+
+        public RelayCommand AddAppBarButtonCommand
+        {
+            get { return addAppBarButtonCommand; }
+            private set { addAppBarButtonCommand = value; }
+        }
+
+        public RelayCommand CloseCommand
+        {
+            get { return closeCommand; }
+            private set { closeCommand = value; }
+        }
+
+        public RelayCommand DeleteBottomTabCommand
+        {
+            get { return deleteBottomTabCommand; }
+            private set { deleteBottomTabCommand = value; }
+        }
+
+        public RelayCommand DeleteTopTabCommand
+        {
+            get { return deleteTopTabCommand; }
+            private set { deleteTopTabCommand = value; }
+        }
+
+        public RelayCommand DeleteNavigationItemCommand
+        {
+            get { return deleteNavigationItemCommand; }
+            private set { deleteNavigationItemCommand = value; }
+        }
+
+        public RelayCommand DeleteAppBarButtonCommand
+        {
+            get { return deleteAppBarButtonCommand; }
+            private set { deleteAppBarButtonCommand = value; }
+        }
+
+        public RelayCommand HelpCommand
+        {
+            get { return helpCommand; }
+            private set { helpCommand = value; }
+        }
+
+        public RelayCommand NewProjectCommand
+        {
+            get { return newProjectCommand; }
+            private set { newProjectCommand = value; }
+        }
+
+        public RelayCommand OpenProjectCommand
+        {
+            get { return openProjectCommand; }
+            private set { openProjectCommand = value; }
+        }
+
+        public RelayCommand SaveCommand
+        {
+            get { return saveCommand; }
+            private set { saveCommand = value; }
+        }
+
+        public RelayCommand SaveAsCommand
+        {
+            get { return saveAsCommand; }
+            private set { saveAsCommand = value; }
+        }
+
+        public RelayCommand StartDebuggingCommand
+        {
+            get { return startDebuggingCommand; }
+            private set { startDebuggingCommand = value; }
+        }
+
+        public RelayCommand StopDebuggingCommand
+        {
+            get { return stopDebuggingCommand; }
+            private set { stopDebuggingCommand = value; }
+        }
+
+        public RelayCommand QuickPublishCommand
+        {
+            get { return quickPublishCommand; }
+            private set { quickPublishCommand = value; }
+        }
+
+        public RelayCommand ClearLogCommand
+        {
+            get { return clearLogCommand; }
+            private set { clearLogCommand = value; }
+        }
+
+        public RelayCommand OpenViewCommand { get; private set; }
+
+        /// <summary>The project's settings (the designer settings file of the open project).</summary>
+        public DesignerSettings Project { get; set; }
+
+        /// <summary>The project's device sources file; DeviceSources is its Sources list.</summary>
+        public Devices Devices { get; set; }
+
+        public PageReferences CurrentPages { get; set; }
+
+        public AlveMex.Data.ResourceDictionary CurrentResources { get; set; }
+
+        public Groups CurrentGroups { get; set; }
+
+        public Scenes CurrentScenes { get; set; }
+
+        public Shortcuts CurrentShortcuts { get; set; }
+
+        public VoiceCommands CurrentVoiceCommands { get; set; }
+
+        /// <summary>The room collection open in the designer, when a group collection page is open.</summary>
+        public GroupCollection CurrentGroupCollection { get; set; }
+
+        /// <summary>True while the design surface holds a content page.</summary>
+        public bool IsContentPageLoaded { get; set; }
+
+        /// <summary>Whether the Windows Runtime (speech, media playback) can be used; checked once at construction.</summary>
+        public bool SupportsWindowsRuntime { get; private set; }
+
+        /// <summary>The object the property panel edits.</summary>
+        public void SetSelectedObject(object value)
+        {
+            SelectedObject = value;
+        }
+
+        public void ResetSelectedObject()
+        {
+            SelectedObject = null;
+        }
+
+        public void SetXamlIsFocused(bool value)
+        {
+            IsXamlItemFocused = value;
+        }
+
+        protected virtual void OnDesignChanged(EventArgs e)
+        {
+            DesignChanged?.Invoke(this, e);
+        }
+
+        /// <summary>Every change on the design surface's undo stack marks the project as changed.</summary>
+        private void OnUndoStackChanged(object sender, EventArgs e)
+        {
+            IsFileDirty = true;
+        }
+
+        private static void OnDesignTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var viewModel = (AppViewModel)d;
+            viewModel.DesignTypeChanged?.Invoke(viewModel, EventArgs.Empty);
+        }
+
+        private static void OnDocumentModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var viewModel = (AppViewModel)d;
+            viewModel.DocumentModeChanged?.Invoke(viewModel, EventArgs.Empty);
+        }
+
+        private static void OnSelectedNavigationItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var viewModel = (AppViewModel)d;
+            viewModel.SelectedNavigationItemChanged?.Invoke(viewModel, e.NewValue as NavigationItem);
+        }
+
+        private static void OnSelectedBottomTabChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var viewModel = (AppViewModel)d;
+            viewModel.SelectedTabChanged?.Invoke(viewModel, e.NewValue as Tab);
+        }
+
+        private static void OnSelectedTopTabChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var viewModel = (AppViewModel)d;
+            viewModel.SelectedTabChanged?.Invoke(viewModel, e.NewValue as Tab);
+        }
+
+        /// <summary>The selection frames on the design surface take the app's accent color.</summary>
+        private static void OnAppAccentColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            XamlDesignService.UpdateAdornerColor((Color)e.NewValue);
+        }
+
+        /// <summary>Sources hold variables and devices; these find the source that holds one.</summary>
+        private BaseDeviceSource GetSource(BaseDeviceVariable variable)
+        {
+            return DeviceSources.FirstOrDefault(source => source.Variables.Contains(variable));
+        }
+
+        private BaseDeviceSource GetSource(Device device)
+        {
+            return DeviceSources.FirstOrDefault(source => source.Devices.Contains(device));
+        }
+
+        private static int SortPageRefsByName(PageReferenceBase first, PageReferenceBase second)
+        {
+            return string.Compare(first.GetCompareString(), second.GetCompareString());
+        }
+
+        private static int SortVariablesByName(BaseDeviceVariable first, BaseDeviceVariable second)
+        {
+            return string.Compare(first.Name, second.Name);
+        }
+
+        private static int SortDevicesByName(Device first, Device second)
+        {
+            return string.Compare(first.Name, second.Name);
+        }
+
+        private static int SortScenesByName(Scene first, Scene second)
+        {
+            return string.Compare(first.Name, second.Name);
+        }
+
+        /// <summary>Writes one project file; an existing file is replaced.</summary>
+        public void WriteXmlFile(XmlSerializer serializer, string path, object value)
+        {
+            using (var stream = new FileStream(path, FileMode.Create))
+            using (var writer = XmlWriter.Create(stream, Designer.SerializationHelper.CreateXmlWriterSettings()))
+            {
+                serializer.Serialize(writer, value);
+            }
+        }
+
+        public void QuickPublish()
+        {
+            PublishManager.QuickPublish();
+        }
+
+        /// <summary>A new app bar button goes into the primary commands of the content page on the design surface.</summary>
+        public void AddAppBarButton()
+        {
+            var root = XamlDesignService.GetDesignSurface()?.DesignContext?.RootItem;
+            if (root?.Component is AlveMex.Controls.ContentPage)
+            {
+                var item = XamlDesignService.RegisterComponentForDesigner(new AlveMex.Controls.AppBarButton { Text = "New Button", Icon = "Mic" });
+                root.Properties[nameof(AlveMex.Controls.ContentPage.PrimaryCommands)].CollectionElements.Add(item);
+                XamlDesignService.SelectDesignItem(item);
+            }
+        }
+
+        /// <summary>Removes the app bar button selected on the design surface.</summary>
+        public void DeleteAppBarButton()
+        {
+            var item = XamlDesignService.GetSelectedDesignItem();
+            if (item?.Component is AlveMex.Controls.AppBarButton && item.ParentProperty != null && item.ParentProperty.IsCollection)
+            {
+                item.ParentProperty.CollectionElements.Remove(item);
+            }
+        }
+
+        public void DeleteBottomTab()
+        {
+            if (RootTabbedPage?.Tabs != null && SelectedBottomTab != null && RootTabbedPage.Tabs.Remove(SelectedBottomTab))
+            {
+                SelectedBottomTab = null;
+                IsFileDirty = true;
+            }
+        }
+
+        public void DeleteTopTab()
+        {
+            if (TopTabs != null && SelectedTopTab != null && TopTabs.Contains(SelectedTopTab))
+            {
+                TopTabs.Remove(SelectedTopTab);
+                SelectedTopTab = null;
+                IsFileDirty = true;
+            }
+        }
+
+        public void DeleteNavigationItem(object item)
+        {
+            if (StartPage?.MenuItems != null && item is NavigationItem navigationItem && StartPage.MenuItems.Remove(navigationItem))
+            {
+                SelectedNavigationItem = null;
+                IsFileDirty = true;
+            }
+        }
+
+        public void ShowHelp()
+        {
+            Designer.Services.HelpService.ShowHelp();
+        }
+
+        /// <summary>The Windows Runtime is there from Windows 10 on.</summary>
+        private static bool CheckWindowsRuntimeSupport()
+        {
+            return OperatingSystem.IsWindowsVersionAtLeast(10);
+        }
+
+        /// <summary>
+        /// Loads the Windows Runtime projection the speech and media players use; when it cannot
+        /// be loaded, those features stay off.
+        /// </summary>
+        private void LoadWindowsRuntimeAssemblies()
+        {
+            try
+            {
+                Assembly.Load("Microsoft.Windows.SDK.NET");
+            }
+            catch (Exception)
+            {
+                SupportsWindowsRuntime = false;
+            }
+        }
+
+        public IList<object> NavigationItems
+        {
+            get { return (IList<object>)GetValue(NavigationItemsProperty); }
+            set { SetValue(NavigationItemsProperty, value); }
+        }
+
+        public bool IsGroupCollectionPageOpen
+        {
+            get { return (bool)GetValue(IsGroupCollectionPageOpenProperty); }
+            set { SetValue(IsGroupCollectionPageOpenProperty, value); }
+        }
+
+        public DesignType DesignType
+        {
+            get { return (DesignType)GetValue(DesignTypeProperty); }
+            set { SetValue(DesignTypeProperty, value); }
+        }
+
+        public DocumentMode DocumentMode
+        {
+            get { return (DocumentMode)GetValue(DocumentModeProperty); }
+            set { SetValue(DocumentModeProperty, value); }
+        }
+
+        public object DesignSurface
+        {
+            get { return (object)GetValue(DesignSurfaceProperty); }
+            set { SetValue(DesignSurfaceProperty, value); }
+        }
+
+        public int BackstageTabIndex
+        {
+            get { return (int)GetValue(BackstageTabIndexProperty); }
+            set { SetValue(BackstageTabIndexProperty, value); }
+        }
+
+        public bool IsXamlControl
+        {
+            get { return (bool)GetValue(IsXamlControlProperty); }
+            set { SetValue(IsXamlControlProperty, value); }
+        }
+
+        public bool IsSettingsVisible
+        {
+            get { return (bool)GetValue(IsSettingsVisibleProperty); }
+            set { SetValue(IsSettingsVisibleProperty, value); }
+        }
+
+        public double ZoomLevel
+        {
+            get { return (double)GetValue(ZoomLevelProperty); }
+            set { SetValue(ZoomLevelProperty, value); }
+        }
+
+        public bool HasImageLicense
+        {
+            get { return (bool)GetValue(HasImageLicenseProperty); }
+            set { SetValue(HasImageLicenseProperty, value); }
+        }
+
+        public bool IsXamlItemFocused
+        {
+            get { return (bool)GetValue(IsXamlItemFocusedProperty); }
+            set { SetValue(IsXamlItemFocusedProperty, value); }
+        }
+
+        public bool ShowWait
+        {
+            get { return (bool)GetValue(ShowWaitProperty); }
+            set { SetValue(ShowWaitProperty, value); }
+        }
+
+        public VoiceCommands VoiceCommands
+        {
+            get { return (VoiceCommands)GetValue(VoiceCommandsProperty); }
+            set { SetValue(VoiceCommandsProperty, value); }
+        }
+
+        public string ApplicationTitle
+        {
+            get { return (string)GetValue(ApplicationTitleProperty); }
+            set { SetValue(ApplicationTitleProperty, value); }
+        }
+
+        public string FullProjectName
+        {
+            get { return (string)GetValue(FullProjectNameProperty); }
+            set { SetValue(FullProjectNameProperty, value); }
+        }
+
+        public string DesignTitle
+        {
+            get { return (string)GetValue(DesignTitleProperty); }
+            set { SetValue(DesignTitleProperty, value); }
+        }
+
+        public string ProjectSize
+        {
+            get { return (string)GetValue(ProjectSizeProperty); }
+            set { SetValue(ProjectSizeProperty, value); }
+        }
+
+        public string ProjectCreatedDate
+        {
+            get { return (string)GetValue(ProjectCreatedDateProperty); }
+            set { SetValue(ProjectCreatedDateProperty, value); }
+        }
+
+        public string ProjectModifiedDate
+        {
+            get { return (string)GetValue(ProjectModifiedDateProperty); }
+            set { SetValue(ProjectModifiedDateProperty, value); }
+        }
+
+        public string ProjectName
+        {
+            get { return (string)GetValue(ProjectNameProperty); }
+            set { SetValue(ProjectNameProperty, value); }
+        }
+
+        public bool IsFileOpen
+        {
+            get { return (bool)GetValue(IsFileOpenProperty); }
+            set { SetValue(IsFileOpenProperty, value); }
+        }
+
+        public bool IsFileDirty
+        {
+            get { return (bool)GetValue(IsFileDirtyProperty); }
+            set { SetValue(IsFileDirtyProperty, value); }
+        }
+
+        public bool IsNavigationPaneOpen
+        {
+            get { return (bool)GetValue(IsNavigationPaneOpenProperty); }
+            set { SetValue(IsNavigationPaneOpenProperty, value); }
+        }
+
+        public bool IsStartViewClosed
+        {
+            get { return (bool)GetValue(IsStartViewClosedProperty); }
+            set { SetValue(IsStartViewClosedProperty, value); }
+        }
+
+        public bool DesignMode
+        {
+            get { return (bool)GetValue(DesignModeProperty); }
+            set { SetValue(DesignModeProperty, value); }
+        }
+
+        public bool IsXamlDesignEnabled
+        {
+            get { return (bool)GetValue(IsXamlDesignEnabledProperty); }
+            set { SetValue(IsXamlDesignEnabledProperty, value); }
+        }
+
+        public bool IsDarkBackground
+        {
+            get { return (bool)GetValue(IsDarkBackgroundProperty); }
+            set { SetValue(IsDarkBackgroundProperty, value); }
+        }
+
+        public bool OrientationLock
+        {
+            get { return (bool)GetValue(OrientationLockProperty); }
+            set { SetValue(OrientationLockProperty, value); }
+        }
+
+        public bool IsAppBarVisible
+        {
+            get { return (bool)GetValue(IsAppBarVisibleProperty); }
+            set { SetValue(IsAppBarVisibleProperty, value); }
+        }
+
+        public bool IsStatusBarVisible
+        {
+            get { return (bool)GetValue(IsStatusBarVisibleProperty); }
+            set { SetValue(IsStatusBarVisibleProperty, value); }
+        }
+
+        public bool IsNavigationBarVisible
+        {
+            get { return (bool)GetValue(IsNavigationBarVisibleProperty); }
+            set { SetValue(IsNavigationBarVisibleProperty, value); }
+        }
+
+        public bool IsSafeAreaEnabled
+        {
+            get { return (bool)GetValue(IsSafeAreaEnabledProperty); }
+            set { SetValue(IsSafeAreaEnabledProperty, value); }
+        }
+
+        public bool IsLegacy
+        {
+            get { return (bool)GetValue(IsLegacyProperty); }
+            set { SetValue(IsLegacyProperty, value); }
+        }
+
+        public Color AppAccentColor
+        {
+            get { return (Color)GetValue(AppAccentColorProperty); }
+            set { SetValue(AppAccentColorProperty, value); }
+        }
+
+        public bool IsLandscape
+        {
+            get { return (bool)GetValue(IsLandscapeProperty); }
+            set { SetValue(IsLandscapeProperty, value); }
+        }
+
+        public bool IsLoaded
+        {
+            get { return (bool)GetValue(IsLoadedProperty); }
+            set { SetValue(IsLoadedProperty, value); }
+        }
+
+        public DisplayProfile DesignProfile
+        {
+            get { return (DisplayProfile)GetValue(DesignProfileProperty); }
+            set { SetValue(DesignProfileProperty, value); }
+        }
+
+        public DisplayProfile SimulatorProfile
+        {
+            get { return (DisplayProfile)GetValue(SimulatorProfileProperty); }
+            set { SetValue(SimulatorProfileProperty, value); }
+        }
+
+        public bool TopTabsVisible
+        {
+            get { return (bool)GetValue(TopTabsVisibleProperty); }
+            set { SetValue(TopTabsVisibleProperty, value); }
+        }
+
+        public bool BottomTabsVisible
+        {
+            get { return (bool)GetValue(BottomTabsVisibleProperty); }
+            set { SetValue(BottomTabsVisibleProperty, value); }
+        }
+
+        public string RootPageName
+        {
+            get { return (string)GetValue(RootPageNameProperty); }
+            set { SetValue(RootPageNameProperty, value); }
+        }
+
+        public TabbedPage RootTabbedPage
+        {
+            get { return (TabbedPage)GetValue(RootTabbedPageProperty); }
+            set { SetValue(RootTabbedPageProperty, value); }
+        }
+
+        public NavigationPage StartPage
+        {
+            get { return (NavigationPage)GetValue(StartPageProperty); }
+            set { SetValue(StartPageProperty, value); }
+        }
+
+        public object SelectedNavigationItem
+        {
+            get { return (object)GetValue(SelectedNavigationItemProperty); }
+            set { SetValue(SelectedNavigationItemProperty, value); }
+        }
+
+        public Tab SelectedBottomTab
+        {
+            get { return (Tab)GetValue(SelectedBottomTabProperty); }
+            set { SetValue(SelectedBottomTabProperty, value); }
+        }
+
+        public object SelectedObject
+        {
+            get { return (object)GetValue(SelectedObjectProperty); }
+            set { SetValue(SelectedObjectProperty, value); }
+        }
+
+        public string ProjectDirectory
+        {
+            get { return (string)GetValue(ProjectDirectoryProperty); }
+            set { SetValue(ProjectDirectoryProperty, value); }
+        }
+
+        public ObservableCollection<BaseDeviceSource> DeviceSources
+        {
+            get { return (ObservableCollection<BaseDeviceSource>)GetValue(DeviceSourcesProperty); }
+            set { SetValue(DeviceSourcesProperty, value); }
+        }
+
+        public ObservableCollection<PageReferenceBase> Pages
+        {
+            get { return (ObservableCollection<PageReferenceBase>)GetValue(PagesProperty); }
+            set { SetValue(PagesProperty, value); }
+        }
+
+        public ObservableCollection<Tab> BottomTabs
+        {
+            get { return (ObservableCollection<Tab>)GetValue(BottomTabsProperty); }
+            set { SetValue(BottomTabsProperty, value); }
+        }
+
+        public IList TopTabs
+        {
+            get { return (IList)GetValue(TopTabsProperty); }
+            set { SetValue(TopTabsProperty, value); }
+        }
+
+        public object SelectedTopTab
+        {
+            get { return (object)GetValue(SelectedTopTabProperty); }
+            set { SetValue(SelectedTopTabProperty, value); }
+        }
+
+        public ObservableCollection<ResourceBase> Brushes
+        {
+            get { return (ObservableCollection<ResourceBase>)GetValue(BrushesProperty); }
+            set { SetValue(BrushesProperty, value); }
+        }
+
+        public ExtendedObservableCollection<GroupCollection> Groups
+        {
+            get { return (ExtendedObservableCollection<GroupCollection>)GetValue(GroupsProperty); }
+            set { SetValue(GroupsProperty, value); }
+        }
+
+        public ObservableCollection<Scene> Scenes
+        {
+            get { return (ObservableCollection<Scene>)GetValue(ScenesProperty); }
+            set { SetValue(ScenesProperty, value); }
+        }
+
+        public ObservableCollection<Shortcut> Shortcuts
+        {
+            get { return (ObservableCollection<Shortcut>)GetValue(ShortcutsProperty); }
+            set { SetValue(ShortcutsProperty, value); }
+        }
+
+        public bool QuickPublishEnable
+        {
+            get { return (bool)GetValue(QuickPublishEnableProperty); }
+            set { SetValue(QuickPublishEnableProperty, value); }
+        }
+
+        public string QuickPublishDisplayString
+        {
+            get { return (string)GetValue(QuickPublishDisplayStringProperty); }
+            set { SetValue(QuickPublishDisplayStringProperty, value); }
+        }
+
+        public bool NavigationPageFocused
+        {
+            get { return (bool)GetValue(NavigationPageFocusedProperty); }
+            set { SetValue(NavigationPageFocusedProperty, value); }
+        }
+
+        public bool TabbedPageFocused
+        {
+            get { return (bool)GetValue(TabbedPageFocusedProperty); }
+            set { SetValue(TabbedPageFocusedProperty, value); }
+        }
+
+        public string BackgroundImage
+        {
+            get { return (string)GetValue(BackgroundImageProperty); }
+            set { SetValue(BackgroundImageProperty, value); }
+        }
+
+        public string Title
+        {
+            get { return (string)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+
+        public IEnumerable PrimaryCommands
+        {
+            get { return (IEnumerable)GetValue(PrimaryCommandsProperty); }
+            set { SetValue(PrimaryCommandsProperty, value); }
+        }
+    }
+}
