@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Controllers;
 using AlveMex.Data;
 
-internal sealed class AlveMexPageFactory : ControlFactoryBase
+internal sealed class AlveMexPageFactory : BaseController
 {
     public AlveMexPageFactory()
     {
@@ -19,7 +21,7 @@ internal sealed class AlveMexPageFactory : ControlFactoryBase
         var mediaElement = new MediaElement();
         // Binds to the Stream member of the Device in the binding context, so the page needs a
         // context exposing Device.
-        mediaElement.Source = CreateContextBinding("@Device.Stream");
+        mediaElement.Source = CreateBinding("@Device.Stream");
         mediaElement.AutoPlay = "True";
         mediaElement.Stretch = Stretch.Fill;
         grid.Items.Add(mediaElement);
@@ -28,9 +30,9 @@ internal sealed class AlveMexPageFactory : ControlFactoryBase
         // are hidden below.
         if (showCloseButton)
         {
-            var closeButton = CreateButton(FontSymbol.close);
+            var closeButton = CreateIconButton(FontSymbol.Close);
             // Clicking calls PopPage on the element named App.
-            BindingHelper.BindTo(closeButton, "Clicked").Actions.Add(new MethodAction
+            closeButton.OnEvent("Clicked").Actions.Add(new MethodAction
             {
                 TargetName = "App",
                 Method = "PopPage"
@@ -47,10 +49,10 @@ internal sealed class AlveMexPageFactory : ControlFactoryBase
             Content = grid
         };
         // All bars are hidden so the video fills the screen.
-        result.IsAppBarVisible = BarVisible.Hidden;
-        result.IsSafeAreaEnabled = BarVisible.Hidden;
-        result.IsNavigationBarVisible = BarVisible.Hidden;
-        result.IsStatusBarVisible = BarVisible.Hidden;
+        result.IsAppBarVisible = BarVisible.False;
+        result.IsSafeAreaEnabled = BarVisible.False;
+        result.IsNavigationBarVisible = BarVisible.False;
+        result.IsStatusBarVisible = BarVisible.False;
         result.BackgroundImage = "black_background.png";
 
         var action = new MethodAction
@@ -62,11 +64,11 @@ internal sealed class AlveMexPageFactory : ControlFactoryBase
         var refreshCommand = new AppBarButton
         {
             Text = "Refresh",
-            Icon = FontSymbol.refresh.ToString(),
+            Icon = FontSymbol.Refresh.ToString(),
             Triggers = new List<TriggerBase>()
         };
         // Clicking the Refresh command calls Refresh on the element named App.
-        BindingHelper.BindTo(refreshCommand.Triggers, "Clicked", action);
+        refreshCommand.Triggers.AddEventTrigger("Clicked", action);
         result.PrimaryCommands = new System.Collections.ObjectModel.ObservableCollection<AppBarButton>();
         result.PrimaryCommands.Add(refreshCommand);
         

@@ -196,7 +196,7 @@ internal sealed class CameraMediaServer : Backyard, IImageSource, IActionContext
                 var folderItem = new MediaObject
                 {
                     Id = id,
-                    MediaType = MediaType.Directory,
+                    MediaType = MediaType.Container,
                     FontIcon = AlveMex.Data.FontSymbol.CameraMonitor,
                     Title = string.Format("Motion detected at {0}", sTime),
                     ResourceUri = string.Format("https://{0}/storage/storage/store/{1}/archive?Key={2}",

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Controllers;
 using AlveMex.Data;
 
 /// <summary>
@@ -7,7 +9,7 @@ using AlveMex.Data;
 /// triggers below, so renaming one means updating every TargetName and GenericValue that refers to
 /// it.
 /// </summary>
-internal sealed class CameraPageBuilder : ControlFactoryBase
+internal sealed class CameraPageBuilder : BaseController
 {
     public CameraPageBuilder()
     {
@@ -31,7 +33,7 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
             Name = "PlayerElement",
             AutoPlay = live.ToString(),
             AreTransportControlsEnabled = "False",
-            Source = GenericValue("@Device.Stream")
+            Source = CreateBinding("@Device.Stream")
         };
 
         // On load the page returns to the live stream with transport controls off and no event
@@ -39,7 +41,7 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
         var eventTrigger = playerElement.OnEvent("Loaded");
         eventTrigger.Actions.Add(new MethodAction { TargetName = "EventsBrowser", Method = "ClearSelection" });
         eventTrigger.Actions.Add(new PropertyAction { TargetName = "PlayerElement", Property = "AreTransportControlsEnabled", Value = "False" });
-        eventTrigger.Actions.Add(new PropertyAction { TargetName = "PlayerElement", Property = "Source", Value = GenericValue("@Device.Stream") });
+        eventTrigger.Actions.Add(new PropertyAction { TargetName = "PlayerElement", Property = "Source", Value = CreateBinding("@Device.Stream") });
 
         // Row 0 of the outer grid holds the thumbnail, this player grid and the show-events button
         // on top of each other; later items draw above earlier ones.
@@ -81,11 +83,11 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
         var mediaBrowser = new MediaBrowser()
         {
             Name = "EventsBrowser",
-            ItemsSource = GenericValue("@Device.EventBrowser"),
+            ItemsSource = CreateBinding("@Device.EventBrowser"),
             FontSize = "15",
             ItemHeight = "60",
             IconPosition = "Left",
-            Foreground = ThemeResourceHelper.ToStaticResource("ForegroundBrush6"),
+            Foreground = AutoGenResources.GetStaticResource("ForegroundBrush6"),
             IconSize = Devices.Current.Sources.OfType<NetatmoClient>().Any() ? "52" : "86",
             IconSpacing = "16",
             ItemPadding = "16,0,0,0",
@@ -97,7 +99,7 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
         // the Go Live button through its property trigger.
         var itemClickedTrigger = mediaBrowser.OnEvent("ItemClicked");
         itemClickedTrigger.Actions.Add(new PropertyAction { TargetName = "PlayerElement", Property = "AreTransportControlsEnabled", Value = "True" });
-        itemClickedTrigger.Actions.Add(new PropertyAction { TargetName = "PlayerElement", Property = "Source", Value = GenericValue("EventsBrowser", "SelectedItem") });
+        itemClickedTrigger.Actions.Add(new PropertyAction { TargetName = "PlayerElement", Property = "Source", Value = CreateBinding("EventsBrowser", "SelectedItem") });
 
         // With AutoPlay off (not live), the selected clip would not start on its own, so Play is
         // called explicitly.
@@ -111,7 +113,7 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
             Items = new List<BaseControl1>(),
             RowDefinitions = new List<RowDefinition>
             {
-                new RowDefinition { Height = DS(48)},
+                new RowDefinition { Height = GetSizeAsString(48)},
                 new RowDefinition { Height = "*" }
             },
             Row = 2,
@@ -123,13 +125,13 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
 
         bottomGrid.Items.Add(eventsGrid);
 
-        var page = BasePage(bottomGrid);
+        var page = CreateNonScrollablePage(bottomGrid);
         page.Triggers = new List<TriggerBase>();
         page.Name = "CameraDetails";
 
         var refreshItem = new AppBarButton { Text = "Refresh", Icon = FontSymbol.RefreshStatus.ToString() };
         // Created but never added to the commands, so only Refresh appears.
-        var powerItem = new AppBarButton { Text = "Power", Icon = FontSymbol.Power.ToString(), Triggers = TileBuilder.CreateBindingTriggers("@Device.Switch", "On", "Off", "On") };
+        var powerItem = new AppBarButton { Text = "Power", Icon = FontSymbol.Power.ToString(), Triggers = TileCreator.CreateBindingTriggers("@Device.Switch", "On", "Off", "On") };
 
         refreshItem.Triggers = new List<TriggerBase>();
         refreshItem.Triggers.OnEvent("Clicked").Actions.Add(new MethodAction { TargetName = "App", Method = "RefreshDevice" });
@@ -150,13 +152,13 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
         var headerText = new Label()
         {
             Name = "EventsTitleLabel",
-            FontSize = DS(15),
+            FontSize = GetSizeAsString(15),
             FontWeight = "Bold",
             VerticalAlignment = "Center",
             HorizontalAlignment = "Stretch",
             TextAlignment = "Left",
-            Text = GenericValue("EventsBrowser", "Title"),
-            Margin = DS(16, 0, 0, 0),
+            Text = CreateBinding("EventsBrowser", "Title"),
+            Margin = GetPadding(16, 0, 0, 0),
             Column = 0,
         };
 
@@ -170,8 +172,8 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
             HorizontalAlignment = "Right",
         };
 
-        headerButtons.Items.Add(SmallButton(FontSymbol.Forward, new MethodAction { TargetName = "EventsBrowser", Method = "GoForward" }));
-        headerButtons.Items.Add(SmallButton(FontSymbol.Back, new MethodAction { TargetName = "EventsBrowser", Method = "GoBack" }));
+        headerButtons.Items.Add(CreateIconButton(FontSymbol.Forward, new MethodAction { TargetName = "EventsBrowser", Method = "GoForward" }));
+        headerButtons.Items.Add(CreateIconButton(FontSymbol.Back, new MethodAction { TargetName = "EventsBrowser", Method = "GoBack" }));
         headerButtons.Items.Add(CloseButton());
 
         headerButtons.Column = 2;
@@ -200,7 +202,7 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
     /// </summary>
     Button CreateShowEventsButton()
     {
-        var button = SmallButton(FontSymbol.MapDrive);
+        var button = CreateIconButton(FontSymbol.MapDrive);
         var trigger = button.OnEvent("Clicked");
         trigger.Actions.Add(new PropertyAction { TargetName = "CameraDetails", Property = "IsAppBarVisible", Value = "True" });
         trigger.Actions.Add(new PropertyAction { TargetName = "CameraDetails", Property = "IsStatusBarVisible", Value = "True" });
@@ -219,7 +221,7 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
     /// </summary>
     Button CloseButton()
     {
-        var button = SmallButton(FontSymbol.Clear);
+        var button = CreateIconButton(FontSymbol.Clear);
         var trigger = button.OnEvent("Clicked");
         trigger.Actions.Add(new PropertyAction { TargetName = "CameraDetails", Property = "IsAppBarVisible", Value = "False" });
         trigger.Actions.Add(new PropertyAction { TargetName = "CameraDetails", Property = "IsStatusBarVisible", Value = "False" });
@@ -240,7 +242,7 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
     {
         var button = new Button()
         {
-            Foreground = ThemeResourceHelper.ToStaticResource("AccentBrush"),
+            Foreground = AutoGenResources.GetStaticResource("AccentBrush"),
             Text = "Go Live",
             HorizontalAlignment = "Center",
             Width = "70",
@@ -250,7 +252,7 @@ internal sealed class CameraPageBuilder : ControlFactoryBase
 
         var trigger = button.OnEvent("Clicked");
         trigger.Actions.Add(new PropertyAction { TargetName = "PlayerElement", Property = "AreTransportControlsEnabled", Value = "False" });
-        trigger.Actions.Add(new PropertyAction { TargetName = "PlayerElement", Property = "Source", Value = GenericValue("@Device.Stream") });
+        trigger.Actions.Add(new PropertyAction { TargetName = "PlayerElement", Property = "Source", Value = CreateBinding("@Device.Stream") });
         trigger.Actions.Add(new MethodAction { TargetName = "PlayerElement", Method = "Play" });
         trigger.Actions.Add(new MethodAction { TargetName = "EventsBrowser", Method = "ClearSelection" });
 

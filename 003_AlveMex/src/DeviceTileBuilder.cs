@@ -3,6 +3,9 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 
+using AlveMex.App;
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Controllers;
 using AlveMex.Data;
 
 /// <summary>
@@ -59,40 +62,40 @@ internal sealed class DeviceTileBuilder
 	{
 		switch (type)
 		{
-			case DeviceTypeEnum.Siren:
+			case DeviceTypeEnum.Alarm:
 			case DeviceTypeEnum.Camera:
 			case DeviceTypeEnum.Location:
 			case DeviceTypeEnum.Cloud:
 			case DeviceTypeEnum.Thermostat:
-			case DeviceTypeEnum.Door:
+			case DeviceTypeEnum.GarageDoor:
 			case DeviceTypeEnum.Lock:
-			case DeviceTypeEnum.Energy:
-			case DeviceTypeEnum.Power:
-			case DeviceTypeEnum.Voltage:
+			case DeviceTypeEnum.EnergyMeter:
+			case DeviceTypeEnum.PowerMeter:
+			case DeviceTypeEnum.Voltmeter:
 			case DeviceTypeEnum.Valve:
 			case DeviceTypeEnum.WindowShade:
-			case DeviceTypeEnum.Motion:
-			case DeviceTypeEnum.Temperature:
-			case DeviceTypeEnum.Humidity:
-			case DeviceTypeEnum.Pressure:
-			case DeviceTypeEnum.Robot:
-			case DeviceTypeEnum.Binary:
+			case DeviceTypeEnum.MotionSensor:
+			case DeviceTypeEnum.TemperatureSensor:
+			case DeviceTypeEnum.HumiditySensor:
+			case DeviceTypeEnum.PressureSensor:
+			case DeviceTypeEnum.RobotCleaner:
+			case DeviceTypeEnum.BinarySensor:
 			case DeviceTypeEnum.GenericSensor:
-			case DeviceTypeEnum.Occupancy:
+			case DeviceTypeEnum.OccupancySensor:
 			case DeviceTypeEnum.TemperatureAlarm:
-			case DeviceTypeEnum.CarbonDioxide:
-			case DeviceTypeEnum.CarbonMonoxide:
-			case DeviceTypeEnum.Smoke:
-			case DeviceTypeEnum.Illuminance:
-			case DeviceTypeEnum.Sound:
-			case DeviceTypeEnum.Acceleration:
-			case DeviceTypeEnum.AirQuality:
-			case DeviceTypeEnum.Humidity2:
-			case DeviceTypeEnum.PrecipitationLevel:
-			case DeviceTypeEnum.WindBearing:
+			case DeviceTypeEnum.CarbonDioxideSensor:
+			case DeviceTypeEnum.CarbonMonoxideDetector:
+			case DeviceTypeEnum.SmokeDetector:
+			case DeviceTypeEnum.IlluminanceSensor:
+			case DeviceTypeEnum.SoundSensor:
+			case DeviceTypeEnum.AccelerationSensor:
+			case DeviceTypeEnum.AirQualitySensor:
+			case DeviceTypeEnum.MultiSensor:
+			case DeviceTypeEnum.RainGauge:
+			case DeviceTypeEnum.WindGauge:
 			case DeviceTypeEnum.MotionP2:
-			case DeviceTypeEnum.Presence:
-			case DeviceTypeEnum.Contact:
+			case DeviceTypeEnum.PresenceSensor:
+			case DeviceTypeEnum.ContactSensor:
 			case DeviceTypeEnum.WaterSensor:
 			case DeviceTypeEnum.HSStatus:
 				return true;
@@ -111,7 +114,7 @@ internal sealed class DeviceTileBuilder
 		var resultDictionary = new Dictionary<string, object>();
 		// Brushes are registered once before any page is built, since the pages below refer to
 		// them as static resources.
-		ThemeResourceHelper.RegisterBrushes();
+		AutoGenResources.RegisterBrushes();
 
 		// The locals are reset on every pass, so a type with no case still gets a bare tile made
 		// from the defaults.
@@ -133,38 +136,38 @@ internal sealed class DeviceTileBuilder
 			// The battery indicator goes in first, so it always comes before the icons a case
 			// adds.
 			if (this.HasBatteryIndicator(type))
-				icons.Add(TileBuilder.CreateBatteryIndicator());
+				icons.Add(TileCreator.CreateBatteryIndicator());
 
 
 			switch (type)
 			{
-				case DeviceTypeEnum.Acceleration:
+				case DeviceTypeEnum.AccelerationSensor:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Acceleration", "Active", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Acceleration");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "AccelerationSensor" }, new[] { "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Acceleration", "Active", false);
+						title = TileCreator.CreateBoundLabel("@Device.Acceleration");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "AccelerationSensor" }, new[] { "Battery" });
 					}
 					break;
 
-				case DeviceTypeEnum.AirQuality:
+				case DeviceTypeEnum.AirQualitySensor:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.AirQuality");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "AirQualitySensor" }, new[] { "CarbonDioxideMeasurement", "CarbonMonoxideMeasurement", "Battery" });
+						title = TileCreator.CreateBoundLabel("@Device.AirQuality");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "AirQualitySensor" }, new[] { "CarbonDioxideMeasurement", "CarbonMonoxideMeasurement", "Battery" });
 					}
 					break;
 
-				case DeviceTypeEnum.Siren:
+				case DeviceTypeEnum.Alarm:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Alarm", "Siren", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Alarm");
-						details = TileBuilder.CreateBindingTriggers("@Device.Alarm", "Siren", "Off", "Siren");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "Alarm" }, new[] { "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Alarm", "Siren", false);
+						title = TileCreator.CreateBoundLabel("@Device.Alarm");
+						details = TileCreator.CreateBindingTriggers("@Device.Alarm", "Siren", "Off", "Siren");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "Alarm" }, new[] { "Battery" });
 					}
 					break;
 
 				case DeviceTypeEnum.Alexa:
 					{
-						details = TileBuilder.WrapClickTrigger(new MethodAction
+						details = TileCreator.WrapClickTrigger(new MethodAction
 						{
 							TargetName = "App",
 							Method = "OpenAlexa"
@@ -173,21 +176,21 @@ internal sealed class DeviceTileBuilder
 					break;
 				case DeviceTypeEnum.Battery:
 					{
-						var statusImage = TileBuilder.CreateBatteryIcon();
+						var statusImage = TileCreator.CreateBatteryIcon();
 						statusImage.IconSize = "24";
 						stateElement = statusImage;
 
-						title = TileBuilder.CreateBoundLabel("@Device.Battery");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "Battery" }, null);
+						title = TileCreator.CreateBoundLabel("@Device.Battery");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "Battery" }, null);
 					}
 					break;
 
-				case DeviceTypeEnum.Binary:
+				case DeviceTypeEnum.BinarySensor:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Binary", "On", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Binary");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "BinarySensor" }, new[] { "TemperatureMeasurement", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Binary", "On", false);
+						title = TileCreator.CreateBoundLabel("@Device.Binary");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "BinarySensor" }, new[] { "TemperatureMeasurement", "Battery" });
 					}
 					break;
 
@@ -199,22 +202,22 @@ internal sealed class DeviceTileBuilder
 
 						if (headers.OfType<ArloClient>().Any()) // the Camera is a Arlo
 						{
-							stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
+							stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
 							detailsPage = new CameraPageBuilder().BuildCameraPage(false);
-							title = TileBuilder.CreateBoundLabel("@Device.Switch");
+							title = TileCreator.CreateBoundLabel("@Device.Switch");
 							// The tile stream does not start on its own; the off overlay and
 							// switch button added after it sit above it in the icon list.
 							icons.Add(new AlveMex.Data.MediaElement
 							{
 								Background = "#00000000",
-								Source = BindingHelper.Create("@Device.Stream"),
+								Source = DataExtensions.CreateBinding("@Device.Stream"),
 								Stretch = Stretch.UniformToFill,
 								AutoPlay = "False"
 
 							});
 
-							icons.Add(TileBuilder.CreateOffSwitchOverlay());
-							icons.Add(TileBuilder.CreateSwitchButton());
+							icons.Add(TileCreator.CreateOffSwitchOverlay());
+							icons.Add(TileCreator.CreateSwitchButton());
 						}
 						else
 						{
@@ -223,7 +226,7 @@ internal sealed class DeviceTileBuilder
 							content = new AlveMex.Data.MediaElement
 							{
 								Name = "MediaElement",
-								Source = BindingHelper.Create("@Device.Stream"),
+								Source = DataExtensions.CreateBinding("@Device.Stream"),
 								Stretch = Stretch.UniformToFill,
 								AutoPlay = "True",
 								IsMuted = "True"
@@ -240,7 +243,7 @@ internal sealed class DeviceTileBuilder
 						icons.Add(new AlveMex.Data.MediaElement
 						{
 							Name = "MediaElement",
-							Source = BindingHelper.Create("@Device.Stream"),
+							Source = DataExtensions.CreateBinding("@Device.Stream"),
 							Stretch = Stretch.UniformToFill,
 							AutoPlay = "True",
 							IsMuted = "True",
@@ -253,167 +256,168 @@ internal sealed class DeviceTileBuilder
 						detailsPage = new AlveMexPageFactory().BuildPage(!IsUniversalPage);
 					}
 					break;
-				case DeviceTypeEnum.CarbonDioxide:
+				case DeviceTypeEnum.CarbonDioxideSensor:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.CarbonDioxide");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "CarbonDioxideMeasurement" }, new[] { "TemperatureMeasurement", "Battery" });
+						title = TileCreator.CreateBoundLabel("@Device.CarbonDioxide");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "CarbonDioxideMeasurement" }, new[] { "TemperatureMeasurement", "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.CarbonMonoxide:
+				case DeviceTypeEnum.CarbonMonoxideDetector:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.CarbonMonoxide", "Detected", false);
-						title = TileBuilder.CreateBoundLabel("@Device.CarbonMonoxide");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "CarbonMonoxideDetector" }, new[] { "SmokeDetector", "TemperatureAlarm", "TemperatureMeasurement", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.CarbonMonoxide", "Detected", false);
+						title = TileCreator.CreateBoundLabel("@Device.CarbonMonoxide");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "CarbonMonoxideDetector" }, new[] { "SmokeDetector", "TemperatureAlarm", "TemperatureMeasurement", "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.Contact:
+				case DeviceTypeEnum.ContactSensor:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Contact", "Open", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Contact");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "ContactSensor" }, new[] { "TemperatureMeasurement", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Contact", "Open", false);
+						title = TileCreator.CreateBoundLabel("@Device.Contact");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "ContactSensor" }, new[] { "TemperatureMeasurement", "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.Dimmer:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Switch");
-						details = TileBuilder.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
-						detailsPage = SimpleDetailsFactory.CreatePage();
-						icons.Add(TileBuilder.CreateLevelLabel());
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
+						title = TileCreator.CreateBoundLabel("@Device.Switch");
+						details = TileCreator.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
+						detailsPage = SwitchDetails.Create();
+						icons.Add(TileCreator.CreateLevelLabel());
 					}
 					break;
-				case DeviceTypeEnum.Energy:
+				case DeviceTypeEnum.EnergyMeter:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.Energy");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "EnergyMeter" }, new[] { "PowerMeter", "VoltageMeasurement", "CurrentMeasurement", "Battery" });
+						title = TileCreator.CreateBoundLabel("@Device.Energy");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "EnergyMeter" }, new[] { "PowerMeter", "VoltageMeasurement", "CurrentMeasurement", "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.FanSpeed:
+				case DeviceTypeEnum.Fan:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
-						title = TileBuilder.CreateBoundLabel("@Device.FanSpeed");
-						details = TileBuilder.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
-						detailsPage = new FanSpeedPageFactory().CreatePage();
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
+						title = TileCreator.CreateBoundLabel("@Device.FanSpeed");
+						details = TileCreator.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
+						detailsPage = new FanSpeedPageFactory().CreateFanSpeedPage();
 					}
 					break;
-				case DeviceTypeEnum.Generic:
+				case DeviceTypeEnum.Unknown:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.value");
+						title = TileCreator.CreateBoundLabel("@Device.value");
 					}
 					break;
-				case DeviceTypeEnum.Door:
+				case DeviceTypeEnum.GarageDoor:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Door", "Open", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Door");
-						details = TileBuilder.CreateBindingTriggers("@Device.Door", "Open", "Closed", "Closed");
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Door", "Open", false);
+						title = TileCreator.CreateBoundLabel("@Device.Door");
+						details = TileCreator.CreateBindingTriggers("@Device.Door", "Open", "Closed", "Closed");
+						detailsPage = GarageDoorDetails.Create();
 					}
 					break;
 				case DeviceTypeEnum.GenericSensor:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.Sensor");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "GenericSensor" }, new[] { "Battery" });
+						title = TileCreator.CreateBoundLabel("@Device.Sensor");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "GenericSensor" }, new[] { "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.HSStatus:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.HSStatus");
+						title = TileCreator.CreateBoundLabel("@Device.HSStatus");
 						// This call passes no second list of optional capabilities, unlike the
 						// sensor pages.
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "HSStatus", "HSValue", "HSLastChange" });
+						detailsPage = DetailsCreator.CreateDetailsFromCustomAttributes(new[] { "HSStatus", "HSValue", "HSLastChange" });
 					}
 					break;
 				case DeviceTypeEnum.HSTile:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.HSStatus", "On", false);
-						title = TileBuilder.CreateBoundLabel("@Device.HSStatus");
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.HSStatus", "On", false);
+						title = TileCreator.CreateBoundLabel("@Device.HSStatus");
 						// A null last argument is passed here, where other types pass a default
 						// state.
-						details = TileBuilder.CreateBindingTriggers("@Device.HSStatus", "On", "Off", null);
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "HSStatus", "HSValue", "HSLastChange" });
+						details = TileCreator.CreateBindingTriggers("@Device.HSStatus", "On", "Off", null);
+						detailsPage = DetailsCreator.CreateDetailsFromCustomAttributes(new[] { "HSStatus", "HSValue", "HSLastChange" });
 					}
 					break;
 				case DeviceTypeEnum.HSThermostat:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.HSStatus");
-						detailsPage = new HsStatusDetailsFactory().CreatePage();
+						title = TileCreator.CreateBoundLabel("@Device.HSStatus");
+						detailsPage = DetailsCreator.CreateDetailsFromCustomAttributes(new[] { "HSStatus", "HSValue", "HSLastChange" });
 					}
 					break;
 				case DeviceTypeEnum.HSTilePad:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.HSStatus");
-						detailsPage = new HsStatusTileFactory().CreatePage();
+						title = TileCreator.CreateBoundLabel("@Device.HSStatus");
+						detailsPage = DetailsCreator.CreateDetailsFromCustomAttributes(new[] { "HSStatus", "HSValue", "HSLastChange" });
 					}
 					break;
-				case DeviceTypeEnum.Humidity:
+				case DeviceTypeEnum.HumiditySensor:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.Humidity");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "RelativeHumidityMeasurement" }, new[] { "Battery" });
+						title = TileCreator.CreateBoundLabel("@Device.Humidity");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "RelativeHumidityMeasurement" }, new[] { "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.Light:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Switch");
-						details = TileBuilder.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
-						detailsPage = new SwitchPageFactory().CreatePage();
-						icons.Add(TileBuilder.CreateLevelLabel());
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
+						title = TileCreator.CreateBoundLabel("@Device.Switch");
+						details = TileCreator.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
+						detailsPage = SwitchDetails.Create();
+						icons.Add(TileCreator.CreateLevelLabel());
 					}
 					break;
 				case DeviceTypeEnum.LocationMode:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.LocationMode");
+						title = TileCreator.CreateBoundLabel("@Device.LocationMode");
 						detailsPage = new LocationModePage().CreatePage();
 					}
 					break;
 				case DeviceTypeEnum.ThermostatMode:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.ThermostatMode");
+						title = TileCreator.CreateBoundLabel("@Device.ThermostatMode");
 						detailsPage = new ThermostatModePageFactory().CreatePage();
 					}
 					break;
-				case DeviceTypeEnum.Illuminance:
+				case DeviceTypeEnum.IlluminanceSensor:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.Illuminance");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "IlluminanceMeasurement" }, new[] { "Battery" });
+						title = TileCreator.CreateBoundLabel("@Device.Illuminance");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "IlluminanceMeasurement" }, new[] { "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.Lock:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Lock", "Unlocked", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Lock");
-						details = TileBuilder.CreateBindingTriggers("@Device.Lock", "Unlocked", "Locked", "Locked");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "Lock" }, new[] { "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Lock", "Unlocked", false);
+						title = TileCreator.CreateBoundLabel("@Device.Lock");
+						details = TileCreator.CreateBindingTriggers("@Device.Lock", "Unlocked", "Locked", "Locked");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "Lock" }, new[] { "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.Television:
+				case DeviceTypeEnum.TV:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Switch");
-						icons.Add(TileBuilder.CreatePowerButton());
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
+						title = TileCreator.CreateBoundLabel("@Device.Switch");
+						icons.Add(TileCreator.CreatePowerButton());
 						detailsPage = new SwitchDetailsFactory(false).CreatePage();
 					}
 					break;
 				case DeviceTypeEnum.Location:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Location", "Home", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Location");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "Location" }, new[] { "Geolocation", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Location", "Home", false);
+						title = TileCreator.CreateBoundLabel("@Device.Location");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "Location" }, new[] { "Geolocation", "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.Receiver:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
-						title = TileBuilder.CreateInputSourceLabel();
-						icons.Add(TileBuilder.CreatePowerButton());
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
+						title = TileCreator.CreateInputSourceLabel();
+						icons.Add(TileCreator.CreatePowerButton());
 						detailsPage = new SwitchDetailsFactory(true).CreatePage();
 					}
 					break;
 				case DeviceTypeEnum.MediaPlayer:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
 
 						// Both conditions feed the tile along with the state trigger. The regex
 						// matches only when the capabilities string contains no "Switch", so
@@ -421,23 +425,23 @@ internal sealed class DeviceTileBuilder
 						conditions = new List<Condition>();
 						conditions.Add(new Condition
 						{
-							Binding = BindingHelper.Create("@Device.Capabilities"),
+							Binding = DataExtensions.CreateBinding("@Device.Capabilities"),
 							Value = "^((?!Switch).)*$",
 							IsRegularExpression = "True"
 						});
 						conditions.Add(new Condition
 						{
-							Binding = BindingHelper.Create("@Device.PlaybackStatus"),
+							Binding = DataExtensions.CreateBinding("@Device.PlaybackStatus"),
 							Value = "Play",
 							IsRegularExpression = "False"
 						});
-						title = TileBuilder.CreateAudioTrackLabel();
+						title = TileCreator.CreateAudioTrackLabel();
 						detailsPage = new MediaPlaybackPageFactory().CreatePage();
-						icons.Add(TileBuilder.CreatePlaybackButton());
+						icons.Add(TileCreator.CreatePlaybackButton());
 
 						var image = new WebImage
 						{
-							Source = BindingHelper.Create("@Device.AudioTrackData.AlbumArtUri")
+							Source = DataExtensions.CreateBinding("@Device.AudioTrackData.AlbumArtUri")
 						};
 
 						image.Width = "42";
@@ -451,7 +455,7 @@ internal sealed class DeviceTileBuilder
 						// is attached to inside CreateTilePage.
 						albumArtTrigger = new DataTrigger
 						{
-							Binding = BindingHelper.Create("@Device.AudioTrackData.AlbumArtUri"),
+							Binding = DataExtensions.CreateBinding("@Device.AudioTrackData.AlbumArtUri"),
 							Value = ".*\\S.*",
 							IsRegularExpression = "True",
 							Setters = new List<Setter> {
@@ -464,273 +468,275 @@ internal sealed class DeviceTileBuilder
 					break;
 				// Both motion types share one layout and therefore produce identical pages.
 				case DeviceTypeEnum.MotionP2:
-				case DeviceTypeEnum.Motion:
+				case DeviceTypeEnum.MotionSensor:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Motion", "Active", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Motion");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "MotionSensor" }, new[] { "TemperatureMeasurement", "RelativeHumidityMeasurement", "IlluminanceMeasurement", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Motion", "Active", false);
+						title = TileCreator.CreateBoundLabel("@Device.Motion");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "MotionSensor" }, new[] { "TemperatureMeasurement", "RelativeHumidityMeasurement", "IlluminanceMeasurement", "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.Plug:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Switch");
-						details = TileBuilder.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "Switch" }, new[] { "EnergyMeter", "PowerMeter", "VoltageMeasurement", "CurrentMeasurement", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
+						title = TileCreator.CreateBoundLabel("@Device.Switch");
+						details = TileCreator.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "Switch" }, new[] { "EnergyMeter", "PowerMeter", "VoltageMeasurement", "CurrentMeasurement", "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.Power:
+				case DeviceTypeEnum.PowerMeter:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.Power");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "PowerMeter" }, new[] { "VoltageMeasurement", "CurrentMeasurement", "Battery" });
+						title = TileCreator.CreateBoundLabel("@Device.Power");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "PowerMeter" }, new[] { "VoltageMeasurement", "CurrentMeasurement", "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.Occupancy:
+				case DeviceTypeEnum.OccupancySensor:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Occupancy", "Occupied", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Occupancy");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "OccupancySensor" }, new[] { "TemperatureMeasurement", "RelativeHumidityMeasurement", "Battery" });
-					}
-					break;
-
-				case DeviceTypeEnum.Presence:
-					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Presence", "Present", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Presence");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "PresenceSensor" }, new[] { "TemperatureMeasurement", "RelativeHumidityMeasurement", "Battery" });
-					}
-					break;
-				case DeviceTypeEnum.Pressure:
-					{
-						title = TileBuilder.CreateBoundLabel("@Device.Pressure");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "PressureMeasurement" }, new[] { "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Occupancy", "Occupied", false);
+						title = TileCreator.CreateBoundLabel("@Device.Occupancy");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "OccupancySensor" }, new[] { "TemperatureMeasurement", "RelativeHumidityMeasurement", "Battery" });
 					}
 					break;
 
-				case DeviceTypeEnum.PrecipitationLevel:
+				case DeviceTypeEnum.PresenceSensor:
 					{
-						title = TileBuilder.CreateFormattedLabel("@Device.PrecipitationLevel", "Today: {0}");
-						icons.Add(TileBuilder.CreateMeasurementPanel("@Device.PrecipitationRate"));
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "PrecipitationLevelMeasurement", "PrecipitationRateMeasurement" }, new[] { "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Presence", "Present", false);
+						title = TileCreator.CreateBoundLabel("@Device.Presence");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "PresenceSensor" }, new[] { "TemperatureMeasurement", "RelativeHumidityMeasurement", "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.Robot:
+				case DeviceTypeEnum.PressureSensor:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.RobotCleanerMovement", "Cleaning", false);
-						title = TileBuilder.CreateBoundLabel("@Device.RobotCleanerMovement");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "RobotCleanerMovement" }, new[] { "RobotCleanerPowerMode", "Battery" });
-						icons.Add(TileBuilder.CreateCleanerToggleButton());
+						title = TileCreator.CreateBoundLabel("@Device.Pressure");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "PressureMeasurement" }, new[] { "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.Routine:
+
+				case DeviceTypeEnum.RainGauge:
 					{
-						details = TileBuilder.WrapClickTrigger(new AlveMex.Data.DataAction
+						title = TileCreator.CreateFormattedLabel("@Device.PrecipitationLevel", "Today: {0}");
+						icons.Add(TileCreator.CreateMeasurementPanel("@Device.PrecipitationRate"));
+						detailsPage = DetailsCreator.CreateDetails(new[] { "PrecipitationLevelMeasurement", "PrecipitationRateMeasurement" }, new[] { "Battery" });
+					}
+					break;
+				case DeviceTypeEnum.RobotCleaner:
+					{
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.RobotCleanerMovement", "Cleaning", false);
+						title = TileCreator.CreateBoundLabel("@Device.RobotCleanerMovement");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "RobotCleanerMovement" }, new[] { "RobotCleanerPowerMode", "Battery" });
+						icons.Add(TileCreator.CreateCleanerToggleButton());
+					}
+					break;
+				case DeviceTypeEnum.Scene:
+					{
+						details = TileCreator.WrapClickTrigger(new AlveMex.Data.DataAction
 						{
-							Binding = BindingHelper.Create("@Device.Scene")
+							Binding = DataExtensions.CreateBinding("@Device.Scene")
 						});
+						detailsPage = new SceneDetails().CreateDetailsPage();
 					}
 					break;
-				case DeviceTypeEnum.SecuritySystemStatus:
+				case DeviceTypeEnum.SecuritySystem:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.SecuritySystemStatus");
+						title = TileCreator.CreateBoundLabel("@Device.SecuritySystemStatus");
 						detailsPage = new SecurityStatusPageFactory().CreatePage();
 					}
 					break;
-				case DeviceTypeEnum.Smoke:
+				case DeviceTypeEnum.SmokeDetector:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Smoke", "Detected", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Smoke");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "SmokeDetector" }, new[] { "CarbonMonoxideDetector", "TemperatureAlarm", "TemperatureMeasurement", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Smoke", "Detected", false);
+						title = TileCreator.CreateBoundLabel("@Device.Smoke");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "SmokeDetector" }, new[] { "CarbonMonoxideDetector", "TemperatureAlarm", "TemperatureMeasurement", "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.Sound:
+				case DeviceTypeEnum.SoundSensor:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Sound", "Detected", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Sound");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "SoundSensor" }, new[] { "SoundMeasurement", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Sound", "Detected", false);
+						title = TileCreator.CreateBoundLabel("@Device.Sound");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "SoundSensor" }, new[] { "SoundMeasurement", "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.Switch:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Switch");
-						details = TileBuilder.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
+						title = TileCreator.CreateBoundLabel("@Device.Switch");
+						details = TileCreator.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
 					}
 					break;
-				case DeviceTypeEnum.Temperature:
+				case DeviceTypeEnum.TemperatureSensor:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.Temperature");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "TemperatureMeasurement" }, new[] { "RelativeHumidityMeasurement", "Battery" });
+						title = TileCreator.CreateBoundLabel("@Device.Temperature");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "TemperatureMeasurement" }, new[] { "RelativeHumidityMeasurement", "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.TemperatureAlarm:
 					{
 						// The final true makes the value a regular expression, so either "Heat" or
 						// "Cool" sets the active state.
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.TemperatureAlarm", "Heat|Cool", true);
-						title = TileBuilder.CreateBoundLabel("@Device.TemperatureAlarm");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "TemperatureAlarm" }, new[] { "TemperatureMeasurement", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.TemperatureAlarm", "Heat|Cool", true);
+						title = TileCreator.CreateBoundLabel("@Device.TemperatureAlarm");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "TemperatureAlarm" }, new[] { "TemperatureMeasurement", "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.Thermostat:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.ThermostatOperatingState", "Cooling|Heating", true);
-						title = TileBuilder.CreateThermostatLabel();
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.ThermostatOperatingState", "Cooling|Heating", true);
+						title = TileCreator.CreateThermostatLabel();
 
 						// The circle shows the current temperature. It is 42 by 42 with corner
 						// radius 21, half the size, so it draws as a round badge. Its colours are
 						// swapped so it contrasts with the tile.
 						stateElement = new AlveMex.Data.Button
 						{
-							Text = BindingHelper.Create("@Device.Temperature.Value"),
+							Text = DataExtensions.CreateBinding("@Device.Temperature.Value"),
 							CornerRadius = "21",
 							FontSize = "16",
-							Background = ThemeResourceHelper.ToStaticResource("ForegroundBrush"),
-							Foreground = ThemeResourceHelper.ToStaticResource("BackgroundBrush")
+							Background = AutoGenResources.GetStaticResource("ForegroundBrush"),
+							Foreground = AutoGenResources.GetStaticResource("BackgroundBrush")
 						};
 						stateElement.Width = "42";
 						stateElement.Height = "42";
 
 						// While the state trigger is active, the badge turns white with accent
 						// text; this needs stateTrigger to be set first.
-						BindingHelper.SetTrigger(stateElement, stateTrigger, new Setter
+						DataExtensions.AddDataTrigger(stateElement, stateTrigger, new Setter
 						{
 							Property = "Background",
-							Value = TileBuilder.WhiteColorHex()
+							Value = TileCreator.WhiteColorHex()
 						});
-						BindingHelper.SetTrigger(stateElement, stateTrigger, new Setter
+						DataExtensions.AddDataTrigger(stateElement, stateTrigger, new Setter
 						{
 							Property = "Foreground",
-							Value = ThemeResourceHelper.ToStaticResource("AccentBrush")
+							Value = AutoGenResources.GetStaticResource("AccentBrush")
 						});
 						// The badge does not take touches, so taps go through to the tile.
 						stateElement.IsHitTestVisible = "False";
-						detailsPage = new ThermostatPage().BuildPage();
+						detailsPage = new ThermostatsController().CreateDetailsPage();
 					}
 					break;
 				case DeviceTypeEnum.HSThermostatPad:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Switch", "On", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Switch");
-						details = TileBuilder.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "Switch", "TemperatureMeasurement" }, new[] { "RelativeHumidityMeasurement", "EnergyMeter", "PowerMeter", "VoltageMeasurement", "CurrentMeasurement", "ContactSensor", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Switch", "On", false);
+						title = TileCreator.CreateBoundLabel("@Device.Switch");
+						details = TileCreator.CreateBindingTriggers("@Device.Switch", "On", "Off", "On");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "Switch", "TemperatureMeasurement" }, new[] { "RelativeHumidityMeasurement", "EnergyMeter", "PowerMeter", "VoltageMeasurement", "CurrentMeasurement", "ContactSensor", "Battery" });
 						// Same badge as the thermostat, but it is keyed to the switch state, not
 						// to operating state.
 						stateElement = new AlveMex.Data.Button
 						{
-							Text = BindingHelper.Create("@Device.Temperature.Value"),
+							Text = DataExtensions.CreateBinding("@Device.Temperature.Value"),
 							CornerRadius = "21",
 							FontSize = "16",
-							Background = ThemeResourceHelper.ToStaticResource("ForegroundBrush"),
-							Foreground = ThemeResourceHelper.ToStaticResource("BackgroundBrush")
+							Background = AutoGenResources.GetStaticResource("ForegroundBrush"),
+							Foreground = AutoGenResources.GetStaticResource("BackgroundBrush")
 						};
 						stateElement.Width = "42";
 						stateElement.Height = "42";
 
-						BindingHelper.SetTrigger(stateElement, stateTrigger, new Setter
+						DataExtensions.AddDataTrigger(stateElement, stateTrigger, new Setter
 						{
 							Property = "Background",
-							Value = TileBuilder.WhiteColorHex()
+							Value = TileCreator.WhiteColorHex()
 						});
-						BindingHelper.SetTrigger(stateElement, stateTrigger, new Setter
+						DataExtensions.AddDataTrigger(stateElement, stateTrigger, new Setter
 						{
 							Property = "Foreground",
-							Value = ThemeResourceHelper.ToStaticResource("AccentBrush")
+							Value = AutoGenResources.GetStaticResource("AccentBrush")
 						});
 						stateElement.IsHitTestVisible = "False";
 					}
 					break;
 				case DeviceTypeEnum.Valve:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Valve", "Open", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Valve");
-						details = TileBuilder.CreateBindingTriggers("@Device.Valve", "Open", "Closed", "Closed");
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Valve", "Open", false);
+						title = TileCreator.CreateBoundLabel("@Device.Valve");
+						details = TileCreator.CreateBindingTriggers("@Device.Valve", "Open", "Closed", "Closed");
+						detailsPage = ValveDetails.Create();
 					}
 					break;
 				case DeviceTypeEnum.Value:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.Value");
-						details = TileBuilder.CreatePromptTriggers();
+						title = TileCreator.CreateBoundLabel("@Device.Value");
+						details = TileCreator.CreatePromptTriggers();
 
 					}
 					break;
-				case DeviceTypeEnum.Voltage:
+				case DeviceTypeEnum.Voltmeter:
 					{
-						title = TileBuilder.CreateBoundLabel("@Device.Voltage");
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "VoltageMeasurement" }, new[] { "CurrentMeasurement", "Battery" });
+						title = TileCreator.CreateBoundLabel("@Device.Voltage");
+						detailsPage = DetailsCreator.CreateDetails(new[] { "VoltageMeasurement" }, new[] { "CurrentMeasurement", "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.WaterSensor:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.Water", "Wet", false);
-						title = TileBuilder.CreateBoundLabel("@Device.Water");
-						icons.Add(TileBuilder.CreateTemperatureLabel());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "WaterSensor" }, new[] { "TemperatureMeasurement", "Battery" });
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.Water", "Wet", false);
+						title = TileCreator.CreateBoundLabel("@Device.Water");
+						icons.Add(TileCreator.CreateTemperatureLabel());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "WaterSensor" }, new[] { "TemperatureMeasurement", "Battery" });
 					}
 					break;
 
 				case DeviceTypeEnum.Weather:
 					{
-						stateElement = TileBuilder.CreateWeatherIcon();
-						title = TileBuilder.CreateBoundLabel("@Device.Weather");
-						icons.Add(TileBuilder.CreateValueLabel("@Device.Temperature"));
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "WeatherCondition", "TemperatureMeasurement" }, new[] { "RelativeHumidityMeasurement", "WindMeasurement", "PressureMeasurement", "CarbonDioxideMeasurement", "SoundMeasurement", "TemperatureRange", "UltravioletIndex", "Battery" });
+						stateElement = TileCreator.CreateWeatherIcon();
+						title = TileCreator.CreateBoundLabel("@Device.Weather");
+						icons.Add(TileCreator.CreateValueLabel("@Device.Temperature"));
+						detailsPage = DetailsCreator.CreateDetails(new[] { "WeatherCondition", "TemperatureMeasurement" }, new[] { "RelativeHumidityMeasurement", "WindMeasurement", "PressureMeasurement", "CarbonDioxideMeasurement", "SoundMeasurement", "TemperatureRange", "UltravioletIndex", "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.WindBearing:
+				case DeviceTypeEnum.WindGauge:
 					{
-						title = TileBuilder.CreateFormattedLabel("@Device.WindDirection", "Direction: {0}");
-						icons.Add(TileBuilder.CreateMeasurementPanel("@Device.Wind"));
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "WindMeasurement", "WindDirectionMeasurement" }, new[] { "WindGustMeasurement", "Battery" });
+						title = TileCreator.CreateFormattedLabel("@Device.WindDirection", "Direction: {0}");
+						icons.Add(TileCreator.CreateMeasurementPanel("@Device.Wind"));
+						detailsPage = DetailsCreator.CreateDetails(new[] { "WindMeasurement", "WindDirectionMeasurement" }, new[] { "WindGustMeasurement", "Battery" });
 					}
 					break;
-				case DeviceTypeEnum.Humidity2:
+				case DeviceTypeEnum.MultiSensor:
 					{
-						title = TileBuilder.CreateFormattedLabel("@Device.Humidity", "Humidity: {0}");
-						icons.Add(TileBuilder.CreateValueLabel("@Device.Temperature"));
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "TemperatureMeasurement", "RelativeHumidityMeasurement" }, new[] { "WindMeasurement", "PressureMeasurement", "CarbonDioxideMeasurement", "SoundMeasurement", "TemperatureRange", "UltravioletIndex", "Battery" });
+						title = TileCreator.CreateFormattedLabel("@Device.Humidity", "Humidity: {0}");
+						icons.Add(TileCreator.CreateValueLabel("@Device.Temperature"));
+						detailsPage = DetailsCreator.CreateDetails(new[] { "TemperatureMeasurement", "RelativeHumidityMeasurement" }, new[] { "WindMeasurement", "PressureMeasurement", "CarbonDioxideMeasurement", "SoundMeasurement", "TemperatureRange", "UltravioletIndex", "Battery" });
 					}
 					break;
 				case DeviceTypeEnum.WindowShade:
 					{
-						icons.Add(TileBuilder.CreateShadeOpenButton());
-						icons.Add(TileBuilder.CreateShadeClosedButton());
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "WindowShade" }, new[] { "SwitchLevel", "Battery" });
-						title = TileBuilder.CreateShadeStateLabel();
+						icons.Add(TileCreator.CreateShadeOpenButton());
+						icons.Add(TileCreator.CreateShadeClosedButton());
+						detailsPage = DetailsCreator.CreateDetails(new[] { "WindowShade" }, new[] { "SwitchLevel", "Battery" });
+						title = TileCreator.CreateShadeStateLabel();
 					}
 					break;
 
-				case DeviceTypeEnum.DryerOperatingState:
+				case DeviceTypeEnum.Dryer:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.MachineState", "Run|Pause", true);
-						title = TileBuilder.CreateMachineStateLabel();
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.MachineState", "Run|Pause", true);
+						title = TileCreator.CreateMachineStateLabel();
 						// An empty array is passed here instead of null, unlike the Battery page.
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "DryerOperatingState" }, new string[0]);
+						detailsPage = DetailsCreator.CreateDetails(new[] { "DryerOperatingState" }, new string[0]);
 					}
 					break;
-				case DeviceTypeEnum.WasherOperatingState:
+				case DeviceTypeEnum.Washer:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.MachineState", "Run|Pause", true);
-						title = TileBuilder.CreateMachineStateLabel();
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "WasherOperatingState" }, new string[0]);
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.MachineState", "Run|Pause", true);
+						title = TileCreator.CreateMachineStateLabel();
+						detailsPage = DetailsCreator.CreateDetails(new[] { "WasherOperatingState" }, new string[0]);
 					}
 					break;
-				case DeviceTypeEnum.DishwasherOperatingState:
+				case DeviceTypeEnum.Dishwasher:
 					{
-						stateTrigger = TileBuilder.CreateDataTrigger("@Device.MachineState", "Run|Pause", true);
-						title = TileBuilder.CreateMachineStateLabel();
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "DishwasherOperatingState" }, new string[0]);
+						stateTrigger = TileCreator.CreateDataTrigger("@Device.MachineState", "Run|Pause", true);
+						title = TileCreator.CreateMachineStateLabel();
+						detailsPage = DetailsCreator.CreateDetails(new[] { "DishwasherOperatingState" }, new string[0]);
 					}
 					break;
-				case DeviceTypeEnum.OvenOperatingState:
+				case DeviceTypeEnum.Oven:
 					{
-						title = TileBuilder.CreateRemainingTimeLabel();
-						detailsPage = DeviceTileBuilder2.BuildPage(new[] { "OvenOperatingState" }, new string[0]);
+						title = TileCreator.CreateRemainingTimeLabel();
+						detailsPage = DetailsCreator.CreateDetails(new[] { "OvenOperatingState" }, new string[0]);
 					}
 					break;
 			}
@@ -745,16 +751,16 @@ internal sealed class DeviceTileBuilder
 				// from an added button instead. Otherwise a tap on the tile opens the details
 				// page.
 				if (details != null && details.Count > 0)
-					icons.Add(TileBuilder.CreateDetailsButton());
+					icons.Add(TileCreator.CreateDetailsButton());
 				else
-					details = TileBuilder.WrapClickTrigger(new MethodAction
+					details = TileCreator.WrapClickTrigger(new MethodAction
 					{
 						TargetName = "Tile",
 						Method = "OpenDetails"
 					});
 			}
 
-			var page = TileBuilder.CreateTilePage(title, stateElement, content, icons, stateTrigger, conditions, hasToggle, showButton, albumArtTrigger);
+			var page = TileCreator.CreateTilePage(title, stateElement, content, icons, stateTrigger, conditions, hasToggle, showButton, albumArtTrigger);
 			// The name "Tile" must match the TargetName of the OpenDetails action built above, or
 			// the action has no target.
 			page.Name = "Tile";

@@ -224,7 +224,7 @@ sealed class IPCameraEditor : DefaultEditor
 
                 if (data != null)
                 {
-                    GetCamera().Authentication = data.IsEnabled() ? IPCameraAuthentication.Basic : IPCameraAuthentication.None;
+                    GetCamera().Authentication = data.IsEnabled() ? IPCameraAuthentication.Basic : IPCameraAuthentication.Auto;
                     // Only the path and query are stored, without a leading slash, because host,
                     // port and credentials are kept in separate fields.
                     GetCamera().VideoURI = videoUri.PathAndQuery?.TrimStart('/');
@@ -252,7 +252,7 @@ sealed class IPCameraEditor : DefaultEditor
                 // Throws when the RTSP connection fails or the stream has no H264 or MJPEG video,
                 // so the values below are saved only for a playable stream.
                 await TestForRtspStreams(videoUri, credential, cancel);
-                GetCamera().Authentication = IPCameraAuthentication.None;
+                GetCamera().Authentication = IPCameraAuthentication.Auto;
                 GetCamera().VideoURI = videoUri.PathAndQuery?.TrimStart('/');
                 GetCamera().DisplayName = GetCameraName();
                 return true;

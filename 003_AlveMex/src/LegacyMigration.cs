@@ -201,9 +201,9 @@ static class LegacyMigration
         {
             case AlveMex.Data.MobileOS.AndroidTV:
             case AlveMex.Data.MobileOS.FireTV:
-            case AlveMex.Data.MobileOS.TVOS:
+            case AlveMex.Data.MobileOS.tvOS:
 
-                return AlveMex.Data.MobileOS.Default;
+                return AlveMex.Data.MobileOS.Unknown;
         }
 
         return platform;
@@ -540,13 +540,13 @@ static class LegacyMigration
 
                             foreach (AlveMex.Data.UpnpBinaryLight1Variable variable in binaryLight.Variables)
                             {
-                                if (variable.Attribute == AlveMex.Data.UpnpBinaryLightAttribute.Status)
+                                if (variable.Attribute == AlveMex.Data.UpnpBinaryLightAttribute.power)
                                 {
                                     rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                     {
                                         Name = variable.Name,
                                         Id = udn,
-                                        Attribute = AlveMex.Data.UpnpDeviceAttribute.Power
+                                        Attribute = AlveMex.Data.UpnpDeviceAttribute.power
                                     });
                                 }
                             }
@@ -559,24 +559,24 @@ static class LegacyMigration
                             {
                                 switch (variable.Attribute)
                                 {
-                                    case AlveMex.Data.UpnpDimmableLightAttribute.LoadLevelStatus:
+                                    case AlveMex.Data.UpnpDimmableLightAttribute.level:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.Level
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.level
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpDimmableLightAttribute.Status:
+                                    case AlveMex.Data.UpnpDimmableLightAttribute.power:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.Power
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.power
                                         });
 
                                         break;
@@ -593,305 +593,305 @@ static class LegacyMigration
                             {
                                 switch (variable.Attribute)
                                 {
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.AlbumArtist:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.album_artist:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.MediaAlbumArtist
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_creator
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.AlbumName:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_track_album:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.MediaAlbumName
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_album
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.AlbumImageUrl:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_track_album_art_uri:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.MediaAlbumArtwork
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_album_art_uri
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.DeviceVolume:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.volume:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.DeviceVolume
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.volume
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.DeviceMute:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.mute:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.DeviceMute
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.mute
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.QueueSource:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.player_source:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.QueueSource
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.source
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.QueueIndex:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.queue_index:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.QueueIndex
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.QueueUri:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.av_transport_uri:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.QueueUri
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.av_transport_uri
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.QueueDuration:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.queue_duration:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.QueueDuration
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_duration
                                         });
             
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.QueuePosition:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.queue_position:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.QueuePosition
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.relative_time_position
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.ArtistName:
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.CurrentArtistName:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_track_creator:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_artist_name:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.MediaArtistName
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_creator
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.Duration:
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.CurrentMediaDuration:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_track_duration:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_track_duration_total_seconds:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.MediaDuration
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_duration
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.CurrentTrack:
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.TrackPosition:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_track:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.relative_time_position:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.MediaPosition
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.relative_time_position
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.TrackIndex:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.track_index:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.MediaTrackIndex
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.StreamTitle:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_track_title:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.StreamTitle
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_title
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.TransportStatus:
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.CurrentTransportStatus:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.feedback:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.player_feedback:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.TransportStatus
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.transport_status
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.DeviceIcon:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.device_icon:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.DeviceArtwork
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.artwork
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.PlayMode:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_play_mode:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.PlayMode
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_play_mode
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.CrossFadeMode:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.cross_fade_mode:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.FadeMode
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.fade_mode
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.TransportState:
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.CurrentTransportState:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.transport_state:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.current_transport_state:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.TransportState
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.transport_state
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.IsPlaying:
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.IsPlaying2:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.player_playback:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.is_playing:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.PlaybackState
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.playback
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.QueueImageUrl:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.player_albumart_url:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.QueueArtwork
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_album_art_uri
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.QueueAlbumArtist:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.player_artist:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.QueueAlbumArtist
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_creator
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.QueueAlbumName:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.player_album:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.QueueAlbumName
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_album
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.QueueTitle:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.player_track:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.QueueTitle
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.current_track_title
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.ShuffleMode:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.player_shuffle:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.ShuffleMode
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.shuffle
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpMediaRendererAttribute.RepeatMode:
+                                    case AlveMex.Data.UpnpMediaRendererAttribute.player_repeat:
 
                                         rootDevice.Variables.Add(new AlveMex.Data.UpnpDeviceVariable()
                                         {
                                             Name = variable.Name,
                                             Id = udn,
-                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.RepeatMode
+                                            Attribute = AlveMex.Data.UpnpDeviceAttribute.repeat
                                         });
 
                                         break;
@@ -924,7 +924,7 @@ static class LegacyMigration
                 var deviceNames = AlveMex.Data.Devices.Current.Sources.SelectMany(source => source.Devices).Select(device => device.Name).ToList();
                 var sonos = new AlveMex.Data.Sonos();
 
-                sonos.Name = KeyNormalizer.a("Sonos", name => !deviceNames.Contains(name));
+                sonos.Name = AlveMex.AutoGen.NameGenerator.Generate("Sonos", name => !deviceNames.Contains(name));
                 sonos.Devices = new AlveMex.Data.ExtendedObservableCollection<AlveMex.Data.Device>();
                 sonos.Variables = new AlveMex.Data.ExtendedObservableCollection<AlveMex.Data.BaseDeviceVariable>();
 
@@ -960,7 +960,7 @@ static class LegacyMigration
                 var deviceNames = AlveMex.Data.Devices.Current.Sources.SelectMany(source => source.Devices).Select(device => device.Name).ToList();
                 var wemo = new AlveMex.Data.WemoClient();
 
-                wemo.Name = KeyNormalizer.a("Wemo", name => !deviceNames.Contains(name));
+                wemo.Name = AlveMex.AutoGen.NameGenerator.Generate("Wemo", name => !deviceNames.Contains(name));
                 wemo.Devices = new AlveMex.Data.ExtendedObservableCollection<AlveMex.Data.Device>();
                 wemo.Variables = new AlveMex.Data.ExtendedObservableCollection<AlveMex.Data.BaseDeviceVariable>();
 
@@ -985,13 +985,13 @@ static class LegacyMigration
 
                             foreach (AlveMex.Data.UpnpBelkinSwitch1Variable variable in belkinSwitch.Variables)
                             {
-                                if (variable.Attribute == AlveMex.Data.UpnpBelkinSwitchAttribute.BinaryState)
+                                if (variable.Attribute == AlveMex.Data.UpnpBelkinSwitchAttribute.binary_state)
                                 {
                                     wemo.Variables.Add(new AlveMex.Data.WemoClientVariable()
                                     {
                                         Name = variable.Name,
                                         Id = udn,
-                                        Attribute = AlveMex.Data.WemoClientAttribute.BinaryState
+                                        Attribute = AlveMex.Data.WemoClientAttribute.binary_state
                                     });
                                 }
                             }
@@ -1002,13 +1002,13 @@ static class LegacyMigration
                             
                             foreach (AlveMex.Data.UpnpBelkinInsight1Variable variable in belkinInsight.Variables)
                             {
-                                if (variable.Attribute == AlveMex.Data.UpnpBelkinInsightAttribute.BinaryState)
+                                if (variable.Attribute == AlveMex.Data.UpnpBelkinInsightAttribute.binary_state)
                                 {
                                     wemo.Variables.Add(new AlveMex.Data.WemoClientVariable()
                                     {
                                         Name = variable.Name,
                                         Id = belkinInsight.UDN,
-                                        Attribute = AlveMex.Data.WemoClientAttribute.BinaryState
+                                        Attribute = AlveMex.Data.WemoClientAttribute.binary_state
                                     });
                                 }
                             }
@@ -1021,24 +1021,24 @@ static class LegacyMigration
                             {
                                 switch (variable.Attribute)
                                 {
-                                    case AlveMex.Data.UpnpBelkinDimmerAttribute.BinaryState:
+                                    case AlveMex.Data.UpnpBelkinDimmerAttribute.binary_state:
 
                                         wemo.Variables.Add(new AlveMex.Data.WemoClientVariable()
                                         {
                                             Name = variable.Name,
                                             Id = belkinDimmer.UDN,
-                                            Attribute = AlveMex.Data.WemoClientAttribute.BinaryState
+                                            Attribute = AlveMex.Data.WemoClientAttribute.binary_state
                                         });
 
                                         break;
 
-                                    case AlveMex.Data.UpnpBelkinDimmerAttribute.LoadLevelStatus:
+                                    case AlveMex.Data.UpnpBelkinDimmerAttribute.brightness:
 
                                         wemo.Variables.Add(new AlveMex.Data.WemoClientVariable()
                                         {
                                             Name = variable.Name,
                                             Id = belkinDimmer.UDN,
-                                            Attribute = AlveMex.Data.WemoClientAttribute.LoadLevelStatus
+                                            Attribute = AlveMex.Data.WemoClientAttribute.brightness
                                         });
 
                                         break;
@@ -1051,13 +1051,13 @@ static class LegacyMigration
                             
                             foreach (AlveMex.Data.UpnpBelkinLightSwitch1Variable variable in belkinLightSwitch.Variables)
                             {
-                                if (variable.Attribute == AlveMex.Data.UpnpBelkinLightSwitchAttribute.BinaryState)
+                                if (variable.Attribute == AlveMex.Data.UpnpBelkinLightSwitchAttribute.binary_state)
                                 {
                                     wemo.Variables.Add(new AlveMex.Data.WemoClientVariable()
                                     {
                                         Name = variable.Name,
                                         Id = belkinLightSwitch.UDN,
-                                        Attribute = AlveMex.Data.WemoClientAttribute.BinaryState
+                                        Attribute = AlveMex.Data.WemoClientAttribute.binary_state
                                     });
                                 }
                             }
@@ -1095,13 +1095,13 @@ static class LegacyMigration
 
                     switch (variable.Attribute)
                     {
-                        case AlveMex.Data.DropcamAttribute.IsStreaming:
+                        case AlveMex.Data.DropcamAttribute.is_streaming:
 
                             nestClient.Variables.Add(new AlveMex.Data.NestClientVariable()
                             {
                                 Name = variable.Name,
                                 Id = id,
-                                Attribute = AlveMex.Data.NestClientAttribute.State
+                                Attribute = AlveMex.Data.NestClientAttribute.is_streaming
                             });
 
                             break;
@@ -1124,7 +1124,7 @@ static class LegacyMigration
                             {
                                 Name = variable.Name,
                                 Id = id,
-                                Attribute = AlveMex.Data.NestClientAttribute.MuteMicrophone
+                                Attribute = AlveMex.Data.NestClientAttribute.mute_microphone
                             });
 
                             break;
@@ -1135,7 +1135,7 @@ static class LegacyMigration
                             {
                                 Name = variable.Name,
                                 Id = id,
-                                Attribute = AlveMex.Data.NestClientAttribute.ShareUrl
+                                Attribute = AlveMex.Data.NestClientAttribute.share_url
                             });
 
                             break;
@@ -1170,7 +1170,7 @@ static class LegacyMigration
                 var deviceId = "device." + nestThermostat.SerialNumber;
                 // This can pick up the legacy HvacMode variable itself, not a new client variable.
                 // Only its Name is read later, as the mapping source, so either kind works.
-                var modeVariable = nestThermostat.Variables.Where(candidate => ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.HvacMode).FirstOrDefault();
+                var modeVariable = nestThermostat.Variables.Where(candidate => ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.hvac_mode).FirstOrDefault();
                 
                 // Without a mode variable the leaf mapping below would have nothing to key on. A
                 // mode variable is created and added to the client so that the mapped name
@@ -1179,9 +1179,9 @@ static class LegacyMigration
                 {
                     modeVariable = new AlveMex.Data.NestClientVariable()
                     {
-                        Name = KeyNormalizer.hcn(nestThermostat.Name + " Hvacmode"),
+                        Name = AlveMex.AutoGen.NameGenerator.Generate(nestThermostat.Name + " Hvacmode"),
                         Id = deviceId,
-                        Attribute = AlveMex.Data.NestClientAttribute.Mode
+                        Attribute = AlveMex.Data.NestClientAttribute.hvac_mode
                     };
 
                     nestClient.Variables.Add(modeVariable);
@@ -1189,7 +1189,7 @@ static class LegacyMigration
 
                 // Either the actual or the plain cooling target counts. The first match in source
                 // order wins.
-                var coolingVariable = nestThermostat.Variables.Where(candidate => ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.ActualCoolingTargetTemperature || ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.CoolingTargetTemperature).FirstOrDefault();
+                var coolingVariable = nestThermostat.Variables.Where(candidate => ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.target_temperature_high_f || ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.target_temperature_high_c).FirstOrDefault();
                 
                 // This is created only when the thermostat had no cooling variable. It gives the
                 // "cool" mapping a real variable name to point at.
@@ -1197,15 +1197,15 @@ static class LegacyMigration
                 {
                     coolingVariable = new AlveMex.Data.NestClientVariable()
                     {
-                        Name = KeyNormalizer.hcn(nestThermostat.Name + " Coolingsetpoint"),
+                        Name = AlveMex.AutoGen.NameGenerator.Generate(nestThermostat.Name + " Coolingsetpoint"),
                         Id = deviceId,
-                        Attribute = AlveMex.Data.NestClientAttribute.CoolingSetpoint
+                        Attribute = AlveMex.Data.NestClientAttribute.cooling_setpoint
                     };
 
                     nestClient.Variables.Add(coolingVariable);
                 }
 
-                var heatingVariable = nestThermostat.Variables.Where(candidate => ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.ActualHeatingTargetTemperature || ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.HeatingTargetTemperature).FirstOrDefault();
+                var heatingVariable = nestThermostat.Variables.Where(candidate => ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.target_temperature_low_f || ((AlveMex.Data.NestThermostatVariable) candidate).Attribute == AlveMex.Data.NestThermostatAttribute.target_temperature_low_c).FirstOrDefault();
                 
                 // This mirrors the cooling case, so that the "heat" mapping always has a target
                 // name.
@@ -1213,9 +1213,9 @@ static class LegacyMigration
                 {
                     heatingVariable = new AlveMex.Data.NestClientVariable()
                     {
-                        Name = KeyNormalizer.hcn(nestThermostat.Name + " Heatingsetpoint"),
+                        Name = AlveMex.AutoGen.NameGenerator.Generate(nestThermostat.Name + " Heatingsetpoint"),
                         Id = deviceId,
-                        Attribute = AlveMex.Data.NestClientAttribute.HeatingSetpoint
+                        Attribute = AlveMex.Data.NestClientAttribute.heating_setpoint
                     };
 
                     nestClient.Variables.Add(heatingVariable);
@@ -1225,64 +1225,64 @@ static class LegacyMigration
                 {
                     switch (thermostatVariable.Attribute)
                     {
-                        case AlveMex.Data.NestThermostatAttribute.IsOnline:
-                        case AlveMex.Data.NestThermostatAttribute.IsConnected:
+                        case AlveMex.Data.NestThermostatAttribute.is_online:
+                        case AlveMex.Data.NestThermostatAttribute.is_connected:
 
                             nestClient.Variables.Add(new AlveMex.Data.NestClientVariable()
                             {
                                 Name = thermostatVariable.Name,
                                 Id = deviceId,
-                                Attribute = AlveMex.Data.NestClientAttribute.IsOnline
+                                Attribute = AlveMex.Data.NestClientAttribute.is_online
                             });
 
                             break;
 
-                        case AlveMex.Data.NestThermostatAttribute.AwayState:
+                        case AlveMex.Data.NestThermostatAttribute.away:
 
                             nestClient.Variables.Add(new AlveMex.Data.NestClientVariable()
                             {
                                 Name = thermostatVariable.Name,
                                 Id = structureId,
-                                Attribute = AlveMex.Data.NestClientAttribute.AwayState
+                                Attribute = AlveMex.Data.NestClientAttribute.away
                             });
 
                             break;
 
-                        case AlveMex.Data.NestThermostatAttribute.HvacMode:
+                        case AlveMex.Data.NestThermostatAttribute.hvac_mode:
 
                             nestClient.Variables.Add(new AlveMex.Data.NestClientVariable()
                             {
                                 Name = thermostatVariable.Name,
                                 Id = deviceId,
-                                Attribute = AlveMex.Data.NestClientAttribute.Mode
+                                Attribute = AlveMex.Data.NestClientAttribute.hvac_mode
                             });
 
                             break;
 
-                        case AlveMex.Data.NestThermostatAttribute.AmbientTemperature:
+                        case AlveMex.Data.NestThermostatAttribute.ambient_temperature_c:
 
                             nestClient.Variables.Add(new AlveMex.Data.NestClientVariable()
                             {
                                 Name = thermostatVariable.Name,
                                 Id = deviceId,
-                                Attribute = AlveMex.Data.NestClientAttribute.Temperature
+                                Attribute = AlveMex.Data.NestClientAttribute.temperature
                             });
 
                             break;
 
-                        case AlveMex.Data.NestThermostatAttribute.State:
+                        case AlveMex.Data.NestThermostatAttribute.hvac_state:
 
                             nestClient.Variables.Add(new AlveMex.Data.NestClientVariable()
                             {
                                 Name = thermostatVariable.Name,
                                 Id = deviceId,
-                                Attribute = AlveMex.Data.NestClientAttribute.State
+                                Attribute = AlveMex.Data.NestClientAttribute.hvac_state
                             });
 
                             break;
 
-                        case AlveMex.Data.NestThermostatAttribute.LeafColorStatus:
-                        case AlveMex.Data.NestThermostatAttribute.HasGreenLeafColorStatus:
+                        case AlveMex.Data.NestThermostatAttribute.leaf_color_status:
+                        case AlveMex.Data.NestThermostatAttribute.has_green_leaf_color_status:
 
                             // The leaf status is rebuilt as a virtual variable whose value follows
                             // the mode. When the mode variable reads "cool", it shows the cooling
@@ -1312,26 +1312,26 @@ static class LegacyMigration
                             
                             break;
 
-                        case AlveMex.Data.NestThermostatAttribute.CoolingTargetTemperature:
-                        case AlveMex.Data.NestThermostatAttribute.ActualCoolingTargetTemperature:
+                        case AlveMex.Data.NestThermostatAttribute.target_temperature_high_c:
+                        case AlveMex.Data.NestThermostatAttribute.target_temperature_high_f:
 
                             nestClient.Variables.Add(new AlveMex.Data.NestClientVariable()
                             {
                                 Name = thermostatVariable.Name,
                                 Id = deviceId,
-                                Attribute = AlveMex.Data.NestClientAttribute.CoolingSetpoint
+                                Attribute = AlveMex.Data.NestClientAttribute.cooling_setpoint
                             });
 
                             break;
 
-                        case AlveMex.Data.NestThermostatAttribute.HeatingTargetTemperature:
-                        case AlveMex.Data.NestThermostatAttribute.ActualHeatingTargetTemperature:
+                        case AlveMex.Data.NestThermostatAttribute.target_temperature_low_c:
+                        case AlveMex.Data.NestThermostatAttribute.target_temperature_low_f:
 
                             nestClient.Variables.Add(new AlveMex.Data.NestClientVariable()
                             {
                                 Name = thermostatVariable.Name,
                                 Id = deviceId,
-                                Attribute = AlveMex.Data.NestClientAttribute.HeatingSetpoint
+                                Attribute = AlveMex.Data.NestClientAttribute.heating_setpoint
                             });
 
                             break;
@@ -1396,9 +1396,9 @@ static class LegacyMigration
         script = script.Replace("App.GetVariableValue", "App.GetDeviceAttribute");
         script = script.Replace("App.SetVariableValue", "App.SetDeviceAttribute");
         script = script.Replace("App.Delay", "sleep");
-        // The replacement depends on the manager's legacy option. When it is None, scripts go to
-        // the settings page. Otherwise they go to the login page.
-        script = script.Replace("App.GoToSettingsPage", AlveMex.App.App.Current.Manager.fqh() == AlveMex.Data.LegacyOptions.None ? "App.GoToSettings" : "App.Login");
+        // The replacement depends on the app edition. In AlveMex itself, scripts go to the
+        // settings page. In the other editions they go to the login page.
+        script = script.Replace("App.GoToSettingsPage", AlveMex.App.App.Current.Manager.AppName == AlveMex.App.AppName.AlveMex ? "App.GoToSettings" : "App.Login");
         script = script.Replace("App.EditDevices", "App.GoToSettings");
         script = script.Replace("App.GoToLoginPage", "App.Login");
         script = script.Replace("App.OpenAlexaVoiceService", "App.OpenAlexa");
@@ -1471,7 +1471,7 @@ static class LegacyMigration
         {
             // The new name is chosen so that no existing file in the Pages folder has it. The
             // ".xaml" extension is stripped before the name is chosen and added back afterwards.
-            var newFileName = KeyNormalizer.a("MainPage.xaml".Replace(".xaml", ""), name => !File.Exists(Path.Combine(pagesDirectory, name + ".xaml"))) + ".xaml";
+            var newFileName = AlveMex.AutoGen.NameGenerator.Generate("MainPage.xaml".Replace(".xaml", ""), name => !File.Exists(Path.Combine(pagesDirectory, name + ".xaml"))) + ".xaml";
 
             // File.Move throws if the file is missing or the target exists. The target name was
             // picked to be unused.
@@ -1538,12 +1538,12 @@ static class LegacyMigration
 
                     if (!String.IsNullOrEmpty(legacyPage.Appearing))
                     {
-                        BindingHelper.a(tilePage.Triggers, "Loaded", new AlveMex.Data.ScriptAction() {Script = legacyPage.Appearing});
+                        AlveMex.AutoGen.DataExtensions.AddEventTrigger(tilePage.Triggers, "Loaded", new AlveMex.Data.ScriptAction() {Script = legacyPage.Appearing});
                     }
 
                     if (!String.IsNullOrEmpty(legacyPage.Disappearing))
                     {
-                        BindingHelper.a(tilePage.Triggers, "Unloaded", new AlveMex.Data.ScriptAction() {Script = legacyPage.Disappearing});
+                        AlveMex.AutoGen.DataExtensions.AddEventTrigger(tilePage.Triggers, "Unloaded", new AlveMex.Data.ScriptAction() {Script = legacyPage.Disappearing});
                     }
 
                     // The search looks only at the direct children of the top panel, or of the
@@ -1577,7 +1577,7 @@ static class LegacyMigration
 
                     XmlSerializer tileSerializer = new XmlSerializer(typeof(AlveMex.Data.AlveMexTilePage));
 
-                    PageLoader.SavePage(tileSerializer, path, tilePage);
+                    AlveMex.App.PageCreator.SavePage(tileSerializer, path, tilePage);
                 }
             }
         }
@@ -1619,12 +1619,12 @@ static class LegacyMigration
 
                     if (!String.IsNullOrEmpty(legacyPage.Appearing))
                     {
-                        BindingHelper.a(contentPage.Triggers, "Loaded", new AlveMex.Data.ScriptAction() {Script = legacyPage.Appearing});
+                        AlveMex.AutoGen.DataExtensions.AddEventTrigger(contentPage.Triggers, "Loaded", new AlveMex.Data.ScriptAction() {Script = legacyPage.Appearing});
                     }
 
                     if (!String.IsNullOrEmpty(legacyPage.Disappearing))
                     {
-                        BindingHelper.a(contentPage.Triggers, "Unloaded", new AlveMex.Data.ScriptAction() {Script = legacyPage.Disappearing});
+                        AlveMex.AutoGen.DataExtensions.AddEventTrigger(contentPage.Triggers, "Unloaded", new AlveMex.Data.ScriptAction() {Script = legacyPage.Disappearing});
                     }
 
                     contentPage.PrimaryCommands = new System.Collections.ObjectModel.ObservableCollection<AlveMex.Data.AppBarButton>();
@@ -1637,7 +1637,7 @@ static class LegacyMigration
 
                     refreshButton.Triggers = new List<AlveMex.Data.TriggerBase>();
 
-                    BindingHelper.a(refreshButton.Triggers, "Clicked", new AlveMex.Data.MethodAction()
+                    AlveMex.AutoGen.DataExtensions.AddEventTrigger(refreshButton.Triggers, "Clicked", new AlveMex.Data.MethodAction()
                     {
                         TargetName = "App",
                         Method = "Refresh"
@@ -1663,7 +1663,7 @@ static class LegacyMigration
 
                     XmlSerializer contentSerializer = new XmlSerializer(typeof(AlveMex.Data.AlveMexContentPage));
 
-                    PageLoader.SavePage(contentSerializer, path, contentPage);
+                    AlveMex.App.PageCreator.SavePage(contentSerializer, path, contentPage);
                 }
             }
         }
@@ -1704,9 +1704,9 @@ static class LegacyMigration
 
         navigationPage.MenuItems = new System.Collections.ObjectModel.ObservableCollection<AlveMex.Data.NavigationItem>();
 
-        navigationPage.IsAppBarVisible = project.HideTitleBar ? AlveMex.Data.BarVisible.Hidden : AlveMex.Data.BarVisible.Visible;
-        navigationPage.IsStatusBarVisible = project.HideStatusBar ? AlveMex.Data.BarVisible.Hidden : AlveMex.Data.BarVisible.Visible;
-        navigationPage.IsSafeAreaEnabled = project.UseSafeArea ? AlveMex.Data.BarVisible.Hidden : AlveMex.Data.BarVisible.Visible;
+        navigationPage.IsAppBarVisible = project.HideTitleBar ? AlveMex.Data.BarVisible.False : AlveMex.Data.BarVisible.True;
+        navigationPage.IsStatusBarVisible = project.HideStatusBar ? AlveMex.Data.BarVisible.False : AlveMex.Data.BarVisible.True;
+        navigationPage.IsSafeAreaEnabled = project.UseSafeArea ? AlveMex.Data.BarVisible.False : AlveMex.Data.BarVisible.True;
         navigationPage.IsGroupsVisible = AlveMex.Data.BooleanEnum.True;
 
         System.Collections.ObjectModel.ObservableCollection<AlveMex.Data.Tab> homeTabs = null;
@@ -1714,7 +1714,7 @@ static class LegacyMigration
         // A bottom tab bar is built only on iOS, or on WPF while designing for macOS, when the
         // navigation bar is shown and more than one group is visible. Otherwise every visible
         // group becomes a menu item.
-        if (((Xamarin.Forms.Device.RuntimePlatform == "iOS") || ((Xamarin.Forms.Device.RuntimePlatform == "WPF") && (project.DesignPlatform == AlveMex.Data.MobileOS.MacOS))) && (project.HideNavigationBar == false) & (visibleGroups.Length > 1))
+        if (((Xamarin.Forms.Device.RuntimePlatform == "iOS") || ((Xamarin.Forms.Device.RuntimePlatform == "WPF") && (project.DesignPlatform == AlveMex.Data.MobileOS.macOS))) && (project.HideNavigationBar == false) & (visibleGroups.Length > 1))
         {
             homeTabs = new System.Collections.ObjectModel.ObservableCollection<AlveMex.Data.Tab>();
         }
@@ -1745,7 +1745,7 @@ static class LegacyMigration
                 Page = "LightTemperature.xaml"
             });
 
-            PageLoader.SavePage(tabbedPageSerializer, System.IO.Path.Combine(pagesDirectory, lightColorFileName), lightColorPage);
+            AlveMex.App.PageCreator.SavePage(tabbedPageSerializer, System.IO.Path.Combine(pagesDirectory, lightColorFileName), lightColorPage);
 
             existingFiles.Add(lightColorFileName);
 
@@ -1777,7 +1777,7 @@ static class LegacyMigration
                 });
             }
 
-            PageLoader.SavePage(tabbedPageSerializer, System.IO.Path.Combine(pagesDirectory, groupFileName), groupPage);
+            AlveMex.App.PageCreator.SavePage(tabbedPageSerializer, System.IO.Path.Combine(pagesDirectory, groupFileName), groupPage);
 
             existingFiles.Add(groupFileName);
 
@@ -1801,7 +1801,7 @@ static class LegacyMigration
             {
                 var groupTitle = visibleGroup.Title;
 
-                fileName = KeyNormalizer.a(groupTitle, isUnusedName) + ".xaml";
+                fileName = AlveMex.AutoGen.NameGenerator.Generate(groupTitle, isUnusedName) + ".xaml";
 
                 var groupPage = new AlveMex.Data.TabbedPage();
 
@@ -1830,7 +1830,7 @@ static class LegacyMigration
                     });
                 }
 
-                PageLoader.SavePage(tabbedPageSerializer, System.IO.Path.Combine(pagesDirectory, fileName), groupPage);
+                AlveMex.App.PageCreator.SavePage(tabbedPageSerializer, System.IO.Path.Combine(pagesDirectory, fileName), groupPage);
 
                 existingFiles.Add(fileName);
             }
@@ -1865,7 +1865,7 @@ static class LegacyMigration
 
             // The home tab page gets an unused name starting from "Home". It becomes the only menu
             // item, because homeTabs took the place of menu items above.
-            var homeFileName = KeyNormalizer.a("Home", isUnusedName) + ".xaml";
+            var homeFileName = AlveMex.AutoGen.NameGenerator.Generate("Home", isUnusedName) + ".xaml";
             
             // This is inserted at the front, and MainPage is inserted ahead of it below. The final
             // order is MainPage, Home, then the rest.
@@ -1874,7 +1874,7 @@ static class LegacyMigration
                 FileName = homeFileName
             });
 
-            PageLoader.SavePage(tabbedPageSerializer, System.IO.Path.Combine(pagesDirectory, homeFileName), homePage);
+            AlveMex.App.PageCreator.SavePage(tabbedPageSerializer, System.IO.Path.Combine(pagesDirectory, homeFileName), homePage);
 
             navigationPage.MenuItems.Add(new AlveMex.Data.NavigationItem
             {
@@ -1896,7 +1896,7 @@ static class LegacyMigration
         var navigationSerializer = new XmlSerializer(typeof(AlveMex.Data.NavigationPage));
         var resourceSerializer = new XmlSerializer(typeof(AlveMex.Data.ResourceDictionary));
 
-        PageLoader.SavePage(navigationSerializer, System.IO.Path.Combine(pagesDirectory, "MainPage.xaml"), navigationPage);
+        AlveMex.App.PageCreator.SavePage(navigationSerializer, System.IO.Path.Combine(pagesDirectory, "MainPage.xaml"), navigationPage);
         AlveMex.Data.ResourceDictionary.LoadDefault();
         
         // The brushes are those the layout builder gathered while converting every page. That is
@@ -1906,7 +1906,7 @@ static class LegacyMigration
             AlveMex.Data.ResourceDictionary.Current.Resources.Add(brush);
         }
 
-        PageLoader.SavePage(resourceSerializer, System.IO.Path.Combine(directory, "Resources.xaml"), AlveMex.Data.ResourceDictionary.Current);
+        AlveMex.App.PageCreator.SavePage(resourceSerializer, System.IO.Path.Combine(directory, "Resources.xaml"), AlveMex.Data.ResourceDictionary.Current);
         
         AlveMex.Data.GroupCollection groupCollection = layoutBuilder.hcu();
 

@@ -1,7 +1,9 @@
 using Xamarin.Forms;
 using AlveMex.App;
 using AlveMex.Data;
-using AlveMex.Forms.Core;
+using AlveMex.App.Pages;
+using AlveMex.Settings;
+using Xamarin.Forms.Extended;
 using System;
 using Newtonsoft.Json;
 
@@ -14,8 +16,8 @@ internal sealed class LicenseBannerView : Xamarin.Forms.ContentView
             HorizontalOptions = LayoutOptions.Fill,
             VerticalOptions = LayoutOptions.Fill,
             CornerRadius = 0,
-            FontSize = LayoutHelpers.ScaleFontSize(15d),
-            HeightRequest = LayoutHelpers.DpToPixels(45d),
+            FontSize = ControlFactory.GetFontSizeInDevicePixels(15d),
+            HeightRequest = ControlFactory.GetHeightInDevicePixels(45d),
             BackgroundColor = Xamarin.Forms.Extended.Theme.AccentColor,
             Text = "Click to purchase a \"AlveMex Pro\" license",
             TextColor = Color.White
@@ -26,10 +28,10 @@ internal sealed class LicenseBannerView : Xamarin.Forms.ContentView
         {
             try
             {
-                await MessageDialogs.DisplayError("The HRP file you are using requires a \"AlveMex Pro\" license.  All features are fully functional without a license; however, unlicensed apps will display the banner at the bottom.  Once purchased, the banner will be removed.");
+                await ProLicenseManager.PurchaseLicense("The HRP file you are using requires a \"AlveMex Pro\" license.  All features are fully functional without a license; however, unlicensed apps will display the banner at the bottom.  Once purchased, the banner will be removed.");
                 // Checked only after the dialog closes, so a purchase made meanwhile triggers the
                 // reload.
-                if (LicenseService.GetLicenseState() == LicenseState.Licensed)
+                if (AlveMex.Settings.AppSettings.AlveMexProPurchased == ProPurchased.Yes)
                     await AppManagerBase.Current.ReloadCurrentProject(true);
             }
             catch

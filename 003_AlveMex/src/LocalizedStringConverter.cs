@@ -12,7 +12,7 @@ internal sealed class LocalizedStringConverter : IValueConverter
         string text = value as string;
         if (text != null)
         {
-            return Localizer.GetString(text);
+            return AlveMex.Data.Translations.Translations.Get(text);
         }
 
         return value;

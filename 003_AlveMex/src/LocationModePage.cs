@@ -1,6 +1,8 @@
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Controllers;
 using AlveMex.Data;
 
-internal sealed class LocationModePage : ControlFactoryBase
+internal sealed class LocationModePage : BaseController
 {
 	public AlveMexContentPage CreatePage()
 	{
@@ -8,8 +10,8 @@ internal sealed class LocationModePage : ControlFactoryBase
 		// two-way with LocationMode.
 		var gridView1 = new AlveMex.Data.GridView
 		{
-			Margin = CurvedThickness(12, 16, 12, 0),
-			ItemPadding = CurvedThickness(24, 0, 0, 0),
+			Margin = GetPadding(12, 16, 12, 0),
+			ItemPadding = GetPadding(24, 0, 0, 0),
 			ItemHeight = "48",
 			HorizontalContentAlignment= "Left",
 			VerticalSpacing = "6",
@@ -18,9 +20,9 @@ internal sealed class LocationModePage : ControlFactoryBase
 			{
 			},
 			FontSize = "15",
-			ItemBackground = ThemeResourceHelper.ToStaticResource("ForegroundBrush2"),
-			SelectedValue = Bind("@Device.LocationMode"),
-            ItemsSource = Bind("@Device.SupportedLocationModes"),
+			ItemBackground = AutoGenResources.GetStaticResource("ForegroundBrush2"),
+			SelectedValue = CreateBinding("@Device.LocationMode"),
+            ItemsSource = CreateBinding("@Device.SupportedLocationModes"),
 			Width = "320",
 			VerticalAlignment = "Center",
             HorizontalAlignment = "Center",

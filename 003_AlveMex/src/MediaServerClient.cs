@@ -284,7 +284,7 @@ internal sealed class MediaServerClient
             {
                 Title = entry.Name,
                 Server = entry.ServerName,
-                MediaType = MediaType.Server,
+                MediaType = MediaType.Container,
                 FontIcon = FontSymbol.Server,
                 IconUri = entry.IconUri
             });

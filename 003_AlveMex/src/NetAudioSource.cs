@@ -524,7 +524,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		case "CDR":
 			return FontSymbol.Disc;
 		case "TV":
-			return FontSymbol.Tv;
+			return FontSymbol.TV;
 		case "SAT/CBL":
 		case "SAT":
 		case "MPLAY":
@@ -537,10 +537,10 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		case "TUNER":
 			return FontSymbol.Radio;
 		case "HDRADIO":
-			return FontSymbol.HdRadio;
+			return FontSymbol.HDRadio;
 		case "SIRIUS":
 		case "SIRIUSXM":
-			return FontSymbol.SiriusXm;
+			return FontSymbol.SiriusXM;
 		case "SPOTIFY":
 			return FontSymbol.Spotify;
 		case "PANDORA":
@@ -549,7 +549,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		case "RHAPSODY":
 			return FontSymbol.Napster;
 		case "LASTFM":
-			return FontSymbol.LastFm;
+			return FontSymbol.LastFM;
 		case "FLICKR":
 			return FontSymbol.Photo;
 		case "IRADIO":
@@ -576,7 +576,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		case "USB":
 		case "USB2":
 		case "IPD":
-			return FontSymbol.Usb;
+			return FontSymbol.USB;
 		default:
 			return FontSymbol.Music;
 		}
@@ -734,11 +734,11 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 			a.FontIcon = FontSymbol.Folder;
 			break;
 		case "1":
-			a.MediaType = MediaType.Audio;
+			a.MediaType = MediaType.AudioTrack;
 			a.FontIcon = FontSymbol.Music;
 			break;
 		case "2":
-			a.MediaType = MediaType.Audio;
+			a.MediaType = MediaType.AudioTrack;
 			a.FontIcon = FontSymbol.Music;
 			break;
 		case "3":
@@ -988,7 +988,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		mediaObject.Title = c;
 		mediaObject.Id = b;
 		mediaObject.ResourceUri = string.Format("{0}:{1}", a, b);
-		mediaObject.MediaType = MediaType.Audio;
+		mediaObject.MediaType = MediaType.AudioTrack;
 		mediaObject.FontIcon = FontSymbol.Antenna;
 		return mediaObject;
 	}
@@ -1156,7 +1156,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		}
 		else
 		{
-			mediaObject.MediaType = MediaType.Audio;
+			mediaObject.MediaType = MediaType.AudioTrack;
 		}
 		a.Items.Add(mediaObject);
 	}

@@ -95,7 +95,7 @@ internal sealed class SonosBrowseSource : DeviceBase3
                         // that id to the base implementation.
                         resItem.Id = (string)tile["id"]["objectId"];
                         resItem.Title = (string)tile["content"]["container"]["name"];
-                        resItem.MediaType = MediaType.MediaPlaylist;
+                        resItem.MediaType = MediaType.Container;
                         resItem.FontIcon = FontSymbol.RedCommandPlaylist;
 
                         res.Items.Add(resItem);

@@ -13,7 +13,7 @@ static class TaskExtensions
     /// Turns a cancellation into TimeoutException only when the scope reports it timed out; other
     /// cancellations rethrow unchanged.
     /// </summary>
-    public static bool WaitOrTimeout (this Task task, TimeoutScope scope)
+    public static bool WaitOrTimeout (this Task task, AlveMex.Communication.TimeoutTokenSource scope)
     {
         try
         {
@@ -21,7 +21,7 @@ static class TaskExtensions
         }
         catch (TaskCanceledException)
         {
-            if (scope.IsTimedOut())
+            if (scope.TimedOut)
                 throw new TimeoutException();
             throw;
         }

@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using AlveMex.App;
 
 internal sealed class TransparentPage : ContentPage
 {
@@ -9,6 +10,6 @@ internal sealed class TransparentPage : ContentPage
 
         NavigationPage.SetHasNavigationBar(this, false);
         NavigationPage.SetHasBackButton(this, false);
-        PageNavigationHelper.a(this, false);
+        PageAttachedProperties.SetIsAppBarVisible(this, false);
     }
 }

@@ -14,11 +14,11 @@ static class XmlExtensions
     }
 	
 	
-    public static XElement FirstElementByLocalName(this XContainer element, string name)
+    public static XElement ElementByLocalName(this XContainer element, string name)
         => element.Elements().Where(i=>i.Name.LocalName==name).FirstOrDefault();
 
 
-    public static string SelectStringValue(this XPathNavigator navigator, string xpath)
+    public static string SelectValue(this XPathNavigator navigator, string xpath)
     {
         bool innerOnly = false;
         if (xpath.EndsWith("/text()"))

@@ -71,5 +71,18 @@ namespace AlveMex.Data
         HSSecurityZone,
         HSStatusSwitch,
         FibaroDevice,
+        // Device kinds named by the app (003) tile builder and source editors.
+        GenericCamera,
+        LocationMode,
+        Speaker,
+        Receiver,
+        Cloud,
+        MotionP2,
+        HSStatus,
+        HSTile,
+        HSTilePad,
+        HSThermostat,
+        HSThermostatPad,
+        GlobalCache,
     }
 }

@@ -191,7 +191,17 @@ namespace AlveMex.Data
         player_shuffle,
         player_source,
         player_track,
-        player_volume
+        player_volume,
+        album_artist,
+        queue_index,
+        queue_duration,
+        queue_position,
+        current_artist_name,
+        track_index,
+        device_icon,
+        cross_fade_mode,
+        current_transport_state,
+        is_playing,
     }
 
     public enum UpnpBelkinDimmerAttribute
@@ -258,7 +268,11 @@ namespace AlveMex.Data
         shuffle,
         stop,
         transport_state,
-        volume
+        volume,
+        source,
+        transport_status,
+        artwork,
+        fade_mode,
     }
 
     public enum UpnpDimmableLightAttribute
@@ -751,7 +765,8 @@ namespace AlveMex.Data
     {
         Tile,
         ContentPage,
-        TabbedPage
+        TabbedPage,
+        Content
     }
 
     /// <summary>
@@ -778,7 +793,11 @@ namespace AlveMex.Data
         ambient_temperature_f,
         ambient_temperature_c,
         hvac_state,
-        away
+        away,
+        is_online,
+        is_connected,
+        leaf_color_status,
+        has_green_leaf_color_status,
     }
 
     /// <summary>

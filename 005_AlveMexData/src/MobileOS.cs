@@ -12,5 +12,9 @@ namespace AlveMex.Data
         WindowsPhone,
         Windows8,
         Windows10,
+        AndroidTV,
+        FireTV,
+        tvOS,
+        macOS,
     }
 }

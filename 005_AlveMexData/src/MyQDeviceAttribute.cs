@@ -8,5 +8,6 @@ namespace AlveMex.Data
         desired_door_state,
         door_state,
         light_state,
+        none,
     }
 }

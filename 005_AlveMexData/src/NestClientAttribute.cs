@@ -17,5 +17,8 @@ namespace AlveMex.Data
         snapshot_url,
         stream,
         temperature,
+        mute_microphone,
+        share_url,
+        is_online,
     }
 }

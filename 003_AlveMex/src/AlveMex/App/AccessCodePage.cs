@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using AlveMex.App.Pages;
 
 namespace AlveMex.App
 {
@@ -19,18 +20,18 @@ namespace AlveMex.App
         {
             BackgroundColor = Color.Transparent;
 
-            codeEntry = LayoutHelpers.CreateEntry(null);
+            codeEntry = ControlFactory.CreateEntry(null);
             layout = new StackLayout()
             {
                 VerticalOptions = LayoutOptions.StartAndExpand,
-                Padding = LayoutHelpers.CreateThickness(19, 0, 19, 16),
+                Padding = ControlFactory.CreateThickness(19, 0, 19, 16),
                 Spacing = 0
             };
 
-            layout.Children.Add(LayoutHelpers.CreateLabel("Code"));
+            layout.Children.Add(ControlFactory.CreateSectionLabel("Code"));
             layout.Children.Add(codeEntry);
-            layout.Children.Add(LayoutHelpers.CreateSpacer(20));
-            layout.Children.Add(LayoutHelpers.CreateButton("OK", (button) => 
+            layout.Children.Add(ControlFactory.CreateRectangle(20));
+            layout.Children.Add(ControlFactory.CreateButton("OK", (button) => 
             {
                 Submit();
             }));

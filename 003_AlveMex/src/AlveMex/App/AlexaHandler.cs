@@ -58,7 +58,7 @@ namespace AlveMex.App
                     return;
                 alexaPopup.ShowWorking();
                 using var str = recorder.GetStream();
-                RecognitionResult resp = await Task.Run(() => DeviceHub.GetInstance().UploadStreamAsync(str, cancellationToken));
+                RecognitionResult resp = await Task.Run(() => Communication.DeviceService.Current.UploadStreamAsync(str, cancellationToken));
                 var shouldSpeak = resp.ShouldSpeak();
                 var execAndShowResponseCard = resp.ExecAndShowResponseCard();
                 if (shouldSpeak)
@@ -85,7 +85,7 @@ namespace AlveMex.App
             catch (Exception ex)
             {
                 alexaPopup.Finish();
-                await DeviceHub.GetInstance().RequestDialog("Alexa Error", ex.Message, null, "OK");
+                await Communication.DeviceService.Current.DisplayAlert("Alexa Error", ex.Message, null, "OK");
             }
             finally
             {

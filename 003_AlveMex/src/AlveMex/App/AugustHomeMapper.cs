@@ -13,13 +13,13 @@ namespace AlveMex.App
 
         protected override BaseDeviceVariable CreateBattery(Device device)
         {
-            return new AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.BatteryLevel };
+            return new AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.battery };
         }
 
         protected override RemappedVariable CreateSensor(Device device)
         {
             // Only the lowercase "closed", "open", "locked" and "unlocked" values are mapped.
-            RemappedVariable result = new RemappedVariable(new AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.DoorState });
+            RemappedVariable result = new RemappedVariable(new AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.door_state });
             
             result.AddMapping("closed", "Closed");
             result.AddMapping("open", "Open");
@@ -29,7 +29,7 @@ namespace AlveMex.App
 
         protected override RemappedVariable CreateLock(Device device)
         {
-            RemappedVariable result = new RemappedVariable(new AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.LockStatus });
+            RemappedVariable result = new RemappedVariable(new AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.state });
 
             result.AddMapping("locked", "Locked");
             result.AddMapping("unlocked", "Unlocked");

@@ -59,6 +59,17 @@ namespace AlveMex.App
             }
         }
 
+        /// <summary>
+        /// Resolves "@Device" at the start of a variable name to the device context.
+        /// </summary>
+        public string GetVariableName(string name)
+        {
+            if (name != null && DeviceContext != null && name.StartsWith("@Device"))
+                return DeviceContext + name.Substring("@Device".Length);
+
+            return name;
+        }
+
         public ContextControllerBase(VisualElement element)
             : base(element)
         {

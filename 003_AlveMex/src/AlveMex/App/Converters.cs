@@ -74,4 +74,28 @@ namespace AlveMex.App
             throw new NotImplementedException();
         }
     }
+
+    /// <summary>
+    /// Shows a value as text, or the given default text when the value is empty.
+    /// </summary>
+    class StringFormatConverter : IValueConverter
+    {
+        private readonly string _defaultText;
+
+        public StringFormatConverter(string defaultText)
+        {
+            _defaultText = defaultText;
+        }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            string text = value?.ToString();
+            return string.IsNullOrEmpty(text) ? _defaultText : text;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
 }

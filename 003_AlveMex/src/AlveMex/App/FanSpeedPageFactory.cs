@@ -1,8 +1,10 @@
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Controllers;
 using AlveMex.Data;
 
 namespace AlveMex.App
 {
-    internal sealed class FanSpeedPageFactory : ControlFactoryBase
+    internal sealed class FanSpeedPageFactory : BaseController
     {
         public FanSpeedPageFactory() {}
 
@@ -11,15 +13,15 @@ namespace AlveMex.App
             GridView gridView = new GridView();
             // Sizes and counts are given as strings. For example, Columns "1" lays the four speeds
             // in one column of 48-high items.
-            gridView.Margin = this.FormatThickness(12, 16, 12, 0);
-            gridView.ItemPadding = this.FormatThickness(24, 0, 0, 0);
+            gridView.Margin = GetPadding(12, 16, 12, 0);
+            gridView.ItemPadding = GetPadding(24, 0, 0, 0);
             gridView.ItemHeight = "48";
             gridView.HorizontalContentAlignment = "Left";
             gridView.VerticalSpacing = "6";
             gridView.Columns = "1";
             gridView.FontSize = "15";
-            gridView.ItemBackground = ThemeResourceHelper.ToStaticResource("ForegroundBrush2");
-            gridView.SelectedValue = ControlFactoryBase.CreateBinding("@Device.FanSpeed");
+            gridView.ItemBackground = AutoGenResources.GetStaticResource("ForegroundBrush2");
+            gridView.SelectedValue = BaseController.CreateBinding("@Device.FanSpeed");
             // Items starts as a new list, so the Adds below always have a target.
             gridView.Items = new System.Collections.Generic.List<ListItem>();
             gridView.Width = "320";

@@ -79,7 +79,7 @@ namespace AlveMex.App
                     newGroup.Name = NameGenerator.Generate("Group", name => !allGroups.Where(x => x.Name == name).Any());
 
                     newGroup.DisplayName = displayName;
-                    newGroup.Icon = FontSymbol.lightbulb.ToString();
+                    newGroup.Icon = FontSymbol.Lightbulb.ToString();
                     newGroup.Devices = new ExtendedObservableCollection<GroupDevice>();
 
                     groupCollection.Groups.Add(newGroup);

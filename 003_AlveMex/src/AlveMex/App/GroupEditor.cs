@@ -7,6 +7,9 @@ using AlveMex.Data;
 using AlveMex.App.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using HomeAssistant = AlveMex.Data.HomeAssistant;
+using Grid = Xamarin.Forms.Grid;
+using RowDefinition = Xamarin.Forms.RowDefinition;
 
 namespace AlveMex.App
 {
@@ -84,7 +87,7 @@ namespace AlveMex.App
         {
             try
             {
-                var devices = Devices.Current.Sources.SelectMany(x => x.Devices).Concat(Scenes.Current.Items).Any();
+                var devices = Devices.Current.Sources.SelectMany(x => x.Devices).Concat<IDevice>(Scenes.Current.Items).Any();
                 if (!devices)
                 {
                     AddDevicePage.Show(groupData);
@@ -249,7 +252,7 @@ namespace AlveMex.App
 			{
 				case nameof(AlveMex.Data.Device.Icon) : return false;
 				case nameof(AlveMex.Data.Device.Image) : return false;
-                case nameof(CanReorderItems): return Xamarin.Forms.Device.RuntimePlatform == "WPF" ? true : false;
+                case nameof(Group.CanReorderItems): return Xamarin.Forms.Device.RuntimePlatform == "WPF" ? true : false;
                 default: return visible;
 			}
 		}

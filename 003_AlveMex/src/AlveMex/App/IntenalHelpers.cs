@@ -34,6 +34,9 @@ namespace AlveMex.App
         DynamicRemote,
         LiveSmart,
         Habwise,
+        PrilaVia,
+        Ralvozo,
+        QuaroRex,
     }
 
     interface IPageController

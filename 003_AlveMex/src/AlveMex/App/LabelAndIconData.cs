@@ -1,4 +1,3 @@
-using AlveMex.Managers;
 using System.Reflection;
 using Xamarin.Forms;
 

@@ -17,6 +17,7 @@ using Xamarin.Forms.Extended;
 using AlveMex.Communication;
 using AlveMex.Data;
 using AlveMex.Upnp;
+using GridView = Xamarin.Forms.Extended.GridView;
 
 namespace AlveMex.App
 {
@@ -129,7 +130,7 @@ namespace AlveMex.App
         {
             return new StreamProperties
             {
-                Codec = StreamDecoder.HRjpeg,
+                Codec = StreamDecoder.Mjpeg,
                 RefreshRate = -1,
                 Url = source
             };

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using System.Net;
 
 namespace AlveMex.App
 {
@@ -443,7 +444,7 @@ namespace AlveMex.App
                         containerID = string.Empty;
                         var connectedRenderer = Renderer;
                         if (!connectedRenderer.IsConnected)
-                            await FunctionHelpers.WaitForTrue(() =>
+                            await ConditionWaiter.WaitUntilAsync(() =>
                             {
                                 return connectedRenderer.IsConnected;
                             }, "Waiting for connection", 10, cancellationToken);
@@ -762,7 +763,7 @@ namespace AlveMex.App
         {
             switch (e.RequiredAction)
             {
-                case ServerAction.CreateMediaItems:
+                case ServerAction.OpenContainer:
                     var container = e.Container;
                     // Only a change to the container on screen, or to all of them ("*"), starts a
                     // browse.
@@ -771,7 +772,7 @@ namespace AlveMex.App
                         Browse(container);
                     }
                     return;
-                case ServerAction.UpdateMediaItems:
+                case ServerAction.Reconfigure:
                     // Items are updated in place, with no browse; the view is told afterwards on
                     // the main thread.
                     Server.UpdateMediaItems(Children);

@@ -3,15 +3,15 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using AlveMex.App.PropertyControllers;
-using AlveMex.App.Settings;
 using AlveMex.App.Views;
 using AlveMex.Communication;
 using AlveMex.Data;
-using AlveMex.Data.Actions;
-using AlveMex.Forms;
 using AlveMex.Upnp;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using Device = Xamarin.Forms.Device;
+using MediaElement = Xamarin.Forms.Extended.MediaElement;
+using Variable = AlveMex.App.Interactivity.Variable;
 
 namespace AlveMex.App
 {
@@ -123,7 +123,7 @@ namespace AlveMex.App
                 UpdateSource(
                     mediaItemUri.Value,
                     mediaItemUri.Source,
-                    mediaItemUri.MediaType == MediaType.Video ? IPCameraCodec.FFmpeg : IPCameraCodec.Jpeg,
+                    mediaItemUri.MediaType == MediaType.Video ? IPCameraCodec.FFmpeg : IPCameraCodec.JPEG,
                     connection);
             }
             else
@@ -335,7 +335,7 @@ namespace AlveMex.App
                     return;
 
 
-                if (StreamProperties.Codec == StreamDecoder.FFmpeg)
+                if (StreamProperties.Codec == StreamDecoder.Rtsp)
                 {
                     _view.Content = _mediaElement;
 

@@ -49,7 +49,7 @@ namespace AlveMex.App
         /// scaled below. "Icon" and "Image" are matched by literal name because their classes are
         /// IconElement and ImageElement.
         /// </summary>
-        public void Scale(BaseControl value)
+        public void Scale(BaseControl1 value)
         {
             switch (value.GetType().Name)
             {

@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using AlveMex.App.PropertyControllers;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using RadioButton = Xamarin.Forms.Extended.RadioButton;
 
 namespace AlveMex.App
 {

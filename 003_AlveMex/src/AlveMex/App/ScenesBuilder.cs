@@ -3,6 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using AlveMex.Data;
 using AlveMex.Data.X;
+using ActionBase = AlveMex.Data.X.ActionBase;
+using Condition = AlveMex.Data.X.Condition;
+using DataAction = AlveMex.Data.X.DataAction;
+using DelayAction = AlveMex.Data.X.DelayAction;
+using MethodAction = AlveMex.Data.X.MethodAction;
+using PropertyAction = AlveMex.Data.X.PropertyAction;
+using ScriptAction = AlveMex.Data.X.ScriptAction;
+using Trigger = AlveMex.Data.X.Trigger;
 
 namespace AlveMex.App
 {
@@ -47,6 +55,10 @@ namespace AlveMex.App
                 else if (action is DelayAction delayAction)
                 {
                     newItem = new Interactivity.DelayAction(delayAction.Interval);
+                }
+                else if (action is PropertyAction propertyAction)
+                {
+                    newItem = new Interactivity.PropertyAction(propertyAction.TargetName, propertyAction.Property, CreatePropertyValue(propertyAction.Value));
                 }
                 else if (action is ScriptAction scriptAction)
                 {
@@ -99,7 +111,7 @@ namespace AlveMex.App
                     // "{Binding " is 9 characters and "}" is 1, so "{Binding Light.On}" gives the
                     // path "Light.On".
                     var path = lowercaseValue.Substring(9, lowercaseValue.Length - 10);
-                    return new Interactivity.PropertyValue(new Interactivity.VariableBinding(path));
+                    return new Interactivity.PropertyValue(CreateBindingFromPath(path));
                 }
                 else if (lowercaseValue.StartsWith("{StaticResource ") && lowercaseValue.EndsWith("}"))
                 {
@@ -148,15 +160,36 @@ namespace AlveMex.App
                 return originalText;
         }
 
-        protected Interactivity.VariableBinding CreateBinding(string value)
+        protected Interactivity.IBinding CreateBinding(string value)
         {
             string lowercaseValue = value;
             if (lowercaseValue != null && lowercaseValue.StartsWith("{Binding ") && lowercaseValue.EndsWith("}"))
             {
                 var path = lowercaseValue.Substring(9, lowercaseValue.Length - 10);
-                return new Interactivity.VariableBinding(path);
+                return CreateBindingFromPath(path);
             }
             return null;
+        }
+
+        /// <summary>
+        /// "ElementName=slider, Path=Value" binds to a property of a named element of the page;
+        /// any other path names a variable.
+        /// </summary>
+        private static Interactivity.IBinding CreateBindingFromPath(string path)
+        {
+            if (path.StartsWith("ElementName="))
+            {
+                string[] parts = path.Split(',');
+                string elementName = parts[0].Substring("ElementName=".Length).Trim();
+                string property = parts.Length > 1 ? parts[1].Trim() : null;
+
+                if (property != null && property.StartsWith("Path="))
+                    property = property.Substring("Path=".Length);
+
+                return new Interactivity.PropertyBinding(elementName, property);
+            }
+
+            return new Interactivity.VariableBinding(path);
         }
 
         private List<Interactivity.Condition>? CreateConditions(IEnumerable<Condition> data)

@@ -13,29 +13,29 @@ namespace AlveMex.App
 
         protected override BaseDeviceVariable CreateMachineState(Device device)
         {
-            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "brightness" };
+            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "brightness" };
         }
 
         protected override BaseDeviceVariable CreateColorTemperature(Device device)
         {
-            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "color_temp" };
+            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "color_temp" };
         }
 
         protected override BaseDeviceVariable CreateColor(Device device)
         {
-            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "color" };
+            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "color" };
         }
 
         protected override BaseDeviceVariable CreateScene(Device device)
         {
             // Scene uses the Switch category and sets no Attribute.
-            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Switch };
+            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device };
         }
 
         protected override RemappedVariable CreatePowerState(Device device)
         {
             // The raw "false" and "true" values of the state attribute become Off and On.
-            RemappedVariable result = new RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "state" });
+            RemappedVariable result = new RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "state" });
             
             result.AddMapping("false", "Off");
             result.AddMapping("true", "On");
@@ -45,7 +45,7 @@ namespace AlveMex.App
 
         protected override RemappedVariable CreateWindowShade(Device device)
         {
-            RemappedVariable result = new RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "state" });
+            RemappedVariable result = new RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "state" });
 
             result.AddMapping("false", "Closed");
             result.AddMapping("true", "Open");
@@ -58,27 +58,27 @@ namespace AlveMex.App
 
         protected override BaseDeviceVariable CreateTemperature(Device device)
         {
-            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "current_temperature" };
+            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "current_temperature" };
         }
 
         protected override BaseDeviceVariable CreateWasherJobState(Device device)
         {
-            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "humidity" };
+            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "humidity" };
         }
 
         protected override BaseDeviceVariable CreateOvenJobState(Device device)
         {
-            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "temperature" };
+            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "temperature" };
         }
 
         protected override BaseDeviceVariable CreateWeather(Device device)
         {
-            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "temperature" };
+            return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "temperature" };
         }
 
         protected override RemappedVariable CreateThermostatMode(Device device)
         {
-            RemappedVariable result = new RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.Light, Attribute = "state" });
+            RemappedVariable result = new RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "state" });
 
             // Null Capabilities counts as absent through "== true". Heating wins when both
             // setpoints are listed. With neither, only "false" to Off gets a mapping.

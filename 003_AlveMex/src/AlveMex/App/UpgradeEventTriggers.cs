@@ -16,7 +16,7 @@ namespace AlveMex.App
         {
             foreach (var pageFile in Directory.GetFiles(Path.Combine(projectDir, "Pages")))
             {
-                var loaded = PageCreator.GetPageDataFromXaml(File.ReadAllText(pageFile));
+                var loaded = PageCreator.DeserializePage(File.ReadAllText(pageFile));
                 if (loaded is AlveMexTilePage tile)
                 {
                     // The new trigger targets "Tile", so an unnamed tile takes that name.
@@ -40,7 +40,7 @@ namespace AlveMex.App
                     }
                 }
                 Convert(loaded as ElementBase);
-                PageCreator.SaveXamlFile(new XmlSerializer(loaded.GetType()), pageFile, loaded);
+                PageCreator.SavePage(new XmlSerializer(loaded.GetType()), pageFile, loaded);
             }
         }
 

@@ -1,10 +1,6 @@
-using AlveMex.App.Managers;
 using AlveMex.App.PropertyControllers;
 using AlveMex.App.Views;
 using AlveMex.Data;
-using AlveMex.Data.Events;
-using AlveMex.Managers;
-using AlveMex.Util;
 using System;
 using System.ComponentModel;
 using System.Reflection;
@@ -12,6 +8,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
+using WebBrowser = AlveMex.App.Views.WebBrowser;
 
 namespace AlveMex.App
 {

@@ -2,7 +2,6 @@ using AlveMex.App.PropertyControllers;
 using AlveMex.App.Views;
 using AlveMex.Communication;
 using AlveMex.Data;
-using AlveMex.Util;
 using Xamarin.Forms;
 
 namespace AlveMex.App

@@ -1,10 +1,4 @@
-using AlveMex.App.Converters;
 using AlveMex.App.PropertyControllers;
-using AlveMex.Data.Actions.Device;
-using AlveMex.Events.Args;
-using AlveMex.Events.Args.Device;
-using AlveMex.Managers;
-using AlveMex.Util;
 using Xamarin.Forms;
 
 namespace AlveMex.App

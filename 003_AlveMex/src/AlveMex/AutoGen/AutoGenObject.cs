@@ -197,8 +197,8 @@ namespace AlveMex.AutoGen
             // Defaults used when no branch below matches: the entry gets the help icon and the
             // UnknownDevice kind, so its templates become "UnknownDeviceTile.xaml" and
             // "UnknownDeviceDetails.xaml".
-            FontSymbol icon = FontSymbol.HELP;
-            DeviceTypeEnum deviceType = DeviceTypeEnum.UnknownDevice;
+            FontSymbol icon = FontSymbol.Help;
+            DeviceTypeEnum deviceType = DeviceTypeEnum.Unknown;
 
             // This is a first-match-wins chain, so the order of the branches is the priority
             // between capabilities. A device that reports both VideoStream and Switch becomes a
@@ -206,44 +206,44 @@ namespace AlveMex.AutoGen
             // device that has more than one capability.
             if (this is SceneBuilder)
             {
-                icon = FontSymbol.PALETTE;
-                deviceType = DeviceTypeEnum.ManualScene;
+                icon = FontSymbol.Palette;
+                deviceType = DeviceTypeEnum.Scene;
             }
             else if (IsVideoStream)
             {
-                icon = FontSymbol.CAMERA;
+                icon = FontSymbol.Camera;
                 // A video stream that also reports Events is typed as a GenericCamera, and a bare
                 // stream as a VideoStreamCamera.
-                deviceType = IsEvents ? DeviceTypeEnum.GenericCamera : DeviceTypeEnum.VideoStreamCamera;
+                deviceType = IsEvents ? DeviceTypeEnum.GenericCamera : DeviceTypeEnum.Camera;
             }
             else if (IsDishwasherOperatingState)
             {
                 icon = FontSymbol.MICROWAVE;
-                deviceType = DeviceTypeEnum.OperatingStateDishwasher;
+                deviceType = DeviceTypeEnum.Dishwasher;
             }
             else if (IsDryerOperatingState)
             {
                 icon = FontSymbol.MICROWAVE;
-                deviceType = DeviceTypeEnum.OperatingStateDryer;
+                deviceType = DeviceTypeEnum.Dryer;
             }
             else if (IsOvenOperatingState)
             {
                 icon = FontSymbol.MICROWAVE;
-                deviceType = DeviceTypeEnum.OperatingStateOven;
+                deviceType = DeviceTypeEnum.Oven;
             }
             else if (IsWasherOperatingState)
             {
                 icon = FontSymbol.MICROWAVE;
-                deviceType = DeviceTypeEnum.OperatingStateWasher;
+                deviceType = DeviceTypeEnum.Washer;
             }
             else if (IsTvChannel)
             {
                 icon = FontSymbol.TV;
-                deviceType = DeviceTypeEnum.TvChannel;
+                deviceType = DeviceTypeEnum.TV;
             }
             else if (IsLocationMode)
             {
-                icon = FontSymbol.HOME;
+                icon = FontSymbol.Home;
                 deviceType = DeviceTypeEnum.LocationMode;
             }
             else if (IsSecuritySystem)
@@ -253,7 +253,7 @@ namespace AlveMex.AutoGen
             }
             else if (IsThermostatCoolingSetpoint || IsThermostatHeatingSetpoint)
             {
-                icon = FontSymbol.THERMOMETER;
+                icon = FontSymbol.Thermometer;
                 deviceType = DeviceTypeEnum.Thermostat;
             }
             else if (IsAudioVolume)
@@ -264,16 +264,16 @@ namespace AlveMex.AutoGen
             else if (IsMediaControl)
             {
                 icon = FontSymbol.CAST;
-                deviceType = DeviceTypeEnum.ChromecastDevice;
+                deviceType = DeviceTypeEnum.MediaPlayer;
             }
             else if (IsLock)
             {
-                icon = FontSymbol.LOCK;
+                icon = FontSymbol.Lock;
                 deviceType = DeviceTypeEnum.Lock;
             }
             else if (IsDoorControl)
             {
-                icon = FontSymbol.HOME;
+                icon = FontSymbol.Home;
                 deviceType = DeviceTypeEnum.GarageDoor;
             }
             else if (IsWindowShade)
@@ -284,7 +284,7 @@ namespace AlveMex.AutoGen
             else if (IsRobotCleanerMovement)
             {
                 icon = FontSymbol.ROBOT_VACUUM;
-                deviceType = DeviceTypeEnum.Vacuum;
+                deviceType = DeviceTypeEnum.RobotCleaner;
             }
             else if (IsSmokeDetector)
             {
@@ -298,7 +298,7 @@ namespace AlveMex.AutoGen
             }
             else if (IsAlarm)
             {
-                icon = FontSymbol.BELL;
+                icon = FontSymbol.Bell;
                 deviceType = DeviceTypeEnum.Alarm;
             }
             else if (IsValve)
@@ -308,7 +308,7 @@ namespace AlveMex.AutoGen
             }
             else if (IsFanSpeed)
             {
-                icon = FontSymbol.FAN;
+                icon = FontSymbol.Fan;
                 deviceType = DeviceTypeEnum.Fan;
             }
             else if (IsSwitch)
@@ -341,33 +341,33 @@ namespace AlveMex.AutoGen
                 switch(switchType)
                 {
                     case SwitchType.Dimmer:
-                        icon = FontSymbol.LIGHTBULB;
+                        icon = FontSymbol.Lightbulb;
                         deviceType = DeviceTypeEnum.Dimmer;
                         break;
                     case SwitchType.Light:
-                        icon = FontSymbol.LIGHTBULB;
+                        icon = FontSymbol.Lightbulb;
                         deviceType = DeviceTypeEnum.Light;
                         break;
                     case SwitchType.Outlet:
                         icon = FontSymbol.PROTOASSET;
-                        deviceType = DeviceTypeEnum.Outlet;
+                        deviceType = DeviceTypeEnum.Plug;
                         break;
                     case SwitchType.Switch:
-                        icon = FontSymbol.LIGHTBULB;
+                        icon = FontSymbol.Lightbulb;
                         deviceType = DeviceTypeEnum.Switch;
                         break;
                     case SwitchType.Thermostat:
-                        icon = FontSymbol.THERMOMETER;
+                        icon = FontSymbol.Thermometer;
                         // A switch that measures temperature is given the generic Device kind with
                         // a thermometer icon, not the Thermostat kind.
-                        deviceType = DeviceTypeEnum.Device;
+                        deviceType = DeviceTypeEnum.ThermostatSwitch;
                         break;
                 }
             }
             else if (IsThermostatMode)
             {
-                icon = FontSymbol.THERMOMETER;
-                deviceType = DeviceTypeEnum.ModeThermostat;
+                icon = FontSymbol.Thermometer;
+                deviceType = DeviceTypeEnum.ThermostatMode;
             }
             else if (IsLocation)
             {
@@ -376,27 +376,27 @@ namespace AlveMex.AutoGen
             }
             else if (IsWeatherCondition)
             {
-                icon = FontSymbol.THERMOMETER;
-                deviceType = DeviceTypeEnum.WeatherCondition;
+                icon = FontSymbol.Thermometer;
+                deviceType = DeviceTypeEnum.Weather;
             }
             else if (IsTemperatureMeasurement && IsRelativeHumidityMeasurement && (IsPressureMeasurement || IsCarbonDioxideMeasurement || (IsIlluminanceMeasurement && !IsMotionSensor)))
             {
-                icon = FontSymbol.THERMOMETER;
-                deviceType = DeviceTypeEnum.MultiSensorTempHumidity;
+                icon = FontSymbol.Thermometer;
+                deviceType = DeviceTypeEnum.MultiSensor;
             }
             else if (IsPrecipitationLevelMeasurement && IsPrecipitationRateMeasurement)
             {
                 icon = FontSymbol.WEATHER_RAINY;
-                deviceType = DeviceTypeEnum.RainSensor;
+                deviceType = DeviceTypeEnum.RainGauge;
             }
             else if (IsWindMeasurement)
             {
                 icon = FontSymbol.WEATHER_WINDY;
-                deviceType = DeviceTypeEnum.WindSensor;
+                deviceType = DeviceTypeEnum.WindGauge;
             }
             else if (IsCarbonDioxideMeasurement)
             {
-                icon = FontSymbol.HELP;
+                icon = FontSymbol.Help;
                 deviceType = DeviceTypeEnum.CarbonDioxideSensor;
             }
             else if (IsWaterSensor)
@@ -406,53 +406,53 @@ namespace AlveMex.AutoGen
             }
             else if (IsContactSensor)
             {
-                icon = FontSymbol.HELP;
+                icon = FontSymbol.Help;
                 deviceType = DeviceTypeEnum.ContactSensor;
             }
             else if (IsPresenceSensor)
             {
-                icon = FontSymbol.AIRPLANE;
+                icon = FontSymbol.Airplane;
                 deviceType = DeviceTypeEnum.PresenceSensor;
             }
             else if (IsMotionSensor)
             {
-                icon = FontSymbol.AIRPLANE;
+                icon = FontSymbol.Airplane;
                 deviceType = DeviceTypeEnum.MotionSensor;
             }
             else if (IsOccupancySensor)
             {
-                icon = FontSymbol.AIRPLANE;
+                icon = FontSymbol.Airplane;
                 deviceType = DeviceTypeEnum.OccupancySensor;
             }
             else if (IsIlluminanceMeasurement)
             {
-                icon = FontSymbol.HELP;
-                deviceType = DeviceTypeEnum.LightSensor;
+                icon = FontSymbol.Help;
+                deviceType = DeviceTypeEnum.IlluminanceSensor;
             }
             else if (IsSoundSensor)
             {
-                icon = FontSymbol.HELP;
+                icon = FontSymbol.Help;
                 deviceType = DeviceTypeEnum.SoundSensor;
             }
             else if (IsAccelerationSensor)
             {
-                icon = FontSymbol.HELP;
-                deviceType = DeviceTypeEnum.Accelerometer;
+                icon = FontSymbol.Help;
+                deviceType = DeviceTypeEnum.AccelerationSensor;
             }
             else if (IsTemperatureAlarm)
             {
-                icon = FontSymbol.THERMOMETER;
+                icon = FontSymbol.Thermometer;
                 deviceType = DeviceTypeEnum.TemperatureAlarm;
             }
             else if (IsBinarySensor)
             {
-                icon = FontSymbol.HELP;
+                icon = FontSymbol.Help;
                 deviceType = DeviceTypeEnum.BinarySensor;
             }
 
             else if (IsTemperatureMeasurement)
             {
-                icon = FontSymbol.THERMOMETER;
+                icon = FontSymbol.Thermometer;
                 deviceType = DeviceTypeEnum.TemperatureSensor;
             }
             else if (IsRelativeHumidityMeasurement)
@@ -462,42 +462,42 @@ namespace AlveMex.AutoGen
             }
             else if (IsPressureMeasurement)
             {
-                icon = FontSymbol.GAUGE;
+                icon = FontSymbol.Gauge;
                 deviceType = DeviceTypeEnum.PressureSensor;
             }
             else if (IsEnergyMeter)
             {
-                icon = FontSymbol.GAUGE;
+                icon = FontSymbol.Gauge;
                 deviceType = DeviceTypeEnum.EnergyMeter;
             }
             else if (IsPowerMeter)
             {
-                icon = FontSymbol.GAUGE;
+                icon = FontSymbol.Gauge;
                 deviceType = DeviceTypeEnum.PowerMeter;
             }
             else if (IsVoltageMeasurement)
             {
-                icon = FontSymbol.GAUGE;
-                deviceType = DeviceTypeEnum.VoltageMeter;
+                icon = FontSymbol.Gauge;
+                deviceType = DeviceTypeEnum.Voltmeter;
             }
             else if (IsBattery)
             {
-                icon = FontSymbol.BATTERY;
+                icon = FontSymbol.Battery;
                 deviceType = DeviceTypeEnum.Battery;
             }
             else if (IsScene)
             {
-                icon = FontSymbol.PALETTE;
-                deviceType = DeviceTypeEnum.ManualScene;
+                icon = FontSymbol.Palette;
+                deviceType = DeviceTypeEnum.Scene;
             }
             else if (IsAlexa)
             {
                 icon = FontSymbol.APPLE_SIRI;
-                deviceType = DeviceTypeEnum.AlexaSmartSpeaker;
+                deviceType = DeviceTypeEnum.Alexa;
             }
             else if (IsGenericSensor)
             {
-                icon = FontSymbol.HELP;
+                icon = FontSymbol.Help;
                 deviceType = DeviceTypeEnum.GenericSensor;
             }
             else if (IsValue)
@@ -508,27 +508,27 @@ namespace AlveMex.AutoGen
             else if (IsHSSecuritySystem)
             {
                 icon = FontSymbol.SHIELD_SECURITY;
-                deviceType = DeviceTypeEnum.HomeSeerSecuritySystem;
+                deviceType = DeviceTypeEnum.HSSecuritySystem;
             }
             else if (IsHSSecurityZone)
             {
                 icon = FontSymbol.SHIELD_SECURITY;
-                deviceType = DeviceTypeEnum.HomeSeerSecurityZone;
+                deviceType = DeviceTypeEnum.HSSecurityZone;
             }
             else if (IsHSStatusSwitch)
             {
-                icon = FontSymbol.LIGHTBULB;
-                deviceType = DeviceTypeEnum.HomeSeerStatusSwitch;
+                icon = FontSymbol.Lightbulb;
+                deviceType = DeviceTypeEnum.HSStatusSwitch;
             }
             else if (IsHomeSeerDevice)
             {
-                icon = FontSymbol.HELP;
-                deviceType = DeviceTypeEnum.HomeSeerDevice;
+                icon = FontSymbol.Help;
+                deviceType = DeviceTypeEnum.HSDevice;
             }
             else if (IsFibaroValue)
             {
-                icon = FontSymbol.HELP;
-                deviceType = DeviceTypeEnum.FibaroValue;
+                icon = FontSymbol.Help;
+                deviceType = DeviceTypeEnum.FibaroDevice;
             }
 
             // The template file names are built from the enum name. Renaming a DeviceTypeEnum

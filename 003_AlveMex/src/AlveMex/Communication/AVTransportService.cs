@@ -121,7 +121,7 @@ namespace AlveMex.Communication
 
         protected virtual string DefaultPlayModes => "shuffle,repeat,repeatone";
 
-        public AVTransportService(Device device)
+        public AVTransportService(AlveMex.Net.Upnp.Data.Device device)
             : base(device, ID)
         {
             CurrentValidPlayModes = DefaultPlayModes;

@@ -11,7 +11,7 @@ namespace AlveMex.Communication
 
         public AlveMex.Data.AlexaVariable Data => base.Data as AlveMex.Data.AlexaVariable;
 
-        public AlexaVariable(AlexaVoiceService source, AlveMex.Data.AlexaVariable data) : base(data)
+        public AlexaVariable(AlveMex.Data.AlexaVoiceService source, AlveMex.Data.AlexaVariable data) : base(data)
         {
             Device = source.Devices.Where(x => x.Name == data.DeviceName).FirstOrDefault();
         }

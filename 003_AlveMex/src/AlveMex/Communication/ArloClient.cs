@@ -7,10 +7,8 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using System.Threading;
-using AlveMex.Common;
 using AlveMex.Data;
 using AlveMex.Net.Connectivity;
-using AlveMex.Resources;
 using AlveMex.Net.Http;
 
 namespace AlveMex.Communication

@@ -26,7 +26,7 @@ namespace AlveMex.Communication
         {
             // The source "Stream" means the live snapshot with poster and timestamp. Any other
             // source is used directly as the URL.
-            StreamProperties properties = new StreamProperties() { Codec = StreamDecoder.HRjpeg };
+            StreamProperties properties = new StreamProperties() { Codec = StreamDecoder.Mjpeg };
             if (source == "Stream")
             {
                 properties.IsSnapshot = true;
@@ -323,7 +323,7 @@ namespace AlveMex.Communication
                     lite.Items.Add(new MediaObject()
                     {
                         Id = timestamp.ToString(),
-                        FontIcon = FontSymbol.camera,
+                        FontIcon = FontSymbol.Camera,
                         Title = title,
                         MediaType = contentType.Contains("video") ? MediaType.Video : MediaType.Image,
                         ResourceUri = (string)jitem["presignedContentUrl"],

@@ -7,20 +7,20 @@ namespace AlveMex.Communication
     /// </summary>
     internal class ArloVariableGenerator : BaseVariableGenerator
     {
-        protected override RemappedVariable CreateAlarmVariable(Device device) {
-            var alarmVariable = new RemappedVariable(new ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.Alarm });
+        protected override AlveMex.Data.RemappedVariable CreateAlarmVariable(Device device) {
+            var alarmVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.siren_state });
             // Raw "off"/"on" are lower case and must match exactly; "on" shows as Siren.
             alarmVariable.AddMapping("off", "Off");
             alarmVariable.AddMapping("on", "Siren");
             return alarmVariable;
         }
 
-        protected override BaseDeviceVariable CreateBatteryVariable(Device device) {
-            return new ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.Battery };
+        protected override AlveMex.Data.BaseDeviceVariable CreateBatteryVariable(Device device) {
+            return new AlveMex.Data.ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.battery_level };
         }
 
-        protected override RemappedVariable CreateMotionVariable(Device device) {
-            RemappedVariable motionVariable = new RemappedVariable(new ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.Motion });
+        protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device) {
+            AlveMex.Data.RemappedVariable motionVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.motion_detected });
             // Motion, sound and light arrive as "true"/"false" strings and are mapped the same
             // way.
             motionVariable.AddMapping("false", "Inactive");
@@ -28,15 +28,15 @@ namespace AlveMex.Communication
             return motionVariable;
         }
 
-        protected override RemappedVariable CreateSoundVariable(Device device) {
-            RemappedVariable soundVariable = new RemappedVariable(new ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.Sound });
+        protected override AlveMex.Data.RemappedVariable CreateSoundVariable(Device device) {
+            AlveMex.Data.RemappedVariable soundVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.audio_detected });
             soundVariable.AddMapping("false", "NotDetected");
             soundVariable.AddMapping("true", "Detected");
             return soundVariable;
         }
 
-        protected override RemappedVariable CreateSwitchVariable(Device device) {
-            RemappedVariable switchVariable = new RemappedVariable(new ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.Light });
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device) {
+            AlveMex.Data.RemappedVariable switchVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ArloVariable() { Identifier = device.Id, Attribute = ArloAttribute.is_streaming });
             switchVariable.AddMapping("false", "Off");
             switchVariable.AddMapping("true", "On");
             return switchVariable;

@@ -1,4 +1,5 @@
 using AlveMex.Data;
+using SourceDeviceCapability = AlveMex.Data.DeviceAttribute;
 using System;
 using System.Collections.Generic;
 using System.Threading;

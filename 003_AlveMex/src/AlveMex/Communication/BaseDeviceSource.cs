@@ -7,7 +7,6 @@ using AlveMex;
 using AlveMex.Settings;
 using AlveMex.Data;
 using AlveMex.AutoGen;
-using AlveMex.Forms;
 
 namespace AlveMex.Communication
 {
@@ -420,7 +419,7 @@ namespace AlveMex.Communication
 
             // add to collection and order by name
             sourceData.Devices.AddRange(currentDeviceObjects.Concat(newDeviceObjects).OrderBy(x => x.Name));
-            sourceData.Devices.EndUpdate(recalcAndUpdate: true); // return to normal, save and recalc
+            sourceData.Devices.EndUpdate(raiseCollectionChanged: true); // return to normal, save and recalc
 
             return new SyncResult(newDeviceObjects);
         }

@@ -25,18 +25,18 @@ namespace AlveMex.Communication
             switch (propertyName)
             {
                 case nameof(AlveMex.Data.BaseDeviceSource.Devices):
-                    if (SourceData is AlexaVoiceService)
+                    if (SourceData is AlveMex.Data.AlexaVoiceService)
                         return "Voice Shortcuts";
                     return "Devices";
-                case nameof(AlexaVoiceService.OAuthClientID):
+                case "OAuthClientID":
                     return "OAuth Client ID";
-                case nameof(AlexaVoiceService.OAuthClientSecret):
+                case "OAuthClientSecret":
                     return "OAuth Client Secret";
-                case nameof(WakeOnLanService.Timeout):
+                case "Timeout":
                     return "Timeout (milliseconds)";
-                case nameof(WakeOnLanService.RefreshRate):
+                case "RefreshRate":
                     return "RefreshRate (milliseconds)";
-                case nameof(WakeOnLanService.HostName):
+                case "HostName":
                     return "IP Address";
             }
 
@@ -71,7 +71,7 @@ namespace AlveMex.Communication
                 var editor = Source.CreateDeviceEditor(newDevice);
 
                 if (await DeviceService.Current.AppManager.ShowEditor(editor,
-                    new EditorOptions { IsDeleteButtonVisible = false, IsNameEntryVisible = false }) == EditorResult.OK)
+                    new EditorOptions { IsDeleteButtonVisible = false, IsNameEntryVisible = false }) == EditorResult.Save)
                 {
                     var currentDeviceNames = Devices.Current.Sources.SelectMany(x => x.Devices).Select(y => y.Name).ToList();
                     newDevice.Name = NameGenerator.Generate(newDevice.DisplayName, (x) => { return !currentDeviceNames.Contains(x); });
@@ -87,7 +87,7 @@ namespace AlveMex.Communication
 
         public override ListViewParameters GetListViewParameters(string propertyName)
         {
-            if (propertyName == nameof(WakeOnLanService.Devices))
+            if (propertyName == "Devices")
             {
                 return new ListViewParameters
                 {
@@ -107,14 +107,14 @@ namespace AlveMex.Communication
         {
             switch (propertyName)
             {
-                case nameof(AlexaVoiceService.Settings):
-                case nameof(HarmonyHubService.CodeSets):
+                case "Settings":
+                case "CodeSets":
                     return DeviceService.Current.Platform == MobileOS.Android;
-                case nameof(WakeOnLanService.Devices):
+                case "Devices":
                     return DeviceService.Current.Platform != MobileOS.Android && Source.CanAddDeviceObjects;
-                case nameof(WakeOnLanService.FileName):
-                case nameof(WakeOnLanService.RefreshRate):
-                case nameof(WakeOnLanService.Variables):
+                case "FileName":
+                case "RefreshRate":
+                case "Variables":
                     return false;
             }
             return base.IsVisible(propertyName, visible);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using AlveMex.Data;
+using CapabilityStrings = AlveMex.Data.Capability;
 
 namespace AlveMex.Communication
 {
@@ -13,7 +14,7 @@ namespace AlveMex.Communication
 		protected BaseDeviceSource _source;
 
 		protected bool UseCelsius => false; /* false => use Fahrenheit */
-		List<BaseDeviceVariable> Variables { get; set; }
+		List<AlveMex.Data.BaseDeviceVariable> Variables { get; set; }
 
 		/// <summary>
 		/// Input that is null or does not parse gives 0, because int.TryParse sets its out value to
@@ -43,155 +44,155 @@ namespace AlveMex.Communication
 		/// Each Create method below is a hook for subclasses. Returning null means the device
 		/// source has no such attribute, and nothing is added for it.
 		/// </summary>
-		protected virtual BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute) => null;
-		protected virtual BaseDeviceVariable CreateLqiVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateRssiVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateLqiVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateRssiVariable(Device device) => null;
 
-		protected virtual RemappedVariable CreateAccelerationVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateAirQualityVariable(Device device) => null;
-		protected virtual RemappedVariable CreateAlarmVariable(Device device) => null;
-		protected virtual RemappedVariable CreateHomeModeVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateAccelerationVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAirQualityVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateAlarmVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateHomeModeVariable(Device device) => null;
 
-		protected virtual BaseDeviceVariable CreateAccuracyVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateAltitudeAccuracyVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateLastUpdateTimeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateLatitudeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateLongitudeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSpeedVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateValueVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSensorVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateLocationVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateLocationModeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedLocationModesVariable(Device device) => null;
-		protected virtual RemappedVariable CreateSecuritySystemStatusVariable(Device device) => null;
-		protected virtual RemappedVariable CreateRobotCleanerMovementVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateRobotCleanerPowerModeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedRobotCleanerPowerModesVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateBatteryVariable(Device device) => null;
-		protected virtual RemappedVariable CreateBinaryVariable(Device device) => null;
-		protected virtual RemappedVariable CreateTemperatureAlarmVariable(Device device) => null;
-		protected virtual RemappedVariable CreateOccupancyVariable(Device device) => null;
-		protected virtual RemappedVariable CreateButtonVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateCarbonDioxideVariable(Device device) => null;
-		protected virtual RemappedVariable CreateCarbonMonoxideVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateCarbonMonoxideLevelVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateColorVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateColorTemperatureVariable(Device device) => null;
-		protected virtual RemappedVariable CreateContactVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateCurrentVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateCommandVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateGroupCommandVariable(Device device) => null;
-		protected virtual RemappedVariable CreateValveVariable(Device device) => null;
-		protected virtual RemappedVariable CreatePresenceVariable(Device device) => null;
-		protected virtual RemappedVariable CreateWaterVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateCoolingSetpointVariable(Device device) => null;
-		protected virtual RemappedVariable CreateDoorVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateEnergyVariable(Device device) => null;
-		protected virtual RemappedVariable CreateFanSpeedVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateVoltageVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAccuracyVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAltitudeAccuracyVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateLastUpdateTimeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateLatitudeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateLongitudeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSpeedVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateValueVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSensorVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateLocationVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateLocationModeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedLocationModesVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateSecuritySystemStatusVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateRobotCleanerMovementVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateRobotCleanerPowerModeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedRobotCleanerPowerModesVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateBatteryVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateBinaryVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateTemperatureAlarmVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateOccupancyVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateButtonVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateCarbonDioxideVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateCarbonMonoxideVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateCarbonMonoxideLevelVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateColorVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateColorTemperatureVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateContactVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateCurrentVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateCommandVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateGroupCommandVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateValveVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreatePresenceVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateWaterVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateCoolingSetpointVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateDoorVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateEnergyVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateFanSpeedVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateVoltageVariable(Device device) => null;
 
 		/// <summary>
 		/// These three always return a new variable whose default value names the UI page to open.
 		/// They are not virtual, so subclasses cannot change them.
 		/// </summary>
-		LocalVariable CreateEventsVariable(Device device) => new LocalVariable { DefaultValue = "EventBrowser" };
-		LocalVariable CreateSourcesVariable(Device device) => new LocalVariable { DefaultValue = "MediaBrowser" };
-		protected virtual BaseDeviceVariable CreateExtraMediaBrowserVariable(Device device) => null;
-		LocalVariable CreatePlaybackQueueVariable(Device device) => new LocalVariable { DefaultValue = "PlaybackQueue" };
+		AlveMex.Data.LocalVariable CreateEventsVariable(Device device) => new AlveMex.Data.LocalVariable { DefaultValue = "EventBrowser" };
+		AlveMex.Data.LocalVariable CreateSourcesVariable(Device device) => new AlveMex.Data.LocalVariable { DefaultValue = "MediaBrowser" };
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateExtraMediaBrowserVariable(Device device) => null;
+		AlveMex.Data.LocalVariable CreatePlaybackQueueVariable(Device device) => new AlveMex.Data.LocalVariable { DefaultValue = "PlaybackQueue" };
 
-		protected virtual BaseDeviceVariable CreatePowerVariable(Device device) => null;
-		protected virtual RemappedVariable CreatePowerSourceVariable(Device device) => null;
-		protected virtual RemappedVariable CreateSmokeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateHeatingSetpointVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateHumidityVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateLevelVariable(Device device) => null;
-		protected virtual RemappedVariable CreateLockVariable(Device device) => null;
-		protected virtual RemappedVariable CreateMotionVariable(Device device) => null;
-		protected virtual RemappedVariable CreateMuteVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreatePressureVariable(Device device) => null;
-		protected virtual RemappedVariable CreateSwitchVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateTemperatureVariable(Device device) => null;
-		protected virtual RemappedVariable CreateThermostatFanModeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device) => null;
-		protected virtual RemappedVariable CreateThermostatModeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreatePowerVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreatePowerSourceVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateSmokeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateHeatingSetpointVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateLockVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateMotionVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateMuteVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreatePressureVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateThermostatFanModeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateThermostatModeVariable(Device device) => null;
 		/// <summary>
 		/// Unlike most hooks, this one has a non-null default built from the device's setpoint
 		/// capabilities.
 		/// </summary>
-		protected virtual BaseDeviceVariable CreateSupportedThermostatModesVariable(Device device) => BuildDefaultSupportedThermostatModesVariable(device);
-		protected virtual RemappedVariable CreateThermostatOperatingStateVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateVolumeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateBassVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateTrebleVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSoundModeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedSoundModesVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateVolumeDecibelVariable(Device device) => null;
-		protected virtual RemappedVariable CreateWeatherVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateForecastVariable(Device device) => null;
-		protected virtual RemappedVariable CreateWindowShadeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSceneVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedScenesVariable(Device device) => null;
-		protected virtual RemappedVariable CreateSoundVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSoundLevelVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatModesVariable(Device device) => BuildDefaultSupportedThermostatModesVariable(device);
+		protected virtual AlveMex.Data.RemappedVariable CreateThermostatOperatingStateVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateBassVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateTrebleVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSoundModeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedSoundModesVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateVolumeDecibelVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateWeatherVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateForecastVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateWindowShadeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSceneVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedScenesVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateSoundVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSoundLevelVariable(Device device) => null;
 
-		protected virtual BaseDeviceVariable CreateMediaCommandVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateInputSourceVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedInputSourcesVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreatePlaybackShuffleVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreatePlaybackStatusVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreatePlaybackTimeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateTvChannelNameVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateTvChannelNumberVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateTvChannelProgramTitleVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateUltravioletIndexVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateInputSourceVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedInputSourcesVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreatePlaybackShuffleVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreatePlaybackTimeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateTvChannelNameVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateTvChannelNumberVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateTvChannelProgramTitleVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateUltravioletIndexVariable(Device device) => null;
 
-		protected virtual BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateAudioTrackDataDurationVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateAudioTrackDataStationVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateIlluminanceVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSnapshotVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateWindVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateWindDirectionVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateWindGustVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateMinimumTemperatureVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateMaximumTemperatureVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreatePrecipitationLevelVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreatePrecipitationRateVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateThermostatHoldStateVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateThermostatHoldEndTimeVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateThermostatHoldActivityVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedThermostatHoldActivitiesVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataDurationVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataStationVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateIlluminanceVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSnapshotVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateWindVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateWindDirectionVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateWindGustVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateMinimumTemperatureVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateMaximumTemperatureVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreatePrecipitationLevelVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreatePrecipitationRateVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateThermostatHoldStateVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateThermostatHoldEndTimeVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateThermostatHoldActivityVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatHoldActivitiesVariable(Device device) => null;
 
-		protected virtual RemappedVariable CreateDishwasherJobStateVariable(Device device) => null;
-		protected virtual RemappedVariable CreateDryerJobStateVariable(Device device) => null;
-		protected virtual RemappedVariable CreateOvenJobStateVariable(Device device) => null;
-		protected virtual RemappedVariable CreateWasherJobStateVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateCompletionTimeVariable(Device device) => null;
-		protected virtual RemainingTimeVariable CreateRemainingTimeVariable(Device device) => null;
-		protected virtual RemappedVariable CreateMachineStateVariable(Device device) => null;
-		protected virtual BaseDeviceVariable CreateSupportedMachineStatesVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateDishwasherJobStateVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateDryerJobStateVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateOvenJobStateVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateWasherJobStateVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateCompletionTimeVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemainingTimeVariable CreateRemainingTimeVariable(Device device) => null;
+		protected virtual AlveMex.Data.RemappedVariable CreateMachineStateVariable(Device device) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateSupportedMachineStatesVariable(Device device) => null;
 
-		protected virtual BaseDeviceVariable CreateLastChangedVariable(Device device, string attribute) => null;
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateLastChangedVariable(Device device, string attribute) => null;
 
 		/// <summary>
 		/// Virtual with a non-null default, so video stream devices get a "Stream" variable unless
 		/// a subclass returns null.
 		/// </summary>
-		protected virtual BaseDeviceVariable CreateStreamVariable(Device device) => new LocalVariable { DefaultValue = "Stream" };
+		protected virtual AlveMex.Data.BaseDeviceVariable CreateStreamVariable(Device device) => new AlveMex.Data.LocalVariable { DefaultValue = "Stream" };
 
 		/// <summary>
 		/// Adds one attribute as a group: any input variables first, then the value, the unit and
 		/// the state variable that ties them together. A null value variable adds nothing at all,
 		/// not even a unit or state.
 		/// </summary>
-		void AddVariable(Device device, string attribute, BaseDeviceVariable valueVariable)
+		void AddVariable(Device device, string attribute, AlveMex.Data.BaseDeviceVariable valueVariable)
 		{
 			if (valueVariable != null)
 			{
@@ -202,8 +203,8 @@ namespace AlveMex.Communication
 
 				// Every attribute gets its own empty unit variable. The state variable holds a
 				// reference to it, so the same instance must be the one added to the list.
-				var unitVariable = new LocalVariable();
-				var stateVariable = new AttributeStateVariable(device, attribute, valueVariable, unitVariable)
+				var unitVariable = new AlveMex.Data.LocalVariable();
+				var stateVariable = new AlveMex.Data.AttributeStateVariable(device, attribute, valueVariable, unitVariable)
 				{
 					Name = variableName
 				};
@@ -241,7 +242,7 @@ namespace AlveMex.Communication
 		/// Same as the three-argument overload, plus an optional "Last" variable holding when the
 		/// attribute last changed.
 		/// </summary>
-		void AddVariable(Device device, string attribute, BaseDeviceVariable valueVariable, bool generateLastChangedVariable)
+		void AddVariable(Device device, string attribute, AlveMex.Data.BaseDeviceVariable valueVariable, bool generateLastChangedVariable)
 		{
 			// When the value variable is null, no last-changed variable is made either, even if
 			// one was asked for.
@@ -280,13 +281,13 @@ namespace AlveMex.Communication
 		/// AddVariable helpers only work during a call to this method, and two calls must not
 		/// overlap on the same instance.
 		/// </summary>
-		public IEnumerable<BaseDeviceVariable> Generate(BaseDeviceSource source)
+		public IEnumerable<AlveMex.Data.BaseDeviceVariable> Generate(BaseDeviceSource source)
 		{
 			// Kept in a field so the virtual Create methods in subclasses can read the current
 			// source while they build variables.
 			_source = source;
 
-			Variables = new List<BaseDeviceVariable>();
+			Variables = new List<AlveMex.Data.BaseDeviceVariable>();
 
 			foreach (var device in source.Data.Devices)
 			{
@@ -294,15 +295,15 @@ namespace AlveMex.Communication
 				// the fixed value of the device's "Type" variable.
 				string deviceType = device.GetType().Name;
 
-				Variables.Add(new DevicePropertyVariable(CreateVariableName(device, "Capabilities"), device, "Capabilities"));
-				Variables.Add(new DevicePropertyVariable(CreateVariableName(device, "DetailsTemplate"), device, "DetailsTemplate"));
-				Variables.Add(new DevicePropertyVariable(CreateVariableName(device, "DeviceType"), device, "DeviceType"));
-				Variables.Add(new DevicePropertyVariable(CreateVariableName(device, "DisplayName"), device, "DisplayName"));
-				Variables.Add(new DevicePropertyVariable(CreateVariableName(device, "Icon"), device, "Icon"));
-				Variables.Add(new DevicePropertyVariable(CreateVariableName(device, "Id"), device, "Id"));
-				Variables.Add(new DevicePropertyVariable(CreateVariableName(device, "Name"), device, "Name"));
-				Variables.Add(new DevicePropertyVariable(CreateVariableName(device, "TileTemplate"), device, "TileTemplate"));
-				Variables.Add(new LocalVariable(CreateVariableName(device, "Type"), deviceType));
+				Variables.Add(new AlveMex.Data.DevicePropertyVariable(CreateVariableName(device, "Capabilities"), device, "Capabilities"));
+				Variables.Add(new AlveMex.Data.DevicePropertyVariable(CreateVariableName(device, "DetailsTemplate"), device, "DetailsTemplate"));
+				Variables.Add(new AlveMex.Data.DevicePropertyVariable(CreateVariableName(device, "DeviceType"), device, "DeviceType"));
+				Variables.Add(new AlveMex.Data.DevicePropertyVariable(CreateVariableName(device, "DisplayName"), device, "DisplayName"));
+				Variables.Add(new AlveMex.Data.DevicePropertyVariable(CreateVariableName(device, "Icon"), device, "Icon"));
+				Variables.Add(new AlveMex.Data.DevicePropertyVariable(CreateVariableName(device, "Id"), device, "Id"));
+				Variables.Add(new AlveMex.Data.DevicePropertyVariable(CreateVariableName(device, "Name"), device, "Name"));
+				Variables.Add(new AlveMex.Data.DevicePropertyVariable(CreateVariableName(device, "TileTemplate"), device, "TileTemplate"));
+				Variables.Add(new AlveMex.Data.LocalVariable(CreateVariableName(device, "Type"), deviceType));
 
 				// Groups also get a "Members" variable whose default array is taken from the group
 				// once, at generation time.
@@ -310,7 +311,7 @@ namespace AlveMex.Communication
 				{
 					var deviceGroup = device as DeviceGroup;
 
-					Variables.Add(new LocalVariable
+					Variables.Add(new AlveMex.Data.LocalVariable
 					{
 						Name = CreateVariableName(device, "Members"),
 						DefaultArray = deviceGroup.GetMembersArray()
@@ -443,7 +444,7 @@ namespace AlveMex.Communication
 							// The events, media browser and playback queue variables come from
 							// non-virtual methods that never return null, so these cases always
 							// add their variables.
-							case CapabilityStrings.Events:
+							case CapabilityStrings.EventBrowser:
 								AddVariable(device, "EventBrowser", CreateEventsVariable(device));
 								break;
 
@@ -783,7 +784,7 @@ namespace AlveMex.Communication
 		/// Offers heating and cooling modes based on which setpoint capabilities the device lists.
 		/// Heat only gives [Heat, Off], both give [Heat, Cool, Auto, Off], and neither gives [Off].
 		/// </summary>
-		BaseDeviceVariable BuildDefaultSupportedThermostatModesVariable(Device device)
+		AlveMex.Data.BaseDeviceVariable BuildDefaultSupportedThermostatModesVariable(Device device)
 		{
 			var modes = new List<string>();
 
@@ -800,7 +801,7 @@ namespace AlveMex.Communication
 			// Off is always the last mode, so the list is never empty.
 			modes.Add("Off");
 
-			return new LocalVariable { DefaultArray = modes.ToArray() };
+			return new AlveMex.Data.LocalVariable { DefaultArray = modes.ToArray() };
 		}
 	}
 }

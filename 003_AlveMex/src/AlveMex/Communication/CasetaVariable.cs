@@ -74,10 +74,10 @@ namespace AlveMex.Communication
                 // Medium is the only speed without the alternate flag, so it is the one used when
                 // the switch is turned on; the others only map readings back.
                 casetaVariable.AddMapping("Off", "Off");
-                casetaVariable.AddMapping("Low", "On", allowAlternate: true);
+                casetaVariable.AddMapping("Low", "On", true);
                 casetaVariable.AddMapping("Medium", "On");
-                casetaVariable.AddMapping("MediumHigh", "On", allowAlternate: true);
-                casetaVariable.AddMapping("High", "On", allowAlternate: true);
+                casetaVariable.AddMapping("MediumHigh", "On", true);
+                casetaVariable.AddMapping("High", "On", true);
 
                 return casetaVariable;
             }
@@ -272,9 +272,9 @@ namespace AlveMex.Communication
                 if (retry == true)
                 {
                     var newData = new Data.IPObject();
-                    var editor = new Data.IPObjectEditor(newData);
+                    var editor = new Data.IPObjectEditor(newData, false);
                     var result = await DeviceService.Current.AppManager.ShowEditorOnMain(editor, new Data.EditorOptions() { IsNameEntryVisible = false });
-                    if (result == Data.EditorResult.Done)
+                    if (result == Data.EditorResult.Save)
                     {
                         // A typed address has no MAC, so a later run can only match it by host.
                         results.Add(new Data.CasetaClient() { DisplayName = "Lutron Caseta", Host = newData.IPAddress });

@@ -8,6 +8,15 @@ using System.Xml;
 
 namespace AlveMex.Communication
 {
+    /// <summary>
+    /// The Browse flag of the UPnP content directory; the names are sent as they are.
+    /// </summary>
+    enum BrowseFlag
+    {
+        BrowseMetadata,
+        BrowseDirectChildren
+    }
+
     class ContentDirectoryService : UpnpServiceBase
     {
         public const string ID = "urn:upnp-org:serviceId:ContentDirectory";

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Xml;
 using AlveMex.Data;
 using AlveMex.Net;
-using System.Net.Mqtt.Bindings;
 using System.Net.Mqtt.Sdk.Bindings;
 using System.IO;
 using AlveMex.Net.Connectivity;

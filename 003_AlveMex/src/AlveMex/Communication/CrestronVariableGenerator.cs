@@ -8,7 +8,7 @@ namespace AlveMex.Communication
     /// </summary>
     class CrestronVariableGenerator : BaseVariableGenerator
     {
-        private CrestronControllerVariable CreateCrestronVariable(Device device)
+        private AlveMex.Data.CrestronControllerVariable CreateCrestronVariable(Device device)
         {
             string joinTypeString;
             string joinNumber;
@@ -35,7 +35,7 @@ namespace AlveMex.Communication
                     break;
             }
 
-            CrestronControllerVariable crestronVariable = new CrestronControllerVariable()
+            AlveMex.Data.CrestronControllerVariable crestronVariable = new AlveMex.Data.CrestronControllerVariable()
             {
                 JoinNumber = ConvertToInt(joinNumber),
                 JoinType = joinType
@@ -48,9 +48,9 @@ namespace AlveMex.Communication
         /// Each two-state kind wraps the same join variable and only differs in the names given to
         /// "false" and "true".
         /// </summary>
-        protected override RemappedVariable CreateAccelerationVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateAccelerationVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             // Keys are the lowercase strings "false" and "true"; values in another form will not
             // match these mappings.
             variable.AddMapping("false", "Inactive");
@@ -59,18 +59,18 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateCarbonMonoxideVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateCarbonMonoxideVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             variable.AddMapping("false", "Clear");
             variable.AddMapping("true", "Detected");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateContactVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateContactVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             // Contact and valve share Closed for false and Open for true; acceleration and motion
             // share Inactive/Active.
             variable.AddMapping("false", "Closed");
@@ -79,72 +79,72 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateMotionVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             variable.AddMapping("false", "Inactive");
             variable.AddMapping("true", "Active");
 
             return variable;
         }
 
-        protected override RemappedVariable CreatePresenceVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreatePresenceVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             variable.AddMapping("false", "NotPresent");
             variable.AddMapping("true", "Present");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateWaterVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWaterVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             variable.AddMapping("false", "Dry");
             variable.AddMapping("true", "Wet");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateSoundVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSoundVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             variable.AddMapping("false", "NotDetected");
             variable.AddMapping("true", "Detected");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateSmokeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSmokeVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             variable.AddMapping("false", "Clear");
             variable.AddMapping("true", "Detected");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             variable.AddMapping("false", "Off");
             variable.AddMapping("true", "On");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateLockVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateLockVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             variable.AddMapping("false", "Unlocked");
             variable.AddMapping("true", "Locked");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateValveVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateValveVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateCrestronVariable(device));
+            var variable = new AlveMex.Data.RemappedVariable(CreateCrestronVariable(device));
             variable.AddMapping("false", "Closed");
             variable.AddMapping("true", "Open");
 
@@ -154,37 +154,37 @@ namespace AlveMex.Communication
         /// <summary>
         /// Numeric readings are returned unmapped, so the raw join value passes straight through.
         /// </summary>
-        protected override BaseDeviceVariable CreateIlluminanceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateIlluminanceVariable(Device device)
         {
             return CreateCrestronVariable(device);
         }
 
-        protected override BaseDeviceVariable CreatePowerVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePowerVariable(Device device)
         {
             return CreateCrestronVariable(device);
         }
 
-        protected override BaseDeviceVariable CreateEnergyVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateEnergyVariable(Device device)
         {
             return CreateCrestronVariable(device);
         }
 
-        protected override BaseDeviceVariable CreateBatteryVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateBatteryVariable(Device device)
         {
             return CreateCrestronVariable(device);
         }
 
-        protected override BaseDeviceVariable CreateLevelVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device)
         {
             return CreateCrestronVariable(device);
         }
 
-        protected override BaseDeviceVariable CreateTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device)
         {
             return CreateCrestronVariable(device);
         }
 
-        protected override BaseDeviceVariable CreateHumidityVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device)
         {
             return CreateCrestronVariable(device);
         }

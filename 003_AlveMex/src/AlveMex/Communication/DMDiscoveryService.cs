@@ -27,12 +27,12 @@ namespace AlveMex.Communication
 
         #region Methods
 
-        public async Task<IEnumerable<BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken1)
+        public async Task<IEnumerable<AlveMex.Data.BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken1)
         {
             using (var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken1))
             {
                 var linkedToken = cts.Token;
-                var devices = new Dictionary<string, BaseDeviceSource>();
+                var devices = new Dictionary<string, AlveMex.Data.BaseDeviceSource>();
 
                 var currentDMs = new List<string>();
                 foreach (var source in Devices.Current.Sources)
@@ -75,9 +75,9 @@ namespace AlveMex.Communication
                                         // A HEOS client is offered only if none is configured and
                                         // some nested device has the ACT-Denon type. The ":HEOS"
                                         // suffix keeps its key apart from the receiver's.
-                                        if (!Devices.Current.Sources.OfType<HeosClient>().Any() &&
+                                        if (!Devices.Current.Sources.OfType<AlveMex.Data.HeosClient>().Any() &&
                                             Enumerable.Any(rootDevice.Flatten(x => x.Devices), x => x.DeviceType == "urn:schemas-denon-com:device:ACT-Denon:1"))
-                                                devices.Add(rootDevice.Udn + ":HEOS", new HeosClient { HostName = host });
+                                                devices.Add(rootDevice.Udn + ":HEOS", new AlveMex.Data.HeosClient { HostName = host });
 
                                         // After the first Denon or Marantz hit, the search waits 2
                                         // more seconds for others and then stops.
@@ -110,7 +110,7 @@ namespace AlveMex.Communication
                         var editor = new IPObjectEditor(ipObject, true, IsValidReceiver);
                         var result = await DeviceService.Current.AppManager.ShowEditorOnMain(editor, new EditorOptions { IsNameEntryVisible = false });
 
-                        if (result == EditorResult.Add)
+                        if (result == EditorResult.Save)
                         {
                             var source = new DMReceiver();
                             source.DisplayName = "Denon AVR";

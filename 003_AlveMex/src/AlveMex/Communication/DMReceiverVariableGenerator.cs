@@ -15,14 +15,14 @@ namespace AlveMex.Communication
         /// <summary>
         /// Zone 1 uses VolumeDb1a, and any unrecognised Id keeps that same default.
         /// </summary>
-        protected override BaseDeviceVariable CreateVolumeDecibelVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeDecibelVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.VolumeDb1a;
+            var attribute = DMReceiverAttribute.zone1_volume;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.VolumeDb1a; break;
-                case 2: attribute = DMReceiverAttribute.VolumeDb2a; break;
-                case 3: attribute = DMReceiverAttribute.VolumeDb3a; break;
+                case 1: attribute = DMReceiverAttribute.zone1_volume; break;
+                case 2: attribute = DMReceiverAttribute.zone2_volume; break;
+                case 3: attribute = DMReceiverAttribute.zone3_volume; break;
             }
             return new DMReceiverVariable
             {
@@ -34,12 +34,12 @@ namespace AlveMex.Communication
         /// Only zone 1 exposes a sound mode. Every other Id gets null, so callers must accept
         /// having no variable here.
         /// </summary>
-        protected override BaseDeviceVariable CreateSoundModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSoundModeVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.InputSoundMode;
+            var attribute = DMReceiverAttribute.surround_mode;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.InputSoundMode; break;
+                case 1: attribute = DMReceiverAttribute.surround_mode; break;
                 default: return null;
             }
             return new DMReceiverVariable
@@ -52,9 +52,9 @@ namespace AlveMex.Communication
         /// Lists the values of DMReceiver.SoundModes in that collection's enumeration order, the
         /// same for every zone.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedSoundModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedSoundModesVariable(Device device)
         {
-            return new LocalVariable
+            return new AlveMex.Data.LocalVariable
             {
                 DefaultArray = DMReceiver.SoundModes.Values.ToArray()
             };
@@ -64,14 +64,14 @@ namespace AlveMex.Communication
         /// Shuffle is carried on the per-zone device option attribute and translated by the shared
         /// shuffle remapping.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.DeviceOption;
+            var attribute = DMReceiverAttribute.zone1_player_shuffle;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.DeviceOption; break;
-                case 2: attribute = DMReceiverAttribute.DeviceOption2; break;
-                case 3: attribute = DMReceiverAttribute.DeviceOption3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_player_shuffle; break;
+                case 2: attribute = DMReceiverAttribute.zone2_player_shuffle; break;
+                case 3: attribute = DMReceiverAttribute.zone3_player_shuffle; break;
             }
             var variable = new DMReceiverVariable
             {
@@ -84,14 +84,14 @@ namespace AlveMex.Communication
         /// Mute is remapped into common terms by the base class helper, with one attribute per
         /// zone.
         /// </summary>
-        protected override RemappedVariable CreateMuteVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMuteVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.Mute;
+            var attribute = DMReceiverAttribute.zone1_mute;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.Mute; break;
-                case 2: attribute = DMReceiverAttribute.Mute2; break;
-                case 3: attribute = DMReceiverAttribute.Mute3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_mute; break;
+                case 2: attribute = DMReceiverAttribute.zone2_mute; break;
+                case 3: attribute = DMReceiverAttribute.zone3_mute; break;
             }
             var variable = new DMReceiverVariable
             {
@@ -104,14 +104,14 @@ namespace AlveMex.Communication
         /// Volume is read in the decibel-valued attribute, which is separate from the one
         /// CreateVolumeDecibelVariable uses.
         /// </summary>
-        protected override BaseDeviceVariable CreateVolumeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.VolumeInDb;
+            var attribute = DMReceiverAttribute.zone1_player_volume;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.VolumeInDb; break;
-                case 2: attribute = DMReceiverAttribute.VolumeInDb2; break;
-                case 3: attribute = DMReceiverAttribute.VolumeInDb3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_player_volume; break;
+                case 2: attribute = DMReceiverAttribute.zone2_player_volume; break;
+                case 3: attribute = DMReceiverAttribute.zone3_player_volume; break;
             }
             return new DMReceiverVariable
             {
@@ -123,14 +123,14 @@ namespace AlveMex.Communication
         /// Repeat mode rides on the per-zone Cursor7Select attribute and goes through the shared
         /// repeat remapping.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.Cursor7Select;
+            var attribute = DMReceiverAttribute.zone1_player_repeat;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.Cursor7Select; break;
-                case 2: attribute = DMReceiverAttribute.Cursor7Select2; break;
-                case 3: attribute = DMReceiverAttribute.Cursor7Select3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_player_repeat; break;
+                case 2: attribute = DMReceiverAttribute.zone2_player_repeat; break;
+                case 3: attribute = DMReceiverAttribute.zone3_player_repeat; break;
             }
             var variable = new DMReceiverVariable
             {
@@ -143,14 +143,14 @@ namespace AlveMex.Communication
         /// Playback status is taken from the zone's power on/off attribute, so the remapped status
         /// reflects power state.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.PowerOnOff;
+            var attribute = DMReceiverAttribute.zone1_player_playback;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.PowerOnOff; break;
-                case 2: attribute = DMReceiverAttribute.PowerOnOff2; break;
-                case 3: attribute = DMReceiverAttribute.PowerOnOff3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_player_playback; break;
+                case 2: attribute = DMReceiverAttribute.zone2_player_playback; break;
+                case 3: attribute = DMReceiverAttribute.zone3_player_playback; break;
             }
             var variable = new DMReceiverVariable
             {
@@ -159,14 +159,14 @@ namespace AlveMex.Communication
             return CreateRemappedPlaybackStatusVariable(variable);
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.AudioAlbum;
+            var attribute = DMReceiverAttribute.zone1_player_album;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.AudioAlbum; break;
-                case 2: attribute = DMReceiverAttribute.AudioAlbum2; break;
-                case 3: attribute = DMReceiverAttribute.AudioAlbum3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_player_album; break;
+                case 2: attribute = DMReceiverAttribute.zone2_player_album; break;
+                case 3: attribute = DMReceiverAttribute.zone3_player_album; break;
             }
             return new DMReceiverVariable
             {
@@ -174,14 +174,14 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.AudioAlbumArtUrl;
+            var attribute = DMReceiverAttribute.zone1_player_albumart_url;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.AudioAlbumArtUrl; break;
-                case 2: attribute = DMReceiverAttribute.AudioAlbumArtUrl2; break;
-                case 3: attribute = DMReceiverAttribute.AudioAlbumArtUrl3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_player_albumart_url; break;
+                case 2: attribute = DMReceiverAttribute.zone2_player_albumart_url; break;
+                case 3: attribute = DMReceiverAttribute.zone3_player_albumart_url; break;
             }
             return new DMReceiverVariable
             {
@@ -189,14 +189,14 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.AudioArtist;
+            var attribute = DMReceiverAttribute.zone1_player_artist;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.AudioArtist; break;
-                case 2: attribute = DMReceiverAttribute.AudioArtist2; break;
-                case 3: attribute = DMReceiverAttribute.AudioArtist3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_player_artist; break;
+                case 2: attribute = DMReceiverAttribute.zone2_player_artist; break;
+                case 3: attribute = DMReceiverAttribute.zone3_player_artist; break;
             }
             return new DMReceiverVariable
             {
@@ -204,14 +204,14 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.AudioPlaying;
+            var attribute = DMReceiverAttribute.zone1_player_source;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.AudioPlaying; break;
-                case 2: attribute = DMReceiverAttribute.AudioPlaying2; break;
-                case 3: attribute = DMReceiverAttribute.AudioPlaying3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_player_source; break;
+                case 2: attribute = DMReceiverAttribute.zone2_player_source; break;
+                case 3: attribute = DMReceiverAttribute.zone3_player_source; break;
             }
             return new DMReceiverVariable
             {
@@ -219,14 +219,14 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.AudioTrack;
+            var attribute = DMReceiverAttribute.zone1_player_track;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.AudioTrack; break;
-                case 2: attribute = DMReceiverAttribute.AudioTrack2; break;
-                case 3: attribute = DMReceiverAttribute.AudioTrack3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_player_track; break;
+                case 2: attribute = DMReceiverAttribute.zone2_player_track; break;
+                case 3: attribute = DMReceiverAttribute.zone3_player_track; break;
             }
             return new DMReceiverVariable
             {
@@ -238,14 +238,14 @@ namespace AlveMex.Communication
         /// Commands are written to the per-zone DirectSel attribute without remapping, so values
         /// pass through as given.
         /// </summary>
-        protected override BaseDeviceVariable CreateMediaCommandVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.DirectSel;
+            var attribute = DMReceiverAttribute.zone1_media_command;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.DirectSel; break;
-                case 2: attribute = DMReceiverAttribute.DirectSel2; break;
-                case 3: attribute = DMReceiverAttribute.DirectSel3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_media_command; break;
+                case 2: attribute = DMReceiverAttribute.zone2_media_command; break;
+                case 3: attribute = DMReceiverAttribute.zone3_media_command; break;
             }
             return new DMReceiverVariable
             {
@@ -257,12 +257,12 @@ namespace AlveMex.Communication
         /// The power and volume commands are offered in every zone. Zone 1 alone adds the menu,
         /// navigation and sound-mode commands.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
         {
             // These defaults equal the zone 1 choices, so any other Id behaves like zone 1 but
             // without the extra commands.
-            var playStatusasttr = DMReceiverAttribute.ListItems2;
-            var playModeattr = DMReceiverAttribute.ListItems;
+            var playStatusasttr = DMReceiverAttribute.zone1_player_playback_actions;
+            var playModeattr = DMReceiverAttribute.zone1_player_play_modes;
             var supportedMediaCommands = new List<string>
                 {
                     "PowerOff",
@@ -297,21 +297,21 @@ namespace AlveMex.Communication
                             };
                         supportedMediaCommands.AddRange(notpowerOffCommands);
                         // These repeat the defaults set above.
-                        playStatusasttr = DMReceiverAttribute.ListItems2;
-                        playModeattr = DMReceiverAttribute.ListItems;
+                        playStatusasttr = DMReceiverAttribute.zone1_player_playback_actions;
+                        playModeattr = DMReceiverAttribute.zone1_player_play_modes;
                         break;
 
                     }
                 case 2:
                     {
-                        playStatusasttr = DMReceiverAttribute.ListItems5;
-                        playModeattr = DMReceiverAttribute.ListItems4;
+                        playStatusasttr = DMReceiverAttribute.zone2_player_playback_actions;
+                        playModeattr = DMReceiverAttribute.zone2_player_play_modes;
                         break;
                     }
                 case 3:
                     {
-                        playStatusasttr = DMReceiverAttribute.ListItems7;
-                        playModeattr = DMReceiverAttribute.ListItems6;
+                        playStatusasttr = DMReceiverAttribute.zone3_player_playback_actions;
+                        playModeattr = DMReceiverAttribute.zone3_player_play_modes;
                         break;
                     }
 
@@ -341,14 +341,14 @@ namespace AlveMex.Communication
         /// Power is switched through the zone's PowerControl attribute with the shared on/off
         /// remapping.
         /// </summary>
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.PowerControl;
+            var attribute = DMReceiverAttribute.zone1_power;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.PowerControl; break;
-                case 2: attribute = DMReceiverAttribute.PowerControl2; break;
-                case 3: attribute = DMReceiverAttribute.PowerControl3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_power; break;
+                case 2: attribute = DMReceiverAttribute.zone2_power; break;
+                case 3: attribute = DMReceiverAttribute.zone3_power; break;
             }
             var variable = new DMReceiverVariable
             {
@@ -359,18 +359,18 @@ namespace AlveMex.Communication
 
         /// <summary>
         /// Translates the receiver's input codes into display names. Codes with no mapping here are
-        /// left to RemappedVariable's own handling.
+        /// left to AlveMex.Data.RemappedVariable's own handling.
         /// </summary>
-        protected override BaseDeviceVariable CreateInputSourceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateInputSourceVariable(Device device)
         {
-            var attribute = DMReceiverAttribute.InputFuncSelect;
+            var attribute = DMReceiverAttribute.zone1_source;
             switch (ConvertToInt(device.Id))
             {
-                case 1: attribute = DMReceiverAttribute.InputFuncSelect; break;
-                case 2: attribute = DMReceiverAttribute.InputFuncSelect2; break;
-                case 3: attribute = DMReceiverAttribute.InputFuncSelect3; break;
+                case 1: attribute = DMReceiverAttribute.zone1_source; break;
+                case 2: attribute = DMReceiverAttribute.zone2_source; break;
+                case 3: attribute = DMReceiverAttribute.zone3_source; break;
             }
-            var variable = new RemappedVariable(new DMReceiverVariable
+            var variable = new AlveMex.Data.RemappedVariable(new DMReceiverVariable
             {
                 Attribute = attribute
             });

@@ -19,7 +19,7 @@ namespace AlveMex.Communication
 
         public GroupDevice GroupDevice { get; }
 
-        public BaseDeviceSource SourceData { get; }
+        public AlveMex.Data.BaseDeviceSource SourceData { get; }
 
         public Device DeviceData => (Device)this.EditObject;
 
@@ -48,7 +48,7 @@ namespace AlveMex.Communication
             }
             // SourceData may be null when no device matches the name; the "is" checks below then
             // yield false.
-            Devices.TryFindDevice(variableData.Name, out _, out var found);
+            Devices.TryFindDevice(variableData.Name, out var found, out _);
             this.SourceData = found;
         }
 
@@ -80,7 +80,7 @@ namespace AlveMex.Communication
                 // The Id field is shown only for voice-service devices, where it holds the spoken
                 // command.
                 case (nameof(AlveMex.Data.Device.Id)):
-                    return this.SourceData is AlexaVoiceService;
+                    return this.SourceData is AlveMex.Data.AlexaVoiceService;
                 case (nameof(AlveMex.Data.Device.DisplayName)):
                     return true;
                 case (nameof(AlveMex.Data.Device.Icon)):
@@ -110,7 +110,7 @@ namespace AlveMex.Communication
         {
             if (propertyName == nameof(Device.Id))
             {
-                return this.SourceData is AlexaVoiceService ? "Voice Command" : "Id";
+                return this.SourceData is AlveMex.Data.AlexaVoiceService ? "Voice Command" : "Id";
             }
             return base.GetLabel(propertyName, defaultLabel);
         }

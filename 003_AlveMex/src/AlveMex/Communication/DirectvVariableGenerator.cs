@@ -12,9 +12,9 @@ namespace AlveMex.Communication
         /// Custom attributes are given a "$." prefix, so "foo" becomes "$.foo". Fixed attributes
         /// below are used without the prefix.
         /// </summary>
-        protected override BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute)
         {
-            return new DirectvVariable
+            return new AlveMex.Data.DirectvVariable
             {
                 Identifier = device.Id,
                 Attribute = "$." + attribute
@@ -25,9 +25,9 @@ namespace AlveMex.Communication
         /// The box reports power as lowercase "off" or "on", which is mapped to the common Off or
         /// On.
         /// </summary>
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            var variable = new RemappedVariable(new DirectvVariable
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.DirectvVariable
             {
                 Identifier = device.Id,
                 Attribute = "power"
@@ -41,9 +41,9 @@ namespace AlveMex.Communication
         /// Maps the box's key names to common command names. The numeric keys "0" to "9" become
         /// Number0 to Number9.
         /// </summary>
-        protected override BaseDeviceVariable CreateMediaCommandVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device)
         {
-            var variable = new RemappedVariable(new DirectvVariable
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.DirectvVariable
             {
                 Identifier = device.Id,
                 Attribute = "command"
@@ -98,7 +98,7 @@ namespace AlveMex.Communication
         /// left out. A command added to one list needs adding to the other when it should appear in
         /// the interface.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
         {
             var supportedMediaCommands = new List<string>();
             supportedMediaCommands.Add("Menu");
@@ -139,33 +139,33 @@ namespace AlveMex.Communication
             supportedMediaCommands.Add("Number0");
             supportedMediaCommands.Add("Hyphen");
             supportedMediaCommands.Add("NumberEnter");
-            return new LocalVariable
+            return new AlveMex.Data.LocalVariable
             {
                 DefaultArray = supportedMediaCommands.ToArray()
             };
         }
 
-        protected override BaseDeviceVariable CreateTvChannelNameVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTvChannelNameVariable(Device device)
         {
-            return new DirectvVariable
+            return new AlveMex.Data.DirectvVariable
             {
                 Identifier = device.Id,
                 Attribute = "channel_name"
             };
         }
 
-        protected override BaseDeviceVariable CreateTvChannelNumberVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTvChannelNumberVariable(Device device)
         {
-            return new DirectvVariable
+            return new AlveMex.Data.DirectvVariable
             {
                 Identifier = device.Id,
                 Attribute = "channel_number"
             };
         }
 
-        protected override BaseDeviceVariable CreateTvChannelProgramTitleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTvChannelProgramTitleVariable(Device device)
         {
-            return new DirectvVariable
+            return new AlveMex.Data.DirectvVariable
             {
                 Identifier = device.Id,
                 Attribute = "program_title"

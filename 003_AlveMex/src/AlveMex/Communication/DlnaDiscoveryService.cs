@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using AlveMex.Data.Communication;
 using AlveMex.Data;
 
 namespace AlveMex.Communication
@@ -18,7 +17,7 @@ namespace AlveMex.Communication
     {
         private readonly List<string> _ignoredUdns = new List<string>();
 
-        public async Task<IEnumerable<BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken1)
+        public async Task<IEnumerable<AlveMex.Data.BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken1)
         {
             using (CancellationTokenSource cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken1))
             {
@@ -27,13 +26,13 @@ namespace AlveMex.Communication
 
                 foreach (var source in Devices.Current.Sources)
                 {
-                    if (source is UpnpRootDevice upnpSource)
+                    if (source is AlveMex.Data.UpnpRootDevice upnpSource)
                     {
                         currentRoots.Add(upnpSource.UDN);
                     }
                 }
 
-                var sources = new List<BaseDeviceSource>();
+                var sources = new List<AlveMex.Data.BaseDeviceSource>();
 
                 var browser = new UpnpDiscovery("upnp:rootdevice");
                 // The handler runs asynchronously for each response. Any failure, such as an
@@ -54,7 +53,7 @@ namespace AlveMex.Communication
 
                             if (HasSupportedDevice(rootDevice) && !rootDevice.IsManufacturedBy("MiOS"))
                             {
-                                var source = new UpnpRootDevice
+                                var source = new AlveMex.Data.UpnpRootDevice
                                 {
                                     DisplayName = rootDevice.FriendlyName,
                                     UDN = announcement.UDN
@@ -91,7 +90,7 @@ namespace AlveMex.Communication
         /// Lights are always accepted. Media renderers from the listed makers are rejected here.
         /// Any other device type is accepted if any embedded device qualifies.
         /// </summary>
-        private bool HasSupportedDevice(Device rootDevice)
+        private bool HasSupportedDevice(AlveMex.Net.Upnp.Data.Device rootDevice)
         {
             switch (rootDevice.DeviceType)
             {

@@ -1,7 +1,5 @@
 using AlveMex.AutoGen.Objects;
-using AlveMex.Castle;
 using AlveMex.Data;
-using AlveMex.Net.Configuration;
 using AlveMex.Net.Connectivity;
 using AlveMex.Net.Http;
 using AlveMex.Upnp;
@@ -315,7 +313,7 @@ namespace AlveMex.Communication
                 if (originalValue == this._currentContainer)
                 {
                     // Og container the same - Notify server
-                    this.ServerChanged?.Invoke(this, new ServerChangedEventArgs(ServerAction.CreateMediaItems, _currentContainer.ToString()));
+                    this.ServerChanged?.Invoke(this, new ServerChangedEventArgs(ServerAction.OpenContainer, _currentContainer.ToString()));
                 }
             }
             catch { }
@@ -509,7 +507,7 @@ namespace AlveMex.Communication
 
                 // "*" asks the browser to refresh titles of all items, which now may find the new
                 // timestamp.
-                ServerChanged?.Invoke(this, new ServerChangedEventArgs(ServerAction.UpdateMediaItems, "*"));
+                ServerChanged?.Invoke(this, new ServerChangedEventArgs(ServerAction.Reconfigure, "*"));
 
                 return newResponse;
             }
@@ -639,7 +637,7 @@ namespace AlveMex.Communication
 
             return new StreamProperties
             {
-                Codec = StreamDecoder.HRjpeg, // forced
+                Codec = StreamDecoder.Mjpeg, // forced
                 RefreshRate = rate,
                 Url = source
             };

@@ -12,9 +12,9 @@ namespace AlveMex.Communication
         /// <summary>
         /// The stream has no remapper, so its raw value is passed on unchanged.
         /// </summary>
-        protected override BaseDeviceVariable CreateStreamVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateStreamVariable(Device device)
         {
-            return new DoorbirdVariable
+            return new AlveMex.Data.DoorbirdVariable
             {
                 Id = device.Id,
                 Attribute = "Stream"
@@ -24,9 +24,9 @@ namespace AlveMex.Communication
         /// <summary>
         /// The doorbell reports the button as H or L, shown as Pushed or Standby.
         /// </summary>
-        protected override RemappedVariable CreateButtonVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateButtonVariable(Device device)
         {
-            var remapper = new RemappedVariable(new DoorbirdVariable
+            var remapper = new AlveMex.Data.RemappedVariable(new AlveMex.Data.DoorbirdVariable
             {
                 Id = device.Id,
                 Attribute = "Button"
@@ -39,9 +39,9 @@ namespace AlveMex.Communication
         /// <summary>
         /// Same H and L signal levels as the button, shown as motion states.
         /// </summary>
-        protected override RemappedVariable CreateMotionVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device)
         {
-            var remapper = new RemappedVariable(new DoorbirdVariable
+            var remapper = new AlveMex.Data.RemappedVariable(new AlveMex.Data.DoorbirdVariable
             {
                 Id = device.Id,
                 Attribute = "Motion"
@@ -55,9 +55,9 @@ namespace AlveMex.Communication
         /// On and Off map to themselves, so the switch uses the same remapped type as the other
         /// signals.
         /// </summary>
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            var remapper = new RemappedVariable(new DoorbirdVariable
+            var remapper = new AlveMex.Data.RemappedVariable(new AlveMex.Data.DoorbirdVariable
             {
                 Id = device.Id,
                 Attribute = "Switch"

@@ -12,10 +12,10 @@ namespace AlveMex.Communication
         /// Splits the device Id on ':' into thermostat and remote sensor IDs. For example, "T1:S2"
         /// gives thermostat T1 and sensor S2. The attribute is stored as the value's path.
         /// </summary>
-        private EcobeeThermostatVariable CreateVariable(Device device, string attribute)
+        private AlveMex.Data.EcobeeThermostatVariable CreateVariable(Device device, string attribute)
         {
             ParseDeviceInfo(device.Id, out var ThermostatID, out var RemoteSensorID, ':');
-            return new EcobeeThermostatVariable
+            return new AlveMex.Data.EcobeeThermostatVariable
             {
                 ThermostatID = ThermostatID,
                 RemoteSensorID = RemoteSensorID,
@@ -23,48 +23,48 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override RemappedVariable CreatePresenceVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreatePresenceVariable(Device device)
         {
             // Presence and motion both read "occupancy", so the same reading drives both. Here it
             // maps to Present or NotPresent.
-            var variable = new RemappedVariable(CreateVariable(device, "occupancy"));
+            var variable = new AlveMex.Data.RemappedVariable(CreateVariable(device, "occupancy"));
             variable.AddMapping("false", "NotPresent");
             variable.AddMapping("true", "Present");
             return variable;
         }
 
-        protected override RemappedVariable CreateMotionVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device)
         {
             // This reuses "occupancy", mapping it to Active or Inactive.
-            var variable = new RemappedVariable(CreateVariable(device, "occupancy"));
+            var variable = new AlveMex.Data.RemappedVariable(CreateVariable(device, "occupancy"));
             variable.AddMapping("false", "Inactive");
             variable.AddMapping("true", "Active");
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateHumidityVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device)
         {
             return CreateVariable(device, "humidity");
         }
 
-        protected override BaseDeviceVariable CreateTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device)
         {
             return CreateVariable(device, "temperature");
         }
 
-        protected override BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
         {
             return CreateVariable(device, "heating_setpoint");
         }
 
-        protected override BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
         {
             return CreateVariable(device, "cooling_setpoint");
         }
 
-        protected override RemappedVariable CreateThermostatFanModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatFanModeVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateVariable(device, "fan_mode"));
+            var variable = new AlveMex.Data.RemappedVariable(CreateVariable(device, "fan_mode"));
             variable.AddMapping("auto", "Auto");
             variable.AddMapping("on", "On");
             return variable;
@@ -73,16 +73,16 @@ namespace AlveMex.Communication
         /// <summary>
         /// A fixed list that must stay in line with the two fan mode mappings above.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device)
         {
-            var variable = new LocalVariable();
+            var variable = new AlveMex.Data.LocalVariable();
             variable.DefaultArray = new[] { "Auto", "On" };
             return variable;
         }
 
-        protected override RemappedVariable CreateThermostatModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatModeVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateVariable(device, "hvac_mode"));
+            var variable = new AlveMex.Data.RemappedVariable(CreateVariable(device, "hvac_mode"));
             variable.AddMapping("auto",       "Auto");
             variable.AddMapping("cool",       "Cool");
             // The device's "auxHeatOnly" is shown as the common EmergencyHeat mode.
@@ -92,26 +92,26 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateThermostatOperatingStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatOperatingStateVariable(Device device)
         {
-            var variable = new RemappedVariable(CreateVariable(device, "operating_state"));
+            var variable = new AlveMex.Data.RemappedVariable(CreateVariable(device, "operating_state"));
             variable.AddMapping("Cooling", "Cooling");
             variable.AddMapping("Heating", "Heating");
             variable.AddMapping("Idle", "Idle");
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateThermostatHoldStateVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateThermostatHoldStateVariable(Device device)
         {
             return CreateVariable(device, "hold_state");
         }
 
-        protected override BaseDeviceVariable CreateThermostatHoldEndTimeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateThermostatHoldEndTimeVariable(Device device)
         {
             return CreateVariable(device, "hold_end_time");
         }
 
-        protected override BaseDeviceVariable CreateThermostatHoldActivityVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateThermostatHoldActivityVariable(Device device)
         {
             return CreateVariable(device, "hold_activity");
         }
@@ -120,7 +120,7 @@ namespace AlveMex.Communication
         /// Unlike the fan modes, the supported hold activities are read from the device and not
         /// held as a fixed list.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedThermostatHoldActivitiesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatHoldActivitiesVariable(Device device)
         {
             return CreateVariable(device, "hold_activities");
         }

@@ -59,7 +59,7 @@ namespace AlveMex.Communication
         /// </summary>
         protected virtual async Task ValidateConnection(CancellationToken cancellationToken)
         {
-            if (DeviceService.Current.Platform == MobileOS.Ios)
+            if (DeviceService.Current.Platform == MobileOS.iOS)
             {
                 await Source.Validate(cancellationToken);
             }
@@ -83,8 +83,8 @@ namespace AlveMex.Communication
         public override async void OnClose(EditorResult result)
         {
             Presenter = null;
-            if (result != EditorResult.Cancel && !Source.IsRunning &&
-                DeviceService.Current.Platform != MobileOS.Ios)
+            if (result != EditorResult.None && !Source.IsRunning &&
+                DeviceService.Current.Platform != MobileOS.iOS)
                 await Source.Restart(DeviceService.Current.StopCancellationToken);
         }
 

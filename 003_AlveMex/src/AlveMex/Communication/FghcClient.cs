@@ -1341,7 +1341,7 @@ namespace AlveMex.Communication
         /// Builds one entry per visible virtual device with elements and per grouped physical
         /// device, followed by one entry per scene.
         /// </summary>
-        internal override async Task<IEnumerable<Data.Device>> GetAutoGenObjects(BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
+        internal override async Task<IEnumerable<Data.Device>> GetAutoGenObjects(Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
         {
             var autoGenGroups = new List<Data.Device>();
 
@@ -1382,7 +1382,7 @@ namespace AlveMex.Communication
                                                 .GroupBy(y => y.Type)
                                                 .Where(x => x.Count() > 1)
                                                 .Where(y => y.Key != FghcType.device &&
-                                                        y.Key != FghcType.none &&
+                                                        y.Key != FghcType.unknown &&
                                                         y.Key != FghcType.user &&
                                                         y.Key != FghcType.controller)
                                                     .Any())

@@ -6,6 +6,8 @@ namespace AlveMex.Communication
     using System.Threading.Tasks;
     using System.Text;
     using System.Net.Http;
+    using HttpClient = System.Net.Http.HttpClient;
+    using HttpMethod = System.Net.Http.HttpMethod;
 
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
@@ -288,19 +290,19 @@ namespace AlveMex.Communication
                     return FontSymbol.settings_input_composite;
 
                 case "Blu Ray":
-                    return FontSymbol.album;
+                    return FontSymbol.Album;
 
                 case "CD":
-                    return FontSymbol.album;
+                    return FontSymbol.Album;
 
                 case "Climate Control":
                     return FontSymbol.settings_remote;
 
                 case "DVD":
-                    return FontSymbol.album;
+                    return FontSymbol.Album;
 
                 case "DVD/VCR Combo":
-                    return FontSymbol.album;
+                    return FontSymbol.Album;
 
                 case "Game":
                     return FontSymbol.videogame_asset;
@@ -309,16 +311,16 @@ namespace AlveMex.Communication
                     return FontSymbol.speaker_group;
 
                 case "IPod":
-                    return FontSymbol.music_note;
+                    return FontSymbol.MusicNote;
 
                 case "Laser Disc":
-                    return FontSymbol.album;
+                    return FontSymbol.Album;
 
                 case "Lighting":
                     return FontSymbol.lightbulb_outline;
 
                 case "Media Manager":
-                    return FontSymbol.tv;
+                    return FontSymbol.TV;
 
                 case "Multizone System":
                     return FontSymbol.speaker_group;
@@ -342,16 +344,16 @@ namespace AlveMex.Communication
                     return FontSymbol.settings_ethernet;
 
                 case "TV":
-                    return FontSymbol.tv;
+                    return FontSymbol.TV;
 
                 case "TV/DVD Combo":
-                    return FontSymbol.tv;
+                    return FontSymbol.TV;
 
                 case "TV/DVD/VCR Combo":
-                    return FontSymbol.tv;
+                    return FontSymbol.TV;
 
                 case "TV/VCR Combo":
-                    return FontSymbol.tv;
+                    return FontSymbol.TV;
 
                 case "Tuner":
                     return FontSymbol.settings_input_component;

@@ -1,28 +1,6 @@
 namespace AlveMex.Communication
 {
     /// <summary>
-    /// Members have no explicit values, so they number 0 to 14 in listed order, and inserting one
-    /// shifts every later number.
-    /// </summary>
-    enum GoogleCastAttribute
-    {
-        AudioTrackDataAlbum,
-        AudioTrackDataAlbumArtUri,
-        AudioTrackDataArtist,
-        AudioTrackDataDuration,
-        AudioTrackDataSource,
-        AudioTrackDataTitle,
-        GroupCommand,
-        MediaCommand,
-        Mute,
-        PlaybackRepeat,
-        PlaybackShuffle,
-        PlaybackStatus,
-        PlaybackTime,
-        SupportedMediaCommands,
-        Volume
-    }
-    /// <summary>
     /// These are bit flags to be tested with a bitwise AND against a mask. There is no Flags
     /// attribute, so a combined value's ToString shows a number unless it equals a named member.
     /// </summary>
@@ -59,11 +37,5 @@ namespace AlveMex.Communication
         /// </summary>
         CMD_SUPPORT_SKIP_FORWARD = 0x10,
         CMD_SUPPORT_SKIP_BACKWARD = 0x20,
-    }
-    enum GCConnectorType
-    {
-        IR = 0,
-        Sensor = 1,
-        Relay = 2
     }
 }

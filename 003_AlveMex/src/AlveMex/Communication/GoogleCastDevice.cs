@@ -9,6 +9,7 @@ using GoogleCast.Channels;
 using GoogleCast.Models.Media;
 using GoogleCast.Models.Receiver;
 using AlveMex.Upnp;
+using AlveMex.Data;
 
 namespace AlveMex.Communication
 {
@@ -653,7 +654,7 @@ namespace AlveMex.Communication
             var sources = MediaBrowserItemCollection.Create();
             // "Q:0" is the queue container id; CanGoBack, CreateMediaItems and
             // InvokeMediaBrowserCommand test for this same literal.
-            sources.Items.Add(new MediaObject { Title = "Queue", MediaType = MediaType.Container, FontIcon = Data.FontSymbol.music_note, Server = Name, Id = "Q:0" });
+            sources.Items.Add(new MediaObject { Title = "Queue", MediaType = MediaType.Container, FontIcon = Data.FontSymbol.MusicNote, Server = Name, Id = "Q:0" });
             sources.Items.Add(new MediaObject { Title = "Media Servers", Server = Name, MediaType = MediaType.Container, FontIcon = Data.FontSymbol.network_hub, Id = UpnpMediaServersId });
             return Task.FromResult(sources);
         }
@@ -674,7 +675,7 @@ namespace AlveMex.Communication
                 {
                     await _sender.LaunchAsync(MediaChannel);
                 }
-                if (item.MediaType == MediaType.Audio)
+                if (item.MediaType == MediaType.AudioTrack)
                 {
                     var mediaServer = server as UpnpMediaServer1;
                     if (mediaServer != null)
@@ -686,7 +687,7 @@ namespace AlveMex.Communication
                         foreach (var mediaItem in mediaItems.Items)
                         {
                             var upnpItem = (UpnpMediaObject)mediaItem;
-                            if (upnpItem.MediaType == MediaType.Audio)
+                            if (upnpItem.MediaType == MediaType.AudioTrack)
                             {
                                 var mediaInformation = new MediaInformation { ContentId = upnpItem.ResourceUri };
                                 var musicM = new MusicTrackMediaMetadata { Title = upnpItem.Title, AlbumName = upnpItem.Album, Artist = upnpItem.Creator };
@@ -717,16 +718,16 @@ namespace AlveMex.Communication
                     }
                     switch (upnpItem.MediaType)
                     {
-                        case MediaType.Audio:
-                        case MediaType.Movie:
+                        case MediaType.AudioTrack:
+                        case MediaType.AudioBroadcast:
                             musicM.AlbumName = upnpItem.Album;
                             musicM.Artist = upnpItem.Creator;
                             musicM.MetadataType = MetadataType.MUSIC_TRACK;
                             break;
-                        case MediaType.TVSeason:
+                        case MediaType.Image:
                             musicM.MetadataType = MetadataType.PHOTO;
                             break;
-                        case MediaType.TVEpisode:
+                        case MediaType.Video:
                             musicM.MetadataType = MetadataType.TV_SHOW;
                             break;
                         default:
@@ -798,11 +799,11 @@ namespace AlveMex.Communication
                     foreach (var item in queue)
                     {
                         var song = item.Media?.Metadata;
-                        var icon = (song != null && song.MetadataType == MetadataType.MUSIC_TRACK) ? Data.FontSymbol.add_to_playlist : Data.FontSymbol.video;
+                        var icon = (song != null && song.MetadataType == MetadataType.MUSIC_TRACK) ? Data.FontSymbol.add_to_playlist : Data.FontSymbol.Video;
                         // Every entry is typed Audio; only the icon tells music from other media.
                         // A null ItemId leaves Id null, which int.Parse rejects when the entry is
                         // chosen.
-                        mediaObjects.Items.Add(new MediaObject { Title = song?.Title, ParentId = "Q:0", Id = item.ItemId?.ToString(), MediaType = MediaType.Audio, FontIcon = icon, IconUri = song?.Images?.FirstOrDefault()?.Url });
+                        mediaObjects.Items.Add(new MediaObject { Title = song?.Title, ParentId = "Q:0", Id = item.ItemId?.ToString(), MediaType = MediaType.AudioTrack, FontIcon = icon, IconUri = song?.Images?.FirstOrDefault()?.Url });
                     }
                 }
                 return mediaObjects;

@@ -20,27 +20,27 @@ namespace AlveMex.Communication
 		/// Builds the offered modes from the feature bit flags. Disarmed is always included,
 		/// because the panel can always be disarmed regardless of flags.
 		/// </summary>
-		string[] GetSupportedModes(AlveMex.Data.HAAlarmControlPanelFeatures supportedFeatures)
+		string[] GetSupportedModes(HAAlarmControlPanelFeatures supportedFeatures)
 		{
 			List<string> list = new List<string>();
-			if (supportedFeatures.HasFlag(AlveMex.Data.HAAlarmControlPanelFeatures.SUPPORT_ALARM_ARM_AWAY))
+			if (supportedFeatures.HasFlag(HAAlarmControlPanelFeatures.SUPPORT_ALARM_ARM_AWAY))
 			{
 				list.Add("ArmedAway");
 			}
-			if (supportedFeatures.HasFlag(AlveMex.Data.HAAlarmControlPanelFeatures.SUPPORT_ALARM_ARM_CUSTOM_BYPASS))
+			if (supportedFeatures.HasFlag(HAAlarmControlPanelFeatures.SUPPORT_ALARM_ARM_CUSTOM_BYPASS))
 			{
 				list.Add("ArmedCustomBypass");
 			}
-			if (supportedFeatures.HasFlag(AlveMex.Data.HAAlarmControlPanelFeatures.SUPPORT_ALARM_ARM_HOME))
+			if (supportedFeatures.HasFlag(HAAlarmControlPanelFeatures.SUPPORT_ALARM_ARM_HOME))
 			{
 				list.Add("ArmedHome");
 			}
-			if (supportedFeatures.HasFlag(AlveMex.Data.HAAlarmControlPanelFeatures.SUPPORT_ALARM_ARM_NIGHT))
+			if (supportedFeatures.HasFlag(HAAlarmControlPanelFeatures.SUPPORT_ALARM_ARM_NIGHT))
 			{
 				list.Add("ArmedNight");
 			}
 			list.Add("Disarmed");
-			if (supportedFeatures.HasFlag(AlveMex.Data.HAAlarmControlPanelFeatures.SUPPORT_ALARM_TRIGGER))
+			if (supportedFeatures.HasFlag(HAAlarmControlPanelFeatures.SUPPORT_ALARM_TRIGGER))
 			{
 				list.Add("Triggered");
 			}
@@ -104,7 +104,7 @@ namespace AlveMex.Communication
 				Int32 supportedFeatures = (Int32?)(Attributes?["supported_features"]) ?? 0;
 				// A zero mask means no flags were reported, so every mode is offered rather than
 				// only Disarmed.
-				value = (supportedFeatures != 0) ? GetSupportedModes((AlveMex.Data.HAAlarmControlPanelFeatures)supportedFeatures) : DefaultModes;
+				value = (supportedFeatures != 0) ? GetSupportedModes((HAAlarmControlPanelFeatures)supportedFeatures) : DefaultModes;
 				return true;
 			}
 			value = null;

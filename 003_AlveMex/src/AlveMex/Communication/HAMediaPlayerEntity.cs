@@ -496,44 +496,44 @@ namespace AlveMex.Communication
                     // can_expand must be present, because the explicit bool cast throws on a
                     // missing value.
                     var canExpand = (bool)o["can_expand"];
-                    var type = MediaType.Music;
+                    var type = MediaType.AudioTrack;
                     switch ((string)o[("media_class")])
                     {
                         case "contributing_artist":
                         case "artist":
                         case "composer":
-                            item.FontIcon = FontSymbol.person;
+                            item.FontIcon = FontSymbol.Person;
                             break;
                         case "album":
-                            item.FontIcon = FontSymbol.album;
+                            item.FontIcon = FontSymbol.Album;
                             break;
                         case "genre":
                             item.FontIcon = FontSymbol.category;
                             break;
                         case "track":
                         case "music":
-                            item.FontIcon = FontSymbol.music_note;
-                            type = MediaType.Music;
+                            item.FontIcon = FontSymbol.MusicNote;
+                            type = MediaType.AudioTrack;
                             break;
                         case "playlist":
                             item.FontIcon = FontSymbol.queue_music;
                             break;
                         case "directory":
-                            item.FontIcon = FontSymbol.folder;
+                            item.FontIcon = FontSymbol.Folder;
                             break;
                         case "video":
-                            item.FontIcon = FontSymbol.movie;
+                            item.FontIcon = FontSymbol.Movie;
                             type = MediaType.Video;
                             break;
                         case "image":
                             item.FontIcon = FontSymbol.image;
-                            type = MediaType.Picture;
+                            type = MediaType.Image;
                             break;
                         case "app":
                             item.FontIcon = FontSymbol.smart_display;
                             break;
                         default:
-                            item.FontIcon = canExpand ? FontSymbol.folder : FontSymbol.smart_display;
+                            item.FontIcon = canExpand ? FontSymbol.Folder : FontSymbol.smart_display;
                             break;
                     }
 

@@ -24,12 +24,12 @@ namespace AlveMex.Communication
         /// </summary>
         private readonly List<string> _ignoredUdns = new List<string>();
 
-        public async Task<IEnumerable<BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken)
+        public async Task<IEnumerable<AlveMex.Data.BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken)
         {
             using (var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken))
             {
                 var linkedToken = cts.Token;
-                var newDevices = new List<BaseDeviceSource>();
+                var newDevices = new List<AlveMex.Data.BaseDeviceSource>();
                 var nothingFound = true;
                 // This query is deferred, so it reads the current source list each time Contains
                 // runs.

@@ -5,9 +5,9 @@ namespace AlveMex.Communication
     internal class HarmonyVariableGenerator : BaseVariableGenerator
     {
         #region BaseVariableGenerator
-        protected override RemappedVariable CreateSwitchVariable(Data.Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Data.Device device)
         {
-            RemappedVariable variable = new RemappedVariable(CreateVariableData(device, HarmonyAttribute.Activity));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateVariableData(device, AlveMex.Data.HarmonyAttribute.on));
             variable.AddMapping("false", "Off");
             variable.AddMapping("true", "On");
             return variable;
@@ -15,21 +15,21 @@ namespace AlveMex.Communication
 
         protected override Data.BaseDeviceVariable CreateMediaCommandVariable(Data.Device device)
         {
-            return this.CreateVariableData(device, HarmonyAttribute.MediaCommand);
+            return this.CreateVariableData(device, AlveMex.Data.HarmonyAttribute.function);
         }
 
         protected override Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Data.Device device)
         {
-            return this.CreateVariableData(device, HarmonyAttribute.SupportedMediaCommands);
+            return this.CreateVariableData(device, AlveMex.Data.HarmonyAttribute.supported_functions);
         }
         #endregion  //  BaseVariableGenerator
 
-        private HarmonyVariable CreateVariableData(Data.Device device, HarmonyAttribute attribute)
+        private HarmonyVariable CreateVariableData(Data.Device device, AlveMex.Data.HarmonyAttribute attribute)
         {
             string identifier;
             string category;
             ParseDeviceInfo(device.Id, out category, out identifier, ':');
-            return new HarmonyVariable { Category = (category == "activity" ? HarmonyCategory.Activity : HarmonyCategory.Device), Identifier = identifier, Attribute = attribute };
+            return new HarmonyVariable { Category = (category == "activity" ? AlveMex.Data.HarmonyCategory.activity : AlveMex.Data.HarmonyCategory.device), Identifier = identifier, Attribute = attribute };
         }
     }
 }

@@ -1,6 +1,4 @@
-using Fusion;
 using AlveMex.Data;
-using AlveMex.Net.TimeServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -32,7 +30,7 @@ namespace AlveMex.Communication
         ConcurrentBag<HeosResponse> ResponseListeners;
         Dictionary<String, HeosPlayer> Players;
         new public AlveMex.Data.HeosClient Data => base.Data as AlveMex.Data.HeosClient;
-        public String UDN => String.Empty;
+        public String UDN { get => String.Empty; set { } }
         public String HostName
         {
             get => this.Data.HostName;

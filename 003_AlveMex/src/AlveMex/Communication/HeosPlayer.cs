@@ -82,7 +82,7 @@ namespace AlveMex.Communication
                item.ParentId = containerId;
                item.Title = (string)q["song"];
                item.IconUri = (string)q["image_url"];
-               item.MediaType = MediaType.Track;
+               item.MediaType = MediaType.AudioTrack;
                item.FontIcon = FontSymbol.icon_playing;
                item.Id = (string)q["qid"];
                item.ResourceUri = $"queue:{item.Id}";
@@ -116,7 +116,7 @@ namespace AlveMex.Communication
                var cid = (string)n["cid"];
                if (!string.IsNullOrEmpty(cid))
                {
-                  item.MediaType = MediaType.Folder;
+                  item.MediaType = MediaType.Container;
                   item.FontIcon = FontSymbol.icon_library_album;
                   item.Id = containerSid + "." + cid;
                   // Only playable folders get a ResourceUri. Its prefix (the item's type) picks
@@ -128,14 +128,14 @@ namespace AlveMex.Communication
                   var mid = (string)n["mid"];
                   if (!string.IsNullOrEmpty(mid))
                   {
-                     item.MediaType = MediaType.Track;
+                     item.MediaType = MediaType.AudioTrack;
                      item.FontIcon = FontSymbol.icon_playing;
                      item.Id = mid;
                      item.ResourceUri = type + ":" + item.Id;
                   }
                   else
                   {
-                     item.MediaType = MediaType.Folder;
+                     item.MediaType = MediaType.Container;
                      item.FontIcon = FontSymbol.icon_library_album;
                      // This id has no dot, so CanGoBack treats the item as top level.
                      item.Id = (string)n["sid"];
@@ -211,7 +211,7 @@ namespace AlveMex.Communication
                var item = new MediaObject
                {
                   Title = title,
-                  MediaType = MediaType.Folder,
+                  MediaType = MediaType.Container,
                   FontIcon = GetSourceIcon(type),
                   Server = Name,
                   Id = type,
@@ -227,7 +227,7 @@ namespace AlveMex.Communication
          items.Items.Add(new MediaObject
          {
             Title = "Queue",
-            MediaType = MediaType.Folder,
+            MediaType = MediaType.Container,
             FontIcon = FontSymbol.icon_queue_music,
             Server = Name,
             Id = QueueID
@@ -303,16 +303,16 @@ namespace AlveMex.Communication
          int.TryParse(source, out var sourceType);
          switch (sourceType)
          {
-            case 1: return FontSymbol.icon_music_source_pandora;
-            case 3: return FontSymbol.icon_music_source_tuneIn;
-            case 4: return FontSymbol.icon_music_source_spotify;
-            case 5: return FontSymbol.icon_music_source_deezer;
-            case 6: return FontSymbol.icon_music_source_napster;
-            case 7: return FontSymbol.icon_music_source_iheart;
-            case 8: return FontSymbol.icon_music_source_siriusxm;
-            case 9: return FontSymbol.icon_music_source_soundcloud;
-            case 10: return FontSymbol.icon_music_source_tidal;
-            case 13: return FontSymbol.icon_music_source_amazon_music;
+            case 1: return FontSymbol.Pandora;
+            case 3: return FontSymbol.TuneIn;
+            case 4: return FontSymbol.Spotify;
+            case 5: return FontSymbol.Deezer;
+            case 6: return FontSymbol.Napster;
+            case 7: return FontSymbol.iHeartRadio;
+            case 8: return FontSymbol.SiriusXM;
+            case 9: return FontSymbol.SoundCloud;
+            case 10: return FontSymbol.Tidal;
+            case 13: return FontSymbol.Amazon;
             case 1024: return FontSymbol.icon_music_source_nas;
             case 1025: return FontSymbol.icon_music_source_heos_playlists;
             case 1026: return FontSymbol.icon_music_source_heos_history;
@@ -501,7 +501,7 @@ namespace AlveMex.Communication
       /// </summary>
       public virtual void OnUpdated(string containerId)
       {
-         ServerChanged?.Invoke(this, new ServerChangedEventArgs(ServerAction.CreateMediaItems, containerId));
+         ServerChanged?.Invoke(this, new ServerChangedEventArgs(ServerAction.OpenContainer, containerId));
       }
 
       public async Task SetAttribute(HeosAttribute attribute, string value, CancellationToken cancellationToken)

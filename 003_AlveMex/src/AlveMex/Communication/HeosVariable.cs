@@ -1,5 +1,7 @@
 using System;
 
+using AlveMex.Data;
+
 namespace AlveMex.Communication
 {
     /// <summary>
@@ -8,7 +10,7 @@ namespace AlveMex.Communication
     class HeosVariable : BaseDeviceVariable
     {
         public String Identifier => this.Data.Identifier;
-        public HeosAttribute Attribute => this.Data.Attribute;
+        public HeosAttribute Attribute => (HeosAttribute)this.Data.Attribute;
         new public AlveMex.Data.HeosVariable Data => base.Data as AlveMex.Data.HeosVariable;
         public HeosVariable(AlveMex.Data.HeosVariable data) : base(data)
         {

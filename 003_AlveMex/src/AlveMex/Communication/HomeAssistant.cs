@@ -754,7 +754,7 @@ namespace AlveMex.Communication {
                 else {
                     var editor = new HomeAssistantUrlEditor(this);
                     var result = await DeviceService.Current.AppManager.ShowEditorOnMain(editor, new EditorOptions() { IsNameEntryVisible = false });
-                    if (result == EditorResult.Ok) {
+                    if (result == EditorResult.Save) {
                         Data.InternalUrl = Data.InternalUrl; // NOTE: Not a mistake. The call to the setter is intentional.
                         editor.Reset();
                     }

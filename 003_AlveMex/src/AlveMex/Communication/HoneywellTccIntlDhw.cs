@@ -1,3 +1,4 @@
+using AlveMex.Objects;
 using Newtonsoft.Json.Linq;
 
 namespace AlveMex.Communication {

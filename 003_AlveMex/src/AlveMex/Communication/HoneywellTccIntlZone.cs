@@ -1,4 +1,5 @@
 using System;
+using AlveMex.Objects;
 using Newtonsoft.Json.Linq;
 
 namespace AlveMex.Communication {

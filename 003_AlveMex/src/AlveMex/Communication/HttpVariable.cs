@@ -1,5 +1,7 @@
 using System.Net.Http;
 
+using AlveMex.Data;
+
 namespace AlveMex.Communication
 {
     internal class HttpVariable : BaseDeviceVariable
@@ -12,7 +14,7 @@ namespace AlveMex.Communication
         public string ContentType => Data.ContentType;
         public HttpMethod Method { get; }
         public string URI => Data.URI;
-        public HttpStatusSource StatusSource => Data.StatusSource;
+        public HttpStatusSource StatusSource => (HttpStatusSource)Data.StatusSource;
         public string StatusPath => Data.StatusPath;
 
         public HttpVariable(AlveMex.Data.HttpVariable data) : base(data)

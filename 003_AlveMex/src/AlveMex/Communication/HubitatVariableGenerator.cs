@@ -3,41 +3,45 @@ namespace AlveMex.Communication
     using System.Collections.Generic;
 
     using AlveMex.Data;
+    using Capabilities = AlveMex.Data.Capability;
+    using DeviceProperties = AlveMex.Data.DeviceAttribute;
+    using SequenceCommands = AlveMex.Data.MediaCommand;
+    using MediaPlaybackCommands = AlveMex.Data.MediaCommand;
 
     /// <summary>
     /// Builds variables for devices on a Hubitat hub. Most variables carry the device id, a
     /// capability name and a camelCased attribute name; enumerated states are wrapped in a
-    /// RemappedVariable that pairs each hub state word with the name of the app's matching enum
+    /// AlveMex.Data.RemappedVariable that pairs each hub state word with the name of the app's matching enum
     /// member.
     /// </summary>
     internal class HubitatVariableGenerator : BaseVariableGenerator
     {
-        protected override BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
         {
             return this.CreateAudioTrackDataVariable(device.Id, "AudioTrackData.Title");
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
         {
             return this.CreateAudioTrackDataVariable(device.Id, "AudioTrackData.Artist");
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
         {
             return this.CreateAudioTrackDataVariable(device.Id, "AudioTrackData.Album");
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
         {
             return this.CreateAudioTrackDataVariable(device.Id, "AudioTrackData.AlbumArtUri");
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
         {
             return this.CreateAudioTrackDataVariable(device.Id, "AudioTrackData.Source");
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataStationVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataStationVariable(Device device)
         {
             return this.CreateAudioTrackDataVariable(device.Id, "AudioTrackData.Station");
         }
@@ -57,7 +61,7 @@ namespace AlveMex.Communication
                        };
         }
 
-        protected override BaseDeviceVariable CreateCommandVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCommandVariable(Device device)
         {
             return this.CreateHubitatVariable(device.Id, "Command", "Command");
         }
@@ -66,7 +70,7 @@ namespace AlveMex.Communication
         /// The attribute is camelCased here but the capability is left null, and IsTimestamp marks
         /// the value as a time, not a plain reading.
         /// </summary>
-        protected override BaseDeviceVariable CreateLastChangedVariable(Device device, string attribute)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLastChangedVariable(Device device, string attribute)
         {
             return new HubitatVariable
             {
@@ -82,9 +86,9 @@ namespace AlveMex.Communication
         /// DeviceProperties.SecuritySystemStatus, camelCased to "securitySystemStatus". The hub
         /// words are mapped to enum names; a word that is not listed here gets no mapping.
         /// </summary>
-        protected override RemappedVariable CreateSecuritySystemStatusVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSecuritySystemStatusVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, null, nameof(DeviceProperties.SecuritySystemStatus)));
             variable.AddMapping("armedAway", nameof(SecuritySystemStates.ArmedAway));
             variable.AddMapping("armingAway", nameof(SecuritySystemStates.ArmingAway));
@@ -102,9 +106,9 @@ namespace AlveMex.Communication
         /// and leaves out the three arming states, even though CreateSecuritySystemStatusVariable
         /// maps those.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device)
         {
-            return new LocalVariable()
+            return new AlveMex.Data.LocalVariable()
                        {
                            DefaultArray = new[]
                                               {
@@ -121,12 +125,12 @@ namespace AlveMex.Communication
         /// The capability is null, so only the device id and the camelCased attribute name
         /// "locationMode" identify the value.
         /// </summary>
-        protected override BaseDeviceVariable CreateLocationModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLocationModeVariable(Device device)
         {
             return this.CreateHubitatVariable(device.Id, null, nameof(DeviceProperties.LocationMode));
         }
 
-        protected override BaseDeviceVariable CreateSupportedLocationModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedLocationModesVariable(Device device)
         {
             return this.CreateHubitatVariable(device.Id, null, nameof(DeviceProperties.SupportedLocationModes));
         }
@@ -135,7 +139,7 @@ namespace AlveMex.Communication
         /// Unlike the other factories, this one uses the deviceId argument instead of device.Id,
         /// and it keeps the attribute exactly as given with no camelCasing.
         /// </summary>
-        protected override BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute)
         {
             return new HubitatVariable
                        {
@@ -178,30 +182,30 @@ namespace AlveMex.Communication
         /// The hub sends "not present" with a space, so the word cannot be built from the enum
         /// name.
         /// </summary>
-        protected override RemappedVariable CreatePresenceVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreatePresenceVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.PresenceSensor), nameof(DeviceProperties.Presence)));
             variable.AddMapping("not present", nameof(Presences.NotPresent));
             variable.AddMapping("present", nameof(Presences.Present));
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateLqiVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLqiVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.SignalStrength), nameof(DeviceProperties.Lqi));
         }
 
-        protected override BaseDeviceVariable CreateRssiVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateRssiVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.SignalStrength), nameof(DeviceProperties.Rssi));
         }
 
-        protected override RemappedVariable CreateCarbonMonoxideVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateCarbonMonoxideVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.CarbonMonoxideDetector), nameof(DeviceProperties.CarbonMonoxide)));
             variable.AddMapping("clear", nameof(CarbonMonoxideDetectorStates.Clear));
             variable.AddMapping("detected", nameof(CarbonMonoxideDetectorStates.Detected));
@@ -209,9 +213,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateSmokeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSmokeVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.SmokeDetector), nameof(DeviceProperties.Smoke)));
             variable.AddMapping("clear", nameof(SmokeDetectorStates.Clear));
             variable.AddMapping("detected", nameof(SmokeDetectorStates.Detected));
@@ -219,23 +223,23 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateEnergyVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateEnergyVariable(Device device)
         {
             return this.CreateHubitatVariable(device.Id, nameof(Capabilities.EnergyMeter), nameof(DeviceProperties.Energy));
         }
 
-        protected override RemappedVariable CreateWaterVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWaterVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.WaterSensor), nameof(DeviceProperties.Water)));
             variable.AddMapping("dry", nameof(WaterStates.Dry));
             variable.AddMapping("wet", nameof(WaterStates.Wet));
             return variable;
         }
 
-        protected override RemappedVariable CreateAccelerationVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateAccelerationVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.AccelerationSensor), nameof(DeviceProperties.Acceleration)));
             variable.AddMapping("active", nameof(AccelerationStates.Active));
             variable.AddMapping("inactive", nameof(AccelerationStates.Inactive));
@@ -245,9 +249,9 @@ namespace AlveMex.Communication
         /// <summary>
         /// Covers every hub alarm word: "both" means the siren and the strobe at the same time.
         /// </summary>
-        protected override RemappedVariable CreateAlarmVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateAlarmVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.Alarm), nameof(DeviceProperties.Alarm)));
             variable.AddMapping("both", nameof(AlarmStates.Both));
             variable.AddMapping("off", nameof(AlarmStates.Off));
@@ -256,51 +260,51 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateBatteryVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateBatteryVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.Battery), nameof(DeviceProperties.Battery));
         }
 
-        protected override BaseDeviceVariable CreateColorTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorTemperatureVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.ColorTemperature), nameof(DeviceProperties.ColorTemperature));
         }
 
-        protected override BaseDeviceVariable CreateColorVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.ColorControl), nameof(DeviceProperties.Color));
         }
 
-        protected override RemappedVariable CreateContactVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateContactVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.ContactSensor), nameof(DeviceProperties.Contact)));
             variable.AddMapping("open", nameof(ContactStates.Open));
             variable.AddMapping("closed", nameof(ContactStates.Closed));
             return variable;
         }
 
-        protected override RemappedVariable CreateValveVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateValveVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.Valve), nameof(DeviceProperties.Valve)));
             variable.AddMapping("open", nameof(ValveStates.Open));
             variable.AddMapping("closed", nameof(ValveStates.Closed));
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.ThermostatCoolingSetpoint), nameof(DeviceProperties.CoolingSetpoint));
         }
 
-        protected override RemappedVariable CreateDoorVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateDoorVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.DoorControl), nameof(DeviceProperties.Door)));
             variable.AddMapping("closed", nameof(DoorStates.Closed));
             variable.AddMapping("closing", nameof(DoorStates.Closing));
@@ -310,51 +314,51 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.ThermostatHeatingSetpoint), nameof(DeviceProperties.HeatingSetpoint));
         }
 
-        protected override BaseDeviceVariable CreateHumidityVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.RelativeHumidityMeasurement), nameof(DeviceProperties.Humidity));
         }
 
-        protected override BaseDeviceVariable CreateIlluminanceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateIlluminanceVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.IlluminanceMeasurement), nameof(DeviceProperties.Illuminance));
         }
 
-        protected override BaseDeviceVariable CreateLevelVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.SwitchLevel), nameof(DeviceProperties.Level));
         }
 
-        protected override RemappedVariable CreateLockVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateLockVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.Lock), nameof(DeviceProperties.Lock)));
             variable.AddMapping("locked", nameof(LockStates.Locked));
             variable.AddMapping("unlocked", nameof(LockStates.Unlocked));
             return variable;
         }
 
-        protected override RemappedVariable CreateMotionVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.MotionSensor), nameof(DeviceProperties.Motion)));
             variable.AddMapping("active", nameof(MotionStates.Active));
             variable.AddMapping("inactive", nameof(MotionStates.Inactive));
             return variable;
         }
 
-        protected override RemappedVariable CreatePowerSourceVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreatePowerSourceVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.PowerSource), nameof(DeviceProperties.PowerSource)));
             variable.AddMapping("battery", nameof(PowerSources.Battery));
             variable.AddMapping("dc", nameof(PowerSources.DC));
@@ -362,37 +366,37 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override BaseDeviceVariable CreatePowerVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePowerVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.PowerMeter), nameof(DeviceProperties.Power));
         }
 
-        protected override BaseDeviceVariable CreateVoltageVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateVoltageVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.VoltageMeasurement), nameof(DeviceProperties.Voltage));
         }
 
-        protected override RemappedVariable CreateSoundVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSoundVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.SoundSensor), nameof(DeviceProperties.Sound)));
             variable.AddMapping("detected", nameof(SoundStates.Detected));
             variable.AddMapping("not detected", nameof(SoundStates.NotDetected));
             return variable;
         }
 
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.Switch), nameof(DeviceProperties.Switch)));
             variable.AddMapping("off", nameof(Switches.Off));
             variable.AddMapping("on", nameof(Switches.On));
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.TemperatureMeasurement), nameof(DeviceProperties.Temperature));
@@ -402,9 +406,9 @@ namespace AlveMex.Communication
         /// "followschedule" is matched all in lowercase, unlike the camelCase words used in the
         /// appliance states.
         /// </summary>
-        protected override RemappedVariable CreateThermostatFanModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatFanModeVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.ThermostatFanMode), nameof(DeviceProperties.ThermostatFanMode)));
             variable.AddMapping("auto", nameof(ThermostatFanModes.Auto));
             variable.AddMapping("on", nameof(ThermostatFanModes.On));
@@ -417,9 +421,9 @@ namespace AlveMex.Communication
         /// The list is fixed at Auto and On, even though the mode variable also maps Circulate and
         /// FollowSchedule.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device)
         {
-            return new LocalVariable()
+            return new AlveMex.Data.LocalVariable()
                        {
                            DefaultArray = new[]
                                               {
@@ -433,9 +437,9 @@ namespace AlveMex.Communication
         /// Several hub modes contain spaces ("emergency heat", "rush hour"), so each one needs its
         /// own mapping entry.
         /// </summary>
-        protected override RemappedVariable CreateThermostatModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatModeVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.ThermostatMode), nameof(DeviceProperties.ThermostatMode)));
             variable.AddMapping("auto", nameof(ThermostatModes.Auto));
             variable.AddMapping("cool", nameof(ThermostatModes.Cool));
@@ -448,9 +452,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateThermostatOperatingStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatOperatingStateVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id,
                 nameof(Capabilities.ThermostatOperatingState),
                 nameof(DeviceProperties.ThermostatOperatingState)));
@@ -461,9 +465,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateWindowShadeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWindowShadeVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.WindowShade), nameof(DeviceProperties.WindowShade)));
             variable.AddMapping("closed", nameof(WindowShadeStates.Closed));
             variable.AddMapping("closing", nameof(WindowShadeStates.Closing));
@@ -477,21 +481,21 @@ namespace AlveMex.Communication
 
         /// <summary>
         /// The attribute "status" is given directly, not through a DeviceProperties name. The
-        /// Hubitat variable is then wrapped in SmartThingsLegacyMusicPlaybackVariable so that its
+        /// Hubitat variable is then wrapped in AlveMex.Data.SmartThingsLegacyMusicPlaybackVariable so that its
         /// values are translated.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
         {
             HubitatVariable variable = this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.MediaPlayback), attribute:"status");
-            return new SmartThingsLegacyMusicPlaybackVariable(variable);
+            return new AlveMex.Data.SmartThingsLegacyMusicPlaybackVariable(variable);
         }
 
         /// <summary>
         /// The attribute is null; ConvertToCamelCase passes null straight through, so only the
         /// capability and the device id identify the variable.
         /// </summary>
-        protected override BaseDeviceVariable CreateMediaCommandVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device)
         {
             return this.CreateHubitatVariable(device.Id, nameof(Capabilities.MediaControl), attribute: null);
         }
@@ -501,7 +505,7 @@ namespace AlveMex.Communication
         /// device with both MediaPlayback and MediaControl gets the five playback commands added
         /// twice. A device with none of these capabilities gets an empty array.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
         {
             List<string> commands = new List<string>();
 
@@ -535,49 +539,49 @@ namespace AlveMex.Communication
                 }
             }
 
-            return new LocalVariable()
+            return new AlveMex.Data.LocalVariable()
             {
                 DefaultArray = commands.ToArray()
             };
         }
 
-        protected override BaseDeviceVariable CreateVolumeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device)
         {
             var variable = this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.AudioVolume), nameof(DeviceProperties.Volume));
             return variable;
         }
 
-        protected override RemappedVariable CreateMuteVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMuteVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.AudioMute), nameof(DeviceProperties.Mute)));
             variable.AddMapping("muted", nameof(Mutes.Muted));
             variable.AddMapping("unmuted", nameof(Mutes.Unmuted));
             return variable;
         }
 
-        protected override BaseDeviceVariable CreatePressureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePressureVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.PressureMeasurement), nameof(DeviceProperties.Pressure));
         }
 
-        protected override BaseDeviceVariable CreateCarbonDioxideVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCarbonDioxideVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.CarbonDioxideMeasurement), nameof(DeviceProperties.CarbonDioxide));
         }
 
-        protected override BaseDeviceVariable CreateUltravioletIndexVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateUltravioletIndexVariable(Device device)
         {
             return this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.UltravioletIndex), nameof(DeviceProperties.UltravioletIndex));
         }
 
-        protected override RemappedVariable CreateDishwasherJobStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateDishwasherJobStateVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id,
                 nameof(Capabilities.DishwasherOperatingState),
                 nameof(DeviceProperties.DishwasherJobState)));
@@ -597,9 +601,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateDryerJobStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateDryerJobStateVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id,
                 nameof(Capabilities.DryerOperatingState),
                 nameof(DeviceProperties.DryerJobState)));
@@ -614,9 +618,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateOvenJobStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateOvenJobStateVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id,
                 nameof(Capabilities.OvenOperatingState),
                 nameof(DeviceProperties.OvenJobState)));
@@ -631,9 +635,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateWasherJobStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWasherJobStateVariable(Device device)
         {
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id,
                 nameof(Capabilities.WasherOperatingState),
                 nameof(DeviceProperties.WasherJobState)));
@@ -658,7 +662,7 @@ namespace AlveMex.Communication
         /// dryer, oven, washer. If the device has none of them, the capability is null and the
         /// washer-style mapping below still applies.
         /// </summary>
-        protected override RemappedVariable CreateMachineStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMachineStateVariable(Device device)
         {
             string matchingCapability = this.GetMatchingCapability(device, new[]
                                                                                {
@@ -668,7 +672,7 @@ namespace AlveMex.Communication
                                                                                    nameof(Capabilities.WasherOperatingState)
                                                                                });
 
-            var variable = new RemappedVariable(this.CreateHubitatVariable(
+            var variable = new AlveMex.Data.RemappedVariable(this.CreateHubitatVariable(
                 device.Id,
                 matchingCapability,
                 nameof(DeviceProperties.MachineState)));
@@ -695,7 +699,7 @@ namespace AlveMex.Communication
         /// The supported list must pick the same branch as CreateMachineStateVariable, so that the
         /// states offered match the states that are mapped.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedMachineStatesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMachineStatesVariable(Device device)
         {
             string matchingCapability = this.GetMatchingCapability(device, new[]
                                                                                {
@@ -707,7 +711,7 @@ namespace AlveMex.Communication
 
             if (matchingCapability == nameof(Capabilities.OvenOperatingState))
             {
-                return new LocalVariable
+                return new AlveMex.Data.LocalVariable
                 {
                     DefaultArray = new[]
                     {
@@ -717,7 +721,7 @@ namespace AlveMex.Communication
                     }
                 };
             }
-            return new LocalVariable
+            return new AlveMex.Data.LocalVariable
             {
                 DefaultArray = new[]
                 {
@@ -728,7 +732,7 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateCompletionTimeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCompletionTimeVariable(Device device)
         {
             string matchingCapability = this.GetMatchingCapability(device, new[]
                                                                                {
@@ -748,9 +752,9 @@ namespace AlveMex.Communication
         /// Builds the remaining-time value from a fresh completion-time variable for the same
         /// device; the same capability lookup applies.
         /// </summary>
-        protected override RemainingTimeVariable CreateRemainingTimeVariable(Device device)
+        protected override AlveMex.Data.RemainingTimeVariable CreateRemainingTimeVariable(Device device)
         {
-            return new RemainingTimeVariable(this.CreateCompletionTimeVariable(device));
+            return new AlveMex.Data.RemainingTimeVariable(this.CreateCompletionTimeVariable(device));
         }
 
         /// <summary>

@@ -7,6 +7,8 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using HueAttribute = AlveMex.Data.HueAttribute;
+using HueCategory = AlveMex.Data.HueCategory;
 
 namespace AlveMex.Communication
 {

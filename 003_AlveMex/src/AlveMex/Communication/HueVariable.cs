@@ -1,5 +1,7 @@
 using System;
 
+using AlveMex.Data;
+
 namespace AlveMex.Communication
 {
     /// <summary>
@@ -9,11 +11,11 @@ namespace AlveMex.Communication
     {
         internal HueAttribute Attribute
         {
-            get { return Data.Attribute; }
+            get { return (HueAttribute)Data.Attribute; }
         }
         internal HueCategory Category
         {
-            get { return Data.Category; }
+            get { return (HueCategory)Data.Category; }
         }
         internal string Identifier
         {

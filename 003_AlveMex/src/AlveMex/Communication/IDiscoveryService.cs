@@ -10,6 +10,6 @@ namespace AlveMex.Communication
     /// </summary>
     internal interface IDiscoveryService
     {
-        Task<IEnumerable<BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken);
+        Task<IEnumerable<AlveMex.Data.BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken);
     }
 }

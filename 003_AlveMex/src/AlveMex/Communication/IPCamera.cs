@@ -31,7 +31,7 @@ namespace AlveMex.Communication
 
         public string VideoURI => Data.VideoURI;
 
-        public IPCameraAuthentication Authentication => Data.Authentication;
+        public IPCameraAuthentication Authentication => (IPCameraAuthentication)Data.Authentication;
 
         public string Protocol => Data.Protocol;
 
@@ -39,7 +39,7 @@ namespace AlveMex.Communication
 
         #endregion Properties
 
-        protected override bool CanConnect => Net.Connectivity.NetworkInformation.IsAccessible(HostName, autoSelectProxyServer: false);
+        protected override bool CanConnect => Net.Connectivity.NetworkInformation.IsAccessible(HostName, false);
 
         public IPCamera(Data.IPCamera data) : base(data, new IPCameraVariableGenerator())
         {
@@ -130,7 +130,7 @@ namespace AlveMex.Communication
 
             // Any address starting with "rt" (case-insensitive) is decoded with FFmpeg, everything
             // else as MJPEG.
-            var codec = (source.ToLower().StartsWith("rt")) ? StreamDecoder.FFmpeg : StreamDecoder.MJPEG;
+            var codec = (source.ToLower().StartsWith("rt")) ? StreamDecoder.Rtsp : StreamDecoder.Mjpeg;
 
             return new StreamProperties
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Linq;
@@ -8,7 +9,7 @@ namespace AlveMex.Communication
 {
     sealed class IPCameraEditor : ExistingSourceEditor
     {
-        public IPCameraEditor(Data.BaseDeviceSource source) : base(source)
+        public IPCameraEditor(BaseDeviceSource source) : base(source)
         {
         }
 
@@ -87,10 +88,10 @@ namespace AlveMex.Communication
         {
             switch (propertyName)
             {
-                case nameof(Data.BaseDeviceSource.Authentication):
+                case nameof(Data.IPCamera.Authentication):
                     return false;
 
-                case nameof(Data.BaseDeviceSource.RefreshRate):
+                case nameof(Data.IPCamera.RefreshRate):
                     return false;
 
                 // We do not support custom devices from this screen

@@ -134,7 +134,7 @@ namespace AlveMex.Communication
                 {
                     // save the results
                     if (foundUrl.UseBasicAuth)
-                        _sourceData.Authentication = IPCameraAuthentication.Basic;
+                        _sourceData.Authentication = AlveMex.Data.IPCameraAuthentication.Basic;
                     _sourceData.VideoURI = foundUrl.Url;
                     _sourceData.DisplayName = GetDisplayName();
                 }
@@ -240,7 +240,7 @@ namespace AlveMex.Communication
                     if (foundUrl != null)
                     {
                         // save the results
-                        _sourceData.Authentication = foundUrl.UseBasicAuth ? IPCameraAuthentication.Basic : IPCameraAuthentication.None;
+                        _sourceData.Authentication = foundUrl.UseBasicAuth ? AlveMex.Data.IPCameraAuthentication.Basic : AlveMex.Data.IPCameraAuthentication.Auto;
                         // Only path and query are stored, without the leading slash; host, port
                         // and protocol are already stored separately.
                         _sourceData.VideoURI = uri.PathAndQuery?.TrimStart('/');
@@ -266,7 +266,7 @@ namespace AlveMex.Communication
                     await ValidateRTSP(uri, credentials, cancellationToken);
                     // RTSP credentials go through the stream settings, so no HTTP authentication
                     // scheme is stored.
-                    _sourceData.Authentication = IPCameraAuthentication.None;
+                    _sourceData.Authentication = AlveMex.Data.IPCameraAuthentication.Auto;
                     _sourceData.VideoURI = uri.PathAndQuery?.TrimStart('/');
                     _sourceData.DisplayName = GetDisplayName();
                     return true;

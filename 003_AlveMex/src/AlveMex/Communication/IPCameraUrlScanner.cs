@@ -155,7 +155,7 @@ namespace AlveMex.Communication
                         {
                             //Try again, but with authentication headers
                             if (await TestUrlPrivate(url, addBasicAuthHeader: true, cancellationToken: cancellationToken) == UrlTestResult.Good)
-                                return new IPCameraUrlResult(url, usedBasicAuth: true);
+                                return new IPCameraUrlResult(url, useBasicAuth: true);
                         }
                         catch (UnauthorizedAccessException)
                         { }

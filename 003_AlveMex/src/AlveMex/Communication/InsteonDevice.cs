@@ -1,4 +1,3 @@
-using AlveMex.AutoGen.Maps;
 using System;
 using System.Collections.Generic;
 

@@ -1,11 +1,11 @@
-using AlveMex.AutoGen.Maps;
 using System;
+using InsteonCategory = AlveMex.Data.InsteonCategory;
 
 namespace AlveMex.Communication
 {
     internal class InsteonVariable : BaseDeviceVariable
     {
-        public InsteonCategory Category => Data.Category;
+        public InsteonCategory Category => (InsteonCategory)Data.Category;
         public string Identifier => Data.Identifier;
         public string Attribute => Data.Attribute;
         public new Data.InsteonVariable Data => base.Data as Data.InsteonVariable;

@@ -5,6 +5,7 @@ namespace AlveMex.Communication
     using System.Linq;
 
     using AlveMex.Data;
+    using MediaPlayerCommands = AlveMex.Data.MediaCommand;
 
     /// <summary>
     /// Maps each receiver zone, taken from the device id, to the attribute names of that zone; ids
@@ -12,7 +13,7 @@ namespace AlveMex.Communication
     /// </summary>
     internal class IscpVariableGenerator : MediaPlayerVariableGenerator
     {
-        protected override BaseDeviceVariable CreateSoundModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSoundModeVariable(Device device)
         {
             string attribute;
             // Only the main zone (id 1) gets a sound mode; any other zone returns null, so callers
@@ -26,7 +27,7 @@ namespace AlveMex.Communication
                 return null;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -36,7 +37,7 @@ namespace AlveMex.Communication
         /// Same rule as the sound mode: the list of modes exists for id 1 only, other ids return
         /// null.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedSoundModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedSoundModesVariable(Device device)
         {
             string attribute;
             if (this.ConvertToInt(device.Id) == 1)
@@ -48,7 +49,7 @@ namespace AlveMex.Communication
                 return null;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -58,7 +59,7 @@ namespace AlveMex.Communication
         /// Bass covers ids 1 to 3 only; id 4 or any other value returns null rather than falling
         /// back to the main zone.
         /// </summary>
-        protected override BaseDeviceVariable CreateBassVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateBassVariable(Device device)
         {
             string attribute;
             switch (this.ConvertToInt(device.Id))
@@ -76,7 +77,7 @@ namespace AlveMex.Communication
                     return null;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -85,7 +86,7 @@ namespace AlveMex.Communication
         /// <summary>
         /// Treble follows the bass rule: ids 1 to 3, null for anything else.
         /// </summary>
-        protected override BaseDeviceVariable CreateTrebleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTrebleVariable(Device device)
         {
             string attribute;
             switch (this.ConvertToInt(device.Id))
@@ -103,13 +104,13 @@ namespace AlveMex.Communication
                     return null;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
         {
             // The initial value is the fallback, so an id outside 1 to 4 silently drives the main
             // zone instead of returning null.
@@ -130,7 +131,7 @@ namespace AlveMex.Communication
                     break;
             }
 
-            IscpVariable iscpVariable = new IscpVariable
+            AlveMex.Data.IscpVariable iscpVariable = new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -140,9 +141,9 @@ namespace AlveMex.Communication
             return this.CreateRemappedShuffleVariable(iscpVariable);
         }
 
-        protected override RemappedVariable CreateMuteVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMuteVariable(Device device)
         {
-            // Unknown ids fall back to the main zone; the result must be a RemappedVariable, so
+            // Unknown ids fall back to the main zone; the result must be a AlveMex.Data.RemappedVariable, so
             // null is never returned here.
             var attribute = "main_mute";
             switch (this.ConvertToInt(device.Id))
@@ -161,7 +162,7 @@ namespace AlveMex.Communication
                     break;
             }
 
-            IscpVariable iscpVariable = new IscpVariable
+            AlveMex.Data.IscpVariable iscpVariable = new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -169,7 +170,7 @@ namespace AlveMex.Communication
             return this.CreateRemappedMuteVariable(iscpVariable);
         }
 
-        protected override BaseDeviceVariable CreateVolumeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device)
         {
             // Volume is passed through without remapping or scaling; unknown ids use the main
             // zone.
@@ -190,13 +191,13 @@ namespace AlveMex.Communication
                     break;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
         {
             // Unknown ids fall back to the main zone, as with the other playback attributes.
             var attribute = "main_repeat";
@@ -216,7 +217,7 @@ namespace AlveMex.Communication
                     break;
             }
 
-            IscpVariable iscpVariable = new IscpVariable
+            AlveMex.Data.IscpVariable iscpVariable = new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -224,7 +225,7 @@ namespace AlveMex.Communication
             return this.CreateRemappedRepeatVariable(iscpVariable);
         }
 
-        protected override BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
         {
             // The status value goes through the playback-status remapping; unknown ids use the
             // main zone.
@@ -245,7 +246,7 @@ namespace AlveMex.Communication
                     break;
             }
 
-            IscpVariable iscpVariable = new IscpVariable
+            AlveMex.Data.IscpVariable iscpVariable = new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -253,7 +254,7 @@ namespace AlveMex.Communication
             return this.CreateRemappedPlaybackStatusVariable(iscpVariable);
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
         {
             // Track data attributes share one pattern: main zone for id 1 or any unknown id, zoneN
             // for ids 2 to 4.
@@ -274,13 +275,13 @@ namespace AlveMex.Communication
                     break;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
         {
             var attribute = "main_albumart_url";
             switch (this.ConvertToInt(device.Id))
@@ -299,13 +300,13 @@ namespace AlveMex.Communication
                     break;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
         {
             var attribute = "main_artist";
             switch (this.ConvertToInt(device.Id))
@@ -324,13 +325,13 @@ namespace AlveMex.Communication
                     break;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataDurationVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataDurationVariable(Device device)
         {
             var attribute = "main_track_duration";
             switch (this.ConvertToInt(device.Id))
@@ -349,7 +350,7 @@ namespace AlveMex.Communication
                     break;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -358,7 +359,7 @@ namespace AlveMex.Communication
         /// <summary>
         /// This is the elapsed time, kept separate from the duration attribute above.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackTimeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackTimeVariable(Device device)
         {
             var attribute = "main_track_time";
             switch (this.ConvertToInt(device.Id))
@@ -377,13 +378,13 @@ namespace AlveMex.Communication
                     break;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateInputSourceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateInputSourceVariable(Device device)
         {
             var attribute = "main_source";
             switch (this.ConvertToInt(device.Id))
@@ -402,7 +403,7 @@ namespace AlveMex.Communication
                     break;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -412,12 +413,12 @@ namespace AlveMex.Communication
         /// The track source is the same attribute as the input source, so both report and set one
         /// value.
         /// </summary>
-        protected override BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
         {
             return this.CreateInputSourceVariable(device);
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
         {
             var attribute = "main_track";
             switch (this.ConvertToInt(device.Id))
@@ -436,13 +437,13 @@ namespace AlveMex.Communication
                     break;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateMediaCommandVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device)
         {
             var attribute = "main_media_command";
             switch (this.ConvertToInt(device.Id))
@@ -461,7 +462,7 @@ namespace AlveMex.Communication
                     break;
             }
 
-            return new IscpVariable
+            return new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };
@@ -471,7 +472,7 @@ namespace AlveMex.Communication
         /// Both attribute names default to the main zone, so unknown ids read the main zone's
         /// actions and modes.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
         {
             var playbackActionsAttribute = "main_playback_actions";
             var playbackModesAttribute = "main_play_modes";
@@ -529,11 +530,11 @@ namespace AlveMex.Communication
                     break;
             }
 
-            IscpVariable playbackActionsVariable = new IscpVariable
+            AlveMex.Data.IscpVariable playbackActionsVariable = new AlveMex.Data.IscpVariable
             {
                 Attribute = playbackActionsAttribute
             };
-            IscpVariable playbackModesVariable = new IscpVariable
+            AlveMex.Data.IscpVariable playbackModesVariable = new AlveMex.Data.IscpVariable
             {
                 Attribute = playbackModesAttribute
             };
@@ -543,7 +544,7 @@ namespace AlveMex.Communication
             return this.CreateRemappedSupportedPlaybackRepeatModesVariable(playbackActionsVariable, playbackModesVariable, commands);
         }
 
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
             // Unknown ids fall back to the main zone's power.
             var attribute = "main_power";
@@ -563,7 +564,7 @@ namespace AlveMex.Communication
                     break;
             }
 
-            IscpVariable iscpVariable = new IscpVariable
+            AlveMex.Data.IscpVariable iscpVariable = new AlveMex.Data.IscpVariable
             {
                 Attribute = attribute
             };

@@ -254,9 +254,9 @@ namespace AlveMex.Communication
                 case "23": return FontSymbol.smartphone;    // 23 = WEB iPod
                 case "24":
                 case "25":
-                case "26": return FontSymbol.antenna;       // 24,25,26 = Tuner AM/FM/XM
+                case "26": return FontSymbol.Antenna;       // 24,25,26 = Tuner AM/FM/XM
                 case "2B": return FontSymbol.connection;    // 2B = NET
-                case "2E": return FontSymbol.earth;         // 2E = MusicCAST
+                case "2E": return FontSymbol.Earth;         // 2E = MusicCAST
                 default: return FontSymbol.circled_pause;
             }
         }
@@ -266,20 +266,20 @@ namespace AlveMex.Communication
             switch (input)
             {
                 case "00": return FontSymbol.raspberry_pi;        // 00 = Media Server
-                case "01": return FontSymbol.spotify;       // 01 = Spotify (only available as a Network service, you cannot select it as an input)
-                case "02": return FontSymbol.pandora;       // 02 = Pandora
+                case "01": return FontSymbol.Spotify;       // 01 = Spotify (only available as a Network service, you cannot select it as an input)
+                case "02": return FontSymbol.Pandora;       // 02 = Pandora
                 case "03": return FontSymbol.vtuner;        // 03 = vTuner
                 case "04": return FontSymbol.rhapsody;      // 04 = Rhapsody
-                case "05": return FontSymbol.siriusxm;      // 05 = SiriusXM
+                case "05": return FontSymbol.SiriusXM;      // 05 = SiriusXM
                 case "06": return FontSymbol.slacker;       // 06 = Slacker
-                case "07": return FontSymbol.siriusxm;      // 07 = Napster (ROVI radio closed 4 oct 2019)
+                case "07": return FontSymbol.SiriusXM;      // 07 = Napster (ROVI radio closed 4 oct 2019)
                 case "0A": return FontSymbol.qobuz;         // 0A = Qobuz
-                case "0E": return FontSymbol.tidal;         // 0E = Tidal
+                case "0E": return FontSymbol.Tidal;         // 0E = Tidal
                 case "12": return FontSymbol.qnap;          // 12 = DLNA
                 case "13": return FontSymbol.mog;           // 13 = MOG
                 case "18": return FontSymbol.aupeo;         // 18 = Aupeo! (Europe only)
-                case "1B": return FontSymbol.deezer;        // 1B = Deezer
-                case "1C": return FontSymbol.iheartradio;   // 1C = iHeartRadio
+                case "1B": return FontSymbol.Deezer;        // 1B = Deezer
+                case "1C": return FontSymbol.iHeartRadio;   // 1C = iHeartRadio
                 // The constant is used here so the play queue icon stays tied to PlayQueueId.
                 case IscpZone.PlayQueueId: return FontSymbol.metro_close;   // 1D = Play Queue
                 case "40": return FontSymbol.favorite_box;  // 40 = Favorites
@@ -287,7 +287,7 @@ namespace AlveMex.Communication
                 case "43": return FontSymbol.radio_pandora; // 43 = RadioPandora (France only)
                 case "F0":                                  // F0 = AirPlay
                 case "F1": return FontSymbol.play_circled2; // F1 = UPnP
-                case "F2": return FontSymbol.pandora;       // F2 = iPod 
+                case "F2": return FontSymbol.Pandora;       // F2 = iPod 
             }
 
             return FontSymbol.music_off;
@@ -654,8 +654,8 @@ namespace AlveMex.Communication
                     ci.Title = name;
                     ci.Id = string.Format("tuner.{0}", id);
                     ci.ParentId = "0";
-                    ci.MediaType = MediaType.ClientFolder;
-                    ci.FontIcon = FontSymbol.hd_radio;
+                    ci.MediaType = MediaType.Container;
+                    ci.FontIcon = FontSymbol.HDRadio;
                     ci.ResourceUri = "tunerPreset:" + id;
                     c.Items.Add(ci);
                 }
@@ -715,17 +715,17 @@ namespace AlveMex.Communication
                             // folders. Everything else is a playable file.
                             if (iconType?.ToUpper() == "M" || iconId?.ToUpper() == "2D")
                             {
-                                ci.MediaType = MediaType.ClientFolder;
+                                ci.MediaType = MediaType.Container;
                                 ci.FontIcon = FontSymbol.music_off;
                             }
                             else if (iconType?.ToUpper() == "0" || iconId?.ToUpper() == "36")
                             {
-                                ci.MediaType = MediaType.ClientFolder;
+                                ci.MediaType = MediaType.Container;
                                 ci.FontIcon = FontSymbol.music_off;
                             }
                             else
                             {
-                                ci.MediaType = MediaType.ClientFile;
+                                ci.MediaType = MediaType.AudioTrack;
                                 ci.FontIcon = FontSymbol.play_alt;
                             }
                             ci.Title = nlaItem.Attribute("title")?.Value;
@@ -885,7 +885,7 @@ namespace AlveMex.Communication
                 {
                     var mo = new MediaObject();
                     mo.Title = value;
-                    mo.MediaType = isInput ? MediaType.ClientFile : MediaType.ClientFolder;
+                    mo.MediaType = isInput ? MediaType.AudioTrack : MediaType.Container;
                     mo.FontIcon = GetNetServiceIcon(netService.Key);
                     mo.Server = this.Name;
                     mo.Id = key;
@@ -924,12 +924,12 @@ namespace AlveMex.Communication
                     mo.FontIcon = GetInputIcon(key);
                     if (key == "26")
                     {
-                        mo.MediaType = MediaType.ClientFile;
+                        mo.MediaType = MediaType.AudioTrack;
                         mo.Server = this.Name;
                         mo.Id = "tunerPresets";
                     }
                     else
-                        mo.MediaType = MediaType.ClientFolder;
+                        mo.MediaType = MediaType.Container;
 
                     mo.ResourceUri = "input:" + key;
                     c.Items.Add(mo);

@@ -5,7 +5,6 @@ using System.Collections.Concurrent;
 using System.Net.WebSockets;
 using Jint.Native.Object;
 
-using AlveMex.WebSockets;
 using System.Reflection;
 
 namespace AlveMex.Communication

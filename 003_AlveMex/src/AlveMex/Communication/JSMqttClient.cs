@@ -8,19 +8,15 @@ using Jint;
 using Jint.Native.Object;
 using Jint.Runtime;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Client.Disconnecting;
 using MQTTnet.Formatter;
 using System.Linq;
 using System.Collections.Generic;
 using MQTTnet.Protocol;
 using System.Collections.Concurrent;
 using MQTTnet.Packets;
-using MQTTnet.Client.Options;
+using System.Buffers;
 using System.Security.Cryptography.X509Certificates;
 using System.IO;
-using MQTTnet.Client.Subscribing;
-using MQTTnet.Client.Unsubscribing;
 
 namespace AlveMex.Communication
 {
@@ -304,7 +300,7 @@ namespace AlveMex.Communication
                 {
                     // Uses the original url, so connect(options) with a ws scheme has no URL; only
                     // the TCP path honours host and port from options.
-                    clientOptionsBuilder.WithWebSocketServer(url, null);
+                    clientOptionsBuilder.WithWebSocketServer(o => o.WithUri(url));
                 }
                 else
                 {
@@ -316,13 +312,11 @@ namespace AlveMex.Communication
                     // With rejectUnauthorized false, untrusted certificates, chain errors and
                     // revocation errors are all accepted together.
                     var ignoreCertificateErrors = !rejectUnauthorized;
-                    clientOptionsBuilder.WithTls(new MqttClientOptionsBuilderTlsParameters
-                    {
-                        UseTls = true,
-                        AllowUntrustedCertificates = ignoreCertificateErrors,
-                        IgnoreCertificateChainErrors = ignoreCertificateErrors,
-                        IgnoreCertificateRevocationErrors = ignoreCertificateErrors,                        
-                    });
+                    clientOptionsBuilder.WithTlsOptions(o => o
+                        .UseTls(true)
+                        .WithAllowUntrustedCertificates(ignoreCertificateErrors)
+                        .WithIgnoreCertificateChainErrors(ignoreCertificateErrors)
+                        .WithIgnoreCertificateRevocationErrors(ignoreCertificateErrors));
                 }
 
                 // keepalive 0 or negative disables keep-alive instead of sending a zero period.
@@ -346,7 +340,7 @@ namespace AlveMex.Communication
 
                 if (communicationTimeout > 0)
                 {
-                    clientOptionsBuilder.WithCommunicationTimeout(TimeSpan.FromSeconds(communicationTimeout));
+                    clientOptionsBuilder.WithTimeout(TimeSpan.FromSeconds(communicationTimeout));
                 }
 
                 // Credentials are only sent when a non-empty username exists; a password alone is
@@ -358,37 +352,37 @@ namespace AlveMex.Communication
 
                 if (sessionExpiryInterval.HasValue)
                 {
-                    clientOptionsBuilder.WithSessionExpiryInterval(sessionExpiryInterval);
+                    clientOptionsBuilder.WithSessionExpiryInterval(sessionExpiryInterval.Value);
                 }
 
                 if (receiveMaximum.HasValue)
                 {
-                    clientOptionsBuilder.WithReceiveMaximum(receiveMaximum);
+                    clientOptionsBuilder.WithReceiveMaximum(receiveMaximum.Value);
                 }
 
                 if (maximumPacketSize.HasValue)
                 {
-                    clientOptionsBuilder.WithMaximumPacketSize(maximumPacketSize);
+                    clientOptionsBuilder.WithMaximumPacketSize(maximumPacketSize.Value);
                 }
 
                 if (topicAliasMaximum.HasValue)
                 {
-                    clientOptionsBuilder.WithTopicAliasMaximum(topicAliasMaximum);
+                    clientOptionsBuilder.WithTopicAliasMaximum(topicAliasMaximum.Value);
                 }
 
                 if (requestResponseInformation.HasValue)
                 {
-                    clientOptionsBuilder.WithRequestResponseInformation(requestResponseInformation);
+                    clientOptionsBuilder.WithRequestResponseInformation(requestResponseInformation.Value);
                 }
 
                 if (requestProblemInformation.HasValue)
                 {
-                    clientOptionsBuilder.WithRequestProblemInformation(requestProblemInformation);
+                    clientOptionsBuilder.WithRequestProblemInformation(requestProblemInformation.Value);
                 }
 
                 if (authenticationMethod != null)
                 {
-                    clientOptionsBuilder.WithAuthentication(authenticationMethod, authenticationData);
+                    clientOptionsBuilder.WithEnhancedAuthentication(authenticationMethod, authenticationData);
                 }
 
                 // The socket is assigned before connecting so that Dispose in the catch below can
@@ -404,7 +398,7 @@ namespace AlveMex.Communication
                 // The queue and handler are set up only after connecting, so anything the broker
                 // delivers during the handshake is not queued.
                 _messages = new BlockingCollection<JSMqttMessage>();
-                _socket.UseApplicationMessageReceivedHandler(e => OnApplicationMessageReceived(e));
+                _socket.ApplicationMessageReceivedAsync += e => { OnApplicationMessageReceived(e); return Task.CompletedTask; };
             }
             catch (Exception e)
             {
@@ -472,7 +466,7 @@ namespace AlveMex.Communication
                     }
                     else
                     {
-                        _socket.DisconnectAsync(cts.Token).WaitAndDiscardAggregateExceptions(cts);
+                        _socket.DisconnectAsync(new MqttClientDisconnectOptionsBuilder().Build(), cts.Token).WaitAndDiscardAggregateExceptions(cts);
                     }
                 }
             }
@@ -841,7 +835,7 @@ namespace AlveMex.Communication
                 {
                     // Each element must be a string, otherwise the cast throws and the whole
                     // subscribe fails before anything is sent.
-                    clientOptions.WithTopicFilter((string)topic, (MqttQualityOfServiceLevel)qos, noLocal, retainAsPublished, retainHandling);
+                    clientOptions.WithTopicFilter((string)topic, (MqttQualityOfServiceLevel)qos, noLocal ?? false, retainAsPublished ?? false, retainHandling ?? MqttRetainHandling.SendAtSubscribe);
                 }
 
                 if (subscriptionIdentifier.HasValue)
@@ -938,7 +932,7 @@ namespace AlveMex.Communication
         }
 
 
-        private static readonly MqttFactory Factory = new MqttFactory();
+        private static readonly MqttClientFactory Factory = new MqttClientFactory();
 
         private JavaScriptException CreateJavaScriptException(Exception exception)
         {
@@ -1002,7 +996,7 @@ namespace AlveMex.Communication
                 // absorbs.
                 if (message != null)
                     _messages.TryAdd(new JSMqttMessage
-                        { topic = message.Topic, payload = new JSMqttPayload(message.Payload) });
+                        { topic = message.Topic, payload = new JSMqttPayload(message.Payload.ToArray()) });
             }
             catch
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using AlveMex.Communication;
 using AlveMex.Net.Udp;
 using Jint;

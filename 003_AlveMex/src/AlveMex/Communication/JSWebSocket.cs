@@ -10,7 +10,6 @@ using System.Reflection;
 using Jint.Native.Object;
 using Jint.Runtime;
 
-using AlveMex.WebSockets;
 
 namespace AlveMex.Communication
 {

@@ -11,7 +11,7 @@ namespace AlveMex.Communication
 	{
 		KNXLib.KnxConnection _connection;
 
-		public KnxConnectMethod ConnectMethod => Data.ConnectMethod;
+		public KnxConnectMethod ConnectMethod => (KnxConnectMethod)Data.ConnectMethod;
 		public string GatewayAddress => Data.GatewayAddress;
 		public int GatewayPort => Data.GatewayPort;
 		public string MulticastAddress => Data.MulticastAddress;

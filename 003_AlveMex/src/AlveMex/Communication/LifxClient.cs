@@ -11,6 +11,8 @@ using AlveMex.AutoGen;
 using AlveMex.AutoGen.Objects;
 using AlveMex.Net.Connectivity;
 using AlveMex.Net.Http;
+using LifxAttribute = AlveMex.Data.LifxAttribute;
+using LifxCategory = AlveMex.Data.LifxCategory;
 
 namespace AlveMex.Communication
 {

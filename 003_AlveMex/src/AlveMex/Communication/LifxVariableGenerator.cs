@@ -8,18 +8,18 @@ namespace AlveMex.Communication
     /// </summary>
     internal class LifxVariableGenerator : BaseVariableGenerator
     {
-        protected override BaseDeviceVariable CreateLevelVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device)
         {
-            LifxVariable lifxVariable = new LifxVariable
+            AlveMex.Data.LifxVariable lifxVariable = new AlveMex.Data.LifxVariable
             {
                 Identifier = device.Id,
                 Category = this.GetCategory(device),
-                Attribute = LifxAttribute.Brightness
+                Attribute = AlveMex.Data.LifxAttribute.brightness
             };
 
             // Brightness arrives as 0 to 1 with two decimals and is shown as a whole 0 to 100,
             // e.g. 0.37 becomes 37.
-            return new ScaledVariable(lifxVariable)
+            return new AlveMex.Data.ScaledVariable(lifxVariable)
             {
                 InputLow = 0,
                 InputHigh = 1,
@@ -30,44 +30,44 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateColorTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorTemperatureVariable(Device device)
         {
-            return new LifxVariable
+            return new AlveMex.Data.LifxVariable
             {
                 Identifier = device.Id,
                 Category = this.GetCategory(device),
-                Attribute = LifxAttribute.ColorTemperature
+                Attribute = AlveMex.Data.LifxAttribute.color_temperature
             };
         }
 
-        protected override BaseDeviceVariable CreateColorVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorVariable(Device device)
         {
-            return new LifxVariable
+            return new AlveMex.Data.LifxVariable
             {
                 Identifier = device.Id,
                 Category = this.GetCategory(device),
-                Attribute = LifxAttribute.Hue
+                Attribute = AlveMex.Data.LifxAttribute.color
             };
         }
 
-        protected override BaseDeviceVariable CreateSceneVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSceneVariable(Device device)
         {
             // Scenes always use the scene category, whatever the device type.
-            return new LifxVariable
+            return new AlveMex.Data.LifxVariable
             {
                 Identifier = device.Id,
-                Category = LifxCategory.Scene,
-                Attribute = LifxAttribute.Scene
+                Category = AlveMex.Data.LifxCategory.scene,
+                Attribute = AlveMex.Data.LifxAttribute.none
             };
         }
 
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            RemappedVariable remappedSwitchVariable = new RemappedVariable(new LifxVariable
+            AlveMex.Data.RemappedVariable remappedSwitchVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.LifxVariable
             {
                 Identifier = device.Id,
                 Category = this.GetCategory(device),
-                Attribute = LifxAttribute.Power
+                Attribute = AlveMex.Data.LifxAttribute.power
             });
 
             // Maps the lowercase power states to the "Off"/"On" values used by switches.
@@ -76,10 +76,10 @@ namespace AlveMex.Communication
             return remappedSwitchVariable;
         }
 
-        private LifxCategory GetCategory(Device device)
+        private AlveMex.Data.LifxCategory GetCategory(Device device)
         {
             // Any DeviceGroup is addressed as a group; all other devices as single bulbs.
-            return device is DeviceGroup ? LifxCategory.Group : LifxCategory.Device;
+            return device is DeviceGroup ? AlveMex.Data.LifxCategory.group : AlveMex.Data.LifxCategory.light;
         }
     }
 }

@@ -4,6 +4,8 @@ namespace AlveMex.Communication
     using System.Collections.Generic;
     using System.Linq;
     using System.Net.Http;
+    using HttpClient = System.Net.Http.HttpClient;
+    using HttpMethod = System.Net.Http.HttpMethod;
     using System.Threading;
     using System.Threading.Tasks;
     using AlveMex.Data;
@@ -102,7 +104,7 @@ namespace AlveMex.Communication
             args.Title = this.Name;
             args.OAuthUri = string.Format("{0}/oauth2/authorize?client_id={1}&state={2}&redirect_uri={3}&response_type=code", this.URI.TrimEnd('/'), this.ClientID, new Random().Next(), Uri.EscapeDataString(this.RedirectURI));
             args.RedirectUri = this.RedirectURI;
-            args.UseEmbeddedBrowser = ((DeviceService.Current.Platform != MobileOS.Android) && (DeviceService.Current.Platform != MobileOS.UWP));
+            args.UseEmbeddedBrowser = ((DeviceService.Current.Platform != MobileOS.Android) && (DeviceService.Current.Platform != MobileOS.Windows10));
             return args;
         }
 

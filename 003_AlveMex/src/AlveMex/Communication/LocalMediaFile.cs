@@ -42,8 +42,8 @@ namespace AlveMex.Communication
         {
             // Every codec other than FFmpeg falls back to the HRjpeg decoder.
             var streamDecoder = this.Codec == IPCameraCodec.FFmpeg
-                ? StreamDecoder.FFmpeg
-                : StreamDecoder.HRjpeg;
+                ? StreamDecoder.Rtsp
+                : StreamDecoder.Mjpeg;
             // The source path is passed through unchanged as the URL.
             return new StreamProperties
             {

@@ -29,7 +29,7 @@ namespace AlveMex.Communication
         private bool MonitoringEvents { get; set; }
         private StreamSocket Socket { get; set; }
 
-        protected override bool CanConnect => NetworkInformation.IsAccessible(hostName:HostName);
+        protected override bool CanConnect => NetworkInformation.IsAccessible(HostName);
 
         public override bool CanSyncDeviceObjects => false;
 
@@ -91,7 +91,7 @@ namespace AlveMex.Communication
                     {
                         while (sendAckForIdent)
                         {
-                            using (TcpClient nativeClient = await listener.AcceptTcpClientAsync())
+                            using (System.Net.Sockets.TcpClient nativeClient = await listener.AcceptTcpClientAsync())
                             {
                                 // Rechecked after accept because the flag may have been cleared
                                 // while waiting for this connection.

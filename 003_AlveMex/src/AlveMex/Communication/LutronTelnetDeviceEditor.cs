@@ -33,7 +33,7 @@ namespace AlveMex.Communication
 			{
 				// The component number is meaningful only for keypad buttons, so it is hidden for
 				// other types.
-				return this.EditObject.Type == LutronTelnetDeviceTypeEnum.KeypadButton;
+				return this.EditObject.Type == LutronTelnetDeviceTypeEnum.Keypad;
 			}
 
 			return base.IsVisible(propertyName, visible);
@@ -56,34 +56,34 @@ namespace AlveMex.Communication
 						"Switch",
 						"SwitchLevel"
 					});
-					_deviceData.DeviceType = nameof(DeviceTypeEnum.BuildingLightDimmer);
+					_deviceData.DeviceType = nameof(DeviceTypeEnum.Dimmer);
 					// Template names are built from the enum name, so renaming an enum member also
 					// changes which XAML files are looked up.
-					_deviceData.TileTemplate = nameof(DeviceTypeEnum.BuildingLightDimmer) + "Tile.xaml";
-					_deviceData.DetailsTemplate = nameof(DeviceTypeEnum.BuildingLightDimmer) + "Details.xaml";
-					_deviceData.DeviceTypeEnum = DeviceTypeEnum.BuildingLightDimmer;
+					_deviceData.TileTemplate = nameof(DeviceTypeEnum.Dimmer) + "Tile.xaml";
+					_deviceData.DetailsTemplate = nameof(DeviceTypeEnum.Dimmer) + "Details.xaml";
+					_deviceData.DeviceTypeEnum = DeviceTypeEnum.Dimmer;
 					_deviceData.Icon = FontSymbol.LightLine.ToString();
 					break;
 				case LutronTelnetDeviceTypeEnum.Switch:
 					_deviceData.DisplayName = string.Format("Switch {0}", EditObject.IntegrationID);
 					_deviceData.Id = EditObject.IntegrationID.ToString();
 					_deviceData.Capabilities = "Switch";
-					_deviceData.DeviceType = nameof(DeviceTypeEnum.BuildingLightSwitch);
-					_deviceData.TileTemplate = nameof(DeviceTypeEnum.BuildingLightSwitch) + "Tile.xaml";
-					_deviceData.DetailsTemplate = nameof(DeviceTypeEnum.BuildingLightSwitch) + "Details.xaml";
-					_deviceData.DeviceTypeEnum = DeviceTypeEnum.BuildingLightSwitch;
+					_deviceData.DeviceType = nameof(DeviceTypeEnum.Light);
+					_deviceData.TileTemplate = nameof(DeviceTypeEnum.Light) + "Tile.xaml";
+					_deviceData.DetailsTemplate = nameof(DeviceTypeEnum.Light) + "Details.xaml";
+					_deviceData.DeviceTypeEnum = DeviceTypeEnum.Light;
 					_deviceData.Icon = FontSymbol.LightLine.ToString();
 					break;
-				case LutronTelnetDeviceTypeEnum.KeypadButton:
+				case LutronTelnetDeviceTypeEnum.Keypad:
 					_deviceData.DisplayName = string.Format("Keypad {0}:{1}", EditObject.IntegrationID, EditObject.ComponentNumber);
 					// The keypad id joins integration id and component number with a colon, which
 					// the variable generator splits on to build scene commands.
 					_deviceData.Id = string.Format("{0}:{1}", EditObject.IntegrationID, EditObject.ComponentNumber);
 					_deviceData.Capabilities = "Scene";
-					_deviceData.DeviceType = nameof(DeviceTypeEnum.SceneKeyPadButton);
-					_deviceData.TileTemplate = nameof(DeviceTypeEnum.SceneKeyPadButton) + "Tile.xaml";
-					_deviceData.DetailsTemplate = nameof(DeviceTypeEnum.SceneKeyPadButton) + "Details.xaml";
-					_deviceData.DeviceTypeEnum = DeviceTypeEnum.SceneKeyPadButton;
+					_deviceData.DeviceType = nameof(DeviceTypeEnum.Scene);
+					_deviceData.TileTemplate = nameof(DeviceTypeEnum.Scene) + "Tile.xaml";
+					_deviceData.DetailsTemplate = nameof(DeviceTypeEnum.Scene) + "Details.xaml";
+					_deviceData.DeviceTypeEnum = DeviceTypeEnum.Scene;
 					_deviceData.Icon = FontSymbol.Sofa.ToString();
 					break;
 				default:

@@ -13,22 +13,22 @@ namespace AlveMex.Communication
         /// Combines the device's reported actions and modes with commands that are always offered,
         /// which may be null.
         /// </summary>
-        protected MPSupportedMediaCommandsVariable CreateRemappedSupportedPlaybackRepeatModesVariable(BaseDeviceVariable playbackActionsVariable, BaseDeviceVariable playModesVariable, IEnumerable<string> alwaysSupportedMediaCommands = null)
+        protected MPSupportedMediaCommandsVariable CreateRemappedSupportedPlaybackRepeatModesVariable(AlveMex.Data.BaseDeviceVariable playbackActionsVariable, AlveMex.Data.BaseDeviceVariable playModesVariable, IEnumerable<string> alwaysSupportedMediaCommands = null)
         {
             return new MPSupportedMediaCommandsVariable(playbackActionsVariable, playModesVariable, alwaysSupportedMediaCommands);
         }
-        protected RemappedVariable CreateRemappedShuffleVariable(BaseDeviceVariable inputVariable)
+        protected AlveMex.Data.RemappedVariable CreateRemappedShuffleVariable(AlveMex.Data.BaseDeviceVariable inputVariable)
         {
-            RemappedVariable variable = new RemappedVariable(inputVariable);
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(inputVariable);
             variable.AddMapping("off", "Disabled");
             variable.AddMapping("on", "Enabled");
 
             return variable;
         }
 
-        protected RemappedVariable CreateRemappedRepeatVariable(BaseDeviceVariable inputVariable)
+        protected AlveMex.Data.RemappedVariable CreateRemappedRepeatVariable(AlveMex.Data.BaseDeviceVariable inputVariable)
         {
-            RemappedVariable variable = new RemappedVariable(inputVariable);
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(inputVariable);
             variable.AddMapping("all", "All");
             variable.AddMapping("off", "Off");
             variable.AddMapping("one", "One");
@@ -36,27 +36,27 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected RemappedVariable CreateRemappedMuteVariable(BaseDeviceVariable inputVariable)
+        protected AlveMex.Data.RemappedVariable CreateRemappedMuteVariable(AlveMex.Data.BaseDeviceVariable inputVariable)
         {
-            RemappedVariable variable = new RemappedVariable(inputVariable);
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(inputVariable);
             variable.AddMapping("true", "Muted");
             variable.AddMapping("false", "Unmuted");
             return variable;
         }
 
-        protected RemappedVariable CreateRemappedSwitchPowerVariable(BaseDeviceVariable inputVariable)
+        protected AlveMex.Data.RemappedVariable CreateRemappedSwitchPowerVariable(AlveMex.Data.BaseDeviceVariable inputVariable)
         {
             // Receivers report "standby" rather than "off", so it maps to the standard Off.
-            RemappedVariable variable = new RemappedVariable(inputVariable);
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(inputVariable);
             variable.AddMapping("standby", "Off");
             variable.AddMapping("on", "On");
             return variable;
         }
 
-        protected RemappedVariable CreateRemappedPlaybackStatusVariable(BaseDeviceVariable inputVariable)
+        protected AlveMex.Data.RemappedVariable CreateRemappedPlaybackStatusVariable(AlveMex.Data.BaseDeviceVariable inputVariable)
         {
             // Next and previous map to skip states so commands and status share one vocabulary.
-            RemappedVariable variable = new RemappedVariable(inputVariable);
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(inputVariable);
             variable.AddMapping("pause", "Pause");
             variable.AddMapping("play", "Play");
             variable.AddMapping("stop", "Stop");

@@ -2,9 +2,7 @@ using AlveMex.Data;
 using AlveMex.Net.Connectivity;
 using AlveMex.Net.Mqtt;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Client.Disconnecting;
-using MQTTnet.Client.Options;
+using System.Buffers;
 using MQTTnet.Protocol;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -24,7 +22,7 @@ namespace AlveMex.Communication
     /// </summary>
     class MqttClient : BaseDeviceSource
     {
-        private static readonly MqttFactory _factory = new MqttFactory();
+        private static readonly MqttClientFactory _factory = new MqttClientFactory();
         private const int Timeout = 5000;
         private IMqttClient _socket;
         private bool _disconnecting = false;
@@ -36,7 +34,7 @@ namespace AlveMex.Communication
         public string Username => Data.Username;
         public string Password => Data.Password;
         public bool Tls => Data.TLS;
-        protected override bool CanConnect => NetworkInformation.IsAccessible(hostName: HostName);
+        protected override bool CanConnect => NetworkInformation.IsAccessible(host: HostName);
 
         internal override bool ShowExceptionMessage => true;
 
@@ -80,7 +78,7 @@ namespace AlveMex.Communication
 
             if (this.Tls)
             {
-                builder.WithTls();
+                builder.WithTlsOptions(o => o.UseTls());
             }
 
             if (!string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password))
@@ -94,8 +92,8 @@ namespace AlveMex.Communication
 
             // Handlers are attached only after a successful connect; a failed ConnectAsync leaves
             // the new client without them.
-            _socket.UseApplicationMessageReceivedHandler(e => OnApplicationMessageReceived(e));
-            _socket.UseDisconnectedHandler(e => OnDisconnected(e));
+            _socket.ApplicationMessageReceivedAsync += e => { OnApplicationMessageReceived(e); return Task.CompletedTask; };
+            _socket.DisconnectedAsync += e => { OnDisconnected(e); return Task.CompletedTask; };
         }
 
         protected override async Task Disconnect(CancellationToken cancellationToken)
@@ -116,7 +114,7 @@ namespace AlveMex.Communication
                     // it is given up quickly. Timeouts and errors are ignored so that Dispose
                     // still runs.
                     int timeout = client.IsConnected && CanConnect ? 2500 : 500;
-                    await client.DisconnectAsync(cancellationToken).TimeoutAfter(timeout);
+                    await client.DisconnectAsync(new MqttClientDisconnectOptionsBuilder().Build(), cancellationToken).TimeoutAfter(timeout);
                 }
                 catch
                 {
@@ -284,7 +282,7 @@ namespace AlveMex.Communication
         {
             MqttApplicationMessage msg = e?.ApplicationMessage;
             if (msg is object)
-                UpdateVariables(msg.Topic, msg.Payload);
+                UpdateVariables(msg.Topic, msg.Payload.ToArray());
         }
     }
 

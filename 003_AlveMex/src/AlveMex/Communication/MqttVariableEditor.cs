@@ -4,7 +4,7 @@ namespace AlveMex.Communication
 {
     class MqttVariableEditor : DefaultVariableEditor
     {
-        public MqttVariableEditor(MqttClient source, MqttVariable variableData) : base(source, variableData)
+        public MqttVariableEditor(MqttClient source, AlveMex.Data.MqttVariable variableData) : base(source, variableData)
         {
         }
 

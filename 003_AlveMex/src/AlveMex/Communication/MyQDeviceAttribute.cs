@@ -8,5 +8,6 @@ namespace AlveMex.Communication
         desired_door_state,
         door_state,
         light_state,
+        none,
     }
 }

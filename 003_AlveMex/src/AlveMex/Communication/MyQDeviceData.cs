@@ -30,8 +30,8 @@ namespace AlveMex.Communication
                 MyQDeviceAttribute attr = var.Attribute;
                 switch (attr)
                 {
-                    case MyQDeviceAttribute.GarageDoorState:
-                    case MyQDeviceAttribute.LightState:
+                    case MyQDeviceAttribute.door_state:
+                    case MyQDeviceAttribute.light_state:
                         var.SetVariable(State);
                         break;
                 }

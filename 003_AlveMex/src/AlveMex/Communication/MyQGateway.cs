@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Data = AlveMex.Data;
+using MyQDeviceAttribute = AlveMex.Data.MyQDeviceAttribute;
 
 namespace AlveMex.Communication
 {

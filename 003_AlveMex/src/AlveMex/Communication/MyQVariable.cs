@@ -2,13 +2,15 @@ using Newtonsoft.Json.Linq;
 using System;
 using Data = AlveMex.Data;
 
+using AlveMex.Data;
+
 namespace AlveMex.Communication
 {
     internal class MyQVariable : BaseDeviceVariable
     {
         public MyQDeviceAttribute Attribute
         {
-            get { return Data.Attribute; }
+            get { return (MyQDeviceAttribute)Data.Attribute; }
         }
 
         internal string DeviceID

@@ -9,6 +9,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Device = AlveMex.Data.Device;
+using NestClientAttribute = AlveMex.Data.NestClientAttribute;
 
 namespace AlveMex.Communication
 {
@@ -146,7 +147,7 @@ namespace AlveMex.Communication
         {
             var properties = new StreamProperties
             {
-                Codec = StreamDecoder.HRjpeg
+                Codec = StreamDecoder.Mjpeg
             };
             if (source == nameof(Stream))
             {

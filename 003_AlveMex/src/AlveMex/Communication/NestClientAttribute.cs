@@ -17,6 +17,9 @@ namespace AlveMex.Communication
         snapshot_url,
         stream,
         temperature,
+        mute_microphone,
+        share_url,
+        is_online,
     }
 
 }

@@ -1,12 +1,14 @@
 using System;
 using Variable = AlveMex.Data.NestClientVariable;
 
+using AlveMex.Data;
+
 namespace AlveMex.Communication
 {
 	class NestClientVariable : BaseDeviceVariable
 	{
 		public string Id => Data.Id;
-		public NestClientAttribute Attribute => Data.Attribute;
+		public NestClientAttribute Attribute => (NestClientAttribute)Data.Attribute;
 
 		public new Variable Data => base.Data as Variable;
 

@@ -77,7 +77,7 @@ namespace AlveMex.Communication
 		protected override BaseDeviceVariableData CreateStreamVariable(Device device)
 		{
 			// The stream variable carries the camera's server URL rather than a state.
-			return new NestClientData { Id = device.Id, Attribute = NestClientAttributeData.nexus_api_http_server_url };
+			return new NestClientData { Id = device.Id, Attribute = NestClientAttributeData.stream };
 		}
 	}
 }

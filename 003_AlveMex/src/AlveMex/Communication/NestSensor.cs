@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System.Linq;
+using NestClientAttribute = AlveMex.Data.NestClientAttribute;
 
 namespace AlveMex.Communication
 {

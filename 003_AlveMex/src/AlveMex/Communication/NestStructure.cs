@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using NestClientAttribute = AlveMex.Data.NestClientAttribute;
 
 namespace AlveMex.Communication
 {

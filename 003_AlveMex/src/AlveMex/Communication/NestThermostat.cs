@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using NestClientAttribute = AlveMex.Data.NestClientAttribute;
 
 namespace AlveMex.Communication
 {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using IPCameraAuthentication = AlveMex.Data.IPCameraAuthentication;
 
 namespace AlveMex.Communication
 {
@@ -229,6 +230,16 @@ namespace AlveMex.Communication
             return autoGenGroups;
         }
 
+        protected override Task SetVariableFromView(BaseDeviceVariable variable, string value, CancellationToken cancellationToken)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<CameraStream> GetPoster(CancellationToken cancellationToken)
+        {
+            throw new NotSupportedException();
+        }
+
         public StreamProperties GetStreamProperties(string source)
         {
             if (string.IsNullOrEmpty(source))
@@ -238,7 +249,7 @@ namespace AlveMex.Communication
 
             return new StreamProperties
             {
-                Codec = source.ToLower().StartsWith("rt") ? StreamDecoder.FFMpeg : StreamDecoder.Native,
+                Codec = source.ToLower().StartsWith("rt") ? StreamDecoder.Rtsp : StreamDecoder.Hls,
                 RefreshRate = -1,
                 Url = source,
                 Credentials = _currentCredentials

@@ -169,7 +169,7 @@ namespace AlveMex.Communication
 
             // The default internal address is shown if the user switches to Manual.
             var onvifData = new Data.Onvif {InternalUrl = "http://192.168.1.100/onvif/device_service"};
-            var onvifSourceEditor = new OnvifNewSourceEditor(onvifData, onvifDevices);
+            var onvifSourceEditor = new OnvifNewSourceEditor(onvifData, onvifDevices.ToArray());
             if (await DeviceService.Current.AppManager.ShowEditorOnMain(onvifSourceEditor, new EditorOptions { IsNameEntryVisible = false }) == EditorResult.Save)
             {
                 // No match means a manual entry, or a manual address that happens to equal a

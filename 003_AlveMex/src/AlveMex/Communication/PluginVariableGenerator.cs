@@ -6,8 +6,8 @@ namespace AlveMex.Communication
     /// Creates every device variable from an attribute that the plugin reports on the device. Each
     /// variable is keyed by device.Id plus an attribute name. The attribute strings must match the
     /// names the plugin reports exactly, because nothing here translates them. Most states are read
-    /// straight through. Those with a fixed value set are wrapped in a RemappedVariable. Two
-    /// supported-state lists are fixed here in a LocalVariable instead of being read from the
+    /// straight through. Those with a fixed value set are wrapped in a AlveMex.Data.RemappedVariable. Two
+    /// supported-state lists are fixed here in a AlveMex.Data.LocalVariable instead of being read from the
     /// plugin.
     /// </summary>
     class PluginVariableGenerator : BaseVariableGenerator
@@ -16,57 +16,57 @@ namespace AlveMex.Communication
         /// The variable is keyed on device.Id, and the attribute name is used exactly as passed in.
         /// The deviceId argument plays no part in the key.
         /// </summary>
-        protected override BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = attribute };
+        protected override AlveMex.Data.BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = attribute };
 
-        protected override BaseDeviceVariable CreateAirQualityVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "AirQuality" };
-        protected override BaseDeviceVariable CreateBassVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Bass" };
-        protected override BaseDeviceVariable CreateTrebleVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Treble" };
-        protected override BaseDeviceVariable CreateSoundModeVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "SoundMode" };
-        protected override BaseDeviceVariable CreateVolumeDecibelVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "VolumeDecibel" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateAirQualityVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "AirQuality" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateBassVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Bass" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateTrebleVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Treble" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSoundModeVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SoundMode" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeDecibelVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "VolumeDecibel" };
         /// <summary>
         /// The dotted attribute names are passed to the plugin as single strings, exactly as
         /// written.
         /// </summary>
-        protected override BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Title" };
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.AlbumArtUri" };
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Album" };
-        protected override BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Artist" };
-        protected override BaseDeviceVariable CreateAudioTrackDataDurationVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Duration" };
-        protected override BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Source" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Title" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.AlbumArtUri" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Album" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Artist" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataDurationVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Duration" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "AudioTrackData.Source" };
 
         /// <summary>
         /// The TV channel fields use the same dotted form under TvChannel.
         /// </summary>
-        protected override BaseDeviceVariable CreateTvChannelNameVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "TvChannel.Name" };
-        protected override BaseDeviceVariable CreateTvChannelNumberVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "TvChannel.Number" };
-        protected override BaseDeviceVariable CreateTvChannelProgramTitleVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "TvChannel.ProgramTitle" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateTvChannelNameVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "TvChannel.Name" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateTvChannelNumberVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "TvChannel.Number" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateTvChannelProgramTitleVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "TvChannel.ProgramTitle" };
 
-        protected override BaseDeviceVariable CreatePlaybackTimeVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "PlaybackTime" };
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackTimeVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "PlaybackTime" };
         /// <summary>
         /// Repeat mode takes only All, Off and One.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
         {
             // Every mapping in this class pairs a string with itself. The plugin must therefore
             // report exactly these names, with the same case, for the value to map. Adding a value
             // the plugin can send means adding a mapping for it here.
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "PlaybackRepeatMode" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "PlaybackRepeatMode" });
             remappedVariable.AddMapping("All", "All");
             remappedVariable.AddMapping("Off", "Off");
             remappedVariable.AddMapping("One", "One");
@@ -75,21 +75,21 @@ namespace AlveMex.Communication
         /// <summary>
         /// Shuffle is reported as the words Disabled and Enabled, not as a boolean.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "PlaybackShuffle" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "PlaybackShuffle" });
             remappedVariable.AddMapping("Disabled", "Disabled");
             remappedVariable.AddMapping("Enabled", "Enabled");
             return remappedVariable;
         }
         /// <summary>
-        /// This method and the other RemappedVariable overrides keep that narrower return type,
-        /// which the base class declares. Only BaseDeviceVariable is required where the base asks
+        /// This method and the other AlveMex.Data.RemappedVariable overrides keep that narrower return type,
+        /// which the base class declares. Only AlveMex.Data.BaseDeviceVariable is required where the base asks
         /// for it.
         /// </summary>
-        protected override RemappedVariable CreatePresenceVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreatePresenceVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Presence" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Presence" });
             remappedVariable.AddMapping("NotPresent", "NotPresent");
             remappedVariable.AddMapping("Present", "Present");
             return remappedVariable;
@@ -98,71 +98,71 @@ namespace AlveMex.Communication
         /// The fan speed set is separate from the thermostat fan mode set. Both contain Low, Medium
         /// and High, but they are read from different attributes.
         /// </summary>
-        protected override RemappedVariable CreateFanSpeedVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateFanSpeedVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "FanSpeed" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "FanSpeed" });
             remappedVariable.AddMapping("Off", "Off");
             remappedVariable.AddMapping("Low", "Low");
             remappedVariable.AddMapping("Medium", "Medium");
             remappedVariable.AddMapping("High", "High");
             return remappedVariable;
         }
-        protected override RemappedVariable CreateHomeModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateHomeModeVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "HomeMode" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "HomeMode" });
             remappedVariable.AddMapping("Home", "Home");
             remappedVariable.AddMapping("Away", "Away");
             remappedVariable.AddMapping("Night", "Night");
             remappedVariable.AddMapping("Vacation", "Vacation");
             return remappedVariable;
         }
-        protected override BaseDeviceVariable CreateLocationModeVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "LocationMode" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateLocationModeVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "LocationMode" };
         /// <summary>
         /// The supported location modes are read from the plugin, unlike the machine and security
         /// lists, which are fixed locally.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedLocationModesVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "SupportedLocationModes" };
-        protected override BaseDeviceVariable CreateLqiVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Lqi" };
-        protected override BaseDeviceVariable CreateRssiVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Rssi" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedLocationModesVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SupportedLocationModes" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateLqiVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Lqi" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateRssiVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Rssi" };
         /// <summary>
         /// Carbon monoxide and smoke use the same three values, including Tested, which is separate
         /// from Detected.
         /// </summary>
-        protected override RemappedVariable CreateCarbonMonoxideVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateCarbonMonoxideVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "CarbonMonoxide" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "CarbonMonoxide" });
             remappedVariable.AddMapping("Clear", "Clear");
             remappedVariable.AddMapping("Detected", "Detected");
             remappedVariable.AddMapping("Tested", "Tested");
             return remappedVariable;
         }
-        protected override RemappedVariable CreateSmokeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSmokeVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Smoke" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Smoke" });
             remappedVariable.AddMapping("Clear", "Clear");
             remappedVariable.AddMapping("Detected", "Detected");
             remappedVariable.AddMapping("Tested", "Tested");
             return remappedVariable;
         }
-        protected override BaseDeviceVariable CreateEnergyVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Energy" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateEnergyVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Energy" };
         /// <summary>
         /// Water reports only Dry or Wet.
         /// </summary>
-        protected override RemappedVariable CreateWaterVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWaterVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Water" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Water" });
             remappedVariable.AddMapping("Dry", "Dry");
             remappedVariable.AddMapping("Wet", "Wet");
             return remappedVariable;
         }
-        protected override RemappedVariable CreateAccelerationVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateAccelerationVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Acceleration" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Acceleration" });
             remappedVariable.AddMapping("Active", "Active");
             remappedVariable.AddMapping("Inactive", "Inactive");
             return remappedVariable;
@@ -170,46 +170,46 @@ namespace AlveMex.Communication
         /// <summary>
         /// Both means siren and strobe together as one value, not two flags.
         /// </summary>
-        protected override RemappedVariable CreateAlarmVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateAlarmVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Alarm" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Alarm" });
             remappedVariable.AddMapping("Both", "Both");
             remappedVariable.AddMapping("Off", "Off");
             remappedVariable.AddMapping("Siren", "Siren");
             remappedVariable.AddMapping("Strobe", "Strobe");
             return remappedVariable;
         }
-        protected override BaseDeviceVariable CreateBatteryVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Battery" };
-        protected override BaseDeviceVariable CreateColorTemperatureVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "ColorTemperature" };
-        protected override BaseDeviceVariable CreateColorVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Color" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateBatteryVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Battery" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorTemperatureVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "ColorTemperature" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Color" };
         /// <summary>
         /// Contact and valve share the Open/Closed pair but come from separate attributes.
         /// </summary>
-        protected override RemappedVariable CreateContactVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateContactVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Contact" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Contact" });
             remappedVariable.AddMapping("Open", "Open");
             remappedVariable.AddMapping("Closed", "Closed");
             return remappedVariable;
         }
-        protected override RemappedVariable CreateValveVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateValveVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Valve" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Valve" });
             remappedVariable.AddMapping("Open", "Open");
             remappedVariable.AddMapping("Closed", "Closed");
             return remappedVariable;
         }
-        protected override BaseDeviceVariable CreateCoolingSetpointVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "CoolingSetpoint" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateCoolingSetpointVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "CoolingSetpoint" };
         /// <summary>
         /// The door states include the transitional Closing and Opening states, plus Unknown.
         /// </summary>
-        protected override RemappedVariable CreateDoorVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateDoorVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Door" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Door" });
             remappedVariable.AddMapping("Closed", "Closed");
             remappedVariable.AddMapping("Closing", "Closing");
             remappedVariable.AddMapping("Open", "Open");
@@ -217,65 +217,65 @@ namespace AlveMex.Communication
             remappedVariable.AddMapping("Unknown", "Unknown");
             return remappedVariable;
         }
-        protected override BaseDeviceVariable CreateHeatingSetpointVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "HeatingSetpoint" };
-        protected override BaseDeviceVariable CreateHumidityVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Humidity" };
-        protected override BaseDeviceVariable CreateIlluminanceVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Illuminance" };
-        protected override BaseDeviceVariable CreateLevelVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Level" };
-        protected override RemappedVariable CreateLockVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHeatingSetpointVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "HeatingSetpoint" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Humidity" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateIlluminanceVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Illuminance" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Level" };
+        protected override AlveMex.Data.RemappedVariable CreateLockVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Lock" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Lock" });
             remappedVariable.AddMapping("Locked", "Locked");
             remappedVariable.AddMapping("Unlocked", "Unlocked");
             return remappedVariable;
         }
-        protected override RemappedVariable CreateMotionVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Motion" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Motion" });
             remappedVariable.AddMapping("Active", "Active");
             remappedVariable.AddMapping("Inactive", "Inactive");
             return remappedVariable;
         }
-        protected override BaseDeviceVariable CreatePowerVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Power" };
+        protected override AlveMex.Data.BaseDeviceVariable CreatePowerVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Power" };
         /// <summary>
         /// The power source names are case-sensitive, so DC must be reported in capitals.
         /// </summary>
-        protected override RemappedVariable CreatePowerSourceVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreatePowerSourceVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "PowerSource" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "PowerSource" });
             remappedVariable.AddMapping("Battery", "Battery");
             remappedVariable.AddMapping("DC", "DC");
             remappedVariable.AddMapping("Mains", "Mains");
             return remappedVariable;
         }
-        protected override RemappedVariable CreateSoundVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSoundVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Sound" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Sound" });
             remappedVariable.AddMapping("Detected", "Detected");
             remappedVariable.AddMapping("NotDetected", "NotDetected");
             return remappedVariable;
         }
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Switch" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Switch" });
             remappedVariable.AddMapping("Off", "Off");
             remappedVariable.AddMapping("On", "On");
             return remappedVariable;
         }
-        protected override BaseDeviceVariable CreateTemperatureVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Temperature" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Temperature" };
         /// <summary>
         /// The fan mode set holds eight values, mixing modes such as Auto and FollowSchedule with
         /// speeds such as Low through Max. The list of supported fan modes comes from the plugin,
         /// not from this set.
         /// </summary>
-        protected override RemappedVariable CreateThermostatFanModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatFanModeVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "ThermostatFanMode" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "ThermostatFanMode" });
             remappedVariable.AddMapping("Auto", "Auto");
             remappedVariable.AddMapping("On", "On");
             remappedVariable.AddMapping("Circulate", "Circulate");
@@ -289,15 +289,15 @@ namespace AlveMex.Communication
         /// <summary>
         /// The supported fan modes come from the plugin rather than from the fixed mapping above.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "SupportedThermostatFanModes" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SupportedThermostatFanModes" };
         /// <summary>
         /// The thermostat mode set holds nine values. The supported modes come from the plugin
         /// attribute below and may name only some of these.
         /// </summary>
-        protected override RemappedVariable CreateThermostatModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatModeVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "ThermostatMode" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "ThermostatMode" });
             remappedVariable.AddMapping("Auto", "Auto");
             remappedVariable.AddMapping("Cool", "Cool");
             remappedVariable.AddMapping("Eco", "Eco");
@@ -309,14 +309,14 @@ namespace AlveMex.Communication
             remappedVariable.AddMapping("Dry", "Dry");
             return remappedVariable;
         }
-        protected override BaseDeviceVariable CreateSupportedThermostatModesVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "SupportedThermostatModes" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatModesVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SupportedThermostatModes" };
         /// <summary>
         /// The window shade set includes both Stop and Pause as states of their own.
         /// </summary>
-        protected override RemappedVariable CreateWindowShadeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWindowShadeVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "WindowShade" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "WindowShade" });
             remappedVariable.AddMapping("Closed", "Closed");
             remappedVariable.AddMapping("Closing", "Closing");
             remappedVariable.AddMapping("Open", "Open");
@@ -331,9 +331,9 @@ namespace AlveMex.Communication
         /// The playback status words are Pause, Play and Stop. They differ from the general machine
         /// states Pause, Run and Stop.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "PlaybackStatus" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "PlaybackStatus" });
             remappedVariable.AddMapping("Pause", "Pause");
             remappedVariable.AddMapping("Play", "Play");
             remappedVariable.AddMapping("Stop", "Stop");
@@ -343,50 +343,50 @@ namespace AlveMex.Communication
         /// MediaCommand is read without a mapping, so any command string the plugin reports passes
         /// through unchanged.
         /// </summary>
-        protected override BaseDeviceVariable CreateMediaCommandVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "MediaCommand" };
-        protected override BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "SupportedMediaCommands" };
-        protected override BaseDeviceVariable CreateVolumeVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Volume" };
-        protected override RemappedVariable CreateMuteVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "MediaCommand" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SupportedMediaCommands" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Volume" };
+        protected override AlveMex.Data.RemappedVariable CreateMuteVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "Mute" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Mute" });
             remappedVariable.AddMapping("Muted", "Muted");
             remappedVariable.AddMapping("Unmuted", "Unmuted");
             return remappedVariable;
         }
-        protected override BaseDeviceVariable CreateInputSourceVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "InputSource" };
-        protected override BaseDeviceVariable CreateSupportedInputSourcesVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "SupportedInputSources" };
-        protected override BaseDeviceVariable CreateCarbonDioxideVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "CarbonDioxide" };
-        protected override BaseDeviceVariable CreateCarbonMonoxideLevelVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "CarbonMonoxideLevel" };
-        protected override BaseDeviceVariable CreatePrecipitationLevelVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "PrecipitationLevel" };
-        protected override BaseDeviceVariable CreatePrecipitationRateVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "PrecipitationRate" };
-        protected override BaseDeviceVariable CreatePressureVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Pressure" };
-        protected override BaseDeviceVariable CreateMaximumTemperatureVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "MaximumTemperature" };
-        protected override BaseDeviceVariable CreateMinimumTemperatureVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "MinimumTemperature" };
-        protected override BaseDeviceVariable CreateSoundLevelVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "SoundLevel" };
-        protected override BaseDeviceVariable CreateSceneVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Scene" };
-        protected override BaseDeviceVariable CreateSupportedScenesVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "SupportedScenes" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateInputSourceVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "InputSource" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedInputSourcesVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SupportedInputSources" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateCarbonDioxideVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "CarbonDioxide" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateCarbonMonoxideLevelVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "CarbonMonoxideLevel" };
+        protected override AlveMex.Data.BaseDeviceVariable CreatePrecipitationLevelVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "PrecipitationLevel" };
+        protected override AlveMex.Data.BaseDeviceVariable CreatePrecipitationRateVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "PrecipitationRate" };
+        protected override AlveMex.Data.BaseDeviceVariable CreatePressureVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Pressure" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateMaximumTemperatureVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "MaximumTemperature" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateMinimumTemperatureVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "MinimumTemperature" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSoundLevelVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SoundLevel" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSceneVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Scene" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedScenesVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SupportedScenes" };
         /// <summary>
         /// FanOnly appears both here and in the thermostat modes. Each is read from its own
         /// attribute.
         /// </summary>
-        protected override RemappedVariable CreateThermostatOperatingStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatOperatingStateVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "ThermostatOperatingState" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "ThermostatOperatingState" });
             remappedVariable.AddMapping("Cooling", "Cooling");
             remappedVariable.AddMapping("Heating", "Heating");
             remappedVariable.AddMapping("Idle", "Idle");
@@ -396,36 +396,36 @@ namespace AlveMex.Communication
         /// <summary>
         /// The hold state is passed through as reported, with no fixed value set.
         /// </summary>
-        protected override BaseDeviceVariable CreateThermostatHoldStateVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "ThermostatHoldState" };
-        protected override BaseDeviceVariable CreateThermostatHoldEndTimeVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "ThermostatHoldEndTime" };
-        protected override BaseDeviceVariable CreateThermostatHoldActivityVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "ThermostatHoldActivity" };
-        protected override BaseDeviceVariable CreateSupportedThermostatHoldActivitiesVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "SupportedThermostatHoldActivities" };
-        protected override BaseDeviceVariable CreateUltravioletIndexVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "UltravioletIndex" };
-        protected override BaseDeviceVariable CreateCurrentVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Current" };
-        protected override BaseDeviceVariable CreateVoltageVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Voltage" };
-        protected override BaseDeviceVariable CreateWindVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Wind" };
-        protected override BaseDeviceVariable CreateWindDirectionVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "WindDirection" };
-        protected override BaseDeviceVariable CreateWindGustVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "WindGust" };
-        protected override BaseDeviceVariable CreateStreamVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "Stream" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateThermostatHoldStateVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "ThermostatHoldState" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateThermostatHoldEndTimeVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "ThermostatHoldEndTime" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateThermostatHoldActivityVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "ThermostatHoldActivity" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatHoldActivitiesVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SupportedThermostatHoldActivities" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateUltravioletIndexVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "UltravioletIndex" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateCurrentVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Current" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateVoltageVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Voltage" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateWindVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Wind" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateWindDirectionVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "WindDirection" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateWindGustVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "WindGust" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateStreamVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "Stream" };
 
         /// <summary>
         /// The dishwasher uses "Finish". The dryer uses "Finished". The spellings differ per
         /// appliance and must match what the plugin sends for each.
         /// </summary>
-        protected override RemappedVariable CreateDishwasherJobStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateDishwasherJobStateVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "DishwasherJobState" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "DishwasherJobState" });
             remappedVariable.AddMapping("Airwash", "Airwash");
             remappedVariable.AddMapping("Cooling", "Cooling");
             remappedVariable.AddMapping("Drying", "Drying");
@@ -442,9 +442,9 @@ namespace AlveMex.Communication
         /// The dryer set includes DelayWash and WeightSensing, and it uses "Finished" rather than
         /// "Finish".
         /// </summary>
-        protected override RemappedVariable CreateDryerJobStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateDryerJobStateVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "DryerJobState" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "DryerJobState" });
             remappedVariable.AddMapping("Cooling", "Cooling");
             remappedVariable.AddMapping("DelayWash", "DelayWash");
             remappedVariable.AddMapping("Drying", "Drying");
@@ -458,9 +458,9 @@ namespace AlveMex.Communication
         /// The oven job state is a separate attribute from the oven machine state, and its value
         /// set is distinct: Cleaning through Rinsing.
         /// </summary>
-        protected override RemappedVariable CreateOvenJobStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateOvenJobStateVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "OvenJobState" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "OvenJobState" });
             remappedVariable.AddMapping("Cleaning", "Cleaning");
             remappedVariable.AddMapping("Cooking", "Cooking");
             remappedVariable.AddMapping("Cooling", "Cooling");
@@ -474,9 +474,9 @@ namespace AlveMex.Communication
         /// The washer set is the widest job set, with twelve values. It uses "Finish", like the
         /// dishwasher.
         /// </summary>
-        protected override RemappedVariable CreateWasherJobStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWasherJobStateVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "WasherJobState" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "WasherJobState" });
             remappedVariable.AddMapping("Airwash", "Airwash");
             remappedVariable.AddMapping("Cooling", "Cooling");
             remappedVariable.AddMapping("DelayWash", "DelayWash");
@@ -499,9 +499,9 @@ namespace AlveMex.Communication
         /// also holds. The capability string and both sets must stay identical to the ones in
         /// CreateSupportedMachineStatesVariable.
         /// </summary>
-        protected override RemappedVariable CreateMachineStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMachineStateVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "MachineState" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "MachineState" });
             // Capabilities.Contains is an exact string match, so a capability spelled differently
             // falls through to the general Pause/Run/Stop set.
             if (device.Capabilities.Contains("OvenOperatingState"))
@@ -519,28 +519,28 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
         /// <summary>
-        /// The supported machine states are fixed in a LocalVariable, not read from the plugin. The
+        /// The supported machine states are fixed in a AlveMex.Data.LocalVariable, not read from the plugin. The
         /// device is consulted only to choose the list. Each list must hold the same strings as the
         /// matching branch of CreateMachineStateVariable. Otherwise the supported list offers a
         /// value that the state variable has no mapping for.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedMachineStatesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMachineStatesVariable(Device device)
         {
             if (device.Capabilities.Contains("OvenOperatingState"))
             {
                 // This list is in the same order as the oven mappings: Ready, Running, Paused.
-                return new LocalVariable { DefaultArray = new[] { "Ready", "Running", "Paused" } };
+                return new AlveMex.Data.LocalVariable { DefaultArray = new[] { "Ready", "Running", "Paused" } };
             }
             // This list is in the same order as the general mappings: Pause, Run, Stop.
-            return new LocalVariable { DefaultArray = new[] { "Pause", "Run", "Stop" } };
+            return new AlveMex.Data.LocalVariable { DefaultArray = new[] { "Pause", "Run", "Stop" } };
         }
 
         /// <summary>
         /// The remaining time variable below reads from this attribute, so renaming it affects both
         /// variables.
         /// </summary>
-        protected override BaseDeviceVariable CreateCompletionTimeVariable(Device device) =>
-            new PluginVariable { DeviceID = device.Id, Attribute = "CompletionTime" };
+        protected override AlveMex.Data.BaseDeviceVariable CreateCompletionTimeVariable(Device device) =>
+            new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "CompletionTime" };
 
         /// <summary>
         /// The remaining time is derived from CreateCompletionTimeVariable. Because that is a
@@ -549,16 +549,16 @@ namespace AlveMex.Communication
         /// completion-time variable, so it is not shared with one created separately for the same
         /// device.
         /// </summary>
-        protected override RemainingTimeVariable CreateRemainingTimeVariable(Device device) =>
-            new RemainingTimeVariable(CreateCompletionTimeVariable(device));
+        protected override AlveMex.Data.RemainingTimeVariable CreateRemainingTimeVariable(Device device) =>
+            new AlveMex.Data.RemainingTimeVariable(CreateCompletionTimeVariable(device));
 
         /// <summary>
         /// These six statuses are mapped one-to-one. Only ArmedAway, ArmedStay and Disarmed also
         /// appear in the supported list below.
         /// </summary>
-        protected override RemappedVariable CreateSecuritySystemStatusVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSecuritySystemStatusVariable(Device device)
         {
-            var remappedVariable = new RemappedVariable(new PluginVariable { DeviceID = device.Id, Attribute = "SecuritySystemStatus" });
+            var remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.PluginVariable { DeviceID = device.Id, Attribute = "SecuritySystemStatus" });
             remappedVariable.AddMapping("AllDisarmed", "AllDisarmed");
             remappedVariable.AddMapping("ArmedAway", "ArmedAway");
             remappedVariable.AddMapping("ArmedHome", "ArmedHome");
@@ -572,7 +572,7 @@ namespace AlveMex.Communication
         /// CreateSecuritySystemStatusVariable maps six values. AllDisarmed, ArmedHome and
         /// ArmedNight can be reported and mapped, but they are not listed here as supported.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device) =>
-            new LocalVariable { DefaultArray = new[] { "ArmedAway", "ArmedStay", "Disarmed" } };
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device) =>
+            new AlveMex.Data.LocalVariable { DefaultArray = new[] { "ArmedAway", "ArmedStay", "Disarmed" } };
     }
 }

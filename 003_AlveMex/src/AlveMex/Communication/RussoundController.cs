@@ -281,10 +281,10 @@ namespace AlveMex.Communication
             RussoundVariable russoundVariable = (RussoundVariable)variable;
             switch (russoundVariable.Category)
             {
-                case RussoundCategory.zone:
+                case AlveMex.Data.RussoundCategory.zone:
                     await SendZoneCommand(russoundVariable.Identifier, russoundVariable.Attribute, value);
                     break;
-                case RussoundCategory.source:
+                case AlveMex.Data.RussoundCategory.source:
                     await SendSourceCommand(russoundVariable.Identifier, russoundVariable.Attribute, value);
                     break;
             }

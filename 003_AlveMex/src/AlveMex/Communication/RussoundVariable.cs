@@ -1,4 +1,4 @@
-using AlveMex.Common;
+using AlveMex.Data;
 
 namespace AlveMex.Communication
 {

@@ -95,7 +95,7 @@ namespace AlveMex.Communication
     /// Always runs a fresh search and refreshes the cache. It returns a single Sonos source if any
     /// speaker answered, or null if none did.
     /// </summary>
-    public async Task<IEnumerable<BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken)
+    public async Task<IEnumerable<AlveMex.Data.BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken)
     {
       var devices = await GetDeviceObjectsPrivate(cancellationToken);
       _deviceCache = devices;
@@ -105,7 +105,7 @@ namespace AlveMex.Communication
       {
         var device = new Sonos();
 
-        return new List<BaseDeviceSource>
+        return new List<AlveMex.Data.BaseDeviceSource>
         {
           device,
         };

@@ -371,13 +371,13 @@ namespace AlveMex.Communication
                     break;
 
                 case "track":
-                    mediaType = SupportsSonosQueue() ? MediaType.ContainerItem : MediaType.Item;
+                    mediaType = SupportsSonosQueue() ? MediaType.AudioTrack : MediaType.AudioBroadcast;
                     fontIcon = FontSymbol.Radio;
                     break;
 
                 case "program":
                 case "stream":
-                    mediaType = MediaType.Item;
+                    mediaType = MediaType.AudioBroadcast;
                     fontIcon = FontSymbol.Radio;
                     break;
 
@@ -389,7 +389,7 @@ namespace AlveMex.Communication
                     }
                     else
                     {
-                        mediaType = SupportsSonosQueue() ? MediaType.ContainerItem : MediaType.Item;
+                        mediaType = SupportsSonosQueue() ? MediaType.AudioTrack : MediaType.AudioBroadcast;
                         fontIcon = FontSymbol.Radio;
                     }
                     break;

@@ -6,6 +6,8 @@ using System.Threading;
 
 namespace AlveMex.Communication
 {
+    internal delegate void StreamMonitorCallback(string message);
+
     internal class StreamMonitor
     {
         private readonly StreamMonitorCallback _callback;

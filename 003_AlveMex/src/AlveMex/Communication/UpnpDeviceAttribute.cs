@@ -35,6 +35,10 @@ namespace AlveMex.Communication
         shuffle,
         stop,
         transport_state,
-        volume
+        volume,
+        source,
+        transport_status,
+        artwork,
+        fade_mode,
     }
 }

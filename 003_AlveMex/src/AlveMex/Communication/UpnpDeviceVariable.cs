@@ -15,7 +15,7 @@ namespace AlveMex.Communication
 
         public UpnpDeviceAttribute Attribute
         {
-            get { return Data.Attribute; }
+            get { return (UpnpDeviceAttribute)Data.Attribute; }
         }
 
         public new Data.UpnpDeviceVariable Data

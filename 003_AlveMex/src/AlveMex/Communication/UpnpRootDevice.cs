@@ -25,6 +25,7 @@ namespace AlveMex.Communication
         public string UDN
         {
             get { return Data.UDN; }
+            set { Data.UDN = value; }
         }
 
         internal Uri Location { get; private set; }

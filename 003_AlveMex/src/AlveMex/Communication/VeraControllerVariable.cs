@@ -15,7 +15,7 @@ namespace AlveMex.Communication
         
         #region Public Properties
         
-        public VeraCategory Category => Data.Category;
+        public VeraCategory Category => (VeraCategory)Data.Category;
         public String DeviceID => Data.DeviceID;
         public String SceneID => Data.SceneID;
         public String CommandService => Data.CommandService;

@@ -10,10 +10,10 @@ namespace AlveMex.Communication
     /// </summary>
     class VeraControllerVariableGenerator : BaseVariableGenerator
     {
-        protected override BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute)
         {
             // DisplayVariable is the raw attribute name, including any numeric suffix.
-            VeraControllerVariable variable = new VeraControllerVariable
+            AlveMex.Data.VeraControllerVariable variable = new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 DisplayVariable = attribute
@@ -60,23 +60,23 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateLastChangedVariable(Device device, string attribute)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLastChangedVariable(Device device, string attribute)
         {
                 // The attribute argument is ignored, so the controller's "lasttrip" value is
                 // always read.
-                return new VeraControllerVariable
+                return new AlveMex.Data.VeraControllerVariable
                 {
                     DeviceID = device.Id,
                     DisplayVariable = "lasttrip"
                 };
         }
 
-        protected override RemappedVariable CreateAccelerationVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateAccelerationVariable(Device device)
         {
             // Sensors read the shared "tripped" value and set no CommandAction. Only the display
             // words differ between sensor kinds, with 0 as the inactive state and 1 as the active
             // state.
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -89,9 +89,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateBinaryVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateBinaryVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -104,9 +104,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateTemperatureAlarmVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateTemperatureAlarmVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -120,9 +120,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateCarbonMonoxideVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateCarbonMonoxideVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -135,11 +135,11 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override BaseDeviceVariable CreateColorVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorVariable(Device device)
         {
             // Color and color temperature both read the same "color" value but send different
             // actions.
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:Color1",
@@ -148,9 +148,9 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateColorTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorTemperatureVariable(Device device)
         {
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:Color1",
@@ -159,9 +159,9 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override RemappedVariable CreateContactVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateContactVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -174,15 +174,15 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateHomeModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateHomeModeVariable(Device device)
         {
             // The mode is read from the System category and not from a device service. No
             // CommandService or CommandAction is set.
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 DisplayVariable = "mode",
-                Category = VeraCategory.System
+                Category = AlveMex.Data.VeraCategory.device
             });
 
             remappedVariable.AddMapping("1", "Home");
@@ -193,15 +193,15 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override BaseDeviceVariable CreateLocationModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLocationModeVariable(Device device)
         {
             // This mapping is kept identical to the home mode mapping. A change to one should be
             // mirrored in the other.
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 DisplayVariable = "mode",
-                Category = VeraCategory.System
+                Category = AlveMex.Data.VeraCategory.device
             });
 
             remappedVariable.AddMapping("1", "Home");
@@ -212,19 +212,19 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override BaseDeviceVariable CreateSupportedLocationModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedLocationModesVariable(Device device)
         {
             // The entries follow the order of the raw mode values 1 to 4 and must match the
             // display values of the mode mapping.
-            return new LocalVariable
+            return new AlveMex.Data.LocalVariable
             {
                 DefaultArray = new string[] { "Home", "Away", "Night", "Vacation" }
             };
         }
 
-        protected override RemappedVariable CreateMotionVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -237,9 +237,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreatePresenceVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreatePresenceVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -252,9 +252,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateWaterVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWaterVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -267,9 +267,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateSoundVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSoundVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -282,9 +282,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateSmokeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSmokeVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:SecuritySensor1",
@@ -297,11 +297,11 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override BaseDeviceVariable CreateEnergyVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateEnergyVariable(Device device)
         {
             // Energy and power are read unmapped from the same metering service, as "kwh" and
             // "watts".
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:EnergyMetering1",
@@ -309,9 +309,9 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreatePowerVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePowerVariable(Device device)
         {
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:EnergyMetering1",
@@ -319,10 +319,10 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override RemappedVariable CreateValveVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateValveVariable(Device device)
         {
             // The valve is driven through the switch service, so raw 0 and 1 mean closed and open.
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:SwitchPower1",
@@ -336,9 +336,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override BaseDeviceVariable CreateIlluminanceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateIlluminanceVariable(Device device)
         {
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:LightSensor1",
@@ -346,9 +346,9 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateBatteryVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateBatteryVariable(Device device)
         {
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:HaDevice1",
@@ -356,10 +356,10 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateLevelVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device)
         {
             // The level is passed through raw, without remapping.
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:Dimming1",
@@ -368,11 +368,11 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override RemappedVariable CreateThermostatModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatModeVariable(Device device)
         {
             // Raw modes are the controller's mode names, for example "CoolOn", which is shown as
             // "Cool".
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:HVAC_UserOperatingMode1",
@@ -388,9 +388,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateThermostatOperatingStateVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatOperatingStateVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:HVAC_OperatingState1",
@@ -408,9 +408,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateThermostatFanModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatFanModeVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:HVAC_FanOperatingMode1",
@@ -426,18 +426,18 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device)
         {
             // These entries must match the display values of the fan mode mapping.
-            return new LocalVariable
+            return new AlveMex.Data.LocalVariable
             {
                 DefaultArray = new string[] { "Auto", "On" }
             };
         }
 
-        protected override BaseDeviceVariable CreateTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device)
         {
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:TemperatureSensor1",
@@ -445,11 +445,11 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
         {
             // The cooling and heating setpoints share the same action text but use different
             // services, and they read "coolsp" and "heatsp" respectively.
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:TemperatureSetpoint1_Cool",
@@ -458,9 +458,9 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
         {
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:TemperatureSetpoint1_Heat",
@@ -469,9 +469,9 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateHumidityVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device)
         {
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:HumiditySensor1",
@@ -479,9 +479,9 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override RemappedVariable CreateLockVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateLockVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:DoorLock1",
@@ -497,9 +497,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateWindowShadeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWindowShadeVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:WindowCovering1",
@@ -523,20 +523,20 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override BaseDeviceVariable CreateSceneVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSceneVariable(Device device)
         {
             // Scenes are addressed by SceneID in the Scene category. DeviceID, service and display
             // variable are left unset.
-            return new VeraControllerVariable
+            return new AlveMex.Data.VeraControllerVariable
             {
-                Category = VeraCategory.Scene,
+                Category = AlveMex.Data.VeraCategory.scene,
                 SceneID = device.Id
             };
         }
 
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:SwitchPower1",
@@ -550,9 +550,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateAlarmVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateAlarmVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:SwitchPower1",
@@ -567,9 +567,9 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override RemappedVariable CreateDoorVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateDoorVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:upnp-org:serviceId:SwitchPower1",
@@ -587,10 +587,10 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override BaseDeviceVariable CreateStreamVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateStreamVariable(Device device)
         {
             // No mappings are added, so only DefaultValue is set on this remapped variable.
-            RemappedVariable variable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:Camera1",
@@ -602,9 +602,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateSecuritySystemStatusVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSecuritySystemStatusVariable(Device device)
         {
-            RemappedVariable remappedVariable = new RemappedVariable(new VeraControllerVariable
+            AlveMex.Data.RemappedVariable remappedVariable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.VeraControllerVariable
             {
                 DeviceID = device.Id,
                 CommandService = "urn:micasaverde-com:serviceId:AlarmPartition2",
@@ -635,11 +635,11 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
 
-        protected override BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device)
         {
             // These names must match the display values of the status mapping above, because that
             // mapping is what turns them back into raw modes.
-            return new LocalVariable
+            return new AlveMex.Data.LocalVariable
             {
                 DefaultArray = new string[] { "ArmedAway", "ArmedNight", "ArmedStay", "Disarmed" }
             };

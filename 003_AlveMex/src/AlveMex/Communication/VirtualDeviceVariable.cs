@@ -76,7 +76,7 @@ namespace AlveMex.Communication
                     var actionInfo = new VariableAction();
 
                     actionInfo.Value = action.Value;
-                    actionInfo.ActionType = action.ActionType;
+                    actionInfo.ActionType = (VariableActionType)action.ActionType;
                     actionInfo.ActionVariable = action.ActionVariable;
                     actionInfo.ActionValue = action.ActionValue;
                             

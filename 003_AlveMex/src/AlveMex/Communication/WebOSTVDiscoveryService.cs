@@ -16,7 +16,7 @@ namespace AlveMex.Communication
         /// Searches UPnP for LG TVs, stopping about 2 s after the first hit or at the search limit,
         /// then keeps only TVs that accept a connection.
         /// </summary>
-        public async Task<IEnumerable<BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken1)
+        public async Task<IEnumerable<AlveMex.Data.BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken1)
         {
             // The linked source lets the handler shorten the search without cancelling the
             // caller's token.
@@ -25,13 +25,13 @@ namespace AlveMex.Communication
                 var cancellationToken = cts.Token;
 
                 // Overall device list
-                var devices = new Dictionary<string, BaseDeviceSource>();
+                var devices = new Dictionary<string, AlveMex.Data.BaseDeviceSource>();
                 // TVs that are already configured are skipped so they are not offered again.
                 var currentTVs = new List<string>();
 
                 foreach (var deviceSource in Devices.Current.Sources)
                 {
-                    if (deviceSource is WebOSTV tv)
+                    if (deviceSource is AlveMex.Data.WebOSTV tv)
                         currentTVs.Add(tv.UDN);
                 }
 
@@ -60,7 +60,7 @@ namespace AlveMex.Communication
                         if (root.RootDevice.ModelName == modelName)
                         {
                             // Discovered a new device
-                            devices[udn] = new WebOSTV
+                            devices[udn] = new AlveMex.Data.WebOSTV
                             {
                                 DisplayName = modelName,
                                 HostName = announcement.Location.Host,
@@ -90,10 +90,10 @@ namespace AlveMex.Communication
                 // Stop watching the browser
                 browser.DeviceAdded -= handler;
 
-                var validatedDevices = new List<WebOSTV>();
+                var validatedDevices = new List<AlveMex.Data.WebOSTV>();
                 
                 // Check each discovered TV by connecting to it
-                foreach (WebOSTV device in devices.Values)
+                foreach (AlveMex.Data.WebOSTV device in devices.Values)
                 {
                     // Connects a copy so the discovered entry stays unchanged and does not hold
                     // sockets.

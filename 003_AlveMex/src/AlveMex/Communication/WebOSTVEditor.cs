@@ -8,7 +8,7 @@ namespace AlveMex.Communication
     /// <summary>
     /// Editor for WebOS TV sources that keeps the single device's name in step with the source.
     /// </summary>
-    sealed class WebOSTVEditor : SourceSyncEditor
+    sealed class WebOSTVEditor : ExistingSourceEditor
     {
         public WebOSTVEditor(BaseDeviceSource source)
             : base(source)
@@ -29,7 +29,7 @@ namespace AlveMex.Communication
         public override bool IsVisible(string propertyName, bool visible)
         {
             // The device list is hidden here whatever the base editor would decide.
-            if (propertyName == nameof(WebOSTV.Devices))
+            if (propertyName == nameof(AlveMex.Data.WebOSTV.Devices))
                 return false;
 
             return base.IsVisible(propertyName, visible);

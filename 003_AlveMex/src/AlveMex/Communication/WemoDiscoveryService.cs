@@ -13,9 +13,9 @@ namespace AlveMex.Communication
     internal class WemoDevicesFound
     {
         internal Device[] WemoClientDevices { get; }
-        internal WeMoLink[] WemoLinks { get; }
+        internal AlveMex.Data.WeMoLink[] WemoLinks { get; }
 
-        public WemoDevicesFound(Device[] wemoClientDevices, WeMoLink[] wemoLinks)
+        public WemoDevicesFound(Device[] wemoClientDevices, AlveMex.Data.WeMoLink[] wemoLinks)
         {
             WemoClientDevices = wemoClientDevices;
             WemoLinks = wemoLinks;
@@ -54,14 +54,14 @@ namespace AlveMex.Communication
 
                 // These lists are filled from the async handler while Search is running, and are
                 // read only after Search returns.
-                var sources = new List<WeMoLink>();
+                var sources = new List<AlveMex.Data.WeMoLink>();
                 var wemoClientDevices = new List<Device>();
                 var currentUdns = new List<string>();
 
                 // UDNs of bridges and client devices that are already configured. A new device
                 // found later cuts the search short, but devices already known do not.
                 foreach (var source in Devices.Current.Sources)
-                    if (source is WeMoLink wemoLink)
+                    if (source is AlveMex.Data.WeMoLink wemoLink)
                         currentUdns.Add(wemoLink.UDN);
                     else if (source is WemoClient wemoClient)
                         foreach (var device in wemoClient.Devices)
@@ -85,7 +85,7 @@ namespace AlveMex.Communication
                             // basicevent service.
                             if (rootDevice.DeviceType == "urn:Belkin:device:bridge:1")
                             {
-                                var source = new WeMoLink
+                                var source = new AlveMex.Data.WeMoLink
                                 {
                                     UDN = rootDevice.Udn
                                 };
@@ -129,7 +129,7 @@ namespace AlveMex.Communication
                                         // Unrecognised Wemo device types still get added, as Auto
                                         // switches.
                                         default:
-                                            device.SwitchType = SwitchType.Auto;
+                                            device.SwitchType = SwitchType.Automatic;
                                             break;
                                     }
 
@@ -173,10 +173,10 @@ namespace AlveMex.Communication
 
         #region Methods
 
-        public async Task<IEnumerable<BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken)
+        public async Task<IEnumerable<AlveMex.Data.BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken)
         {
             var result = await GetAllWemoDevicesPrivate(cancellationToken);
-            var sources = new List<BaseDeviceSource>();
+            var sources = new List<AlveMex.Data.BaseDeviceSource>();
 
             // All switch devices are grouped under one WemoClient source, which is added only when
             // at least one was found.
@@ -184,7 +184,7 @@ namespace AlveMex.Communication
                 sources.Add(new WemoClient());
 
             foreach (var wemoLink in result.WemoLinks)
-                if (Devices.Current.Sources.OfType<WeMoLink>().Where(x => x.UDN == wemoLink.UDN).FirstOrDefault() == null)
+                if (Devices.Current.Sources.OfType<AlveMex.Data.WeMoLink>().Where(x => x.UDN == wemoLink.UDN).FirstOrDefault() == null)
                     sources.Add(wemoLink);
 
             // Every device found, including ones already configured, refreshes the cache that

@@ -9,94 +9,94 @@ namespace AlveMex.Communication
     /// </summary>
     class WinkVariableGenerator : BaseVariableGenerator
     {
-        protected override RemappedVariable CreateAccelerationVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateAccelerationVariable(Device device)
         {
             // The hub reports vibration as "true"/"false", so both literals must be mapped or the
             // raw string would pass through.
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "vibration"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "vibration"));
             variable.AddMapping("false", "Inactive");
             variable.AddMapping("true", "Active");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateCarbonMonoxideVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateCarbonMonoxideVariable(Device device)
         {
             // Only the two boolean literals are mapped; any other raw value is left to
-            // RemappedVariable's handling of unmapped input.
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "co_detected"));
+            // AlveMex.Data.RemappedVariable's handling of unmapped input.
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "co_detected"));
             variable.AddMapping("false", "Clear");
             variable.AddMapping("true", "Detected");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateContactVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateContactVariable(Device device)
         {
             // Contact and valve read the same "opened" attribute with the same mapping, so a
             // change to one likely belongs in both.
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "opened"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "opened"));
             variable.AddMapping("false", "Closed");
             variable.AddMapping("true", "Open");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateMotionVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device)
         {
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "motion"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "motion"));
             variable.AddMapping("false", "Inactive");
             variable.AddMapping("true", "Active");
 
             return variable;
         }
 
-        protected override RemappedVariable CreatePresenceVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreatePresenceVariable(Device device)
         {
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "occupied"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "occupied"));
             variable.AddMapping("false", "NotPresent");
             variable.AddMapping("true", "Present");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateWaterVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWaterVariable(Device device)
         {
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "liquid_detected"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "liquid_detected"));
             variable.AddMapping("false", "Dry");
             variable.AddMapping("true", "Wet");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateSoundVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSoundVariable(Device device)
         {
             // "loudness" is treated as a boolean here, so only "true" and "false" get a standard
             // state.
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "loudness"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "loudness"));
             variable.AddMapping("false", "NotDetected");
             variable.AddMapping("true", "Detected");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateSmokeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSmokeVariable(Device device)
         {
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "smoke_detected"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "smoke_detected"));
             variable.AddMapping("false", "Clear");
             variable.AddMapping("true", "Detected");
 
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateLevelVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device)
         {
             // Shades report their level as "position" and lights as "brightness", both on the same
             // 0..1 scale.
             string attribute = device.Capabilities.Contains("WindowShade") ? "position" : "brightness";
             // Scales the 0..1 fraction to a whole percent, for example 0.37 becomes 37 and 1
             // becomes 100.
-            return new ScaledVariable(CreateWinkVariable(device, device.Id, attribute))
+            return new AlveMex.Data.ScaledVariable(CreateWinkVariable(device, device.Id, attribute))
             {
                 InputLow = 0,
                 InputHigh = 1,
@@ -107,21 +107,21 @@ namespace AlveMex.Communication
             };
         }
 
-        protected override BaseDeviceVariable CreateColorTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorTemperatureVariable(Device device)
         {
             return CreateWinkVariable(device, device.Id, "color_temperature");
         }
 
-        protected override BaseDeviceVariable CreateColorVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorVariable(Device device)
         {
             return CreateWinkVariable(device, device.Id, "color_hsb");
         }
 
-        protected override RemappedVariable CreateThermostatModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatModeVariable(Device device)
         {
             // Passing true makes the desired state serve as the status, so the mode shows the last
             // requested value.
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "mode", true));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "mode", true));
             variable.AddMapping("auto", "Auto");
             variable.AddMapping("cool_only", "Cool");
             variable.AddMapping("heat_only", "Heat");
@@ -129,9 +129,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateThermostatFanModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatFanModeVariable(Device device)
         {
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "fan_mode", true));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "fan_mode", true));
             variable.AddMapping("auto", "Auto");
             variable.AddMapping("on", "On");
 
@@ -142,9 +142,9 @@ namespace AlveMex.Communication
         /// Fan modes are fixed to match the two mappings in CreateThermostatFanModeVariable; adding
         /// a mode there needs it here too.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedThermostatFanModesVariable(Device device)
         {
-            LocalVariable variable = new LocalVariable();
+            AlveMex.Data.LocalVariable variable = new AlveMex.Data.LocalVariable();
             variable.DefaultArray = new[]
             {
                 "Auto",
@@ -154,46 +154,46 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device)
         {
             return CreateWinkVariable(device, device.Id, "temperature");
         }
 
-        protected override BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
         {
             // The cooling setpoint is the hub's maximum set point and heating is the minimum; both
             // report the desired state.
             return CreateWinkVariable(device, device.Id, "max_set_point", true);
         }
 
-        protected override BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
         {
             return CreateWinkVariable(device, device.Id, "min_set_point", true);
         }
 
-        protected override BaseDeviceVariable CreateHumidityVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device)
         {
             return CreateWinkVariable(device, device.Id, "humidity");
         }
 
-        protected override BaseDeviceVariable CreateBatteryVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateBatteryVariable(Device device)
         {
             return CreateWinkVariable(device, device.Id, "battery");
         }
 
-        protected override RemappedVariable CreateLockVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateLockVariable(Device device)
         {
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "locked"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "locked"));
             variable.AddMapping("true", "Locked");
             variable.AddMapping("false", "Unlocked");
             return variable;
         }
 
-        protected override RemappedVariable CreateWindowShadeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWindowShadeVariable(Device device)
         {
             // Position only maps the exact strings "0" and "1"; any value in between falls back to
             // PartiallyOpen.
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "position"))
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "position"))
             {
                 DefaultValue = "PartiallyOpen"
             };
@@ -202,35 +202,35 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateSceneVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSceneVariable(Device device)
         {
             // Scenes carry no attribute; CreateWinkVariable ignores it for scenes anyway.
             return CreateWinkVariable(device, device.Id, null);
         }
 
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "powered"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "powered"));
             variable.AddMapping("false", "Off");
             variable.AddMapping("true", "On");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateValveVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateValveVariable(Device device)
         {
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "opened"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "opened"));
             variable.AddMapping("false", "Closed");
             variable.AddMapping("true", "Open");
 
             return variable;
         }
 
-        protected override RemappedVariable CreateDoorVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateDoorVariable(Device device)
         {
             // Unlike the shade variable, no default is set, so an in-between position has no
             // mapped state here.
-            RemappedVariable variable = new RemappedVariable(CreateWinkVariable(device, device.Id, "position"));
+            AlveMex.Data.RemappedVariable variable = new AlveMex.Data.RemappedVariable(CreateWinkVariable(device, device.Id, "position"));
             variable.AddMapping("0", "Closed");
             variable.AddMapping("1", "Open");
             return variable;
@@ -251,7 +251,7 @@ namespace AlveMex.Communication
             {
                 return new WinkVariable()
                 {
-                    ControlType = WinkControlType.Group,
+                    ControlType = AlveMex.Data.WinkControlType.Group,
                     GroupID = actualDeviceId,
                     Attribute = attribute,
                     UseDesiredStateAsStatus = useDesiredStateAsStatus
@@ -261,7 +261,7 @@ namespace AlveMex.Communication
             {
                 return new WinkVariable()
                 {
-                    ControlType = WinkControlType.Scene,
+                    ControlType = AlveMex.Data.WinkControlType.Scene,
                     SceneID = actualDeviceId
                 };
             }
@@ -269,7 +269,7 @@ namespace AlveMex.Communication
             {
                 return new WinkVariable()
                 {
-                    ControlType = WinkControlType.Device,
+                    ControlType = AlveMex.Data.WinkControlType.Device,
                     DeviceID = actualDeviceId,
                     DeviceType = deviceType,
                     Attribute = attribute,

@@ -27,19 +27,19 @@ namespace AlveMex.Communication
 
         private static readonly HttpClient Http;
 
-        public async Task<IEnumerable<BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken1)
+        public async Task<IEnumerable<AlveMex.Data.BaseDeviceSource>> GetAvailableSources(CancellationToken cancellationToken1)
         {
             using (var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken1))
             {
-                var devices = new List<BaseDeviceSource>();
+                var devices = new List<AlveMex.Data.BaseDeviceSource>();
 
                 // UDNs of sources already known, so the same device is not offered twice.
                 var currentYamahaUdns = new List<string>();
                 foreach (var device in Devices.Current.Sources)
                 {
-                    if (device is YamahaMusicCast)
+                    if (device is AlveMex.Data.YamahaMusicCast)
                     {
-                        currentYamahaUdns.Add(((YamahaMusicCast)device).UDN);
+                        currentYamahaUdns.Add(((AlveMex.Data.YamahaMusicCast)device).UDN);
                     }
                     else if (device is YamahaReceiver)
                     {
@@ -90,7 +90,7 @@ namespace AlveMex.Communication
                                 // X_controlURL, so a device listing both becomes MusicCast.
                                 if (yxcControlURL != null)
                                 {
-                                    var digitalRenderer = new YamahaMusicCast();
+                                    var digitalRenderer = new AlveMex.Data.YamahaMusicCast();
                                     digitalRenderer.DisplayName = friendlyName;
                                     digitalRenderer.URI = xURLBase?.Value;
                                     digitalRenderer.UDN = announcement.UDN;

@@ -248,6 +248,7 @@ namespace AlveMex.Communication
             {
                 return Data.UDN;
             }
+            set { Data.UDN = value; }
         }
 
         internal string URI

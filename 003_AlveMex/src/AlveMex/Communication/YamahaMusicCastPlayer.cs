@@ -326,7 +326,7 @@ namespace AlveMex.Communication
 				case "spotify":
 					return FontSymbol.MusicCloudCircle;
 				case "airplay":
-					return FontSymbol.Airplay;
+					return FontSymbol.AirPlayAudio;
 				case "deezer":
 					return FontSymbol.MusicLibrary;
 				case "tidal":
@@ -484,7 +484,7 @@ namespace AlveMex.Communication
 		{
 			EventHandler<ServerChangedEventArgs> handler = ServerChanged;
 			if (handler != null)
-				handler(this, new ServerChangedEventArgs(ServerAction.CreateMediaItems, containerId));
+				handler(this, new ServerChangedEventArgs(ServerAction.OpenContainer, containerId));
 		}
 
 		public YamahaMusicCastPlayer(YamahaMusicCast receiver, string zoneId)
@@ -511,7 +511,7 @@ namespace AlveMex.Communication
 			}
 			else if (playable)
 			{
-				mediaObject.MediaType = MediaType.Track;
+				mediaObject.MediaType = MediaType.AudioTrack;
 				mediaObject.FontIcon = FontSymbol.MusicLibrary2;
 			}
 			else
@@ -735,7 +735,7 @@ namespace AlveMex.Communication
 						Title = "Loading...",
 						Id = string.Format("queue.{0}", i),
 						ParentId = "queue",
-						MediaType = MediaType.Track,
+						MediaType = MediaType.AudioTrack,
 						FontIcon = FontSymbol.MusicLibrary2,
 						ResourceUri = "queue:" + i
 					});
@@ -822,7 +822,7 @@ namespace AlveMex.Communication
 						IconUri = (string)item["thumbnail"],
 						Id = string.Format("{0}.{1}", containerId, i),
 						ResourceUri = $"playlist:{playlistNumber}.{i}",
-						MediaType = MediaType.Track,
+						MediaType = MediaType.AudioTrack,
 						FontIcon = FontSymbol.MusicLibrary2
 					});
 				}
@@ -899,7 +899,7 @@ namespace AlveMex.Communication
 				Title = title,
 				Id = string.Format("netusbPreset.{0}", presetNumber),
 				ResourceUri = $"netusbPreset:{presetNumber}",
-				MediaType = MediaType.Track,
+				MediaType = MediaType.AudioTrack,
 				FontIcon = FontSymbol.MusicLibrary2
 			};
 		}
@@ -911,7 +911,7 @@ namespace AlveMex.Communication
 				Title = title,
 				Id = string.Format("tunerPreset.{0}.{1}", band, presetNumber),
 				ResourceUri = $"tunerPreset:{band}:{presetNumber}",
-				MediaType = MediaType.Track,
+				MediaType = MediaType.AudioTrack,
 				FontIcon = FontSymbol.RadioTower
 			};
 		}
@@ -1011,7 +1011,7 @@ namespace AlveMex.Communication
 					}
 					else
 					{
-						item.MediaType = MediaType.Track;
+						item.MediaType = MediaType.AudioTrack;
 					}
 					item.FontIcon = GetInputIcon(sourceId);
 					lite.Items.Add(item); 

@@ -1,5 +1,7 @@
 using System;
 
+using AlveMex.Data;
+
 namespace AlveMex.Communication
 {
     /// <summary>

@@ -165,30 +165,30 @@ namespace AlveMex.Communication
         /// <summary>
         /// The default stays Zone1Volume when the id is not 1 to 4, so a bad id reads zone 1.
         /// </summary>
-        protected override BaseDeviceVariable CreateVolumeDecibelVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeDecibelVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1Volume;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_volume_decibel;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1Volume;
+                    attribute = YamahaMusicCastAttribute.main_volume_decibel;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2Volume;
+                    attribute = YamahaMusicCastAttribute.zone2_volume_decibel;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3Volume;
+                    attribute = YamahaMusicCastAttribute.zone3_volume_decibel;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4Volume;
+                    attribute = YamahaMusicCastAttribute.zone4_volume_decibel;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -198,21 +198,21 @@ namespace AlveMex.Communication
         /// Sound programs exist only for zone 1; other zones get null rather than falling back to
         /// zone 1.
         /// </summary>
-        protected override BaseDeviceVariable CreateSoundModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSoundModeVariable(Device device)
         {
             YamahaMusicCastAttribute attribute;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1SoundProgram;
+                    attribute = YamahaMusicCastAttribute.main_sound_program;
                     break;
 
                 default:
                     return null;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -221,79 +221,79 @@ namespace AlveMex.Communication
         /// <summary>
         /// As with the sound mode, only zone 1 has a program list; other ids return null.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedSoundModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedSoundModesVariable(Device device)
         {
             YamahaMusicCastAttribute attribute;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1SoundProgramList;
+                    attribute = YamahaMusicCastAttribute.main_sound_program_list;
                     break;
 
                 default:
                     return null;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateBassVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateBassVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1AdvancedBass;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_bass;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1AdvancedBass;
+                    attribute = YamahaMusicCastAttribute.main_bass;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2AdvancedBass;
+                    attribute = YamahaMusicCastAttribute.zone2_bass;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3AdvancedBass;
+                    attribute = YamahaMusicCastAttribute.zone3_bass;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4AdvancedBass;
+                    attribute = YamahaMusicCastAttribute.zone4_bass;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateTrebleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTrebleVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1AdvancedTreble;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_treble;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1AdvancedTreble;
+                    attribute = YamahaMusicCastAttribute.main_treble;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2AdvancedTreble;
+                    attribute = YamahaMusicCastAttribute.zone2_treble;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3AdvancedTreble;
+                    attribute = YamahaMusicCastAttribute.zone3_treble;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4AdvancedTreble;
+                    attribute = YamahaMusicCastAttribute.zone4_treble;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -302,30 +302,30 @@ namespace AlveMex.Communication
         /// <summary>
         /// Raw shuffle values are "on"/"off" and are remapped to Enabled/Disabled.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1PlaybackShuffle;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_player_shuffle;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1PlaybackShuffle;
+                    attribute = YamahaMusicCastAttribute.main_player_shuffle;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2PlaybackShuffle;
+                    attribute = YamahaMusicCastAttribute.zone2_player_shuffle;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3PlaybackShuffle;
+                    attribute = YamahaMusicCastAttribute.zone3_player_shuffle;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4PlaybackShuffle;
+                    attribute = YamahaMusicCastAttribute.zone4_player_shuffle;
                     break;
             }
 
-            YamahaMusicCastVariable inputVariable = new YamahaMusicCastVariable()
+            AlveMex.Data.YamahaMusicCastVariable inputVariable = new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -333,28 +333,28 @@ namespace AlveMex.Communication
             return CreateRemappedShuffleVariable(inputVariable);
         }
 
-        protected override RemappedVariable CreateMuteVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMuteVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1Mute;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_mute;
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1Mute;
+                    attribute = YamahaMusicCastAttribute.main_mute;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2Mute;
+                    attribute = YamahaMusicCastAttribute.zone2_mute;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3Mute;
+                    attribute = YamahaMusicCastAttribute.zone3_mute;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4Mute;
+                    attribute = YamahaMusicCastAttribute.zone4_mute;
                     break;
             }
-            YamahaMusicCastVariable inputVariable = new YamahaMusicCastVariable()
+            AlveMex.Data.YamahaMusicCastVariable inputVariable = new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -362,59 +362,59 @@ namespace AlveMex.Communication
             return CreateRemappedMuteVariable(inputVariable);
         }
 
-        protected override BaseDeviceVariable CreateVolumeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1VolumePercentage;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_player_volume;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1VolumePercentage;
+                    attribute = YamahaMusicCastAttribute.main_player_volume;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2VolumePercentage;
+                    attribute = YamahaMusicCastAttribute.zone2_player_volume;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3VolumePercentage;
+                    attribute = YamahaMusicCastAttribute.zone3_player_volume;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4VolumePercentage;
+                    attribute = YamahaMusicCastAttribute.zone4_player_volume;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1PlaybackRepeat;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_player_repeat;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1PlaybackRepeat;
+                    attribute = YamahaMusicCastAttribute.main_player_repeat;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2PlaybackRepeat;
+                    attribute = YamahaMusicCastAttribute.zone2_player_repeat;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3PlaybackRepeat;
+                    attribute = YamahaMusicCastAttribute.zone3_player_repeat;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4PlaybackRepeat;
+                    attribute = YamahaMusicCastAttribute.zone4_player_repeat;
                     break;
             }
 
-            YamahaMusicCastVariable inputVariable = new YamahaMusicCastVariable()
+            AlveMex.Data.YamahaMusicCastVariable inputVariable = new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -422,30 +422,30 @@ namespace AlveMex.Communication
             return CreateRemappedRepeatVariable(inputVariable);
         }
 
-        protected override BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1PlaybackPlayerStatus;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_player_playback;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1PlaybackPlayerStatus;
+                    attribute = YamahaMusicCastAttribute.main_player_playback;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2PlaybackPlayerStatus;
+                    attribute = YamahaMusicCastAttribute.zone2_player_playback;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3PlaybackPlayerStatus;
+                    attribute = YamahaMusicCastAttribute.zone3_player_playback;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4PlaybackPlayerStatus;
+                    attribute = YamahaMusicCastAttribute.zone4_player_playback;
                     break;
             }
 
-            YamahaMusicCastVariable inputVariable = new YamahaMusicCastVariable()
+            AlveMex.Data.YamahaMusicCastVariable inputVariable = new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -453,117 +453,117 @@ namespace AlveMex.Communication
             return CreateRemappedPlaybackStatusVariable(inputVariable);
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1PlaybackTrackAlbum;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_player_album;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1PlaybackTrackAlbum;
+                    attribute = YamahaMusicCastAttribute.main_player_album;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2PlaybackTrackAlbum;
+                    attribute = YamahaMusicCastAttribute.zone2_player_album;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3PlaybackTrackAlbum;
+                    attribute = YamahaMusicCastAttribute.zone3_player_album;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4PlaybackTrackAlbum;
+                    attribute = YamahaMusicCastAttribute.zone4_player_album;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1PlaybackTrackAlbumArt;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_player_albumart_url;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1PlaybackTrackAlbumArt;
+                    attribute = YamahaMusicCastAttribute.main_player_albumart_url;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2PlaybackTrackAlbumArt;
+                    attribute = YamahaMusicCastAttribute.zone2_player_albumart_url;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3PlaybackTrackAlbumArt;
+                    attribute = YamahaMusicCastAttribute.zone3_player_albumart_url;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4PlaybackTrackAlbumArt;
+                    attribute = YamahaMusicCastAttribute.zone4_player_albumart_url;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1PlaybackTrackArtist;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_player_artist;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1PlaybackTrackArtist;
+                    attribute = YamahaMusicCastAttribute.main_player_artist;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2PlaybackTrackArtist;
+                    attribute = YamahaMusicCastAttribute.zone2_player_artist;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3PlaybackTrackArtist;
+                    attribute = YamahaMusicCastAttribute.zone3_player_artist;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4PlaybackTrackArtist;
+                    attribute = YamahaMusicCastAttribute.zone4_player_artist;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
         }
 
-        protected override BaseDeviceVariable CreateInputSourceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateInputSourceVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1InputSource;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_input;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1InputSource;
+                    attribute = YamahaMusicCastAttribute.main_input;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2InputSource;
+                    attribute = YamahaMusicCastAttribute.zone2_input;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3InputSource;
+                    attribute = YamahaMusicCastAttribute.zone3_input;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4InputSource;
+                    attribute = YamahaMusicCastAttribute.zone4_input;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -572,35 +572,35 @@ namespace AlveMex.Communication
         /// <summary>
         /// The track source is the same as the zone's input source, so both read one attribute.
         /// </summary>
-        protected override BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
         {
             return CreateInputSourceVariable(device);
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1PlaybackTrackTitle;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_player_track;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1PlaybackTrackTitle;
+                    attribute = YamahaMusicCastAttribute.main_player_track;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2PlaybackTrackTitle;
+                    attribute = YamahaMusicCastAttribute.zone2_player_track;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3PlaybackTrackTitle;
+                    attribute = YamahaMusicCastAttribute.zone3_player_track;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4PlaybackTrackTitle;
+                    attribute = YamahaMusicCastAttribute.zone4_player_track;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -610,30 +610,30 @@ namespace AlveMex.Communication
         /// Commands written here are expected to be infrared codes, which only
         /// YamahaMediaCommandConverter produces.
         /// </summary>
-        protected override BaseDeviceVariable CreateMediaCommandVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1PlaybackIRCode;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_media_command;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1PlaybackIRCode;
+                    attribute = YamahaMusicCastAttribute.main_media_command;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2PlaybackIRCode;
+                    attribute = YamahaMusicCastAttribute.zone2_media_command;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3PlaybackIRCode;
+                    attribute = YamahaMusicCastAttribute.zone3_media_command;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4PlaybackIRCode;
+                    attribute = YamahaMusicCastAttribute.zone4_media_command;
                     break;
             }
 
-            return new YamahaMusicCastVariable()
+            return new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };
@@ -643,10 +643,10 @@ namespace AlveMex.Communication
         /// Starts with the commands every zone has an infrared code for; zone 1 adds its extra
         /// remote codes.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
         {
-            YamahaMusicCastAttribute playbackActionsAttribute = YamahaMusicCastAttribute.Zone1PlaybackAvailablePlaybackActions;
-            YamahaMusicCastAttribute playbackModesAttribute = YamahaMusicCastAttribute.Zone1PlaybackAvailablePlaybackModes;
+            YamahaMusicCastAttribute playbackActionsAttribute = YamahaMusicCastAttribute.main_player_playback_actions;
+            YamahaMusicCastAttribute playbackModesAttribute = YamahaMusicCastAttribute.main_player_play_modes;
 
             List<string> alwaysSupportedCommands = new List<string>()
             {
@@ -661,8 +661,8 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    playbackActionsAttribute = YamahaMusicCastAttribute.Zone1PlaybackAvailablePlaybackActions;
-                    playbackModesAttribute = YamahaMusicCastAttribute.Zone1PlaybackAvailablePlaybackModes;
+                    playbackActionsAttribute = YamahaMusicCastAttribute.main_player_playback_actions;
+                    playbackModesAttribute = YamahaMusicCastAttribute.main_player_play_modes;
                     // These must stay in step with the zone 1 cases of ConvertToIrCodeForZone1, or
                     // a listed command would map to null.
                     string[] zone1AdditionalCommands = new string[] { "Menu", "Info", "Option", "Setup", "DirectionUp", "DirectionLeft", "DirectionRight", "DirectionDown", "Select", "Back", "ModeMovie", "ModeMusic", "ModeGame", "ModePure", "ModeDirect", "ModeUp", "ModeDown" };
@@ -672,27 +672,27 @@ namespace AlveMex.Communication
                     break;
 
                 case 2:
-                    playbackActionsAttribute = YamahaMusicCastAttribute.Zone2PlaybackAvailablePlaybackActions;
-                    playbackModesAttribute = YamahaMusicCastAttribute.Zone2PlaybackAvailablePlaybackModes;
+                    playbackActionsAttribute = YamahaMusicCastAttribute.zone2_player_playback_actions;
+                    playbackModesAttribute = YamahaMusicCastAttribute.zone2_player_play_modes;
                     break;
 
                 case 3:
-                    playbackActionsAttribute = YamahaMusicCastAttribute.Zone3PlaybackAvailablePlaybackActions;
-                    playbackModesAttribute = YamahaMusicCastAttribute.Zone3PlaybackAvailablePlaybackModes;
+                    playbackActionsAttribute = YamahaMusicCastAttribute.zone3_player_playback_actions;
+                    playbackModesAttribute = YamahaMusicCastAttribute.zone3_player_play_modes;
                     break;
 
                 case 4:
-                    playbackActionsAttribute = YamahaMusicCastAttribute.Zone4PlaybackAvailablePlaybackActions;
-                    playbackModesAttribute = YamahaMusicCastAttribute.Zone4PlaybackAvailablePlaybackModes;
+                    playbackActionsAttribute = YamahaMusicCastAttribute.zone4_player_playback_actions;
+                    playbackModesAttribute = YamahaMusicCastAttribute.zone4_player_play_modes;
                     break;
             }
 
-            YamahaMusicCastVariable playbackActionsVariable = new YamahaMusicCastVariable()
+            AlveMex.Data.YamahaMusicCastVariable playbackActionsVariable = new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = playbackActionsAttribute
             };
 
-            YamahaMusicCastVariable playbackModesVariable = new YamahaMusicCastVariable()
+            AlveMex.Data.YamahaMusicCastVariable playbackModesVariable = new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = playbackModesAttribute
             };
@@ -703,30 +703,30 @@ namespace AlveMex.Communication
         /// <summary>
         /// Power is read per zone and remapped so "standby" shows as Off.
         /// </summary>
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.Zone1Power;
+            YamahaMusicCastAttribute attribute = YamahaMusicCastAttribute.main_power;
 
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    attribute = YamahaMusicCastAttribute.Zone1Power;
+                    attribute = YamahaMusicCastAttribute.main_power;
                     break;
 
                 case 2:
-                    attribute = YamahaMusicCastAttribute.Zone2Power;
+                    attribute = YamahaMusicCastAttribute.zone2_power;
                     break;
 
                 case 3:
-                    attribute = YamahaMusicCastAttribute.Zone3Power;
+                    attribute = YamahaMusicCastAttribute.zone3_power;
                     break;
 
                 case 4:
-                    attribute = YamahaMusicCastAttribute.Zone4Power;
+                    attribute = YamahaMusicCastAttribute.zone4_power;
                     break;
             }
 
-            YamahaMusicCastVariable inputVariable = new YamahaMusicCastVariable()
+            AlveMex.Data.YamahaMusicCastVariable inputVariable = new AlveMex.Data.YamahaMusicCastVariable()
             {
                 Attribute = attribute
             };

@@ -14,33 +14,33 @@ namespace AlveMex.Communication
         /// Device id 1 to 4 selects the receiver zone attribute. Any other id, including one
         /// ConvertToInt cannot map to 1 to 4, falls back to zone 1 rather than returning null.
         /// </summary>
-        protected override BaseDeviceVariable CreateVolumeDecibelVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeDecibelVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.VolumeDecibel1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_volume };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.VolumeDecibel2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_volume };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.VolumeDecibel3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_volume };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.VolumeDecibel4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_volume };
             }
 
             // The fallback gives an unknown zone id the same attribute as zone 1, so two devices
             // can end up reading and writing the same zone.
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.VolumeDecibel1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_volume };
         }
 
         /// <summary>
         /// Sound mode exists only on device id 1. Every other zone gets null, so the capability is
         /// left without a variable there.
         /// </summary>
-        protected override BaseDeviceVariable CreateSoundModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSoundModeVariable(Device device)
         {
             if (ConvertToInt(device.Id) != 1) return null;
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.SoundMode };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_dsp };
         }
 
         /// <summary>
@@ -48,10 +48,10 @@ namespace AlveMex.Communication
         /// changed without the other, a zone could offer a sound mode list but no way to set it, or
         /// the reverse.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedSoundModesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedSoundModesVariable(Device device)
         {
             if (ConvertToInt(device.Id) != 1) return null;
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.SupportedSoundModes };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_dsp_list };
         }
 
         /// <summary>
@@ -59,38 +59,38 @@ namespace AlveMex.Communication
         /// 4 map to the matching numbered attribute, and anything else maps to the zone 1
         /// attribute.
         /// </summary>
-        protected override BaseDeviceVariable CreateBassVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateBassVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Bass1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_bass };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Bass2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_bass };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Bass3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_bass };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Bass4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_bass };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Bass1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_bass };
         }
 
-        protected override BaseDeviceVariable CreateTrebleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTrebleVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Treble1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_treble };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Treble2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_treble };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Treble3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_treble };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Treble4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_treble };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Treble1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_treble };
         }
 
         /// <summary>
@@ -98,212 +98,212 @@ namespace AlveMex.Communication
         /// translated to the app's values rather than passed through. The same applies to mute,
         /// repeat, playback status and power below.
         /// </summary>
-        protected override BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Shuffle1 });
+                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_shuffle });
                 case 2:
-                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Shuffle2 });
+                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_shuffle });
                 case 3:
-                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Shuffle3 });
+                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_shuffle });
                 case 4:
-                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Shuffle4 });
+                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_shuffle });
             }
 
-            return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Shuffle1 });
+            return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_shuffle });
         }
 
         /// <summary>
-        /// This returns RemappedVariable, not BaseDeviceVariable, because the override signature
+        /// This returns AlveMex.Data.RemappedVariable, not AlveMex.Data.BaseDeviceVariable, because the override signature
         /// requires it. The zone mapping is the same 1 to 4 with zone 1 fallback.
         /// </summary>
-        protected override RemappedVariable CreateMuteVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMuteVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Mute1 });
+                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_mute });
                 case 2:
-                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Mute2 });
+                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_mute });
                 case 3:
-                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Mute3 });
+                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_mute });
                 case 4:
-                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Mute4 });
+                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_mute });
             }
 
-            return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Mute1 });
+            return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_mute });
         }
 
-        protected override BaseDeviceVariable CreateVolumeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Volume1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_volume };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Volume2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_volume };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Volume3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_volume };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Volume4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_volume };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Volume1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_volume };
         }
 
-        protected override BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Repeat1 });
+                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_repeat });
                 case 2:
-                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Repeat2 });
+                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_repeat });
                 case 3:
-                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Repeat3 });
+                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_repeat });
                 case 4:
-                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Repeat4 });
+                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_repeat });
             }
 
-            return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Repeat1 });
+            return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_repeat });
         }
 
-        protected override BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Playback1 });
+                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_playback });
                 case 2:
-                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Playback2 });
+                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_playback });
                 case 3:
-                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Playback3 });
+                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_playback });
                 case 4:
-                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Playback4 });
+                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_playback });
             }
 
-            return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Playback1 });
+            return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_playback });
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Album1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_album };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Album2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_album };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Album3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_album };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Album4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_album };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Album1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_album };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.AlbumArt1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_albumart_url };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.AlbumArt2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_albumart_url };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.AlbumArt3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_albumart_url };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.AlbumArt4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_albumart_url };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.AlbumArt1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_albumart_url };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Artist1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_artist };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Artist2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_artist };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Artist3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_artist };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Artist4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_artist };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Artist1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_artist };
         }
 
-        protected override BaseDeviceVariable CreateInputSourceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateInputSourceVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.InputSource1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_input };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.InputSource2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_input };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.InputSource3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_input };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.InputSource4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_input };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.InputSource1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_input };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackSource1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_source };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackSource2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_source };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackSource3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_source };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackSource4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_source };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackSource1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_source };
         }
 
-        protected override BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackTitle1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_track };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackTitle2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_track };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackTitle3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_track };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackTitle4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_track };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.TrackTitle1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_track };
         }
 
-        protected override BaseDeviceVariable CreateMediaCommandVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Command1 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_media_command };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Command2 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_media_command };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Command3 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_media_command };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Command4 };
+                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_media_command };
             }
 
-            return new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Command1 };
+            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_media_command };
         }
 
         /// <summary>
@@ -311,12 +311,12 @@ namespace AlveMex.Communication
         /// modes, with a fixed list of commands the app adds itself. All three go to the base
         /// helper.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
         {
             // These initial values act as the default for ids outside 1 to 4. They pair the zone 1
             // attributes with the plain base command list, without the zone 1 extras.
-            var supportedCommandsAttribute = YamahaReceiverAttribute.SupportedCommands1;
-            var repeatModeAttribute = YamahaReceiverAttribute.SupportedRepeatModes1;
+            var supportedCommandsAttribute = AlveMex.Data.YamahaReceiverAttribute.main_player_playback_actions;
+            var repeatModeAttribute = AlveMex.Data.YamahaReceiverAttribute.main_player_play_modes;
 
             // Every zone gets these power, volume and mute commands. The list is created fresh on
             // each call, so the AddRange below cannot leak into another device's variable.
@@ -325,8 +325,8 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    supportedCommandsAttribute = YamahaReceiverAttribute.SupportedCommands1;
-                    repeatModeAttribute = YamahaReceiverAttribute.SupportedRepeatModes1;
+                    supportedCommandsAttribute = AlveMex.Data.YamahaReceiverAttribute.main_player_playback_actions;
+                    repeatModeAttribute = AlveMex.Data.YamahaReceiverAttribute.main_player_play_modes;
 
                     // Only zone 1 gets the menu, navigation and sound mode commands. This matches
                     // the sound mode variables, which also exist only for id 1.
@@ -334,18 +334,18 @@ namespace AlveMex.Communication
                     break;
 
                 case 2:
-                    supportedCommandsAttribute = YamahaReceiverAttribute.SupportedCommands2;
-                    repeatModeAttribute = YamahaReceiverAttribute.SupportedRepeatModes2;
+                    supportedCommandsAttribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_playback_actions;
+                    repeatModeAttribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_play_modes;
                     break;
 
                 case 3:
-                    supportedCommandsAttribute = YamahaReceiverAttribute.SupportedCommands3;
-                    repeatModeAttribute = YamahaReceiverAttribute.SupportedRepeatModes3;
+                    supportedCommandsAttribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_playback_actions;
+                    repeatModeAttribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_play_modes;
                     break;
 
                 case 4:
-                    supportedCommandsAttribute = YamahaReceiverAttribute.SupportedCommands4;
-                    repeatModeAttribute = YamahaReceiverAttribute.SupportedRepeatModes4;
+                    supportedCommandsAttribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_playback_actions;
+                    repeatModeAttribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_play_modes;
                     break;
             }
 
@@ -361,21 +361,21 @@ namespace AlveMex.Communication
         /// Power is remapped through the base switch helper so the receiver's power value appears
         /// as the app's switch state. Unknown ids control zone 1 power.
         /// </summary>
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Power1 });
+                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_power });
                 case 2:
-                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Power2 });
+                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_power });
                 case 3:
-                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Power3 });
+                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_power });
                 case 4:
-                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Power4 });
+                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_power });
             }
 
-            return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = YamahaReceiverAttribute.Power1 });
+            return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_power });
         }
     }
 }

@@ -1,12 +1,5 @@
 namespace AlveMex.Communication
 {
-    internal enum ZipatoCategory
-    {
-        device,
-        group,
-        scene
-    }
-
     /// <summary>
     /// Upper-case key strings, compared as exact text.
     /// </summary>

@@ -10,11 +10,11 @@ namespace AlveMex.Communication
     /// </summary>
     internal class ZipatoDiscoveryService : IDiscoveryService
     {
-        public async Task<System.Collections.Generic.IEnumerable<BaseDeviceSource>> GetAvailableSources(System.Threading.CancellationToken cancellationToken)
+        public async Task<System.Collections.Generic.IEnumerable<AlveMex.Data.BaseDeviceSource>> GetAvailableSources(System.Threading.CancellationToken cancellationToken)
         {
             using (var client = new ZipatoClient(new Data.ZipatoClient()))
             {
-                client.Data.Version = ZipatoVersion.Default;
+                client.Data.Version = ZipatoVersion.V3;
                 client.Discovery = true;
 
                 if (await client.Authorize())
@@ -24,7 +24,7 @@ namespace AlveMex.Communication
                     var defaultBoxes = await client.GetBoxList(cancellationToken);
                     await client.Logout(cancellationToken);
 
-                    if (client.Data.Version == ZipatoVersion.Default)
+                    if (client.Data.Version == ZipatoVersion.V3)
                     {
                         // A failure in the V2 pass falls back to the default list alone, so one
                         // bad login never loses the boxes already found.

@@ -13,9 +13,9 @@ namespace AlveMex.Communication
         /// The controller's MODE strings map one to one to SecuritySystemStatus names. A raw value
         /// not listed here has no mapping.
         /// </summary>
-        protected override RemappedVariable CreateSecuritySystemStatusVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSecuritySystemStatusVariable(Device device)
        {
-            var variable = new RemappedVariable(new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "MODE" });
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "MODE" });
 
             variable.AddMapping("DISARMED", nameof(Communication.SecuritySystemStatus.Disarmed));
             variable.AddMapping("ENVIRONMENT", nameof(Communication.SecuritySystemStatus.Environment));
@@ -31,53 +31,53 @@ namespace AlveMex.Communication
         /// Environment and Maintenance. The list is local and fixed, so nothing is read from the
         /// controller.
         /// </summary>
-        protected override BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedSecuritySystemStatesVariable(Device device)
         {
-            return new LocalVariable { DefaultArray = new[] {
+            return new AlveMex.Data.LocalVariable { DefaultArray = new[] {
                                             nameof(Communication.SecuritySystemStatus.ArmedAway),
                                             nameof(Communication.SecuritySystemStatus.ArmedHome),
                                             nameof(Communication.SecuritySystemStatus.Disarmed)
                                        }};
         }
 
-        protected override BaseDeviceVariable CreateColorTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorTemperatureVariable(Device device)
         {
-            return new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "TEMPERATURE" };
+            return new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "TEMPERATURE" };
         }
 
-        protected override BaseDeviceVariable CreateColorVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorVariable(Device device)
         {
-            return new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "RGB" };
+            return new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "RGB" };
         }
 
-        protected override BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
         {
-            return new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "COOLING_TARGET" };
+            return new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "COOLING_TARGET" };
         }
 
-        protected override BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
         {
-            return new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "HEATING_TARGET" };
+            return new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "HEATING_TARGET" };
         }
 
-        protected override BaseDeviceVariable CreateIlluminanceVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateIlluminanceVariable(Device device)
         {
-            return new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "LUMINANCE" };
+            return new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "LUMINANCE" };
         }
 
         /// <summary>
         /// Input and output ranges are both 0 to 100 with 0 decimals, so the scaling changes no
         /// numbers and only rounds. For example 57.4 becomes 57.
         /// </summary>
-        protected override BaseDeviceVariable CreateHumidityVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device)
         {
-            var variable = new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "HUMIDITY" };
-            return new ScaledVariable(variable) { InputLow = 0D, InputHigh = 100D, InputDecimalPlaces = 0, OutputLow = 0D, OutputHigh = 100D, OutputDecimalPlaces = 0 };
+            var variable = new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "HUMIDITY" };
+            return new AlveMex.Data.ScaledVariable(variable) { InputLow = 0D, InputHigh = 100D, InputDecimalPlaces = 0, OutputLow = 0D, OutputHigh = 100D, OutputDecimalPlaces = 0 };
         }
 
-        protected override RemappedVariable CreateLockVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateLockVariable(Device device)
         {
-            var variable = new RemappedVariable(new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
 
             // For a lock, STATE "true" means locked.
             variable.AddMapping("true", nameof(Communication.LockState.Locked));
@@ -86,9 +86,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateContactVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateContactVariable(Device device)
         {
-            var variable = new RemappedVariable(new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
 
             // For a contact, the mapping runs the other way: STATE "false" means open and "true"
             // means closed. Don't copy the lock mapping here.
@@ -98,9 +98,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateSoundVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSoundVariable(Device device)
         {
-            var variable = new RemappedVariable(new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
 
             variable.AddMapping("true", nameof(Communication.SoundState.Detected));
             variable.AddMapping("false", nameof(Communication.SoundState.NotDetected));
@@ -108,9 +108,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateAccelerationVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateAccelerationVariable(Device device)
         {
-            var variable = new RemappedVariable(new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
 
             variable.AddMapping("true", nameof(Communication.GenericBinaryState.Active));
             variable.AddMapping("false", nameof(Communication.GenericBinaryState.Inactive));
@@ -118,9 +118,9 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateMotionVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device)
         {
-            var variable = new RemappedVariable(new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "STATE" });
 
             variable.AddMapping("true", nameof(Communication.GenericBinaryState.Active));
             variable.AddMapping("false", nameof(Communication.GenericBinaryState.Inactive));
@@ -128,18 +128,18 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateTemperatureVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device)
         {
             // Thermostats report their reading under ACTUAL_TEMP. Other devices use TEMPERATURE_C.
             var attribute = device.Capabilities.Contains("Thermostat") ? "ACTUAL_TEMP" : "TEMPERATURE_C";
-            return new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = attribute };
+            return new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = attribute };
         }
 
-        protected override RemappedVariable CreateThermostatModeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatModeVariable(Device device)
         {
             // Only the DISABLED flag is read, so the mode can only be Auto (not disabled) or Off
             // (disabled).
-            var variable = new RemappedVariable(new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "DISABLED" });
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "DISABLED" });
 
             variable.AddMapping("false", nameof(Communication.ThermostatMode.Auto));
             variable.AddMapping("true", nameof(Communication.ThermostatMode.Off));
@@ -147,26 +147,26 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override BaseDeviceVariable CreateLevelVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device)
         {
             // Window shades expose their level as POSITION, and other dimmable devices as LEVEL.
             var attribute = device.Capabilities.Contains("WindowShade") ? "POSITION" : "LEVEL";
-            return new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = attribute };
+            return new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = attribute };
         }
 
         /// <summary>
         /// Scenes always use the scene category. Groups are not checked here, and no attribute is
         /// set.
         /// </summary>
-        protected override BaseDeviceVariable CreateSceneVariable(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSceneVariable(Device device)
         {
-            return new ZipatoVariable { Identifier = device.Id, Category = ZipatoCategory.scene };
+            return new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = ZipatoCategory.scene };
         }
 
-        protected override RemappedVariable CreateSwitchVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
-            var sourceVariable = new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device) };
-            var variable = new RemappedVariable(sourceVariable);
+            var sourceVariable = new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device) };
+            var variable = new AlveMex.Data.RemappedVariable(sourceVariable);
 
             // A dimmable switch derives on/off from LEVEL. Both "0" and "0.0" forms are mapped
             // because either text can arrive. Any level in between, for example 40, has no mapping
@@ -195,11 +195,11 @@ namespace AlveMex.Communication
             return variable;
         }
 
-        protected override RemappedVariable CreateWindowShadeVariable(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWindowShadeVariable(Device device)
         {
             // Only exact "0" and "100" mean closed and open. Any other position, including "0.0"
             // or "100.0", falls to PartiallyOpen through DefaultValue.
-            var variable = new RemappedVariable(new ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "POSITION" });
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.ZipatoVariable { Identifier = device.Id, Category = GetCategory(device), Attribute = "POSITION" });
 
             variable.DefaultValue = nameof(Communication.WindowShadeMode.PartiallyOpen);
             variable.AddMapping("0", nameof(Communication.WindowShadeMode.Closed));

@@ -157,4 +157,13 @@ namespace AlveMex.Settings
 			}
 		}
 	}
+
+	/// <summary>
+	/// The stored purchase state of AlveMex Pro; nothing stored reads as No.
+	/// </summary>
+	enum ProPurchased
+	{
+		No,
+		Yes,
+	}
 }

@@ -12,8 +12,8 @@ namespace AlveMex.App.Extensions
         {
             switch (barVisible)
             {
-                case BarVisible.Visible: return true;
-                case BarVisible.Hidden: return false;
+                case BarVisible.True: return true;
+                case BarVisible.False: return false;
                 default: return null;
             }
         }

@@ -2,6 +2,7 @@ using AlveMex.Data;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using Device = Xamarin.Forms.Device;
 
 namespace AlveMex.App.Icons
 {
@@ -113,6 +114,7 @@ namespace AlveMex.App.Icons
                 case FontSymbol.FilmRemoveVariant: return (GetIcoMoonFontFamily(), "\ue929");
                 case FontSymbol.ClapboardVariant: return (GetIcoMoonFontFamily(), "\ue92a");
                 case FontSymbol.Video_BoxVariant: return (GetIcoMoonFontFamily(), "\ue927");
+                case FontSymbol.TheAlveMex: return (GetIcoMoonFontFamily(), IcoMoonIcons.TheAlveMex);
                 default:
                     {
                         // A null library means the platform default. An explicit library lets one
@@ -146,15 +148,15 @@ namespace AlveMex.App.Icons
                 case FontSymbol.ArrowLeft: glyph = "\ue72b"; break;
                 case FontSymbol.Battery: glyph = "\uf5fc"; break;
                 case FontSymbol.Battery0: glyph = "\uf5f2"; break;
-                case FontSymbol.Battery10: glyph = "\uf5f3"; break;
-                case FontSymbol.Battery20: glyph = "\uf5f4"; break;
-                case FontSymbol.Battery30: glyph = "\uf5f5"; break;
-                case FontSymbol.Battery40: glyph = "\uf5f6"; break;
-                case FontSymbol.Battery50: glyph = "\uf5f7"; break;
-                case FontSymbol.Battery60: glyph = "\uf5f8"; break;
-                case FontSymbol.Battery70: glyph = "\uf5f9"; break;
-                case FontSymbol.Battery80: glyph = "\uf5fa"; break;
-                case FontSymbol.Battery90: glyph = "\uf5fb"; break;
+                case FontSymbol.Battery1: glyph = "\uf5f3"; break;
+                case FontSymbol.Battery2: glyph = "\uf5f4"; break;
+                case FontSymbol.Battery3: glyph = "\uf5f5"; break;
+                case FontSymbol.Battery4: glyph = "\uf5f6"; break;
+                case FontSymbol.Battery5: glyph = "\uf5f7"; break;
+                case FontSymbol.Battery6: glyph = "\uf5f8"; break;
+                case FontSymbol.Battery7: glyph = "\uf5f9"; break;
+                case FontSymbol.Battery8: glyph = "\uf5fa"; break;
+                case FontSymbol.Battery9: glyph = "\uf5fb"; break;
                 case FontSymbol.BatteryUnknown: glyph = "\uf608"; break;
                 case FontSymbol.Bell: glyph = "\uea8f"; break;
                 case FontSymbol.Bluetooth: glyph = "\ue702"; break;
@@ -181,7 +183,7 @@ namespace AlveMex.App.Icons
                 case FontSymbol.Fire: glyph = "\uecad"; break;
                 case FontSymbol.Folder: glyph = "\uf12b"; break;
                 case FontSymbol.Forward: glyph = "\ue72a"; break;
-                case FontSymbol.Fullscreen: return (GetIcoMoonFontFamily(), "\ue920");
+                case FontSymbol.FullScreen: return (GetIcoMoonFontFamily(), "\ue920");
                 case FontSymbol.Games: glyph = "\ue7fc"; break;
                 case FontSymbol.Garage: glyph = "\uec4a"; break;
                 case FontSymbol.Globe: glyph = "\ue774"; break;
@@ -208,7 +210,7 @@ namespace AlveMex.App.Icons
                 case FontSymbol.Next: glyph = "\ue893"; break;
                 case FontSymbol.Palette: glyph = "\ue790"; break;
                 case FontSymbol.Pause: glyph = "\ue769"; break;
-                case FontSymbol.Pc: glyph = "\uec4e"; break;
+                case FontSymbol.PC: glyph = "\uec4e"; break;
                 case FontSymbol.Play: glyph = "\ue768"; break;
                 case FontSymbol.People: glyph = "\ue716"; break;
                 case FontSymbol.Person: glyph = "\ue77b"; break;
@@ -241,10 +243,10 @@ namespace AlveMex.App.Icons
                 case FontSymbol.Thermostat: glyph = "\ue9ca"; break;
                 case FontSymbol.Toggle: glyph = "\uec12"; break;
                 case FontSymbol.Tuner: glyph = "\ue93c"; break;
-                case FontSymbol.Tv: glyph = "\ue7f4"; break;
+                case FontSymbol.TV: glyph = "\ue7f4"; break;
                 case FontSymbol.Unlock: glyph = "\ue785"; break;
                 case FontSymbol.Up: glyph = "\ue74a"; break;
-                case FontSymbol.Usb: glyph = "\ue88e"; break;
+                case FontSymbol.USB: glyph = "\ue88e"; break;
                 case FontSymbol.Video: glyph = "\ue714"; break;
                 case FontSymbol.Volume: glyph = "\ue767"; break;
                 case FontSymbol.Walk: glyph = "\ue726"; break;
@@ -279,15 +281,15 @@ namespace AlveMex.App.Icons
                 case FontSymbol.ArrowLeft: glyph = Device.RuntimePlatform == Device.iOS ? "\ue5e0" : "\ue5c4"; break;
                 case FontSymbol.Battery: return (GetIcoMoonFontFamily(), "\ue90a");
                 case FontSymbol.Battery0: return (GetIcoMoonFontFamily(), "\ue90b");
-                case FontSymbol.Battery10: return (GetIcoMoonFontFamily(), "\ue90c");
-                case FontSymbol.Battery20: return (GetIcoMoonFontFamily(), "\ue90d");
-                case FontSymbol.Battery30: return (GetIcoMoonFontFamily(), "\ue90e");
-                case FontSymbol.Battery40: return (GetIcoMoonFontFamily(), "\ue90f");
-                case FontSymbol.Battery50: return (GetIcoMoonFontFamily(), "\ue910");
-                case FontSymbol.Battery60: return (GetIcoMoonFontFamily(), "\ue911");
-                case FontSymbol.Battery70: return (GetIcoMoonFontFamily(), "\ue912");
-                case FontSymbol.Battery80: return (GetIcoMoonFontFamily(), "\ue913");
-                case FontSymbol.Battery90: return (GetIcoMoonFontFamily(), "\ue914");
+                case FontSymbol.Battery1: return (GetIcoMoonFontFamily(), "\ue90c");
+                case FontSymbol.Battery2: return (GetIcoMoonFontFamily(), "\ue90d");
+                case FontSymbol.Battery3: return (GetIcoMoonFontFamily(), "\ue90e");
+                case FontSymbol.Battery4: return (GetIcoMoonFontFamily(), "\ue90f");
+                case FontSymbol.Battery5: return (GetIcoMoonFontFamily(), "\ue910");
+                case FontSymbol.Battery6: return (GetIcoMoonFontFamily(), "\ue911");
+                case FontSymbol.Battery7: return (GetIcoMoonFontFamily(), "\ue912");
+                case FontSymbol.Battery8: return (GetIcoMoonFontFamily(), "\ue913");
+                case FontSymbol.Battery9: return (GetIcoMoonFontFamily(), "\ue914");
                 case FontSymbol.BatteryUnknown: return (GetIcoMoonFontFamily(), "\ue915");
                 case FontSymbol.Bell: glyph = "\ue7f4"; break;
                 case FontSymbol.Bluetooth: glyph = "\ue1a7"; break;
@@ -313,7 +315,7 @@ namespace AlveMex.App.Icons
                 case FontSymbol.FastForward: glyph = "\ue01f"; break;
                 case FontSymbol.Fire: glyph = "\ue80e"; break;
                 case FontSymbol.Folder: glyph = "\ue2c7"; break;
-                case FontSymbol.Fullscreen: glyph = "\ue5d0"; break;
+                case FontSymbol.FullScreen: glyph = "\ue5d0"; break;
                 case FontSymbol.Forward: glyph = Device.RuntimePlatform == Device.iOS ? "\ue5e1" : "\ue5c8"; break;
                 case FontSymbol.Games: glyph = "\ue338"; break;
                 case FontSymbol.Garage: glyph = "\ue9e4"; break;
@@ -341,7 +343,7 @@ namespace AlveMex.App.Icons
                 case FontSymbol.Next: glyph = "\ue044"; break;
                 case FontSymbol.Palette: glyph = "\ue40a"; break;
                 case FontSymbol.Pause: glyph = "\ue034"; break;
-                case FontSymbol.Pc: glyph = "\ue30c"; break;
+                case FontSymbol.PC: glyph = "\ue30c"; break;
                 case FontSymbol.People: glyph = "\ue7fb"; break;
                 case FontSymbol.Person: glyph = "\ue7fd"; break;
                 case FontSymbol.Photo: glyph = "\ue410"; break;
@@ -374,10 +376,10 @@ namespace AlveMex.App.Icons
                 case FontSymbol.Thermostat: glyph = "\uf076"; break;
                 case FontSymbol.Toggle: return (GetIcoMoonFontFamily(), "\ue919");
                 case FontSymbol.Tuner: glyph = "\ue049"; break;
-                case FontSymbol.Tv: glyph = "\ue333"; break;
+                case FontSymbol.TV: glyph = "\ue333"; break;
                 case FontSymbol.Unlock: glyph = "\ue898"; break;
                 case FontSymbol.Up: glyph = "\ue5d8"; break;
-                case FontSymbol.Usb: glyph = "\ue1e0"; break;
+                case FontSymbol.USB: glyph = "\ue1e0"; break;
                 case FontSymbol.Video: glyph = "\ue04b"; break;
                 case FontSymbol.Volume: glyph = "\ue050"; break;
                 case FontSymbol.Walk: glyph = "\ue536"; break;

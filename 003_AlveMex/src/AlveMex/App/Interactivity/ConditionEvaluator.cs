@@ -4,7 +4,6 @@ namespace AlveMex.App.Interactivity
     using System.Text.RegularExpressions;
     using AlveMex.App.PropertyControllers;
     using AlveMex.Communication;
-    using AlveMex.Forms.Core.AlveMexExtensions;
     using Xamarin.Forms;
 
     /// <summary>

@@ -5,7 +5,6 @@ namespace AlveMex.App.Interactivity
     using System.Threading.Tasks;
     using AlveMex.App.PropertyControllers;
     using AlveMex.Communication;
-    using AlveMex.Forms.Core.AlveMexExtensions;
     using Xamarin.Forms;
 
     /// <summary>

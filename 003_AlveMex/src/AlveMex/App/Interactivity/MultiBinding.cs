@@ -1,7 +1,6 @@
 namespace AlveMex.App.Interactivity
 {
     using System.Collections.Generic;
-    using AlveMex.Forms.Core.AlveMexExtensions;
 
     /// <summary>
     /// Builds one string from several variables using a composite format.

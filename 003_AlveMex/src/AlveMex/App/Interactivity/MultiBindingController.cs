@@ -1,8 +1,4 @@
 using AlveMex.Communication;
-using AlveMex.EventActions;
-using AlveMex.Interactivity;
-using AlveMex.PlaceholderEvaluation;
-using AlveMex.Remotes;
 using System;
 using System.Collections.Generic;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using TriggersOperator = AlveMex.Data.TriggersOperator;
 
 namespace AlveMex.App.Interactivity
 {
@@ -67,7 +68,7 @@ namespace AlveMex.App.Interactivity
             CancellationToken cancellationToken = App.Current.SleepCancellationToken;
             // With And, every trigger must be active; otherwise only the trigger that changed is
             // checked.
-            bool shouldStart = ConditionsOperator == TriggersOperator.And
+            bool shouldStart = ConditionsOperator == TriggersOperator.All
                 ? Conditions.All(x => x.IsActive)
                 : condition.IsActive;
             if (shouldStart && !cancellationToken.IsCancellationRequested)

@@ -1,8 +1,4 @@
-using AlveMex.EventActions;
 using AlveMex.Communication;
-using AlveMex.Interactivity;
-using AlveMex.PlaceholderEvaluation;
-using AlveMex.Remotes;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

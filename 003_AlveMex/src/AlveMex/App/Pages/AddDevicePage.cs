@@ -9,6 +9,27 @@ using AlveMex.Net.Connectivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Xamarin.Essentials;
+using View = Xamarin.Forms.View;
+using EvolutionConnexClient = AlveMex.Data.EvolutionConnexClient;
+using InfinityTouchClient = AlveMex.Data.InfinityTouchClient;
+using DoorBird = AlveMex.Data.DoorBird;
+using FghcClient = AlveMex.Data.FghcClient;
+using HeosClient = AlveMex.Data.HeosClient;
+using HomeAssistant = AlveMex.Data.HomeAssistant;
+using IPCamera = AlveMex.Data.IPCamera;
+using KnxClient = AlveMex.Data.KnxClient;
+using LifxClient = AlveMex.Data.LifxClient;
+using MqttClient = AlveMex.Data.MqttClient;
+using MyQGateway = AlveMex.Data.MyQGateway;
+using NetatmoClient = AlveMex.Data.NetatmoClient;
+using LightifyClient = AlveMex.Data.LightifyClient;
+using HueBridge = AlveMex.Data.HueBridge;
+using HarmonyHub = AlveMex.Data.HarmonyHub;
+using WebOSTV = AlveMex.Data.WebOSTV;
+using ZipatoClient = AlveMex.Data.ZipatoClient;
+using CasetaClient = AlveMex.Data.CasetaClient;
+using Directv = AlveMex.Data.Directv;
+using VeraController = AlveMex.Data.VeraController;
 
 namespace AlveMex.App.Pages
 {
@@ -81,12 +102,12 @@ namespace AlveMex.App.Pages
             _visibleDevices.Add(new NetatmoClient());
             _visibleDevices.Add(new NexiaClient());
             _visibleDevices.Add(new OnkyoDevice());
-            _visibleDevices.Add(new Onvif());
+            _visibleDevices.Add(new AlveMex.Data.Onvif());
             _visibleDevices.Add(new LightifyClient());
             _visibleDevices.Add(new HueBridge());
             _visibleDevices.Add(new PioneerDevice());
             // Tuya appears twice: this entry uses the Classic app, the later one uses the default.
-            _visibleDevices.Add(new TuyaClient { App = TuyaApp.Classic });
+            _visibleDevices.Add(new TuyaClient { App = TuyaApp.TuyaSmart });
             _visibleDevices.Add(new SmartThingsHub());
             _visibleDevices.Add(new Sonos());
             _visibleDevices.Add(new TuyaClient());

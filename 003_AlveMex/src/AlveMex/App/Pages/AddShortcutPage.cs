@@ -2,6 +2,7 @@ using System;
 using AlveMex.App.Views;
 using AlveMex.Data;
 using Xamarin.Forms;
+using View = Xamarin.Forms.View;
 
 namespace AlveMex.App.Pages
 {

@@ -9,6 +9,8 @@ using AlveMex.Data.Translations;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using View = Xamarin.Forms.View;
+using NavigationPage = AlveMex.Data.NavigationPage;
 
 namespace AlveMex.App.Pages
 {

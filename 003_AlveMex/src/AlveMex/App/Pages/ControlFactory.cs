@@ -129,7 +129,7 @@ namespace AlveMex.App.Pages
                 TextColor = Theme.ForegroundColor,
                 Text = text,
                 FontSize = GetFontSizeInDevicePixels(fontSize),
-                TextTrimming = TextTrimming.WordWrap,
+                TextTrimming = TextTrimming.WordEllipsis,
                 TextWrapping = TextWrapping.NoWrap,
                 Opacity = opacity
             };

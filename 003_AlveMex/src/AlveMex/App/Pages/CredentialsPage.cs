@@ -92,7 +92,7 @@ namespace AlveMex.App.Pages
 
         private void AddSaveButton()
         {
-            var icon = Icons.FontIconFactory.GetFontIconSource(Data.FontSymbol.SaveOutline);
+            var icon = Icons.FontIconFactory.GetFontIconSource(Data.FontSymbol.Save);
             var saveButton = new ExtendedToolbarItem
             {
                 Text = "Save",

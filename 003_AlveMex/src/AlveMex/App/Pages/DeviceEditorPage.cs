@@ -1,7 +1,4 @@
-using AlveMex.Controls;
 using AlveMex.Data;
-using AlveMex.Data.Connections;
-using AlveMex.IR;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;

@@ -42,7 +42,7 @@ namespace AlveMex.App.Pages
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
                 Text = "Searching...",
-                TextColor = Color.Foreground,
+                TextColor = Theme.ForegroundColor,
                 FontSize = 15,
                 Margin = new Thickness(0, 10, 0, 0)
             };

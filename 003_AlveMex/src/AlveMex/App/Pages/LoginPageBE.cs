@@ -4,6 +4,7 @@ using AlveMex.Settings;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using AppSettings = AlveMex.Settings.AppSettings;
 
 namespace AlveMex.App.Pages
 {

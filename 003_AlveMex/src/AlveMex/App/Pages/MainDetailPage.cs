@@ -1,9 +1,6 @@
 using AlveMex.App.Icons;
 using AlveMex.Communication;
 using AlveMex.Data;
-using AlveMex.Data.Controls;
-using AlveMex.Data.EventActions;
-using AlveMex.Data.ObjectEditors;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -19,6 +16,8 @@ using Xamarin.Forms.Extended;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Page = Xamarin.Forms.Page;
+using Device = Xamarin.Forms.Device;
+using TabbedPage = Xamarin.Forms.TabbedPage;
 
 namespace AlveMex.App.Pages
 {
@@ -59,6 +58,22 @@ namespace AlveMex.App.Pages
 		/// stack.
 		/// </summary>
 		TaskCompletionSource<bool> _clearAllButRoot;
+
+		/// <summary>
+		/// Starts with an empty root page, which the first ReplaceRoot replaces.
+		/// </summary>
+		public MainDetailPage()
+		{
+			_navigationSemaphore = new SemaphoreSlim(1, 1);
+			_pages = new Dictionary<string, Page>();
+
+			_rootPage = new ContentPage { BackgroundColor = Color.Transparent };
+			PushAsync(_rootPage, false);
+
+			Appearing += HandleAppearing;
+			Popped += MainDetailPage_Popped;
+			PoppedToRoot += MainDetailPage_PoppedToRoot;
+		}
 
 		/// <summary>
 		/// Detaches toolbar items and tab children from every cached page before dropping them, so
@@ -208,7 +223,6 @@ namespace AlveMex.App.Pages
 				if (oldRoot != newRoot)
 				{
 					Xamarin.Forms.NavigationPage.SetHasBackButton(newRoot, false);
-					// Assumes a root page already exists. If _rootPage is null, this line throws.
 					oldRoot.Appearing -= NewRoot_Appearing;
 					newRoot.Appearing += NewRoot_Appearing;
 

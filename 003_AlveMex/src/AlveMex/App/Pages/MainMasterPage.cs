@@ -1,9 +1,6 @@
 using AlveMex.App.Icons;
 using AlveMex.Communication;
 using AlveMex.Data;
-using AlveMex.Data.Controls;
-using AlveMex.Data.EventActions;
-using AlveMex.Data.ObjectEditors;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -14,6 +11,11 @@ using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Xamarin.Forms.Xaml;
 using NavigationPage = AlveMex.Data.NavigationPage;
+using View = Xamarin.Forms.View;
+using Grid = Xamarin.Forms.Grid;
+using Device = Xamarin.Forms.Device;
+using RowDefinition = Xamarin.Forms.RowDefinition;
+using Translations = AlveMex.Data.Translations;
 
 namespace AlveMex.App.Pages
 {
@@ -52,7 +54,7 @@ namespace AlveMex.App.Pages
 		{
 			if (Device.RuntimePlatform == Device.iOS)
 			{
-				IconImageSource = FontIconFactory.GetFontIconSource(FontSymbol.Menu_Hamburger);
+				IconImageSource = FontIconFactory.GetFontIconSource(FontSymbol.Menu);
 			}
 
 			Content = new ScrollView { Content = CreateContent(pageData) };
@@ -70,7 +72,7 @@ namespace AlveMex.App.Pages
 			grid.VerticalOptions = LayoutOptions.Fill;
 
 			// Generate groups
-			if (pageData.IsGroupsVisible == BooleanEnum.Default)
+			if (pageData.IsGroupsVisible == BooleanEnum.True)
 			{
 				var groupCollectionCollectionView = ControlFactory.CreateCollectionView(48);
 				groupCollectionCollectionView.SelectionMode = SelectionMode.None;
@@ -104,11 +106,11 @@ namespace AlveMex.App.Pages
 
 			// The account entry only appears for apps other than AlveMex, and only when its
 			// flag is Default.
-			if (App.Current.Manager.AppName != AppName.AlveMex && pageData.IsAccountVisible == BooleanEnum.Default)
+			if (App.Current.Manager.AppName != AppName.AlveMex && pageData.IsAccountVisible == BooleanEnum.True)
 			{
 				var accountButton = ControlFactory.CreateDrawerButtonNEW();
 				accountButton.Text = Translations.Translations.Get("Account");
-				accountButton.Icon = FontIconFactory.GetFontIconSource(FontSymbol.Board_Account);
+				accountButton.Icon = FontIconFactory.GetFontIconSource(FontSymbol.Person);
 				accountButton.Clicked += (sender, e) => HandleAccountButtonClick();
 
 				// Add 
@@ -116,11 +118,11 @@ namespace AlveMex.App.Pages
 				grid.Children.Add(accountButton, 0, 1, grid.RowDefinitions.Count - 1, grid.RowDefinitions.Count);
 			}
 
-			if (pageData.IsSettingsVisible == BooleanEnum.Default)
+			if (pageData.IsSettingsVisible == BooleanEnum.True)
 			{
 				var settingsButton = ControlFactory.CreateDrawerButtonNEW();
 				settingsButton.Text = Translations.Translations.Get("Settings");
-				settingsButton.Icon = FontIconFactory.GetFontIconSource(FontSymbol.General_Hardware_LightSettings);
+				settingsButton.Icon = FontIconFactory.GetFontIconSource(FontSymbol.Settings);
 				settingsButton.Clicked += (sender, e) => HandleSettingsButtonClick();
 
 				// Add to list
@@ -166,7 +168,7 @@ namespace AlveMex.App.Pages
 
 				// Icon
 				IconAndTextControl iconControl = new IconAndTextControl();
-				iconControl.Icon = FontIconFactory.GetFontIconSource(FontSymbol.Logo_Melteno);
+				iconControl.Icon = FontIconFactory.GetFontIconSource(FontSymbol.TheAlveMex);
 				iconControl.HorizontalOptions = LayoutOptions.Start;
 				iconControl.VerticalOptions = LayoutOptions.Center;
 				iconControl.TextColor = accentColor;

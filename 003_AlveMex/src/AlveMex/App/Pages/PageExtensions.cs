@@ -1,10 +1,10 @@
 using AlveMex.Data;
-using AlveMex.Data.Connections;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Xamarin.Forms.PlatformConfiguration;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace AlveMex.App.Pages
 {

@@ -3,7 +3,6 @@ using System.Reflection;
 using AlveMex.App.Interactivity;
 using System.Linq;
 using Xamarin.Forms;
-using AlveMex.Extensions;
 
 namespace AlveMex.App.PropertyControllers
 {

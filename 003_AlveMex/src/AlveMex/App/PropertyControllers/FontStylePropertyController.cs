@@ -1,4 +1,3 @@
-using AlveMex.App.Helpers;
 using Xamarin.Forms;
 
 namespace AlveMex.App.PropertyControllers

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using AlveMex.Extensions;
 using Xamarin.Forms;
 
 namespace AlveMex.App.PropertyControllers

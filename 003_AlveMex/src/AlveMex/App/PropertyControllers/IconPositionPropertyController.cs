@@ -1,4 +1,3 @@
-using AlveMex.App.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 

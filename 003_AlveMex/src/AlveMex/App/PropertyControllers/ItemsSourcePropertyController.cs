@@ -1,9 +1,6 @@
 using AlveMex.App.Extensions;
-using AlveMex.App.Helpers;
-using AlveMex.App.Models;
 using AlveMex.App.Pages;
 using AlveMex.App.PropertyControllers;
-using AlveMex.App.Themes;
 using AlveMex.App.Views;
 using Newtonsoft.Json.Linq;
 using System;

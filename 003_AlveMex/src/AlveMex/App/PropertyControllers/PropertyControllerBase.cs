@@ -1,6 +1,7 @@
 using AlveMex.App.Interactivity;
 using System;
 using Xamarin.Forms;
+using MultiBinding = AlveMex.App.Interactivity.MultiBinding;
 
 namespace AlveMex.App.PropertyControllers {
     internal abstract class PropertyControllerBase {

@@ -1,7 +1,5 @@
 namespace AlveMex.App.PropertyControllers
 {
-    using AlveMex.Forms.Core.AlveMexExtensions;
-    using AlveMex.Forms.Core.XamlExtensions.ValueConverters;
     using Xamarin.Forms;
 
     /// <summary>

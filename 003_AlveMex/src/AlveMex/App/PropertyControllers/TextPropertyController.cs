@@ -1,6 +1,5 @@
 namespace AlveMex.App.PropertyControllers
 {
-    using AlveMex.Forms.Core.AlveMexExtensions;
     using Xamarin.Forms;
 
     /// <summary>

@@ -1,8 +1,6 @@
 namespace AlveMex.App.PropertyControllers
 {
     using System;
-    using AlveMex.Forms.Core.AlveMexExtensions;
-    using AlveMex.Forms.Core.XamlExtensions.ValueConverters;
     using Xamarin.Forms;
 
     /// <summary>

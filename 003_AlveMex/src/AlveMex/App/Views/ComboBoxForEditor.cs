@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Xamarin.Forms.Extended;
 using AlveMex.Data;
 using System.Collections.Specialized;
+using ComboBox = Xamarin.Forms.Extended.ComboBox;
 
 namespace AlveMex.App.Views
 {

@@ -8,9 +8,10 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using AlveMex.Data;
-using AlveMex.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using Device = Xamarin.Forms.Device;
+using GridView = Xamarin.Forms.Extended.GridView;
 
 namespace AlveMex.App.Views
 {
@@ -215,7 +216,7 @@ namespace AlveMex.App.Views
                         try
                         {
                             var matchingItems =
-                                ItemsSource?.Where(a => a.Icon is UriFontIconSource f && f?.Uri == imageUrl)
+                                ItemsSource?.Where(a => a.Icon is PlaceholderImageSource f && f?.Uri == imageUrl)
                                     .ToArray();
                             foreach (var item in matchingItems)
                             {
@@ -403,7 +404,7 @@ namespace AlveMex.App.Views
                         var selectorItem = ItemsSource[index];
  
                         {
-                            if (selectorItem.Icon is UriFontIconSource f && f?.Uri is string uri && !string.IsNullOrEmpty(uri))
+                            if (selectorItem.Icon is PlaceholderImageSource f && f?.Uri is string uri && !string.IsNullOrEmpty(uri))
                             {
                                 Task<object> imageLoaderTask;
 
@@ -462,7 +463,7 @@ namespace AlveMex.App.Views
                 if (index < ItemsSource.Count)
                 {
                     string imageUrl;
-                    if (ItemsSource[index].Icon is UriFontIconSource f && f?.Uri is { } && !string.IsNullOrEmpty(imageUrl = f?.Uri))
+                    if (ItemsSource[index].Icon is PlaceholderImageSource f && f?.Uri is { } && !string.IsNullOrEmpty(imageUrl = f?.Uri))
                     {
                         if (_imageCache.TryGetValue(imageUrl, out var imageTaskTask))
                         {

@@ -1,11 +1,11 @@
 using AlveMex.Data;
-using AlveMex.Data.DeviceConnectors;
-using AlveMex.Data.DevicePlugins;
-using HRLib;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Action = System.Action;
+using Binding = Xamarin.Forms.Binding;
+using Device = Xamarin.Forms.Device;
+using Grid = Xamarin.Forms.Grid;
 
 namespace AlveMex.App.Views
 {
@@ -110,7 +110,7 @@ namespace AlveMex.App.Views
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions   = LayoutOptions.Center,
                 TextColor         = Theme.ForegroundColor,
-                TextWrapping      = TextWrapping.WordWrap,
+                TextWrapping      = TextWrapping.Wrap,
                 Margin            = new Thickness(30)
             };
             // The hint is visible exactly while the browser reports it is empty, so both can share

@@ -2,6 +2,9 @@ using AlveMex.App.Pages;
 using AlveMex.Data;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using ColumnDefinition = Xamarin.Forms.ColumnDefinition;
+using Grid = Xamarin.Forms.Grid;
+using RowDefinition = Xamarin.Forms.RowDefinition;
 
 namespace AlveMex.App.Views
 {
@@ -83,7 +86,7 @@ namespace AlveMex.App.Views
       {
         var button = ControlFactory.CreateLabelWithIconButton();
         button.Text = _addButtonText;
-        button.Icon = Icons.FontIconFactory.GetFontIconSource(FontSymbol.Plus);
+        button.Icon = Icons.FontIconFactory.GetFontIconSource(FontSymbol.Add);
         button.ShowIconAsMonochrome = false;
         button.Clicked += (a, b) =>
         {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using AlveMex.AutoGen;
-using AlveMex.AutoGen.Controls;
 using AlveMex.Data;
-using AlveMex.Resources;
 using Label = AlveMex.Data.Label;
 
 namespace AlveMex.AutoGen.Controllers

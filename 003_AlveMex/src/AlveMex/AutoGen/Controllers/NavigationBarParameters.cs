@@ -1,7 +1,5 @@
 using AlveMex.AutoGen;
-using AlveMex.AutoGen.Controls;
 using AlveMex.Data;
-using AlveMex.Resources;
 using Label = AlveMex.Data.Label;
 
 namespace AlveMex.AutoGen.Controllers

@@ -13,10 +13,14 @@ namespace AlveMex.Net.Http
 
         public static HttpClient Get() => PrivateGet();
 
-        public static HttpClient Get(bool managed = false, bool useCookies = true, bool ignoreCertificateErrors = false, NetworkCredential networkCredentials = null, bool followRedirects = true) => PrivateGet(managed, useCookies, ignoreCertificateErrors, networkCredentials, followRedirects);
+        /// <summary>
+        /// noReUsePool gives a client of its own, neither taken from nor kept in the pool (for a
+        /// response that stays open as a long-lived stream).
+        /// </summary>
+        public static HttpClient Get(bool managed = false, bool saveCookies = true, bool ignoreCertificateErrors = false, NetworkCredential credentials = null, bool autoRedirect = true, bool noReUsePool = false) => PrivateGet(managed, saveCookies, ignoreCertificateErrors, credentials, autoRedirect, noReUsePool);
 
 
-        static HttpClient PrivateGet(bool managed = false, bool useCookies = true, bool ignoreCertificateErrors = false, NetworkCredential networkCredentials = null, bool followRedirects = true)
+        static HttpClient PrivateGet(bool managed = false, bool useCookies = true, bool ignoreCertificateErrors = false, NetworkCredential networkCredentials = null, bool followRedirects = true, bool noReUsePool = false)
         {
             HttpClient clientHandler;
             string clientHandlerKey;
@@ -25,7 +29,7 @@ namespace AlveMex.Net.Http
             {
                 clientHandlerKey = networkCredentials != null ? string.Join(":", managed.ToString(), useCookies.ToString(), ignoreCertificateErrors.ToString(), followRedirects.ToString(), networkCredentials.UserName, networkCredentials.Password) : string.Join(":", managed.ToString(), useCookies.ToString(), ignoreCertificateErrors.ToString(), followRedirects.ToString());
 
-                if(cameraConnections.TryGetValue(clientHandlerKey, out clientHandler))
+                if(!noReUsePool && cameraConnections.TryGetValue(clientHandlerKey, out clientHandler))
                     return clientHandler;
 
                 var credentials = networkCredentials;
@@ -69,7 +73,8 @@ namespace AlveMex.Net.Http
                 }                       
 
                 // Add client to list
-                cameraConnections.Add(clientHandlerKey, clientHandler);
+                if (!noReUsePool)
+                    cameraConnections.Add(clientHandlerKey, clientHandler);
             }
             
 

@@ -12,6 +12,11 @@ using AlveMex.Net.Sockets;
 
 namespace AlveMex.Net.Http
 {
+    /// <summary>
+    /// Called with the body of a request (an event notification) sent to the URI it was added for.
+    /// </summary>
+    internal delegate void HttpServerRequestHandler(object sender, string content);
+
     internal static class HttpServer
     {
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using AlveMex.Data;
 using AlveMex.Net.Upnp.Data;
 
 namespace AlveMex.Net.Upnp

@@ -5,6 +5,17 @@ namespace System.Collections.Generic
 {
     static class DictionaryExtensions
     {
+        /// <summary>
+        /// "?name=value&amp;..." with names and values URL-encoded; an empty dictionary gives "".
+        /// </summary>
+        public static string ConvertToQueryString(this IDictionary<string, object> parameters)
+        {
+            var pairs = new List<string>();
+            foreach (var parameter in parameters)
+                pairs.Add(Uri.EscapeDataString(parameter.Key) + "=" + Uri.EscapeDataString(Convert.ToString(parameter.Value, System.Globalization.CultureInfo.InvariantCulture) ?? ""));
+            return pairs.Count > 0 ? "?" + string.Join("&", pairs) : "";
+        }
+
         public static bool TryGetString<T, U>(this Dictionary<T, U> dict, T key, out string value)
         {
             // A value stored as null or as a non-string type also yields false.

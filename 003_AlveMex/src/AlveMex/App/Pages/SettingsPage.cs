@@ -1,0 +1,76 @@
+using AlveMex.Data;
+using AlveMex.Data.Translations;
+using System;
+using System.Linq;
+using Xamarin.Forms;
+
+namespace AlveMex.App.Pages
+{
+    /// <summary>
+    /// Base of the pages shown as the app's settings (settings, customer and business login).
+    /// </summary>
+    internal class ISettingsPage : DefaultContentPage
+    {
+        /// <summary>
+        /// Rebuilds the content after the settings changed (e.g. a pinned shortcut).
+        /// </summary>
+        public virtual void Update()
+        {
+        }
+    }
+
+    /// <summary>
+    /// The settings root: add device, background image, shortcuts and account.
+    /// </summary>
+    internal class SettingsPage : ISettingsPage
+    {
+        public SettingsPage()
+        {
+            Title = Translations.Get("Settings");
+            BackgroundColor = Color.Transparent;
+            Update();
+        }
+
+        public override void Update()
+        {
+            var panel = new StackLayout
+            {
+                VerticalOptions = LayoutOptions.StartAndExpand,
+                Padding = ControlFactory.CreateThickness(19, 0, 19, 16),
+                Spacing = ControlFactory.GetHeightInDevicePixels(10),
+            };
+
+            panel.Children.Add(ControlFactory.CreateButton(Translations.Get("Background Image"), async x =>
+                await Open(new BackgroundImagePage(AppManagerBase.Current.CurrentBackgroundImage))));
+
+            if (Shortcuts.Current?.Items?.Any() == true)
+            {
+                panel.Children.Add(ControlFactory.CreateButton(Translations.Get("Shortcuts"), async x =>
+                    await Open(new AddShortcutPage())));
+            }
+
+            if (App.Current.LoginPage != null)
+            {
+                panel.Children.Add(ControlFactory.CreateButton(Translations.Get("Account"), x => App.Current.GoToLoginPage()));
+            }
+
+            Content = new ScrollView { VerticalOptions = LayoutOptions.Start, Content = panel };
+        }
+
+        /// <summary>
+        /// Settings pages open behind the settings password, when the project has one.
+        /// </summary>
+        private static async System.Threading.Tasks.Task Open(Page page)
+        {
+            try
+            {
+                if (await AppManagerBase.Current.AuthorizeSettingsAccess())
+                    await AppManagerBase.Current.PushPage(page);
+            }
+            catch (Exception ex)
+            {
+                await AppManagerBase.Current.DisplayAlert(null, ex.Message, null, "OK");
+            }
+        }
+    }
+}

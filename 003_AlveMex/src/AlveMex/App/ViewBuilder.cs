@@ -1,0 +1,298 @@
+using AlveMex.App.Extensions;
+using AlveMex.Data;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Serialization;
+using Xamarin.Forms;
+
+namespace AlveMex.App
+{
+    /// <summary>
+    /// Builds the controllers of a page's elements from page data. Each element's attributes
+    /// become the defaults of the controller's property of the same name (the multi-binding
+    /// element "MultiBinding&lt;Name&gt;" wins over the attribute); the elements are registered
+    /// in the page controller, which Initialize then starts.
+    /// </summary>
+    internal abstract class ViewBuilder<T> : ScenesBuilder where T : ContextControllerBase
+    {
+        private readonly string _fontFamily;
+
+        public T PageController { get; }
+
+        protected ViewBuilder(T pageController, string fontFamily)
+        {
+            PageController = pageController;
+            _fontFamily = fontFamily;
+            pageController.SetPageController(pageController);
+        }
+
+        /// <summary>
+        /// Creates the controller of an element and of its children.
+        /// </summary>
+        protected ViewController Create(BaseControl1 data)
+        {
+            ViewController controller = CreateController(data);
+
+            Register(controller, data);
+            SetDefaults(controller, data);
+
+            if (!string.IsNullOrEmpty(_fontFamily) && string.IsNullOrEmpty(data.GetType().GetProperty("FontFamily")?.GetValue(data) as string))
+                controller.SetPropertyDefault("FontFamily", CreatePropertyValue(_fontFamily));
+
+            switch (data)
+            {
+                case Data.Grid grid:
+                    var gridController = (GridController)controller;
+                    foreach (var row in grid.RowDefinitions ?? new List<Data.RowDefinition>())
+                    {
+                        var rowController = new RowDefinitionController(PageController);
+                        Register(rowController, row);
+                        SetDefaults(rowController, row);
+                        gridController.Control.RowDefinitions.Add(rowController.RowDefinition);
+                    }
+                    foreach (var column in grid.ColumnDefinitions ?? new List<Data.ColumnDefinition>())
+                    {
+                        var columnController = new ColumnDefinitionController(PageController);
+                        Register(columnController, column);
+                        SetDefaults(columnController, column);
+                        gridController.Control.ColumnDefinitions.Add(columnController.ColumnDefinition);
+                    }
+                    AddChildren(gridController, grid);
+                    break;
+                case Panel panel:
+                    AddChildren((LayoutController)controller, panel);
+                    break;
+                case Data.ScrollViewer scrollViewer:
+                    if (scrollViewer.Content != null)
+                        ((ScrollViewerController)controller).Control.Content = Create(scrollViewer.Content).GetView();
+                    break;
+            }
+
+            return controller;
+        }
+
+        private void AddChildren(LayoutController layout, Panel panel)
+        {
+            foreach (var item in panel.Items ?? new List<BaseControl1>())
+            {
+                layout.AddChild(Create(item), item);
+            }
+        }
+
+        /// <summary>
+        /// The controller for each element type of the page markup.
+        /// </summary>
+        private static ViewController CreateController(BaseControl1 data)
+        {
+            switch (data)
+            {
+                case Data.Label _:
+                    return new LabelController();
+                case Data.Button _:
+                    return new ButtonController();
+                case Data.StackPanel _:
+                    return new StackPanelController();
+                case Data.Grid _:
+                    return new GridController();
+                case Data.Canvas _:
+                    return new CanvasController();
+                case Data.WrapPanel _:
+                    return new WrapPanelController();
+                case Data.ScrollViewer _:
+                    return new ScrollViewerController();
+                case Data.Rectangle _:
+                    return new RectangleController();
+                case Data.RadioButton _:
+                    return new RadioButtonController();
+                case Data.PageBrowser _:
+                    return new PageBrowserController();
+                case Data.WebBrowser _:
+                    return new WebBrowserController();
+                default:
+                    throw new NotSupportedException("'" + data.GetType().Name + "' is not supported");
+            }
+        }
+
+        private void Register(ElementController controller, ElementBase data)
+        {
+            controller.SetPageController(PageController);
+            PageController.AllChildren.Add(controller);
+
+            if (!string.IsNullOrEmpty(data.Name))
+                PageController.Children[data.Name] = controller;
+
+            AddTriggers(controller, data.Triggers);
+        }
+
+        /// <summary>
+        /// Sets each attribute of the data as the default of the property of the same name.
+        /// </summary>
+        protected void SetDefaults(ElementController controller, object data)
+        {
+            foreach (PropertyInfo property in data.GetType().GetProperties())
+            {
+                if (property.GetCustomAttribute<XmlAttributeAttribute>() == null || !controller.Properties.ContainsKey(property.Name))
+                    continue;
+
+                var multiBinding = data.GetType().GetProperty("MultiBinding" + property.Name)?.GetValue(data) as MultiBindingProperty;
+                var value = property.GetValue(data) as string;
+
+                if (value != null || multiBinding != null)
+                    controller.SetPropertyDefault(property.Name, CreatePropertyValue(value, multiBinding));
+            }
+        }
+
+        protected void SetPageDefaults(PageController controller, PageControlBase data, Data.Tab tab = null)
+        {
+            SetDefaults(controller, data);
+            AddTriggers(controller, data.Triggers);
+
+            Page page = controller.Page;
+            SetNullable(page, PageAttachedProperties.IsAppBarVisibleProperty, data.IsAppBarVisible.ToBoolean());
+            SetNullable(page, PageAttachedProperties.IsStatusBarVisibleProperty, data.IsStatusBarVisible.ToBoolean());
+            SetNullable(page, PageAttachedProperties.IsNavigationBarVisibleProperty, data.IsNavigationBarVisible.ToBoolean());
+            SetNullable(page, PageAttachedProperties.IsSafeAreaEnabledProperty, data.IsSafeAreaEnabled.ToBoolean());
+
+            // A page shown in a tab takes the tab's title and icon.
+            if (tab != null)
+            {
+                if (tab.Title != null)
+                    controller.SetPropertyDefault(nameof(Page.Title), CreatePropertyValue(tab.Title));
+                if (!string.IsNullOrEmpty(tab.Icon))
+                    page.IconImageSource = ImageSourceCreator.CreateProjectIcon(tab.Icon);
+                AddTriggers(controller, tab.Triggers);
+            }
+        }
+
+        private static void SetNullable(Page page, BindableProperty property, bool? value)
+        {
+            if (value != null)
+                page.SetValue(property, value);
+        }
+
+        protected void SetContentControlDefaults(PageViewerController controller, IContentControl data)
+        {
+            SetDefaults(controller, data);
+
+            if (data is ElementBase element)
+                AddTriggers(controller, element.Triggers);
+        }
+
+        /// <summary>
+        /// Converts the trigger data of an element into runtime triggers.
+        /// </summary>
+        private void AddTriggers(ElementController controller, IEnumerable<Data.TriggerBase> triggers)
+        {
+            if (triggers == null)
+                return;
+
+            foreach (var trigger in triggers)
+            {
+                Interactivity.TriggerBase newTrigger = null;
+
+                switch (trigger)
+                {
+                    case Data.EventTrigger eventTrigger:
+                        newTrigger = new Interactivity.EventTrigger(
+                            eventTrigger.Event,
+                            CreateActions(eventTrigger.Actions ?? new List<Data.ActionBase>()),
+                            eventTrigger.Conditions != null ? CreateConditions(eventTrigger.Conditions) : null);
+                        break;
+                    case Data.DataTrigger dataTrigger:
+                        newTrigger = new Interactivity.DataTrigger(CreateBinding(dataTrigger.Binding), ConvertXamlTextToText(dataTrigger.Value), dataTrigger.IsRegularExpression?.ToLower() == "true");
+                        break;
+                    case Data.MultiDataTrigger multiDataTrigger:
+                        newTrigger = new Interactivity.MultiDataTrigger(CreateConditions(multiDataTrigger.Conditions ?? new List<Data.Condition>()));
+                        break;
+                    case Data.Trigger propertyTrigger:
+                        newTrigger = new Interactivity.Trigger(propertyTrigger.Property, CreatePropertyValue(propertyTrigger.Value));
+                        break;
+                }
+
+                if (newTrigger == null)
+                    continue;
+
+                newTrigger.Setters = new List<Interactivity.Setter>();
+
+                if (trigger is SettersTrigger settersTrigger && settersTrigger.Setters != null)
+                {
+                    foreach (var setter in settersTrigger.Setters)
+                        newTrigger.Setters.Add(new Interactivity.Setter(setter.Property, CreatePropertyValue(setter.Value, setter.MultiBindingValue)));
+                }
+
+                controller.Triggers.AddTrigger(newTrigger);
+            }
+        }
+
+        /// <summary>
+        /// Converts the action data of a page's event trigger; unknown actions and data actions
+        /// without a binding are dropped.
+        /// </summary>
+        private IReadOnlyList<Interactivity.ActionBase> CreateActions(IEnumerable<Data.ActionBase> data)
+        {
+            var result = new List<Interactivity.ActionBase>();
+
+            foreach (var action in data)
+            {
+                Interactivity.ActionBase newItem = null;
+
+                switch (action)
+                {
+                    case Data.MethodAction methodAction:
+                        newItem = new Interactivity.MethodAction(methodAction.TargetName, methodAction.Method, CreatePropertyValue(methodAction.Parameters, methodAction.MultiBindingValue));
+                        break;
+                    case Data.DataAction dataAction:
+                        var binding = CreateBinding(dataAction.Binding);
+                        if (binding != null)
+                            newItem = new Interactivity.DataAction(binding, CreatePropertyValue(dataAction.Value, dataAction.MultiBindingValue), dataAction.Operator);
+                        break;
+                    case Data.PropertyAction propertyAction:
+                        newItem = new Interactivity.PropertyAction(propertyAction.TargetName, propertyAction.Property, CreatePropertyValue(propertyAction.Value, propertyAction.MultiBindingValue));
+                        break;
+                    case Data.DelayAction delayAction:
+                        newItem = new Interactivity.DelayAction(delayAction.Interval);
+                        break;
+                    case Data.ScriptAction scriptAction:
+                        newItem = new Interactivity.ScriptAction(scriptAction.Script);
+                        break;
+                }
+
+                if (newItem != null)
+                {
+                    if (action.Conditions != null)
+                        newItem.Conditions = CreateConditions(action.Conditions);
+                    result.Add(newItem);
+                }
+            }
+
+            return result;
+        }
+
+        private List<Interactivity.Condition> CreateConditions(IEnumerable<Data.Condition> data)
+        {
+            var result = new List<Interactivity.Condition>();
+
+            foreach (var condition in data)
+            {
+                var binding = CreateBinding(condition.Binding);
+                if (binding != null)
+                    result.Add(new Interactivity.Condition(binding, ConvertXamlTextToText(condition.Value), condition.IsRegularExpression?.ToLower() == "true"));
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Applies the defaults of all registered elements, the page's own last.
+        /// </summary>
+        protected void Initialize()
+        {
+            foreach (var child in PageController.AllChildren.ToArray())
+                child.Initialize();
+
+            PageController.Initialize();
+        }
+    }
+}

@@ -1,0 +1,191 @@
+using AlveMex.Data;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace AlveMex.Communication
+{
+/// <summary>
+/// The media part of DeviceService: the media servers and renderers a media browser or player
+/// element names.
+/// </summary>
+internal sealed partial class DeviceService
+{
+    /// <summary>
+    /// Maps a device variable to the id its source uses for the element, e.g. an IscpClient named
+    /// "Amp" with device id 2 gives "Amp.Zone2". Returns null for null arguments, a non-device
+    /// variable or an unlisted source type.
+    /// </summary>
+    private string GetPrimaryElementContext(string elementId, string deviceVariableName)
+    {
+        if (elementId == null || deviceVariableName == null)
+        {
+            return null;
+        }
+        AttributeStateVariable variable = this.FindResolvedVariable(deviceVariableName) as AttributeStateVariable;
+        if (variable != null)
+        {
+            Device device = variable.Data.Device;
+            AlveMex.Data.BaseDeviceSource source = ((IInternalVariable)variable).Handler.Data;
+            if (source is AlveMex.Data.YamahaMusicCast)
+            {
+                string value = "Main";
+                // Ids outside 1 to 4 keep the default "Main".
+                switch (device.GetIdAsInt())
+                {
+                    case 1:
+                        value = "Main";
+                        break;
+                    case 2:
+                        value = "Zone2";
+                        break;
+                    case 3:
+                        value = "Zone3";
+                        break;
+                    case 4:
+                        value = "Zone4";
+                        break;
+                }
+                return source.Name + "." + value;
+            }
+            if (source is AlveMex.Data.YamahaReceiver)
+            {
+                string value2 = "Main";
+                switch (device.GetIdAsInt())
+                {
+                    case 1:
+                        value2 = "Main";
+                        break;
+                    case 2:
+                        value2 = "Zone2";
+                        break;
+                    case 3:
+                        value2 = "Zone3";
+                        break;
+                    case 4:
+                        value2 = "Zone4";
+                        break;
+                }
+                return source.Name + "." + value2;
+            }
+            if (source is AlveMex.Data.IscpClient)
+            {
+                return source.Name + ".Zone" + device.GetIdAsInt();
+            }
+            if (source is AlveMex.Data.HeosClient)
+            {
+                return source.Name + ":" + device.Id;
+            }
+            if (source is AlveMex.Data.DMReceiver)
+            {
+                string value3 = "1";
+                // Ids outside 1 to 3 keep the default "1".
+                switch (device.GetIdAsInt())
+                {
+                    case 1:
+                        value3 = "1";
+                        break;
+                    case 2:
+                        value3 = "2";
+                        break;
+                    case 3:
+                        value3 = "3";
+                        break;
+                }
+                return source.Name + "." + value3;
+            }
+            if (source is AlveMex.Data.ArloClient || source is AlveMex.Data.NetatmoClient)
+            {
+                return source.Name + "." + device.Id;
+            }
+            if (source is AlveMex.Data.VeraController)
+            {
+                return source.Name + ".Camera" + device.Id;
+            }
+            if (source is AlveMex.Data.DoorBird)
+            {
+                return source.Name;
+            }
+            if (source is AlveMex.Data.SmartThingsHub)
+            {
+                // An id without '|' gets "|main" appended, e.g. "abc" becomes "abc|main"; an id
+                // already holding '|' is used as is.
+                if (device.Id.IndexOf('|') == -1)
+                {
+                    return device.Id + "|main";
+                }
+                return device.Id;
+            }
+            if (source is AlveMex.Data.NestClient || source is AlveMex.Data.Sonos || source is AlveMex.Data.UpnpRootDevice || source is AlveMex.Data.GoogleCast)
+            {
+                return device.Id;
+            }
+            if (source is AlveMex.Data.HomeAssistant)
+            {
+                return source.Name + "." + device.Id;
+            }
+        }
+        return null;
+    }
+
+    public IMediaServer GetMediaServer(string id, bool skipDeviceObjCheck, string elementName)
+    {
+        // With device objects the id is replaced by the resolved element id, which may be null;
+        // then no source or entry with an id matches unless its id is null.
+        if (DeviceService.DeviceObjectsSupported && !skipDeviceObjCheck)
+        {
+            id = this.GetPrimaryElementContext(id, elementName);
+        }
+        foreach (BaseDeviceSource sourceX in this.sources)
+        {
+            IEnumerable<IMediaServer> sourceList = sourceX.GetMediaServers();
+            if (sourceList != null)
+            {
+                foreach (IMediaServer item2 in sourceList)
+                {
+                    if (item2.Name == id)
+                    {
+                        return item2;
+                    }
+                }
+            }
+        }
+        return this.FindBrowseEntry(id);
+    }
+
+    /// <summary>
+    /// UPnP media servers found by the SSDP search; none is kept without the UPnP browser.
+    /// </summary>
+    private IMediaServer FindBrowseEntry(string id)
+    {
+        IMediaServer result = null;
+        this.FindBrowseEntry(id, ref result);
+        return result;
+    }
+
+    partial void FindBrowseEntry(string id, ref IMediaServer result);
+
+    public IMediaRenderer GetMediaRenderer(string id, string elementName)
+    {
+        if (DeviceService.DeviceObjectsSupported)
+        {
+            id = this.GetPrimaryElementContext(id, elementName);
+        }
+        foreach (BaseDeviceSource sourceX in this.sources)
+        {
+            IEnumerable<IMediaRenderer> sourceList = sourceX.GetMediaRenderers();
+            if (sourceList != null)
+            {
+                foreach (IMediaRenderer item2 in sourceList)
+                {
+                    if (item2.Name == id)
+                    {
+                        return item2;
+                    }
+                }
+            }
+        }
+        return null;
+    }
+}
+}
