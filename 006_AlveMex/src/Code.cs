@@ -147,13 +147,13 @@ public sealed class DeviceGroupPropertyEditor : PropertyEditorBase
 [PropertyEditor(typeof(AlveMex.Controls.Label), "Text")]
 [PropertyEditor(typeof(AlveMex.Controls.WebImage), "Source")]
 [PropertyEditor(typeof(Selector), "SelectedValue")]
-[PropertyEditor(typeof(AlveMex.Controls.MethodAction), "Parameters")]
-[PropertyEditor(typeof(AlveMex.Controls.DataAction), "Value")]
+[PropertyEditor(typeof(AlveMex.Data.MethodAction), "Parameters")]
+[PropertyEditor(typeof(AlveMex.Data.DataAction), "Value")]
 [PropertyEditor(typeof(AlveMex.Controls.ComboBox), "ItemsSource")]
 [PropertyEditor(typeof(AlveMex.Controls.GridView), "ItemsSource")]
 [PropertyEditor(typeof(AlveMex.Controls.WebBrowser), "Url")]
 [PropertyEditor(typeof(AlveMex.Controls.Slider), "Minimum")]
-[PropertyEditor(typeof(AlveMex.Controls.PropertyAction), "Value")]
+[PropertyEditor(typeof(AlveMex.Data.PropertyAction), "Value")]
 [PropertyEditor(typeof(AlveMex.Controls.TextBox), "Text")]
 [PropertyEditor(typeof(AlveMex.Controls.Slider), "Maximum")]
 [PropertyEditor(typeof(AlveMex.Controls.ListItem), "Text")]
@@ -264,7 +264,7 @@ public sealed class ReadOnlyCheckBox : CheckBox
     }
 }
 
-[PropertyEditor(typeof(AlveMex.Controls.Trigger), "Value")]
+[PropertyEditor(typeof(AlveMex.Data.Trigger), "Value")]
 public sealed class TriggerPropertyComboBox : ComboBoxBase
 {
     public TriggerPropertyComboBox()
@@ -282,7 +282,7 @@ public sealed class TriggerPropertyComboBox : ComboBoxBase
         // Rebuilt on each focus from the trigger's current Property. Only three property names get
         // the two suggested values; any other gives an empty list.
         var list = new List<string>();
-        if ((((DataContext as PropertyNode)?.FirstProperty)?.DesignItem?.Component) is AlveMex.Controls.Trigger trigger)
+        if ((((DataContext as PropertyNode)?.FirstProperty)?.DesignItem?.Component) is AlveMex.Data.Trigger trigger)
         {
             string property = trigger.Property;
             if (property == StringTable.GetString(1892174413) || property == StringTable.GetString(1892174429) || property == StringTable.GetString(1892174381))

@@ -2,16 +2,17 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Data;
 using App.Converters;
+using AlveMex;
 using AlveMex.Controls;
 using ICSharpCode.WpfDesign.PropertyGrid;
 
-[PropertyEditor(typeof(AlveMex.Controls.EventTrigger), "Event")]
+[PropertyEditor(typeof(AlveMex.Data.EventTrigger), "Event")]
 public sealed class EventNameComboBox : ComboBoxBase
 {
     public EventNameComboBox()
     {
         // PropertyChanged pushes every typed edit to the source instead of waiting for focus loss.
-        SetBinding(TextProperty, new Binding("ats")
+        SetBinding(TextProperty, new Binding("Value")
         {
             Mode = BindingMode.TwoWay,
             UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged

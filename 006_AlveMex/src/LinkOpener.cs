@@ -31,17 +31,17 @@ public static class LinkOpener
 
     public static void OpenTypeDocumentation(Type type)
     {
-        // Process.Start with a URL relies on .NET Framework's default shell execution.
-        Process.Start("https://torlelor.nl/controloracle/manual/#/" + GetPage(type));
+        // A URL opens through the shell (the default browser).
+        Process.Start(new ProcessStartInfo("https://torlelor.nl/controloracle/manual/#/" + GetPage(type)) { UseShellExecute = true });
     }
 
     public static void OpenHelp()
     {
-        Process.Start("https://www.youtube.com/watch?v=1oDr447WNAI");
+        Process.Start(new ProcessStartInfo("https://www.youtube.com/watch?v=1oDr447WNAI") { UseShellExecute = true });
     }
 
     public static void OpenFeedback()
     {
-        Process.Start("https://torlelor.nl/controloracle/releases.html");
+        Process.Start(new ProcessStartInfo("https://torlelor.nl/controloracle/releases.html") { UseShellExecute = true });
     }
 }

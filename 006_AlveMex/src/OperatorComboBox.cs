@@ -4,7 +4,7 @@ using System.Windows.Data;
 using ICSharpCode.WpfDesign.PropertyGrid;
 
 [PropertyEditor(typeof(AlveMex.Data.X.DataAction), "Operator")]
-[PropertyEditor(typeof(AlveMex.Controls.DataAction), "Operator")]
+[PropertyEditor(typeof(AlveMex.Data.DataAction), "Operator")]
 public sealed class OperatorComboBox : ComboBox
 {
     public OperatorComboBox()
@@ -16,7 +16,7 @@ public sealed class OperatorComboBox : ComboBox
         Items.Add("=");
         Items.Add("+");
         Items.Add("-");
-        SetBinding(SelectedValueProperty, new Binding("ats")
+        SetBinding(SelectedValueProperty, new Binding("Value")
         {
             Mode = BindingMode.TwoWay,
             UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged

@@ -17,7 +17,7 @@ public sealed class RegexCheckBox : CheckBox
         Height = 22;
         VerticalContentAlignment = VerticalAlignment.Center;
         // A null source shows as unchecked rather than indeterminate.
-        SetBinding(ToggleButton.IsCheckedProperty, new Binding("ats")
+        SetBinding(ToggleButton.IsCheckedProperty, new Binding("Value")
         {
             Mode = BindingMode.TwoWay,
             TargetNullValue = false

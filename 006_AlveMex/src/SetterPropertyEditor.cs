@@ -3,9 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using App.Converters;
+using AlveMex;
+using AlveMex.Designer.PropertyGrid;
 using ICSharpCode.WpfDesign.PropertyGrid;
 
-[PropertyEditor(typeof(AlveMex.Controls.Setter), "Property")]
+[PropertyEditor(typeof(AlveMex.Data.Setter), "Property")]
 public sealed class SetterPropertyEditor : ComboBoxBase
 {
     /// <summary>
@@ -36,11 +38,11 @@ public sealed class SetterPropertyEditor : ComboBoxBase
                 if (item.Name == StringTable.Get(1892169239))
                     continue;
 
-                // Names the design surface filter classes as Unknown or Url are excluded.
-                switch (DesignSurface2.GetFilterResult(item.Name))
+                // Names the property grid does not show (no group, or event handlers) are excluded.
+                switch (XamlPropertyGrid.MapNameToCategoryKey(item.Name))
                 {
-                    case FilterResult.Unknown:
-                    case FilterResult.Url:
+                    case FilterResult.no:
+                    case FilterResult.event_handler:
                         continue;
                 }
 

@@ -5,7 +5,7 @@ using System.Windows.Data;
 using App.Converters;
 using ICSharpCode.WpfDesign.PropertyGrid;
 
-[PropertyEditor(typeof(AlveMex.Controls.Setter), "Value")]
+[PropertyEditor(typeof(AlveMex.Data.Setter), "Value")]
 public sealed class ValueEditor : PropertyEditorBase
 {
     public ValueEditor()
@@ -13,7 +13,7 @@ public sealed class ValueEditor : PropertyEditorBase
         // Unlike the binding editor, a setter value may also be typed directly.
         IsReadOnly = false;
         ButtonClick += OnBrowseClick;
-        SetBinding(ValueProperty, new Binding("ats")
+        SetBinding(ValueProperty, new Binding("Value")
         {
             Mode = BindingMode.TwoWay,
             Converter = new BindingValueConverter(this)

@@ -63,6 +63,9 @@ namespace ICSharpCode.WpfDesign
             set => Properties["Name"].SetValue(value);
         }
 
+        /// <summary>True for the root item of its context: the page being designed.</summary>
+        public bool IsAlveMexPage() => Context != null && Context.RootItem == this;
+
         internal void SetParent(DesignItem parent, DesignItemProperty property)
         {
             Parent = parent;
@@ -205,7 +208,7 @@ namespace ICSharpCode.WpfDesign
             }
         }
 
-        /// <summary>Sets a value (a design item sets its component; text is converted to the property type) as one undoable step.</summary>
+        /// <summary>Sets a value (a design item sets its component; text is converted to the property type, another value through its own converter) as one undoable step.</summary>
         public void SetValue(object value)
         {
             if (value is DesignItem item)
@@ -221,6 +224,8 @@ namespace ICSharpCode.WpfDesign
             }
             else if (value != null && ReturnType.IsPrimitive && value.GetType() != ReturnType && value is IConvertible)
                 value = Convert.ChangeType(value, ReturnType, System.Globalization.CultureInfo.InvariantCulture);
+            else if (value != null && !ReturnType.IsInstanceOfType(value) && TypeDescriptor.GetConverter(value).CanConvertTo(ReturnType))
+                value = TypeDescriptor.GetConverter(value).ConvertTo(null, System.Globalization.CultureInfo.InvariantCulture, value, ReturnType);
             var oldValue = IsSet ? ValueOnInstance : DependencyProperty.UnsetValue;
             SetValueOnInstance(value);
             DesignItem.Services?.GetService<Designer.Services.UndoService>()?.Record(
@@ -293,12 +298,19 @@ namespace ICSharpCode.WpfDesign
 
         IList List => property.ValueOnInstance as IList;
 
+        /// <summary>A collection property that holds no list yet (a new trigger's Actions or Setters) gets one on the first add.</summary>
+        IList CreateList()
+        {
+            property.ValueOnInstance = Activator.CreateInstance(property.ReturnType);
+            return List;
+        }
+
         protected override void InsertItem(int index, DesignItem item)
         {
             base.InsertItem(index, item);
             if (loading)
                 return;
-            List.Insert(index, item.Component);
+            (List ?? CreateList()).Insert(index, item.Component);
             item.SetParent(property.DesignItem, property);
             Record(() => RemoveAt(IndexOf(item)), () => Insert(index, item));
         }

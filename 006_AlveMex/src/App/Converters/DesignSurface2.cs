@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Markup;
 using System.Collections;
 using App.Converters;
+using AlveMex.Designer.Extensions;
 
 
 namespace AlveMex.Designer.PropertyGrid
@@ -176,7 +177,7 @@ namespace AlveMex.Designer.PropertyGrid
 
                         if (SubContainer != null)
                         {
-                            TreeViewExtensions.CollapseItem(SubContainer);
+                            TreeViewExtensions.CollapseAll(SubContainer);
                         }
                     }
                 }
@@ -192,7 +193,7 @@ namespace AlveMex.Designer.PropertyGrid
         void OnExpand(object sender, RoutedEventArgs e)
         {
             // Unlike Collapse, this acts on the whole tree starting from this view.
-            TreeViewExtensions.SetTreeExpanded(this, true);
+            TreeViewExtensions.ExpandAll(this, true);
         }
         #endregion
 

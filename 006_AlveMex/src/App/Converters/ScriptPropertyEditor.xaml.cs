@@ -10,7 +10,7 @@ namespace App.Converters
     [PropertyEditor(typeof(BaseDeviceVariable), "ValueChanged")]
     [PropertyEditor(typeof(AlveMex.Data.TcpClient), "MessageReceived")]
     [TypeEditor(typeof(AlveMex.Controls.Script))]
-    [PropertyEditor(typeof(AlveMex.Controls.ScriptAction), "Script")]
+    [PropertyEditor(typeof(AlveMex.Data.ScriptAction), "Script")]
     public sealed partial class ScriptPropertyEditor : PropertyEditorBase
     {
         public ScriptPropertyEditor()

@@ -13,37 +13,37 @@ namespace App.Converters {
         }
 
         private void OnFirstActionButtonClick(object sender, RoutedEventArgs e) {
-            Surface.bbx();
+            Surface.RemoveSelected();
         }
 
         private void OnSecondActionButtonClick(object sender, RoutedEventArgs e) {
-            Surface.bby();
+            Surface.MoveUp();
         }
 
         private void OnThirdActionButtonClick(object sender, RoutedEventArgs e) {
-            Surface.bbz();
+            Surface.MoveDown();
         }
 
         private void OnAddDataTriggerClick(object sender, RoutedEventArgs e) {
-            // The four add handlers differ only in the trigger type they pass to Surface.bbt.
-            Surface.bbt(typeof(global::AlveMex.Controls.DataTrigger));
+            // The four add handlers differ only in the trigger type they pass to Surface.AddComponent.
+            Surface.AddComponent(typeof(global::AlveMex.Data.DataTrigger));
             // The popup is closed after the add call, so it does not stay open over the list once
             // a type is picked.
             Popup.IsOpen = false;
         }
 
         private void OnAddEventTriggerClick(object sender, RoutedEventArgs e) {
-            Surface.bbt(typeof(global::AlveMex.Controls.EventTrigger));
+            Surface.AddComponent(typeof(global::AlveMex.Data.EventTrigger));
             Popup.IsOpen = false;
         }
 
         private void OnAddMultiDataTriggerClick(object sender, RoutedEventArgs e) {
-            Surface.bbt(typeof(global::AlveMex.Controls.MultiDataTrigger));
+            Surface.AddComponent(typeof(global::AlveMex.Data.MultiDataTrigger));
             Popup.IsOpen = false;
         }
 
         private void OnAddTriggerClick(object sender, RoutedEventArgs e) {
-            Surface.bbt(typeof(global::AlveMex.Controls.Trigger));
+            Surface.AddComponent(typeof(global::AlveMex.Data.Trigger));
             Popup.IsOpen = false;
         }
     }

@@ -1,5 +1,7 @@
 using System;
 using AlveMex.Controls;
+using DataAction = AlveMex.Data.DataAction;
+using EventTrigger = AlveMex.Data.EventTrigger;
 using ICSharpCode.WpfDesign;
 using ICSharpCode.WpfDesign.Extensions;
 

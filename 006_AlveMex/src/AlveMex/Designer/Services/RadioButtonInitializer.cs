@@ -1,5 +1,9 @@
 using System;
 using AlveMex.Controls;
+using DataAction = AlveMex.Data.DataAction;
+using DataTrigger = AlveMex.Data.DataTrigger;
+using EventTrigger = AlveMex.Data.EventTrigger;
+using Setter = AlveMex.Data.Setter;
 using ICSharpCode.WpfDesign;
 using ICSharpCode.WpfDesign.Extensions;
 

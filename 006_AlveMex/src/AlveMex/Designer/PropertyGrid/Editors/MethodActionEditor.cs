@@ -6,6 +6,7 @@ using DotNetKit.Windows.Controls;
 using ICSharpCode.WpfDesign.PropertyGrid;
 using System.ComponentModel;
 using AlveMex.Controls;
+using MethodAction = AlveMex.Data.MethodAction;
 using ICSharpCode.WpfDesign.XamlDom;
 using ICSharpCode.WpfDesign.Designer.Xaml;
 using System.Collections.Generic;
@@ -26,7 +27,7 @@ public class MethodActionEditor : AutoCompleteComboBox {
         var methodNames = new List<string>();
         // Finds the MethodAction behind the edited property. If any link in the chain is null, the
         // list stays empty.
-        var methodAction = (DataContext as ICSharpCode.WpfDesign.PropertyGrid.PropertyNode)?.FirstProperty?.DesignItem?.Component as AlveMex.Controls.MethodAction;
+        var methodAction = (DataContext as ICSharpCode.WpfDesign.PropertyGrid.PropertyNode)?.FirstProperty?.DesignItem?.Component as AlveMex.Data.MethodAction;
         if (methodAction != null && !string.IsNullOrEmpty(methodAction.TargetName)) {
             // The literal target name App gets a fixed set of app-level method names.
             if (methodAction.TargetName == "App") {

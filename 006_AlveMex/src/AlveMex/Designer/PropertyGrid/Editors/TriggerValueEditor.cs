@@ -7,14 +7,14 @@ using System.Windows.Controls;
 
 namespace AlveMex.Designer.PropertyGrid.Editors
 {
-    [PropertyEditor(typeof(Controls.Trigger), nameof(Controls.Trigger.Value))]
+    [PropertyEditor(typeof(AlveMex.Data.Trigger), nameof(AlveMex.Data.Trigger.Value))]
     public class TriggerValueEditor : AutoCompleteComboBox
     {
         public TriggerValueEditor() : base()
         {
             // Text commits to Trigger.Value only when focus leaves, so each keystroke is not
             // written back to the designer.
-            SetBinding(ComboBox.TextProperty, new Binding(nameof(Controls.Trigger.Value)) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus } );
+            SetBinding(ComboBox.TextProperty, new Binding(nameof(AlveMex.Data.Trigger.Value)) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus } );
             GotFocus += NavigatePagesEditor_GotFocus;
         }
 
@@ -23,7 +23,7 @@ namespace AlveMex.Designer.PropertyGrid.Editors
             List<string> list = new List<string>();
             if (DataContext is PropertyNode node)
             {
-                if (node.FirstProperty.DesignItem.Component is Controls.Trigger trigger)
+                if (node.FirstProperty.DesignItem.Component is AlveMex.Data.Trigger trigger)
                 {
                     string propertyName = trigger.Property;
 
