@@ -242,7 +242,7 @@ namespace AlveMex.App
 
         public string GetProjectImagesDirectory()
         {
-            return Path.Combine(GetProjectPath(), "Images");
+            return Path.Combine(GetProjectPath(), "Resources");
         }
 
         public string GetProjectImagesPath()

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BaseDeviceSource = AlveMex.Data.BaseDeviceSource;
 using BaseDeviceVariable = AlveMex.Data.BaseDeviceVariable;
+using Plugin = AlveMex.Data.Plugin;
 
 namespace AlveMex.App
 {
@@ -72,6 +73,11 @@ namespace AlveMex.App
         public static IReadOnlyDictionary<string, object> AutoGenerateTemplates()
         {
             return new DeviceTileBuilder(false).BuildDevicePages();
+        }
+
+        public static Task<Plugin> CreatePlugin(string code)
+        {
+            return DeviceManager.ImportPluginAsync(code);
         }
 
         public static void AddNewDevice(BaseDeviceSource source)

@@ -1,6 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
 namespace AlveMex.App
 {
@@ -21,28 +19,6 @@ namespace AlveMex.App
 
             SetPageDefaults(this.PageController, data, tab);
             Initialize();
-        }
-    }
-
-    internal class TopTabbedPage : Xamarin.Forms.TabbedPage
-    {
-        public static readonly BindableProperty BarIndicatorColorProperty = BindableProperty.Create(nameof(BarIndicatorColor), typeof(Color), typeof(TopTabbedPage), Color.Default);
-
-        /// <summary>
-        /// The colour of the line under the selected tab.
-        /// </summary>
-        public Color BarIndicatorColor
-        {
-            get { return (Color)GetValue(BarIndicatorColorProperty); }
-            set { SetValue(BarIndicatorColorProperty, value); }
-        }
-    }
-
-    internal class BottomTabbedPage : Xamarin.Forms.TabbedPage
-    {
-        public BottomTabbedPage()
-        {
-            On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
         }
     }
 }

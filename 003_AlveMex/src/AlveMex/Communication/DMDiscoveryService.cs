@@ -36,8 +36,8 @@ namespace AlveMex.Communication
 
                 var currentDMs = new List<string>();
                 foreach (var source in Devices.Current.Sources)
-                    if (source is DMReceiver)
-                        currentDMs.Add(((DMReceiver)source).UDN);
+                    if (source is AlveMex.Data.DMReceiver)
+                        currentDMs.Add(((AlveMex.Data.DMReceiver)source).UDN);
 
                 var browser = new UpnpDiscovery("upnp:rootdevice");
                 EventHandler<SearchResponseMessage> handler = async (s, announcement) =>
@@ -62,7 +62,7 @@ namespace AlveMex.Communication
                                         // A failed validation only skips adding the receiver. The
                                         // HEOS check and the early stop below still run.
                                         if (await IsValidReceiver(url, linkedToken))
-                                            devices.Add(rootDevice.Udn, new DMReceiver {
+                                            devices.Add(rootDevice.Udn, new AlveMex.Data.DMReceiver {
                                                 DisplayName = rootDevice.FriendlyName,
                                                 URI = url,
                                                 UDN = rootDevice.Udn,
@@ -112,7 +112,7 @@ namespace AlveMex.Communication
 
                         if (result == EditorResult.Save)
                         {
-                            var source = new DMReceiver();
+                            var source = new AlveMex.Data.DMReceiver();
                             source.DisplayName = "Denon AVR";
                             source.URI = string.Format("http://{0}:{1}", ipObject.IPAddress, ipObject.Port);
                             source.Manufacturer = "Denon";

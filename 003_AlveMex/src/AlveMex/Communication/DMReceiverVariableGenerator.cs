@@ -24,7 +24,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_volume; break;
                 case 3: attribute = DMReceiverAttribute.zone3_volume; break;
             }
-            return new DMReceiverVariable
+            return new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -42,7 +42,7 @@ namespace AlveMex.Communication
                 case 1: attribute = DMReceiverAttribute.surround_mode; break;
                 default: return null;
             }
-            return new DMReceiverVariable
+            return new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -73,7 +73,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_player_shuffle; break;
                 case 3: attribute = DMReceiverAttribute.zone3_player_shuffle; break;
             }
-            var variable = new DMReceiverVariable
+            var variable = new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -93,7 +93,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_mute; break;
                 case 3: attribute = DMReceiverAttribute.zone3_mute; break;
             }
-            var variable = new DMReceiverVariable
+            var variable = new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -113,7 +113,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_player_volume; break;
                 case 3: attribute = DMReceiverAttribute.zone3_player_volume; break;
             }
-            return new DMReceiverVariable
+            return new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -132,7 +132,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_player_repeat; break;
                 case 3: attribute = DMReceiverAttribute.zone3_player_repeat; break;
             }
-            var variable = new DMReceiverVariable
+            var variable = new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -152,7 +152,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_player_playback; break;
                 case 3: attribute = DMReceiverAttribute.zone3_player_playback; break;
             }
-            var variable = new DMReceiverVariable
+            var variable = new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -168,7 +168,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_player_album; break;
                 case 3: attribute = DMReceiverAttribute.zone3_player_album; break;
             }
-            return new DMReceiverVariable
+            return new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -183,7 +183,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_player_albumart_url; break;
                 case 3: attribute = DMReceiverAttribute.zone3_player_albumart_url; break;
             }
-            return new DMReceiverVariable
+            return new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -198,7 +198,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_player_artist; break;
                 case 3: attribute = DMReceiverAttribute.zone3_player_artist; break;
             }
-            return new DMReceiverVariable
+            return new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -213,7 +213,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_player_source; break;
                 case 3: attribute = DMReceiverAttribute.zone3_player_source; break;
             }
-            return new DMReceiverVariable
+            return new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -228,7 +228,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_player_track; break;
                 case 3: attribute = DMReceiverAttribute.zone3_player_track; break;
             }
-            return new DMReceiverVariable
+            return new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -247,7 +247,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_media_command; break;
                 case 3: attribute = DMReceiverAttribute.zone3_media_command; break;
             }
-            return new DMReceiverVariable
+            return new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -321,11 +321,11 @@ namespace AlveMex.Communication
             // The names are crossed over: this variable carries the attribute held in
             // playStatusasttr, and the next one carries playModeattr. Both are passed in this
             // order to the remapping helper.
-            var playModeVariable = new DMReceiverVariable
+            var playModeVariable = new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = playStatusasttr
             };
-            var playStatusVariable = new DMReceiverVariable
+            var playStatusVariable = new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = playModeattr
             };
@@ -350,7 +350,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_power; break;
                 case 3: attribute = DMReceiverAttribute.zone3_power; break;
             }
-            var variable = new DMReceiverVariable
+            var variable = new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             };
@@ -370,7 +370,7 @@ namespace AlveMex.Communication
                 case 2: attribute = DMReceiverAttribute.zone2_source; break;
                 case 3: attribute = DMReceiverAttribute.zone3_source; break;
             }
-            var variable = new AlveMex.Data.RemappedVariable(new DMReceiverVariable
+            var variable = new AlveMex.Data.RemappedVariable(new AlveMex.Data.DMReceiverVariable
             {
                 Attribute = attribute
             });

@@ -8,7 +8,9 @@ namespace AlveMex.Communication
     /// Creates the running source for a source of the project. Each runtime source in this
     /// namespace carries the name of its data class and takes it in its constructor
     /// (HueBridge(Data.HueBridge), MqttClient(Data.MqttClient) ...), so the runtime class is found
-    /// by name. A data type with no runtime class throws NotSupportedException.
+    /// by name; the generic HttpClient and TcpClient run as HttpClientBase and TcpClientBase, since
+    /// their own names mean the System types here. A data type with no runtime class throws
+    /// NotSupportedException.
     /// </summary>
     internal static class DeviceFactory
     {
@@ -16,7 +18,8 @@ namespace AlveMex.Communication
         {
             for (Type dataType = data.GetType(); dataType != typeof(AlveMex.Data.BaseDeviceSource); dataType = dataType.BaseType)
             {
-                Type runtimeType = typeof(DeviceFactory).Assembly.GetType(typeof(DeviceFactory).Namespace + "." + dataType.Name);
+                string name = dataType == typeof(AlveMex.Data.HttpClient) || dataType == typeof(AlveMex.Data.TcpClient) ? dataType.Name + "Base" : dataType.Name;
+                Type runtimeType = typeof(DeviceFactory).Assembly.GetType(typeof(DeviceFactory).Namespace + "." + name);
                 if (runtimeType != null && typeof(BaseDeviceSource).IsAssignableFrom(runtimeType) && !runtimeType.IsAbstract)
                 {
                     foreach (ConstructorInfo constructor in runtimeType.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

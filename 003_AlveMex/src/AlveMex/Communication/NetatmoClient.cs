@@ -63,14 +63,14 @@ namespace AlveMex.Communication
 
         private string AccessToken
         {
-            get { return GetSetting(); }
-            set { SetSetting(value); }
+            get { return GetSetting(nameof(AccessToken)); }
+            set { SetSetting(nameof(AccessToken), value); }
         }
 
         private string RefreshToken
         {
-            get { return GetSetting(); }
-            set { SetSetting(value); }
+            get { return GetSetting(nameof(RefreshToken)); }
+            set { SetSetting(nameof(RefreshToken), value); }
         }
 
         private string Email
@@ -502,7 +502,7 @@ namespace AlveMex.Communication
                         switch (value)
                         {
                             case "TemporaryHold":
-                                await SetRoomThermPoint(energyDevice, "manual", energyDevice.ActualSetpointTemperature, UnixTimeConverter.ConvertToEpochSecondsFromUtcTime(energyDevice.ScheduleEndTime), cancellationToken);
+                                await SetRoomThermPoint(energyDevice, "manual", energyDevice.ActualSetpointTemperature, (long)UnixTimeConverter.ConvertToEpochSecondsFromUtcTime(energyDevice.ScheduleEndTime), cancellationToken);
                                 break;
                             case "NoHold":
                                 await SetRoomThermPoint(energyDevice, "home", null, 0, cancellationToken);

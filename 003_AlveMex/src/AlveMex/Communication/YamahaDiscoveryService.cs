@@ -41,9 +41,9 @@ namespace AlveMex.Communication
                     {
                         currentYamahaUdns.Add(((AlveMex.Data.YamahaMusicCast)device).UDN);
                     }
-                    else if (device is YamahaReceiver)
+                    else if (device is AlveMex.Data.YamahaReceiver)
                     {
-                        currentYamahaUdns.Add(((YamahaReceiver)device).UDN);
+                        currentYamahaUdns.Add(((AlveMex.Data.YamahaReceiver)device).UDN);
                     }
                 }
 
@@ -101,7 +101,7 @@ namespace AlveMex.Communication
                                 }
                                 else if (controlUrl != null)
                                 {
-                                    var digitalRenderer = new YamahaReceiver();
+                                    var digitalRenderer = new AlveMex.Data.YamahaReceiver();
                                     digitalRenderer.DisplayName = friendlyName;
                                     digitalRenderer.URI = xURLBase?.Value;
                                     digitalRenderer.UDN = announcement.UDN;
@@ -133,7 +133,7 @@ namespace AlveMex.Communication
 
                                     var mainZone = XDocument.Parse(response).Root.Element("Main_Zone");
 
-                                    var receiver = new YamahaReceiver();
+                                    var receiver = new AlveMex.Data.YamahaReceiver();
                                     receiver.DisplayName = "Yamaha " + modelNameEl;
                                     receiver.URI = presentationUrlEl;
                                     receiver.UDN = announcement.UDN;

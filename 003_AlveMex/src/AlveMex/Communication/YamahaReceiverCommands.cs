@@ -288,6 +288,19 @@ namespace AlveMex.Communication
         /// Legacy units wrap Mute in Vol, newer units in Volume. The same name opens and closes the
         /// wrapper.
         /// </summary>
+        /// <summary>
+        /// volume is either a level in tenths of a dB (-405 is -40.5 dB) or "Up"/"Down", which
+        /// step by 1 dB. Legacy units wrap the level in Vol, newer ones in Volume.
+        /// </summary>
+        static internal string GetZoneVolumeCommand(string zone, string volume, bool isLegacy)
+        {
+            var name = isLegacy ? "Vol" : "Volume";
+            var level = int.TryParse(volume, out _)
+                ? "<Val>" + volume + "</Val><Exp>1</Exp><Unit>dB</Unit>"
+                : "<Val>" + volume + " 1 dB</Val><Exp></Exp><Unit></Unit>";
+            return @"<YAMAHA_AV cmd=""PUT""><" + zone + @"><" + name + @"><Lvl>" + level + @"</Lvl></" + name + @"></" + zone + @"></YAMAHA_AV>";
+        }
+
         static internal string GetZoneMuteCommand(string zone, string mute, bool isLegacy)
         {
             var name = isLegacy ? "Vol" : "Volume";

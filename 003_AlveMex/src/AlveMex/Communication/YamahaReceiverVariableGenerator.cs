@@ -19,18 +19,18 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_volume };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_volume };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_volume };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_volume };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_volume };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_volume };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_volume };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_volume };
             }
 
             // The fallback gives an unknown zone id the same attribute as zone 1, so two devices
             // can end up reading and writing the same zone.
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_volume };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_volume };
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace AlveMex.Communication
         protected override AlveMex.Data.BaseDeviceVariable CreateSoundModeVariable(Device device)
         {
             if (ConvertToInt(device.Id) != 1) return null;
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_dsp };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_dsp };
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace AlveMex.Communication
         protected override AlveMex.Data.BaseDeviceVariable CreateSupportedSoundModesVariable(Device device)
         {
             if (ConvertToInt(device.Id) != 1) return null;
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_dsp_list };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_dsp_list };
         }
 
         /// <summary>
@@ -64,16 +64,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_bass };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_bass };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_bass };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_bass };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_bass };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_bass };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_bass };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_bass };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_bass };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_bass };
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreateTrebleVariable(Device device)
@@ -81,16 +81,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_treble };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_treble };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_treble };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_treble };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_treble };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_treble };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_treble };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_treble };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_treble };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_treble };
         }
 
         /// <summary>
@@ -103,16 +103,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_shuffle });
+                    return CreateRemappedShuffleVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_shuffle });
                 case 2:
-                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_shuffle });
+                    return CreateRemappedShuffleVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_shuffle });
                 case 3:
-                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_shuffle });
+                    return CreateRemappedShuffleVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_shuffle });
                 case 4:
-                    return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_shuffle });
+                    return CreateRemappedShuffleVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_shuffle });
             }
 
-            return CreateRemappedShuffleVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_shuffle });
+            return CreateRemappedShuffleVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_shuffle });
         }
 
         /// <summary>
@@ -124,16 +124,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_mute });
+                    return CreateRemappedMuteVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_mute });
                 case 2:
-                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_mute });
+                    return CreateRemappedMuteVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_mute });
                 case 3:
-                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_mute });
+                    return CreateRemappedMuteVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_mute });
                 case 4:
-                    return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_mute });
+                    return CreateRemappedMuteVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_mute });
             }
 
-            return CreateRemappedMuteVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_mute });
+            return CreateRemappedMuteVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_mute });
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device)
@@ -141,16 +141,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_volume };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_volume };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_volume };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_volume };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_volume };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_volume };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_volume };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_volume };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_volume };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_volume };
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
@@ -158,16 +158,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_repeat });
+                    return CreateRemappedRepeatVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_repeat });
                 case 2:
-                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_repeat });
+                    return CreateRemappedRepeatVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_repeat });
                 case 3:
-                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_repeat });
+                    return CreateRemappedRepeatVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_repeat });
                 case 4:
-                    return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_repeat });
+                    return CreateRemappedRepeatVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_repeat });
             }
 
-            return CreateRemappedRepeatVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_repeat });
+            return CreateRemappedRepeatVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_repeat });
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
@@ -175,16 +175,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_playback });
+                    return CreateRemappedPlaybackStatusVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_playback });
                 case 2:
-                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_playback });
+                    return CreateRemappedPlaybackStatusVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_playback });
                 case 3:
-                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_playback });
+                    return CreateRemappedPlaybackStatusVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_playback });
                 case 4:
-                    return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_playback });
+                    return CreateRemappedPlaybackStatusVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_playback });
             }
 
-            return CreateRemappedPlaybackStatusVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_playback });
+            return CreateRemappedPlaybackStatusVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_playback });
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
@@ -192,16 +192,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_album };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_album };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_album };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_album };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_album };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_album };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_album };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_album };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_album };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_album };
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
@@ -209,16 +209,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_albumart_url };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_albumart_url };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_albumart_url };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_albumart_url };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_albumart_url };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_albumart_url };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_albumart_url };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_albumart_url };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_albumart_url };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_albumart_url };
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
@@ -226,16 +226,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_artist };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_artist };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_artist };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_artist };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_artist };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_artist };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_artist };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_artist };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_artist };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_artist };
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreateInputSourceVariable(Device device)
@@ -243,16 +243,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_input };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_input };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_input };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_input };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_input };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_input };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_input };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_input };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_input };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_input };
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
@@ -260,16 +260,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_source };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_source };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_source };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_source };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_source };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_source };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_source };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_source };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_source };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_source };
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
@@ -277,16 +277,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_track };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_track };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_track };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone2_player_track };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_track };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone3_player_track };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_track };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone4_player_track };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_track };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_player_track };
         }
 
         protected override AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device)
@@ -294,16 +294,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_media_command };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_media_command };
                 case 2:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_media_command };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_media_command };
                 case 3:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_media_command };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_media_command };
                 case 4:
-                    return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_media_command };
+                    return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_media_command };
             }
 
-            return new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_media_command };
+            return new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_media_command };
         }
 
         /// <summary>
@@ -351,8 +351,8 @@ namespace AlveMex.Communication
 
             // Both variables are built after the switch, so each one uses the attribute chosen for
             // this zone.
-            var supportedCommandsVariable = new YamahaReceiverVariable { Attribute = supportedCommandsAttribute };
-            var repeatModeVariable = new YamahaReceiverVariable { Attribute = repeatModeAttribute };
+            var supportedCommandsVariable = new AlveMex.Data.YamahaReceiverVariable { Attribute = supportedCommandsAttribute };
+            var repeatModeVariable = new AlveMex.Data.YamahaReceiverVariable { Attribute = repeatModeAttribute };
 
             return CreateRemappedSupportedPlaybackRepeatModesVariable(supportedCommandsVariable, repeatModeVariable, commands);
         }
@@ -366,16 +366,16 @@ namespace AlveMex.Communication
             switch (ConvertToInt(device.Id))
             {
                 case 1:
-                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_power });
+                    return CreateRemappedSwitchPowerVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_power });
                 case 2:
-                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_power });
+                    return CreateRemappedSwitchPowerVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_2_power });
                 case 3:
-                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_power });
+                    return CreateRemappedSwitchPowerVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_3_power });
                 case 4:
-                    return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_power });
+                    return CreateRemappedSwitchPowerVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.zone_4_power });
             }
 
-            return CreateRemappedSwitchPowerVariable(new YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_power });
+            return CreateRemappedSwitchPowerVariable(new AlveMex.Data.YamahaReceiverVariable { Attribute = AlveMex.Data.YamahaReceiverAttribute.main_zone_power });
         }
     }
 }

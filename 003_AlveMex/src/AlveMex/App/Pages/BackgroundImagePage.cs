@@ -71,7 +71,7 @@ namespace AlveMex.App.Pages
             collectionView.Margin = ControlFactory.CreateThickness(0, 0, 0, 0);
 
             var importButton = ControlFactory.CreateLabelWithIconButton();
-            importButton.Icon = FontIconFactory.GetFontIconSource(FontSymbol.Download);
+            importButton.Icon = FontIconFactory.GetFontIconSource(FontSymbol.Down);
             importButton.Text = Translations.Get("Import");
             importButton.ShowIconAsMonochrome = false;
             importButton.Clicked += OnImportClicked;

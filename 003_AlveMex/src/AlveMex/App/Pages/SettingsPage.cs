@@ -41,12 +41,12 @@ namespace AlveMex.App.Pages
             };
 
             panel.Children.Add(ControlFactory.CreateButton(Translations.Get("Background Image"), async x =>
-                await Open(new BackgroundImagePage(AppManagerBase.Current.CurrentBackgroundImage))));
+                await Open(() => new BackgroundImagePage(AppManagerBase.Current.CurrentBackgroundImage))));
 
             if (Shortcuts.Current?.Items?.Any() == true)
             {
                 panel.Children.Add(ControlFactory.CreateButton(Translations.Get("Shortcuts"), async x =>
-                    await Open(new AddShortcutPage())));
+                    await Open(() => new AddShortcutPage())));
             }
 
             if (App.Current.LoginPage != null)
@@ -60,12 +60,12 @@ namespace AlveMex.App.Pages
         /// <summary>
         /// Settings pages open behind the settings password, when the project has one.
         /// </summary>
-        private static async System.Threading.Tasks.Task Open(Page page)
+        private static async System.Threading.Tasks.Task Open(Func<Page> createPage)
         {
             try
             {
                 if (await AppManagerBase.Current.AuthorizeSettingsAccess())
-                    await AppManagerBase.Current.PushPage(page);
+                    await AppManagerBase.Current.PushPage(createPage());
             }
             catch (Exception ex)
             {

@@ -15,13 +15,13 @@ namespace AlveMex.App.PropertyControllers
 		/// </summary>
 		protected override object ConvertBack(object value)
 		{
-			switch ((ButtonType)value)
+			switch ((Xamarin.Forms.Extended.ButtonType)value)
 			{
-				case ButtonType.Normal:
+				case Xamarin.Forms.Extended.ButtonType.Normal:
 					return "Normal";
-				case ButtonType.Repeat:
+				case Xamarin.Forms.Extended.ButtonType.Repeat:
 					return "Repeat";
-				case ButtonType.Toggle:
+				case Xamarin.Forms.Extended.ButtonType.Toggle:
 					return "Toggle";
 				default:
 					return "Normal";
@@ -36,13 +36,13 @@ namespace AlveMex.App.PropertyControllers
 			switch ((string)value)
 			{
 				case "Normal":
-					return ButtonType.Normal;
+					return Xamarin.Forms.Extended.ButtonType.Normal;
 				case "Repeat":
-					return ButtonType.Repeat;
+					return Xamarin.Forms.Extended.ButtonType.Repeat;
 				case "Toggle":
-					return ButtonType.Toggle;
+					return Xamarin.Forms.Extended.ButtonType.Toggle;
 				default:
-					return ButtonType.Normal;
+					return Xamarin.Forms.Extended.ButtonType.Normal;
 			}
 		}
 	}
