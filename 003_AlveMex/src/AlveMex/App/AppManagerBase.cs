@@ -611,8 +611,18 @@ namespace AlveMex.App
 
                 LoadData();
                 LoadProjectPages();
-                DesignerLoadSources();
-                LoadScenes();
+
+                // A source that cannot be created is reported; the pages still show.
+                try
+                {
+                    DesignerLoadSources();
+                    LoadScenes();
+                }
+                catch (Exception ex)
+                {
+                    ShowToast(ex.Message);
+                }
+
                 ApplyOrientationLock();
                 SetTheme();
 

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using BaseDeviceSource = AlveMex.Data.BaseDeviceSource;
 using BaseDeviceVariable = AlveMex.Data.BaseDeviceVariable;
-using Plugin = AlveMex.Data.Plugin;
 
 namespace AlveMex.App
 {
@@ -75,7 +74,7 @@ namespace AlveMex.App
             return new DeviceTileBuilder(false).BuildDevicePages();
         }
 
-        public static Task<Plugin> CreatePlugin(string code)
+        public static Task<AlveMex.Data.Plugin> CreatePlugin(string code)
         {
             return DeviceManager.ImportPluginAsync(code);
         }

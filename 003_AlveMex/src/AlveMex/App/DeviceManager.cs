@@ -3,8 +3,6 @@ using AlveMex.Communication;
 using AlveMex.Data;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -37,91 +35,8 @@ namespace AlveMex.App
     /// Turns discovered or edited device sources into connected sources that are registered with
     /// the comm service (the flow of the former DeviceLoader).
     /// </summary>
-    internal static class DeviceManager
+    internal static partial class DeviceManager
     {
-        /// <summary>
-        /// Makes a plugin source from plugin code: its settings are edited, then the code is saved
-        /// as Scripts/&lt;name&gt;.plugin and the source is added. Returns null when not saved.
-        /// </summary>
-        public static async Task<Data.Plugin> ImportPluginAsync(string json)
-        {
-            var plugin = new Data.Plugin();
-            var editor = new Communication.Plugin(plugin, json);
-
-            editor.ValidateEngine();
-
-            var name = editor.GetPluginName();
-
-            if (string.IsNullOrEmpty(name))
-            {
-                name = "Plugin";
-            }
-
-            plugin.Name = NameGenerator.GenerateDeviceSourceName(name);
-            plugin.DisplayName = name;
-            plugin.FileName = Path.GetFileName(name + ".plugin");
-            plugin.Settings = new ObservableCollection<PluginSetting>();
-
-            var items = editor.GetDefaultSettings();
-
-            if (items is object)
-            {
-                foreach (var item in items)
-                {
-                    plugin.Settings.Add(
-                        new PluginSetting
-                        {
-                            Name = item.Key,
-                            Value = item.Value?.ToString()
-                        });
-                }
-            }
-
-            var result = await AppManagerBase.Current.ShowEditor(
-                new BaseSourceEditor(editor),
-                new EditorOptions
-                {
-                    IsNameEntryVisible = false,
-                    IsDeleteButtonVisible = false
-                });
-
-            var okay = result == EditorResult.Save;
-
-            if (okay)
-            {
-                var folder = ((IAppManager)AppManagerBase.Current).GetProjectPath();
-
-                var plugins = Path.Combine(
-                    folder,
-                    "Scripts", plugin.FileName);
-
-                if (File.Exists(plugins))
-                {
-                    if (await AppManagerBase.Current.DisplayAlert(
-                        null,
-                        "The file '" + plugin.FileName + "' already exists in the Scripts folder. Would you like to replace it with the new one you've provided?\n\n" +
-                        "Plugin instances in the Devices folder can share the same '.plugin' file.",
-                        "Yes",
-                        "No"
-                        ) == true)
-                    {
-                        File.WriteAllText(plugins, json);
-                    }
-                }
-                else
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(plugins));
-                    File.WriteAllText(plugins, json);
-                }
-
-                App.CommService.AddNewDevice(editor);
-
-                return plugin;
-            }
-
-            return null;
-        }
-
         /// <summary>
         /// Sources of a kind with a discovery service are searched; any other kind is entered in
         /// the source editor. Returns null when cancelled or when the editor was left unsaved.

@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using View = Xamarin.Forms.View;
 
 namespace AlveMex.App.Views
 {
@@ -70,6 +71,33 @@ namespace AlveMex.App.Views
             IsDirty = true;
         }
 
+        /// <summary>
+        /// The device's tile page (its variable "&lt;device&gt;.TileTemplate"), built with the
+        /// device as context; null when the device has none.
+        /// </summary>
+        private View CreateTile(string deviceName)
+        {
+            string template = App.CommService.GetVariableValue(deviceName + ".TileTemplate");
+
+            if (string.IsNullOrEmpty(template))
+                return null;
+
+            try
+            {
+                if (PageCreator.GetPageData(template) is AlveMexTilePage data)
+                {
+                    string height = XamlConverters.ConvertDoubleToString(_itemHeight);
+                    return new TilePageBuilder(deviceName, data, true, height).PageController.Control;
+                }
+            }
+            catch (Exception ex)
+            {
+                AppManagerBase.Current.ShowToast(ex.Message);
+            }
+
+            return null;
+        }
+
         public void UpdateView()
         {
             var grid = new Xamarin.Forms.Grid { ColumnSpacing = 0, RowSpacing = 0 };
@@ -78,17 +106,24 @@ namespace AlveMex.App.Views
             for (int i = 0; i < devices.Length; i++)
             {
                 string deviceName = devices[i].DeviceName;
-                var tile = ControlFactory.CreateButton(devices[i].DisplayName ?? deviceName, async x =>
+                View tile = CreateTile(deviceName);
+
+                // A device without a tile page gets a plain button that opens its details.
+                if (tile == null)
                 {
-                    try
+                    tile = ControlFactory.CreateButton(devices[i].DisplayName ?? deviceName, async x =>
                     {
-                        await App.Current.DetailPage.OpenDeviceDetails(deviceName);
-                    }
-                    catch (Exception ex)
-                    {
-                        AppManagerBase.Current.ShowToast(ex.Message);
-                    }
-                });
+                        try
+                        {
+                            await App.Current.DetailPage.OpenDeviceDetails(deviceName);
+                        }
+                        catch (Exception ex)
+                        {
+                            AppManagerBase.Current.ShowToast(ex.Message);
+                        }
+                    });
+                }
+
                 tile.WidthRequest = _itemWidth;
                 tile.HeightRequest = _itemHeight;
                 grid.Children.Add(tile, i % _columns, i / _columns);

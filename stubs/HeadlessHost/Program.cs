@@ -1,0 +1,59 @@
+// Stand-in for the phone's start (its activity): runs AlveMex on a project folder or .hrp file with a text screen.
+using System;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace AlveMex.HeadlessHost
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: HeadlessHost <project folder or .hrp file>");
+                return 2;
+            }
+            var path = Path.GetFullPath(args[0]);
+            // A project file is extracted into the app's own project folder, as on the phone.
+            var isArchive = File.Exists(path);
+            var projectPath = isArchive ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AlveMex.HeadlessHost", "Project") : path;
+
+            var loop = PlatformServices.Init();
+            var screen = new ConsoleScreen(loop, Console.In, Console.Out);
+            Task opened = Task.CompletedTask;
+            loop.Invoke(() =>
+            {
+                var manager = new HeadlessAppManager(screen, projectPath);
+                var app = new AlveMex.App.App(manager, false);
+                screen.UserInteraction += manager.OnUserInteraction;
+                // The project is opened here, so the shell's first Appearing does not open it again.
+                manager.Loaded = true;
+                opened = OpenProject(manager, screen, isArchive ? path : null);
+                app.SendStart();
+            });
+            // Threads the app started (device connections) do not keep the process alive.
+            Environment.Exit(screen.Run(opened));
+            return 0;
+        }
+
+        /// <summary>
+        /// As AndroidAppManager.HandleIntent: a project file is loaded from its stream, else the
+        /// project in the project folder.
+        /// </summary>
+        static async Task OpenProject(HeadlessAppManager manager, ConsoleScreen screen, string archive)
+        {
+            try
+            {
+                if (archive != null)
+                    await manager.LoadProject(() => Task.FromResult<Stream>(File.OpenRead(archive)), true);
+                else
+                    await manager.LoadCurrentProject();
+            }
+            catch (Exception ex)
+            {
+                screen.WriteLine("Could not open the project: " + ex.Message);
+            }
+        }
+    }
+}
