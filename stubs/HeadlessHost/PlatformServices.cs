@@ -91,6 +91,9 @@ namespace AlveMex.HeadlessHost
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("Open " + uri);
 
+        // A running timer is held here, so the collector does not end it.
+        readonly System.Collections.Generic.HashSet<Timer> _timers = new System.Collections.Generic.HashSet<Timer>();
+
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
@@ -98,10 +101,15 @@ namespace AlveMex.HeadlessHost
             {
                 if (timer != null && !callback())
                 {
+                    lock (_timers)
+                        _timers.Remove(timer);
                     timer.Dispose();
                     timer = null;
                 }
-            }), null, interval, interval);
+            }), null, Timeout.Infinite, Timeout.Infinite);
+            lock (_timers)
+                _timers.Add(timer);
+            timer.Change(interval, interval);
         }
 
         public void QuitApplication() => Environment.Exit(0);

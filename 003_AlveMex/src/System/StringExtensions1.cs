@@ -195,13 +195,13 @@ namespace System
 					foreach (string reference in FindAll(httpString, "[$]AlveMex[.].*?[.](Value|RequestedValue)")) {
 						string name, value;
 						if (reference.EndsWith(".RequestedValue")) {
-							// "$AlveMex." is 12 chars and ".RequestedValue" 15, so 27 are cut;
+							// "$AlveMex." is 9 chars and ".RequestedValue" 15, so 24 are cut;
 							// only variableName gets requestedValue, others get empty.
-							name = reference.Substring(12, reference.Length - 27);
+							name = reference.Substring(9, reference.Length - 24);
 							value = name == variableName ? requestedValue : string.Empty;
 						} else if (reference.EndsWith(".Value")) {
-							// ".Value" is 6 chars: "$AlveMex.Lamp.Value" (22) gives "Lamp".
-							name = reference.Substring(12, reference.Length - 18);
+							// ".Value" is 6 chars: "$AlveMex.Lamp.Value" (19) gives "Lamp".
+							name = reference.Substring(9, reference.Length - 15);
 							value = DeviceService.Current.GetVariableValue(name);
 						} else {
 							throw new Exception(string.Format("Invalid variable property '{0}'", reference));
@@ -231,9 +231,9 @@ namespace System
 				foreach (string reference in FindAll(httpString, "[$]AlveMex[.].*?[.](Value|RequestedValue)")) {
 					string name;
 					if (reference.EndsWith(".RequestedValue")) {
-						name = reference.Substring(12, reference.Length - 27);
+						name = reference.Substring(9, reference.Length - 24);
 					} else if (reference.EndsWith(".Value")) {
-						name = reference.Substring(12, reference.Length - 18);
+						name = reference.Substring(9, reference.Length - 15);
 					} else {
 						throw new Exception(string.Format("Invalid variable property '{0}'", reference));
 					}

@@ -110,6 +110,22 @@ namespace AlveMex.App
                     return new PageBrowserController();
                 case Data.WebBrowser _:
                     return new WebBrowserController();
+                case Data.ColorPicker _:
+                    return new ColorPickerController();
+                case Data.ToggleSwitch _:
+                    return new ToggleSwitchController();
+                case Data.Ellipse _:
+                    return new EllipseController();
+                case Data.TextBox _:
+                    return new TextBoxController();
+                case Data.Slider _:
+                    return new SliderController();
+                case Data.IconElement _:
+                    return new IconElementController();
+                case Data.ImageElement _:
+                    return new ImageController();
+                case Data.DigitalClock clock:
+                    return new DigitalClockController(clock.Format, clock.RefreshInterval);
                 default:
                     throw new NotSupportedException("'" + data.GetType().Name + "' is not supported");
             }
