@@ -1524,10 +1524,10 @@ static class LegacyMigration
 
                     tilePage.Triggers = new List<AlveMex.Data.TriggerBase>();
                     tilePage.FontFamily = project.FontFamily;
-                    tilePage.Content = layoutBuilder.hcw(legacyPage);
-                    tilePage.Padding = layoutBuilder.c(legacyPage.Padding);
+                    tilePage.Content = layoutBuilder.CreateContent(legacyPage);
+                    tilePage.Padding = layoutBuilder.ConvertThickness(legacyPage.Padding);
 
-                    Tuple<double, double> designSize = layoutBuilder.a(legacyPage);
+                    Tuple<double, double> designSize = layoutBuilder.GetDesignSize(legacyPage);
 
                     // Tile design sizes are recorded by file name. They are handed to the layout
                     // builder before any content page is converted, so every tile page must be
@@ -1584,8 +1584,8 @@ static class LegacyMigration
 
         // These must be passed before the content loop. Content pages that host tiles are laid out
         // using the tile sizes and the device list.
-        layoutBuilder.a(designSizes);
-        layoutBuilder.a(devices);
+        layoutBuilder.SetTileSizes(designSizes);
+        layoutBuilder.SetDevices(devices);
 
         foreach (AlveMex.Data.PageLink link in contentLinks)
         {
@@ -1614,8 +1614,8 @@ static class LegacyMigration
 
                     contentPage.Triggers = new List<AlveMex.Data.TriggerBase>();
                     contentPage.FontFamily = project.FontFamily;
-                    contentPage.Content = layoutBuilder.hcw(legacyPage);
-                    contentPage.Padding = layoutBuilder.c(legacyPage.Padding);
+                    contentPage.Content = layoutBuilder.CreateContent(legacyPage);
+                    contentPage.Padding = layoutBuilder.ConvertThickness(legacyPage.Padding);
 
                     if (!String.IsNullOrEmpty(legacyPage.Appearing))
                     {
@@ -1901,14 +1901,14 @@ static class LegacyMigration
         
         // The brushes are those the layout builder gathered while converting every page. That is
         // why this runs only after both page loops.
-        foreach (AlveMex.Data.SolidColorBrush brush in layoutBuilder.a())
+        foreach (AlveMex.Data.SolidColorBrush brush in layoutBuilder.GetBrushes())
         {
             AlveMex.Data.ResourceDictionary.Current.Resources.Add(brush);
         }
 
         AlveMex.App.PageCreator.SavePage(resourceSerializer, System.IO.Path.Combine(directory, "Resources.xaml"), AlveMex.Data.ResourceDictionary.Current);
         
-        AlveMex.Data.GroupCollection groupCollection = layoutBuilder.hcu();
+        AlveMex.Data.GroupCollection groupCollection = layoutBuilder.GetDeviceGroups();
 
         // The layout builder's collection is added only when it holds groups, so no empty
         // collection is saved.

@@ -35,6 +35,18 @@ namespace AlveMex.App
         {
             ViewController controller = CreateController(data);
 
+            // The items written in the page start before the selector that shows them.
+            if (controller is SelectorController selectorController)
+            {
+                foreach (var item in ((BaseSelector)data).Items ?? new List<ListItem>())
+                {
+                    var itemController = new ListItemController(selectorController.Selector, PageController);
+                    Register(itemController, item);
+                    SetDefaults(itemController, item);
+                    selectorController.DefaultItems.Add(itemController.Item());
+                }
+            }
+
             Register(controller, data);
             SetDefaults(controller, data);
 
@@ -124,6 +136,10 @@ namespace AlveMex.App
                     return new IconElementController();
                 case Data.ImageElement _:
                     return new ImageController();
+                case Data.ComboBox comboBox:
+                    return new ComboBoxController(comboBox);
+                case Data.GridView gridView:
+                    return new GridViewController(gridView);
                 case Data.DigitalClock clock:
                     return new DigitalClockController(clock.Format, clock.RefreshInterval);
                 default:

@@ -46,7 +46,7 @@ internal sealed class AutoGenResources
 		});
 	}
 
-	string _ToColorResourceString(AlveMex.Data.Legacy.ThemeColorType type)
+	internal static string _ToColorResourceString(AlveMex.Data.Legacy.ThemeColorType type)
 	{
 		switch (type)
 		{

@@ -4,6 +4,7 @@ namespace AlveMex.Communication
 	using System.Threading;
 	using System.Threading.Tasks;
 	using AlveMex.Data;
+	using String = System.String;
 
 	internal class HomeAssistantUrlEditor : DefaultEditor
 	{

@@ -44,7 +44,15 @@ namespace AlveMex.App
 
         public void AddProperty(string name, PropertyControllerBase propertyController)
         {
-            propertyController.SetOwner(this, Element);
+            AddProperty(name, propertyController, Element);
+        }
+
+        /// <summary>
+        /// A property of another bindable object of the element (e.g. its item appearance).
+        /// </summary>
+        public void AddProperty(string name, PropertyControllerBase propertyController, BindableObject target)
+        {
+            propertyController.SetOwner(this, target);
             Properties[name] = propertyController;
         }
 

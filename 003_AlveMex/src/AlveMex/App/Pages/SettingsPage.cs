@@ -40,6 +40,8 @@ namespace AlveMex.App.Pages
                 Spacing = ControlFactory.GetHeightInDevicePixels(10),
             };
 
+            panel.Children.Add(ControlFactory.CreateButton(Translations.Get("Add Device"), x => AddDevicePage.Show()));
+
             panel.Children.Add(ControlFactory.CreateButton(Translations.Get("Background Image"), async x =>
                 await Open(() => new BackgroundImagePage(AppManagerBase.Current.CurrentBackgroundImage))));
 

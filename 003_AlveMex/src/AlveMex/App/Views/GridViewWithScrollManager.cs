@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using AlveMex.Data;
+using AlveMex.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Device = Xamarin.Forms.Device;
@@ -23,7 +24,7 @@ namespace AlveMex.App.Views
     {
         public GridViewWithScrollManager()
         {
-            _httpClient = HttpClientFactory.Create();
+            _httpClient = new NativeHttpClient();
             _imageManager = AppManagerBase.Current.CreateImageManager();
             this.Scroll += OnScrollChanged;
         }
@@ -49,7 +50,7 @@ namespace AlveMex.App.Views
         private bool _isCollectionChangedCalled = true;
         private ScrollEventArgs _lastScrollEventArgs = null;
         private readonly HttpClient _httpClient;
-        private BindableRenderer _settings;
+        private ElementController _settings;
         private readonly object _lockObject = new object();
         /// <summary>
         /// Keyed by icon URL. A download is stored as soon as it starts, so rows that share a URL
@@ -62,9 +63,9 @@ namespace AlveMex.App.Views
 
         private HttpClient GetHttpClient() => _httpClient;
 
-        internal BindableRenderer GetSettings() => _settings;
+        internal ElementController GetSettings() => _settings;
 
-        internal void SetSettings(BindableRenderer settings)
+        internal void SetSettings(ElementController settings)
         {
             _settings = settings;
         }
@@ -320,7 +321,7 @@ namespace AlveMex.App.Views
                     // position.
                     _lastScrollEventArgs = args;
                     // GetSettings must have been set before scroll events arrive, or this throws.
-                    if (!GetSettings().IsActive())
+                    if (!GetSettings().IsLoaded)
                         return;
     
                     // Any pass already running is cancelled and replaced, so only the newest range
@@ -349,10 +350,10 @@ namespace AlveMex.App.Views
                 // the delay ends, so only a settled position proceeds.
                 await Task.Delay(500, cancellationToken);
  
-                if (GetSettings().IsActive())
+                if (GetSettings().IsLoaded)
                 {
                     await UpdateDataAfterScroll(firstVisibleItem, visibleItemCount, cancellationToken);
-                    if (GetSettings().IsActive())
+                    if (GetSettings().IsLoaded)
                     {
                         cancellationToken.ThrowIfCancellationRequested();
                         Device.BeginInvokeOnMainThread(() =>
