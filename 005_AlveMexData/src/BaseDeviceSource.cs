@@ -123,6 +123,7 @@ namespace AlveMex.Data
         [XmlArrayItem(typeof(RussoundVariable))]
         [XmlArrayItem(typeof(TuyaVariable))]
         [XmlArrayItem(typeof(DoorbirdVariable))]
+        [XmlArrayItem(typeof(HomeAssistantVariable))]
         public ExtendedObservableCollection<BaseDeviceVariable> Variables { get; set; } = new ExtendedObservableCollection<BaseDeviceVariable>();
 
         /// <summary>

@@ -500,6 +500,11 @@ namespace AlveMex.App
             LoadFile(projectPath, Shortcuts.FileName, Shortcuts.Load, Shortcuts.LoadDefault);
             LoadFile(projectPath, Data.ResourceDictionary.FileName, Data.ResourceDictionary.Load, Data.ResourceDictionary.LoadDefault);
             LoadFile(projectPath, VoiceCommands.FileName, stream => VoiceCommands.Load(stream), VoiceCommands.LoadDefault);
+
+            // A legacy project (page groups in Project.xml, no Pages.xml yet) is upgraded once:
+            // the upgrade writes Pages.xml, Groups.xml, Shortcuts.xml and DesignerSettings.xml.
+            if (Project.Current?.PageGroups != null && !File.Exists(Path.Combine(projectPath, PageReferences.FileName)))
+                LegacyMigration.MigrateAll(projectPath);
         }
 
         /// <summary>

@@ -97,7 +97,8 @@ namespace AlveMex.App
                 AddItemClicked = (cancellationToken) => AddGroup(),
                 NamePath = "DisplayName",
                 IconPath = "Icon",
-                AddButtonText = "Add a group"
+                AddButtonText = "Add a group",
+                AddSymbol = FontSymbol.Add
             };
         }
 

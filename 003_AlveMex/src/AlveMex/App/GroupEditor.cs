@@ -242,7 +242,8 @@ namespace AlveMex.App
                 ItemClicked = (e) => EditDevice(e),
                 NamePath = nameof(GroupDevice.DisplayName),
 				IconPath = nameof(AlveMex.Data.Device.Icon),
-				AddButtonText = "Add a device"
+				AddButtonText = "Add a device",
+				AddSymbol = FontSymbol.Add
 			};
 		}
 

@@ -18,6 +18,7 @@ using AlveMex.Communication;
 using AlveMex.Data;
 using AlveMex.Upnp;
 using GridView = Xamarin.Forms.Extended.GridView;
+using Variable = AlveMex.App.Interactivity.Variable;
 
 namespace AlveMex.App
 {
@@ -449,7 +450,7 @@ namespace AlveMex.App
                                 _handler.SetServer(mediaObject.Server, mediaObject.Id, true, true, false, mediaObject, true);
                                 if (_serverVariable !=  null)
                                 {
-                                    _serverVariable.VariableValue = mediaObject.Server;
+                                    _serverVariable.SetVariableValue(mediaObject.Server, false);
                                 }
                             }
                             else

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Net;
+using Variable = AlveMex.App.Interactivity.Variable;
 
 namespace AlveMex.App
 {
@@ -694,7 +695,7 @@ namespace AlveMex.App
                             // already built, and passes the entry as the container.
                             SetServer(history.Server, history.Id, true, true, false, history);
                             if (ServerVariable != null)
-                                ServerVariable.VariableValue = history.Server;
+                                ServerVariable.SetVariableValue(history.Server, false);
                         }
                         else
                         {

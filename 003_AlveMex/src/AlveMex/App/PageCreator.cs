@@ -225,7 +225,9 @@ static class PageCreator
             ns.Add("mc", "http://schemas.openxmlformats.org/markup-compatibility/2006");
 
             serializer.Serialize(writer, bindables, ns);
-            File.WriteAllText(file, writer.ToString());
+            // A StringWriter declares encoding="utf-16": the file is written in that encoding, so
+            // files read as a stream (Resources.xaml) parse too.
+            File.WriteAllText(file, writer.ToString(), System.Text.Encoding.Unicode);
         }
     }
 }

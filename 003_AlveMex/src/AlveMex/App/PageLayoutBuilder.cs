@@ -202,7 +202,7 @@ namespace AlveMex.App
                     break;
                 case Legacy.HyperlinkButton hyperlink:
                     if (!string.IsNullOrEmpty(hyperlink.NavigatePage))
-                        control.AddEventTrigger("Clicked", new Data.MethodAction() { TargetName = "App", Method = "PushPage", Parameter = hyperlink.NavigatePage });
+                        control.AddEventTrigger("Clicked", new Data.MethodAction() { TargetName = "App", Method = "PushPage", Parameters = hyperlink.NavigatePage });
                     break;
                 case Legacy.DeviceBrowser deviceBrowser:
                     SetDevices((Data.DeviceBrowser)control, deviceBrowser);
@@ -337,6 +337,9 @@ namespace AlveMex.App
                     return;
                 if (ScaledSizes.Contains(legacyProperty?.Name))
                     number = Scale(number, _scaleY);
+                // Corner radii are whole numbers in the current format.
+                if (name == "CornerRadius")
+                    number = Math.Round(number);
                 value = ToString(number);
             }
             else if (value is int integer && (integer < 0 || Equals(value, defaultValue)))

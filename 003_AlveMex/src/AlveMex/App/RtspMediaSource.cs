@@ -141,7 +141,7 @@ namespace AlveMex.App
                 }
                 else if (videoCodec is RtspClientSharp.Codecs.Video.MJPEGCodecInfo)
                 {
-                    VideoCodec = VideoCodec.JPEG;
+                    VideoCodec = VideoCodec.MJPEG;
                 }
                 else
                 {

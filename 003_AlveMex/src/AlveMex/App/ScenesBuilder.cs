@@ -116,13 +116,12 @@ namespace AlveMex.App
                 else if (lowercaseValue.StartsWith("{StaticResource ") && lowercaseValue.EndsWith("}"))
                 {
                     // "{StaticResource " is 16 characters. A missing or unhandled resource type
-                    // yields null, while a brush resource throws.
+                    // yields null; a brush resource gives its colour.
                     string resourceKey = lowercaseValue.Substring(16, lowercaseValue.Length - 17);
                     var resource = ResourceDictionary.Current.Resources.Where(x => x.Key == resourceKey).FirstOrDefault();
-                    if (resource is Data.SolidColorBrush)
+                    if (resource is Data.SolidColorBrush brush)
                     {
-                        // SolidColorBrush value is not supported
-                        throw new Exception("Resource type 'SolidColorBrush' not supported");
+                        return new Interactivity.PropertyValue(ConvertBrushResource(brush));
                     }
                     else if (resource is Data.String)
                     {
@@ -136,6 +135,23 @@ namespace AlveMex.App
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The brush colour ("{ThemeResource AccentColor}", Background, Foreground or a hex colour)
+        /// at the brush opacity, as hex text for the colour properties.
+        /// </summary>
+        private string ConvertBrushResource(Data.SolidColorBrush brush)
+        {
+            Xamarin.Forms.Color color;
+            switch (brush.Color)
+            {
+                case "{ThemeResource AccentColor}": color = Xamarin.Forms.Extended.Theme.AccentColor; break;
+                case "{ThemeResource BackgroundColor}": color = Xamarin.Forms.Extended.Theme.BackgroundColor; break;
+                case "{ThemeResource ForegroundColor}": color = Xamarin.Forms.Extended.Theme.ForegroundColor; break;
+                default: color = Xamarin.Forms.Color.FromHex(brush.Color); break;
+            }
+            return Extensions.ColorExtensions.ToHexString(color.MultiplyAlpha(brush.Opacity));
         }
 
         private string ConvertStringResource(Data.String stringResource)

@@ -80,9 +80,32 @@ namespace AlveMex.App
                     if (scrollViewer.Content != null)
                         ((ScrollViewerController)controller).Control.Content = Create(scrollViewer.Content).GetView();
                     break;
+                case Data.MediaBrowser mediaBrowser:
+                    // ItemsSource names the media server: bound to the variable holding it, or as text.
+                    var browserController = (MediaBrowserController)controller;
+                    browserController.ServerVariable = (CreateBinding(mediaBrowser.ItemsSource) as Interactivity.VariableBinding)?.Variable;
+                    browserController.DefaultServer = browserController.ServerVariable == null ? mediaBrowser.ItemsSource : null;
+                    break;
+                case Data.MediaElement mediaElement:
+                    SetMediaSource((MediaElementController)controller, mediaElement.Source, mediaElement.Stretch);
+                    ((MediaElementController)controller).IsLooping = mediaElement.IsLooping?.ToLower() == "true";
+                    break;
+                case Data.WebImage webImage:
+                    SetMediaSource((MediaElementController)controller, webImage.Source, webImage.Stretch);
+                    break;
             }
 
             return controller;
+        }
+
+        /// <summary>
+        /// A bound source follows its variable; other text is the source itself.
+        /// </summary>
+        private void SetMediaSource(MediaElementController controller, string source, Data.Stretch stretch)
+        {
+            controller.SourceVariable = (CreateBinding(source) as Interactivity.VariableBinding)?.Variable;
+            controller.DefaultSource = controller.SourceVariable == null ? source : null;
+            controller.Aspect = stretch == Data.Stretch.Fill ? Aspect.Fill : stretch == Data.Stretch.UniformToFill ? Aspect.AspectFill : Aspect.AspectFit;
         }
 
         private void AddChildren(LayoutController layout, Panel panel)
@@ -136,6 +159,12 @@ namespace AlveMex.App
                     return new IconElementController();
                 case Data.ImageElement _:
                     return new ImageController();
+                case Data.MediaBrowser mediaBrowser:
+                    return new MediaBrowserController(mediaBrowser.Name);
+                case Data.MediaElement _:
+                    return new MediaElementController();
+                case Data.WebImage webImage:
+                    return new WebImageController { AutoRefresh = webImage.AutoRefresh?.ToLower() == "true", AutoRefreshInterval = int.TryParse(webImage.AutoRefreshInterval, out int interval) ? interval : -1 };
                 case Data.ComboBox comboBox:
                     return new ComboBoxController(comboBox);
                 case Data.GridView gridView:

@@ -252,6 +252,7 @@ namespace AlveMex.App.Icons
                 case FontSymbol.Walk: glyph = "\ue726"; break;
                 case FontSymbol.Water: glyph = "\ue960"; break;
                 case FontSymbol.Web: glyph = "\ue737"; break;
+                case FontSymbol.WindowMinimize: glyph = "\ue921"; break;
                 // Thrown for any symbol without a Segoe or icomoon mapping, including symbols
                 // handled only in the first switch.
                 default: throw new NotSupportedException();
@@ -385,6 +386,7 @@ namespace AlveMex.App.Icons
                 case FontSymbol.Walk: glyph = "\ue536"; break;
                 case FontSymbol.Water: glyph = "\ue406"; break;
                 case FontSymbol.Web: glyph = "\ue06c"; break;
+                case FontSymbol.WindowMinimize: glyph = "\ue931"; break;
                 default: throw new NotSupportedException();
             }
             // Each platform finds the bundled font differently. Android uses an asset path plus
