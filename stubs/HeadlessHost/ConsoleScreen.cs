@@ -401,6 +401,18 @@ namespace AlveMex.HeadlessHost
                         picker.SelectedIndex = index;
                     };
                     break;
+                case Xamarin.Forms.Extended.Selector selector:
+                    // A combo box or grid shows its chosen item; a choice is made as on its platform list.
+                    var items = selector.ItemsSource ?? new List<Xamarin.Forms.Extended.SelectorItem>();
+                    node.Value = selector.SelectedIndex >= 0 && selector.SelectedIndex < items.Count ? items[selector.SelectedIndex].Text : null;
+                    node.Set = value =>
+                    {
+                        var index = items.FindIndex(i => Is(i.Text, value) || Is(i.Value?.ToString(), value));
+                        if (index < 0)
+                            throw new FormatException();
+                        ((IElementController)selector).SetValueFromRenderer(Xamarin.Forms.Extended.Selector.SelectedIndexProperty, index);
+                    };
+                    break;
                 default:
                     node.Text = PlatformServices.Property(item, "Text")?.GetValue(item) as string;
                     SetValueAccess(node, item);

@@ -26,6 +26,7 @@ namespace RtspClientSharp
         public Uri ConnectionUri { get; }
         public NetworkCredential Credentials { get; }
         public RequiredTracks RequiredTracks { get; set; } = RequiredTracks.All;
+        public TimeSpan ReceiveTimeout { get; set; } = TimeSpan.FromSeconds(10);
 
         public ConnectionParameters(Uri connectionUri)
         {
@@ -70,6 +71,10 @@ namespace RtspClientSharp
         public async Task ConnectAsync(CancellationToken token)
         {
             Uri uri = _parameters.ConnectionUri;
+            // The camera must answer within the receive timeout.
+            using var timeout = CancellationTokenSource.CreateLinkedTokenSource(token);
+            timeout.CancelAfter(_parameters.ReceiveTimeout);
+            token = timeout.Token;
             _tcpClient = new TcpClient();
             await _tcpClient.ConnectAsync(uri.Host, uri.IsDefaultPort || uri.Port < 0 ? 554 : uri.Port, token);
             var stream = _tcpClient.GetStream();
@@ -86,13 +91,13 @@ namespace RtspClientSharp
             await stream.WriteAsync(bytes, 0, bytes.Length, token);
 
             var reader = new StreamReader(stream, Encoding.UTF8);
-            string status = await reader.ReadLineAsync();
+            string status = await reader.ReadLineAsync(token);
             string[] statusParts = status?.Split(' ') ?? new string[0];
             if (statusParts.Length < 2 || statusParts[1] != "200")
                 throw new IOException("RTSP DESCRIBE failed: " + status);
             int contentLength = 0;
             string line;
-            while (!string.IsNullOrEmpty(line = await reader.ReadLineAsync()))
+            while (!string.IsNullOrEmpty(line = await reader.ReadLineAsync(token)))
             {
                 if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
                     int.TryParse(line.Substring(15).Trim(), out contentLength);
@@ -101,7 +106,7 @@ namespace RtspClientSharp
             int read = 0;
             while (read < contentLength)
             {
-                int n = await reader.ReadAsync(body, read, contentLength - read);
+                int n = await reader.ReadAsync(body.AsMemory(read, contentLength - read), token);
                 if (n == 0)
                     break;
                 read += n;

@@ -8,7 +8,9 @@ namespace Xamarin.Forms.Extended
     public class MediaElementContentView : ContentView
     {
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(object), typeof(MediaElementContentView), null, BindingMode.TwoWay);
-        public static readonly BindableProperty PlaybackStateProperty = BindableProperty.Create(nameof(PlaybackState), typeof(MediaTransportState), typeof(MediaElementContentView), MediaTransportState.Stopped, BindingMode.TwoWay);
+        // Read-only: the state is reported by the view, never set from a page.
+        static readonly BindablePropertyKey PlaybackStatePropertyKey = BindableProperty.CreateReadOnly(nameof(PlaybackState), typeof(MediaTransportState), typeof(MediaElementContentView), MediaTransportState.Stopped);
+        public static readonly BindableProperty PlaybackStateProperty = PlaybackStatePropertyKey.BindableProperty;
         public static readonly BindableProperty AutoPlayProperty = BindableProperty.Create(nameof(AutoPlay), typeof(bool), typeof(MediaElementContentView), false, BindingMode.TwoWay);
         public static readonly BindableProperty IsMutedProperty = BindableProperty.Create(nameof(IsMuted), typeof(bool), typeof(MediaElementContentView), false, BindingMode.TwoWay);
         public static readonly BindableProperty AreTransportControlsEnabledProperty = BindableProperty.Create(nameof(AreTransportControlsEnabled), typeof(bool), typeof(MediaElementContentView), false, BindingMode.TwoWay);
@@ -22,7 +24,7 @@ namespace Xamarin.Forms.Extended
         public MediaTransportState PlaybackState
         {
             get { return (MediaTransportState)GetValue(PlaybackStateProperty); }
-            set { SetValue(PlaybackStateProperty, value); }
+            set { SetValue(PlaybackStatePropertyKey, value); }
         }
 
         public bool AutoPlay
