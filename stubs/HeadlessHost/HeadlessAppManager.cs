@@ -13,6 +13,8 @@ using AlveMex.App;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("AlveMex.Tests")]
+
 namespace AlveMex.HeadlessHost
 {
     internal class HeadlessAppManager : AppManagerBase

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using AlveMex.App;
@@ -99,7 +98,7 @@ namespace AlveMex.Tests
             loop.Invoke(() =>
             {
                 // The host's manager is internal to the host; it is created by its type name.
-                Manager = (AppManagerBase)Activator.CreateInstance(typeof(ConsoleScreen).Assembly.GetType("AlveMex.HeadlessHost.HeadlessAppManager", true), screen, ProjectPath);
+                Manager = new HeadlessAppManager(screen, ProjectPath);
                 var app = new AlveMex.App.App(Manager, false);
                 Manager.Loaded = true;
                 opened = Manager.LoadCurrentProject();

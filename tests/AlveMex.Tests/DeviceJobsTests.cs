@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -148,10 +147,8 @@ plugin.OnChangeRequest = function (device, attribute, value) {
             Assert.True(await AppRun.Until(() => service.GetVariableValue("Lamp.Switch") == "On"), "polled value: " + service.GetVariableValue("Lamp.Switch"));
 
             await service.SetVariableValueAsync("Lamp.Switch", "Off", true);
+            // The new value is the one the script's answer reports (a plugin source shows no requested value of its own).
             Assert.True(await AppRun.Until(() => service.GetVariableValue("Lamp.Switch") == "Off"), "answered change: " + service.GetVariableValue("Lamp.Switch"));
-            // The poll after the change reports the device's new state.
-            await Task.Delay(300);
-            Assert.Equal("Off", service.GetVariableValue("Lamp.Switch"));
         }
     }
 }

@@ -15,8 +15,9 @@ using Data = AlveMex.Data;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// The rules the device jobs rest on: how the MQTT source reads a payload and fills a publish
-    /// template, and which runtime source the factory makes for a data source.
+    /// The rules the device jobs rest on: which runtime source the factory makes for a data source,
+    /// how the MQTT source reads a payload and fills a publish template, how a virtual variable
+    /// follows a status or a selected variable, how scenes run, and the values scripts get.
     /// </summary>
     public class SourceRulesTests
     {
@@ -189,6 +190,42 @@ namespace AlveMex.Tests
 
             var error = await Assert.ThrowsAsync<Exception>(() => service.SetVariableValueAsync("Morning.Scene", "", true));
             Assert.Contains("Morning.Scene", error.Message);
+        }
+
+        [Fact]
+        public async Task ScriptsGetValuesInTheirTypes()
+        {
+            var device = new Data.VirtualDevice { Name = "Virtual" };
+            device.Variables.Add(new Data.VirtualDeviceVariable
+            {
+                Name = "Virtual.Light",
+                DefaultValue = "off",
+                ValueChanged = "App.SetDeviceAttribute('Virtual.Log', e.OldValue + '->' + e.NewValue)",
+            });
+            device.Variables.Add(new Data.VirtualDeviceVariable { Name = "Virtual.Log", DefaultValue = "" });
+            var plugin = new Data.Plugin { Name = "Plug", FileName = "dimmer.plugin" };
+            plugin.Devices.Add(new Data.Device { Id = "1", Name = "Lamp", DisplayName = "Lamp", Capabilities = "SwitchLevel" });
+            await using var run = AppRun.CreateProject(device, plugin);
+            // The dimmer answers a number with the next level and anything else with -1.
+            File.WriteAllText(Path.Combine(run.ScriptsPath, "dimmer.plugin"), @"
+plugin.Name = 'Dimmer';
+plugin.PollingInterval = -1;
+plugin.OnPoll = function () { plugin.Devices['1'].Level = 10; };
+plugin.OnChangeRequest = function (device, attribute, value) { device.Level = typeof value == 'number' ? value + 1 : -1; };
+");
+            await run.StartAsync();
+            var service = run.CommService;
+
+            // A variable's ValueChanged script sees the old and the new value.
+            await service.SetVariableValueAsync("Virtual.Light", "on", true);
+            Assert.True(await AppRun.Until(() => service.GetVariableValue("Virtual.Log") == "off->on"), "ValueChanged: " + service.GetVariableValue("Virtual.Log") + run.Screen);
+
+            // A plugin gets numeric text as a number, but text with a leading zero as text.
+            Assert.True(await AppRun.Until(() => service.GetVariableValue("Lamp.Level") == "10%"), "polled level: " + service.GetVariableValue("Lamp.Level") + run.Screen);
+            await service.SetVariableValueAsync("Lamp.Level", "50", true);
+            Assert.True(await AppRun.Until(() => service.GetVariableValue("Lamp.Level") == "51%"), "number: " + service.GetVariableValue("Lamp.Level"));
+            await service.SetVariableValueAsync("Lamp.Level", "05", true);
+            Assert.True(await AppRun.Until(() => service.GetVariableValue("Lamp.Level") == "-1%"), "leading zero: " + service.GetVariableValue("Lamp.Level"));
         }
     }
 }

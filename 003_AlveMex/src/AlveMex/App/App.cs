@@ -46,6 +46,8 @@ namespace AlveMex.App
             AppManagerBase.Current = manager;
 
             CommService = new DeviceService(manager);
+            CommService.AuthorizationRequested += manager.OnAuthorizationRequested;
+            CommService.AddDialogRequested(manager.OnDialogRequested);
 
             MainPage = new MainPage();
         }

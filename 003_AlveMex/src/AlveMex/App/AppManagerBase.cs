@@ -327,6 +327,64 @@ namespace AlveMex.App
         }
 
         /// <summary>
+        /// DeviceService.AuthorizationRequested: a source asks the user to sign in (user name and
+        /// password, its own editor, or OAuth) on the main thread; Result tells the source whether
+        /// it may connect.
+        /// </summary>
+        internal void OnAuthorizationRequested(object sender, AuthorizationRequestedEventArgs e)
+        {
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                try
+                {
+                    if (e is UsernameAndPasswordRequestedEventArgs credentials)
+                    {
+                        e.Result.TrySetResult(await DisplayUsernameDialog(e.Title, credentials.UsernameCodeHandler));
+                    }
+                    else if (e is EditDeviceRequestedEventArgs edit)
+                    {
+                        e.Result.TrySetResult(await ShowEditor(edit.Editor, new EditorOptions { IsNameEntryVisible = false }) == EditorResult.Save);
+                    }
+                    else
+                    {
+                        // The OAuth dialogs give "-1" when no code was received.
+                        string code = e.UseEmbeddedBrowser
+                            ? await DisplayOAuthDialog(e.Title, e.OAuthUri, e.RedirectUri, e.DeleteCookies)
+                            : await DisplayExternalOAuthDialog(e.Title, e.OAuthUri);
+                        bool received = !string.IsNullOrEmpty(code) && code != "-1";
+                        if (received)
+                            await e.OAuthCodeHandler(code, CancellationToken.None);
+                        e.Result.TrySetResult(received);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ShowToast(ex.Message);
+                    e.Result.TrySetResult(false);
+                }
+            });
+        }
+
+        /// <summary>
+        /// DeviceService.DisplayAlert: the alert is shown on the main thread and its answer
+        /// completes the request.
+        /// </summary>
+        internal void OnDialogRequested(object sender, DialogRequestEventArgs e)
+        {
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                try
+                {
+                    e.CompletionSource.TrySetResult(await DisplayAlert(e.Title, e.Message, e.AcceptText, e.CancelText));
+                }
+                catch (Exception ex)
+                {
+                    e.CompletionSource.TrySetException(ex);
+                }
+            });
+        }
+
+        /// <summary>
         /// Asks for the settings password when the project sets one.
         /// </summary>
         public async Task<bool> AuthorizeSettingsAccess()

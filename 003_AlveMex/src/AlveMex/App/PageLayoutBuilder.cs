@@ -170,7 +170,8 @@ namespace AlveMex.App
 
             foreach (var property in legacy.GetType().GetProperties().Where(p => p.DeclaringType != typeof(Legacy.BaseControl1)))
             {
-                if (!property.Name.StartsWith("On") && !property.Name.StartsWith("Off") && !property.Name.StartsWith("Pressed") || ScriptEvents.Contains(property.Name))
+                // The On/Off/Pressed variants are states (below); "Pressed" itself is a script.
+                if ((!property.Name.StartsWith("On") && !property.Name.StartsWith("Off") && !property.Name.StartsWith("Pressed")) || ScriptEvents.Contains(property.Name))
                     SetValue(control, property.Name, property.GetValue(legacy), property);
             }
 

@@ -15,7 +15,7 @@ namespace AlveMex.Communication
         public string DeviceDescription { get; set; }
         public string OAuthUri { get; set; }
         public string RedirectUri { get; set; }
-        public bool UseEmbeddedBrowser { get; set; }
+        public bool UseEmbeddedBrowser { get; set; } = true;
         public bool DeleteCookies { get; set; }
         public Func<string, CancellationToken, Task> OAuthCodeHandler { get; set; }
         public TaskCompletionSource<bool> Result { get; } = new TaskCompletionSource<bool>();
