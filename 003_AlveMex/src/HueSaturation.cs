@@ -13,7 +13,7 @@ internal struct HueSaturation
     public HueSaturation(string hex)
     {
         // The third parsed component is discarded.
-        ColorConversion.ParseHexToDoubles(hex, out var hueValue, out var saturationValue, out var _);
+        AlveMex.Communication.ColorConverter.HexToHsv(hex, out var hueValue, out var saturationValue, out var _);
         // Scales the 0–1 fraction to 0–100 and truncates, so 0.456 becomes 45.
         this.hue = (int)(hueValue * 100.0);
         this.saturation = (int)(saturationValue * 100.0);

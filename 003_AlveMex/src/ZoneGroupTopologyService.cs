@@ -9,7 +9,7 @@ using AlveMex.Net.Upnp.Data;
 /// <summary>
 /// Reads the ThirdPartyMediaServersX state variable of the ZoneGroupTopology service.
 /// </summary>
-internal sealed class ZoneGroupTopologyService : UpnpServiceClient
+internal sealed class ZoneGroupTopologyService : UpnpServiceBase
 {
   private string _ThirdPartyMediaServersUdn;
   private TaskCompletionSource<bool> _TaskGetProperty;
@@ -33,7 +33,7 @@ internal sealed class ZoneGroupTopologyService : UpnpServiceClient
     _ThirdPartyMediaServersUdn = value;
   }
 
-  protected override void OnLastReadedProperty(string lastPropertyName, XmlReader xmlReader)
+  protected override void ProcessEventProperty(string serviceName, XmlReader xmlReader)
   {
     string _propertyname = xmlReader.Name;
 

@@ -100,6 +100,7 @@ namespace AlveMex.Data
         [XmlArrayItem(typeof(MyQVariable))]
         [XmlArrayItem(typeof(SmartThingsVariable))]
         [XmlArrayItem(typeof(WinkVariable))]
+        [XmlArrayItem(typeof(HubitatVariable))]
         [XmlArrayItem(typeof(HarmonyVariable))]
         [XmlArrayItem(typeof(EcobeeThermostatVariable))]
         [XmlArrayItem(typeof(UpnpVariable))]

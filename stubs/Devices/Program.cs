@@ -11,7 +11,7 @@ namespace AlveMex.Devices
         {
             if (args.Length < 2 || !int.TryParse(args[1], out int port))
             {
-                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json]");
+                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json], sonos, hubitat [appId] [token]");
                 return 2;
             }
 
@@ -23,8 +23,14 @@ namespace AlveMex.Devices
                 case "mqtt":
                     await MqttBroker.RunAsync(port, stop.Token);
                     return 0;
+                case "sonos":
+                    await SonosPlayer.RunAsync(port, stop.Token);
+                    return 0;
                 case "homeassistant":
                     await HomeAssistantHub.RunAsync(port, args.Length > 2 ? args[2] : "alvemex", args.Length > 3 ? args[3] : null, stop.Token);
+                    return 0;
+                case "hubitat":
+                    await HubitatHub.RunAsync(port, args.Length > 2 ? args[2] : "1", args.Length > 3 ? args[3] : "alvemex", stop.Token);
                     return 0;
                 default:
                     Console.Error.WriteLine("unknown mode: " + args[0]);

@@ -58,13 +58,13 @@ namespace AlveMex.App
                     return;
                 alexaPopup.ShowWorking();
                 using var str = recorder.GetStream();
-                RecognitionResult resp = await Task.Run(() => Communication.DeviceService.Current.UploadStreamAsync(str, cancellationToken));
-                var shouldSpeak = resp.ShouldSpeak();
-                var execAndShowResponseCard = resp.ExecAndShowResponseCard();
+                Communication.SpeechRecognizerResponse resp = await Task.Run(() => Communication.DeviceService.Current.UploadStreamAsync(str, cancellationToken));
+                var shouldSpeak = resp.HasSpeakDirective;
+                var execAndShowResponseCard = resp.HasExpectSpeechDirective;
                 if (shouldSpeak)
                 {
                     alexaPopup.ShowResponding();
-                    await Task.Run(() => alexaPopup.Speak(resp.GetResponseText()));
+                    await Task.Run(() => alexaPopup.Speak(resp.Audio));
                 }
                 if (execAndShowResponseCard)
                 {

@@ -171,6 +171,8 @@ namespace AlveMex.App
                     return new GridViewController(gridView);
                 case Data.DigitalClock clock:
                     return new DigitalClockController(clock.Format, clock.RefreshInterval);
+                case Data.DeviceBrowser deviceBrowser:
+                    return new DeviceBrowserController(XamlConverters.ConvertStringToDouble(deviceBrowser.TileWidth), XamlConverters.ConvertStringToDouble(deviceBrowser.TileHeight), XamlConverters.ConvertStringToDouble(deviceBrowser.HorizontalSpacing), XamlConverters.ConvertStringToDouble(deviceBrowser.VerticalSpacing));
                 default:
                     throw new NotSupportedException("'" + data.GetType().Name + "' is not supported");
             }

@@ -9,283 +9,40 @@ using System.Threading.Tasks;
 namespace AlveMex.Communication
 {
 /// <summary>
-/// The rest of DeviceService: waits, timeouts, UPnP browsing, mDNS/event services, camera streams
-/// and editor sessions that need types no runtime source here has (CanWaitForUpdate, CallSource,
-/// UpnpBrowser, EventRegistry, ServiceDiscovery, CameraStreams, EditorSession, ManualSetup).
+/// The rest of DeviceService: the UPnP event listener start and the reset of the UPnP state.
+/// The members with no layer-A type are in src/DeviceHub.Rest.cs, the SSDP search in
+/// DeviceService.Ssdp.cs (both out of the build).
 /// </summary>
 internal sealed partial class DeviceService
 {
-    public TimeSpan GetVariableTimeout(string name)
-    {
-        BaseDeviceVariable variable = this.GetVariable(name);
-        IInternalVariable command = variable as IInternalVariable;
-        BaseDeviceSource source;
-        if (command == null)
-        {
-            source = variable?.VariableSource;
-        }
-        else
-        {
-            source = command.Handler;
-        }
-        // Call sources wait 30 s; everything else, including unknown names, waits 15 s.
-        if (source is CallSource)
-        {
-            return TimeSpan.FromSeconds(30d);
-        }
-        return TimeSpan.FromSeconds(15d);
-    }
-
-    public async Task WaitForVariableAsync(string name)
-    {
-        if (string.IsNullOrEmpty(name))
-        {
-            throw new Exception("Undefined variable");
-        }
-        BaseDeviceVariable variable = this.GetVariable(name);
-        if (variable == null)
-        {
-            return;
-        }
-        BaseDeviceSource source = variable.VariableSource;
-        // Missing variables and sources that cannot wait return at once without waiting.
-        if (!source.CanWaitForUpdate())
-        {
-            return;
-        }
-        TaskCompletionSource<bool> completion = new TaskCompletionSource<bool>();
-        // Any change on the source completes the wait, not only a change of this variable;
-        // TrySetResult makes repeated events harmless.
-        EventHandler handler = (sender, e) => completion.TrySetResult(true);
-        source.AddChanged(handler);
-        try
-        {
-            try
-            {
-                // Throws TimeoutException after 15000 ms (15 s) if the source raises no change;
-                // the catch cancels the completion so the handler cannot complete it later, and
-                // the exception still reaches the caller.
-                await TaskExtensions.WithTimeout2<bool>(completion.Task, 15000);
-            }
-            catch
-            {
-                completion.TrySetCanceled();
-                throw;
-            }
-        }
-        finally
-        {
-            // Always detaches the handler, on success, timeout or cancel, so waits do not pile up
-            // handlers on the source.
-            source.RemoveChanged(handler);
-        }
-    }
-
-    partial void FindBrowseEntry(string id, ref IMediaServer result)
-    {
-        // UPnP browse entries are searched only after every device source, so a device item wins
-        // when ids collide.
-        foreach (BrowseEntry entry in UpnpBrowser.GetEntries())
-        {
-            if (entry.Id == id)
-            {
-                result = entry;
-                return;
-            }
-        }
-    }
-
-    public async Task<RecognitionResult> UploadStreamAsync(Stream stream, CancellationToken cancellationToken)
-    {
-        // Throws when no manual setup source is registered.
-        return await System.Linq.Enumerable.First<ManualSetup>(System.Linq.Enumerable.OfType<ManualSetup>(this.sources)).RecognizeAsync(stream, cancellationToken);
-    }
-
     /// <summary>
     /// Each service starts at most once per run, and only when a source of the matching type is
     /// registered. A discovery start failure leaves its flag false so a later call retries.
     /// </summary>
     partial void StartServices(CancellationToken token)
     {
-        if (!this.mediaPingersStarted)
+        this.StartServiceDiscovery(token);
+        if (!this.listenersStarted && System.Linq.Enumerable.Any(this.sources, (BaseDeviceSource x) => x is Sonos || x is UpnpRootDevice || x is WeMoLink || x is UpnpMediaServer1))
         {
-            if (System.Linq.Enumerable.Any(System.Linq.Enumerable.OfType<MdnsDeviceSource>(this.sources)) || System.Linq.Enumerable.Any(System.Linq.Enumerable.OfType<ZeroconfDeviceSource>(this.sources)))
-            {
-                try
-                {
-                    ServiceDiscovery.Start(token);
-                    this.mediaPingersStarted = true;
-                }
-                catch
-                {
-                }
-            }
-        }
-        if (!this.listenersStarted && System.Linq.Enumerable.Any(System.Linq.Enumerable.OfType<EventDrivenSource>(this.sources)))
-        {
-            EventRegistry.Start(token);
+            // The sources whose UPnP services subscribe to GENA events (UpnpServiceBase.Connect).
+            AlveMex.Net.Http.HttpServer.Start(token);
             this.listenersStarted = true;
         }
     }
 
-    /// <summary>
-    /// Marks every known entry unavailable before searching, so entries not answering again stay
-    /// unavailable. The search runs for 60, with cancellation and errors ignored.
-    /// </summary>
-    async partial void SearchUpnpDevices(CancellationToken token)
-    {
-        try
-        {
-            foreach (BrowseEntry entry in UpnpBrowser.GetEntries())
-            {
-                entry.SetAvailable(false);
-            }
-        }
-        catch
-        {
-        }
-        SsdpListener listener = new SsdpListener();
-        SsdpSearch search = new SsdpSearch("upnp:rootdevice");
-        try
-        {
-            UpnpDeviceCache.Reset();
-            listener.Start(token);
-            await search.SearchAsync(token, 60);
-        }
-        catch (TaskCanceledException)
-        {
-        }
-        catch
-        {
-        }
-    }
-
-    private EventHandler<EditorSession> StatusChangedHandler;
-
-    public void AddStatusChanged(EventHandler<EditorSession> eventHandler)
-    {
-        EventHandler<EditorSession> eventHandler2 = StatusChangedHandler;
-        EventHandler<EditorSession> eventHandler3;
-        do
-        {
-            eventHandler3 = eventHandler2;
-            EventHandler<EditorSession> value = (EventHandler<EditorSession>)Delegate.Combine(eventHandler3, eventHandler);
-            eventHandler2 = Interlocked.CompareExchange(ref StatusChangedHandler, value, eventHandler3);
-        }
-        while (eventHandler2 != eventHandler3);
-    }
-
-    public void RemoveStatusChanged(EventHandler<EditorSession> eventHandler)
-    {
-        EventHandler<EditorSession> eventHandler2 = StatusChangedHandler;
-        EventHandler<EditorSession> eventHandler3;
-        do
-        {
-            eventHandler3 = eventHandler2;
-            EventHandler<EditorSession> value = (EventHandler<EditorSession>)Delegate.Remove(eventHandler3, eventHandler);
-            eventHandler2 = Interlocked.CompareExchange(ref StatusChangedHandler, value, eventHandler3);
-        }
-        while (eventHandler2 != eventHandler3);
-    }
-
-    internal void OnStatusChanged(EditorSession args)
-    {
-        EventHandler<EditorSession> eventHandler = StatusChangedHandler;
-        if (eventHandler != null)
-        {
-            eventHandler(this, args);
-        }
-    }
+    // mDNS: layer A resolves on each source's connect through ZeroconfResolver; the B-only
+    // ServiceDiscovery start is in src/DeviceHub.Rest.cs.
+    partial void StartServiceDiscovery(CancellationToken token);
 
     partial void ResetMediaState()
     {
-        foreach (BrowseEntry entry in UpnpBrowser.GetEntries())
-        {
-            // Close failures are ignored so one bad entry cannot stop the reset.
-            try
-            {
-                entry.Close();
-            }
-            catch
-            {
-            }
-        }
-        UpnpBrowser.Clear();
-        EventRegistry.Clear();
-        UpnpDeviceCache.Clear();
+        this.ClearBrowseEntries();
+        AlveMex.Net.Http.HttpServer.ClearRequestHandlers();
+        AlveMex.Net.Upnp.UpnpLocations.Clear();
     }
 
-    partial void RestartServiceDiscovery()
-    {
-        try
-        {
-            ServiceDiscovery.Restart();
-        }
-        catch
-        {
-        }
-    }
-
-    partial void StartCameraStreams()
-    {
-        CameraStreams.Start();
-    }
-
-    /// <summary>
-    /// Camera variables of sources that have no runtime class here (Vera cameras, camera
-    /// accounts, Nest, Netatmo homes, web/access/MJPEG cameras).
-    /// </summary>
-    private IImageSource ResolveLegacySource(BaseDeviceVariable token)
-    {
-            if (token is VeraVariableInfo)
-            {
-                VeraSource veraSource = token.VariableSource as VeraSource;
-                VeraVariableInfo veraVariable = token as VeraVariableInfo;
-                return veraSource.GetCamera(veraVariable.GetDeviceId());
-            }
-            if (token is CameraAccountVariable)
-            {
-                CameraAccountSource accountSource = token.VariableSource as CameraAccountSource;
-                CameraAccountVariable accountVariable = token as CameraAccountVariable;
-                return accountSource.GetCamera(accountVariable.GetCameraId());
-            }
-            if (token is ControlItem)
-            {
-                NexusSession session = token.VariableSource as NexusSession;
-                ControlItem controlItem = token as ControlItem;
-                return session.GetCamera(controlItem.GetCameraId()) as NexusCameraSource;
-            }
-            if (token is CameraHomeVariable)
-            {
-                CameraHomeSource homeSource = token.VariableSource as CameraHomeSource;
-                CameraHomeVariable homeVariable = token as CameraHomeVariable;
-                return homeSource.GetCamera(homeVariable.GetCameraId());
-            }
-            if (token is WebCameraVariable)
-            {
-                return token.VariableSource as WebCameraSource;
-            }
-            if (token is AccessCameraVariable)
-            {
-                return token.VariableSource as AccessCameraSource;
-            }
-            if (token is MjpegVariable)
-            {
-                return token.VariableSource as MjpegSource;
-            }
-            if (token is CameraVariableAdapter)
-            {
-                return token.VariableSource as CameraSource;
-            }
-            if (token is StreamVariable)
-            {
-                return token.VariableSource as StreamSource;
-            }
-            if (token is DoorbirdVariableAccessor)
-            {
-                return token.VariableSource as DoorbirdSource;
-            }
-        return null;
-    }
+    // The UPnP browser (BrowseEntry) has no layer-A type: UPnP media servers are sources
+    // (UpnpMediaServer1). Its clear is in src/DeviceHub.Rest.cs.
+    partial void ClearBrowseEntries();
 }
 }

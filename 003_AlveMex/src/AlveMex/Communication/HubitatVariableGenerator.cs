@@ -51,9 +51,9 @@ namespace AlveMex.Communication
         /// dotted path unchanged, e.g. "AudioTrackData.Title", because it does not pass through
         /// ConvertToCamelCase.
         /// </summary>
-        private HubitatVariable CreateAudioTrackDataVariable(string deviceId, string attribute)
+        private AlveMex.Data.HubitatVariable CreateAudioTrackDataVariable(string deviceId, string attribute)
         {
-            return new HubitatVariable
+            return new AlveMex.Data.HubitatVariable
                        {
                            DeviceId = deviceId,
                            Capability = "AudioTrackData",
@@ -72,7 +72,7 @@ namespace AlveMex.Communication
         /// </summary>
         protected override AlveMex.Data.BaseDeviceVariable CreateLastChangedVariable(Device device, string attribute)
         {
-            return new HubitatVariable
+            return new AlveMex.Data.HubitatVariable
             {
                 DeviceId = device.Id,
                 Capability = null,
@@ -141,7 +141,7 @@ namespace AlveMex.Communication
         /// </summary>
         protected override AlveMex.Data.BaseDeviceVariable CreateCustomAttributeVariable(Device device, string deviceId, string attribute)
         {
-            return new HubitatVariable
+            return new AlveMex.Data.HubitatVariable
                        {
                            DeviceId = deviceId, 
                            Attribute = attribute
@@ -166,11 +166,11 @@ namespace AlveMex.Communication
         /// Only the attribute is camelCased. The capability is passed through as written, e.g.
         /// "PresenceSensor" stays PascalCase.
         /// </summary>
-        private HubitatVariable CreateHubitatVariable(string deviceId,
+        private AlveMex.Data.HubitatVariable CreateHubitatVariable(string deviceId,
             string capability,
             string attribute)
         {
-            return new HubitatVariable
+            return new AlveMex.Data.HubitatVariable
                        {
                            DeviceId = deviceId,
                            Capability = capability,
@@ -486,7 +486,7 @@ namespace AlveMex.Communication
         /// </summary>
         protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
         {
-            HubitatVariable variable = this.CreateHubitatVariable(
+            AlveMex.Data.HubitatVariable variable = this.CreateHubitatVariable(
                 device.Id, nameof(Capabilities.MediaPlayback), attribute:"status");
             return new AlveMex.Data.SmartThingsLegacyMusicPlaybackVariable(variable);
         }

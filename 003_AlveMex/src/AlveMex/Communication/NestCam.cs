@@ -342,7 +342,7 @@ namespace AlveMex.Communication
 
         public string GetDefaultItemClickCommand(IMediaServer server, string containerId)
         {
-            return MediaBrowserCommand.PlayNow.ToString();
+            return "PlayNow";
         }
 
         public NowPlayingInfo GetNowPlaying(NowPlayingInfo info)

@@ -103,7 +103,7 @@ namespace AlveMex.Communication
             
       if (devices != null && devices.Length > 0)
       {
-        var device = new Sonos();
+        var device = new AlveMex.Data.Sonos();
 
         return new List<AlveMex.Data.BaseDeviceSource>
         {

@@ -240,7 +240,7 @@ namespace AlveMex.Communication
         /// Builds the hub variable from the device id, which holds a type and an id separated by
         /// ':'.
         /// </summary>
-        private WinkVariable CreateWinkVariable(Device device, string deviceId, string attribute, bool useDesiredStateAsStatus = false)
+        private AlveMex.Data.WinkVariable CreateWinkVariable(Device device, string deviceId, string attribute, bool useDesiredStateAsStatus = false)
         {
             string deviceType;
             string actualDeviceId;
@@ -249,7 +249,7 @@ namespace AlveMex.Communication
             ParseDeviceInfo(device.Id, out deviceType, out actualDeviceId, ':');
             if (device is DeviceGroup)
             {
-                return new WinkVariable()
+                return new AlveMex.Data.WinkVariable()
                 {
                     ControlType = AlveMex.Data.WinkControlType.Group,
                     GroupID = actualDeviceId,
@@ -259,7 +259,7 @@ namespace AlveMex.Communication
             }
             else if (device is DeviceScene)
             {
-                return new WinkVariable()
+                return new AlveMex.Data.WinkVariable()
                 {
                     ControlType = AlveMex.Data.WinkControlType.Scene,
                     SceneID = actualDeviceId
@@ -267,7 +267,7 @@ namespace AlveMex.Communication
             }
             else
             {
-                return new WinkVariable()
+                return new AlveMex.Data.WinkVariable()
                 {
                     ControlType = AlveMex.Data.WinkControlType.Device,
                     DeviceID = actualDeviceId,

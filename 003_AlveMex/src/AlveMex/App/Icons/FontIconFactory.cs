@@ -20,22 +20,24 @@ namespace AlveMex.App.Icons
         public static bool TryGetFontIcon(string icon, out string? fontFamily, out string? glyph, string? library = null)
         {
             // Enum.TryParse also accepts numeric strings such as "3", and comma-separated names
-            // that combine member values. Either one can produce a symbol that has no case, so
-            // GetFontIcon can still throw NotSupportedException even though this method returns a
-            // bool.
+            // that combine member values. A symbol with no glyph case gives false, as an unknown
+            // name does.
             if (Enum.TryParse(icon, out FontSymbol symbol))
             {
-                (fontFamily, glyph) = GetFontIcon(symbol, library);
-                return true;
+                try
+                {
+                    (fontFamily, glyph) = GetFontIcon(symbol, library);
+                    return true;
+                }
+                catch (NotSupportedException)
+                {
+                }
             }
-            else
-            {
-                // Both out values are null on failure, so callers must check the return value
-                // before using them.
-                fontFamily = null;
-                glyph = null;
-                return false;
-            }
+            // Both out values are null on failure, so callers must check the return value
+            // before using them.
+            fontFamily = null;
+            glyph = null;
+            return false;
         }
 
         /// <summary>

@@ -30,6 +30,12 @@ using ZipatoClient = AlveMex.Data.ZipatoClient;
 using CasetaClient = AlveMex.Data.CasetaClient;
 using Directv = AlveMex.Data.Directv;
 using VeraController = AlveMex.Data.VeraController;
+using KasaClient = AlveMex.Data.KasaClient;
+using Ewelink = AlveMex.Data.Ewelink;
+using HubitatHub = AlveMex.Data.HubitatHub;
+using WinkHub = AlveMex.Data.WinkHub;
+using NestClient = AlveMex.Data.NestClient;
+using Sonos = AlveMex.Data.Sonos;
 
 namespace AlveMex.App.Pages
 {

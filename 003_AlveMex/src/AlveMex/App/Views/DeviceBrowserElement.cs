@@ -9,16 +9,24 @@ using View = Xamarin.Forms.View;
 namespace AlveMex.App.Views
 {
     /// <summary>
-    /// The devices of a group as tiles in rows of Columns; a tap opens the device's details.
-    /// IsDirty is set when the group's devices change and cleared by UpdateView.
+    /// The devices of a group as tiles in rows of as many as fit (at most Columns); a tap opens the
+    /// device's details. IsDirty is set when the group or its devices change and cleared by UpdateView.
     /// </summary>
     class DeviceBrowserElement : ContentView
     {
         public static readonly BindableProperty IsEmptyProperty = BindableProperty.Create(nameof(IsEmpty), typeof(bool), typeof(DeviceBrowserElement), true);
+        public static readonly BindableProperty DeviceGroupProperty = BindableProperty.Create(nameof(DeviceGroup), typeof(string), typeof(DeviceBrowserElement), null, propertyChanged: OnGroupChanged);
+        public static readonly BindableProperty GroupProperty = BindableProperty.Create(nameof(Group), typeof(string), typeof(DeviceBrowserElement), null, propertyChanged: OnGroupChanged);
+        public static readonly BindableProperty HorizontalContentAlignmentProperty = BindableProperty.Create(nameof(HorizontalContentAlignment), typeof(LayoutAlignment), typeof(DeviceBrowserElement), LayoutAlignment.Fill);
+        public static readonly BindableProperty VerticalContentAlignmentProperty = BindableProperty.Create(nameof(VerticalContentAlignment), typeof(LayoutAlignment), typeof(DeviceBrowserElement), LayoutAlignment.Fill);
 
         private readonly double _itemWidth;
         private readonly double _itemHeight;
         private readonly int _columns;
+        private readonly double _spacingH;
+        private readonly double _spacingV;
+        private int _shownColumns;
+        private bool _itemsFetched;
         private Group _group;
         private bool _isDirty = true;
 
@@ -31,7 +39,42 @@ namespace AlveMex.App.Views
             _columns = Math.Min(columns, maxColumns);
         }
 
-        public string Group { get; set; }
+        /// <summary>
+        /// A page's device browser: tiles of the given size and spacing, as many columns as fit.
+        /// </summary>
+        public DeviceBrowserElement(double itemWidth, double itemHeight, double spacingH, double spacingV)
+            : this(itemWidth, itemHeight, int.MaxValue, int.MaxValue)
+        {
+            _spacingH = spacingH;
+            _spacingV = spacingV;
+        }
+
+        /// <summary>
+        /// The group collection that holds Group; when empty, Group is looked up in every collection.
+        /// </summary>
+        public string DeviceGroup
+        {
+            get { return (string)GetValue(DeviceGroupProperty); }
+            set { SetValue(DeviceGroupProperty, value); }
+        }
+
+        public string Group
+        {
+            get { return (string)GetValue(GroupProperty); }
+            set { SetValue(GroupProperty, value); }
+        }
+
+        public LayoutAlignment HorizontalContentAlignment
+        {
+            get { return (LayoutAlignment)GetValue(HorizontalContentAlignmentProperty); }
+            set { SetValue(HorizontalContentAlignmentProperty, value); }
+        }
+
+        public LayoutAlignment VerticalContentAlignment
+        {
+            get { return (LayoutAlignment)GetValue(VerticalContentAlignmentProperty); }
+            set { SetValue(VerticalContentAlignmentProperty, value); }
+        }
 
         public bool IsEmpty
         {
@@ -53,6 +96,18 @@ namespace AlveMex.App.Views
         }
 
         /// <summary>
+        /// A group named after the items were fetched is looked up at once.
+        /// </summary>
+        private static void OnGroupChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var element = (DeviceBrowserElement)bindable;
+
+            if (element._itemsFetched)
+                element.UpdateItems();
+            element.IsDirty = true;
+        }
+
+        /// <summary>
         /// Looks the group up again and watches its device list.
         /// </summary>
         public void UpdateItems()
@@ -60,7 +115,9 @@ namespace AlveMex.App.Views
             if (_group?.Devices != null)
                 _group.Devices.CollectionChanged -= Devices_CollectionChanged;
 
-            _group = Data.Groups.GetGroup(Group);
+            _itemsFetched = true;
+            var collection = string.IsNullOrEmpty(DeviceGroup) ? null : Data.Groups.Current?.Collections.FirstOrDefault(c => c.Name == DeviceGroup);
+            _group = collection != null ? collection.Groups?.FirstOrDefault(g => g.Name == Group) : Data.Groups.GetGroup(Group);
 
             if (_group?.Devices != null)
                 _group.Devices.CollectionChanged += Devices_CollectionChanged;
@@ -98,10 +155,31 @@ namespace AlveMex.App.Views
             return null;
         }
 
+        /// <summary>
+        /// As many tiles as fit the width (the screen's before the first layout), at most Columns.
+        /// </summary>
+        private int GetColumns(double width)
+        {
+            if (width <= 0)
+                width = Xamarin.Forms.Device.Info.ScaledScreenSize.Width;
+
+            return Math.Max(1, Math.Min(_columns, (int)((width + _spacingH) / (_itemWidth + _spacingH))));
+        }
+
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+
+            // Tiles shown in another column count than the new width holds are placed again.
+            if (_shownColumns != 0 && GetColumns(width) != _shownColumns)
+                UpdateView();
+        }
+
         public void UpdateView()
         {
-            var grid = new Xamarin.Forms.Grid { ColumnSpacing = 0, RowSpacing = 0 };
+            var grid = new Xamarin.Forms.Grid { ColumnSpacing = _spacingH, RowSpacing = _spacingV, HorizontalOptions = new LayoutOptions(HorizontalContentAlignment, false), VerticalOptions = new LayoutOptions(VerticalContentAlignment, false) };
             var devices = _group?.Devices?.ToArray() ?? new GroupDevice[0];
+            _shownColumns = GetColumns(Width);
 
             for (int i = 0; i < devices.Length; i++)
             {
@@ -126,7 +204,7 @@ namespace AlveMex.App.Views
 
                 tile.WidthRequest = _itemWidth;
                 tile.HeightRequest = _itemHeight;
-                grid.Children.Add(tile, i % _columns, i / _columns);
+                grid.Children.Add(tile, i % _shownColumns, i / _shownColumns);
             }
 
             Content = grid;

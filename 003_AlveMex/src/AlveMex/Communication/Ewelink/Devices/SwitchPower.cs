@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 
-namespace AlveMex.Communication.Ewelink.Devices
+namespace AlveMex.Communication
 {
     /// <summary>
     /// Exposes one outlet device whose switch state and power, voltage and current readings are

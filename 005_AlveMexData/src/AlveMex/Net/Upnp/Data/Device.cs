@@ -100,6 +100,12 @@ namespace AlveMex.Net.Upnp.Data
         public string RoomName { get; set; }
 
         /// <summary>
+        /// The firmware version a Sonos player reports.
+        /// </summary>
+        [XmlElement("softwareVersion")]
+        public string SoftwareVersion { get; set; }
+
+        /// <summary>
         /// The port of the device's web API.
         /// </summary>
         [XmlElement("X_WebAPIPort", Namespace = "http://www.dmglobal.com")]

@@ -1,13 +1,17 @@
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Objects;
 using System;
 using System.Collections.Generic;
 using AlveMex.Data;
 using Newtonsoft.Json.Linq;
 
+namespace AlveMex.Communication
+{
 /// <summary>
 /// Device with two controllers: 0 for the light, 1 for the fan; keeps the last known state and
 /// pushes it to the controls on refresh.
 /// </summary>
-internal sealed class LightAndFanDevice : UpnpEntity
+internal sealed class LightAndFanDevice : EwelinkDevice
 {
     private int brightness;
     private string switchValue;
@@ -15,25 +19,34 @@ internal sealed class LightAndFanDevice : UpnpEntity
     private string fanSwitchValue;
     private int powerLevel;
 
-    public LightAndFanDevice(string uuid, string name, DeviceContext context)
+    public LightAndFanDevice(string uuid, string name, EwelinkUiid context)
         : base(uuid, name, context)
     {
     }
 
-    internal override IEnumerable<Device> Children
+    internal override IEnumerable<Data.Device> CreateDeviceObjects()
     {
-        get
-        {
-            // Leaf device; enumerating always yields nothing.
-            yield break;
-        }
+        // Controller 0 is the light, controller 1 the fan.
+        var light = new DeviceBuilder(CreateDeviceObjectId(0));
+        light.Name = Name;
+        light.IsSwitch = true;
+        light.IsSwitchLevel = true;
+        light.IsColorControl = true;
+        light.SwitchType = SwitchType.Light;
+        yield return light.Build();
+        var fan = new DeviceBuilder(CreateDeviceObjectId(1));
+        fan.Name = Name + " Fan";
+        fan.IsSwitch = true;
+        fan.IsFanSpeed = true;
+        fan.SwitchType = SwitchType.Switch;
+        yield return fan.Build();
     }
 
     /// <summary>
     /// Maps a control change to the device's JSON command; any unknown controller, property or fan
     /// speed throws NotSupportedException.
     /// </summary>
-    internal override JObject BuildJson(string eventName, int h, string property, string value)
+    internal override JObject GetChangeRequestParams(string eventName, int h, string property, string value)
     {
         switch (h)
         {
@@ -45,7 +58,7 @@ internal sealed class LightAndFanDevice : UpnpEntity
                     {
                         int lightR, lightG, lightB;
                         // Colour commands also set lightmode 2 alongside the three channels.
-                        ColorConversion.ParseHexRgb(value, out lightR, out lightG, out lightB);
+                        ColorConverter.HexToRgb(value, out lightR, out lightG, out lightB);
                         return new JObject
                         {
                             { "lightmode", 2 },
@@ -114,11 +127,11 @@ internal sealed class LightAndFanDevice : UpnpEntity
         }
     }
 
-    internal override void ProcessJson(JObject jObject)
+    internal override void LoadState(JObject jObject)
     {
         // Each key is optional; only keys present in the reply overwrite the cached state, so
         // partial replies keep older values.
-        base.ProcessJson(jObject);
+        base.LoadState(jObject);
 
         JToken jLevel;
         if (jObject.TryGetValue("lightbright", out jLevel))
@@ -139,7 +152,7 @@ internal sealed class LightAndFanDevice : UpnpEntity
             && jObject.TryGetValue("lightGcolor", out jLightGreenColor)
             && jObject.TryGetValue("lightBcolor", out jLightBlueColor))
         {
-            this.color = ColorConversion.RgbToHex((int)jLightRedColor, (int)jLightGreenColor, (int)jLightBlueColor);
+            this.color = ColorConverter.RGBToHex((int)jLightRedColor, (int)jLightGreenColor, (int)jLightBlueColor);
         }
 
         JToken jFanSwitch;
@@ -157,12 +170,12 @@ internal sealed class LightAndFanDevice : UpnpEntity
     }
 
     /// <summary>
-    /// Applies a local change optimistically, mirroring BuildJson; unknown properties or speeds are
+    /// Applies a local change optimistically, mirroring GetChangeRequestParams; unknown properties or speeds are
     /// ignored here rather than throwing.
     /// </summary>
-    internal override void UpdateProperty(string eventName, int h, string property, string value)
+    internal override void OnSuccessfulChangeRequest(string eventName, int h, string property, string value)
     {
-        base.UpdateProperty(eventName, h, property, value);
+        base.OnSuccessfulChangeRequest(eventName, h, property, value);
 
         if (h == 0) // Lighting
         {
@@ -208,37 +221,37 @@ internal sealed class LightAndFanDevice : UpnpEntity
         }
     }
 
-    internal override void Refresh()
+    internal override void UpdateVariables()
     {
-        base.Refresh();
+        base.UpdateVariables();
 
-        foreach (DeviceProperty2 c in GetItems())
+        foreach (EwelinkVariable c in Variables)
         {
-            if (c.Controller == 0) // Lighting
+            if (c.Channel == 0) // Lighting
             {
-                switch (c.Name)
+                switch (c.Attribute)
                 {
                     case "color":
                     {
-                        c.Value = color;
+                        c.SetVariable(color);
                         break;
                     }
                     case "level":
                     {
-                        c.Value = this.brightness.ToString();
+                        c.SetVariable(this.brightness.ToString());
                         break;
                     }
                     case "switch":
-                        c.Value = this.switchValue;
+                        c.SetVariable(this.switchValue);
                         break;
                 }
             }
-            else if (c.Controller == 1) // Controls
+            else if (c.Channel == 1) // Controls
             {
-                switch (c.Name)
+                switch (c.Attribute)
                 {
                     case "switch":
-                        c.Value = this.fanSwitchValue;
+                        c.SetVariable(this.fanSwitchValue);
                         break;
                     case "fanSpeed":
                     {
@@ -249,10 +262,10 @@ internal sealed class LightAndFanDevice : UpnpEntity
                             switch (this.powerLevel)
                             {
                                 case 1:
-                                    c.Value = "Low";
+                                    c.SetVariable("Low");
                                     break;
                                 case 2:
-                                    c.Value = "High";
+                                    c.SetVariable("High");
                                     break;
                             }
                         }
@@ -260,7 +273,7 @@ internal sealed class LightAndFanDevice : UpnpEntity
                         {
                             // Any switch value other than "on", including null before a first
                             // reply, shows as Off.
-                            c.Value = "Off";
+                            c.SetVariable("Off");
                         }
                         break;
                     }
@@ -268,4 +281,5 @@ internal sealed class LightAndFanDevice : UpnpEntity
             }
         }
     }
+}
 }

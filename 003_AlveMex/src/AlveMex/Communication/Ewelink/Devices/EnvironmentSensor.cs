@@ -1,29 +1,38 @@
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Objects;
+using System;
 using System.Collections.Generic;
 using AlveMex.Data;
 using Newtonsoft.Json.Linq;
 
-internal sealed class EnvironmentSensor : UpnpEntity
+namespace AlveMex.Communication
+{
+internal sealed class EnvironmentSensor : EwelinkDevice
 {
     private string temperature, humidity, dust, light, noise;
-    public EnvironmentSensor(string address, string dataType, DeviceContext parent) : base(address, dataType, parent) { }
+    public EnvironmentSensor(string address, string dataType, EwelinkUiid parent) : base(address, dataType, parent) { }
     /// <summary>
     /// Returns null when the parent has no source.
     /// </summary>
-    internal override IEnumerable<Device> Destination()
+    internal override IEnumerable<Data.Device> CreateDeviceObjects()
     {
-        return Parent().Source()?.Devices;
+        var builder = new DeviceBuilder(CreateDeviceObjectId());
+        builder.Name = Name;
+        builder.IsTemperatureMeasurement = true;
+        builder.IsRelativeHumidityMeasurement = true;
+        yield return builder.Build();
     }
     /// <summary>
     /// Only keys present in the payload overwrite a stored value, so a partial update keeps the
     /// earlier readings. The JSON key "dusty" fills the dust field.
     /// </summary>
-    internal override void ProcessJson(JObject jObject)
+    internal override void LoadState(JObject jObject)
     {
-        base.ProcessJson(jObject);
+        base.LoadState(jObject);
         if (jObject.TryGetValue("humidity", out JToken token))
-            humidity = JsonPathHelper.GetString(token);
+            humidity = token.ToStandardizedString();
         if (jObject.TryGetValue("temperature", out JToken jToken))
-            this.temperature = JsonPathHelper.GetString(jToken);
+            this.temperature = jToken.ToStandardizedString();
         if (jObject.TryGetValue("dusty", out JToken dryToken))
             dust = dryToken?.ToString();
         if (jObject.TryGetValue("light", out JToken lightToken))
@@ -35,29 +44,30 @@ internal sealed class EnvironmentSensor : UpnpEntity
     /// Copies the stored readings onto bindings whose label matches a JSON key. Other labels are
     /// left untouched.
     /// </summary>
-    internal override void Refresh()
+    internal override void UpdateVariables()
     {
-        base.Refresh();
-        foreach (DeviceProperty2 binding in GetItems())
+        base.UpdateVariables();
+        foreach (EwelinkVariable binding in Variables)
         {
-            switch (binding.Label())
+            switch (binding.Attribute)
             {
                 case "humidity":
-                    binding.Value(humidity);
+                    binding.SetVariable(humidity);
                     break;
                 case "temperature":
-                    binding.Value(temperature);
+                    binding.SetVariable(temperature);
                     break;
                 case "dusty":
-                    binding.Value(dust);
+                    binding.SetVariable(dust);
                     break;
                 case "light":
-                    binding.Value(light);
+                    binding.SetVariable(light);
                     break;
                 case "noise":
-                    binding.Value(noise);
+                    binding.SetVariable(noise);
                     break;
             }
         }
     }
+}
 }

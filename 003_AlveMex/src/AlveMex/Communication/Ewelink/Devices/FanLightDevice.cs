@@ -1,3 +1,5 @@
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Objects;
 using System;
 using System.Collections.Generic;
 using AlveMex.App;
@@ -11,12 +13,14 @@ using Newtonsoft.Json.Linq;
 using System.Collections;
 using Device = AlveMex.Data.Device;
 
+namespace AlveMex.Communication
+{
 /// <summary>
 /// Speaks two JSON formats. One is a "switches" array with outlet 0 for the light, 1 for the fan,
-/// and 2 and 3 encoding speed. The other is a "light"/"fan"/"speed" object, chosen once ProcessJson
+/// and 2 and 3 encoding speed. The other is a "light"/"fan"/"speed" object, chosen once LoadState
 /// sees those keys.
 /// </summary>
-internal sealed class FanLightDevice : UpnpEntity
+internal sealed class FanLightDevice : EwelinkDevice
 {
     private int fanSpeed;
     private string lightState;
@@ -26,22 +30,27 @@ internal sealed class FanLightDevice : UpnpEntity
     /// </summary>
     private bool usesFanLightFormat;
 
-    public FanLightDevice(string id, string name, DeviceContext context)
+    public FanLightDevice(string id, string name, EwelinkUiid context)
       : base(id, name, context)
     {
     }
 
-    public override bool IsSupported => true;
+    public bool IsSupported => true;
 
-    internal override IEnumerable<Device> GetDevices()
+    internal override IEnumerable<Data.Device> CreateDeviceObjects()
     {
-      foreach (ph item in this.GetItems())
-      {
-        yield return (Device) item.hhv();
-        // In the light/fan format only the first item is exposed as a device.
-        if (this.usesFanLightFormat)
-          break;
-      }
+        // Outlet 0 is the light, outlet 1 the fan.
+        var light = new DeviceBuilder(CreateDeviceObjectId(0));
+        light.Name = Name;
+        light.IsSwitch = true;
+        light.SwitchType = SwitchType.Light;
+        yield return light.Build();
+        var fan = new DeviceBuilder(CreateDeviceObjectId(1));
+        fan.Name = Name + " Fan";
+        fan.IsSwitch = true;
+        fan.IsFanSpeed = true;
+        fan.SwitchType = SwitchType.Switch;
+        yield return fan.Build();
     }
 
     /// <summary>
@@ -49,10 +58,10 @@ internal sealed class FanLightDevice : UpnpEntity
     /// "fan". Low, Medium and High turn the fan on with speed 1, 2 or 3. Any other combination
     /// throws NotSupportedException.
     /// </summary>
-    internal override JObject BuildJsonWithDefaults(string id, int outlet, string propertyName, string value)
+    internal override JObject GetLocalChangeRequestParams(string id, int outlet, string propertyName, string value)
     {
       if (!this.usesFanLightFormat)
-        return base.BuildJsonWithDefaults(id, outlet, propertyName, value);
+        return base.GetLocalChangeRequestParams(id, outlet, propertyName, value);
       if (outlet == 0)
       {
         if (propertyName == "switch")
@@ -108,7 +117,7 @@ internal sealed class FanLightDevice : UpnpEntity
     /// Switch format: every command resends all four outlets, carrying the current light, fan and
     /// speed bits with only the changed value replaced.
     /// </summary>
-    internal override JObject BuildJson(string id, int outlet, string propertyName, string value)
+    internal override JObject GetChangeRequestParams(string id, int outlet, string propertyName, string value)
     {
       string light = this.lightState;
       string fan = this.fanState;
@@ -195,9 +204,9 @@ internal sealed class FanLightDevice : UpnpEntity
       };
     }
 
-    internal override void ProcessJson(JObject json)
+    internal override void LoadState(JObject json)
     {
-      base.ProcessJson(json);
+      base.LoadState(json);
       JToken jtoken1;
       // A "switches" array returns early, so light, fan or speed keys in the same message are
       // ignored and the format flag is left alone.
@@ -257,16 +266,16 @@ internal sealed class FanLightDevice : UpnpEntity
       if (!json.TryGetValue("speed", out jtoken5))
         return;
       this.usesFanLightFormat = true;
-      // Expected to be 1 to 3. Any other number leaves Refresh showing no speed label.
+      // Expected to be 1 to 3. Any other number leaves UpdateVariables showing no speed label.
       this.fanSpeed = (int) jtoken5;
     }
 
     /// <summary>
-    /// Mirrors a sent value into local state so Refresh shows it without a new ProcessJson.
+    /// Mirrors a sent value into local state so UpdateVariables shows it without a new LoadState.
     /// </summary>
-    internal override void OnValueSet(string id, int outlet, string propertyName, string value)
+    internal override void OnSuccessfulChangeRequest(string id, int outlet, string propertyName, string value)
     {
-      base.OnValueSet(id, outlet, propertyName, value);
+      base.OnSuccessfulChangeRequest(id, outlet, propertyName, value);
       if (outlet == 0)
       {
         if (propertyName != "switch")
@@ -315,40 +324,40 @@ internal sealed class FanLightDevice : UpnpEntity
       }
     }
 
-    internal override void Refresh()
+    internal override void UpdateVariables()
     {
-      base.Refresh();
-      foreach (DeviceProperty2 property in this.GetItems())
+      base.UpdateVariables();
+      foreach (EwelinkVariable property in Variables)
       {
-        if (property.gcc() == 0)
+        if (property.Channel == 0)
         {
-          if (property.c() == "switch")
-            property.d(this.lightState);
+          if (property.Attribute == "switch")
+            property.SetVariable(this.lightState);
         }
-        else if (property.gcc() == 1)
+        else if (property.Channel == 1)
         {
-          switch (property.c())
+          switch (property.Attribute)
           {
             case "switch":
-              property.d(this.fanState);
+              property.SetVariable(this.fanState);
               continue;
             case "fanSpeed":
               // Reports Off whenever the fan is not "on", whatever speed is stored.
               if (!(this.fanState == "on"))
               {
-                property.d("Off");
+                property.SetVariable("Off");
                 continue;
               }
               switch (this.fanSpeed)
               {
                 case 1:
-                  property.d("Low");
+                  property.SetVariable("Low");
                   continue;
                 case 2:
-                  property.d("Medium");
+                  property.SetVariable("Medium");
                   continue;
                 case 3:
-                  property.d("High");
+                  property.SetVariable("High");
                   continue;
                 default:
                   continue;
@@ -359,4 +368,5 @@ internal sealed class FanLightDevice : UpnpEntity
         }
       }
     }
+}
 }

@@ -1,11 +1,14 @@
 using System;
 
+namespace AlveMex.Communication
+{
+
 /// <summary>
 /// Variable node for a Hubitat device attribute; all getters read the underlying data object.
 /// </summary>
-internal sealed class HubitatVariableNode : VariableBase
+internal sealed class HubitatVariable : BaseDeviceVariable
 {
-  public HubitatVariableNode(AlveMex.Data.HubitatVariable variable) :
+  public HubitatVariable(AlveMex.Data.HubitatVariable variable) :
     base (variable)
   {
   }
@@ -32,17 +35,18 @@ internal sealed class HubitatVariableNode : VariableBase
 
   public AlveMex.Data.HubitatVariable GetVariable()
   {
-    return VariableData() as AlveMex.Data.HubitatVariable;
+    return Data as AlveMex.Data.HubitatVariable;
   }
 
   /// <summary>
   /// Valid only when an attribute name is set.
   /// </summary>
-  public override bool IsValid()
+  public bool IsValid()
   {
     if (!string.IsNullOrEmpty(GetAttribute()))
       return true;
 
     return false;
   }
+}
 }

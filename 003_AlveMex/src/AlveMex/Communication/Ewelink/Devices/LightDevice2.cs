@@ -1,3 +1,5 @@
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Objects;
 using AlveMex.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -5,13 +7,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace AlveMex.Communication
+{
 /// <summary>
 /// Light driven through five channel values: channels 0 and 1 hold the two white channels, and
 /// channels 2 to 4 hold red, green and blue.
 /// </summary>
-internal sealed class LightDevice2 : UpnpEntity
+internal sealed class LightDevice2 : EwelinkDevice
 {
-    public LightDevice2(string type, string variableData, DeviceContext context) : base(type, variableData, context)
+    public LightDevice2(string type, string variableData, EwelinkUiid context) : base(type, variableData, context)
     {
     }
 
@@ -19,7 +23,7 @@ internal sealed class LightDevice2 : UpnpEntity
 
     /// <summary>
     /// Last known state, filled from incoming JSON or from writes, and pushed to variables by
-    /// Refresh.
+    /// UpdateVariables.
     /// </summary>
     private int _level;
     private string _color;
@@ -33,7 +37,7 @@ internal sealed class LightDevice2 : UpnpEntity
     /// Builds the command for one write. Level and colour temperature share a path because each
     /// needs the other's current value to set the white channels.
     /// </summary>
-    internal override JObject BuildJson(string cType, int cNum, string cName, string variableValue)
+    internal override JObject GetChangeRequestParams(string cType, int cNum, string cName, string variableValue)
     {
         int level;
         int colorTempMode;
@@ -61,7 +65,7 @@ internal sealed class LightDevice2 : UpnpEntity
                     else
                         colorTempMode = 2;
 
-                    // Holds the chosen mode so that UpdateStateWithData can apply it once the
+                    // Holds the chosen mode so that OnSuccessfulChangeRequest can apply it once the
                     // write goes through. _colorTempMode itself is left unchanged here.
                     _colorTempLevel = colorTempMode;
                 }
@@ -104,7 +108,7 @@ internal sealed class LightDevice2 : UpnpEntity
                 };
             case "color":
                 // convert hex to rgb
-                ColorConversion.ParseHexRgb(variableValue, out int r, out int g, out int b);
+                ColorConverter.HexToRgb(variableValue, out int r, out int g, out int b);
 
                 return new JObject()
                 {
@@ -124,9 +128,9 @@ internal sealed class LightDevice2 : UpnpEntity
     /// Reads a device report. When "zyx_mode" is absent, the mode is inferred from which channels
     /// are present.
     /// </summary>
-    internal override void ProcessJson(JObject j)
+    internal override void LoadState(JObject j)
     {
-        base.ProcessJson(j);
+        base.LoadState(j);
 
         int mode;
 
@@ -169,7 +173,7 @@ internal sealed class LightDevice2 : UpnpEntity
                 int g = (int)j["channel3"];
                 int b = (int)j["channel4"];
 
-                _color = ColorConversion.RgbToHex(r, g, b);
+                _color = ColorConverter.RGBToHex(r, g, b);
                 break;
         }
         
@@ -182,9 +186,9 @@ internal sealed class LightDevice2 : UpnpEntity
     /// <summary>
     /// Records the value that was written, so the state holds it until the next device report.
     /// </summary>
-    internal override void UpdateStateWithData(string cType, int cNum, string cName, string variableValue)
+    internal override void OnSuccessfulChangeRequest(string cType, int cNum, string cName, string variableValue)
     {
-        base.UpdateStateWithData(cType, cNum, cName, variableValue);
+        base.OnSuccessfulChangeRequest(cType, cNum, cName, variableValue);
 
         switch (cName)
         {
@@ -195,7 +199,7 @@ internal sealed class LightDevice2 : UpnpEntity
                 _color = variableValue;
                 break;
             case "colorTemp":
-                // Applies the mode that BuildJson worked out from the requested temperature.
+                // Applies the mode that GetChangeRequestParams worked out from the requested temperature.
                 _colorTempMode = _colorTempLevel;
                 break;
             case "switch":
@@ -216,23 +220,23 @@ internal sealed class LightDevice2 : UpnpEntity
     /// Pushes the cached state into each bound variable. Names that are not handled here are
     /// skipped.
     /// </summary>
-    internal override void Refresh()
+    internal override void UpdateVariables()
     {
-        base.Refresh();
-        foreach (DeviceProperty2 variable in GetItems())
+        base.UpdateVariables();
+        foreach (EwelinkVariable variable in Variables)
         {
-            switch (variable.GetVariableName())
+            switch (variable.Attribute)
             {
                 case "level":
-                    variable.SetVariableValue(_level.ToString());
+                    variable.SetVariable(_level.ToString());
                     break;
                 case "color":
-                    variable.SetVariableValue(_color);
+                    variable.SetVariable(_color);
                     break;
                 case "colorTemp":
                     string v;
                     // Each mode reports one fixed temperature: mode 1 is 6500, mode 3 is 2800, and
-                    // any other mode is 4500. These values fall inside the ranges BuildJson uses,
+                    // any other mode is 4500. These values fall inside the ranges GetChangeRequestParams uses,
                     // so writing one back gives the same mode.
                     switch (_colorTempMode)
                     {
@@ -246,10 +250,10 @@ internal sealed class LightDevice2 : UpnpEntity
                             v = "4500";
                             break;
                     }
-                    variable.SetVariableValue(v);
+                    variable.SetVariable(v);
                     break;
                 case "switch":
-                    variable.SetVariableValue(_switch);
+                    variable.SetVariable(_switch);
                     break;
                 default:
                     continue;
@@ -260,41 +264,18 @@ internal sealed class LightDevice2 : UpnpEntity
     #endregion
 
     /// <summary>
-    /// The four variables this light exposes. Each name must match the cName cases handled above.
+    /// The light with the four attributes handled above: level, color, colorTemp and switch.
     /// </summary>
-    internal override IEnumerable<Device> GetSelectableDevices()
+    internal override IEnumerable<Data.Device> CreateDeviceObjects()
     {
-        yield return new Device()
-        {
-            FriendlyName = "Level",
-            Name = "level",
-            VariableType = VariableType.Level,
-            IsReadable = true,
-            IsWritable = true,
-        };
-        yield return new Device()
-        {
-            FriendlyName = "Color",
-            Name = "color",
-            VariableType = VariableType.Color,
-            IsReadable = true,
-            IsWritable = true,
-        };
-        yield return new Device()
-        {
-            FriendlyName = "Color Temp",
-            Name = "colorTemp",
-            VariableType = VariableType.ColorTemp,
-            IsReadable = true,
-            IsWritable = true,
-        };
-        yield return new Device()
-        {
-            FriendlyName = "On/Off",
-            Name = "switch",
-            VariableType = VariableType.OnOffSwitch,
-            IsReadable = true,
-            IsWritable = true,
-        };
+        var builder = new DeviceBuilder(CreateDeviceObjectId());
+        builder.Name = Name;
+        builder.IsSwitch = true;
+        builder.IsSwitchLevel = true;
+        builder.IsColorControl = true;
+        builder.IsColorTemperature = true;
+        builder.SwitchType = SwitchType.Light;
+        yield return builder.Build();
     }
+}
 }

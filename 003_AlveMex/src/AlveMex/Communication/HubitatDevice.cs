@@ -4,16 +4,19 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
+namespace AlveMex.Communication
+{
+
 /// <summary>
 /// Holds one hub device's attribute nodes, refresh times and color, and turns app values into hub
 /// command strings. Hue and saturation start at 100 so the color hex is full color until the hub
 /// reports otherwise.
 /// </summary>
-internal sealed class Device2
+internal sealed class HubitatDevice
 {
     private string temperatureUnit;
     private readonly string name;
-    private readonly List<HubitatVariableNode> attributes;
+    private readonly List<HubitatVariable> attributes;
     private bool loaded;
     private DateTime lastUpdated;
     private DateTime lastRequested;
@@ -22,10 +25,10 @@ internal sealed class Device2
     private double hue = 100.0;
     private double saturation = 100.0;
 
-    public Device2(string name)
+    public HubitatDevice(string name)
     {
         this.name = name;
-        this.attributes = new List<HubitatVariableNode>();
+        this.attributes = new List<HubitatVariable>();
     }
 
     public string GetName()
@@ -33,7 +36,7 @@ internal sealed class Device2
         return this.name;
     }
 
-    public List<HubitatVariableNode> GetAttributes()
+    public List<HubitatVariable> GetAttributes()
     {
         return this.attributes;
     }
@@ -95,7 +98,7 @@ internal sealed class Device2
     {
         foreach (var device in this.GetAttributes())
         {
-            if (device.hmy())
+            if (device.VariableValue != null)
             {
                 return true;
             }
@@ -113,9 +116,9 @@ internal sealed class Device2
         {
             if (device.GetIsTimestamp())
             {
-                if (device.hmy())
+                if (device.VariableValue != null)
                 {
-                    var current = device.hmu();
+                    var current = device.TypedValue;
                     if (current is DateTime?)
                     {
                         continue;
@@ -135,7 +138,7 @@ internal sealed class Device2
     {
         try
         {
-            return ColorConversion.HsvToHex(this.hue / 100.0, this.saturation / 100.0, 1.0);
+            return ColorConverter.HsvToHex(this.hue / 100.0, this.saturation / 100.0, 1.0);
         }
         catch
         {
@@ -147,7 +150,7 @@ internal sealed class Device2
     /// Stamps the request time before any parsing, so it is updated even when the value is rejected
     /// and an exception is thrown. Returns one command, or two for ColorControl.
     /// </summary>
-    public IEnumerable<string> GetCommands(HubitatVariableNode variable, string value)
+    public IEnumerable<string> GetCommands(HubitatVariable variable, string value)
     {
         this.SetLastRequested(DateTime.Now);
         string command = null;
@@ -202,7 +205,7 @@ internal sealed class Device2
                 // The hex color is split into fractions and scaled to 0-100 for the hub, truncated
                 // toward zero, e.g. a hue of 0.456 gives "setHue/45". Brightness is parsed but not
                 // sent.
-                ColorConversion.ParseHexToDoubles(value, out parsedHue, out parsedSaturation, out parsedValue);
+                ColorConverter.HexToHsv(value, out parsedHue, out parsedSaturation, out parsedValue);
                 command = string.Format("setHue/{0}", (int)(parsedHue * 100.0));
                 secondCommand = string.Format("setSaturation/{0}", (int)(parsedSaturation * 100.0));
                 break;
@@ -374,7 +377,7 @@ internal sealed class Device2
         }
     }
 
-    private bool IsColorAttribute(HubitatVariableNode variable)
+    private bool IsColorAttribute(HubitatVariable variable)
     {
         return variable.GetCapability() == "ColorControl" && variable.GetAttribute() == "color";
     }
@@ -462,7 +465,7 @@ internal sealed class Device2
                             select v)
         {
             // Every timestamp node of this attribute gets the UTC time of this update.
-            dev.a(DateTime.UtcNow);
+            dev.SetVariable(DateTime.UtcNow);
         }
     }
 
@@ -485,7 +488,7 @@ internal sealed class Device2
                     var dateTime = (DateTime?)jToken["date"];
                     if (dateTime != null)
                     {
-                        dev.a(dateTime);
+                        dev.SetVariable(dateTime);
                     }
                 }
                 catch
@@ -593,11 +596,11 @@ internal sealed class Device2
         {
             if (dev.GetAttribute() == attribute)
             {
-                dev.d((value != null) ? value.ToString() : null);
+                dev.SetVariable((value != null) ? value.ToString() : null);
             }
             else if (flag && this.IsColorAttribute(dev))
             {
-                dev.d(this.GetColorHex());
+                dev.SetVariable(this.GetColorHex());
             }
         }
     }
@@ -669,7 +672,7 @@ internal sealed class Device2
         {
             if (dev.GetAttribute() == attribute)
             {
-                dev.d((value != null) ? value.ToString() : null);
+                dev.SetVariable((value != null) ? value.ToString() : null);
             }
         }
     }
@@ -688,8 +691,9 @@ internal sealed class Device2
                 {
                     continue;
                 }
-                dev.c(this.temperatureUnit);
+                dev.SetUnit(this.temperatureUnit);
             }
         }
     }
+}
 }

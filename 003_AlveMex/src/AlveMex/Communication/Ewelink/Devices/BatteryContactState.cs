@@ -1,27 +1,35 @@
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Objects;
 using System;
 using System.Collections.Generic;
 using AlveMex.Data;
 using Newtonsoft.Json.Linq;
 
-internal sealed class BatteryContactState : UpnpEntity
+namespace AlveMex.Communication
+{
+internal sealed class BatteryContactState : EwelinkDevice
 {
     private String _battery;
     private String _contact;
     private DateTime? _lastContact;
-    public BatteryContactState(String identifier, String name, DeviceContext context) : base(identifier, name, context)
+    public BatteryContactState(String identifier, String name, EwelinkUiid context) : base(identifier, name, context)
     {
     }
-    internal override IEnumerable<Device> GetDevices()
+    internal override IEnumerable<Data.Device> CreateDeviceObjects()
     {
-        yield break;
+        var builder = new DeviceBuilder(CreateDeviceObjectId());
+        builder.Name = Name;
+        builder.IsContactSensor = true;
+        builder.IsBattery = true;
+        yield return builder.Build();
     }
     /// <summary>
     /// Battery and last contact are reset to null when missing or of the wrong type, but the
     /// contact value keeps its previous reading.
     /// </summary>
-    internal override void ProcessJson(JObject json)
+    internal override void LoadState(JObject json)
     {
-        base.ProcessJson(json);
+        base.LoadState(json);
         if (json.TryGetValue("battery", out var battery)
             && ((battery.Type == JTokenType.Float) || (battery.Type == JTokenType.Integer)))
         {
@@ -51,26 +59,27 @@ internal sealed class BatteryContactState : UpnpEntity
             _contact = (String)contact;
         }
     }
-    internal override void Refresh()
+    internal override void UpdateVariables()
     {
-        base.Refresh();
+        base.UpdateVariables();
 
-        // Only properties whose c() value is battery, contact or lastContact are updated; others
+        // Only properties whose attribute is battery, contact or lastContact are updated; others
         // are left untouched.
-        foreach (DeviceProperty2 property in GetItems())
+        foreach (EwelinkVariable property in Variables)
         {
-            switch (property.c())
+            switch (property.Attribute)
             {
                 case "battery":
-                    property.d(_battery);
+                    property.SetVariable(_battery);
                     break;
                 case "contact":
-                    property.d(_contact);
+                    property.SetVariable(_contact);
                     break;
                 case "lastContact":
-                    property.a(_lastContact);
+                    property.SetVariable(_lastContact);
                     break;
             }
         }
     }
+}
 }

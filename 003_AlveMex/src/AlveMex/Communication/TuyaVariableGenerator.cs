@@ -1,41 +1,41 @@
 using System;
 using AlveMex.Data;
 
-namespace AlveMex.App
+namespace AlveMex.Communication
 {
     /// <summary>
     /// Builds a TuyaVariable for each app variable. Every variable is keyed on device.Id. All of
     /// them except scene use the Light category with their own attribute name.
     /// </summary>
-    internal sealed class TuyaVariableMapper : DeviceVariableBuilder
+    internal sealed class TuyaVariableGenerator : BaseVariableGenerator
     {
-        public TuyaVariableMapper() {}
+        public TuyaVariableGenerator() {}
 
-        protected override BaseDeviceVariable CreateMachineState(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device)
         {
             return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "brightness" };
         }
 
-        protected override BaseDeviceVariable CreateColorTemperature(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorTemperatureVariable(Device device)
         {
             return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "color_temp" };
         }
 
-        protected override BaseDeviceVariable CreateColor(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateColorVariable(Device device)
         {
             return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "color" };
         }
 
-        protected override BaseDeviceVariable CreateScene(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateSceneVariable(Device device)
         {
             // Scene uses the Switch category and sets no Attribute.
             return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device };
         }
 
-        protected override RemappedVariable CreatePowerState(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
         {
             // The raw "false" and "true" values of the state attribute become Off and On.
-            RemappedVariable result = new RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "state" });
+            AlveMex.Data.RemappedVariable result = new AlveMex.Data.RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "state" });
             
             result.AddMapping("false", "Off");
             result.AddMapping("true", "On");
@@ -43,9 +43,9 @@ namespace AlveMex.App
             return result;
         }
 
-        protected override RemappedVariable CreateWindowShade(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateWindowShadeVariable(Device device)
         {
-            RemappedVariable result = new RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "state" });
+            AlveMex.Data.RemappedVariable result = new AlveMex.Data.RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "state" });
 
             result.AddMapping("false", "Closed");
             result.AddMapping("true", "Open");
@@ -56,29 +56,29 @@ namespace AlveMex.App
             return result;
         }
 
-        protected override BaseDeviceVariable CreateTemperature(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device)
         {
             return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "current_temperature" };
         }
 
-        protected override BaseDeviceVariable CreateWasherJobState(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device)
         {
             return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "humidity" };
         }
 
-        protected override BaseDeviceVariable CreateOvenJobState(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateHeatingSetpointVariable(Device device)
         {
             return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "temperature" };
         }
 
-        protected override BaseDeviceVariable CreateWeather(Device device)
+        protected override AlveMex.Data.BaseDeviceVariable CreateCoolingSetpointVariable(Device device)
         {
             return new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "temperature" };
         }
 
-        protected override RemappedVariable CreateThermostatMode(Device device)
+        protected override AlveMex.Data.RemappedVariable CreateThermostatModeVariable(Device device)
         {
-            RemappedVariable result = new RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "state" });
+            AlveMex.Data.RemappedVariable result = new AlveMex.Data.RemappedVariable(new TuyaVariable() { Identifier = device.Id, Category = TuyaCategory.device, Attribute = "state" });
 
             // Null Capabilities counts as absent through "== true". Heating wins when both
             // setpoints are listed. With neither, only "false" to Off gets a mapping.

@@ -1,3 +1,5 @@
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Objects;
 using AlveMex.Data;
 using Newtonsoft.Json.Linq;
 using System;
@@ -5,13 +7,15 @@ using System.Collections.Generic;
 using System.Linq;
 
 
-sealed class SwitchOutlet : UpnpEntity
+namespace AlveMex.Communication
+{
+sealed class SwitchOutlet : EwelinkDevice
 {
     private readonly int number;
     private readonly Dictionary<int, string> switchStates;
 
 
-    public SwitchOutlet(string name, string identity, DeviceContext context, int number)
+    public SwitchOutlet(string name, string identity, EwelinkUiid context, int number)
         : base(name, identity, context)
     {
         this.number = number;
@@ -31,13 +35,29 @@ sealed class SwitchOutlet : UpnpEntity
     }
 
 
-    public override bool IsSupported()
+    public bool IsSupported()
     {
         return true;
     }
 
 
-    internal override JObject BuildJson(string id, int index, string property, string value)
+    /// <summary>
+    /// One switch per outlet; the outlet number is the channel of the device id.
+    /// </summary>
+    internal override IEnumerable<Data.Device> CreateDeviceObjects()
+    {
+        for (int outlet = 0; outlet < number; outlet++)
+        {
+            var builder = new DeviceBuilder(CreateDeviceObjectId(outlet));
+            builder.Name = Name + " " + (outlet + 1);
+            builder.IsSwitch = true;
+            builder.SwitchType = SwitchType.Outlet;
+            yield return builder.Build();
+        }
+    }
+
+
+    internal override JObject GetChangeRequestParams(string id, int index, string property, string value)
     {
         if (property == "switch")
         {
@@ -74,21 +94,21 @@ sealed class SwitchOutlet : UpnpEntity
     }
 
 
-    internal override void UpdateState(string id, int index, string property, string value)
+    internal override void OnSuccessfulChangeRequest(string id, int index, string property, string value)
     {
-        base.UpdateState(id, index, property, value);
+        base.OnSuccessfulChangeRequest(id, index, property, value);
         if (property == "switch")
         {
-            // A later status message may overwrite this, since ProcessJson writes into the same
+            // A later status message may overwrite this, since LoadState writes into the same
             // map.
             this.GetSwitchStates()[index] = value;
         }
     }
 
 
-    internal override void ProcessJson(JObject json)
+    internal override void LoadState(JObject json)
     {
-        base.ProcessJson(json);
+        base.LoadState(json);
         JArray array;
         int outlet;
         string state;
@@ -111,25 +131,26 @@ sealed class SwitchOutlet : UpnpEntity
     }
 
 
-    internal override void Refresh()
+    internal override void UpdateVariables()
     {
-        base.Refresh();
-        foreach (DeviceProperty2 property in this.GetItems())
+        base.UpdateVariables();
+        foreach (EwelinkVariable property in Variables)
         {
-            if (property.GetPropertyType() == "switch")
+            if (property.Attribute == "switch")
             {
                 string state;
                 // An outlet with no reported state gets its value cleared, so old values don't
                 // linger after a status that omits it.
-                if (this.GetSwitchStates() != null && this.GetSwitchStates().TryGetValue(property.GetIndex(), out state))
+                if (this.GetSwitchStates() != null && this.GetSwitchStates().TryGetValue(property.Channel, out state))
                 {
-                    property.SetValue(state);
+                    property.SetVariable(state);
                 }
                 else
                 {
-                    property.ClearValue();
+                    property.ResetVariable();
                 }
             }
         }
     }
+}
 }

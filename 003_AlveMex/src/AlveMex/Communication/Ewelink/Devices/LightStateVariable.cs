@@ -1,21 +1,36 @@
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Objects;
 using Newtonsoft.Json.Linq;
 using System;
 
+namespace AlveMex.Communication
+{
 /// <summary>
 /// Light state. Commands become JSON messages, and replies and applied values update cached
-/// brightness, switch state and hex color, which Refresh copies into the properties.
+/// brightness, switch state and hex color, which UpdateVariables copies into the properties.
 /// </summary>
-internal sealed class LightStateVariable : UpnpEntity
+internal sealed class LightStateVariable : EwelinkDevice
 {
     private int brightness;
     private string switchState;
     private string color;
 
-    public LightStateVariable(string id, string name, DeviceContext context) : base(id, name, context)
+    public LightStateVariable(string id, string name, EwelinkUiid context) : base(id, name, context)
     {
     }
 
-    internal override JObject BuildJson(string deviceId, int channel, string attribute, string value)
+    internal override System.Collections.Generic.IEnumerable<Data.Device> CreateDeviceObjects()
+    {
+        var builder = new DeviceBuilder(CreateDeviceObjectId());
+        builder.Name = Name;
+        builder.IsSwitch = true;
+        builder.IsSwitchLevel = true;
+        builder.IsColorControl = true;
+        builder.SwitchType = SwitchType.Light;
+        yield return builder.Build();
+    }
+
+    internal override JObject GetChangeRequestParams(string deviceId, int channel, string attribute, string value)
     {
         switch (attribute)
         {
@@ -23,7 +38,7 @@ internal sealed class LightStateVariable : UpnpEntity
             // set to 1.
             case "color":
                 int red, green, blue;
-                ColorConversion.ParseHexRgb(value, out red, out green, out blue);
+                ColorConverter.HexToRgb(value, out red, out green, out blue);
                 return new JObject
                 {
                     ["mode"] = 1,
@@ -44,14 +59,14 @@ internal sealed class LightStateVariable : UpnpEntity
                     ["switch"] = value
                 };
             default:
-                // Unknown attributes throw here, whereas ApplyValue and Refresh ignore them.
+                // Unknown attributes throw here, whereas OnSuccessfulChangeRequest and UpdateVariables ignore them.
                 throw new NotSupportedException();
         }
     }
 
-    internal override void ProcessJson(JObject json)
+    internal override void LoadState(JObject json)
     {
-        base.ProcessJson(json);
+        base.LoadState(json);
 
         JToken brightToken;
         // Keys missing from a reply leave the cached values as they were.
@@ -71,14 +86,14 @@ internal sealed class LightStateVariable : UpnpEntity
         // previous color.
         if (json.TryGetValue("colorR", out redToken) && json.TryGetValue("colorG", out greenToken) && json.TryGetValue("colorB", out blueToken))
         {
-            color = ColorConversion.RgbToHex((int)redToken, (int)greenToken, (int)blueToken);
+            color = ColorConverter.RGBToHex((int)redToken, (int)greenToken, (int)blueToken);
         }
     }
 
-    internal override void ApplyValue(string deviceId, int channel, string attribute, string value)
+    internal override void OnSuccessfulChangeRequest(string deviceId, int channel, string attribute, string value)
     {
         // Unknown attributes reach only the base class.
-        base.ApplyValue(deviceId, channel, attribute, value);
+        base.OnSuccessfulChangeRequest(deviceId, channel, attribute, value);
         switch (attribute)
         {
             case "color":
@@ -93,25 +108,26 @@ internal sealed class LightStateVariable : UpnpEntity
         }
     }
 
-    internal override void Refresh()
+    internal override void UpdateVariables()
     {
-        base.Refresh();
-        foreach (DeviceProperty2 property in GetItems())
+        base.UpdateVariables();
+        foreach (EwelinkVariable property in Variables)
         {
-            switch (property.GetAttributeName())
+            switch (property.Attribute)
             {
                 case "color":
-                    property.SetValue(color);
+                    property.SetVariable(color);
                     break;
                 case "level":
                     // Brightness shows "0" until it is set, and color and switch show null until
                     // they are known.
-                    property.SetValue(brightness.ToString());
+                    property.SetVariable(brightness.ToString());
                     break;
                 case "switch":
-                    property.SetValue(switchState);
+                    property.SetVariable(switchState);
                     break;
             }
         }
     }
+}
 }

@@ -1,11 +1,13 @@
 using System;
 using AlveMex.Data;
 
-internal sealed class EwelinkVariableMapper : DeviceVariableBuilder
+namespace AlveMex.Communication
 {
-    private BaseDeviceVariable CreateEwelinkVariable(Device device, string attribute)
+internal sealed class EwelinkVariableGenerator : BaseVariableGenerator
+{
+    private AlveMex.Data.BaseDeviceVariable CreateEwelinkVariable(Device device, string attribute)
     {
-        var variable = new EwelinkVariable
+        var variable = new AlveMex.Data.EwelinkVariable
         {
             Category = EwelinkCategory.None,
             Attribute = attribute
@@ -35,57 +37,57 @@ internal sealed class EwelinkVariableMapper : DeviceVariableBuilder
         return variable;
     }
 
-    protected override BaseDeviceVariable CreateNamedVariable(Device device, string productName, string propertyName)
+    protected override AlveMex.Data.BaseDeviceVariable CreateCustomAttributeVariable(Device device, string productName, string propertyName)
     {
         // The product name is ignored; only the property name picks the attribute.
         return CreateEwelinkVariable(device, propertyName);
     }
 
-    protected override BaseDeviceVariable CreateBattery(Device device)
+    protected override AlveMex.Data.BaseDeviceVariable CreateBatteryVariable(Device device)
     {
         return CreateEwelinkVariable(device, "battery");
     }
 
-    protected override BaseDeviceVariable CreateMachineState(Device device)
+    protected override AlveMex.Data.BaseDeviceVariable CreateLevelVariable(Device device)
     {
         return CreateEwelinkVariable(device, "level");
     }
 
-    protected override BaseDeviceVariable CreateColorTemperature(Device device)
+    protected override AlveMex.Data.BaseDeviceVariable CreateColorTemperatureVariable(Device device)
     {
         return CreateEwelinkVariable(device, "colorTemp");
     }
 
-    protected override BaseDeviceVariable CreateColor(Device device)
+    protected override AlveMex.Data.BaseDeviceVariable CreateColorVariable(Device device)
     {
         return CreateEwelinkVariable(device, "color");
     }
 
-    protected override RemappedVariable CreateColorSwitch(Device device)
+    protected override AlveMex.Data.RemappedVariable CreateSwitchVariable(Device device)
     {
-        var variable = new RemappedVariable(CreateEwelinkVariable(device, "switch"));
+        var variable = new AlveMex.Data.RemappedVariable(CreateEwelinkVariable(device, "switch"));
         variable.AddMapping("off", "Off");
         variable.AddMapping("on", "On");
         return variable;
     }
 
-    protected override RemappedVariable CreateMotion(Device device)
+    protected override AlveMex.Data.RemappedVariable CreateMotionVariable(Device device)
     {
-        var variable = new RemappedVariable(CreateEwelinkVariable(device, "motion"));
+        var variable = new AlveMex.Data.RemappedVariable(CreateEwelinkVariable(device, "motion"));
         variable.AddMapping("off", "Inactive");
         variable.AddMapping("on", "Active");
         return variable;
     }
 
-    protected override RemappedVariable CreateSensor(Device device)
+    protected override AlveMex.Data.RemappedVariable CreateContactVariable(Device device)
     {
-        var variable = new RemappedVariable(CreateEwelinkVariable(device, "contact"));
+        var variable = new AlveMex.Data.RemappedVariable(CreateEwelinkVariable(device, "contact"));
         variable.AddMapping("off", "Closed");
         variable.AddMapping("on", "Open");
         return variable;
     }
 
-    protected override BaseDeviceVariable CreateNamedAttribute(Device device, string name)
+    protected override AlveMex.Data.BaseDeviceVariable CreateLastChangedVariable(Device device, string name)
     {
         // This comparison is case-sensitive, and every name other than "Contact" yields null, so
         // callers must handle a missing variable.
@@ -99,26 +101,24 @@ internal sealed class EwelinkVariableMapper : DeviceVariableBuilder
         }
     }
 
-    protected override BaseDeviceVariable CreateCurrent(Device device)
+    protected override AlveMex.Data.BaseDeviceVariable CreateCurrentVariable(Device device)
     {
         return CreateEwelinkVariable(device, "current");
     }
 
-    protected override BaseDeviceVariable CreateSound(Device device)
+    protected override AlveMex.Data.BaseDeviceVariable CreateVoltageVariable(Device device)
     {
-        // The sound slot carries the voltage reading.
         return CreateEwelinkVariable(device, "voltage");
     }
 
-    protected override BaseDeviceVariable CreateDryerJobState(Device device)
+    protected override AlveMex.Data.BaseDeviceVariable CreatePowerVariable(Device device)
     {
-        // The dryer job state slot carries the power reading.
         return CreateEwelinkVariable(device, "power");
     }
 
-    protected override RemappedVariable CreateFanSpeed(Device device)
+    protected override AlveMex.Data.RemappedVariable CreateFanSpeedVariable(Device device)
     {
-        var variable = new RemappedVariable(CreateEwelinkVariable(device, "fanSpeed"));
+        var variable = new AlveMex.Data.RemappedVariable(CreateEwelinkVariable(device, "fanSpeed"));
         // These keys are capitalised, unlike the lowercase on and off keys in the other mappings.
         variable.AddMapping("Off", "Off");
         variable.AddMapping("Low", "Low");
@@ -127,24 +127,24 @@ internal sealed class EwelinkVariableMapper : DeviceVariableBuilder
         return variable;
     }
 
-    protected override BaseDeviceVariable CreateTemperature(Device device)
+    protected override AlveMex.Data.BaseDeviceVariable CreateTemperatureVariable(Device device)
     {
         return CreateEwelinkVariable(device, "temperature");
     }
 
-    protected override BaseDeviceVariable CreateWasherJobState(Device device)
+    protected override AlveMex.Data.BaseDeviceVariable CreateHumidityVariable(Device device)
     {
-        // The washer job state slot carries the humidity reading.
         return CreateEwelinkVariable(device, "humidity");
     }
 
-    protected override RemappedVariable CreateWindowShade(Device device)
+    protected override AlveMex.Data.RemappedVariable CreateWindowShadeVariable(Device device)
     {
-        var variable = new RemappedVariable(CreateEwelinkVariable(device, "switch"));
+        var variable = new AlveMex.Data.RemappedVariable(CreateEwelinkVariable(device, "switch"));
         variable.AddMapping("off", "Closed");
         variable.AddMapping("on", "Open");
         variable.AddMapping("pause", "Stop");
         variable.AddMapping("pause", "Pause");
         return variable;
     }
+}
 }

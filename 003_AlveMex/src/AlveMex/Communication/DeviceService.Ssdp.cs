@@ -1,0 +1,42 @@
+using AlveMex.Data;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace AlveMex.Communication
+{
+/// <summary>
+/// The SSDP search of DeviceService (split from DeviceService.2.cs): sends the M-SEARCH multicast
+/// from every host address once per run start.
+/// </summary>
+internal sealed partial class DeviceService
+{
+    /// <summary>
+    /// Marks every known entry unavailable before searching, so entries not answering again stay
+    /// unavailable. The search runs for 60, with cancellation and errors ignored.
+    /// </summary>
+    async partial void SearchUpnpDevices(CancellationToken token)
+    {
+        this.MarkBrowseEntriesUnavailable();
+        // UpnpDiscovery receives the replies on its own sockets and feeds UpnpLocations.
+        AlveMex.Net.Upnp.UpnpDiscovery search = new AlveMex.Net.Upnp.UpnpDiscovery("upnp:rootdevice");
+        try
+        {
+            AlveMex.Net.Upnp.UpnpLocations.Clear();
+            await search.Search(token, 60);
+        }
+        catch (TaskCanceledException)
+        {
+        }
+        catch
+        {
+        }
+    }
+
+    // In src/DeviceHub.Rest.cs (the UPnP browser has no layer-A type).
+    partial void MarkBrowseEntriesUnavailable();
+}
+}

@@ -1,0 +1,340 @@
+// Stand-in for a Sonos player: UPnP description, SOAP control (AVTransport, RenderingControl, MusicServices, SystemProperties), GENA events and /status/accounts on 127.0.0.1.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+
+namespace AlveMex.Devices
+{
+    static class SonosPlayer
+    {
+        public const string Udn = "uuid:RINCON_000E58A0B1C201400";
+        const string ZonePlayerType = "urn:schemas-upnp-org:device:ZonePlayer:1";
+        static readonly XNamespace SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
+        static readonly HttpClient http = new HttpClient();
+        static readonly object gate = new object();
+
+        static int port;
+        static string transportState = "STOPPED";
+        static string playMode = "NORMAL";
+        static string transportUri = "";
+        static int volume = 20;
+        static bool mute;
+        static int track = 1;
+        static readonly string[] titles = { "Morning Light", "Second Song", "Third Song" };
+
+        // event path -> subscriptions (sid, callback)
+        static readonly Dictionary<string, List<(string Sid, string Callback)>> subscriptions = new Dictionary<string, List<(string, string)>>();
+
+        static readonly (string Type, string Id, string Path, bool Renderer)[] services =
+        {
+            ("urn:schemas-upnp-org:service:MusicServices:1", "urn:upnp-org:serviceId:MusicServices", "/MusicServices", false),
+            ("urn:schemas-upnp-org:service:SystemProperties:1", "urn:upnp-org:serviceId:SystemProperties", "/SystemProperties", false),
+            ("urn:schemas-upnp-org:service:ZoneGroupTopology:1", "urn:upnp-org:serviceId:ZoneGroupTopology", "/ZoneGroupTopology", false),
+            ("urn:schemas-upnp-org:service:RenderingControl:1", "urn:upnp-org:serviceId:RenderingControl", "/MediaRenderer/RenderingControl", true),
+            ("urn:schemas-upnp-org:service:AVTransport:1", "urn:upnp-org:serviceId:AVTransport", "/MediaRenderer/AVTransport", true),
+        };
+
+        public static async Task RunAsync(int listenPort, CancellationToken cancellationToken)
+        {
+            port = listenPort;
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            Console.WriteLine($"sonos player on 127.0.0.1:{port} ({Udn})");
+            using (cancellationToken.Register(() => listener.Stop()))
+            {
+                while (!cancellationToken.IsCancellationRequested)
+                {
+                    HttpListenerContext context;
+                    try { context = await listener.GetContextAsync(); }
+                    catch when (cancellationToken.IsCancellationRequested) { break; }
+                    _ = Task.Run(() => Handle(context));
+                }
+            }
+        }
+
+        static async Task Handle(HttpListenerContext context)
+        {
+            var request = context.Request;
+            var response = context.Response;
+            string path = request.Url.AbsolutePath;
+            try
+            {
+                string body = await new StreamReader(request.InputStream, Encoding.UTF8).ReadToEndAsync();
+                switch (request.HttpMethod)
+                {
+                    case "GET" when path == "/xml/device_description.xml":
+                        await Send(response, 200, Description());
+                        break;
+                    case "GET" when path == "/status/accounts":
+                        await Send(response, 200, "<ZPSupportInfo type=\"User\"><Accounts LastUpdateDevice=\"\" Version=\"1\" NextSerialNum=\"1\"></Accounts></ZPSupportInfo>");
+                        break;
+                    case "SUBSCRIBE":
+                        Subscribe(context, path);
+                        break;
+                    case "UNSUBSCRIBE":
+                        lock (gate)
+                            if (subscriptions.TryGetValue(path, out var list))
+                                list.RemoveAll(s => s.Sid == request.Headers["SID"]);
+                        response.StatusCode = 200;
+                        response.Close();
+                        break;
+                    case "POST":
+                        await Control(response, path, request.Headers["SOAPACTION"], body);
+                        break;
+                    default:
+                        response.StatusCode = 404;
+                        response.Close();
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("error: " + ex.Message);
+                try { response.StatusCode = 500; response.Close(); } catch { }
+            }
+        }
+
+        static string Description()
+        {
+            XNamespace d = "urn:schemas-upnp-org:device-1-0";
+            XElement ServiceList(bool renderer) => new XElement(d + "serviceList", services.Where(s => s.Renderer == renderer).Select(s =>
+                new XElement(d + "service",
+                    new XElement(d + "serviceType", s.Type), new XElement(d + "serviceId", s.Id),
+                    new XElement(d + "controlURL", s.Path + "/Control"), new XElement(d + "eventSubURL", s.Path + "/Event"),
+                    new XElement(d + "SCPDURL", "/xml" + s.Path + ".xml"))));
+            var root = new XElement(d + "root",
+                new XElement(d + "specVersion", new XElement(d + "major", 1), new XElement(d + "minor", 0)),
+                new XElement(d + "device",
+                    new XElement(d + "deviceType", ZonePlayerType),
+                    new XElement(d + "friendlyName", "127.0.0.1 - Sonos One"),
+                    new XElement(d + "manufacturer", "Sonos, Inc."),
+                    new XElement(d + "modelName", "Sonos One"),
+                    new XElement(d + "serialNumber", "00-0E-58-A0-B1-C2:1"),
+                    new XElement(d + "softwareVersion", "70.3-35220"),
+                    new XElement(d + "roomName", "Living Room"),
+                    new XElement(d + "UDN", Udn),
+                    ServiceList(false),
+                    new XElement(d + "deviceList",
+                        new XElement(d + "device",
+                            new XElement(d + "deviceType", "urn:schemas-upnp-org:device:MediaRenderer:1"),
+                            new XElement(d + "friendlyName", "Living Room - Sonos One Media Renderer"),
+                            new XElement(d + "UDN", Udn + "_MR"),
+                            ServiceList(true)))));
+            return "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + root.ToString(SaveOptions.DisableFormatting);
+        }
+
+        static void Subscribe(HttpListenerContext context, string path)
+        {
+            string sid = context.Request.Headers["SID"];
+            if (sid == null)
+            {
+                string callback = (context.Request.Headers["CALLBACK"] ?? "").Trim('<', '>', ' ');
+                sid = "uuid:RINCON_SUB_" + Guid.NewGuid().ToString("N");
+                lock (gate)
+                {
+                    if (!subscriptions.TryGetValue(path, out var list))
+                        subscriptions[path] = list = new List<(string, string)>();
+                    list.Add((sid, callback));
+                }
+                // The initial event follows the reply.
+                _ = Task.Run(async () => { await Task.Delay(200); await Notify(path); });
+            }
+            context.Response.Headers["SID"] = sid;
+            context.Response.Headers["TIMEOUT"] = "Second-180";
+            context.Response.StatusCode = 200;
+            context.Response.Close();
+        }
+
+        static string LastChange(string path)
+        {
+            lock (gate)
+            {
+                if (path.StartsWith("/MediaRenderer/AVTransport"))
+                {
+                    XNamespace avt = "urn:schemas-upnp-org:metadata-1-0/AVT/";
+                    XNamespace r = "urn:schemas-rinconnetworks-com:metadata-1-0/";
+                    XElement V(XName name, object value) => new XElement(name, new XAttribute("val", value));
+                    return new XElement(avt + "Event", new XAttribute(XNamespace.Xmlns + "r", r.NamespaceName),
+                        new XElement(avt + "InstanceID", new XAttribute("val", 0),
+                            V(avt + "TransportState", transportState),
+                            V(avt + "CurrentPlayMode", playMode),
+                            V(avt + "NumberOfTracks", titles.Length),
+                            V(avt + "CurrentTrack", track),
+                            V(avt + "CurrentTrackDuration", "0:03:30"),
+                            V(avt + "CurrentTrackMetaData", TrackMetaData()),
+                            V(r + "CurrentValidPlayModes", "SHUFFLE,REPEAT,REPEATONE"),
+                            V(avt + "CurrentTransportActions", "Set, Stop, Pause, Play, Next, Previous, Seek"),
+                            V(avt + "AVTransportURI", transportUri))).ToString(SaveOptions.DisableFormatting);
+                }
+                XNamespace rcs = "urn:schemas-upnp-org:metadata-1-0/RCS/";
+                return new XElement(rcs + "Event",
+                    new XElement(rcs + "InstanceID", new XAttribute("val", 0),
+                        new XElement(rcs + "Volume", new XAttribute("channel", "Master"), new XAttribute("val", volume)),
+                        new XElement(rcs + "Mute", new XAttribute("channel", "Master"), new XAttribute("val", mute ? 1 : 0)))).ToString(SaveOptions.DisableFormatting);
+            }
+        }
+
+        static string TrackMetaData()
+        {
+            XNamespace didl = "urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/";
+            XNamespace dc = "http://purl.org/dc/elements/1.1/";
+            XNamespace upnp = "urn:schemas-upnp-org:metadata-1-0/upnp/";
+            return new XElement(didl + "DIDL-Lite",
+                new XAttribute(XNamespace.Xmlns + "dc", dc.NamespaceName), new XAttribute(XNamespace.Xmlns + "upnp", upnp.NamespaceName),
+                new XElement(didl + "item", new XAttribute("id", "-1"), new XAttribute("parentID", "-1"), new XAttribute("restricted", "true"),
+                    new XElement(didl + "res", new XAttribute("protocolInfo", "http-get:*:audio/mpeg:*"), new XAttribute("duration", "0:03:30"), $"http://127.0.0.1:{port}/track{track}.mp3"),
+                    new XElement(dc + "title", titles[track - 1]),
+                    new XElement(dc + "creator", "The Stand-ins"),
+                    new XElement(upnp + "album", "Local Album"),
+                    new XElement(upnp + "class", "object.item.audioItem.musicTrack"))).ToString(SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>Sends the current state of a service to its subscribers (GENA NOTIFY).</summary>
+        static async Task Notify(string eventPath)
+        {
+            List<(string Sid, string Callback)> targets;
+            lock (gate)
+                targets = subscriptions.TryGetValue(eventPath, out var list) ? list.ToList() : new List<(string, string)>();
+            XNamespace e = "urn:schemas-upnp-org:event-1-0";
+            XElement property = eventPath.StartsWith("/ZoneGroupTopology")
+                ? new XElement("ThirdPartyMediaServersX", "<MediaServers></MediaServers>")
+                : eventPath.StartsWith("/MediaRenderer") ? new XElement("LastChange", LastChange(eventPath)) : null;
+            if (property == null)
+                return;
+            string body = new XElement(e + "propertyset", new XAttribute(XNamespace.Xmlns + "e", e.NamespaceName), new XElement(e + "property", property)).ToString(SaveOptions.DisableFormatting);
+            foreach (var target in targets)
+            {
+                try
+                {
+                    using var notify = new HttpRequestMessage(new HttpMethod("NOTIFY"), target.Callback) { Content = new StringContent(body, Encoding.UTF8, "text/xml") };
+                    notify.Headers.TryAddWithoutValidation("NT", "upnp:event");
+                    notify.Headers.TryAddWithoutValidation("NTS", "upnp:propchange");
+                    notify.Headers.TryAddWithoutValidation("SID", target.Sid);
+                    using var reply = await http.SendAsync(notify);
+                    Console.WriteLine($"notify {eventPath} -> {target.Callback}: {(int)reply.StatusCode}");
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine($"notify {eventPath} -> {target.Callback} failed: {ex.Message}");
+                }
+            }
+        }
+
+        static async Task Control(HttpListenerResponse response, string path, string soapAction, string body)
+        {
+            string[] parts = (soapAction ?? "").Trim('"').Split('#');
+            if (parts.Length != 2)
+            {
+                await Send(response, 400, "");
+                return;
+            }
+            string serviceType = parts[0], action = parts[1];
+            XElement arguments = XDocument.Parse(body).Descendants(SoapNs + "Body").Elements().First();
+            string Arg(string name) => (string)arguments.Element(name);
+            var output = new List<(string, object)>();
+            string eventPath = path.Replace("/Control", "/Event");
+            bool changed = false;
+            int faultCode = 0;
+            string faultText = null;
+            Console.WriteLine($"soap {action} {string.Join(" ", arguments.Elements().Select(x => x.Name.LocalName + "=" + x.Value))}");
+
+            lock (gate)
+            {
+                switch (action)
+                {
+                    case "Play": transportState = "PLAYING"; changed = true; break;
+                    case "Pause": transportState = "PAUSED_PLAYBACK"; changed = true; break;
+                    case "Stop": transportState = "STOPPED"; changed = true; break;
+                    case "Next": track = track % titles.Length + 1; changed = true; break;
+                    case "Previous": track = track == 1 ? titles.Length : track - 1; changed = true; break;
+                    case "Seek": break;
+                    case "SetPlayMode": playMode = Arg("NewPlayMode"); changed = true; break;
+                    case "SetAVTransportURI": transportUri = Arg("CurrentURI"); changed = true; break;
+                    case "BecomeCoordinatorOfStandaloneGroup": transportUri = ""; changed = true; break;
+                    case "GetTransportInfo":
+                        output.Add(("CurrentTransportState", transportState));
+                        output.Add(("CurrentTransportStatus", "OK"));
+                        output.Add(("CurrentSpeed", 1));
+                        break;
+                    case "GetPositionInfo":
+                        output.Add(("Track", track));
+                        output.Add(("TrackDuration", "0:03:30"));
+                        output.Add(("TrackMetaData", TrackMetaData()));
+                        output.Add(("TrackURI", $"http://127.0.0.1:{port}/track{track}.mp3"));
+                        output.Add(("RelTime", transportState == "STOPPED" ? "0:00:00" : "0:00:42"));
+                        output.Add(("AbsTime", "NOT_IMPLEMENTED"));
+                        output.Add(("RelCount", 2147483647));
+                        output.Add(("AbsCount", 2147483647));
+                        break;
+                    case "GetMediaInfo":
+                        output.Add(("NrTracks", titles.Length));
+                        output.Add(("MediaDuration", "NOT_IMPLEMENTED"));
+                        output.Add(("CurrentURI", transportUri));
+                        output.Add(("CurrentURIMetaData", ""));
+                        break;
+                    case "GetVolume": output.Add(("CurrentVolume", volume)); break;
+                    case "SetVolume": volume = int.Parse(Arg("DesiredVolume")); changed = true; break;
+                    case "GetMute": output.Add(("CurrentMute", mute ? 1 : 0)); break;
+                    case "SetMute": mute = Arg("DesiredMute") == "1" || Arg("DesiredMute") == "true"; changed = true; break;
+                    case "ListAvailableServices":
+                        output.Add(("AvailableServiceDescriptorList",
+                            $"<Services><Service Capabilities=\"0\" Id=\"254\" Name=\"TuneIn\" Version=\"1.1\" Uri=\"http://127.0.0.1:{port}/smapi\" SecureUri=\"http://127.0.0.1:{port}/smapi\" ContainerType=\"MService\"><Policy Auth=\"Anonymous\" PollInterval=\"0\"/><Presentation/></Service></Services>"));
+                        output.Add(("AvailableServiceTypeList", "65031"));
+                        output.Add(("AvailableServiceListVersion", "RINCON_000E58A0B1C201400:1"));
+                        break;
+                    case "GetSessionId": output.Add(("SessionId", "session-" + Arg("Username"))); break;
+                    case "GetString":
+                        // No stored strings: UPnP error 800 (unknown variable name).
+                        faultCode = 800; faultText = "Invalid variable";
+                        break;
+                    default:
+                        faultCode = 401; faultText = "Invalid Action";
+                        break;
+                }
+            }
+            if (faultCode != 0)
+            {
+                await Fault(response, faultCode, faultText);
+                return;
+            }
+
+            XNamespace u = serviceType;
+            var result = new XElement(u + (action + "Response"), new XAttribute(XNamespace.Xmlns + "u", serviceType),
+                output.Select(o => new XElement(o.Item1, o.Item2)));
+            await Send(response, 200, Envelope(result));
+            if (changed)
+                await Notify(eventPath);
+        }
+
+        static string Envelope(XElement content) =>
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + new XElement(SoapNs + "Envelope", new XAttribute(XNamespace.Xmlns + "s", SoapNs.NamespaceName),
+                new XAttribute(SoapNs + "encodingStyle", "http://schemas.xmlsoap.org/soap/encoding/"),
+                new XElement(SoapNs + "Body", content)).ToString(SaveOptions.DisableFormatting);
+
+        static Task Fault(HttpListenerResponse response, int code, string description)
+        {
+            XNamespace c = "urn:schemas-upnp-org:control-1-0";
+            return Send(response, 500, Envelope(new XElement(SoapNs + "Fault",
+                new XElement("faultcode", "s:Client"), new XElement("faultstring", "UPnPError"),
+                new XElement("detail", new XElement(c + "UPnPError", new XElement(c + "errorCode", code), new XElement(c + "errorDescription", description))))));
+        }
+
+        static async Task Send(HttpListenerResponse response, int status, string text)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            response.StatusCode = status;
+            response.ContentType = "text/xml; charset=\"utf-8\"";
+            response.ContentLength64 = bytes.Length;
+            await response.OutputStream.WriteAsync(bytes);
+            response.Close();
+        }
+    }
+}
