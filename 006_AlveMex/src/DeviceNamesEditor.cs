@@ -11,7 +11,7 @@ class DeviceNamesEditor : AlveMex.Data.DefaultEditor
     public DeviceNamesEditor(AlveMex.Data.GroupDevice group) : base(group)
     {
         // The device names are taken once, at construction; names added later are not listed.
-        deviceNames.AddRange(AlveMex.AppViewModel.Current.DeviceNames.Select(x => new AlveMex.Data.CollectionForEditorItem(x)));
+        deviceNames.AddRange(AlveMex.AppViewModel.Current.DeviceNames.Select(x => new AlveMex.Data.CollectionForEditorItem(x, x)));
     }
 
     public override string Title => "Group Devices";

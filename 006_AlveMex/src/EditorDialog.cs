@@ -14,6 +14,13 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using App.Converters;
 using AlveMex.Data;
+using TextBox = System.Windows.Controls.TextBox;
+using Button = System.Windows.Controls.Button;
+using ComboBox = System.Windows.Controls.ComboBox;
+using StackPanel = System.Windows.Controls.StackPanel;
+using Orientation = System.Windows.Controls.Orientation;
+using Binding = System.Windows.Data.Binding;
+using AlveMex.Cryptography;
 
 internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 {
@@ -226,9 +233,9 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 			// A property is hidden when it carries the hidden marker or EditorBrowsable; in that
 			// case it is still shown if it also carries the visible marker. Without either
 			// attribute it is visible.
-			var visible = !property.CustomAttributes.Any(x => x.AttributeType == AlveMex.Data.EditorAttribute.HiddenEditorAttribute.GetType())
+			var visible = !property.CustomAttributes.Any(x => x.AttributeType == typeof(BrowsableAttribute))
 			              && !property.CustomAttributes.Any(x => x.AttributeType == typeof(EditorBrowsableAttribute))
-				? property.CustomAttributes.Any(x => x.AttributeType == AlveMex.Data.EditorAttribute.VisibleEditorAttribute.GetType())
+				? property.CustomAttributes.Any(x => x.AttributeType == typeof(AlveMex.Data.EditorAttribute))
 				: true;
 
 			// The name property is edited through the dedicated name box, and properties without a
@@ -247,7 +254,7 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 			var itemsSource = GetEditor().GetItemsSource(propertyName);
 			var attribute =
 				property.GetCustomAttribute<AlveMex.Data.EditorAttribute>();
-			var editorType = attribute?.EditorType ?? EditorType.Any;
+			var editorType = attribute?.EditorType ?? EditorType.Default;
 			editorType = GetEditor().GetEditorType(propertyName, editorType);
 
 			// For a plugin, this property is replaced by one label and box per plugin setting,
@@ -255,7 +262,7 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 			// control is made for the property.
 			if (propertyName == StringTable.Get(1892173896))
 			{
-				var plugin = GetEditObject() as Plugin;
+				var plugin = GetEditObject() as AlveMex.Data.Plugin;
 
 				if (plugin != null)
 				{
@@ -290,28 +297,28 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 
 			switch (editorType)
 			{
-				case EditorType.EditableList:
+				case EditorType.AutoSuggestBox:
 					control = CreateEditableComboBox(property, itemsSource);
 					break;
-				case EditorType.ItemsSource:
+				case EditorType.ComboBoxAlternate:
 					control = CreateComboBox(propertyName, itemsSource);
 					break;
 				case EditorType.ReadOnly:
 					control = CreateReadOnlyTextBox(propertyName);
 					break;
-				case EditorType.PasswordString:
+				case EditorType.EncryptedPasswordBox:
 					control = CreateProtectedPasswordBox(propertyName, value as string);
 					break;
-				case EditorType.Password:
+				case EditorType.PasswordBox:
 					control = CreatePasswordBox(property, GetEditObject());
 					break;
-				case EditorType.MultiLineString:
+				case EditorType.RichTextBox:
 					control = CreateRichTextBox(propertyName, value as string);
 					break;
-				case EditorType.Custom:
+				case EditorType.Unavailable:
 					control = null;
 					break;
-				case EditorType.Any:
+				case EditorType.Default:
 					if (itemsSource != null)
 					{
 						control = CreateComboBox(propertyName, itemsSource);
@@ -323,7 +330,7 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 							var slctItemsSource = new CollectionForEditor();
 							slctItemsSource.AddRange(Enum.GetValues(property.PropertyType)
 								.Cast<object>()
-								.Select(x => new CollectionForEditorItem(x, x)));
+								.Select(x => new CollectionForEditorItem(x, x.ToString())));
 
 							control = CreateComboBox(propertyName, slctItemsSource);
 						}
@@ -687,7 +694,7 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 
 		try
 		{
-			value = PasswordProtector.Unprotect(something);
+			value = Crypto.DecryptString(something);
 		}
 		catch
 		{
@@ -720,7 +727,7 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 		if (field.GetControl() is PasswordBox
 		    && field.GetProperty() != null)
 		{
-			var protectedPassword = PasswordProtector.Protect(((PasswordBox) field.GetControl()).Password);
+			var protectedPassword = Crypto.EncryptString(((PasswordBox) field.GetControl()).Password);
 
 			field.GetProperty().SetValue(GetEditObject(), protectedPassword);
 		}
@@ -748,7 +755,7 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 	{
 		var comboBox = new ComboBoxBase();
 		comboBox.Margin = new Thickness(3);
-		comboBox.ItemsSource = slctItemsSource.Select(x => x.Name).ToArray();
+		comboBox.ItemsSource = slctItemsSource.Select(x => x.DisplayName).ToArray();
 
 		// An editable combo box accepts free text, so the text is written when the drop-down
 		// closes or focus leaves, and visibility is recomputed because other fields may depend on
@@ -908,7 +915,7 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 
 			CloseCancellationToken.ThrowIfCancellationRequested();
 
-			SetResult(EditorResult.OK);
+			SetResult(EditorResult.Save);
 			DialogResult = true;
 		}
 		catch (Exception ex)

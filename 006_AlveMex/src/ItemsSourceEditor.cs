@@ -21,12 +21,12 @@ internal sealed class ItemsSourceEditor : DefaultEditor
 
     public ItemsSourceEditor(object editedCollection) : base(editedCollection)
     {
-        _views.AddRange(AppViewModel.Current.GetAvailableIcons().Select(x => new CollectionForEditorItem(x)));
+        _views.AddRange(AppViewModel.Current.GetAvailableIcons().Select(x => new CollectionForEditorItem(x, x)));
 
         // The page-name list always ends with one extra string-table entry, so it has at least one
         // item even when there are no navigate pages.
         _pageNames.AddRange((AppViewModel.Current.NavigatePages.Concat(new[] { StringTable.GetString(1892156204) }))
-            .Select(x => new CollectionForEditorItem(x)));
+            .Select(x => new CollectionForEditorItem(x, x)));
     }
 
     public override string Title

@@ -31,8 +31,25 @@ namespace Fluent
         }
     }
 
+    /// <summary>A ribbon tab: its group boxes side by side.</summary>
+    [ContentProperty(nameof(Groups))]
     public class RibbonTabItem : TabItem
     {
+        readonly StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
+
+        public RibbonTabItem()
+        {
+            Groups = new System.Collections.ObjectModel.ObservableCollection<RibbonGroupBox>();
+            Groups.CollectionChanged += (s, e) =>
+            {
+                panel.Children.Clear();
+                foreach (var group in Groups)
+                    panel.Children.Add(group);
+            };
+            Content = panel;
+        }
+
+        public System.Collections.ObjectModel.ObservableCollection<RibbonGroupBox> Groups { get; }
     }
 
     public class RibbonGroupBox : HeaderedItemsControl

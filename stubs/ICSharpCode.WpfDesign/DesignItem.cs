@@ -47,6 +47,10 @@ namespace ICSharpCode.WpfDesign
 
         public DesignItemPropertyCollection Properties { get; }
 
+        /// <summary>The properties of the component that hold a set value.</summary>
+        public IEnumerable<DesignItemProperty> AllSetProperties =>
+            TypeDescriptor.GetProperties(Component).Cast<PropertyDescriptor>().Select(p => Properties[p.Name]).Where(p => p.IsSet).ToList();
+
         /// <summary>The property named by the component's [ContentProperty], or null.</summary>
         public DesignItemProperty ContentProperty
         {

@@ -120,6 +120,18 @@ namespace ICSharpCode.WpfDesign.Designer.OutlineView
             AllowDrop = true;
         }
 
+        /// <summary>The selected items (the selected item of the tree, or none).</summary>
+        public System.Collections.ObjectModel.ObservableCollection<DragTreeViewItem> Selection { get; } = new System.Collections.ObjectModel.ObservableCollection<DragTreeViewItem>();
+
+        protected override void OnSelectedItemChanged(RoutedPropertyChangedEventArgs<object> e)
+        {
+            Selection.Clear();
+            var item = SelectedItem as DragTreeViewItem ?? ItemOf(e.OriginalSource as DependencyObject);
+            if (item != null && item.IsSelected)
+                Selection.Add(item);
+            base.OnSelectedItemChanged(e);
+        }
+
         protected virtual bool CanInsert(DragTreeViewItem target, DragTreeViewItem[] items, DragTreeViewItem after, bool copy) => true;
 
         protected virtual void Insert(DragTreeViewItem target, DragTreeViewItem[] items, DragTreeViewItem after, bool copy)

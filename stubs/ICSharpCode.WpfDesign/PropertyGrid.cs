@@ -144,22 +144,32 @@ namespace ICSharpCode.WpfDesign.PropertyGrid
         /// <summary>A property editor for the property wins over a type editor for its type; an enum gets a combo box and anything else a text box.</summary>
         public static FrameworkElement CreateEditor(DesignItemProperty property)
         {
-            var componentType = property.DesignItem.ComponentType;
-            var editorType = propertyEditors.LastOrDefault(p => p.Attribute.PropertyName == property.Name && p.Attribute.PropertyDeclaringType.IsAssignableFrom(componentType)).Editor;
+            return CreateEditor(property.DesignItem.ComponentType, property.ReturnType, property.Name);
+        }
+
+        /// <summary>The editor for a property of a plain object (the designer's property panel).</summary>
+        public static FrameworkElement CreateEditor(object component, Type propertyType, string propertyName)
+        {
+            return CreateEditor(component?.GetType() ?? typeof(object), propertyType, propertyName);
+        }
+
+        static FrameworkElement CreateEditor(Type componentType, Type returnType, string propertyName)
+        {
+            var editorType = propertyEditors.LastOrDefault(p => p.Attribute.PropertyName == propertyName && p.Attribute.PropertyDeclaringType.IsAssignableFrom(componentType)).Editor;
             if (editorType == null)
-                typeEditors.TryGetValue(property.ReturnType, out editorType);
+                typeEditors.TryGetValue(returnType, out editorType);
             if (editorType == null)
-                editorType = typeEditors.FirstOrDefault(t => t.Key.IsAssignableFrom(property.ReturnType) && t.Key != typeof(object)).Value;
+                editorType = typeEditors.FirstOrDefault(t => t.Key.IsAssignableFrom(returnType) && t.Key != typeof(object)).Value;
             if (editorType != null)
                 return (FrameworkElement)Activator.CreateInstance(editorType);
-            if (property.ReturnType.IsEnum)
+            if (returnType.IsEnum)
             {
                 var combo = defaultComboBoxEditorType != null ? (ComboBox)Activator.CreateInstance(defaultComboBoxEditorType) : new ComboBox();
-                combo.ItemsSource = Enum.GetValues(property.ReturnType);
+                combo.ItemsSource = Enum.GetValues(returnType);
                 combo.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, new Binding(nameof(PropertyNode.Value)));
                 return combo;
             }
-            if (property.ReturnType == typeof(bool) || property.ReturnType == typeof(bool?))
+            if (returnType == typeof(bool) || returnType == typeof(bool?))
             {
                 var check = new CheckBox();
                 check.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding(nameof(PropertyNode.Value)));

@@ -1,7 +1,6 @@
 using App.Converters;
 using AlveMex.App;
 using AlveMex.Data;
-using AlveMex.Data.Globalization;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +24,7 @@ namespace AlveMex
             };
             // An empty name list is passed here, and the editor itself receives the existing
             // collection names.
-            if (ShowEditorDialog(item, new GroupCollectionEditor(item, Groups.Select(p => p.Name)), new string[0], true))
+            if (ShowEditorDialog(item, new Data.GroupCollectionEditor(item, Groups.Select(p => p.Name)), new string[0], true))
                 Groups.Add(item);
         }
 
@@ -37,7 +36,7 @@ namespace AlveMex
             };
             // Group names are gathered from every collection, so a new group name must be unique
             // across the project.
-            if (ShowEditorDialog(item, new GroupEditor(item, Groups.SelectMany(p => p.Groups).Select(p => p.Name)), new string[0], true))
+            if (ShowEditorDialog(item, new Data.GroupEditor(item, Groups.SelectMany(p => p.Groups).Select(p => p.Name)), new string[0], true))
             {
                 // Pasted or loaded collections may have no Groups list yet.
                 if (roomGroup.Groups == null)
@@ -50,8 +49,6 @@ namespace AlveMex
         {
             var item = new GroupDevice();
             var editor = new GroupDeviceEditor(item, Groups);
-            // Preset after the editor is built and before the dialog shows.
-            item.Device = Devices.UserPhone;
             if (ShowEditorDialog(item, editor, new string[0], true))
             {
                 // The dialog only configures the editor. The devices come from the names
@@ -68,7 +65,7 @@ namespace AlveMex
             var page = new NewPage();
             page.Type = NewPageType.ContentPage;
             page.FileName = "NewFile.xml";
-            if (ShowEditorDialog(page, new NewPageEditor(page, NavigatePages, includeTile), new string[0], true))
+            if (ShowEditorDialog(page, new PageEditor(page, NavigatePages, includeTile), new string[0], true))
             {
                 string fileName = page.FileName;
                 var link = new PageReference();
@@ -224,13 +221,13 @@ namespace AlveMex
 
         public void AddNewVariable(BaseDeviceSource source)
         {
-            var type = source.GetVariableEditorType();
+            var type = Controls.App.GetVariableType(source);
             // The base type means no concrete variable type has been chosen. Any other type is
             // created through its parameterless constructor.
             if (type != typeof(BaseDeviceVariable))
             {
                 var variable = Activator.CreateInstance(type) as BaseDeviceVariable;
-                if (ShowEditorDialog(variable, source.GetVariableEditorPropertySource(variable), Variables, true))
+                if (ShowEditorDialog(variable, Controls.App.CreateEditor(source, variable), Variables, true))
                 {
                     AddVariable(source, variable);
                 }
@@ -242,7 +239,7 @@ namespace AlveMex
         public void EditExistingVariable(BaseDeviceVariable variable)
         {
             var source = GetSource(variable);
-            if (ShowEditorDialog(variable, source.GetVariableEditorPropertySource(variable), Variables, true))
+            if (ShowEditorDialog(variable, Controls.App.CreateEditor(source, variable), Variables, true))
             {
                 RefreshVariableList();
             }
@@ -266,7 +263,7 @@ namespace AlveMex
         public void EditExistingDevice(Device device)
         {
             var source = GetSource(device);
-            if (ShowEditorDialog(device, source.GetDeviceEditorPropertySource(device), DeviceNames, true))
+            if (ShowEditorDialog(device, Controls.App.CreateEditor(source, device), DeviceNames, true))
             {
                 RefreshVariableList();
             }
@@ -485,9 +482,9 @@ namespace AlveMex
         public void LoadMediaRendererList()
         {
             MediaRenderers.Clear();
-            foreach (var source in DeviceSources.Where(p => p is UpnpMediaRenderer))
+            foreach (var source in DeviceSources.Where(p => p is UpnpMediaRenderer1))
             {
-                var renderer = (UpnpMediaRenderer)source;
+                var renderer = (UpnpMediaRenderer1)source;
                 MediaRenderers.Add(renderer);
             }
         }
@@ -495,7 +492,7 @@ namespace AlveMex
         public void LoadMediaServerList()
         {
             List<string> items = new List<string>();
-            foreach (var source in DeviceSources.Where(p => p is UpnpMediaServer))
+            foreach (var source in DeviceSources.Where(p => p is UpnpMediaServer1))
             {
                 items.Add(source.Name);
             }
@@ -562,7 +559,7 @@ namespace AlveMex
                     if (device is DeviceGroup)
                         deviceGroups.Add(device.Name);
                     deviceNames.Add(device.Name);
-                    var deviceAttributes = device.GetAttributes(source);
+                    var deviceAttributes = device.GetAttributesArray();
                     foreach (var attribute in deviceAttributes)
                     {
                         // Each device attribute is listed as "Device.attribute", for example

@@ -61,7 +61,7 @@ namespace AlveMex
                 this.ValidateName(name, source.Name, DeviceSources.Select<Data.BaseDeviceSource, string>(item => item.Name));
                 // References are renamed using the old name still held by the source, so this must
                 // run before the source's Name is changed.
-                SourceHelpers.RenameSourceReferences(((Data.BaseDeviceSource)obj).Name, name);
+                Controls.App.CopyDeviceSettingsForNameChange(((Data.BaseDeviceSource)obj).Name, name);
             }
             else if (obj is Data.BaseDeviceVariable)
             {
@@ -188,7 +188,7 @@ namespace AlveMex
             }
             foreach (string file in Directory.GetFiles(pluginFolder).OrderBy(item => item))
             {
-                FileLocation plugin = new FileLocation { FileName = Path.GetFileName(file) };
+                global::App.Converters.FileLocation plugin = new global::App.Converters.FileLocation { FileName = Path.GetFileName(file) };
                 plugin.SetDirectory(pluginFolder);
                 Plugins.Add(plugin);
             }
@@ -208,7 +208,7 @@ namespace AlveMex
         {
             switch (Project.PublishSettings.Location)
             {
-            case Data.PublishLocation.Url: 
+            case Data.PublishLocation.Ftp: 
                 QuickPublishEnable = true;
                 QuickPublishDisplayString = Project.FtpUrl;
                 return;
@@ -216,7 +216,7 @@ namespace AlveMex
                 QuickPublishEnable = true;
                 QuickPublishDisplayString = string.Format(StringTable.Get(1892155798), Project.PublishSettings.WpdDeviceName, Project.PublishSettings.WpdPath);
                 return;
-            case Data.PublishLocation.LocalFile: 
+            case Data.PublishLocation.WindowsApp: 
                 QuickPublishEnable = true;
                 QuickPublishDisplayString = string.Format(StringTable.Get(1892157030), new object[] { });
                 return;
@@ -247,7 +247,7 @@ namespace AlveMex
         {
             // Sources are stopped even when no file is open, so calling Close on an empty view
             // model is still harmless.
-            SourceHelpers.StopAll();
+            _ = Controls.App.Stop();
             if (IsFileOpen)
             {
                 if (IsFileDirty)
@@ -420,7 +420,7 @@ namespace AlveMex
         }
         private void ClearDesignerState()
         {
-            SourceHelpers.ClearState();
+            App.DesignerExtensions.ResetData();
         }
         /// <summary>
         /// Handlers are detached from the old StartPage and Groups before they are replaced,
@@ -602,7 +602,7 @@ namespace AlveMex
         /// </summary>
         public void AddVariable(Data.BaseDeviceSource variableSource, Data.BaseDeviceVariable variable)
         {
-            Type variableType = SourceHelpers.GetVariableType(variableSource);
+            Type variableType = Controls.App.GetVariableType(variableSource);
             if (variable.GetType() == variableType)
             {
                 variableSource.Variables.Add(variable);
@@ -636,7 +636,7 @@ namespace AlveMex
             if (dialog.ShowDialog() == true)
             {
                 System.Windows.MessageBox.Show(System.Windows.Application.Current.MainWindow, StringTable.Get(1892157069), StringTable.Get(1892158217), MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                platform = (Data.MobileOS)dialog.PlatformComboBox.SelectedItem;
+                platform = (Data.MobileOS)dialog.FirstComboBox.SelectedItem;
                 if (platform == Data.MobileOS.Android)
                 {
                     width = 360.0;
@@ -644,7 +644,7 @@ namespace AlveMex
                 }
                 else
                 {
-                    if (platform == Data.MobileOS.IOS)
+                    if (platform == Data.MobileOS.iOS)
                     {
                         width = 414.0;
                         height = 896.0;
@@ -655,7 +655,7 @@ namespace AlveMex
                         height = 1920.0;
                     }
                 }
-                isDarkBackground = (string)dialog.ThemeComboBox.SelectedItem == StringTable.Get(1892158322);
+                isDarkBackground = (string)dialog.SecondComboBox.SelectedItem == StringTable.Get(1892158322);
                 this.CreateNewProject(platform, width, height, isDarkBackground);
             }
         }
@@ -884,7 +884,7 @@ namespace AlveMex
         }
         private void ShutdownServices()
         {
-            SourceHelpers.StopAll();
+            _ = Controls.App.Stop();
         }
     }
 }

@@ -18,6 +18,8 @@ using AlveMex.Design;
 using Microsoft.Win32;
 using Path = System.IO.Path;
 using AlveMex.Designer.Data;
+using Binding = System.Windows.Data.Binding;
+using MultiBinding = System.Windows.Data.MultiBinding;
 
 namespace AlveMex
 {
@@ -105,7 +107,7 @@ namespace AlveMex
 
 			if (IsContentPageLoaded)
 			{
-				BindingOperations.SetBinding(this, PrimaryCommandsProperty, new Binding(nameof(DesignerDockWindow.PrimaryCommands))
+				BindingOperations.SetBinding(this, PrimaryCommandsProperty, new Binding(nameof(PrimaryCommands))
 				{
 					Source = XamlDesignService.GetDesignSurface()
 				});
@@ -166,7 +168,7 @@ namespace AlveMex
 
 			if (RootTabbedPage != null)
 			{
-				BindingOperations.SetBinding(this, TitleProperty, new Binding(nameof(PageBase.Title))
+				BindingOperations.SetBinding(this, TitleProperty, new Binding(nameof(PageControlBase.Title))
 				{
 					Source = RootTabbedPage
 				});
@@ -329,7 +331,7 @@ namespace AlveMex
 
 		/// <summary>
 		/// Returns null when the file is missing or its root element is not a TabbedPage in
-		/// XamlExtensions.SchemaURI. Call with hierarchy 0 for the root. Its tabs are loaded at
+		/// Namespaces.AlveMexXaml. Call with hierarchy 0 for the root. Its tabs are loaded at
 		/// level 1, and their tabs at level 2.
 		/// </summary>
 		private TabbedPage LoadTabbedPage(string pageName, int hierarchy)
@@ -348,7 +350,7 @@ namespace AlveMex
 			// and name checks below look at the root element.
 			rd.MoveToContent();
 
-			if (rd.NamespaceURI == XamlExtensions.SchemaURI
+			if (rd.NamespaceURI == Namespaces.AlveMexXaml
 				&& rd.LocalName == nameof(TabbedPage))
 			{
 				var xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(TabbedPage));
@@ -497,7 +499,7 @@ namespace AlveMex
 		/// </summary>
 		private bool IsDeviceNameAvailable(string name)
 		{
-			return !DeviceSources.Where(v => v.Label.ToLower() == name.ToLower()).Any() &&
+			return !DeviceSources.Where(v => v.DisplayName.ToLower() == name.ToLower()).Any() &&
 				!File.Exists(Path.Combine(ProjectDirectory, "Pages", name + ".xml"));
 		}
 

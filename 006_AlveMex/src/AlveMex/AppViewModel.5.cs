@@ -45,7 +45,7 @@ namespace AlveMex
 			{
 				// Plugin sources take the manual path below instead of loading devices from the
 				// source.
-				if (SourceHelpers.ov(selectedDevice) && selectedDevice.GetType() != typeof(Plugin))
+				if (Controls.App.GetSupportsGetDevices((ISourceInfo)selectedDevice) && selectedDevice.GetType() != typeof(AlveMex.Data.Plugin))
 				{
 					// The source's device list is loaded behind the busy indicator, and the user
 					// then picks one from it. A null pick means the user cancelled, so nothing is
@@ -67,10 +67,10 @@ namespace AlveMex
 				// back to manual entry.
 				return;
 			}
-			// On the manual path the user edits a blank Device. It is only added if bfu returns
+			// On the manual path the user edits a blank Device. It is only added if ShowEditorDialog returns
 			// true.
 			Device newDevice = new Device();
-			if (ShowEditorDialog<Device>(newDevice, SourceHelpers.ou(selectedDevice, newDevice), DeviceNames, true))
+			if (ShowEditorDialog<Device>(newDevice, Controls.App.CreateEditor(selectedDevice, newDevice), DeviceNames, true))
 			{
 				// Display names are gathered from every source, not only the selected one, so the
 				// generated name is unique across the whole project.
@@ -86,25 +86,25 @@ namespace AlveMex
 		private async void RefreshDeviceSources(BaseDeviceSource source)
 		{
 			// The shared source list must point at this view model's sources before synchronizing,
-			// because bno works on Devices.Current.
+			// because SyncDeviceObjects works on Devices.Current.
 			Devices.Current.Sources = DeviceSources;
-			await TaskExtensions.WithBusyIndicatorResult(SourceHelpers.bno(source));
+			await TaskExtensions.WithBusyIndicatorResult(Controls.App.SyncDeviceObjects(source));
 			RefreshAfterSynchronizeDevices();
 		}
 
 		/// <summary>
 		/// Removes every device of a source. The OK/Cancel confirmation is shown only when
-		/// ou(source) is true. Otherwise removal goes ahead without asking.
+		/// GetSupportsGetDevices(source) is true. Otherwise removal goes ahead without asking.
 		/// </summary>
 		private async void RemoveAllDevices(ISourceInfo source)
 		{
 			try
 			{
-				if (SourceHelpers.ou(source) && MessageBox.Show(Application.Current.MainWindow, StringTable.qt(1892158291), StringTable.qt(1892158217), MessageBoxButton.OKCancel, MessageBoxImage.Asterisk) != MessageBoxResult.OK)
+				if (Controls.App.GetSupportsGetDevices(source) && MessageBox.Show(Application.Current.MainWindow, StringTable.qt(1892158291), StringTable.qt(1892158217), MessageBoxButton.OKCancel, MessageBoxImage.Asterisk) != MessageBoxResult.OK)
 				{
 					return;
 				}
-				await TaskExtensions.WithBusyIndicator(SourceHelpers.bnj(source));
+				await TaskExtensions.WithBusyIndicator(Controls.App.SyncDeviceObjects((BaseDeviceSource)source));
 				// The variable list is rebuilt only after removal succeeds. A failure is shown in
 				// a message box instead.
 				RefreshVariableList();
@@ -116,14 +116,14 @@ namespace AlveMex
 		}
 
 		/// <summary>
-		/// Prepares the designer after the window loads. A failure in bnq is ignored so the rest of
+		/// Prepares the designer after the window loads. A failure in RefreshHostAddressListIfNeeded is ignored so the rest of
 		/// the setup still runs.
 		/// </summary>
 		public async void OnLoadedAsync()
 		{
 			try
 			{
-				await SourceHelpers.bnq();
+				await Controls.App.RefreshHostAddressListIfNeeded();
 			}
 			catch
 			{
@@ -131,11 +131,11 @@ namespace AlveMex
 			Keyboard.ClearFocus();
 			// Navigation selection and pane state are restored only when a value is available, so
 			// a null result keeps the current defaults.
-			if (SourceHelpers.ou() is object value)
+			if (Controls.App.GetSelectedNavigationItem() is object value)
 			{
 				SelectedNavigationItem = value;
 			}
-			if (SourceHelpers.bne() is bool value2)
+			if (Controls.App.GetIsNavigationPaneOpen() is bool value2)
 			{
 				IsNavigationPaneOpen = value2;
 			}

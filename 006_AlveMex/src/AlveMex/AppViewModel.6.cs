@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Data;
 using AlveMex.Data;
 using AlveMex.Designer.Data;
 
@@ -733,5 +734,234 @@ namespace AlveMex
             get { return (IEnumerable)GetValue(PrimaryCommandsProperty); }
             set { SetValue(PrimaryCommandsProperty, value); }
         }
+            #region Project files and simulator (the members the other parts call)
+
+        /// <summary>Opens a project archive, the way the recent-file list opens one.</summary>
+        public void LoadFile(string filePath)
+        {
+            SaveProjectAsAction(filePath);
+        }
+
+        /// <summary>
+        /// Extracts the project archive into a new temporary project folder and loads it; the
+        /// archive is saved back there by SaveAs.
+        /// </summary>
+        private async System.Threading.Tasks.Task SaveFileAsync(string name, Func<Stream> openStream, bool isExistingFile)
+        {
+            try
+            {
+                string projectDirectory = GenerateUniqueTempPath();
+                await System.Threading.Tasks.Task.Run(() =>
+                {
+                    using (Stream stream = openStream())
+                    {
+                        Controls.App.ExtractToDirectory(stream, projectDirectory);
+                    }
+                });
+                LoadProjectDirectory(projectDirectory, name);
+                IsFileDirty = !isExistingFile;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(Application.Current.MainWindow, ex.Message, StringTable.Get(1892158397), MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
+            finally
+            {
+                ShowWait = false;
+            }
+        }
+
+        /// <summary>
+        /// A new project: an empty project folder, every project file at its default, the chosen
+        /// platform, screen size and theme.
+        /// </summary>
+        public void CreateNewProject(MobileOS platform, double width, double height, bool isDarkBackground)
+        {
+            string projectDirectory = GenerateUniqueTempPath();
+            Directory.CreateDirectory(projectDirectory);
+            LoadProjectDirectory(projectDirectory, null);
+            foreach (DisplayProfile profile in new[] { Project.DesignProfile, Project.SimulatorProfile })
+            {
+                if (profile != null)
+                {
+                    profile.Platform = platform;
+                    profile.Width = width;
+                    profile.Height = height;
+                }
+            }
+            Project.IsDarkBackground = isDarkBackground;
+            IsDarkBackground = isDarkBackground;
+            FullProjectName = null;
+            IsFileDirty = true;
+        }
+
+        private void LoadProjectDirectory(string projectDirectory, string name)
+        {
+            ProjectDirectory = projectDirectory;
+            Controls.App.SetProjectPath(projectDirectory);
+            Controls.App.LoadData();
+            string pagesFile = Path.Combine(projectDirectory, PageReferences.FileName);
+            if (File.Exists(pagesFile))
+            {
+                using (Stream stream = File.OpenRead(pagesFile))
+                {
+                    PageReferences.Load(stream);
+                }
+            }
+            else
+            {
+                PageReferences.LoadDefault();
+            }
+            Project = DesignerSettings.Current;
+            Devices = AlveMex.Data.Devices.Current;
+            CurrentPages = PageReferences.Current;
+            CurrentResources = AlveMex.Data.ResourceDictionary.Current;
+            CurrentGroups = AlveMex.Data.Groups.Current;
+            CurrentScenes = AlveMex.Data.Scenes.Current;
+            CurrentShortcuts = AlveMex.Data.Shortcuts.Current;
+            CurrentVoiceCommands = AlveMex.Data.VoiceCommands.Current;
+            ProjectName = name;
+            ApplicationTitle = string.Format(StringTable.Get(1892158445), ProjectName, StringTable.Get(1892158461));
+            RefreshBasicProjectData();
+            UpdateQuickPublishStatus();
+            IsFileOpen = true;
+        }
+
+        /// <summary>
+        /// Saves the design data into the project folder and runs the project in the simulator,
+        /// starting on the open start page and navigation item.
+        /// </summary>
+        public async void StartDebugging()
+        {
+            SaveDesignData(true);
+            await Controls.App.Run(ProjectDirectory, StartPage, SelectedNavigationItem, RootPageName ?? currentPageName, IsNavigationPaneOpen, IsSettingsVisible);
+        }
+
+        public async void StopDebugging()
+        {
+            await Controls.App.Stop();
+        }
+
+        /// <summary>The licence text of the project's images (the licence file of the image folder).</summary>
+        public string ImageLicense { get; private set; }
+
+        private void LoadImageLicense(string file)
+        {
+            ImageLicense = File.ReadAllText(file);
+        }
+
+        /// <summary>The icon names an editor offers: the names of the app's font symbols.</summary>
+        public IEnumerable<string> GetAvailableIcons()
+        {
+            return Enum.GetNames(typeof(FontSymbol));
+        }
+
+        private void SaveRootTabbedPage()
+        {
+            SaveTabbedPage(RootPageName, RootTabbedPage);
+        }
+
+        /// <summary>Writes a tabbed page and the tabbed pages its tabs hold (loaded by LoadTabbedPage) to their files.</summary>
+        private void SaveTabbedPage(string pageName, TabbedPage page)
+        {
+            WriteXmlFile(new XmlSerializer(typeof(TabbedPage)), GetPagePath(pageName), page);
+            foreach (Tab tab in page.Tabs)
+            {
+                if (tab.TabbedPageControl != null)
+                    SaveTabbedPage(tab.Page, tab.TabbedPageControl);
+            }
+        }
+
+        /// <summary>The root tabbed page's tabs are the bottom tabs; a new root starts with no top tabs.</summary>
+        private void RefreshTabs()
+        {
+            BottomTabs = RootTabbedPage?.Tabs;
+            BottomTabsVisible = BottomTabs != null;
+            TopTabs = null;
+            TopTabsVisible = false;
+        }
+
+        /// <summary>Drops the bindings to the tabbed page that is being closed.</summary>
+        private void DeleteTabbedPageProperties(TabbedPage page)
+        {
+            BindingOperations.ClearBinding(this, TitleProperty);
+        }
+
+        /// <summary>The bar, safe-area and background settings again from the pages that remain (design surface, start page).</summary>
+        private void SetViewProperties()
+        {
+            BindPropertyToRoot(IsAppBarVisibleProperty, new VisibilityConverter2());
+            BindPropertyToRoot(IsStatusBarVisibleProperty, new VisibilityConverter2());
+            BindPropertyToRoot(IsNavigationBarVisibleProperty, new VisibilityConverter2());
+            BindPropertyToRoot(IsSafeAreaEnabledProperty, new VisibilityConverter2());
+            BindPropertyToRoot(BackgroundImageProperty, new BackgroundImageConverter());
+        }
+
+        /// <summary>Opening or closing the navigation pane changes the design.</summary>
+        private static void OnIsNavigationPaneOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((AppViewModel)d).OnDesignChanged(EventArgs.Empty);
+        }
+
+        /// <summary>The tabbed page (the root or one a tab holds) whose tabs include the tab; null when none does.</summary>
+        public TabbedPage GetTabbedPage(Tab tab)
+        {
+            return FindTabbedPage(RootTabbedPage, tab);
+        }
+
+        private static TabbedPage FindTabbedPage(TabbedPage page, Tab tab)
+        {
+            if (page == null)
+                return null;
+            if (page.Tabs.Contains(tab))
+                return page;
+            return page.Tabs.Select(t => FindTabbedPage(t.TabbedPageControl, tab)).FirstOrDefault(p => p != null);
+        }
+
+        /// <summary>The room collection that holds the room.</summary>
+        public GroupCollection GetGroupCollection(Group group)
+        {
+            return Groups.FirstOrDefault(c => c.Groups != null && c.Groups.Contains(group));
+        }
+
+        /// <summary>The room that holds the device.</summary>
+        public Group GetGroup(GroupDevice device)
+        {
+            return Groups.Where(c => c.Groups != null).SelectMany(c => c.Groups).FirstOrDefault(g => g.Devices != null && g.Devices.Contains(device));
+        }
+
+        /// <summary>Removes the tab from the tabbed page that holds it.</summary>
+        public void DeleteTab(Tab tab)
+        {
+            GetTabbedPage(tab)?.Tabs.Remove(tab);
+        }
+
+        private void RefreshPageReferences()
+        {
+            RefreshNavigatePagesList();
+        }
+
+        private void RefreshVariableReferences()
+        {
+            RefreshVariableList();
+        }
+
+        private void RefreshDeviceReferences()
+        {
+            RefreshVariableList();
+        }
+
+        private void OnVariableNameUpdated()
+        {
+            RefreshVariableList();
+        }
+
+        /// <summary>The device source just added or pasted is the one shown and edited.</summary>
+        private void ShowDeviceSource(BaseDeviceSource source)
+        {
+            SetSelectedObject(source);
+        }
+
+        #endregion
     }
 }

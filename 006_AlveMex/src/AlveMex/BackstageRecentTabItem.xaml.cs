@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using AlveMex.Controls;
-using AlveMex.Shared.Controls;
 
 namespace AlveMex
 {

@@ -24,7 +24,7 @@ namespace AlveMex
         public void QuickPublish()
         {
             // Saving comes first so that the file on disk is the one published.
-            if (!Settings.Default.AlwaysSaveWhenPublishing)
+            if (!Designer.Properties.Settings.Default.AlwaysSaveWhenPublishing)
             {
                 var saveMessage = new MessageDialog
                 {
@@ -39,7 +39,7 @@ namespace AlveMex
                 if (messageResult == true)
                 {
                     // Ticking the dialog's option skips this prompt on later publishes.
-                    Settings.Default.AlwaysSaveWhenPublishing = saveMessage.IsChecked;
+                    Designer.Properties.Settings.Default.AlwaysSaveWhenPublishing = saveMessage.IsChecked;
                 }
                 else
                 {
@@ -54,13 +54,13 @@ namespace AlveMex
             // A location not listed here saves the project but publishes nothing.
             switch (ViewModel.Project.PublishSettings.Location)
             {
-                case PublishLocation.TvFtp:
+                case PublishLocation.Ftp:
                     PublishTvFtp();
                     return;
-                case PublishLocation.TvUsb:
+                case PublishLocation.Wpd:
                     PublishTvUsb();
                     return;
-                case PublishLocation.OnScreenRemoteWindowsAppLocal:
+                case PublishLocation.WindowsApp:
                     PublishOnScreenRemoteWindowsLocal();
                     break;
             }

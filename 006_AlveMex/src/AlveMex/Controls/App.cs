@@ -39,7 +39,7 @@ namespace AlveMex.Controls
             return manager?.GetPage()?.IsNavigationPaneOpen;
         }
 
-        public static void SetLogger(TextBox textBox)
+        public static void SetLogger(System.Windows.Controls.TextBox textBox)
         {
             manager.LogTextBox = textBox;
         }
@@ -311,7 +311,7 @@ namespace AlveMex.Controls
             return DesignerExtensions.CreateSourceEditor(source);
         }
 
-        public static Task<Plugin> CreatePlugin(string code)
+        public static Task<AlveMex.Data.Plugin> CreatePlugin(string code)
         {
             return DesignerExtensions.CreatePlugin(code);
         }

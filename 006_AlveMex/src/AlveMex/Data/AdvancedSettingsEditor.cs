@@ -113,7 +113,7 @@ namespace AlveMex.Data
             switch (propertyName)
             {
                 case "SettingsPassword":
-                    return EditorType.Password;
+                    return EditorType.PasswordBox;
             }
             return EditorType.Default;
         }

@@ -145,7 +145,7 @@ namespace AlveMex.Data
             // The password is shown as a hidden field that can be cleared, so a stored value can
             // be removed without being revealed.
             if (propertyName == "FtpPassword")
-                return EditorType.HiddenWithClear;
+                return EditorType.EncryptedPasswordBox;
             return defaultEditorType;
         }
 

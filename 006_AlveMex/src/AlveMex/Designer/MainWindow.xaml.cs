@@ -10,13 +10,13 @@ using AlveMex.Designer.Dialogs;
 using AlveMex.Designer.PropertyGrid;
 using AlveMex.Controls;
 using ICSharpCode.WpfDesign;
+using ICSharpCode.WpfDesign.Designer;
 using ICSharpCode.WpfDesign.Designer.OutlineView;
 using ICSharpCode.WpfDesign.Designer.PropertyGrid;
 using Microsoft.Win32;
 using AlveMex.Data;
 using AlveMex.Designer.Services;
 using System.Net.Http;
-using AlveMex.Domain;
 using System.Windows.Threading;
 using Fluent;
 using Button = Fluent.Button;
@@ -25,28 +25,21 @@ using MessageBox = System.Windows.MessageBox;
 using System.Windows.Controls.Primitives;
 using Xceed.Wpf.AvalonDock.Layout.Serialization;
 using AlveMex.Designer.UserControls;
-using AlveMex.Data.Controls;
 using DataObjectCopyingEventArgs = System.Windows.DataObjectCopyingEventArgs;
 
 using Color = System.Windows.Media.Color;
 using UserControl = System.Windows.Controls.UserControl;
-using AlveMex.Designer.Services.Export;
 using AlveMex.PortableDevices;
 using System.Net.Http.Headers;
 using System.Reflection;
 using System.Diagnostics;
-using AlveMex.Designer.Utils;
 using System.Windows.Xps.Serialization;
 using System.Windows.Media;
 using System.Windows.Xps.Packaging;
-using AlveMex.Designer.Services.Export.PaperSizes;
-using AlveMex.Data.Web;
 using Path = System.IO.Path;
-using AlveMex.Data.Targets;
-using AlveMex.Data.Targets.TableSelectors;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 using System.Windows.Markup;
 using System.Xml.Serialization;
-using AlveMex.Forms.Core;
 using System.Net.Sockets;
 
 namespace AlveMex.Designer
@@ -365,7 +358,7 @@ namespace AlveMex.Designer
             editor.HideToasts = ViewModel.Project.HideToasts;
             editor.IsLegacy = ViewModel.IsLegacy;
 
-            var r = new ObjectEditorDialog(editor) { Title = "Advanced Settings", Owner = System.Windows.Application.Current.MainWindow }.ShowDialog();
+            var r = new global::EditorDialog(editor) { Title = "Advanced Settings", Owner = System.Windows.Application.Current.MainWindow }.ShowEditor(new string[0]);
 
             if (r == true)
             {

@@ -20,7 +20,7 @@ namespace App.Converters
     [PropertyEditorAttribute(typeof(NavigationPage), "MenuItems")]
     [PropertyEditorAttribute(typeof(GlobalCacheClient), "CodeSets")]
     [PropertyEditorAttribute(typeof(TabbedPage), "SecondaryCommands")]
-    [PropertyEditorAttribute(typeof(Plugin), "Settings")]
+    [PropertyEditorAttribute(typeof(AlveMex.Data.Plugin), "Settings")]
     [PropertyEditorAttribute(typeof(Scene), "Triggers")]
     [PropertyEditorAttribute(typeof(AlveMex.Data.X.ActionBase), "Conditions")]
     [PropertyEditorAttribute(typeof(TabbedPage), "Triggers")]

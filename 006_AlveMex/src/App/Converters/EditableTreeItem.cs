@@ -7,6 +7,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using AlveMex;
 using AlveMex.Data;
+using TextBox = System.Windows.Controls.TextBox;
 
 namespace App.Converters
 {

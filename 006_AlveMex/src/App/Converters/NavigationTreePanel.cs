@@ -122,7 +122,7 @@ namespace App.Converters
             try
             {
                 var objects = TreeView.Selection.Select(selected => selected.DataContext).ToArray();
-                var item = CollectionHelpers.iu(objects);
+                var item = objects.FirstOrDefault();
                 if (objects.Length > 0 && item != null)
                 {
                     Clipboard.SetText(AlveMex.Designer.SerializationHelper.Serialize(new ClipboardData

@@ -65,7 +65,7 @@ namespace App.Converters
             Settings = new System.Collections.ObjectModel.ObservableCollection<PropertyEditorControl>();
             // These editor defaults are process-wide in EditorManager and must be in place before
             // RefreshProperties calls CreateEditor.
-            EditorManager.SetDefaultTextBoxEditorType(typeof(TextEditor2));
+            EditorManager.SetDefaultTextBoxEditorType(typeof(System.Windows.Controls.TextBox));
             EditorManager.SetDefaultComboBoxEditorType(typeof(ComboBoxEditor));
         }
 

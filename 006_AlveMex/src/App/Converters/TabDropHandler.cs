@@ -19,7 +19,7 @@ namespace App.Converters
         protected override bool CanInsert(DragTreeViewItem dragItemsControl, DragTreeViewItem[] dragItems,
          DragTreeViewItem targetItemsControl, bool before)
         {
-            var dragItem = CollectionHelpers.iu(dragItems);
+            var dragItem = dragItems.FirstOrDefault();
 
             var dragContentControl = dragItem as DragTreeViewItem;
             if (dragContentControl != null)

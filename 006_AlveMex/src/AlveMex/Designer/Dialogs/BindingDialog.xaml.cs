@@ -12,11 +12,8 @@ using ICSharpCode.WpfDesign.PropertyGrid;
 using AlveMex.Designer.Controls;
 using System.ComponentModel;
 using AlveMex.Designer.PropertyGrid;
-using AlveMex.Designer.TypeConverters;
 using AlveMex.Controls;
 using AlveMex.Data;
-using AlveMex.Data.Common.PropertyGrid;
-using AlveMex.Helpers;
 using System.Windows.Markup;
 
 namespace AlveMex.Designer.Dialogs

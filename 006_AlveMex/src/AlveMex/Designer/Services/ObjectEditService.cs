@@ -14,16 +14,14 @@ class ObjectEditService : IObjectEditService
     /// </summary>
     public static async Task<bool> EditDevice1 (IEditor editor, EditorOptions options)
     {
-        var editorDialog = new ObjectEditorDialog (editor, options)
+        var editorDialog = new EditorDialog (editor, options)
         {
             Title = editor.Title
         };
-        // The default name is the editor title.
-        editorDialog.DefaultName = editorDialog.Title;
+        // The name box shows as options.IsNameEntryVisible says (EditorDialog reads the options).
         editorDialog.Owner = Application.Current.MainWindow;
-        editorDialog.HideNameEditor = !options.IsNameEntryVisible;
-        // Throws if ShowDialog returns null.
-        return editorDialog.ShowDialog(Devices.Current.Sources.Select(x => x.Name)).Value;
+        // Throws if ShowEditor returns null.
+        return editorDialog.ShowEditor(Devices.Current.Sources.Select(x => x.Name)).Value;
     }
 
     public Task<bool> EditDevice(IEditor editor, EditorOptions options)

@@ -51,15 +51,15 @@ namespace AlveMex.Designer.UserControls {
             ftpEditor.FtpPassword = ViewModel.Project.FtpPassword;
             ftpEditor.FtpTls = ViewModel.Project.FtpTls;
 
-            var dialog = new Services.ObjectEditorDialog(ftpEditor);
+            var dialog = new global::EditorDialog(ftpEditor);
             dialog.Title = "FTP Settings";
             dialog.Owner = Application.Current.MainWindow;
 
-            var result = dialog.ShowDialog();
+            var result = dialog.ShowEditor(new string[0]);
 
             if (result == true)
             {
-                ViewModel.Project.PublishSettings.Location = string.IsNullOrEmpty(ftpEditor.FtpUrl) ? PublishLocation.Local : PublishLocation.FtpServer;
+                ViewModel.Project.PublishSettings.Location = string.IsNullOrEmpty(ftpEditor.FtpUrl) ? PublishLocation.Undefined : PublishLocation.Ftp;
 
                 ViewModel.Project.FtpUrl = ftpEditor.FtpUrl;
                 ViewModel.Project.FtpUsername = ftpEditor.FtpUsername;
@@ -80,7 +80,7 @@ namespace AlveMex.Designer.UserControls {
 
             if (result == true)
             {
-                ViewModel.Project.PublishSettings.Location = PublishLocation.WPD;
+                ViewModel.Project.PublishSettings.Location = PublishLocation.Wpd;
                 ViewModel.Project.PublishSettings.WpdDeviceID = picker.DeviceID;
                 ViewModel.Project.PublishSettings.WpdDeviceName = picker.DeviceName;
                 ViewModel.Project.PublishSettings.WpdPath = picker.Path;
@@ -91,7 +91,7 @@ namespace AlveMex.Designer.UserControls {
         }
         
         private void Button_Click(object sender, System.Windows.RoutedEventArgs e) {
-            ViewModel.Project.PublishSettings.Location = PublishLocation.Nowhere;
+            ViewModel.Project.PublishSettings.Location = PublishLocation.Undefined;
             ViewModel.Project.PublishSettings.WpdDeviceID = null;
             ViewModel.Project.PublishSettings.WpdDeviceName = null;
             ViewModel.Project.PublishSettings.WpdPath = null;

@@ -6,7 +6,6 @@ using DotNetKit.Windows.Controls;
 using ICSharpCode.WpfDesign.PropertyGrid;
 using AlveMex.Data;
 using AlveMex.Designer.Controls;
-using AlveMex.Designer.DataTemplates;
 
 namespace AlveMex.Designer.PropertyGrid.Editors;
 

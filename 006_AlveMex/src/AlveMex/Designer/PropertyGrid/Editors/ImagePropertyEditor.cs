@@ -9,7 +9,7 @@ using AlveMex.Data;
 using AlveMex.Controls;
 using AlveMex.Designer.Controls;
 using AlveMex.Designer.Data;
-using AlveMex.Designer.DataTemplates;
+using Slider = AlveMex.Controls.Slider;
 
 namespace AlveMex.Designer.PropertyGrid.Editors;
 

@@ -28,9 +28,9 @@ namespace AlveMex.Designer.PropertyGrid.Editors
     [PropertyEditor(typeof(GridView), "ItemsSource")]
     [PropertyEditor(typeof(ComboBox), "ItemsSource")]
     [PropertyEditor(typeof(MediaBrowser), "ItemsSource")]
-    [PropertyEditor(typeof(PropertyAction), "Value")]
-    [PropertyEditor(typeof(DataAction), "Value")]
-    [PropertyEditor(typeof(MethodAction), "Parameters")]
+    [PropertyEditor(typeof(AlveMex.Data.PropertyAction), "Value")]
+    [PropertyEditor(typeof(AlveMex.Data.DataAction), "Value")]
+    [PropertyEditor(typeof(AlveMex.Data.MethodAction), "Parameters")]
     [PropertyEditor(typeof(Selector), "SelectedValue")]
     public class BindableStringEditor : ButtonEdit
     {
@@ -82,7 +82,7 @@ namespace AlveMex.Designer.PropertyGrid.Editors
 
     #region Bindings
 
-    [PropertyEditor(typeof(DataAction), "Binding")]
+    [PropertyEditor(typeof(AlveMex.Data.DataAction), "Binding")]
     [PropertyEditor(typeof(DataTrigger), "Binding")]
     [PropertyEditor(typeof(Condition), "Binding")]
     public class BindingEditor : ButtonEdit
@@ -118,9 +118,9 @@ namespace AlveMex.Designer.PropertyGrid.Editors
     /// <summary>
     /// Uses the same Binding property names as above, but on the Data.X types.
     /// </summary>
-    [PropertyEditor(typeof(Data.X.DataAction), "Binding")]
-    [PropertyEditor(typeof(Data.X.Condition), "Binding")]
-    [PropertyEditor(typeof(Data.X.Trigger), "Binding")]
+    [PropertyEditor(typeof(AlveMex.Data.X.DataAction), "Binding")]
+    [PropertyEditor(typeof(AlveMex.Data.X.Condition), "Binding")]
+    [PropertyEditor(typeof(AlveMex.Data.X.Trigger), "Binding")]
     public class BindingEditor2 : DotNetKit.Windows.Controls.AutoCompleteComboBox
     {
         public BindingEditor2()

@@ -26,7 +26,7 @@ namespace AlveMex.Designer.PropertyGrid.Editors
     [PropertyEditor(typeof(TuyaClient), nameof(TuyaClient.Password))]
     [PropertyEditor(typeof(HeosClient), nameof(HeosClient.Password))]
     [PropertyEditor(typeof(DoorBird), nameof(DoorBird.Password))]
-    [PropertyEditor(typeof(Onvif), nameof(Onvif.Password))]
+    [PropertyEditor(typeof(AlveMex.Data.Onvif), nameof(AlveMex.Data.Onvif.Password))]
     public partial class UnencryptedPasswordEditor : ContentControl
     {
         private global::App.Converters.PropertyEditorControl propertyItem;

@@ -83,7 +83,7 @@ namespace AlveMex.Forms.Platform.Windows
 
 		public override IImageManager CreateImageManager()
 		{
-			return new Xamarin.Forms.ImageService();
+			return new BitmapImageManager();
 		}
 
 		public override string PackageName => "com.thealvemex.alvemex";
@@ -139,7 +139,7 @@ namespace AlveMex.Forms.Platform.Windows
 
 		public override async Task<EditorResult> ShowEditor(IEditor editor, EditorOptions options)
 		{
-			return await _objectEditService.EditDevice(editor, options) ? EditorResult.Saved : EditorResult.Cancelled;
+			return await _objectEditService.EditDevice(editor, options) ? EditorResult.Save : EditorResult.None;
 		}
 
 		protected override CultureInfo GetRegionalFormatCulture()
@@ -524,7 +524,8 @@ namespace AlveMex.Forms.Platform.Windows
 
 		public override Task<bool> PurchaseLicense(string productId)
 		{
-			return Task.FromResult(true);
+			// The designer has no store to buy from: a purchase here stays unpaid.
+			return Task.FromResult(false);
 		}
 	}
 }
