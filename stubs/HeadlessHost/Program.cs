@@ -19,6 +19,9 @@ namespace AlveMex.HeadlessHost
             var isArchive = File.Exists(path);
             var projectPath = isArchive ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AlveMex.HeadlessHost", "Project") : path;
 
+            // Searches (SSDP M-SEARCH, ONVIF probe) go to this machine unless the preferences name another address.
+            if (Xamarin.Essentials.Preferences.Get("SsdpAddress", (string)null) == null)
+                AlveMex.Settings.AppSettings.SsdpAddress = "127.0.0.1";
             var loop = PlatformServices.Init();
             var screen = new ConsoleScreen(loop, Console.In, Console.Out);
             Task opened = Task.CompletedTask;

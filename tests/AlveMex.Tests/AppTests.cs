@@ -125,6 +125,26 @@ namespace AlveMex.Tests
         }
 
         [Fact]
+        public async Task AGroupPageShowsItsDevicesByTheirDisplayName()
+        {
+            var source = new Data.VirtualDevice { Name = "Virtual1" };
+            source.Devices.Add(new Data.Device { Id = "Lamp", Name = "Virtual1.LampDevice", DisplayName = "Desk Lamp" });
+            var collection = new Data.GroupCollection { Name = "Rooms", Groups = new Data.ExtendedObservableCollection<Data.Group>() };
+            collection.Groups.Add(new Data.Group { Name = "Kitchen", Devices = new Data.ExtendedObservableCollection<Data.GroupDevice> { new Data.GroupDevice { DeviceName = "Virtual1.LampDevice" } } });
+            var groups = new Data.Groups();
+            groups.Collections.Add(collection);
+            await using var run = AppRun.CreateProject(source);
+            WritePages(run, groups, ("Home", new Data.Label { Text = "Welcome home" }));
+            await run.StartAsync();
+
+            // Groups.xml holds only the device's name; the loaded group device is joined to the device itself.
+            Assert.True(await AppRun.Until(() => OnLoop(run, () => Shown is HRGroupCollectionPage)), "shown: " + OnLoop(run, () => Shown?.Title) + run.Screen);
+            run.OnMainLoop(() => Views(Shown).OfType<Button>().Single(b => b.Text == "Kitchen").SendClicked());
+            Assert.True(await AppRun.Until(() => OnLoop(run, () => Shown is HRGroupPage && Views(Shown).OfType<Button>().Any())), "group page" + run.Screen);
+            Assert.Equal(new[] { "Desk Lamp" }, OnLoop(run, () => Views(Shown).OfType<Button>().Select(b => b.Text).ToArray()));
+        }
+
+        [Fact]
         public async Task AProjectWithNoPagesShowsTheSettingsPage()
         {
             await using var run = AppRun.CreateProject();

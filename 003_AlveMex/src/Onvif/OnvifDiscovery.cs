@@ -13,12 +13,11 @@ using Onvif.Models;
 namespace Onvif
 {
     /// <summary>
-    /// Sends a WS-Discovery Probe for ONVIF network video transmitters to 239.255.255.250:3702 and
+    /// Sends a WS-Discovery Probe for ONVIF network video transmitters to AppSettings.SsdpAddress (239.255.255.250):3702 and
     /// collects the ProbeMatches that arrive within timeout seconds.
     /// </summary>
     internal static class OnvifDiscovery
     {
-        static readonly IPEndPoint MulticastEndpoint = new IPEndPoint(IPAddress.Parse("239.255.255.250"), 3702);
         static readonly XNamespace WsDiscovery = "http://schemas.xmlsoap.org/ws/2005/04/discovery";
         static readonly XNamespace Addressing = "http://schemas.xmlsoap.org/ws/2004/08/addressing";
 
@@ -38,7 +37,7 @@ namespace Onvif
             using (var timeoutSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken))
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(probe);
-                await client.SendAsync(bytes, bytes.Length, MulticastEndpoint);
+                await client.SendAsync(bytes, bytes.Length, new IPEndPoint(IPAddress.Parse(AlveMex.Settings.AppSettings.SsdpAddress), 3702));
                 timeoutSource.CancelAfter(TimeSpan.FromSeconds(timeout));
                 try
                 {

@@ -559,6 +559,10 @@ namespace AlveMex.App
             LoadFile(projectPath, Data.ResourceDictionary.FileName, Data.ResourceDictionary.Load, Data.ResourceDictionary.LoadDefault);
             LoadFile(projectPath, VoiceCommands.FileName, stream => VoiceCommands.Load(stream), VoiceCommands.LoadDefault);
 
+            // Groups.xml holds only each group device's name; the device (or scene) of that name is attached here.
+            foreach (var groupDevice in Groups.Current.Collections.SelectMany(c => c.Groups ?? Enumerable.Empty<Group>()).SelectMany(g => g.Devices ?? Enumerable.Empty<GroupDevice>()))
+                groupDevice.Device = (IDevice)Devices.GetDevice(groupDevice.DeviceName) ?? Scenes.Current.Items?.FirstOrDefault(s => s.Name == groupDevice.DeviceName);
+
             // A legacy project (page groups in Project.xml, no Pages.xml yet) is upgraded once:
             // the upgrade writes Pages.xml, Groups.xml, Shortcuts.xml and DesignerSettings.xml.
             if (Project.Current?.PageGroups != null && !File.Exists(Path.Combine(projectPath, PageReferences.FileName)))

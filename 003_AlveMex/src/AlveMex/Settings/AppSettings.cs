@@ -24,6 +24,8 @@ namespace AlveMex.Settings
 		private const string FtpTlsKey = "FtpTls";
 		private const string ScaleKey = "Scale";
 		private const string BusinessEditionKey = "BusinessEdition";
+		private const string SsdpAddressKey = "SsdpAddress";
+		private const string SsdpPortKey = "SsdpPort";
 
 		/// <summary>
 		/// Returns this image name when nothing has been stored.
@@ -154,6 +156,29 @@ namespace AlveMex.Settings
 			set
 			{
 				Preferences.Set(BusinessEditionKey, value);
+			}
+		}
+
+		/// <summary>
+		/// Where the SSDP M-SEARCH and the ONVIF probe are sent; the multicast group when nothing has been stored.
+		/// </summary>
+		public static string SsdpAddress
+		{
+			get
+			{
+				return Preferences.Get(SsdpAddressKey, AlveMex.Net.Upnp.UpnpDiscovery.MulticastAddress);
+			}
+			set
+			{
+				Preferences.Set(SsdpAddressKey, value);
+			}
+		}
+
+		public static int SsdpPort
+		{
+			get
+			{
+				return Preferences.Get(SsdpPortKey, int.Parse(AlveMex.Net.Upnp.UpnpDiscovery.MulticastPort));
 			}
 		}
 	}

@@ -11,14 +11,14 @@ using AlveMex.Net.Connectivity;
 namespace AlveMex.Net.Upnp
 {
   /// <summary>
-  /// Sends an SSDP M-SEARCH from every local address and raises DeviceAdded once per UDN during
+  /// Sends an SSDP M-SEARCH to AppSettings.SsdpAddress from every local address and raises DeviceAdded once per UDN during
   /// each Search call.
   /// </summary>
   class UpnpDiscovery
   {
     public const int MX_Timeout = 5;
-    protected const string MulticastAddress = "239.255.255.250";
-    protected const string MulticastPort = "1900";
+    internal const string MulticastAddress = "239.255.255.250";
+    internal const string MulticastPort = "1900";
 
     protected const string MSearchRequestFormattedString =
     "M-SEARCH * HTTP/1.1\r\n" +
@@ -47,11 +47,13 @@ namespace AlveMex.Net.Upnp
 
       try
       {
-        var addresses = NetworkInformation.HostAddresses;
+        var target = new IPEndPoint(IPAddress.Parse(AlveMex.Settings.AppSettings.SsdpAddress), AlveMex.Settings.AppSettings.SsdpPort);
+        // A loopback target (the setting pointed at this machine) is searched from loopback too.
+        var addresses = IPAddress.IsLoopback(target.Address) ? NetworkInformation.HostAddresses.Append(IPAddress.Loopback) : NetworkInformation.HostAddresses;
 
         foreach (var address in addresses)
         {
-          SearchForDevices(address, cancellationToken);
+          SearchForDevices(address, target, cancellationToken);
         }
 
         // Listeners run until the timeout or cancellation; cancellation ends the search quietly
@@ -68,7 +70,7 @@ namespace AlveMex.Net.Upnp
       }
     }
 
-    private void SearchForDevices(IPAddress address, CancellationToken cancellationToken)
+    private void SearchForDevices(IPAddress address, IPEndPoint target, CancellationToken cancellationToken)
     {
       // Port 0 takes a free port; replies come back to this socket rather than to the multicast
       // group.
@@ -131,8 +133,7 @@ namespace AlveMex.Net.Upnp
           var messageBytes = Encoding.UTF8.GetBytes(
             string.Format(MSearchRequestFormattedString, _targetDeviceType, MX_Timeout));
 
-          await udpClient.SendAsync(
-            messageBytes, messageBytes.Length, MulticastAddress, int.Parse(MulticastPort));
+          await udpClient.SendAsync(messageBytes, messageBytes.Length, target);
         }
         catch
         {
