@@ -1,6 +1,7 @@
-// Stand-in for Xamarin.Essentials Preferences: key/value settings kept in a JSON file in the app's data folder.
+// Stand-in for Xamarin.Essentials Preferences: key/value settings kept in a JSON file in the app's data folder, or in the given application settings.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -17,6 +18,12 @@ namespace Xamarin.Essentials
         public const string DataFolderVariable = "ESSENTIALS_APPDATA";
 
         static readonly object locker = new object();
+
+        /// <summary>
+        /// Application settings (the WPF form of the package): a key that is one of its properties is
+        /// read and written there, and saved when the program saves its settings.
+        /// </summary>
+        public static ApplicationSettingsBase Settings { get; set; }
 
         static string FilePath
         {
@@ -43,6 +50,8 @@ namespace Xamarin.Essentials
         {
             lock (locker)
             {
+                if (Settings?.Properties[key] != null)
+                    return Settings[key]?.ToString();
                 return Load(FilePath).TryGetValue(key, out var value) ? value : null;
             }
         }
@@ -51,6 +60,12 @@ namespace Xamarin.Essentials
         {
             lock (locker)
             {
+                var property = Settings?.Properties[key];
+                if (property != null)
+                {
+                    Settings[key] = value == null ? null : Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture);
+                    return;
+                }
                 var path = FilePath;
                 var values = Load(path);
                 // As in the package, setting null removes the key.

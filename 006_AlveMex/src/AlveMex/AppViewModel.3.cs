@@ -168,6 +168,7 @@ namespace AlveMex
             // Sorted by file name with the default comparer so the list order does not depend on
             // file system enumeration order.
             names.Sort();
+            ImageItem.RootDirectory = ProjectDirectory;
             ImageNames.Clear();
             foreach (string imageName in names)
             {

@@ -235,12 +235,12 @@ namespace AlveMex
         }
 
         /// <summary>Sources hold variables and devices; these find the source that holds one.</summary>
-        private BaseDeviceSource GetSource(BaseDeviceVariable variable)
+        internal BaseDeviceSource GetSource(BaseDeviceVariable variable)
         {
             return DeviceSources.FirstOrDefault(source => source.Variables.Contains(variable));
         }
 
-        private BaseDeviceSource GetSource(Device device)
+        internal BaseDeviceSource GetSource(Device device)
         {
             return DeviceSources.FirstOrDefault(source => source.Devices.Contains(device));
         }
@@ -960,6 +960,201 @@ namespace AlveMex
         private void ShowDeviceSource(BaseDeviceSource source)
         {
             SetSelectedObject(source);
+        }
+
+        /// <summary>Removes the page folder with the pages in it; their page files are deleted.</summary>
+        public void DeletePageFolder(IList container, PageFolder folder)
+        {
+            if (folder.Pages != null)
+            {
+                foreach (var page in folder.Pages.ToArray())
+                {
+                    if (page is PageFolder subFolder)
+                        DeletePageFolder(folder.Pages, subFolder);
+                    else if (page is PageReference pageReference)
+                        DeletePageReference(folder.Pages, pageReference);
+                }
+            }
+            container.Remove(folder);
+            IsFileDirty = true;
+        }
+
+        /// <summary>Removes the page reference and deletes its page file.</summary>
+        public void DeletePageReference(IList container, PageReference page)
+        {
+            string path = GetPagePath(page);
+            if (File.Exists(path))
+                File.Delete(path);
+            container.Remove(page);
+            IsFileDirty = true;
+        }
+
+        public void DeleteGroupCollection(GroupCollection groupCollection)
+        {
+            Groups.Remove(groupCollection);
+        }
+
+        public void DeleteGroup(Group group)
+        {
+            GetGroupCollection(group)?.Groups.Remove(group);
+        }
+
+        public void DeleteGroupDevice(GroupDevice device)
+        {
+            GetGroup(device)?.Devices.Remove(device);
+        }
+
+        /// <summary>Removes the source from the simulator's device service and from the project.</summary>
+        public void DeleteDeviceSource(BaseDeviceSource source)
+        {
+            Controls.App.DeleteDeviceSource(source);
+            DeviceSources.Remove(source);
+            RefreshVariableList();
+        }
+
+        public void DeleteVariable(BaseDeviceVariable variable)
+        {
+            GetSource(variable)?.Variables.Remove(variable);
+            RefreshVariableList();
+        }
+
+        public void DeleteDevice(Device device)
+        {
+            GetSource(device)?.Devices.Remove(device);
+            RefreshVariableList();
+        }
+
+        /// <summary>Copies the files into the project's script folder (an existing file of the same name is replaced).</summary>
+        public void CopyScriptsToProject(IEnumerable<string> files)
+        {
+            CopyFilesToProject(files, GeneralResources.GeneralResources.ScriptFolder);
+            RefreshPluginsList();
+        }
+
+        /// <summary>Copies the files into the project's image folder (an existing file of the same name is replaced).</summary>
+        public void CopyImagesToProject(IEnumerable<string> files)
+        {
+            CopyFilesToProject(files, GeneralResources.GeneralResources.ImageFolder);
+            RefreshImageList();
+            ReloadDesigner();
+        }
+
+        private void CopyFilesToProject(IEnumerable<string> files, string folder)
+        {
+            string directory = Path.Combine(ProjectDirectory, folder);
+            Directory.CreateDirectory(directory);
+            foreach (string file in files)
+                File.Copy(file, Path.Combine(directory, Path.GetFileName(file)), true);
+            IsFileDirty = true;
+        }
+
+        public void AddNewImage()
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true, Filter = "Images|*.png;*.jpg;*.jpeg;*.gif;*.bmp|All files|*.*" };
+            if (dialog.ShowDialog(Application.Current.MainWindow) == true)
+                CopyImagesToProject(dialog.FileNames);
+        }
+
+        /// <summary>A new device object of the source, edited with the source's device editor.</summary>
+        public void CreateNewDeviceObject(BaseDeviceSource source)
+        {
+            var device = new Device();
+            if (ShowEditorDialog(device, Controls.App.CreateEditor(source, device), DeviceNames, true))
+                AddDevObject(source, device);
+        }
+
+        /// <summary>A new source of the kind chosen in the Add Device Source menu, edited with its source editor.</summary>
+        public void CreateNewDeviceSource(ISourceInfo sourceType)
+        {
+            var source = (BaseDeviceSource)Activator.CreateInstance(sourceType.GetType());
+            source.Name = CreateSourceName(sourceType.GetType().Name);
+            if (ShowEditorDialog(source, Controls.App.CreateSourceEditor(source), DeviceSources.Select(p => p.Name), true))
+                PasteDeviceSource(source);
+        }
+
+        public void EditExistingDeviceSource(BaseDeviceSource source)
+        {
+            if (ShowEditorDialog(source, Controls.App.CreateSourceEditor(source), DeviceSources.Where(p => p != source).Select(p => p.Name), true))
+                RefreshVariableList();
+        }
+
+        /// <summary>Reads the source's device objects into its device list.</summary>
+        public async void SyncrhonizeDevices(BaseDeviceSource source)
+        {
+            try
+            {
+                await TaskExtensions.WithBusyIndicator(Controls.App.SyncDeviceObjects(source));
+                RefreshAfterSynchronizeDevices();
+                IsFileDirty = true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(Application.Current.MainWindow, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>Writes the tile and details page of every device type into the project's pages; a page missing from the page list is added to it.</summary>
+        public void AutoGeneratePages()
+        {
+            foreach (var template in Controls.App.AutoGenerateTemplates())
+            {
+                WriteXmlFile(new XmlSerializer(template.Value.GetType()), GetPagePath(template.Key), template.Value);
+                if (!Pages.OfType<PageReference>().Any(p => p.FileName == template.Key))
+                    Pages.Add(new PageReference { FileName = template.Key });
+            }
+            RefreshNavigatePagesList();
+            IsFileDirty = true;
+        }
+
+        /// <summary>A plugin written in the script editor.</summary>
+        public void AddNewPlugin()
+        {
+            ImportPluginFromCode();
+        }
+
+        public void ImportPluginFromFile()
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "Plugins|*.plugin|All files|*.*" };
+            if (dialog.ShowDialog(Application.Current.MainWindow) == true)
+                ImportPlugin(File.ReadAllText(dialog.FileName));
+        }
+
+        public void ImportPluginFromCode()
+        {
+            var window = new global::App.Converters.ScriptEditorWindow { Owner = Application.Current.MainWindow };
+            if (window.ShowDialog() == true)
+                ImportPlugin(window.Text);
+        }
+
+        /// <summary>The plugin source is made from the code (its settings edited, the code saved in the script folder) and added to the project.</summary>
+        private async void ImportPlugin(string code)
+        {
+            try
+            {
+                var plugin = await Controls.App.CreatePlugin(code);
+                if (plugin != null)
+                {
+                    AddDevices(new[] { plugin });
+                    RefreshPluginsList();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(Application.Current.MainWindow, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>Opens the plugin's code in the script editor; Save writes it back to the file.</summary>
+        public void EditScript(global::App.Converters.FileLocation plugin)
+        {
+            var window = new global::App.Converters.ScriptEditorWindow { Owner = Application.Current.MainWindow, Text = File.ReadAllText(plugin.Path) };
+            if (window.ShowDialog() == true)
+                File.WriteAllText(plugin.Path, window.Text);
+        }
+
+        public void LoadDesignerForView(string path)
+        {
+            OpenNewRootPage(Path.GetFileName(path), false);
         }
 
         #endregion

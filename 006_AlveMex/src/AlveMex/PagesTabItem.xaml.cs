@@ -18,6 +18,10 @@ using AlveMex.Designer.Data;
 using ICSharpCode.WpfDesign.Designer;
 using ICSharpCode.WpfDesign.Designer.OutlineView;
 using ICSharpCode.WpfDesign.UIExtensions;
+using ImageContentSource = App.Converters.ImageItem;
+using PluginData = App.Converters.FileLocation;
+using TreeViewItemContentControl = App.Converters.EditableTreeItem;
+using ViewFileInfo = FileLocation;
 
 namespace AlveMex
 {
@@ -52,7 +56,7 @@ namespace AlveMex
             new Ewelink(),
             new FghcClient(),
             new GlobalCacheClient(),
-            new GoogleCast(),
+            new Data.GoogleCast(),
             new HeosClient(),
             new HomeAssistant(),
             new HomeSeerClient(),
@@ -76,7 +80,7 @@ namespace AlveMex
             new NetatmoClient(),
             new NexiaClient(),
             new OnkyoDevice(),
-            new Onvif(),
+            new Data.Onvif(),
             new LightifyClient(),
             new HueBridge(),
             new PioneerDevice(),
@@ -783,7 +787,7 @@ namespace AlveMex
 
             var selectedItems = ViewTree.Selection.ToArray();
             // Rename needs exactly one selected item whose data can be edited in place.
-            RenameMenuItem.IsEnabled = selectedItems.Length == 1 && TreeViewItemContentControl.CanEdit((selectedItems[0] as FrameworkElement).DataContext);
+            RenameMenuItem.IsEnabled = selectedItems.Length == 1 && TreeViewItemContentControl.IsEditableItem((selectedItems[0] as FrameworkElement).DataContext);
             // With several items selected, only the clipboard commands and Rename stay visible.
             if (selectedItems.Length == 1)
             {
@@ -811,12 +815,12 @@ namespace AlveMex
                     // Legacy projects and sources without device objects get Add Variable. Sources
                     // that auto-generate their data get Synchronize Devices, and plugin sources
                     // also get Add Device.
-                    if (!ViewModel.IsLegacy && App.GetSupportsDeviceObjects(source))
+                    if (!ViewModel.IsLegacy && Controls.App.GetSupportsDeviceObjects(source))
                     {
-                        if (App.GetSupportsAutoGenData(source))
+                        if (Controls.App.GetSupportsAutoGenData(source))
                         {
                             SynchronizeDevicesMenuItem.Visibility = Visibility.Visible;
-                            if (source is Plugin)
+                            if (source is Data.Plugin)
                             {
                                 AddDeviceMenuItem.Visibility = Visibility.Visible;
                             }
@@ -1183,10 +1187,10 @@ namespace AlveMex
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
                     HorizontalContentAlignment = System.Windows.HorizontalAlignment.Stretch,
                     Margin = new Thickness(-35, 0, -60, 0),
-                    Background = new SolidColorBrush { Color = Colors.White },
+                    Background = new System.Windows.Media.SolidColorBrush { Color = Colors.White },
                     Width = 360,
-                    Text = App.GetDeviceDescription(device),
-                    Icon = "pack://application:,,,/Assets/company_logos/" + App.GetDeviceIcon(device),
+                    Text = Controls.App.GetDeviceDescription(device),
+                    Icon = "pack://application:,,,/Assets/company_logos/" + Controls.App.GetDeviceIcon(device),
                 };
 
                 MenuItem menu = new MenuItem()
@@ -1200,7 +1204,7 @@ namespace AlveMex
 
                 AddDeviceSourceMenuItem.Items.Add(menu);
 
-                if (device == typeof(Plugin))
+                if (device is Data.Plugin)
                 {
                     Separator separator = new Separator()
                     {

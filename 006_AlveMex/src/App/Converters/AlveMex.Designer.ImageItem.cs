@@ -34,6 +34,20 @@ namespace App.Converters {
             }
         }
 
+        /// <summary>
+        /// The open project's folder, set when the image list is read.
+        /// </summary>
+        public static string RootDirectory { get; set; }
+
+        /// <summary>
+        /// The image file in the project's image folder.
+        /// </summary>
+        public string FullPath {
+            get {
+                return System.IO.Path.Combine(RootDirectory, global::GeneralResources.GeneralResources.ImageFolder, ImageName);
+            }
+        }
+
         public static object GetDefaultValue() {
             return defaultValue;
         }
