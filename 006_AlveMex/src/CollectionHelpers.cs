@@ -41,4 +41,11 @@ public static class CollectionHelpers
                 return i;
         return -1;
     }
+
+    /// <summary>Appends value from startIndex to its end (nothing when it is shorter).</summary>
+    public static void AppendFrom(System.Text.StringBuilder sb, string value, int startIndex)
+    {
+        if (value != null && value.Length > startIndex)
+            sb.Append(value, startIndex, value.Length - startIndex);
+    }
 }

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using App.Converters;
 using AlveMex.Controls;
 using ICSharpCode.WpfDesign.PropertyGrid;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 /// <summary>
 /// Edits the Group property of DeviceBrowser in the designer's property grid, by double-click only,

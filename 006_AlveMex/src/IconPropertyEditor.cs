@@ -6,6 +6,7 @@ using AlveMex;
 using AlveMex.Controls;
 using ICSharpCode.WpfDesign.PropertyGrid;
 using Button = AlveMex.Controls.Button;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 /// <summary>
 /// Registered as the property-grid editor for the Icon property on each of these four control

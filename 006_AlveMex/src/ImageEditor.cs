@@ -36,7 +36,7 @@ public sealed class ImageEditor : PropertyEditorBase
     void ImageEditor_ButtonClick(object sender, RoutedEventArgs e)
     {
         // Offers the file names of the application's images as choices.
-        var names = AlveMex.AppViewModel.Current.ImageNames.Select(x => x.FileName);
+        var names = AlveMex.AppViewModel.Current.ImageNames.Select(x => x.ImageName);
         new AlveMex.Designer.Dialogs.BindingDialog
         {
             ValueControl = new ComboBoxBase

@@ -1,5 +1,6 @@
 using App.Converters; using AlveMex; using AlveMex.Controls; using ICSharpCode.WpfDesign.PropertyGrid; using System.Windows; using System.Windows.Controls; using System.Windows.Data; using System.Windows.Input;
 using ScrollViewer = System.Windows.Controls.ScrollViewer;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 /// <summary>
 /// The page list is cloned before it becomes the picker's items, so the picker never holds the

@@ -67,6 +67,23 @@ namespace ICSharpCode.WpfDesign
             set => Properties["Name"].SetValue(value);
         }
 
+        /// <summary>A copy of the component (its set properties; collection elements copied in turn), registered in the same context.</summary>
+        public DesignItem Clone()
+        {
+            var item = Services.Component.RegisterComponentForDesigner(Activator.CreateInstance(ComponentType));
+            foreach (var property in AllSetProperties)
+            {
+                if (property.IsCollection)
+                {
+                    foreach (var element in property.CollectionElements)
+                        item.Properties[property.Name].CollectionElements.Add(element.Clone());
+                }
+                else if (!(TypeDescriptor.GetProperties(Component)[property.Name]?.IsReadOnly ?? false))
+                    item.Properties[property.Name].SetValue(property.ValueOnInstance);
+            }
+            return item;
+        }
+
         /// <summary>True for the root item of its context: the page being designed.</summary>
         public bool IsAlveMexPage() => Context != null && Context.RootItem == this;
 

@@ -513,6 +513,12 @@ namespace AlveMex
         {
             this.UpdateNavigationItemsList();
         }
+        /// <summary>A navigation item's page was changed in the property grid: the items are listed again.</summary>
+        public void CheckIfNavigationItemPageChanged()
+        {
+            UpdateNavigationItemsList();
+        }
+
         /// <summary>
         /// When groups are visible they come first, followed by the menu items; otherwise only menu
         /// items are shown. Assumes StartPage is not null on the second path.

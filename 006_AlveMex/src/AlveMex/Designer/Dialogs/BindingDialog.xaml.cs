@@ -15,6 +15,8 @@ using AlveMex.Designer.PropertyGrid;
 using AlveMex.Controls;
 using AlveMex.Data;
 using System.Windows.Markup;
+using Binding = System.Windows.Data.Binding;
+using MultiBinding = System.Windows.Data.MultiBinding;
 
 namespace AlveMex.Designer.Dialogs
 {

@@ -45,7 +45,7 @@ namespace AlveMex.Designer.PropertyGrid.Editors
                 {
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
-                    Converter = new Designer.Converters.WpfDesignItemToStringConverter(this)
+                    Converter = new global::App.Converters.BindingValueConverter(this)
                 });
         }
 
@@ -96,7 +96,7 @@ namespace AlveMex.Designer.PropertyGrid.Editors
                 new Binding("Value") 
                 { 
                     Mode = BindingMode.TwoWay,
-                    Converter = new Designer.Converters.WpfDesignItemToStringConverter(this)
+                    Converter = new global::App.Converters.BindingValueConverter(this)
                 });
         }
 
@@ -130,7 +130,7 @@ namespace AlveMex.Designer.PropertyGrid.Editors
                 {
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
-                    Converter = new Designer.Converters.BindingTextConverter()
+                    Converter = new global::WrapperValueConverter()
                 });
 
             GotFocus += new RoutedEventHandler(OnGotFocus);
@@ -155,7 +155,7 @@ namespace AlveMex.Designer.PropertyGrid.Editors
                 new Binding("Value")
                 {
                     Mode = BindingMode.TwoWay,
-                    Converter = new Designer.Converters.PropertyPathConverter()
+                    Converter = new global::App.Converters.PropertyPathConverter()
                 });
 
             // The variable list is read once here, so variables added while this editor exists do
