@@ -359,7 +359,7 @@ namespace AlveMex.Communication
 
         /// <summary>
         /// Translates the receiver's input codes into display names. Codes with no mapping here are
-        /// left to AlveMex.Data.RemappedVariable's own handling.
+        /// left to RemappedVariable's own handling.
         /// </summary>
         protected override AlveMex.Data.BaseDeviceVariable CreateInputSourceVariable(Device device)
         {

@@ -11,7 +11,7 @@ namespace AlveMex.Communication
     /// <summary>
     /// Builds variables for devices on a Hubitat hub. Most variables carry the device id, a
     /// capability name and a camelCased attribute name; enumerated states are wrapped in a
-    /// AlveMex.Data.RemappedVariable that pairs each hub state word with the name of the app's matching enum
+    /// RemappedVariable that pairs each hub state word with the name of the app's matching enum
     /// member.
     /// </summary>
     internal class HubitatVariableGenerator : BaseVariableGenerator
@@ -481,7 +481,7 @@ namespace AlveMex.Communication
 
         /// <summary>
         /// The attribute "status" is given directly, not through a DeviceProperties name. The
-        /// Hubitat variable is then wrapped in AlveMex.Data.SmartThingsLegacyMusicPlaybackVariable so that its
+        /// Hubitat variable is then wrapped in SmartThingsLegacyMusicPlaybackVariable so that its
         /// values are translated.
         /// </summary>
         protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)

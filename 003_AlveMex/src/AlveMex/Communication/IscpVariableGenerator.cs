@@ -143,7 +143,7 @@ namespace AlveMex.Communication
 
         protected override AlveMex.Data.RemappedVariable CreateMuteVariable(Device device)
         {
-            // Unknown ids fall back to the main zone; the result must be a AlveMex.Data.RemappedVariable, so
+            // Unknown ids fall back to the main zone; the result must be a RemappedVariable, so
             // null is never returned here.
             var attribute = "main_mute";
             switch (this.ConvertToInt(device.Id))

@@ -6,8 +6,8 @@ namespace AlveMex.Communication
     /// Creates every device variable from an attribute that the plugin reports on the device. Each
     /// variable is keyed by device.Id plus an attribute name. The attribute strings must match the
     /// names the plugin reports exactly, because nothing here translates them. Most states are read
-    /// straight through. Those with a fixed value set are wrapped in a AlveMex.Data.RemappedVariable. Two
-    /// supported-state lists are fixed here in a AlveMex.Data.LocalVariable instead of being read from the
+    /// straight through. Those with a fixed value set are wrapped in a RemappedVariable. Two
+    /// supported-state lists are fixed here in a LocalVariable instead of being read from the
     /// plugin.
     /// </summary>
     class PluginVariableGenerator : BaseVariableGenerator
@@ -83,8 +83,8 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
         /// <summary>
-        /// This method and the other AlveMex.Data.RemappedVariable overrides keep that narrower return type,
-        /// which the base class declares. Only AlveMex.Data.BaseDeviceVariable is required where the base asks
+        /// This method and the other RemappedVariable overrides keep that narrower return type,
+        /// which the base class declares. Only BaseDeviceVariable is required where the base asks
         /// for it.
         /// </summary>
         protected override AlveMex.Data.RemappedVariable CreatePresenceVariable(Device device)
@@ -519,7 +519,7 @@ namespace AlveMex.Communication
             return remappedVariable;
         }
         /// <summary>
-        /// The supported machine states are fixed in a AlveMex.Data.LocalVariable, not read from the plugin. The
+        /// The supported machine states are fixed in a LocalVariable, not read from the plugin. The
         /// device is consulted only to choose the list. Each list must hold the same strings as the
         /// matching branch of CreateMachineStateVariable. Otherwise the supported list offers a
         /// value that the state variable has no mapping for.

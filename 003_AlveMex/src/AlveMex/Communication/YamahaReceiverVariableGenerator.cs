@@ -116,7 +116,7 @@ namespace AlveMex.Communication
         }
 
         /// <summary>
-        /// This returns AlveMex.Data.RemappedVariable, not AlveMex.Data.BaseDeviceVariable, because the override signature
+        /// This returns RemappedVariable, not BaseDeviceVariable, because the override signature
         /// requires it. The zone mapping is the same 1 to 4 with zone 1 fallback.
         /// </summary>
         protected override AlveMex.Data.RemappedVariable CreateMuteVariable(Device device)
