@@ -16,5 +16,7 @@ namespace AlveMex.Data
         FireTV,
         tvOS,
         macOS,
+        MacCatalyst,
+        watchOS,
     }
 }

@@ -17,6 +17,7 @@ using System.Windows.Media.Media3D;
 using System.Windows.Media.TextFormatting;
 using AlveMex.Data;
 using AlveMex;
+using Button = System.Windows.Controls.Button;
 
 namespace App.Converters {
     public sealed class DeviceSourceEditDialog : ToolWindowBase, IComponentConnector {

@@ -29,7 +29,7 @@ namespace App.Converters
 				if ((AlveMex.Data.MobileOS)value == (AlveMex.Data.MobileOS.Android))
 					return AlveMex.Forms.Platform.WPF.MobileOS.Android;
 
-				if ((AlveMex.Data.MobileOS)value == (AlveMex.Data.MobileOS.None))
+				if ((AlveMex.Data.MobileOS)value == (AlveMex.Data.MobileOS.Unknown))
 					return AlveMex.Forms.Platform.WPF.MobileOS.None;
 
 				if ((AlveMex.Data.MobileOS)value == (AlveMex.Data.MobileOS.macOS))
@@ -65,7 +65,7 @@ namespace App.Converters
 					return AlveMex.Data.MobileOS.Android;
 
 				if ((AlveMex.Forms.Platform.WPF.MobileOS)value == (AlveMex.Forms.Platform.WPF.MobileOS.None))
-					return AlveMex.Data.MobileOS.None;
+					return AlveMex.Data.MobileOS.Unknown;
 
 				if ((AlveMex.Forms.Platform.WPF.MobileOS)value == (AlveMex.Forms.Platform.WPF.MobileOS.macOS))
 					return AlveMex.Data.MobileOS.macOS;
@@ -81,7 +81,7 @@ namespace App.Converters
 			}
 
 			// Anything unmatched is written back as None, never left unchanged.
-			return AlveMex.Data.MobileOS.None;
+			return AlveMex.Data.MobileOS.Unknown;
 		}
 	}
 }

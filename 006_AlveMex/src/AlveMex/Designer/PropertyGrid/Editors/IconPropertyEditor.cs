@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Data;
+using Binding = System.Windows.Data.Binding;
 using System.Windows.Controls;
 using DotNetKit.Windows.Controls;
 using ICSharpCode.WpfDesign.PropertyGrid;
@@ -24,8 +25,8 @@ public class IconPropertyEditor : AutoCompleteComboBox {
         // only on focus loss.
         SetBinding(TextProperty, new Binding("Value") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         // Uses the icon template and container style shared with ImagePropertyEditor.
-        ItemTemplate = DataTemplates.DataTemplates.IconTemplate;
-        ItemContainerStyle = DataTemplates.DataTemplates.IconContainerStyle;
+        ItemTemplate = global::App.Converters.EditorResources.GetIconItemTemplate();
+        ItemContainerStyle = global::App.Converters.EditorResources.GetIconItemContainerStyle();
         VerticalContentAlignment = VerticalAlignment.Center;
         GotFocus += NavigatePagesEditor_GotFocus;
     }

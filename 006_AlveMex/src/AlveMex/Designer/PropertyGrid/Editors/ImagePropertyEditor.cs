@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Data;
+using Binding = System.Windows.Data.Binding;
 using System.Windows.Controls;
 using DotNetKit.Windows.Controls;
 using ICSharpCode.WpfDesign.PropertyGrid;
@@ -25,8 +26,8 @@ public class ImagePropertyEditor : AutoCompleteComboBox {
         // only on focus loss.
         SetBinding(TextProperty, new Binding("Value") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         // Image names are shown with the same template and container style as icons.
-        ItemTemplate = DataTemplates.DataTemplates.IconTemplate;
-        ItemContainerStyle = DataTemplates.DataTemplates.IconContainerStyle;
+        ItemTemplate = global::App.Converters.EditorResources.GetIconItemTemplate();
+        ItemContainerStyle = global::App.Converters.EditorResources.GetIconItemContainerStyle();
         VerticalContentAlignment = VerticalAlignment.Center;
         GotFocus += NavigatePagesEditor_GotFocus;
     }
