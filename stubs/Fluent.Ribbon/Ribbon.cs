@@ -71,6 +71,8 @@ namespace Fluent
             Checked += (s, e) => IsOpen = true;
             Unchecked += (s, e) => IsOpen = false;
             window.Closing += (s, e) => { e.Cancel = true; IsOpen = false; };
+            // The real backstage sits in the ribbon window's tree and shares its data context.
+            window.SetBinding(FrameworkElement.DataContextProperty, new System.Windows.Data.Binding(nameof(DataContext)) { Source = this });
         }
 
         public new object Content

@@ -1,4 +1,4 @@
-// Stand-in for ICSharpCode.WpfDesign.Designer (surface and services): shows the loaded root component, selects what is clicked, places components with the create tool, and copies, cuts, pastes and deletes as XAML.
+// Stand-in for ICSharpCode.WpfDesign.Designer (surface and services): shows the loaded root component, selects what is clicked, places components with the create tool, moves them on a canvas by dragging, and copies, cuts, pastes and deletes as XAML.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,7 +83,51 @@ namespace ICSharpCode.WpfDesign.Designer
                     item = created;
             }
             DesignContext.Services.Selection.SetSelectedComponents(new[] { item });
+            // A component on a canvas is moved by dragging it.
+            if (item.Parent?.View is Canvas parentCanvas && item.View != null)
+            {
+                dragItem = item;
+                dragStart = e.GetPosition(parentCanvas);
+                dragLeft = double.IsNaN(Canvas.GetLeft(item.View)) ? 0 : Canvas.GetLeft(item.View);
+                dragTop = double.IsNaN(Canvas.GetTop(item.View)) ? 0 : Canvas.GetTop(item.View);
+                dragMoved = false;
+                CaptureMouse();
+            }
             e.Handled = true;
+        }
+
+        DesignItem dragItem;
+        Point dragStart;
+        double dragLeft, dragTop;
+        bool dragMoved;
+
+        protected override void OnPreviewMouseMove(MouseEventArgs e)
+        {
+            base.OnPreviewMouseMove(e);
+            if (dragItem == null || e.LeftButton != MouseButtonState.Pressed)
+                return;
+            var position = e.GetPosition((Canvas)dragItem.Parent.View);
+            dragMoved = true;
+            Canvas.SetLeft(dragItem.View, dragLeft + position.X - dragStart.X);
+            Canvas.SetTop(dragItem.View, dragTop + position.Y - dragStart.Y);
+        }
+
+        /// <summary>The move ends as one change of Canvas.Left and Canvas.Top, which can be undone.</summary>
+        protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonUp(e);
+            if (dragItem == null)
+                return;
+            var item = dragItem;
+            dragItem = null;
+            ReleaseMouseCapture();
+            if (!dragMoved)
+                return;
+            double left = Canvas.GetLeft(item.View), top = Canvas.GetTop(item.View);
+            Canvas.SetLeft(item.View, dragLeft);
+            Canvas.SetTop(item.View, dragTop);
+            item.Properties.GetAttachedProperty(Canvas.LeftProperty).SetValue(left);
+            item.Properties.GetAttachedProperty(Canvas.TopProperty).SetValue(top);
         }
 
         DesignItem FindItem(DependencyObject element)

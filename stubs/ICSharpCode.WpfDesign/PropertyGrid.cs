@@ -1,4 +1,4 @@
-// Stand-in for the ICSharpCode.WpfDesign property grid: the selected items' properties sorted into categories, each shown with the editor registered for it ([PropertyEditor], [TypeEditor]) or a text box.
+// Stand-in for the ICSharpCode.WpfDesign property grid: the selected items' properties sorted into categories, each shown with the editor registered for it ([PropertyEditor], [TypeEditor]), a collection editor or a text box.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -144,6 +144,9 @@ namespace ICSharpCode.WpfDesign.PropertyGrid
         /// <summary>A property editor for the property wins over a type editor for its type; an enum gets a combo box and anything else a text box.</summary>
         public static FrameworkElement CreateEditor(DesignItemProperty property)
         {
+            // A collection no editor is registered for gets the collection editor.
+            if (property.IsCollection && FindEditorType(property.DesignItem.ComponentType, property.ReturnType, property.Name) == null)
+                return new Designer.PropertyGrid.CollectionEditor();
             return CreateEditor(property.DesignItem.ComponentType, property.ReturnType, property.Name);
         }
 
@@ -153,13 +156,19 @@ namespace ICSharpCode.WpfDesign.PropertyGrid
             return CreateEditor(component?.GetType() ?? typeof(object), propertyType, propertyName);
         }
 
-        static FrameworkElement CreateEditor(Type componentType, Type returnType, string propertyName)
+        static Type FindEditorType(Type componentType, Type returnType, string propertyName)
         {
             var editorType = propertyEditors.LastOrDefault(p => p.Attribute.PropertyName == propertyName && p.Attribute.PropertyDeclaringType.IsAssignableFrom(componentType)).Editor;
             if (editorType == null)
                 typeEditors.TryGetValue(returnType, out editorType);
             if (editorType == null)
                 editorType = typeEditors.FirstOrDefault(t => t.Key.IsAssignableFrom(returnType) && t.Key != typeof(object)).Value;
+            return editorType;
+        }
+
+        static FrameworkElement CreateEditor(Type componentType, Type returnType, string propertyName)
+        {
+            var editorType = FindEditorType(componentType, returnType, propertyName);
             if (editorType != null)
                 return (FrameworkElement)Activator.CreateInstance(editorType);
             if (returnType.IsEnum)
@@ -287,6 +296,63 @@ namespace ICSharpCode.WpfDesign.Designer.PropertyGrid
                 HelpButtonClicked?.Invoke(this, EventArgs.Empty);
                 e.Handled = true;
             }
+        }
+    }
+
+    /// <summary>
+    /// The editor of a collection property: a button that opens its items in a list, to add (any
+    /// creatable type of the element type), remove, and edit in a property grid.
+    /// </summary>
+    public class CollectionEditor : Button
+    {
+        public CollectionEditor()
+        {
+            Content = "(Collection)";
+            Click += (s, e) => Open();
+        }
+
+        void Open()
+        {
+            if (!(DataContext is ICSharpCode.WpfDesign.PropertyGrid.PropertyNode node))
+                return;
+            var property = node.FirstProperty;
+            var list = new ListBox { ItemsSource = property.CollectionElements, DisplayMemberPath = "ComponentType.Name" };
+            var grid = new PropertyGridView();
+            list.SelectionChanged += (s, e) => grid.SelectedItems = list.SelectedItem is DesignItem selected ? new[] { selected } : null;
+            var elementType = property.ReturnType.GetInterfaces().Concat(new[] { property.ReturnType })
+                .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ICollection<>))?.GetGenericArguments()[0];
+            var types = new ComboBox { DisplayMemberPath = nameof(Type.Name), MinWidth = 120 };
+            types.ItemsSource = elementType?.Assembly.GetTypes().Where(t => elementType.IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).ToList();
+            types.SelectedIndex = 0;
+            var add = new Button { Content = "Add", MinWidth = 70, Margin = new Thickness(4, 0, 0, 0) };
+            add.Click += (s, e) =>
+            {
+                if (types.SelectedItem is Type type)
+                {
+                    var item = property.DesignItem.Services.Component.RegisterComponentForDesigner(Activator.CreateInstance(type));
+                    property.CollectionElements.Add(item);
+                    list.SelectedItem = item;
+                }
+            };
+            var remove = new Button { Content = "Remove", MinWidth = 70, Margin = new Thickness(4, 0, 0, 0) };
+            remove.Click += (s, e) =>
+            {
+                if (list.SelectedItem is DesignItem item)
+                    property.CollectionElements.Remove(item);
+            };
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 4, 0, 4) };
+            buttons.Children.Add(types);
+            buttons.Children.Add(add);
+            buttons.Children.Add(remove);
+            var left = new DockPanel { Width = 220 };
+            DockPanel.SetDock(buttons, Dock.Bottom);
+            left.Children.Add(buttons);
+            left.Children.Add(list);
+            var panel = new DockPanel { Margin = new Thickness(8) };
+            DockPanel.SetDock(left, Dock.Left);
+            panel.Children.Add(left);
+            panel.Children.Add(grid);
+            new Window { Title = property.Name, Content = panel, Width = 600, Height = 400, Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.WPF: Forms.Init registers the [assembly: ExportRenderer] renderers of the given assemblies.
+// Stand-in for Xamarin.Forms.Platform.WPF: Forms.Init sets the WPF platform services and registers the [assembly: ExportRenderer] renderers of the given assemblies.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,11 @@ namespace Xamarin.Forms
     {
         public static void Init(IEnumerable<Assembly> rendererAssemblies)
         {
+            // The platform comes first: Application and DependencyService need it.
+            Device.PlatformServices = new WPFPlatformServices(System.Windows.Threading.Dispatcher.CurrentDispatcher);
+            Device.Info = new WPFDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Desktop);
+            DependencyService.Register<ISystemResourcesProvider, WPFResourcesProvider>();
             var handlers = rendererAssemblies
                 .SelectMany(assembly => assembly.GetCustomAttributes<ExportRendererAttribute>())
                 .Cast<HandlerAttribute>()

@@ -169,8 +169,8 @@ namespace Xamarin.Forms.Platform.WPF
     public class ViewToRendererConverter : IValueConverter
     {
         /// <summary>
-        /// Gives the renderer registered for the element's type, bound to the element; null when
-        /// the value is no VisualElement or no renderer is registered.
+        /// Gives the renderer registered for the element's type (else the plain DefaultRenderer),
+        /// bound to the element; null when the value is no VisualElement.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -205,7 +205,7 @@ namespace Xamarin.Forms.Platform.WPF
             var renderer = GetRenderer(element);
             if (renderer == null)
             {
-                renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element);
+                renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element) ?? new DefaultRenderer();
                 renderer?.SetElement(element);
             }
             return renderer;

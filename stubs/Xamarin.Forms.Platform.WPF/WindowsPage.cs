@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.WPF: the page host with its app bar, navigation view and toast.
+// Stand-in for Xamarin.Forms.Platform.WPF: the page host (lays the main page out at its size) with its app bar, navigation view and toast.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -22,6 +22,14 @@ namespace Xamarin.Forms.Platform.WPF
         {
             _owner = owner;
             ToastControl = new ToastControl();
+            // Forms lays the main page out at the size the page host gets.
+            SizeChanged += (sender, e) => LayoutMainPage();
+        }
+
+        void LayoutMainPage()
+        {
+            if (_application?.MainPage != null && ActualWidth > 0 && ActualHeight > 0)
+                _application.MainPage.Layout(new Rectangle(0, 0, ActualWidth, ActualHeight));
         }
 
         public IEnumerable NavigationItems { get; set; }
@@ -41,12 +49,16 @@ namespace Xamarin.Forms.Platform.WPF
             Application.SetCurrentApplication(application);
             application.PropertyChanged += OnApplicationPropertyChanged;
             Content = ViewConverter.Convert(application.MainPage, null, null, null);
+            LayoutMainPage();
         }
 
         void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(Application.MainPage))
+            {
                 Content = ViewConverter.Convert(_application.MainPage, null, null, null);
+                LayoutMainPage();
+            }
         }
     }
 

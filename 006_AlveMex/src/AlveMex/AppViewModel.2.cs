@@ -127,7 +127,7 @@ namespace AlveMex
         {
             // Only sibling folders under the same parent count as taken names.
             string[] names = parent.OfType<PageFolder>().Select(p => p.Name).ToArray();
-            var item = new PageFolder();
+            var item = new PageFolder() { Pages = new System.Collections.ObjectModel.ObservableCollection<PageReferenceBase>() };
             if (ShowEditorDialog(item, new PageFolderEditor(item, names), new string[0], true))
             {
                 parent.Add(item);

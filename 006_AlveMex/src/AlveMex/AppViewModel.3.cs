@@ -421,7 +421,7 @@ namespace AlveMex
         }
         private void ClearDesignerState()
         {
-            App.DesignerExtensions.ResetData();
+            Controls.App.LoadDeviceServiceSources();
         }
         /// <summary>
         /// Handlers are detached from the old StartPage and Groups before they are replaced,
@@ -636,6 +636,9 @@ namespace AlveMex
             NewProjectDialog dialog = new NewProjectDialog();
             dialog.Owner = System.Windows.Application.Current.MainWindow;
             dialog.DataContext = this;
+            // The platform list is the project model's platforms; the first is chosen until the user picks another.
+            dialog.FirstComboBox.ItemsSource = Enum.GetValues(typeof(Data.MobileOS));
+            dialog.FirstComboBox.SelectedIndex = 0;
             Data.MobileOS platform;
             double width;
             double height;

@@ -210,21 +210,37 @@ namespace AlveMex
             viewModel.DocumentModeChanged?.Invoke(viewModel, EventArgs.Empty);
         }
 
+        /// <summary>A menu item opens its page as the root page (the pane stays open); a room collection opens as the rooms page.</summary>
         private static void OnSelectedNavigationItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var viewModel = (AppViewModel)d;
+            if (e.NewValue is NavigationItem navigationItem)
+                viewModel.OpenNewRootPage(navigationItem.Page, true);
+            else if (e.NewValue is GroupCollection groupCollection)
+                viewModel.OpenGroupCollection(groupCollection);
             viewModel.SelectedNavigationItemChanged?.Invoke(viewModel, e.NewValue as NavigationItem);
         }
 
+        /// <summary>A bottom tab that holds a tabbed page shows its tabs as the top tabs; any other tab opens its page in the designer.</summary>
         private static void OnSelectedBottomTabChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var viewModel = (AppViewModel)d;
+            if (e.NewValue is Tab tab)
+            {
+                viewModel.TopTabs = tab.TabbedPageControl?.Tabs;
+                viewModel.TopTabsVisible = viewModel.TopTabs != null;
+                if (tab.TabbedPageControl == null)
+                    viewModel.OpenContentPage(tab.Page);
+            }
             viewModel.SelectedTabChanged?.Invoke(viewModel, e.NewValue as Tab);
         }
 
+        /// <summary>A top tab opens its page in the designer.</summary>
         private static void OnSelectedTopTabChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var viewModel = (AppViewModel)d;
+            if (e.NewValue is Tab tab)
+                viewModel.OpenContentPage(tab.Page);
             viewModel.SelectedTabChanged?.Invoke(viewModel, e.NewValue as Tab);
         }
 
@@ -777,18 +793,18 @@ namespace AlveMex
         /// </summary>
         public void CreateNewProject(MobileOS platform, double width, double height, bool isDarkBackground)
         {
+            // The open project is closed first, as when a project is opened.
+            if (!Close(true))
+                return;
             string projectDirectory = GenerateUniqueTempPath();
             Directory.CreateDirectory(projectDirectory);
+            // The image and page folders are read and written from the first load on.
+            Directory.CreateDirectory(Path.Combine(projectDirectory, GeneralResources.GeneralResources.ImageFolder));
+            Directory.CreateDirectory(Path.Combine(projectDirectory, GeneralResources.GeneralResources.PageFolder));
             LoadProjectDirectory(projectDirectory, null);
-            foreach (DisplayProfile profile in new[] { Project.DesignProfile, Project.SimulatorProfile })
-            {
-                if (profile != null)
-                {
-                    profile.Platform = platform;
-                    profile.Width = width;
-                    profile.Height = height;
-                }
-            }
+            // The settings of a new project have no profiles; SaveDesignData writes these into them.
+            DesignProfile = new DisplayProfile { Platform = platform, Width = width, Height = height };
+            SimulatorProfile = new DisplayProfile { Platform = platform, Width = width, Height = height };
             Project.IsDarkBackground = isDarkBackground;
             IsDarkBackground = isDarkBackground;
             FullProjectName = null;
@@ -813,6 +829,15 @@ namespace AlveMex
                 PageReferences.LoadDefault();
             }
             Project = DesignerSettings.Current;
+            // The view model holds these while the project is open; SaveDesignData writes them back.
+            ZoomLevel = Project.ZoomLevel;
+            IsLandscape = Project.IsLandscape;
+            OrientationLock = Project.OrientationLock;
+            IsLegacy = Project.IsLegacy;
+            IsDarkBackground = Project.IsDarkBackground;
+            AppAccentColor = (Color)ColorConverter.ConvertFromString(Project.AccentColor);
+            DesignProfile = Project.DesignProfile;
+            SimulatorProfile = Project.SimulatorProfile;
             Devices = AlveMex.Data.Devices.Current;
             CurrentPages = PageReferences.Current;
             CurrentResources = AlveMex.Data.ResourceDictionary.Current;
@@ -872,13 +897,21 @@ namespace AlveMex
             }
         }
 
-        /// <summary>The root tabbed page's tabs are the bottom tabs; a new root starts with no top tabs.</summary>
+        /// <summary>
+        /// The root tabbed page's tabs are the bottom tabs; a new root starts with no top tabs. A root
+        /// that is no tabbed page (a content page or tile) opens in the designer; under a tabbed root
+        /// the designer is empty until a tab is chosen.
+        /// </summary>
         private void RefreshTabs()
         {
             BottomTabs = RootTabbedPage?.Tabs;
             BottomTabsVisible = BottomTabs != null;
             TopTabs = null;
             TopTabsVisible = false;
+            if (RootTabbedPage == null)
+                OpenContentPage(RootPageName);
+            else
+                UnloadAndSaveDesigner();
         }
 
         /// <summary>Drops the bindings to the tabbed page that is being closed.</summary>
@@ -1055,12 +1088,13 @@ namespace AlveMex
                 CopyImagesToProject(dialog.FileNames);
         }
 
-        /// <summary>A new device object of the source, edited with the source's device editor.</summary>
+        /// <summary>
+        /// A new device object of the source: picked from the devices the source reports, or edited
+        /// with the source's device editor (RefreshMethod in AppViewModel.5.cs).
+        /// </summary>
         public void CreateNewDeviceObject(BaseDeviceSource source)
         {
-            var device = new Device();
-            if (ShowEditorDialog(device, Controls.App.CreateEditor(source, device), DeviceNames, true))
-                AddDevObject(source, device);
+            RefreshMethod(source);
         }
 
         /// <summary>A new source of the kind chosen in the Add Device Source menu, edited with its source editor.</summary>

@@ -14,6 +14,7 @@ namespace AlveMex
         public BackstageRecentTabItem()
         {
             InitializeComponent();
+            RecentFilesListBox.ItemsSource = global::App.Converters.RecentFileList.Entries;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -24,8 +24,8 @@ namespace AlveMex.Data
             _includeTile = includeTile;
 
             // Tile is offered as a page type only when includeTile is true; otherwise the choices
-            // are Content and ContentPage.
-            _pageTypes.AddRange((_includeTile ? new[] { NewPageType.Content, NewPageType.ContentPage, NewPageType.Tile } : new[] { NewPageType.Content, NewPageType.ContentPage }).Select(x => new CollectionForEditorItem(x, x.ToString(), null)));
+            // are TabbedPage and ContentPage.
+            _pageTypes.AddRange((_includeTile ? new[] { NewPageType.TabbedPage, NewPageType.ContentPage, NewPageType.Tile } : new[] { NewPageType.TabbedPage, NewPageType.ContentPage }).Select(x => new CollectionForEditorItem(x, x.ToString(), null)));
         }
 
         public override CollectionForEditor? GetItemsSource(string propertyName)

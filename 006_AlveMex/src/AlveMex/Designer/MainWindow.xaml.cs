@@ -270,6 +270,7 @@ namespace AlveMex.Designer
                 var fileName = System.Windows.Application.Current.Properties["StartupFileName"].ToString();
                 ViewModel.LoadFile(fileName);
             }
+            ViewModel.OnLoadedAsync();
         }
 
         private void HandleAboutButtonClick(object sender, RoutedEventArgs e)

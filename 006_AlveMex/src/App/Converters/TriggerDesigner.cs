@@ -37,6 +37,8 @@ namespace App.Converters
             this.AddCommandHandler(ApplicationCommands.Copy, OnCopy, CanExecuteCopy);
             this.AddCommandHandler(ApplicationCommands.Paste, OnPaste, CanExecutePaste);
             this.AddCommandHandler(ApplicationCommands.Delete, OnDelete, CanExecuteDelete);
+            // The property grid hands the editor its property node as DataContext.
+            DataContextChanged += (s, e) => UpdateSource();
         }
 
         private System.Windows.Controls.ContextMenu CreateContextMenu()

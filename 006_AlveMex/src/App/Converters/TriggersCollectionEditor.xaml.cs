@@ -10,6 +10,8 @@ namespace App.Converters {
         /// </summary>
         public TriggersCollectionEditor() {
             InitializeComponent();
+            // The grid beside the list edits the selected trigger.
+            Surface.SelectionChanged += (s, e) => PropertyGridView.SelectedItems = System.Linq.Enumerable.Cast<global::ICSharpCode.WpfDesign.DesignItem>(Surface.SelectedItems);
         }
 
         private void OnFirstActionButtonClick(object sender, RoutedEventArgs e) {

@@ -59,7 +59,7 @@ namespace AlveMex.Designer.UserControls {
 
             if (result == true)
             {
-                ViewModel.Project.PublishSettings.Location = string.IsNullOrEmpty(ftpEditor.FtpUrl) ? PublishLocation.Undefined : PublishLocation.Ftp;
+                ViewModel.Project.PublishSettings.Location = string.IsNullOrEmpty(ftpEditor.FtpUrl) ? PublishLocation.WindowsApp : PublishLocation.Ftp;
 
                 ViewModel.Project.FtpUrl = ftpEditor.FtpUrl;
                 ViewModel.Project.FtpUsername = ftpEditor.FtpUsername;
