@@ -16,7 +16,7 @@ namespace Xamarin.Forms
             Device.PlatformServices = new WPFPlatformServices(System.Windows.Threading.Dispatcher.CurrentDispatcher);
             Device.Info = new WPFDeviceInfo();
             Device.SetIdiom(TargetIdiom.Desktop);
-            DependencyService.Register<ISystemResourcesProvider, WPFResourcesProvider>();
+            DependencyService.Register<ISystemResourcesProvider, AlveMex.HeadlessHost.SystemResourcesProvider>();
             var handlers = rendererAssemblies
                 .SelectMany(assembly => assembly.GetCustomAttributes<ExportRendererAttribute>())
                 .Cast<HandlerAttribute>()

@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using AlveMex.HeadlessHost;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.WPF
@@ -117,58 +118,5 @@ namespace Xamarin.Forms.Platform.WPF
         protected override void EnableTimer() => _timer.Start();
 
         protected override void DisableTimer() => _timer.Stop();
-    }
-
-    /// <summary>The device styles (Device.Styles keys), with the named font sizes.</summary>
-    internal class WPFResourcesProvider : ISystemResourcesProvider
-    {
-        public IResourceDictionary GetSystemResources()
-        {
-            var resources = new ResourceDictionary();
-            resources[Device.Styles.TitleStyleKey] = LabelStyle(NamedSize.Title);
-            resources[Device.Styles.SubtitleStyleKey] = LabelStyle(NamedSize.Subtitle);
-            resources[Device.Styles.BodyStyleKey] = LabelStyle(NamedSize.Body);
-            resources[Device.Styles.CaptionStyleKey] = LabelStyle(NamedSize.Caption);
-            resources[Device.Styles.ListItemTextStyleKey] = LabelStyle(NamedSize.Medium);
-            resources[Device.Styles.ListItemDetailTextStyleKey] = LabelStyle(NamedSize.Small);
-            return resources;
-        }
-
-        static Style LabelStyle(NamedSize size)
-        {
-            var style = new Style(typeof(Label));
-            style.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = Device.GetNamedSize(size, typeof(Label)) });
-            return style;
-        }
-    }
-
-    /// <summary>The app's isolated storage as a folder.</summary>
-    internal class FolderStorage : IIsolatedStorageFile
-    {
-        readonly string _root;
-
-        public FolderStorage(string root)
-        {
-            _root = root;
-            Directory.CreateDirectory(root);
-        }
-
-        string Full(string path) => Path.Combine(_root, path);
-
-        public Task CreateDirectoryAsync(string path)
-        {
-            Directory.CreateDirectory(Full(path));
-            return Task.CompletedTask;
-        }
-
-        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
-
-        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
-
-        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
-
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access));
-
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 }
