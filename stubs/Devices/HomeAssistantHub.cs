@@ -1,4 +1,4 @@
-// Stand-in for a Home Assistant hub: its websocket API (/api/websocket) and token endpoint (/auth/token) on 127.0.0.1, entity states kept in memory.
+// Stand-in for a Home Assistant hub: its websocket API (/api/websocket), sign-in page (/auth/authorize) and token endpoint (/auth/token) on 127.0.0.1, entity states kept in memory.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -63,6 +63,8 @@ namespace AlveMex.Devices
                     await Serve((await context.AcceptWebSocketAsync(null)).WebSocket, cancellationToken);
                 else if (context.Request.Url.AbsolutePath == "/auth/token" && context.Request.HttpMethod == "POST")
                     await Token(context);
+                else if (context.Request.Url.AbsolutePath == "/auth/authorize" && context.Request.QueryString["redirect_uri"] != null)
+                    Authorize(context);
                 else
                 {
                     context.Response.StatusCode = 404;
@@ -73,6 +75,21 @@ namespace AlveMex.Devices
             {
                 Console.WriteLine("error: " + e.Message);
             }
+        }
+
+        /// <summary>
+        /// OAuth authorize page: the user counts as signed in, so the browser is sent straight back
+        /// to redirect_uri with the configured token as the code (and the state it was given).
+        /// </summary>
+        static void Authorize(HttpListenerContext context)
+        {
+            var query = context.Request.QueryString;
+            var location = query["redirect_uri"] + (query["redirect_uri"].Contains('?') ? "&" : "?") + "code=" + Uri.EscapeDataString(refreshToken);
+            if (query["state"] != null)
+                location += "&state=" + Uri.EscapeDataString(query["state"]);
+            Console.WriteLine($"auth/authorize {query["client_id"]}: redirect to {location}");
+            context.Response.Redirect(location);
+            context.Response.Close();
         }
 
         /// <summary>OAuth token endpoint: the configured token works as authorization code and as refresh token.</summary>

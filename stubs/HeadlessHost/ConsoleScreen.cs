@@ -6,6 +6,8 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -159,8 +161,11 @@ namespace AlveMex.HeadlessHost
                     case "back":
                         _loop.Invoke(() => { UserInteraction?.Invoke(); Back(); });
                         break;
+                    case "browse":
+                        Browse(Unquote(rest));
+                        break;
                     default:
-                        WriteLine("Unknown command: " + line + " (show, tap <text>, set <text> <value>, menu, back, quit)");
+                        WriteLine("Unknown command: " + line + " (show, tap <text or number>, set <text or number> <value>, browse [<url>], menu, back, quit)");
                         break;
                 }
             }
@@ -181,8 +186,11 @@ namespace AlveMex.HeadlessHost
                 return;
             }
             WriteLine("Screen: " + string.Join(" > ", chain.Select(p => Describe(BuildNode(p, false)))));
-            foreach (var node in ScreenNodes(chain))
-                Print(node, 1);
+            var nodes = ScreenNodes(chain);
+            // Each view that can be reached gets the number that tap and set take.
+            var numbers = Flatten(nodes).Select((n, i) => (n, i + 1)).ToDictionary(p => p.n, p => p.Item2);
+            foreach (var node in nodes)
+                Print(node, 1, numbers);
         }
 
         void Tap(string text)
@@ -203,7 +211,7 @@ namespace AlveMex.HeadlessHost
         void Set(string text, string value)
         {
             var nodes = Flatten(ScreenNodes(ShownChain())).ToList();
-            var index = nodes.FindIndex(n => Matches(n, text));
+            var index = IsNumber(text, nodes) ? int.Parse(text) - 1 : nodes.FindIndex(n => Matches(n, text));
             if (index < 0)
             {
                 WriteLine("No view with text: " + text);
@@ -262,9 +270,71 @@ namespace AlveMex.HeadlessHost
                 WriteLine("Nothing to go back to");
         }
 
+        /// <summary>
+        /// The platform's web view loads its source, or goes to the given URL: Navigating is
+        /// raised before each address (the page may cancel it), a redirect is followed to the
+        /// next, and Navigated is raised once the page has come.
+        /// </summary>
+        void Browse(string url)
+        {
+            WebView webView = null;
+            _loop.Invoke(() =>
+            {
+                UserInteraction?.Invoke();
+                webView = Flatten(ScreenNodes(ShownChain())).Select(n => n.Item).OfType<WebView>().LastOrDefault();
+                if (string.IsNullOrEmpty(url))
+                    url = (webView?.Source as UrlWebViewSource)?.Url;
+            });
+            if (webView == null || string.IsNullOrEmpty(url))
+            {
+                WriteLine(webView == null ? "No web view on this page" : "The web view has no address");
+                return;
+            }
+            while (url != null)
+            {
+                var source = new UrlWebViewSource { Url = url };
+                var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+                _loop.Invoke(() => ((IWebViewController)webView).SendNavigating(navigating));
+                if (navigating.Cancel)
+                {
+                    WriteLine("Web view: " + url + " (cancelled by the page)");
+                    return;
+                }
+                var result = WebNavigationResult.Failure;
+                string status, next = null;
+                try
+                {
+                    using (var response = s_browser.Send(new HttpRequestMessage(HttpMethod.Get, url)))
+                    {
+                        status = (int)response.StatusCode + " " + response.ReasonPhrase;
+                        if ((int)response.StatusCode / 100 == 3 && response.Headers.Location != null)
+                            next = new Uri(new Uri(url), response.Headers.Location).ToString();
+                        else if (response.IsSuccessStatusCode)
+                            result = WebNavigationResult.Success;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    status = ex.Message;
+                }
+                WriteLine("Web view: " + url + " (" + status + ")");
+                if (next == null)
+                    _loop.Invoke(() =>
+                    {
+                        if (result == WebNavigationResult.Success)
+                            ((IElementController)webView).SetValueFromRenderer(WebView.SourceProperty, source);
+                        ((IWebViewController)webView).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, result));
+                    });
+                url = next;
+            }
+        }
+
+        static readonly HttpClient s_browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(30) };
+
         Node Find(string text, Func<Node, bool> wanted)
         {
-            var nodes = Flatten(ScreenNodes(ShownChain())).Where(n => Matches(n, text)).ToList();
+            var all = Flatten(ScreenNodes(ShownChain())).ToList();
+            var nodes = IsNumber(text, all) ? new List<Node> { all[int.Parse(text) - 1] } : all.Where(n => Matches(n, text)).ToList();
             if (nodes.Count == 0)
             {
                 WriteLine("No view with text: " + text);
@@ -390,6 +460,9 @@ namespace AlveMex.HeadlessHost
                 case Label label:
                     node.Text = label.Text ?? label.FormattedText?.ToString();
                     break;
+                case WebView webView:
+                    node.Value = (webView.Source as UrlWebViewSource)?.Url;
+                    break;
                 case Picker picker:
                     node.Text = picker.Title;
                     node.Value = picker.SelectedItem?.ToString();
@@ -443,18 +516,28 @@ namespace AlveMex.HeadlessHost
                 if (property == null || !property.CanWrite || property.PropertyType != typeof(bool) && property.PropertyType != typeof(double))
                     continue;
                 node.Value = Convert.ToString(property.GetValue(item), CultureInfo.InvariantCulture);
+                // As the platform's renderers: the value comes from the renderer (an extended
+                // switch then raises Checked or Unchecked), a slider is dragged and reports the
+                // change (SendValueChangedByRenderer of an extended slider) while moved and when let go.
+                var bindable = (BindableProperty)item.GetType().GetField(name + "Property", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)?.GetValue(null);
                 node.Set = value =>
                 {
-                    if (property.PropertyType == typeof(bool))
+                    object newValue = property.PropertyType == typeof(bool) ? ParseBool(value) : double.Parse(value, CultureInfo.InvariantCulture);
+                    if (bindable == null || !(item is IElementController controller))
                     {
-                        property.SetValue(item, ParseBool(value));
+                        property.SetValue(item, newValue);
                         return;
                     }
-                    var number = double.Parse(value, CultureInfo.InvariantCulture);
-                    // A slider is dragged: started, moved, completed.
-                    Invoke(item, "SendDragStarted");
-                    property.SetValue(item, number);
-                    Invoke(item, "SendDragCompleted");
+                    if (newValue is bool)
+                    {
+                        controller.SetValueFromRenderer(bindable, newValue);
+                        return;
+                    }
+                    (item as ISliderController)?.SendDragStarted();
+                    controller.SetValueFromRenderer(bindable, newValue);
+                    Invoke(item, "SendValueChangedByRenderer");
+                    (item as ISliderController)?.SendDragCompleted();
+                    Invoke(item, "SendValueChangedByRenderer");
                 };
                 return;
             }
@@ -561,12 +644,12 @@ namespace AlveMex.HeadlessHost
             itemsView.GetType().GetMethod("SendItemClicked", new[] { typeof(object) })?.Invoke(itemsView, new[] { item });
         }
 
-        void Print(Node node, int depth)
+        void Print(Node node, int depth, Dictionary<Node, int> numbers)
         {
-            WriteLine(new string(' ', depth * 2) + Describe(node));
+            WriteLine(new string(' ', depth * 2) + (numbers.TryGetValue(node, out int number) ? "[" + number + "] " : "") + Describe(node));
             if (node.Visible)
                 foreach (var child in node.Children)
-                    Print(child, depth + 1);
+                    Print(child, depth + 1, numbers);
         }
 
         static string Describe(Node node)
@@ -598,6 +681,11 @@ namespace AlveMex.HeadlessHost
             for (var n = node; n != null; n = n.Parent)
                 yield return n;
         }
+
+        /// <summary>
+        /// A whole number names the view that `show` numbered so.
+        /// </summary>
+        static bool IsNumber(string text, List<Node> nodes) => int.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out int number) && number >= 1 && number <= nodes.Count;
 
         static bool Matches(Node node, string text) => Is(node.Text?.Trim(), text) || node.Id != null && Is(node.Id, text);
 

@@ -11,13 +11,15 @@ namespace AlveMex.HeadlessHost
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: HeadlessHost <project folder or .hrp file>");
+                Console.Error.WriteLine("usage: HeadlessHost <project folder, .hrp file or alvemex:// link>");
                 return 2;
             }
-            var path = Path.GetFullPath(args[0]);
+            // As on the phone, a link opens a page of the project in the app's own project folder.
+            var link = args[0].StartsWith("alvemex:", StringComparison.OrdinalIgnoreCase) && Uri.TryCreate(args[0], UriKind.Absolute, out Uri uri) ? uri : null;
+            var path = link == null ? Path.GetFullPath(args[0]) : null;
             // A project file is extracted into the app's own project folder, as on the phone.
-            var isArchive = File.Exists(path);
-            var projectPath = isArchive ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AlveMex.HeadlessHost", "Project") : path;
+            var isArchive = path != null && File.Exists(path);
+            var projectPath = path == null || isArchive ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "AlveMex.HeadlessHost", "Project") : path;
 
             // Searches (SSDP M-SEARCH, ONVIF probe) go to this machine unless the preferences name another address.
             if (Xamarin.Essentials.Preferences.Get("SsdpAddress", (string)null) == null)
@@ -30,9 +32,10 @@ namespace AlveMex.HeadlessHost
                 var manager = new HeadlessAppManager(screen, projectPath);
                 var app = new AlveMex.App.App(manager, false);
                 screen.UserInteraction += manager.OnUserInteraction;
-                // The project is opened here, so the shell's first Appearing does not open it again.
-                manager.Loaded = true;
-                opened = OpenProject(manager, screen, isArchive ? path : null);
+                // The project is opened here, so the shell's first Appearing does not open it again
+                // (a link marks it loaded itself).
+                manager.Loaded = link == null;
+                opened = OpenProject(manager, screen, isArchive ? path : null, link);
                 app.SendStart();
             });
             // Threads the app started (device connections) do not keep the process alive.
@@ -41,14 +44,16 @@ namespace AlveMex.HeadlessHost
         }
 
         /// <summary>
-        /// As AndroidAppManager.HandleIntent: a project file is loaded from its stream, else the
-        /// project in the project folder.
+        /// As AndroidAppManager.HandleIntent: a link goes to the app's link handler, a project file
+        /// is loaded from its stream, else the project in the project folder.
         /// </summary>
-        static async Task OpenProject(HeadlessAppManager manager, ConsoleScreen screen, string archive)
+        static async Task OpenProject(HeadlessAppManager manager, ConsoleScreen screen, string archive, Uri link)
         {
             try
             {
-                if (archive != null)
+                if (link != null)
+                    await manager.HandleUriActivatedEvent(link);
+                else if (archive != null)
                     await manager.LoadProject(() => Task.FromResult<Stream>(File.OpenRead(archive)), true);
                 else
                     await manager.LoadCurrentProject();
