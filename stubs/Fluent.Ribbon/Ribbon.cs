@@ -1,6 +1,8 @@
 // Stand-in for Fluent.Ribbon: the ribbon window, tabs, group boxes, buttons and backstage built on the plain WPF controls they resemble.
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("urn:fluent-ribbon", "Fluent")]
@@ -11,11 +13,19 @@ namespace Fluent
     {
     }
 
-    /// <summary>A tab control of RibbonTabItems; the Menu (the backstage) is shown above the tabs.</summary>
+    /// <summary>
+    /// A tab control of RibbonTabItems; the Menu (the backstage button) has a place of its own left of the
+    /// tab headers, and the backstage's panel one over the selected tab's groups.
+    /// </summary>
     public class Ribbon : TabControl
     {
         public static readonly DependencyProperty MenuProperty = DependencyProperty.Register(
             nameof(Menu), typeof(UIElement), typeof(Ribbon), new PropertyMetadata(null));
+
+        public Ribbon()
+        {
+            Template = CreateTemplate();
+        }
 
         public UIElement Menu
         {
@@ -23,11 +33,29 @@ namespace Fluent
             set => SetValue(MenuProperty, value);
         }
 
-        public override void OnApplyTemplate()
+        /// <summary>A tab control's template (the HeaderPanel of the tab headers, the selected content) with the menu's and the backstage panel's places.</summary>
+        static ControlTemplate CreateTemplate()
         {
-            base.OnApplyTemplate();
-            if (Menu is FrameworkElement menu && menu.Parent == null && GetTemplateChild("HeaderPanel") is Panel header)
-                header.Children.Insert(0, menu);
+            var menu = new FrameworkElementFactory(typeof(ContentPresenter));
+            menu.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(MenuProperty));
+            var headers = new FrameworkElementFactory(typeof(TabPanel), "HeaderPanel");
+            headers.SetValue(Panel.IsItemsHostProperty, true);
+            var top = new FrameworkElementFactory(typeof(DockPanel));
+            top.SetValue(DockPanel.DockProperty, Dock.Top);
+            top.AppendChild(menu);
+            top.AppendChild(headers);
+            var selected = new FrameworkElementFactory(typeof(ContentPresenter), "PART_SelectedContentHost");
+            selected.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(SelectedContentProperty));
+            selected.SetValue(ContentPresenter.ContentTemplateProperty, new TemplateBindingExtension(SelectedContentTemplateProperty));
+            var backstage = new FrameworkElementFactory(typeof(ContentPresenter));
+            backstage.SetBinding(ContentPresenter.ContentProperty, new Binding("Menu.Panel") { RelativeSource = RelativeSource.TemplatedParent });
+            var content = new FrameworkElementFactory(typeof(Grid));
+            content.AppendChild(selected);
+            content.AppendChild(backstage);
+            var root = new FrameworkElementFactory(typeof(DockPanel));
+            root.AppendChild(top);
+            root.AppendChild(content);
+            return new ControlTemplate(typeof(Ribbon)) { VisualTree = root };
         }
     }
 
@@ -56,29 +84,33 @@ namespace Fluent
     {
     }
 
-    /// <summary>The backstage: its content is shown while IsOpen is true.</summary>
-    [ContentProperty(nameof(Content))]
+    /// <summary>
+    /// The backstage: a toggle button whose content is shown in its Panel (placed by the ribbon) while IsOpen
+    /// is true; a ribbon button clicked in the panel closes it.
+    /// </summary>
+    [ContentProperty(nameof(Child))]
     public class Backstage : System.Windows.Controls.Primitives.ToggleButton
     {
         public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(
-            nameof(IsOpen), typeof(bool), typeof(Backstage), new PropertyMetadata(false, (d, e) => ((Backstage)d).IsChecked = (bool)e.NewValue));
-
-        readonly Window window = new Window { Title = "File", Width = 800, Height = 600 };
+            nameof(IsOpen), typeof(bool), typeof(Backstage), new PropertyMetadata(false, (d, e) => ((Backstage)d).OnIsOpenChanged((bool)e.NewValue)));
 
         public Backstage()
         {
-            base.Content = "File";
-            Checked += (s, e) => IsOpen = true;
-            Unchecked += (s, e) => IsOpen = false;
-            window.Closing += (s, e) => { e.Cancel = true; IsOpen = false; };
-            // The real backstage sits in the ribbon window's tree and shares its data context.
-            window.SetBinding(FrameworkElement.DataContextProperty, new System.Windows.Data.Binding(nameof(DataContext)) { Source = this });
+            Content = "File";
+            Panel = new Border { Background = SystemColors.WindowBrush, Visibility = Visibility.Collapsed };
+            Panel.AddHandler(System.Windows.Controls.Primitives.ButtonBase.ClickEvent, new RoutedEventHandler((s, e) =>
+            {
+                if (e.OriginalSource is Button)
+                    IsOpen = false;
+            }));
         }
 
-        public new object Content
+        public Border Panel { get; }
+
+        public UIElement Child
         {
-            get => window.Content;
-            set => window.Content = value;
+            get => Panel.Child;
+            set => Panel.Child = value;
         }
 
         public bool IsOpen
@@ -87,22 +119,34 @@ namespace Fluent
             set => SetValue(IsOpenProperty, value);
         }
 
+        void OnIsOpenChanged(bool isOpen)
+        {
+            IsChecked = isOpen;
+            Panel.Visibility = isOpen ? Visibility.Visible : Visibility.Collapsed;
+        }
+
         protected override void OnChecked(RoutedEventArgs e)
         {
             base.OnChecked(e);
-            window.Owner = Window.GetWindow(this);
-            window.Show();
+            IsOpen = true;
         }
 
         protected override void OnUnchecked(RoutedEventArgs e)
         {
             base.OnUnchecked(e);
-            window.Hide();
+            IsOpen = false;
         }
     }
 
+    /// <summary>The backstage's tabs and buttons in one list down the left; a button is its own item and shows its own content.</summary>
     public class BackstageTabControl : TabControl
     {
+        public BackstageTabControl()
+        {
+            TabStripPlacement = Dock.Left;
+        }
+
+        protected override bool IsItemItsOwnContainerOverride(object item) => item is UIElement;
     }
 
     public class BackstageTabItem : TabItem

@@ -278,9 +278,16 @@ namespace AlveMex
         /// </summary>
         private bool ShowEditorDialog<T>(T vm, IEditor editor, IEnumerable<string> names, bool includeName)
         {
+            return ShowEditorDialog(vm, () => editor, names, includeName);
+        }
+
+        /// <summary>The editor is created inside the try, so an editor that can't be created shows its message.</summary>
+        private bool ShowEditorDialog<T>(T vm, Func<IEditor> createEditor, IEnumerable<string> names, bool includeName)
+        {
             bool? result;
             try
             {
+                var editor = createEditor();
                 var dlg = new EditorDialog(editor, new EditorOptions() { IsNameEntryVisible = includeName });
                 dlg.Title = editor.Title;
                 dlg.Owner = System.Windows.Application.Current.MainWindow;

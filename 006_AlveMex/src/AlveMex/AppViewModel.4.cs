@@ -107,9 +107,10 @@ namespace AlveMex
 
 			if (IsContentPageLoaded)
 			{
-				BindingOperations.SetBinding(this, PrimaryCommandsProperty, new Binding(nameof(PrimaryCommands))
+				// The app bar shows the primary commands of the content page on the design surface.
+				BindingOperations.SetBinding(this, PrimaryCommandsProperty, new Binding(nameof(AlveMex.Controls.ContentPage.PrimaryCommands))
 				{
-					Source = XamlDesignService.GetDesignSurface()
+					Source = rootControl
 				});
 			}
 		}

@@ -1097,18 +1097,40 @@ namespace AlveMex
             RefreshMethod(source);
         }
 
-        /// <summary>A new source of the kind chosen in the Add Device Source menu, edited with its source editor.</summary>
-        public void CreateNewDeviceSource(ISourceInfo sourceType)
+        /// <summary>
+        /// A new source of the kind chosen in the Add Device Source menu, edited with its source editor. A kind
+        /// that is only a description (Denon, Integra, Marantz, Onkyo, Pioneer, UPnP, Wemo, Yamaha) is searched
+        /// for as the app's Add Device does, and the sources found are added.
+        /// </summary>
+        public async void CreateNewDeviceSource(ISourceInfo sourceType)
         {
+            if (!(sourceType is BaseDeviceSource))
+            {
+                try
+                {
+                    await Controls.App.RefreshHostAddressListIfNeeded();
+                    var result = await TaskExtensions.WithBusyIndicatorResult(AlveMex.App.DeviceManager.AutomaticallyAddDevices(sourceType, System.Threading.CancellationToken.None));
+                    if (result == null)
+                        return;
+                    if (!result.NewDevices.Any())
+                        throw new Exception(string.IsNullOrEmpty(result.Error) ? "Failed to find any new devices.  Please make sure they are powered on." : result.Error);
+                    AddDevices(result.NewSources.Select(s => s.Data));
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(Application.Current.MainWindow, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+                return;
+            }
             var source = (BaseDeviceSource)Activator.CreateInstance(sourceType.GetType());
             source.Name = CreateSourceName(sourceType.GetType().Name);
-            if (ShowEditorDialog(source, Controls.App.CreateSourceEditor(source), DeviceSources.Select(p => p.Name), true))
+            if (ShowEditorDialog(source, () => Controls.App.CreateSourceEditor(source), DeviceSources.Select(p => p.Name), true))
                 PasteDeviceSource(source);
         }
 
         public void EditExistingDeviceSource(BaseDeviceSource source)
         {
-            if (ShowEditorDialog(source, Controls.App.CreateSourceEditor(source), DeviceSources.Where(p => p != source).Select(p => p.Name), true))
+            if (ShowEditorDialog(source, () => Controls.App.CreateSourceEditor(source), DeviceSources.Where(p => p != source).Select(p => p.Name), true))
                 RefreshVariableList();
         }
 

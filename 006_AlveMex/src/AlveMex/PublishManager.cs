@@ -80,7 +80,8 @@ namespace AlveMex
 
             // Overwrites any earlier published file.
             File.Copy(ViewModel.FullProjectName, AppViewModel.WindowsAppPublishFileName, true);
-            System.Diagnostics.Process.Start(AppViewModel.WindowsAppPublishFileName);
+            // A document opens through the shell (its associated program).
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(AppViewModel.WindowsAppPublishFileName) { UseShellExecute = true });
         }
 
         private async void PublishTvUsb()

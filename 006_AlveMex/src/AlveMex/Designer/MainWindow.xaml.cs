@@ -53,6 +53,9 @@ namespace AlveMex.Designer
         public MainWindow()
         {
             InitializeComponent();
+            // The platform lists offer the project model's platforms, the view list the document modes.
+            designPlatformLB.ItemsSource = simulatorPlatformLB.ItemsSource = Enum.GetValues(typeof(MobileOS));
+            documentModeLB.ItemsSource = Enum.GetValues(typeof(AlveMex.Designer.Data.DocumentMode));
 
             // Xamarin.Essentials preferences are stored in the designer's settings, which are
             // persisted on close.
