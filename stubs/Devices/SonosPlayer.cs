@@ -1,10 +1,9 @@
-// Stand-in for a Sonos player: UPnP description, SOAP control (AVTransport, RenderingControl, MusicServices, SystemProperties), GENA events and /status/accounts on 127.0.0.1.
+// Stand-in for a Sonos player: SSDP answers, UPnP description, SOAP control (AVTransport, RenderingControl, MusicServices, SystemProperties), GENA events and /status/accounts on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -16,8 +15,7 @@ namespace AlveMex.Devices
     {
         public const string Udn = "uuid:RINCON_000E58A0B1C201400";
         const string ZonePlayerType = "urn:schemas-upnp-org:device:ZonePlayer:1";
-        static readonly XNamespace SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
-        static readonly HttpClient http = new HttpClient();
+        static readonly Upnp upnp = new Upnp();
         static readonly object gate = new object();
 
         static int port;
@@ -29,9 +27,6 @@ namespace AlveMex.Devices
         static int track = 1;
         static readonly string[] titles = { "Morning Light", "Second Song", "Third Song" };
 
-        // event path -> subscriptions (sid, callback)
-        static readonly Dictionary<string, List<(string Sid, string Callback)>> subscriptions = new Dictionary<string, List<(string, string)>>();
-
         static readonly (string Type, string Id, string Path, bool Renderer)[] services =
         {
             ("urn:schemas-upnp-org:service:MusicServices:1", "urn:upnp-org:serviceId:MusicServices", "/MusicServices", false),
@@ -41,23 +36,13 @@ namespace AlveMex.Devices
             ("urn:schemas-upnp-org:service:AVTransport:1", "urn:upnp-org:serviceId:AVTransport", "/MediaRenderer/AVTransport", true),
         };
 
-        public static async Task RunAsync(int listenPort, CancellationToken cancellationToken)
+        /// <summary>A search (M-SEARCH) sent to 127.0.0.1:<ssdpPort> finds the player.</summary>
+        public static async Task RunAsync(int listenPort, CancellationToken cancellationToken, int ssdpPort = 1900)
         {
             port = listenPort;
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
             Console.WriteLine($"sonos player on 127.0.0.1:{port} ({Udn})");
-            using (cancellationToken.Register(() => listener.Stop()))
-            {
-                while (!cancellationToken.IsCancellationRequested)
-                {
-                    HttpListenerContext context;
-                    try { context = await listener.GetContextAsync(); }
-                    catch when (cancellationToken.IsCancellationRequested) { break; }
-                    _ = Task.Run(() => Handle(context));
-                }
-            }
+            await Task.WhenAll(Http.Serve(port, Handle, cancellationToken),
+                Upnp.AnswerSearches(ssdpPort, Udn, ZonePlayerType, $"http://127.0.0.1:{port}/xml/device_description.xml", cancellationToken));
         }
 
         static async Task Handle(HttpListenerContext context)
@@ -65,40 +50,26 @@ namespace AlveMex.Devices
             var request = context.Request;
             var response = context.Response;
             string path = request.Url.AbsolutePath;
-            try
+            string body = await new StreamReader(request.InputStream, Encoding.UTF8).ReadToEndAsync();
+            switch (request.HttpMethod)
             {
-                string body = await new StreamReader(request.InputStream, Encoding.UTF8).ReadToEndAsync();
-                switch (request.HttpMethod)
-                {
-                    case "GET" when path == "/xml/device_description.xml":
-                        await Send(response, 200, Description());
-                        break;
-                    case "GET" when path == "/status/accounts":
-                        await Send(response, 200, "<ZPSupportInfo type=\"User\"><Accounts LastUpdateDevice=\"\" Version=\"1\" NextSerialNum=\"1\"></Accounts></ZPSupportInfo>");
-                        break;
-                    case "SUBSCRIBE":
-                        Subscribe(context, path);
-                        break;
-                    case "UNSUBSCRIBE":
-                        lock (gate)
-                            if (subscriptions.TryGetValue(path, out var list))
-                                list.RemoveAll(s => s.Sid == request.Headers["SID"]);
-                        response.StatusCode = 200;
-                        response.Close();
-                        break;
-                    case "POST":
-                        await Control(response, path, request.Headers["SOAPACTION"], body);
-                        break;
-                    default:
-                        response.StatusCode = 404;
-                        response.Close();
-                        break;
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("error: " + ex.Message);
-                try { response.StatusCode = 500; response.Close(); } catch { }
+                case "GET" when path == "/xml/device_description.xml":
+                    await Http.Reply(response, 200, Description());
+                    break;
+                case "GET" when path == "/status/accounts":
+                    await Http.Reply(response, 200, "<ZPSupportInfo type=\"User\"><Accounts LastUpdateDevice=\"\" Version=\"1\" NextSerialNum=\"1\"></Accounts></ZPSupportInfo>");
+                    break;
+                case "SUBSCRIBE":
+                case "UNSUBSCRIBE":
+                    upnp.Subscription(context, path, () => Properties(path));
+                    break;
+                case "POST":
+                    await Control(response, path, request.Headers["SOAPACTION"], body);
+                    break;
+                default:
+                    response.StatusCode = 404;
+                    response.Close();
+                    break;
             }
         }
 
@@ -129,28 +100,6 @@ namespace AlveMex.Devices
                             new XElement(d + "UDN", Udn + "_MR"),
                             ServiceList(true)))));
             return "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + root.ToString(SaveOptions.DisableFormatting);
-        }
-
-        static void Subscribe(HttpListenerContext context, string path)
-        {
-            string sid = context.Request.Headers["SID"];
-            if (sid == null)
-            {
-                string callback = (context.Request.Headers["CALLBACK"] ?? "").Trim('<', '>', ' ');
-                sid = "uuid:RINCON_SUB_" + Guid.NewGuid().ToString("N");
-                lock (gate)
-                {
-                    if (!subscriptions.TryGetValue(path, out var list))
-                        subscriptions[path] = list = new List<(string, string)>();
-                    list.Add((sid, callback));
-                }
-                // The initial event follows the reply.
-                _ = Task.Run(async () => { await Task.Delay(200); await Notify(path); });
-            }
-            context.Response.Headers["SID"] = sid;
-            context.Response.Headers["TIMEOUT"] = "Second-180";
-            context.Response.StatusCode = 200;
-            context.Response.Close();
         }
 
         static string LastChange(string path)
@@ -197,47 +146,22 @@ namespace AlveMex.Devices
                     new XElement(upnp + "class", "object.item.audioItem.musicTrack"))).ToString(SaveOptions.DisableFormatting);
         }
 
-        /// <summary>Sends the current state of a service to its subscribers (GENA NOTIFY).</summary>
-        static async Task Notify(string eventPath)
+        /// <summary>The current state of the service of an event path, as its event carries it.</summary>
+        static XElement[] Properties(string eventPath)
         {
-            List<(string Sid, string Callback)> targets;
-            lock (gate)
-                targets = subscriptions.TryGetValue(eventPath, out var list) ? list.ToList() : new List<(string, string)>();
-            XNamespace e = "urn:schemas-upnp-org:event-1-0";
-            XElement property = eventPath.StartsWith("/ZoneGroupTopology")
-                ? new XElement("ThirdPartyMediaServersX", "<MediaServers></MediaServers>")
-                : eventPath.StartsWith("/MediaRenderer") ? new XElement("LastChange", LastChange(eventPath)) : null;
-            if (property == null)
-                return;
-            string body = new XElement(e + "propertyset", new XAttribute(XNamespace.Xmlns + "e", e.NamespaceName), new XElement(e + "property", property)).ToString(SaveOptions.DisableFormatting);
-            foreach (var target in targets)
-            {
-                try
-                {
-                    using var notify = new HttpRequestMessage(new HttpMethod("NOTIFY"), target.Callback) { Content = new StringContent(body, Encoding.UTF8, "text/xml") };
-                    notify.Headers.TryAddWithoutValidation("NT", "upnp:event");
-                    notify.Headers.TryAddWithoutValidation("NTS", "upnp:propchange");
-                    notify.Headers.TryAddWithoutValidation("SID", target.Sid);
-                    using var reply = await http.SendAsync(notify);
-                    Console.WriteLine($"notify {eventPath} -> {target.Callback}: {(int)reply.StatusCode}");
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine($"notify {eventPath} -> {target.Callback} failed: {ex.Message}");
-                }
-            }
+            if (eventPath.StartsWith("/ZoneGroupTopology"))
+                return new[] { new XElement("ThirdPartyMediaServersX", "<MediaServers></MediaServers>") };
+            return eventPath.StartsWith("/MediaRenderer") ? new[] { new XElement("LastChange", LastChange(eventPath)) } : new XElement[0];
         }
 
         static async Task Control(HttpListenerResponse response, string path, string soapAction, string body)
         {
-            string[] parts = (soapAction ?? "").Trim('"').Split('#');
-            if (parts.Length != 2)
+            var (serviceType, action, arguments) = Upnp.Action(soapAction, body);
+            if (action == null)
             {
-                await Send(response, 400, "");
+                await Http.Reply(response, 400, "");
                 return;
             }
-            string serviceType = parts[0], action = parts[1];
-            XElement arguments = XDocument.Parse(body).Descendants(SoapNs + "Body").Elements().First();
             string Arg(string name) => (string)arguments.Element(name);
             var output = new List<(string, object)>();
             string eventPath = path.Replace("/Control", "/Event");
@@ -302,39 +226,13 @@ namespace AlveMex.Devices
             }
             if (faultCode != 0)
             {
-                await Fault(response, faultCode, faultText);
+                await Upnp.Fault(response, faultCode, faultText);
                 return;
             }
 
-            XNamespace u = serviceType;
-            var result = new XElement(u + (action + "Response"), new XAttribute(XNamespace.Xmlns + "u", serviceType),
-                output.Select(o => new XElement(o.Item1, o.Item2)));
-            await Send(response, 200, Envelope(result));
+            await Upnp.Result(response, serviceType, action, output);
             if (changed)
-                await Notify(eventPath);
-        }
-
-        static string Envelope(XElement content) =>
-            "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + new XElement(SoapNs + "Envelope", new XAttribute(XNamespace.Xmlns + "s", SoapNs.NamespaceName),
-                new XAttribute(SoapNs + "encodingStyle", "http://schemas.xmlsoap.org/soap/encoding/"),
-                new XElement(SoapNs + "Body", content)).ToString(SaveOptions.DisableFormatting);
-
-        static Task Fault(HttpListenerResponse response, int code, string description)
-        {
-            XNamespace c = "urn:schemas-upnp-org:control-1-0";
-            return Send(response, 500, Envelope(new XElement(SoapNs + "Fault",
-                new XElement("faultcode", "s:Client"), new XElement("faultstring", "UPnPError"),
-                new XElement("detail", new XElement(c + "UPnPError", new XElement(c + "errorCode", code), new XElement(c + "errorDescription", description))))));
-        }
-
-        static async Task Send(HttpListenerResponse response, int status, string text)
-        {
-            byte[] bytes = Encoding.UTF8.GetBytes(text);
-            response.StatusCode = status;
-            response.ContentType = "text/xml; charset=\"utf-8\"";
-            response.ContentLength64 = bytes.Length;
-            await response.OutputStream.WriteAsync(bytes);
-            response.Close();
+                await upnp.Notify(eventPath, Properties(eventPath));
         }
     }
 }

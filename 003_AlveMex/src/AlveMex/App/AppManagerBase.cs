@@ -679,10 +679,18 @@ namespace AlveMex.App
                 LoadData();
                 LoadProjectPages();
 
-                // A source that cannot be created is reported; the pages still show.
+                // A source that cannot be created is reported; the pages and scenes still load.
                 try
                 {
                     DesignerLoadSources();
+                }
+                catch (Exception ex)
+                {
+                    ShowToast(ex.Message);
+                }
+
+                try
+                {
                     LoadScenes();
                 }
                 catch (Exception ex)

@@ -22,7 +22,7 @@ internal sealed partial class DeviceService
     partial void StartServices(CancellationToken token)
     {
         this.StartServiceDiscovery(token);
-        if (!this.listenersStarted && System.Linq.Enumerable.Any(this.sources, (BaseDeviceSource x) => x is Sonos || x is UpnpRootDevice || x is WeMoLink || x is UpnpMediaServer1))
+        if (!this.listenersStarted && System.Linq.Enumerable.Any(this.sources, (BaseDeviceSource x) => x is Sonos || x is UpnpRootDevice || x is WeMoLink || x is UpnpMediaServer1 || x is WemoClient))
         {
             // The sources whose UPnP services subscribe to GENA events (UpnpServiceBase.Connect).
             AlveMex.Net.Http.HttpServer.Start(token);

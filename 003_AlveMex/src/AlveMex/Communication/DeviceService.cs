@@ -520,7 +520,15 @@ internal sealed partial class DeviceService
         // virtual devices; OrderBy is stable, keeping list order inside each group.
         foreach (AlveMex.Data.BaseDeviceSource source in System.Linq.Enumerable.OrderBy<AlveMex.Data.BaseDeviceSource, bool>(Devices.Current.Sources, (AlveMex.Data.BaseDeviceSource x) => x is AlveMex.Data.VirtualDevice))
         {
-            this.RegisterDevice(DeviceFactory.Create(source));
+            // A source that can't be created is reported; the sources after it still load.
+            try
+            {
+                this.RegisterDevice(DeviceFactory.Create(source));
+            }
+            catch (Exception ex)
+            {
+                this.DisplayToast(ex.Message);
+            }
         }
     }
 
@@ -663,7 +671,15 @@ internal sealed partial class DeviceService
             this.StartHttpServerIfNeeded(token);
             foreach (BaseDeviceSource device in this.sources)
             {
-                device.Start(token);
+                // A source that fails to start is reported; the others still start.
+                try
+                {
+                    device.Start(token);
+                }
+                catch (Exception ex)
+                {
+                    this.DisplayToast(ex.Message);
+                }
             }
             this.StartCameraStreams();
             try

@@ -24,12 +24,12 @@ namespace AlveMex.Communication
         }
         #endregion  //  BaseVariableGenerator
 
-        private HarmonyVariable CreateVariableData(Data.Device device, AlveMex.Data.HarmonyAttribute attribute)
+        private AlveMex.Data.HarmonyVariable CreateVariableData(Data.Device device, AlveMex.Data.HarmonyAttribute attribute)
         {
             string identifier;
             string category;
             ParseDeviceInfo(device.Id, out category, out identifier, ':');
-            return new HarmonyVariable { Category = (category == "activity" ? AlveMex.Data.HarmonyCategory.activity : AlveMex.Data.HarmonyCategory.device), Identifier = identifier, Attribute = attribute };
+            return new AlveMex.Data.HarmonyVariable { Category = (category == "activity" ? AlveMex.Data.HarmonyCategory.activity : AlveMex.Data.HarmonyCategory.device), Identifier = identifier, Attribute = attribute };
         }
     }
 }

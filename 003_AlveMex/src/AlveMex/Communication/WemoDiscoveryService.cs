@@ -63,7 +63,7 @@ namespace AlveMex.Communication
                 foreach (var source in Devices.Current.Sources)
                     if (source is AlveMex.Data.WeMoLink wemoLink)
                         currentUdns.Add(wemoLink.UDN);
-                    else if (source is WemoClient wemoClient)
+                    else if (source is AlveMex.Data.WemoClient wemoClient)
                         foreach (var device in wemoClient.Devices)
                             currentUdns.Add(device.Id);
 
@@ -181,7 +181,7 @@ namespace AlveMex.Communication
             // All switch devices are grouped under one WemoClient source, which is added only when
             // at least one was found.
             if (result.WemoClientDevices.Length > 0)
-                sources.Add(new WemoClient());
+                sources.Add(new AlveMex.Data.WemoClient());
 
             foreach (var wemoLink in result.WemoLinks)
                 if (Devices.Current.Sources.OfType<AlveMex.Data.WeMoLink>().Where(x => x.UDN == wemoLink.UDN).FirstOrDefault() == null)

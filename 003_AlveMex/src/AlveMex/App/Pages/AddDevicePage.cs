@@ -25,6 +25,7 @@ using NetatmoClient = AlveMex.Data.NetatmoClient;
 using LightifyClient = AlveMex.Data.LightifyClient;
 using HueBridge = AlveMex.Data.HueBridge;
 using HarmonyHub = AlveMex.Data.HarmonyHub;
+using HomeSeerClient = AlveMex.Data.HomeSeerClient;
 using WebOSTV = AlveMex.Data.WebOSTV;
 using ZipatoClient = AlveMex.Data.ZipatoClient;
 using CasetaClient = AlveMex.Data.CasetaClient;

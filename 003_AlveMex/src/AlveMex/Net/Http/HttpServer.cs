@@ -167,6 +167,9 @@ namespace AlveMex.Net.Http
                 {
                     Start(address, cancellationToken);
                 }
+
+                // HostAddresses leaves out loopback; a device on this machine notifies through it.
+                Start(IPAddress.Loopback, cancellationToken);
             }
             catch (Exception ex)
             {

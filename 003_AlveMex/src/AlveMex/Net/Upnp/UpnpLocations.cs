@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml;
 using System.Xml.Serialization;
 using AlveMex.Net.Http;
 
@@ -15,11 +16,14 @@ namespace AlveMex.Net.Upnp
   static class UpnpLocations
   {
     const string DeviceNamespace = "urn:schemas-upnp-org:device-1-0";
+    const string BelkinNamespace = "urn:Belkin:device-1-0";
 
     static readonly object _lock = new object();
     static readonly Dictionary<string, Uri> _locations = new Dictionary<string, Uri>(StringComparer.OrdinalIgnoreCase);
     static readonly Dictionary<string, EventHandler<Uri>> _handlers = new Dictionary<string, EventHandler<Uri>>(StringComparer.OrdinalIgnoreCase);
     static readonly XmlSerializer _serializer = new XmlSerializer(typeof(Data.Root), null, null, null, DeviceNamespace);
+    // A WeMo device writes its description (setup.xml) in its maker's namespace.
+    static readonly XmlSerializer _belkinSerializer = new XmlSerializer(typeof(Data.Root), null, null, null, BelkinNamespace);
 
     public static void Update(SearchResponseMessage message)
     {
@@ -94,8 +98,10 @@ namespace AlveMex.Net.Upnp
       {
         response.EnsureSuccessStatusCode();
         using (var stream = await response.Content.ReadAsStreamAsync())
+        using (var reader = XmlReader.Create(stream))
         {
-          return (Data.Root)_serializer.Deserialize(stream);
+          reader.MoveToContent();
+          return (Data.Root)(reader.NamespaceURI == BelkinNamespace ? _belkinSerializer : _serializer).Deserialize(reader);
         }
       }
     }
