@@ -68,7 +68,9 @@ namespace AlveMex.Devices
             var buffer = new byte[65536];
             while (socket.State == WebSocketState.Open)
             {
-                var received = await socket.ReceiveAsync(buffer, cancellationToken);
+                WebSocketReceiveResult received;
+                try { received = await socket.ReceiveAsync(buffer, cancellationToken); }
+                catch (WebSocketException) { break; }
                 if (received.MessageType == WebSocketMessageType.Close)
                     break;
                 var hbus = JsonNode.Parse(Encoding.UTF8.GetString(buffer, 0, received.Count))["hbus"];

@@ -24,7 +24,7 @@ namespace AlveMex.Devices
                     await MqttBroker.RunAsync(port, stop.Token);
                     return 0;
                 case "sonos":
-                    await SonosPlayer.RunAsync(port, stop.Token);
+                    await SonosPlayer.RunAsync(port, stop.Token, args.Length > 2 ? int.Parse(args[2]) : 1900);
                     return 0;
                 case "homeassistant":
                     await HomeAssistantHub.RunAsync(port, args.Length > 2 ? args[2] : "alvemex", args.Length > 3 ? args[3] : null, stop.Token);

@@ -10,6 +10,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 
+// The tests run the modes in-process.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("AlveMex.Tests")]
+
 namespace AlveMex.Devices
 {
     static class Http
