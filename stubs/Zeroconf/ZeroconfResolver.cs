@@ -1,10 +1,13 @@
-// Stand-in for Zeroconf's ZeroconfResolver: browses one mDNS service type with Makaretu.Dns.Multicast.
+// Stand-in for Zeroconf's ZeroconfResolver: browses one mDNS service type with a query to the address and port the preferences name (Makaretu.Dns messages).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Makaretu.Dns;
+using Xamarin.Essentials;
 
 namespace Zeroconf
 {
@@ -31,33 +34,51 @@ namespace Zeroconf
     public static class ZeroconfResolver
     {
         /// <summary>
-        /// Sends a PTR query for the service type (e.g. "_lutron._tcp.local.") and collects the
-        /// answers received during scanTime. Hosts are keyed by their IPv4 address.
+        /// Where queries go: the preferences MdnsAddress and MdnsPort, by default the mDNS group
+        /// 224.0.0.251:5353.
+        /// </summary>
+        public const string AddressKey = "MdnsAddress", PortKey = "MdnsPort";
+
+        /// <summary>
+        /// Sends a PTR query for the service type (e.g. "_lutron._tcp.local.") from a port of its
+        /// own, so responders answer it there (a legacy unicast query), and collects the answers
+        /// received during scanTime. Hosts are keyed by their IPv4 address.
         /// </summary>
         public static async Task<IReadOnlyList<IZeroconfHost>> Resolve(string protocol, TimeSpan scanTime, CancellationToken cancellationToken = default(CancellationToken))
         {
+            var target = new IPEndPoint(IPAddress.Parse(Preferences.Get(AddressKey, "224.0.0.251")), Preferences.Get(PortKey, 5353));
             var records = new List<ResourceRecord>();
-            using (var mdns = new MulticastService())
+            using (var udp = new UdpClient(new IPEndPoint(IPAddress.Any, 0)))
+            using (var scan = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken))
             {
-                mdns.AnswerReceived += (sender, e) =>
+                var query = new Message { Id = (ushort)Random.Shared.Next(1, ushort.MaxValue) };
+                query.Questions.Add(new Question { Name = protocol.TrimEnd('.'), Type = DnsType.PTR, Class = DnsClass.IN });
+                byte[] bytes = query.ToByteArray();
+                await udp.SendAsync(bytes, bytes.Length, target);
+                scan.CancelAfter(scanTime);
+                while (!scan.IsCancellationRequested)
                 {
-                    lock (records)
+                    try
                     {
-                        records.AddRange(e.Message.Answers);
-                        records.AddRange(e.Message.AdditionalRecords);
+                        var received = await udp.ReceiveAsync(scan.Token);
+                        var answer = new Message();
+                        answer.Read(received.Buffer, 0, received.Buffer.Length);
+                        if (answer.IsResponse)
+                        {
+                            records.AddRange(answer.Answers);
+                            records.AddRange(answer.AdditionalRecords);
+                        }
                     }
-                };
-                mdns.Start();
-                try
-                {
-                    mdns.SendQuery(protocol.TrimEnd('.'), type: DnsType.PTR);
-                    await Task.Delay(scanTime, cancellationToken);
-                }
-                finally
-                {
-                    mdns.Stop();
+                    catch (OperationCanceledException)
+                    {
+                    }
+                    catch (Exception ex) when (ex is SocketException || ex is System.IO.InvalidDataException || ex is System.IO.EndOfStreamException)
+                    {
+                        // An ICMP error or a message that is not DNS.
+                    }
                 }
             }
+            cancellationToken.ThrowIfCancellationRequested();
             return Collect(protocol, records);
         }
 

@@ -96,6 +96,7 @@ namespace AlveMex.Tests
             var screen = new ConsoleScreen(loop, TextReader.Null, _screenOutput);
             // As the host: searches (SSDP M-SEARCH, ONVIF probe) go to this machine, not to the multicast group.
             AlveMex.Settings.AppSettings.SsdpAddress = "127.0.0.1";
+            Xamarin.Essentials.Preferences.Set("MdnsAddress", "127.0.0.1");
             Task opened = null;
             loop.Invoke(() =>
             {
