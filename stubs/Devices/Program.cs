@@ -33,6 +33,7 @@ namespace AlveMex.Devices
                     await HubitatHub.RunAsync(port, args.Length > 2 ? args[2] : "1", args.Length > 3 ? args[3] : "alvemex", stop.Token);
                     return 0;
                 case "knx": await KnxGateway.RunAsync(port, args[2..], stop.Token); return 0;
+                case "rtsp": await RtspCamera.RunAsync(port, stop.Token); return 0;
                 case "cast": await CastDevice.RunAsync(port, args.Length > 2 ? int.Parse(args[2]) : 5353, stop.Token); return 0;
                 default:
                     Console.Error.WriteLine("unknown mode: " + args[0]);
