@@ -76,10 +76,21 @@ namespace GoogleCast
         public async Task ConnectAsync(IReceiver receiver)
         {
             Disconnect();
-            _tcpClient = new TcpClient();
-            await _tcpClient.ConnectAsync(receiver.IPEndPoint.Address, receiver.IPEndPoint.Port);
-            _stream = new SslStream(_tcpClient.GetStream(), false, (sender, certificate, chain, errors) => true);
-            await _stream.AuthenticateAsClientAsync(receiver.IPEndPoint.Address.ToString());
+            var tcpClient = new TcpClient();
+            SslStream stream;
+            try
+            {
+                await tcpClient.ConnectAsync(receiver.IPEndPoint.Address, receiver.IPEndPoint.Port);
+                stream = new SslStream(tcpClient.GetStream(), false, (sender, certificate, chain, errors) => true);
+                await stream.AuthenticateAsClientAsync(receiver.IPEndPoint.Address.ToString());
+            }
+            catch
+            {
+                tcpClient.Dispose();
+                throw;
+            }
+            _tcpClient = tcpClient;
+            _stream = stream;
             _stop = new CancellationTokenSource();
             _lastReceived = DateTime.UtcNow;
             IsConnected = true;
