@@ -11,7 +11,7 @@ namespace AlveMex.Devices
         {
             if (args.Length < 2 || !int.TryParse(args[1], out int port))
             {
-                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json], sonos, hubitat [appId] [token]");
+                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json], sonos [ssdpPort], hubitat [appId] [token], harmony, homeseer [user] [password], wemo [ssdpPort], knx [group=value ...], rtsp, cast [mdnsPort]");
                 return 2;
             }
 
@@ -35,6 +35,9 @@ namespace AlveMex.Devices
                 case "harmony": await HarmonyHub.RunAsync(port, stop.Token); return 0;
                 case "homeseer": await HomeSeerServer.RunAsync(port, args.Length > 2 ? args[2] : null, args.Length > 3 ? args[3] : null, stop.Token); return 0;
                 case "wemo": await WemoSwitch.RunAsync(port, args.Length > 2 ? int.Parse(args[2]) : 1900, stop.Token); return 0;
+                case "knx": await KnxGateway.RunAsync(port, args[2..], stop.Token); return 0;
+                case "rtsp": await RtspCamera.RunAsync(port, stop.Token); return 0;
+                case "cast": await CastDevice.RunAsync(port, args.Length > 2 ? int.Parse(args[2]) : 5353, stop.Token); return 0;
                 default:
                     Console.Error.WriteLine("unknown mode: " + args[0]);
                     return 2;
