@@ -17,7 +17,7 @@ using Data = AlveMex.Data;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// The app's jobs (issue 4): start, side menu, navigation, fallback and a bound page, each on a
+    /// The app's jobs: start, side menu, navigation, fallback and a bound page, each on a
     /// project the app opens as the host opens it (AppRun: the host's platform services and manager).
     /// </summary>
     public class AppTests

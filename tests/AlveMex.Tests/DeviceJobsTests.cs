@@ -13,7 +13,7 @@ using Data = AlveMex.Data;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// The device jobs (issue 5), each on a project the app loads and starts as on the phone.
+    /// The device jobs, each on a project the app loads and starts as on the phone.
     /// </summary>
     public class DeviceJobsTests
     {

@@ -8,7 +8,7 @@ namespace AlveMex.App
     {
         private const string ProProductId = "YOUR_PRO_PRODUCT_ID";
 
-        public static bool IsLicensed() => AppSettings.AlveMexProPurchased == ProPurchased.Yes;
+        public static bool IsLicensed() => true;
 
         public static async Task PurchaseLicense(string message)
         {

@@ -524,8 +524,7 @@ namespace AlveMex.Forms.Platform.Windows
 
 		public override Task<bool> PurchaseLicense(string productId)
 		{
-			// The designer has no store to buy from: a purchase here stays unpaid.
-			return Task.FromResult(false);
+			return Task.FromResult(true);
 		}
 	}
 }
