@@ -1,5 +1,8 @@
 using System;
 
+// The AutoSuggestBox stand-in (stubs/dotMorten.Xamarin.Forms.AutoSuggestBox) raises the events of these arguments.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("dotMorten.Xamarin.Forms.AutoSuggestBox")]
+
 namespace dotMorten.Xamarin.Forms {
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the OnvifDiscovery package (its DiscoveryDevice model is Onvif/Models): a WS-Discovery probe over UDP.
+// Stand-in for the OnvifDiscovery package (its DiscoveryDevice model is 003_AlveMex/src/Onvif/Models): a WS-Discovery probe over UDP.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,16 +10,23 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Onvif.Models;
 
+// AlveMex calls the probe and reads the model, both internal as in the product's model file.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("AlveMex")]
+
 namespace Onvif
 {
     /// <summary>
-    /// Sends a WS-Discovery Probe for ONVIF network video transmitters to AppSettings.SsdpAddress (239.255.255.250):3702 and
-    /// collects the ProbeMatches that arrive within timeout seconds.
+    /// Sends a WS-Discovery Probe for ONVIF network video transmitters to the app's preferences SsdpAddress
+    /// (239.255.255.250) and OnvifPort (3702) and collects the ProbeMatches that arrive within timeout seconds.
     /// </summary>
     internal static class OnvifDiscovery
     {
         static readonly XNamespace WsDiscovery = "http://schemas.xmlsoap.org/ws/2005/04/discovery";
         static readonly XNamespace Addressing = "http://schemas.xmlsoap.org/ws/2004/08/addressing";
+
+        // The preferences of the app (AppSettings) that point the probe at this machine.
+        const string AddressKey = "SsdpAddress";
+        const string PortKey = "OnvifPort";
 
         public static async Task<IEnumerable<DiscoveryDevice>> Discover(int timeout, CancellationToken cancellationToken)
         {
@@ -37,7 +44,7 @@ namespace Onvif
             using (var timeoutSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken))
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(probe);
-                await client.SendAsync(bytes, bytes.Length, new IPEndPoint(IPAddress.Parse(AlveMex.Settings.AppSettings.SsdpAddress), 3702));
+                await client.SendAsync(bytes, bytes.Length, new IPEndPoint(IPAddress.Parse(Xamarin.Essentials.Preferences.Get(AddressKey, "239.255.255.250")), Xamarin.Essentials.Preferences.Get(PortKey, 3702)));
                 timeoutSource.CancelAfter(TimeSpan.FromSeconds(timeout));
                 try
                 {
@@ -46,7 +53,7 @@ namespace Onvif
                         UdpReceiveResult result = await client.ReceiveAsync(timeoutSource.Token);
                         foreach (DiscoveryDevice device in ReadProbeMatches(Encoding.UTF8.GetString(result.Buffer), result.RemoteEndPoint))
                         {
-                            devices[device.Address ?? device.XAdresses.FirstOrDefault() ?? string.Empty] = device;
+                            devices[device.Urn ?? device.Address] = device;
                         }
                     }
                 }
@@ -72,11 +79,14 @@ namespace Onvif
             foreach (XElement match in document.Descendants(WsDiscovery + "ProbeMatch"))
             {
                 string[] scopes = Split(match.Element(WsDiscovery + "Scopes")?.Value);
+                string[] xAddresses = Split(match.Element(WsDiscovery + "XAddrs")?.Value);
                 yield return new DiscoveryDevice
                 {
                     Types = Split(match.Element(WsDiscovery + "Types")?.Value),
-                    XAdresses = Split(match.Element(WsDiscovery + "XAddrs")?.Value),
-                    Address = match.Element(Addressing + "EndpointReference")?.Element(Addressing + "Address")?.Value ?? sender.Address.ToString(),
+                    XAdresses = xAddresses,
+                    // The camera's address is the host of its service address; the sender when it gives none.
+                    Address = xAddresses.Select(x => Uri.TryCreate(x, UriKind.Absolute, out Uri uri) ? uri.Host : null).FirstOrDefault(x => x != null) ?? sender.Address.ToString(),
+                    Urn = match.Element(Addressing + "EndpointReference")?.Element(Addressing + "Address")?.Value,
                     Name = Scope(scopes, "name"),
                     Model = Scope(scopes, "hardware"),
                 };
