@@ -9,9 +9,10 @@ using System.Threading.Tasks;
 namespace AlveMex.Communication
 {
 /// <summary>
-/// Layer-B rest of the comm service, split from DeviceService.2.cs: members whose types exist in
-/// no layer (CallSource, CanWaitForUpdate, UpnpBrowser/BrowseEntry, EditorSession, ServiceDiscovery,
-/// CameraStreams, the legacy camera sources). Nothing in the build calls them; kept out of the build.
+/// Layer-B rest of the comm service (members of the first commit's DeviceHub.cs): members whose
+/// types exist in no file (CallSource, CanWaitForUpdate, UpnpBrowser/BrowseEntry, EditorSession,
+/// ServiceDiscovery's GDiscovery, the legacy camera sources). Nothing in the build calls them; kept
+/// out of the build. The camera lookup and the camera start are built in DeviceService.Cameras.cs.
 /// </summary>
 internal sealed partial class DeviceService
 {
@@ -189,11 +190,6 @@ internal sealed partial class DeviceService
         catch
         {
         }
-    }
-
-    partial void StartCameraStreams()
-    {
-        CameraStreams.Start();
     }
 
     /// <summary>

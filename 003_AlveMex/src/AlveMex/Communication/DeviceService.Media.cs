@@ -150,20 +150,9 @@ internal sealed partial class DeviceService
                 }
             }
         }
-        return this.FindBrowseEntry(id);
+        // A UPnP media server is a source of its own (UpnpMediaServer1), found above.
+        return null;
     }
-
-    /// <summary>
-    /// UPnP media servers found by the SSDP search; none is kept without the UPnP browser.
-    /// </summary>
-    private IMediaServer FindBrowseEntry(string id)
-    {
-        IMediaServer result = null;
-        this.FindBrowseEntry(id, ref result);
-        return result;
-    }
-
-    partial void FindBrowseEntry(string id, ref IMediaServer result);
 
     public IMediaRenderer GetMediaRenderer(string id, string elementName)
     {

@@ -15,12 +15,11 @@ namespace AlveMex.Communication
 internal sealed partial class DeviceService
 {
     /// <summary>
-    /// Marks every known entry unavailable before searching, so entries not answering again stay
-    /// unavailable. The search runs for 60, with cancellation and errors ignored.
+    /// The known locations are cleared before searching, so only devices answering again are
+    /// known. The search runs for 60 s, with cancellation and errors ignored.
     /// </summary>
     async partial void SearchUpnpDevices(CancellationToken token)
     {
-        this.MarkBrowseEntriesUnavailable();
         // UpnpDiscovery receives the replies on its own sockets and feeds UpnpLocations.
         AlveMex.Net.Upnp.UpnpDiscovery search = new AlveMex.Net.Upnp.UpnpDiscovery("upnp:rootdevice");
         try
@@ -35,8 +34,5 @@ internal sealed partial class DeviceService
         {
         }
     }
-
-    // In src/DeviceHub.Rest.cs (the UPnP browser has no layer-A type).
-    partial void MarkBrowseEntriesUnavailable();
 }
 }

@@ -706,7 +706,6 @@ internal sealed partial class DeviceService
             taskDisposeCancellationTokenSource = null;
         }
         this.mediaPingersStarted = false;
-        this.RestartServiceDiscovery();
     }
 
     /// <summary>
@@ -872,8 +871,6 @@ internal sealed partial class DeviceService
     partial void StartCameraStreams();
 
     partial void SearchUpnpDevices(CancellationToken token);
-
-    partial void RestartServiceDiscovery();
 
     private void OnScriptAlert(string message)
     {
