@@ -1,157 +1,235 @@
+using AlveMex.Data;
+using AlveMex.Upnp;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using AlveMex.Data;
-using AlveMex.Upnp;
-using Newtonsoft.Json.Linq;
 
-namespace AlveMex.Communication
+namespace AlveMex.Communication;
+
+/// <summary>
+/// Camera backed by the controller. It serves live snapshots by device number and lists one day of
+/// motion events per folder item. The constructor's name argument doubles as the device number.
+/// </summary>
+internal sealed class VeraCamera : VeraDevice, ICameraConnection, IMediaServer
 {
-    /// <summary>
-    /// A camera device of the controller: its image comes from the controller (cam_image), and its
-    /// motion events, recorded by the cloud event server, are browsed one day per container ("0"
-    /// is today).
-    /// </summary>
-    internal class VeraCamera : VeraDevice, IMediaServer, ICameraConnection
+    private VeraController _priv;
+    private string _id;
+
+    public VeraCamera(VeraController priv, string name) : base(priv, name)
     {
-        public VeraCamera(VeraController owner, string id) : base(owner, id)
+        _priv = priv;
+        SetDeviceNum(name);
+    }
+
+    public string GetDeviceNum()
+    {
+        return _id;
+    }
+
+    private void SetDeviceNum(string value)
+    {
+        _id = value;
+    }
+
+    public string Name
+    {
+        // Combines the controller's name with the device number, so two cameras on one controller
+        // differ only by that suffix.
+        get { return _priv.Name + ".Camera" + GetDeviceNum(); }
+    }
+
+    /// <summary>
+    /// The controller answers one JPEG snapshot per request.
+    /// </summary>
+    public StreamProperties GetStreamProperties(string url)
+    {
+        return new StreamProperties
         {
-        }
+            Codec = StreamDecoder.Mjpeg,
+            IsSnapshot = true,
+            Url = url
+        };
+    }
 
-        public string Name => Owner.Name + ".Camera" + Id;
+    public Task TakeSnapshot(CancellationToken cancellationToken)
+    {
+        return Task.FromResult(0);
+    }
 
-        #region Camera
-        public bool IsConnected => Owner.IsConnected;
+    public async Task<CameraStream> GetStream(string itemId, CancellationToken cancellationToken)
+    {
+        // Device_Num is the name given to the constructor, sent as-is in the query string.
+        var parameters = string.Format("{0}/data_request?id=cam_image&Device_Num={1}",
+            _priv.BaseUrl,
+            GetDeviceNum());
 
-        public event EventHandler Connected;
-
-        public virtual void OnConnected(EventArgs e)
+        using (var req = new HttpRequestMessage(HttpMethod.Get, parameters))
         {
-            Connected?.Invoke(this, e);
-        }
+            _priv.SetDefaultHttpRequestHeaders(req.Headers);
 
-        public Task<CameraStream> GetPoster(CancellationToken cancellationToken)
-        {
-            throw new NotSupportedException();
-        }
+            // ResponseHeadersRead returns once headers arrive, so the image body is streamed, not
+            // buffered.
+            var response = await _priv.Client.SendAsync(req, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
 
-        public Task TakeSnapshot(CancellationToken cancellationToken)
-        {
-            return Task.FromResult(0);
-        }
-
-        public StreamProperties GetStreamProperties(string url)
-        {
-            return new StreamProperties
-            {
-                Codec = StreamDecoder.Mjpeg,
-                IsSnapshot = true,
-                Url = url
-            };
-        }
-
-        public async Task<CameraStream> GetStream(string url, CancellationToken cancellationToken)
-        {
-            var request = new HttpRequestMessage(System.Net.Http.HttpMethod.Get, $"{Owner.BaseUrl}/data_request?id=cam_image&Device_Num={Id}");
-            Owner.SetDefaultHttpRequestHeaders(request.Headers);
-
-            var response = await Owner.Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
             response.EnsureSuccessStatusCode();
 
-            return new CameraStream(await response.Content.ReadAsStreamAsync(), null, response.Content.Headers.ContentType?.MediaType);
+            // The response is not disposed because its content stream goes to CameraStream and must
+            // stay readable after this method returns.
+            var stream = await response.Content.ReadAsStreamAsync();
+
+            return new CameraStream(stream, null, null);
         }
-        #endregion
+    }
 
-        #region Object browser
-        public event EventHandler<ServerChangedEventArgs> ServerChanged;
-        public event EventHandler SelectionReset;
+    public Task<CameraStream> GetPoster(CancellationToken cancellationToken)
+    {
+        throw new NotSupportedException();
+    }
 
-        public bool IsEventBrowser => true;
-        public bool ResetContainerOnConnected => false;
+    public bool IsConnected
+    {
+        get { return _priv.IsConnected; }
+    }
 
-        public async Task<MediaBrowserItemCollection> CreateMediaItems(string containerId, CancellationToken cancellationToken)
+    public bool IsEventBrowser
+    {
+        get { return true; }
+    }
+
+    public bool ResetContainerOnConnected
+    {
+        get { return false; }
+    }
+
+    public event EventHandler Connected;
+
+    public event EventHandler SelectionReset;
+
+    public event EventHandler<ServerChangedEventArgs> ServerChanged;
+
+    public bool CanGoBack(string containerId)
+    {
+        return false;
+    }
+
+    public bool CanReuseMediaItems()
+    {
+        return false;
+    }
+
+    public void OnConnected(EventArgs e)
+    {
+        var handler = Connected;
+        if (handler != null)
         {
-            var folderItems = MediaBrowserItemCollection.Create();
+            handler(this, e);
+        }
+    }
 
-            if (!string.IsNullOrEmpty(Owner.EventServer))
+    public void UpdateMediaItems(MediaBrowserItemCollection e)
+    {
+    }
+
+    public Task UpdateMediaItemsOnScroll(MediaBrowserItemCollection items, int skip, int take, CancellationToken cancellationToken)
+    {
+        return Task.FromResult(0);
+    }
+
+    /// <summary>
+    /// itemId is how many days back to list: 0 is today, 1 is yesterday. int.Parse throws on text
+    /// that is not an integer.
+    /// </summary>
+    public async Task<MediaBrowserItemCollection> CreateMediaItems(string itemId, CancellationToken cancellationToken)
+    {
+        var folderItems = MediaBrowserItemCollection.Create();
+
+        // Without an event server the collection is returned empty and without a custom title.
+        if (!string.IsNullOrEmpty(_priv.EventServer))
+        {
+            int day = int.Parse(itemId);
+
+            var now = DateTime.Now.Date;
+            // Example with today at midnight on the 10th and day 2: start is the 8th 00:00 and end
+            // is the 9th 00:00. For day 0, start is today's midnight and end is the current time.
+            var start = now.Subtract(TimeSpan.FromDays(day));
+            var end = day == 0 ? DateTime.Now : now.Subtract(TimeSpan.FromDays(day - 1));
+
+            // Before takes the end and After the start. The server returns at most 50 records,
+            // newest first, so a busier day is cut short.
+            var url = string.Format("https://{0}/event/event/events?Gateway={1}&PK_Account={2}&Count=50&Start=0&Sort=Desc&DeviceID={3}&EventType=1,2&Before={4}&After={5}",
+                _priv.EventServer,
+                _priv.SerialNumber,
+                _priv.PKAccount,
+                GetDeviceNum(),
+                UnixTime.ToUnixTime(end),
+                UnixTime.ToUnixTime(start));
+
+            var json = await _priv.SendRequest(HttpMethod.Get, url, cancellationToken);
+
+            var jobj = JObject.Parse(json);
+
+            var items = jobj["Records"] as JArray;
+
+            // A fixed "." separator keeps the id independent of the current culture. A timestamp
+            // of 1700000000.5 always gives "1700000000.5".
+            var nfi = new System.Globalization.NumberFormatInfo() { NumberDecimalSeparator = "." };
+
+            // Records arrive newest first. Walking backwards adds them oldest first.
+            for (var i = items.Count - 1; i >= 0; i--)
             {
-                int day = int.Parse(containerId);
+                var item = items[i];
 
-                var now = DateTime.Now.Date;
-                var start = now.Subtract(TimeSpan.FromDays(day));
-                var end = day == 0 ? DateTime.Now : now.Subtract(TimeSpan.FromDays(day - 1));
+                var ts = (double)item["Timestamp"];
+                var id = ts.ToString(nfi);
 
-                var url = string.Format("https://{0}/event/event/events?Gateway={1}&PK_Account={2}&Count=50&Start=0&Sort=Desc&DeviceID={3}&EventType=1,2&Before={4}&After={5}",
-                    Owner.EventServer,
-                    Owner.SerialNumber,
-                    Owner.PKAccount,
-                    Id,
-                    (long)UnixTimeConverter.ConvertToEpochSeconds(end),
-                    (long)UnixTimeConverter.ConvertToEpochSeconds(start));
+                var time = UnixTime.FromUnixTime(ts);
+                // "t" is the culture's short time pattern, so the title follows the device locale.
+                var sTime = time.ToString("t");
 
-                var jobj = JObject.Parse(await Owner.SendRequest(System.Net.Http.HttpMethod.Get, url, cancellationToken));
-
-                var items = jobj["Records"] as JArray;
-
-                var nfi = new System.Globalization.NumberFormatInfo() { NumberDecimalSeparator = "." };
-
-                for (var i = items.Count - 1; i >= 0; i--)
+                var folderItem = new MediaObject
                 {
-                    var item = items[i];
+                    Id = id,
+                    MediaType = MediaType.Container,
+                    FontIcon = FontSymbol.CameraMonitor,
+                    Title = string.Format("Motion detected at {0}", sTime),
+                    ResourceUri = string.Format("https://{0}/storage/storage/store/{1}/archive?Key={2}",
+                        (string)item["Server_Storage"],
+                        (string)item["PK_Store"],
+                        (string)item["Key"]),
+                    IconUri = string.Format("https://{0}/storage/storage/store/{1}/thumbnail?Key={2}",
+                        (string)item["Server_Storage"],
+                        (string)item["PK_Store"],
+                        (string)item["Key"])
+                };
 
-                    var ts = (double)item["Timestamp"];
-
-                    folderItems.Items.Add(new MediaObject
-                    {
-                        Id = ts.ToString(nfi),
-                        MediaType = MediaType.Image,
-                        FontIcon = FontSymbol.CameraMonitor,
-                        Title = string.Format("Motion detected at {0}", UnixTimeConverter.ConvertToLocalTime(ts).ToString("t")),
-                        ResourceUri = string.Format("https://{0}/storage/storage/store/{1}/archive?Key={2}",
-                            (string)item["Server_Storage"],
-                            (string)item["PK_Store"],
-                            (string)item["Key"]),
-                        IconUri = string.Format("https://{0}/storage/storage/store/{1}/thumbnail?Key={2}",
-                            (string)item["Server_Storage"],
-                            (string)item["PK_Store"],
-                            (string)item["Key"])
-                    });
-                }
-
-                string title = day == 0 ? "Today" : start.ToString("MMM d");
-                folderItems.CustomTitle = string.Format("{0} ({1} events)", title, folderItems.Items.Count);
+                folderItems.Items.Add(folderItem);
             }
 
-            return folderItems;
-        }
-
-        public Task<IMediaObject> GetMediaObject(string objectId, CancellationToken cancellationToken)
-        {
-            return Task.FromResult<IMediaObject>(new MediaObject
+            string format;
+            if (day == 0)
             {
-                Id = objectId
-            });
+                format = "Today";
+            }
+            else
+            {
+                // Past days show as month and day, for example "Mar 5".
+                format = start.ToString("MMM d");
+            }
+
+            // The count is the number of records actually returned, so it tops out at 50.
+            folderItems.CustomTitle = string.Format("{0} ({1} events)", format, folderItems.Items.Count);
         }
 
-        public bool CanGoBack(string containerId)
-        {
-            return false;
-        }
+        return folderItems;
+    }
 
-        public bool CanReuseMediaItems()
+    public Task<IMediaObject> GetMediaObject(string itemId, CancellationToken cancellationToken)
+    {
+        return Task.FromResult<IMediaObject>(new MediaObject
         {
-            return false;
-        }
-
-        public void UpdateMediaItems(MediaBrowserItemCollection items)
-        {
-        }
-
-        public Task UpdateMediaItemsOnScroll(MediaBrowserItemCollection lite, int startIndex, int itemCount, CancellationToken cancellationToken)
-        {
-            return Task.FromResult(0);
-        }
-        #endregion
+            Id = itemId
+        });
     }
 }
