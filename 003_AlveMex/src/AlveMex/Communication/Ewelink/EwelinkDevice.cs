@@ -1,67 +1,132 @@
-using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
+using System.Collections.Generic;
 
-namespace AlveMex.Communication
+namespace AlveMex.Communication;
+
+/// <summary>
+/// Base for eWeLink devices; subclasses override the JSON, execute and refresh hooks, which do
+/// nothing by default. Their device objects carry the id "id,key,uiid".
+/// </summary>
+internal abstract class EwelinkDevice
 {
-    /// <summary>
-    /// One eWeLink device: builds its change requests, keeps the state it reports and pushes it to
-    /// the variables bound to it. Its device objects carry the id "id,key,uiid" that
-    /// EwelinkVariableGenerator splits again.
-    /// </summary>
-    abstract class EwelinkDevice
+    private readonly string _name;
+
+    private readonly string _type;
+
+    private readonly EwelinkUiid _parent;
+
+    private string _valueOne;
+
+    private string _valueTwo;
+
+    private string _valueThree;
+
+    private readonly List<EwelinkVariable> _items;
+
+    protected EwelinkDevice(string name, string type, EwelinkUiid parent)
     {
-        protected EwelinkDevice(string deviceId, string deviceKey, EwelinkUiid uiid)
-        {
-            DeviceId = deviceId;
-            DeviceKey = deviceKey;
-            Uiid = uiid;
-            Variables = new List<EwelinkVariable>();
-        }
+        _name = name;
+        _type = type;
+        _parent = parent;
+        _items = new List<EwelinkVariable>();
+    }
 
-        public string DeviceId { get; }
-        public string DeviceKey { get; }
-        public EwelinkUiid Uiid { get; }
-        public string Name { get; set; }
-        public List<EwelinkVariable> Variables { get; }
+    /// <summary>
+    /// The device id.
+    /// </summary>
+    public string DeviceId => _name;
 
-        /// <summary>
-        /// True for devices that answer on the local network (port 8081, AES-encrypted data).
-        /// </summary>
-        public virtual bool LocalAccess => false;
+    /// <summary>
+    /// The device's key, which encrypts its data on the local network.
+    /// </summary>
+    public string DeviceKey => _type;
 
-        protected string CreateDeviceObjectId() => string.Format("{0},{1},{2}", DeviceId, DeviceKey, (int)Uiid);
+    public EwelinkUiid Uiid => _parent;
 
-        protected string CreateDeviceObjectId(int channel) => string.Format("{0},{1},{2},{3}", DeviceId, DeviceKey, (int)Uiid, channel);
+    public string Name { get; set; }
 
-        internal abstract IEnumerable<Data.Device> CreateDeviceObjects();
+    internal string GetValueOne()
+    {
+        return _valueOne;
+    }
 
-        /// <summary>
-        /// Read-only devices (sensors) take no change request.
-        /// </summary>
-        internal virtual JObject GetChangeRequestParams(string deviceId, int channel, string attribute, string value)
-        {
-            throw new System.NotSupportedException();
-        }
+    internal void SetValueOne(string value)
+    {
+        _valueOne = value;
+    }
 
-        /// <summary>
-        /// The parameters a device takes on the local network; by default the same as
-        /// GetChangeRequestParams.
-        /// </summary>
-        internal virtual JObject GetLocalChangeRequestParams(string deviceId, int channel, string attribute, string value)
-        {
-            return GetChangeRequestParams(deviceId, channel, attribute, value);
-        }
+    internal string GetValueTwo()
+    {
+        return _valueTwo;
+    }
 
-        internal virtual void LoadState(JObject state)
-        {
-        }
+    internal void SetValueTwo(string value)
+    {
+        _valueTwo = value;
+    }
 
-        internal virtual void OnSuccessfulChangeRequest(string deviceId, int channel, string attribute, string value)
-        {
-        }
+    internal string GetValueThree()
+    {
+        return _valueThree;
+    }
 
-        internal virtual void UpdateVariables()
-        {
-        }
+    internal void SetValueThree(string value)
+    {
+        _valueThree = value;
+    }
+
+    public List<EwelinkVariable> Variables
+    {
+        get { return _items; }
+    }
+
+    /// <summary>
+    /// Subclasses must opt in; by default a device does not answer on the local network (port
+    /// 8081, AES-encrypted data).
+    /// </summary>
+    public virtual bool LocalAccess => false;
+
+    protected string CreateDeviceObjectId()
+    {
+        // The uiid is written as its integer value, for example "Name,Type,2".
+        return string.Format("{0},{1},{2}", DeviceId, DeviceKey, (int)Uiid);
+    }
+
+    protected string CreateDeviceObjectId(int index)
+    {
+        return string.Format("{0},{1},{2},{3}", DeviceId, DeviceKey, (int)Uiid, index);
+    }
+
+    internal abstract IEnumerable<Data.Device> CreateDeviceObjects();
+
+    internal virtual JObject GetChangeRequestParams(string name, int index, string first, string second)
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// By default this does the same as GetChangeRequestParams; override it to add default values.
+    /// </summary>
+    internal virtual JObject GetLocalChangeRequestParams(string name, int index, string first, string second)
+    {
+        return GetChangeRequestParams(name, index, first, second);
+    }
+
+    internal virtual string GetFirstPropertyName(string name, JObject json)
+    {
+        // Returns null for an empty object, or when the first token is not a property.
+        return (json.First as JProperty)?.Name;
+    }
+
+    internal virtual void LoadState(JObject json)
+    {
+    }
+
+    internal virtual void OnSuccessfulChangeRequest(string name, int index, string first, string second)
+    {
+    }
+
+    internal virtual void UpdateVariables()
+    {
     }
 }
