@@ -31,41 +31,6 @@ namespace AlveMex.Communication
         }
     }
 
-    /// <summary>
-    /// A home with its rooms, modules and the selected heating schedule. ThermMode and its end
-    /// time follow the home's status (away, frost guard or schedule).
-    /// </summary>
-    internal class NetatmoHomeData
-    {
-        public string Id { get; }
-        public string Name { get; }
-        public NetatmoModuleData[] Modules { get; }
-        public NetatmoRoomData[] Rooms { get; }
-        public NetatmoScheduleData SelectedSchedule { get; }
-
-        /// <summary>
-        /// Minutes a manual setpoint lasts when no end is given.
-        /// </summary>
-        public int DefaultDuration { get; }
-
-        public string ThermMode { get; set; }
-        public long ThermModeEndTime { get; set; }
-
-        public NetatmoHomeData(JObject json)
-        {
-            Id = (string)json["id"];
-            Name = (string)json["name"];
-            Modules = (json["modules"] as JArray)?.Select(x => new NetatmoModuleData((JObject)x)).ToArray();
-            Rooms = (json["rooms"] as JArray)?.Select(x => new NetatmoRoomData((JObject)x)).ToArray();
-            DefaultDuration = (int?)json["therm_setpoint_default_duration"] ?? 180;
-            ThermMode = (string)json["therm_mode"];
-
-            var schedules = (json["therm_schedules"] as JArray)?.OfType<JObject>().ToArray() ?? new JObject[0];
-            var selected = schedules.FirstOrDefault(x => (bool?)x["selected"] == true) ?? schedules.FirstOrDefault();
-            SelectedSchedule = new NetatmoScheduleData(selected ?? new JObject());
-        }
-    }
-
     internal class NetatmoModuleData
     {
         public string Id { get; }
