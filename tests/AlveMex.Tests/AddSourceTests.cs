@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using AlveMex.App.Pages;
+using AlveMex.Communication;
+using Xamarin.Forms;
+using Xunit;
+using Data = AlveMex.Data;
+
+namespace AlveMex.Tests
+{
+    /// <summary>
+    /// Add Device (the add-source flow of the settings page) and the camera a media element shows.
+    /// </summary>
+    public class AddSourceTests
+    {
+        /// <summary>
+        /// A Hubitat hub's Maker API app 1 on a free port of 127.0.0.1: 401 without the token "t1",
+        /// else one lamp.
+        /// </summary>
+        private static HttpListener StartHub(out int port)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var hub = new HttpListener();
+            hub.Prefixes.Add($"http://127.0.0.1:{port}/");
+            hub.Start();
+            _ = Task.Run(async () =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var context = await hub.GetContextAsync();
+                        bool allowed = context.Request.QueryString["access_token"] == "t1";
+                        context.Response.StatusCode = allowed ? 200 : 401;
+                        string answer = !allowed ? "{\"error\":true}"
+                            : context.Request.Url.AbsolutePath.EndsWith("/all") ? "[{\"id\":\"1\",\"label\":\"Lamp\",\"capabilities\":[\"Switch\"]}]" : "[]";
+                        await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(answer));
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            });
+            return hub;
+        }
+
+        /// <summary>
+        /// Add Device with the hub's settings already entered: the source editor opens and is saved.
+        /// </summary>
+        private static async Task AddHub(AppRun run, int port, string token)
+        {
+            Task adding = null;
+            run.OnMainLoop(() => adding = new AddDevicePage(null).AutomaticallyAddDevices(
+                new Data.HubitatHub { Host = "127.0.0.1:" + port, AppId = "1", AccessToken = token }));
+            ObjectEditorPage editor = null;
+            Assert.True(await AppRun.Until(() => (editor = AlveMex.App.App.Current.DetailPage.Navigation.ModalStack.Concat(AlveMex.App.App.Current.DetailPage.Navigation.NavigationStack)
+                .OfType<ObjectEditorPage>().LastOrDefault()) != null), "source editor" + run.Screen);
+            run.OnMainLoop(() => ((IMenuItemController)editor.ToolbarItems.Single(t => t.Text == "Save")).Activate());
+            await adding.WaitAsync(TimeSpan.FromSeconds(10));
+        }
+
+        [Fact]
+        public async Task AFailingHubSavesNothingAndShowsItsErrorAndAddingAHubAgainReplacesIt()
+        {
+            using var hub = StartHub(out int port);
+            await using var run = AppRun.CreateProject(new Data.VirtualDevice { Name = "Virtual" });
+            await run.StartAsync();
+            string devicesFile = Path.Combine(run.ProjectPath, Data.Devices.FileName);
+            string before = File.ReadAllText(devicesFile);
+
+            // The hub refuses an empty token: its error is what the page shows, and nothing is added.
+            var error = await Assert.ThrowsAnyAsync<Exception>(() => AddHub(run, port, ""));
+            Assert.Contains("401", error.Message);
+            Assert.Equal(before, File.ReadAllText(devicesFile));
+            Assert.Empty(run.CommService.GetSources().OfType<HubitatHub>());
+
+            // With the token the hub is added with its lamp; the same hub added again replaces it.
+            await AddHub(run, port, "t1");
+            await AddHub(run, port, "t1");
+            var added = Assert.Single(run.CommService.GetSources().OfType<HubitatHub>());
+            Assert.Equal("Hubitat", added.Name);
+            Assert.Equal("Lamp", Assert.Single(added.Data.Devices).Name);
+            Assert.Single(XDocument.Load(devicesFile).Descendants("HubitatHub"));
+        }
+
+        [Fact]
+        public async Task AMediaElementsNameIsAProjectFileAUrlOrTheSnapshotOfANonCameraVariable()
+        {
+            var device = new Data.VirtualDevice { Name = "Virtual" };
+            device.Variables.Add(new Data.VirtualDeviceVariable { Name = "Virtual.Text", DefaultValue = "x" });
+            await using var run = AppRun.CreateProject(device);
+            await run.StartAsync();
+            var service = run.CommService;
+
+            // A name that is no URL is a media file of the project.
+            Assert.Same(LocalMediaFile.Current, service.GetUrlConnection("Videos/door.mp4", null, IPCameraCodec.FFmpeg));
+            // A URL keeps the element's codec, also under a virtual variable; under any other variable
+            // that is no camera (here a system variable) it is a snapshot.
+            var stream = Assert.IsType<CameraConnection>(service.GetUrlConnection("http://127.0.0.1/cam", "Virtual.Text", IPCameraCodec.MJPEG));
+            Assert.Equal(IPCameraCodec.MJPEG, stream.Codec);
+            var snapshot = Assert.IsType<CameraConnection>(service.GetUrlConnection("http://127.0.0.1/cam", "App.Version", IPCameraCodec.MJPEG));
+            Assert.Equal(IPCameraCodec.JPEG, snapshot.Codec);
+        }
+    }
+}
