@@ -11,7 +11,7 @@ namespace AlveMex.Devices
         {
             if (args.Length < 2 || !int.TryParse(args[1], out int port))
             {
-                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json], sonos, hubitat [appId] [token]");
+                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json], sonos, hubitat [appId] [token], onvif [name]");
                 return 2;
             }
 
@@ -31,6 +31,9 @@ namespace AlveMex.Devices
                     return 0;
                 case "hubitat":
                     await HubitatHub.RunAsync(port, args.Length > 2 ? args[2] : "1", args.Length > 3 ? args[3] : "alvemex", stop.Token);
+                    return 0;
+                case "onvif":
+                    await OnvifCamera.RunAsync(port, args.Length > 2 ? args[2] : "Front Door", stop.Token);
                     return 0;
                 default:
                     Console.Error.WriteLine("unknown mode: " + args[0]);
