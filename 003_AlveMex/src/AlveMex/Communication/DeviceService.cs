@@ -722,7 +722,6 @@ internal sealed partial class DeviceService
             taskDisposeCancellationTokenSource = null;
         }
         this.mediaPingersStarted = false;
-        this.RestartServiceDiscovery();
     }
 
     /// <summary>
@@ -888,8 +887,6 @@ internal sealed partial class DeviceService
     partial void StartCameraStreams();
 
     partial void SearchUpnpDevices(CancellationToken token);
-
-    partial void RestartServiceDiscovery();
 
     private void OnScriptAlert(string message)
     {
