@@ -6,7 +6,12 @@ using AlveMex.App.PropertyControllers;
 
 internal sealed class ColorPickerController : ViewController
 {
-	public ColorPickerController() : base(new ColorPicker())
+	public ColorPickerController() : this(new ColorPicker())
+	{
+	}
+
+	// A ColorWheel is a ColorPicker drawn as a wheel.
+	public ColorPickerController(ColorPicker picker) : base(picker)
 	{
 
 		// The picker's Color property is exposed to bindings under the name "Color".

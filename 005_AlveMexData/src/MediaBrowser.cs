@@ -12,6 +12,11 @@ namespace AlveMex.Data
         [XmlAttribute]
         public string ItemsSource { get;set;}
         /// <summary>
+        /// The renderer an item is played on (the designer's Renderer): its name, or a binding.
+        /// </summary>
+        [XmlAttribute]
+        public string Renderer { get;set;}
+        /// <summary>
         /// Sizes and counts are text, so a column count of 3 is written as Columns="3".
         /// </summary>
         [XmlAttribute]

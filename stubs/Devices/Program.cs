@@ -32,6 +32,7 @@ namespace AlveMex.Devices
                 case "hubitat":
                     await HubitatHub.RunAsync(port, args.Length > 2 ? args[2] : "1", args.Length > 3 ? args[3] : "alvemex", stop.Token);
                     return 0;
+                case "mediaserver": await MediaServer.RunAsync(port, args.Length > 2 ? int.Parse(args[2]) : 1900, stop.Token); return 0;
                 default:
                     Console.Error.WriteLine("unknown mode: " + args[0]);
                     return 2;

@@ -222,7 +222,7 @@ namespace AlveMex.App
 
         public CultureInfo RegionalFormatCulture => GetRegionalFormatCulture();
 
-        public string AccentColor => DesignerSettings.Current?.AccentColor;
+        public string AccentColor => DesignerSettings.Current?.AccentColor ?? DefaultAccentColor;
 
         public string SettingsPassword => DesignerSettings.Current?.SettingsPassword;
 
@@ -518,10 +518,14 @@ namespace AlveMex.App
         {
             string projectPath = GetProjectPath();
 
-            if (Directory.Exists(projectPath))
-                Directory.Delete(projectPath, true);
+            // The archive is read first: a file that is no archive leaves the project as it is.
+            using (var archive = new ZipArchive(stream, ZipArchiveMode.Read))
+            {
+                if (Directory.Exists(projectPath))
+                    Directory.Delete(projectPath, true);
 
-            ExtractToDirectory(stream, projectPath);
+                archive.ExtractTo(projectPath);
+            }
             return Task.FromResult(0);
         }
 
@@ -664,6 +668,8 @@ namespace AlveMex.App
 
             try
             {
+                // Preferences of an earlier version name the old FTP host.
+                FtpService.UpgradeFtpSettings();
                 await DownloadProjectIfChanged();
             }
             catch (Exception ex)

@@ -168,7 +168,7 @@ namespace AlveMex.App
 
         public static async Task OpenProjectForBusinessEdition(Page page, string username, string password)
         {
-            await OpenProject(page, AlveMexServer, true, username, password, true, true);
+            await OpenProject(page, AppSettings.FtpServer, true, username, password, true, true);
         }
 
         public static async Task OpenProjectForCurrentUser(Page page)
@@ -218,7 +218,7 @@ namespace AlveMex.App
 
                 NetworkCredential credentials = new NetworkCredential(ftpUser, ftpPassword);
 
-                string url = AlveMexServer + user;
+                string url = AppSettings.FtpServer + user;
 
                 string userConfig = null;
 
@@ -295,7 +295,7 @@ namespace AlveMex.App
             if (url.StartsWith("ftp://projecthost.example/"))
             {
                 AppSettings.FtpTls = true;
-                AppSettings.FtpUrl = url.Replace("ftp://projecthost.example/", AlveMexServer);
+                AppSettings.FtpUrl = url.Replace("ftp://projecthost.example/", AppSettings.FtpServer);
 
                 if (AppSettings.FtpUsername == "tenant-gamma-legacy")
                 {

@@ -35,8 +35,10 @@ namespace AlveMex.App
 
             AddProperty("ItemsSource", new ItemsSourcePropertyController(Selector.ItemsSourceProperty, this));
             Properties["ItemsSource"].SetDefaultValue(new Interactivity.PropertyValue("[DEFAULT]"));
-            AddProperty("SelectedValue", new ObjectPropertyController(Selector.SelectedValueProperty));
+            // The index starts before the value, so a value given or bound is not cleared by the
+            // index's default (-1).
             AddProperty("SelectedIndex", new IntegerPropertyController(Selector.SelectedIndexProperty));
+            AddProperty("SelectedValue", new ObjectPropertyController(Selector.SelectedValueProperty));
             AddProperty("ItemHeight", new ScaledDoublePropertyController(Selector.ItemHeightProperty));
             AddProperty("ItemPadding", new ThicknessPropertyController(Selector.ItemPaddingProperty));
             AddProperty("HorizontalContentAlignment", new HorizontalContentAlignmentPropertyController(Selector.HorizontalContentAlignmentProperty));

@@ -8,6 +8,9 @@ namespace AlveMex.App
             // Set the device context before building content so it is already in place when the
             // tile content is created.
             this.PageController.DeviceContext = deviceName;
+            // The tile's root is found by its x:Name (e.g. "Tile" for a MethodAction OpenDetails).
+            if (!string.IsNullOrEmpty(data.Name))
+                this.PageController.Children[data.Name] = this.PageController;
             // The cast picks the content defined on the content control base.
             this.PageController.Control.Content = Create(((Data.ContentControlBase)data).Content).GetView();
 

@@ -85,6 +85,9 @@ namespace AlveMex.App
                     var browserController = (MediaBrowserController)controller;
                     browserController.ServerVariable = (CreateBinding(mediaBrowser.ItemsSource) as Interactivity.VariableBinding)?.Variable;
                     browserController.DefaultServer = browserController.ServerVariable == null ? mediaBrowser.ItemsSource : null;
+                    // Renderer names the renderer an item is played on, in the same two forms.
+                    browserController.RendererVariable = (CreateBinding(mediaBrowser.Renderer) as Interactivity.VariableBinding)?.Variable;
+                    browserController.DefaultRenderer = browserController.RendererVariable == null ? mediaBrowser.Renderer : null;
                     break;
                 case Data.MediaElement mediaElement:
                     SetMediaSource((MediaElementController)controller, mediaElement.Source, mediaElement.Stretch);
@@ -143,10 +146,16 @@ namespace AlveMex.App
                     return new RadioButtonController();
                 case Data.PageBrowser _:
                     return new PageBrowserController();
-                case Data.WebBrowser _:
-                    return new WebBrowserController();
+                case Data.WebBrowser webBrowser:
+                    return new WebBrowserController { AutoRefresh = webBrowser.AutoRefresh?.ToLower() == "true", AutoRefreshInterval = int.TryParse(webBrowser.AutoRefreshInterval, out int browserInterval) ? browserInterval : -1 };
                 case Data.ColorPicker _:
                     return new ColorPickerController();
+                case Data.ColorWheel _:
+                    return new ColorPickerController(new Xamarin.Forms.Extended.ColorWheel());
+                case Data.ColorTemperaturePicker _:
+                    return new ColorTemperaturePickerController();
+                case Data.ImageButton _:
+                    return new ImageButtonController();
                 case Data.ToggleSwitch _:
                     return new ToggleSwitchController();
                 case Data.Ellipse _:

@@ -130,11 +130,11 @@ internal sealed partial class DeviceService
 
     public IMediaServer GetMediaServer(string id, bool skipDeviceObjCheck, string elementName)
     {
-        // With device objects the id is replaced by the resolved element id, which may be null;
-        // then no source or entry with an id matches unless its id is null.
+        // With device objects a device variable's value is replaced by the id of its device's
+        // element; a name given as text (no variable) stays the name.
         if (DeviceService.DeviceObjectsSupported && !skipDeviceObjCheck)
         {
-            id = this.GetPrimaryElementContext(id, elementName);
+            id = this.GetPrimaryElementContext(id, elementName) ?? id;
         }
         foreach (BaseDeviceSource sourceX in this.sources)
         {
@@ -169,7 +169,7 @@ internal sealed partial class DeviceService
     {
         if (DeviceService.DeviceObjectsSupported)
         {
-            id = this.GetPrimaryElementContext(id, elementName);
+            id = this.GetPrimaryElementContext(id, elementName) ?? id;
         }
         foreach (BaseDeviceSource sourceX in this.sources)
         {

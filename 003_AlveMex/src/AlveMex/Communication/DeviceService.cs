@@ -287,7 +287,8 @@ internal sealed partial class DeviceService
         }
         if (DeviceService.DeviceObjectsSupported && s.Data.Devices != null)
         {
-            IEnumerable<AlveMex.Data.BaseDeviceVariable> deviceVariables = s.CreateDeviceObjectVariables();
+            // A source without a variable generator gives no variables.
+            IEnumerable<AlveMex.Data.BaseDeviceVariable> deviceVariables = s.CreateDeviceObjectVariables() ?? System.Linq.Enumerable.Empty<AlveMex.Data.BaseDeviceVariable>();
             IEnumerable<AlveMex.Data.InternalVariable> allInternalVariables = System.Linq.Enumerable.OfType<AlveMex.Data.InternalVariable>(deviceVariables);
             // Except also removes duplicate entries, so each normal variable is added at most
             // once.

@@ -26,6 +26,7 @@ namespace AlveMex.Settings
 		private const string BusinessEditionKey = "BusinessEdition";
 		private const string SsdpAddressKey = "SsdpAddress";
 		private const string SsdpPortKey = "SsdpPort";
+		private const string FtpServerKey = "FtpServer";
 
 		/// <summary>
 		/// Returns this image name when nothing has been stored.
@@ -179,6 +180,22 @@ namespace AlveMex.Settings
 			get
 			{
 				return Preferences.Get(SsdpPortKey, int.Parse(AlveMex.Net.Upnp.UpnpDiscovery.MulticastPort));
+			}
+		}
+
+		/// <summary>
+		/// The FTP server that signs users in and holds their projects; the app's own server when
+		/// nothing has been stored.
+		/// </summary>
+		public static string FtpServer
+		{
+			get
+			{
+				return Preferences.Get(FtpServerKey, AlveMex.App.FtpService.AlveMexServer);
+			}
+			set
+			{
+				Preferences.Set(FtpServerKey, value);
 			}
 		}
 	}

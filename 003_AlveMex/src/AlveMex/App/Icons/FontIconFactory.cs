@@ -212,6 +212,8 @@ namespace AlveMex.App.Icons
                 case FontSymbol.Next: glyph = "\ue893"; break;
                 case FontSymbol.Palette: glyph = "\ue790"; break;
                 case FontSymbol.Pause: glyph = "\ue769"; break;
+                // A tablet is shown as the device (PC) glyph.
+                case FontSymbol.TabletDevice:
                 case FontSymbol.PC: glyph = "\uec4e"; break;
                 case FontSymbol.Play: glyph = "\ue768"; break;
                 case FontSymbol.People: glyph = "\ue716"; break;
@@ -346,6 +348,7 @@ namespace AlveMex.App.Icons
                 case FontSymbol.Next: glyph = "\ue044"; break;
                 case FontSymbol.Palette: glyph = "\ue40a"; break;
                 case FontSymbol.Pause: glyph = "\ue034"; break;
+                case FontSymbol.TabletDevice:
                 case FontSymbol.PC: glyph = "\ue30c"; break;
                 case FontSymbol.People: glyph = "\ue7fb"; break;
                 case FontSymbol.Person: glyph = "\ue7fd"; break;

@@ -247,6 +247,16 @@ namespace AlveMex.App.Pages
             button.Clicked += (a, b) => clickEvent(button);
             return button;
         }
+
+        /// <summary>
+        /// A button of the page's tool bar, shown as its icon.
+        /// </summary>
+        internal static ToolbarItem CreateToolbarItem(string text, AlveMex.Data.FontSymbol icon, Action clicked)
+        {
+            var item = new ExtendedToolbarItem { Text = text, IconImageSource = Icons.FontIconFactory.GetFontIconSource(icon) };
+            item.Clicked += (a, b) => clicked();
+            return item;
+        }
         #endregion
 
         #region Pickers and ComboBoxes

@@ -43,7 +43,7 @@ namespace AlveMex.App.Pages
             panel.Children.Add(ControlFactory.CreateButton(Translations.Get("Add Device"), x => AddDevicePage.Show()));
 
             panel.Children.Add(ControlFactory.CreateButton(Translations.Get("Background Image"), async x =>
-                await Open(() => new BackgroundImagePage(AppManagerBase.Current.CurrentBackgroundImage))));
+                await Open(CreateBackgroundImagePage)));
 
             if (Shortcuts.Current?.Items?.Any() == true)
             {
@@ -57,6 +57,23 @@ namespace AlveMex.App.Pages
             }
 
             Content = new ScrollView { VerticalOptions = LayoutOptions.Start, Content = panel };
+        }
+
+        /// <summary>
+        /// The image chosen becomes the app's background (AppSettings.xml) and the start page's,
+        /// as the object editor sets the image of a group.
+        /// </summary>
+        private static Page CreateBackgroundImagePage()
+        {
+            var imagePage = new BackgroundImagePage(AppManagerBase.Current.CurrentBackgroundImage);
+            imagePage.ImageSelected += (sender, value) =>
+            {
+                Data.AppSettings.Current.BackgroundImage = value;
+                AppManagerBase.Current.SaveAppSettingsFile();
+                App.Current.DetailPage.Controller?.Properties["BackgroundImage"].SetValueFromScript(BackgroundImageHelper.GetPathFromFileName(value));
+                App.Current.Manager.PopPage();
+            };
+            return imagePage;
         }
 
         /// <summary>

@@ -35,6 +35,20 @@ namespace AlveMex.App.Views
             if (!string.IsNullOrEmpty(collection.BackgroundImage))
                 SetValue(PageAttachedProperties.BackgroundImageProperty, collection.BackgroundImage);
 
+            ShowGroups();
+            if (collection.Groups != null)
+                collection.Groups.CollectionChanged += (s, e) => ShowGroups();
+
+            // '+' adds a group, Edit opens the collection's editor (its groups and their devices).
+            ToolbarItems.Add(ControlFactory.CreateToolbarItem("Add", FontSymbol.Add, async () => await GroupCollectionEditor.AddGroupToCollection(collection)));
+            ToolbarItems.Add(ControlFactory.CreateToolbarItem("Edit", FontSymbol.Edit, async () =>
+                await AppManagerBase.Current.ShowEditor(new GroupCollectionEditor(collection), new EditorOptions { IsDeleteButtonVisible = true, IsNameEntryVisible = false })));
+            UpdateAlexaButtonVisibility();
+        }
+
+        private void ShowGroups()
+        {
+            var collection = Data;
             var panel = new StackLayout
             {
                 VerticalOptions = LayoutOptions.StartAndExpand,
@@ -62,7 +76,6 @@ namespace AlveMex.App.Views
             }
 
             Content = new ScrollView { VerticalOptions = LayoutOptions.Start, Content = panel };
-            UpdateAlexaButtonVisibility();
         }
 
         /// <summary>

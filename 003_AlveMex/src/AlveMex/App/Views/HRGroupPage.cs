@@ -1,5 +1,6 @@
 using AlveMex.Data;
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Action = System.Action;
@@ -141,6 +142,11 @@ namespace AlveMex.App.Views
             content.Children.Add(_emptyBrowserLabel);
 
             Content = content;
+
+            // '+' adds devices to the group, Edit opens the group's editor (its name, icon and devices).
+            ToolbarItems.Add(Pages.ControlFactory.CreateToolbarItem("Add", FontSymbol.Add, async () => await GroupEditor.AddDevicesToGroup(group)));
+            ToolbarItems.Add(Pages.ControlFactory.CreateToolbarItem("Edit", FontSymbol.Edit, () =>
+                GroupEditor.EditGroup(Groups.Current.Collections.FirstOrDefault(c => c.Groups?.Contains(group) == true), group)));
 		}
 		private void OnIsDirtyChanged(object sender, EventArgs e)
 		{
