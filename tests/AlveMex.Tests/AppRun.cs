@@ -90,10 +90,10 @@ namespace AlveMex.Tests
         /// As the host's Program: on the main loop the manager and the app are created, the
         /// project is opened and start is sent; returns once the project is loaded.
         /// </summary>
-        public async Task StartAsync()
+        public async Task StartAsync(TextReader input = null)
         {
             var loop = s_loop.Value;
-            var screen = new ConsoleScreen(loop, TextReader.Null, _screenOutput);
+            var screen = new ConsoleScreen(loop, input ?? TextReader.Null, _screenOutput);
             // As the host: searches (SSDP M-SEARCH, ONVIF probe) go to this machine, not to the multicast group.
             AlveMex.Settings.AppSettings.SsdpAddress = "127.0.0.1";
             Task opened = null;
@@ -107,6 +107,10 @@ namespace AlveMex.Tests
                 app.SendStart();
             });
             await opened.WaitAsync(TimeSpan.FromSeconds(10));
+            // The lines given are typed on the host's screen (commands, and the answers to its
+            // dialogs) until they run out.
+            if (input != null)
+                await Task.Run(() => screen.Run(opened));
         }
 
         public void OnMainLoop(Action action)

@@ -26,7 +26,7 @@ namespace AlveMex.Tests
         /// Writes MainPage.xaml with a menu item per page, each page a content page of the given
         /// content, and Groups.xml when given (the project of AppRun otherwise).
         /// </summary>
-        private static void WritePages(AppRun run, Data.Groups groups, params (string Title, Data.BaseControl1 Content)[] pages)
+        internal static void WritePages(AppRun run, Data.Groups groups, params (string Title, Data.BaseControl1 Content)[] pages)
         {
             var dir = Path.Combine(run.ProjectPath, "Pages");
             var ns = new XmlSerializerNamespaces();
@@ -52,14 +52,14 @@ namespace AlveMex.Tests
             }
         }
 
-        private static T OnLoop<T>(AppRun run, Func<T> read)
+        internal static T OnLoop<T>(AppRun run, Func<T> read)
         {
             T value = default;
             run.OnMainLoop(() => value = read());
             return value;
         }
 
-        private static IEnumerable<Element> Views(Element element)
+        internal static IEnumerable<Element> Views(Element element)
         {
             foreach (var child in element.LogicalChildren)
             {

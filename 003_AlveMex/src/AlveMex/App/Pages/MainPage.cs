@@ -102,6 +102,22 @@ namespace AlveMex.App.Pages
             }
 
             await this.Detail.ReplaceRoot(page);
+
+            // A signed-in user whose project shows no page chooses one of their projects.
+            if (page == App.Current.LoginPage && !string.IsNullOrEmpty(AlveMex.Settings.AppSettings.FtpUrl))
+            {
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    try
+                    {
+                        await FtpService.OpenProjectForCurrentUser(page);
+                    }
+                    catch (Exception ex)
+                    {
+                        await page.DisplayAlert("", ex.Message, null, "OK");
+                    }
+                });
+            }
         }
 
         private void RefreshMasterToolbar()
