@@ -85,7 +85,7 @@ namespace AlveMex.Tests
         }
 
         [Fact]
-        public async Task AMediaBrowserFindsItsServerByNameAndPlaysOnItsRenderer()
+        public async Task AMediaBrowserFindsItsServerByNameAndPlaysOnItsRendererAWebBrowserRefreshes()
         {
             await using var run = AppRun.CreateProject(new Data.UpnpMediaServer1 { Name = "Dlna1", UDN = "uuid:media-1" });
             AppTests.WritePages(run, null, ("Media", new Data.StackPanel
@@ -94,6 +94,7 @@ namespace AlveMex.Tests
                 {
                     new Data.MediaBrowser { ItemsSource = "Dlna1", Renderer = "Player" },
                     new Data.MediaElement { Name = "Player" },
+                    new Data.WebBrowser { Html = "<p>Now</p>", AutoRefresh = "True", AutoRefreshInterval = "1000" },
                 },
             }));
             await run.StartAsync();
@@ -103,6 +104,11 @@ namespace AlveMex.Tests
             var handler = Single<MediaBrowserElement>(run).Handler;
             Assert.Equal("Dlna1", handler.Server?.Name);
             Assert.Same(Single<MediaElementContentView>(run), (handler.Renderer as MediaElementController)?.View);
+
+            // The web browser loads its page again each second.
+            var web = Single<WebView>(run);
+            var source = AppTests.OnLoop(run, () => web.Source);
+            Assert.True(await AppRun.Until(() => AppTests.OnLoop(run, () => web.Source) != source), "reloaded");
         }
 
         [Fact]
