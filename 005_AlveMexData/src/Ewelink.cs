@@ -3,7 +3,8 @@ using System.Xml.Serialization;
 namespace AlveMex.Data
 {
     /// <summary>
-    /// Cloud account of smart switches and plugs; the variables carry each device's id and key.
+    /// Cloud account of smart switches and plugs (signed in with Username, an e-mail address or a
+    /// phone number, and Password); the variables carry each device's id and key.
     /// </summary>
     public class Ewelink : BaseDeviceSource
     {
@@ -13,6 +14,14 @@ namespace AlveMex.Data
 
         [XmlIgnore]
         public override string Logo { get { return "ewelink.png"; } }
+
+        string username;
+        [XmlAttribute]
+        public string Username
+        {
+            get { return username; }
+            set { SetProperty(ref username, value); }
+        }
 
         string password;
         [XmlAttribute]

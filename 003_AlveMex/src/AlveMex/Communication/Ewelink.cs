@@ -13,7 +13,9 @@ using Newtonsoft.Json.Linq;
 namespace AlveMex.Communication
 {
     /// <summary>
-    /// eWeLink switches and plugs. Each variable names its device by id, key and model (uiid); a
+    /// eWeLink switches and plugs. The account signs in to the cloud with Username and Password
+    /// (the cloud names the account's region), which lists the devices with their state and key
+    /// and takes their changes. Each variable names its device by id, key and model (uiid); a
     /// device with local access is driven on the local network through its zeroconf API (port
     /// 8081, host eWeLink_&lt;id&gt;.local), the data AES-encrypted with the device key
     /// (EwelinkCrypto).
@@ -21,10 +23,17 @@ namespace AlveMex.Communication
     class Ewelink : BaseDeviceSource
     {
         const int LocalPort = 8081;
+        const string AppID = "YOUR_APP_ID";
+        const string AppSecret = "YOUR_APP_SECRET";
 
         readonly HttpClient _http;
         readonly Dictionary<string, EwelinkDevice> _devices = new Dictionary<string, EwelinkDevice>();
         int _sequence;
+        string _accessToken;
+
+        string Region { get { return GetSetting(nameof(Region)) ?? "us"; } set { SetSetting(nameof(Region), value); } }
+
+        string ApiUrl => Region == "cn" ? "https://cn-apia.coolkit.cn" : $"https://{Region}-apia.coolkit.cc";
 
         public new AlveMex.Data.Ewelink Data => base.Data as AlveMex.Data.Ewelink;
 
@@ -33,7 +42,7 @@ namespace AlveMex.Communication
             _http = HttpClientManager.Get();
         }
 
-        protected override bool CanConnect => NetworkInformation.IsNetworkAvailable;
+        protected override bool CanConnect => NetworkInformation.IsNetworkAvailable && !string.IsNullOrEmpty(Data.Username);
 
         public override bool CanMerge(BaseDeviceSource source) => false;
 
@@ -103,7 +112,47 @@ namespace AlveMex.Communication
 
         protected override async Task Connect(CancellationToken cancellationToken)
         {
+            await Login(cancellationToken);
             await Refresh(cancellationToken);
+        }
+
+        /// <summary>
+        /// The body is signed with the app secret; an account of another region is answered with
+        /// error 10004 and its region, where the sign-in is sent again.
+        /// </summary>
+        async Task Login(CancellationToken cancellationToken)
+        {
+            var body = new JObject { ["password"] = Data.Password };
+            if (Data.Username.Contains("@"))
+                body["email"] = Data.Username;
+            else
+                body["phoneNumber"] = Data.Username;
+            string text = body.ToString(Newtonsoft.Json.Formatting.None);
+            string sign;
+            using (var hmac = new System.Security.Cryptography.HMACSHA256(Encoding.UTF8.GetBytes(AppSecret)))
+                sign = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(text)));
+
+            var data = await CallCloud(HttpMethod.Post, "/v2/user/login", body, "Sign " + sign, cancellationToken);
+            if (data?["at"] == null && data?["region"] != null && (string)data["region"] != Region)
+            {
+                Region = (string)data["region"];
+                data = await CallCloud(HttpMethod.Post, "/v2/user/login", body, "Sign " + sign, cancellationToken);
+            }
+            _accessToken = (string)data?["at"] ?? throw new EwelinkException("eWeLink sign-in failed", 0, data as JObject);
+            Region = (string)data["region"] ?? Region;
+        }
+
+        /// <summary>
+        /// Every answer carries error (0 = done) and data; 10004 (another region) hands its data
+        /// back to the sign-in.
+        /// </summary>
+        async Task<JToken> CallCloud(HttpMethod method, string path, JObject body, string authorization, CancellationToken cancellationToken)
+        {
+            var json = await _http.SendJsonAsync(method, ApiUrl + path, body, new Dictionary<string, string> { ["X-CK-Appid"] = AppID, ["Authorization"] = authorization }, cancellationToken) as JObject;
+            int error = (int?)json?["error"] ?? 0;
+            if (error != 0 && error != 10004)
+                throw new EwelinkException((string)json["msg"] ?? "eWeLink error " + error, error, json);
+            return json?["data"];
         }
 
         protected override async Task DoWork(CancellationToken cancellationToken)
@@ -114,6 +163,23 @@ namespace AlveMex.Communication
 
         async Task Refresh(CancellationToken cancellationToken)
         {
+            var things = await CallCloud(HttpMethod.Get, "/v2/device/thing?num=0", null, "Bearer " + _accessToken, cancellationToken);
+            foreach (var item in (things?["thingList"] as JArray)?.Select(x => x["itemData"] as JObject).Where(x => x?["deviceid"] != null) ?? Enumerable.Empty<JObject>())
+            {
+                string id = (string)item["deviceid"];
+                if (!_devices.TryGetValue(id, out var device))
+                {
+                    device = CreateDevice(id, (string)item["devicekey"], (EwelinkUiid)((int?)item["extra"]?["uiid"] ?? 0));
+                    if (device == null)
+                        continue;
+                    _devices.Add(id, device);
+                }
+                device.Name = (string)item["name"];
+                if (item["params"] is JObject state)
+                    device.LoadState(state);
+                device.UpdateVariables();
+            }
+
             foreach (var device in _devices.Values.Where(x => x.LocalAccess))
             {
                 var state = await SendLocal(device, "info", new JObject(), cancellationToken);
@@ -126,11 +192,19 @@ namespace AlveMex.Communication
         protected override async Task SetVariableFromView(BaseDeviceVariable variable, string value, CancellationToken cancellationToken)
         {
             var ewelinkVariable = (EwelinkVariable)variable;
-            if (!_devices.TryGetValue(ewelinkVariable.Id, out var device) || !device.LocalAccess)
+            if (!_devices.TryGetValue(ewelinkVariable.Id, out var device))
                 throw new NotSupportedException();
 
-            var parameters = device.GetLocalChangeRequestParams(device.DeviceId, ewelinkVariable.Channel, ewelinkVariable.Attribute, value);
-            await SendLocal(device, ewelinkVariable.Attribute, parameters, cancellationToken);
+            if (device.LocalAccess)
+            {
+                var parameters = device.GetLocalChangeRequestParams(device.DeviceId, ewelinkVariable.Channel, ewelinkVariable.Attribute, value);
+                await SendLocal(device, ewelinkVariable.Attribute, parameters, cancellationToken);
+            }
+            else
+            {
+                var parameters = device.GetChangeRequestParams(device.DeviceId, ewelinkVariable.Channel, ewelinkVariable.Attribute, value);
+                await CallCloud(HttpMethod.Post, "/v2/device/thing/status", new JObject { ["type"] = 1, ["id"] = device.DeviceId, ["params"] = parameters }, "Bearer " + _accessToken, cancellationToken);
+            }
             device.OnSuccessfulChangeRequest(device.DeviceId, ewelinkVariable.Channel, ewelinkVariable.Attribute, value);
             device.UpdateVariables();
         }

@@ -5,6 +5,9 @@ using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Objects;
+using AlveMex.Data;
 using AlveMex.Net.Connectivity;
 using AlveMex.Net.Http;
 using Newtonsoft.Json.Linq;
@@ -12,8 +15,9 @@ using Newtonsoft.Json.Linq;
 namespace AlveMex.Communication
 {
     /// <summary>
-    /// Talks to the Nest web service with the account's access token: the session gives the user
-    /// id and the transport URL; app_launch returns the account's objects (structure., device.,
+    /// Talks to the Nest web service with the account's access token (signed in with NestAuth:
+    /// e-mail and password, then the verification code when the account asks for one): the
+    /// session gives the user id and the transport URL; app_launch returns the account's objects (structure., device.,
     /// shared., kryptonite. sensors, quartz. cameras), each loaded into its NestDevice; PutData
     /// merges a change into one object. Cameras are read with the camera cookie.
     /// </summary>
@@ -31,6 +35,7 @@ namespace AlveMex.Communication
 
         string _userId;
         string _transportUrl;
+        string _twoFactorToken;
 
         public HttpClient Http { get; }
 
@@ -44,6 +49,49 @@ namespace AlveMex.Communication
         }
 
         protected override bool CanConnect => NetworkInformation.IsNetworkAvailable;
+
+        public override bool RequiresAuthorization() => string.IsNullOrEmpty(Data.AccessToken);
+
+        public override AuthorizationRequestedEventArgs CreateAuthorizationRequestedEventArgs()
+        {
+            var auth = new AlveMex.Data.NestAuth { Email = Data.Email };
+            return new EditDeviceRequestedEventArgs
+            {
+                Source = this,
+                Title = Name,
+                Editor = new AuthenticationEditor("Nest", auth, cancellationToken => SignIn(auth, cancellationToken))
+            };
+        }
+
+        /// <summary>
+        /// Posts the e-mail and password to the session; an account with two-step verification
+        /// answers with a token for the code sent to the phone, which the next save sends with
+        /// the entered code. The answer's access token is kept with the source.
+        /// </summary>
+        async Task SignIn(AlveMex.Data.NestAuth auth, CancellationToken cancellationToken)
+        {
+            bool verify = !string.IsNullOrEmpty(auth.VerificationCode) && _twoFactorToken != null;
+            var body = verify
+                ? new JObject { ["pin"] = auth.VerificationCode.Trim(), ["2fa_token"] = _twoFactorToken }
+                : new JObject { ["email"] = auth.Email, ["password"] = auth.Password };
+            using (var content = new StringContent(body.ToString(Newtonsoft.Json.Formatting.None), Encoding.UTF8, "application/json"))
+            using (var response = await Http.PostAsync(HomeUrl + (verify ? "api/0.1/2fa/verify_pin" : "session"), content, cancellationToken))
+            {
+                string text = await response.Content.ReadAsStringAsync();
+                var json = string.IsNullOrWhiteSpace(text) ? new JObject() : JObject.Parse(text);
+                if ((bool?)json["2fa_enabled"] == true)
+                {
+                    _twoFactorToken = (string)json["2fa_token"];
+                    throw new Exception($"Enter the verification code sent to {(string)json["truncated_phone_number"]}, then save again.");
+                }
+                if (!response.IsSuccessStatusCode || json["access_token"] == null)
+                    throw new Exception((string)json["message"] ?? response.ReasonPhrase);
+
+                _twoFactorToken = null;
+                Data.Email = auth.Email;
+                Data.AccessToken = (string)json["access_token"];
+            }
+        }
 
         public override bool CanMerge(BaseDeviceSource source)
         {
@@ -159,21 +207,55 @@ namespace AlveMex.Communication
 
         async Task LoadObjects(CancellationToken cancellationToken)
         {
+            foreach (var bucket in await AppLaunch(cancellationToken))
+                GetDevice(bucket.Key.StartsWith("shared.") ? "device." + bucket.Key.Substring(7) : bucket.Key)?.LoadObjectData(bucket.Key, bucket.Value);
+            foreach (var device in _devices.Values)
+                device.UpdateVariables();
+        }
+
+        /// <summary>
+        /// The account's objects by object key.
+        /// </summary>
+        async Task<Dictionary<string, JObject>> AppLaunch(CancellationToken cancellationToken)
+        {
             var body = new JObject { ["known_bucket_types"] = new JArray(Buckets), ["known_bucket_versions"] = new JArray() };
             using (var request = new HttpRequestMessage(HttpMethod.Post, $"{HomeUrl}api/0.1/user/{_userId}/app_launch"))
             {
                 request.Headers.Add("Authorization", "Basic " + Data.AccessToken);
                 request.Content = new StringContent(body.ToString(Newtonsoft.Json.Formatting.None), Encoding.UTF8, "application/json");
                 var json = JObject.Parse(await Send(request, cancellationToken));
+                var buckets = new Dictionary<string, JObject>();
                 foreach (JObject bucket in (json["updated_buckets"] as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
                 {
                     string key = (string)bucket["object_key"];
                     if (key != null && bucket["value"] is JObject value)
-                        GetDevice(key.StartsWith("shared.") ? "device." + key.Substring(7) : key)?.LoadObjectData(key, value);
+                        buckets[key] = value;
                 }
+                return buckets;
             }
-            foreach (var device in _devices.Values)
-                device.UpdateVariables();
+        }
+
+        /// <summary>
+        /// Thermostats (device., named by their shared. object), temperature sensors (kryptonite.)
+        /// and cameras (quartz.) become device objects with the object key as id.
+        /// </summary>
+        internal override async Task<IEnumerable<Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
+        {
+            var buckets = await AppLaunch(cancellationToken);
+            var list = new List<Device>();
+            foreach (var bucket in buckets)
+            {
+                if (bucket.Key.StartsWith("device."))
+                {
+                    buckets.TryGetValue("shared." + bucket.Key.Substring(7), out var shared);
+                    list.Add(new DeviceBuilder(bucket.Key) { Name = (string)shared?["name"] ?? "Nest Thermostat", SwitchType = SwitchType.Thermostat, IsTemperatureMeasurement = true, IsRelativeHumidityMeasurement = true, IsThermostatMode = true, IsThermostatHeatingSetpoint = true, IsThermostatCoolingSetpoint = true, IsThermostatOperatingState = true }.Build());
+                }
+                else if (bucket.Key.StartsWith("kryptonite."))
+                    list.Add(new DeviceBuilder(bucket.Key) { Name = (string)bucket.Value["description"] ?? "Nest Temperature Sensor", IsTemperatureMeasurement = true, IsBattery = true }.Build());
+                else if (bucket.Key.StartsWith("quartz."))
+                    list.Add(new DeviceBuilder(bucket.Key) { Name = (string)bucket.Value["name"] ?? "Nest Cam", IsSwitch = true, IsVideoStream = true, SwitchType = SwitchType.Switch }.Build());
+            }
+            return list;
         }
 
         async Task<string> Send(HttpRequestMessage request, CancellationToken cancellationToken)

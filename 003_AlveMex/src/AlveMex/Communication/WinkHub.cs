@@ -6,6 +6,8 @@ using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using AlveMex.AutoGen;
+using AlveMex.AutoGen.Objects;
 using AlveMex.Net.Connectivity;
 using AlveMex.Net.Http;
 using Newtonsoft.Json.Linq;
@@ -165,6 +167,79 @@ namespace AlveMex.Communication
             else
                 await Send(HttpMethod.Put, $"{winkVariable.DeviceType}s/{winkVariable.DeviceID}/desired_state", new JObject { ["desired_state"] = state }, cancellationToken);
             winkVariable.SetVariable(value);
+        }
+
+        /// <summary>
+        /// The account's devices ("{object type}:{id}", their capabilities read from the keys of
+        /// their last reading), light groups ("group:{id}", members by device id) and scenes
+        /// ("scene:{id}").
+        /// </summary>
+        internal override async Task<IEnumerable<AlveMex.Data.Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
+        {
+            var list = new List<AlveMex.Data.Device>();
+            var devices = await Send(HttpMethod.Get, "users/me/wink_devices", null, cancellationToken) as JObject;
+            foreach (JObject json in (devices?["data"] as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
+                list.Add(CreateDeviceObject(json));
+
+            var groups = await Send(HttpMethod.Get, "users/me/groups", null, cancellationToken) as JObject;
+            foreach (JObject json in (groups?["data"] as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
+            {
+                var members = (json["members"] as JArray)?.OfType<JObject>().Select(x => (string)x["object_type"] + ":" + (string)x["object_id"]).ToList() ?? new List<string>();
+                var group = new GroupBuilder("group:" + (string)json["group_id"]) { Name = (string)json["name"], MembersNew = members };
+                SetCapabilities(group, json["reading_aggregation"] as JObject);
+                list.Add(group.Build());
+            }
+
+            var scenes = await Send(HttpMethod.Get, "users/me/scenes", null, cancellationToken) as JObject;
+            foreach (JObject json in (scenes?["data"] as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
+                list.Add(new SceneBuilder("scene:" + (string)json["scene_id"]) { Name = (string)json["name"], IsScene = true }.Build());
+            return list;
+        }
+
+        /// <summary>
+        /// One device of users/me/wink_devices: its id is "{object_type}:{object_id}".
+        /// </summary>
+        internal static AlveMex.Data.Device CreateDeviceObject(JObject json)
+        {
+            string type = (string)json["object_type"];
+            var builder = new DeviceBuilder(type + ":" + (string)json["object_id"]) { Name = (string)json["name"] };
+            SetCapabilities(builder, json["last_reading"] as JObject);
+            if (type == "garage_door")
+            {
+                builder.IsWindowShade = false;
+                builder.IsDoorControl = true;
+            }
+            return builder.Build();
+        }
+
+        /// <summary>
+        /// Each reading the generator reads marks the capability it serves.
+        /// </summary>
+        static void SetCapabilities(AutoGenObject builder, JObject reading)
+        {
+            bool Has(string name) => reading?[name] != null;
+
+            builder.IsSwitch = Has("powered");
+            builder.IsSwitchLevel = Has("brightness");
+            builder.IsColorTemperature = Has("color_temperature");
+            builder.IsColorControl = Has("hue") && Has("saturation");
+            builder.IsLock = Has("locked");
+            builder.IsContactSensor = Has("opened");
+            builder.IsMotionSensor = Has("motion");
+            builder.IsPresenceSensor = Has("occupied");
+            builder.IsWaterSensor = Has("liquid_detected");
+            builder.IsCarbonMonoxideDetector = Has("co_detected");
+            builder.IsSmokeDetector = Has("smoke_detected");
+            builder.IsAccelerationSensor = Has("vibration");
+            builder.IsSoundSensor = Has("loudness");
+            builder.IsTemperatureMeasurement = Has("temperature");
+            builder.IsRelativeHumidityMeasurement = Has("humidity");
+            builder.IsBattery = Has("battery");
+            builder.IsWindowShade = Has("position");
+            builder.IsThermostatMode = Has("mode");
+            builder.IsThermostatFanMode = Has("fan_mode");
+            builder.IsThermostatCoolingSetpoint = Has("max_set_point");
+            builder.IsThermostatHeatingSetpoint = Has("min_set_point");
         }
 
         async Task<JToken> Send(HttpMethod method, string path, JObject content, CancellationToken cancellationToken)

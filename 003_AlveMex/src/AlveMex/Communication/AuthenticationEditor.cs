@@ -1,0 +1,31 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using AlveMex.Data;
+
+namespace AlveMex.Communication
+{
+    /// <summary>
+    /// Signs a cloud source in with the entries of its sign-in object (AugustHomeAuth, NestAuth,
+    /// NexiaAuth, SmartThingsAuth): saving runs the source's sign-in, and its error stays on the
+    /// page.
+    /// </summary>
+    internal class AuthenticationEditor : DefaultEditor
+    {
+        readonly Func<CancellationToken, Task> _signIn;
+
+        public override string Title { get; }
+
+        public AuthenticationEditor(string title, object auth, Func<CancellationToken, Task> signIn) : base(auth)
+        {
+            Title = title;
+            _signIn = signIn;
+        }
+
+        public override async Task<bool> Save(CancellationToken cancellationToken)
+        {
+            await _signIn(cancellationToken);
+            return true;
+        }
+    }
+}
