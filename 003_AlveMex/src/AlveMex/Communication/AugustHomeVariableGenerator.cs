@@ -13,13 +13,13 @@ namespace AlveMex.Communication
 
         protected override AlveMex.Data.BaseDeviceVariable CreateBatteryVariable(Device device)
         {
-            return new AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.battery };
+            return new AlveMex.Data.AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.battery };
         }
 
         protected override AlveMex.Data.RemappedVariable CreateContactVariable(Device device)
         {
             // Only the lowercase "closed", "open", "locked" and "unlocked" values are mapped.
-            AlveMex.Data.RemappedVariable result = new AlveMex.Data.RemappedVariable(new AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.door_state });
+            AlveMex.Data.RemappedVariable result = new AlveMex.Data.RemappedVariable(new AlveMex.Data.AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.door_state });
             
             result.AddMapping("closed", "Closed");
             result.AddMapping("open", "Open");
@@ -29,7 +29,7 @@ namespace AlveMex.Communication
 
         protected override AlveMex.Data.RemappedVariable CreateLockVariable(Device device)
         {
-            AlveMex.Data.RemappedVariable result = new AlveMex.Data.RemappedVariable(new AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.state });
+            AlveMex.Data.RemappedVariable result = new AlveMex.Data.RemappedVariable(new AlveMex.Data.AugustHomeVariable() { Identifier = device.Id, Attribute = AugustHomeAttribute.state });
 
             result.AddMapping("locked", "Locked");
             result.AddMapping("unlocked", "Unlocked");

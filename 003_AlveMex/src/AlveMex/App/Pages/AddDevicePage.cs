@@ -36,6 +36,12 @@ using HubitatHub = AlveMex.Data.HubitatHub;
 using WinkHub = AlveMex.Data.WinkHub;
 using NestClient = AlveMex.Data.NestClient;
 using Sonos = AlveMex.Data.Sonos;
+using AugustHomeClient = AlveMex.Data.AugustHomeClient;
+using EcobeeThermostat = AlveMex.Data.EcobeeThermostat;
+using InsteonHub = AlveMex.Data.InsteonHub;
+using NexiaClient = AlveMex.Data.NexiaClient;
+using TuyaClient = AlveMex.Data.TuyaClient;
+using SmartThingsHub = AlveMex.Data.SmartThingsHub;
 
 namespace AlveMex.App.Pages
 {
@@ -112,8 +118,8 @@ namespace AlveMex.App.Pages
             _visibleDevices.Add(new LightifyClient());
             _visibleDevices.Add(new HueBridge());
             _visibleDevices.Add(new PioneerDevice());
-            // Tuya appears twice: this entry uses the Classic app, the later one uses the default.
-            _visibleDevices.Add(new TuyaClient { App = TuyaApp.TuyaSmart });
+            // Tuya appears twice: this entry uses the Smart Life app, the later one uses the default.
+            _visibleDevices.Add(new TuyaClient { App = TuyaApp.SmartLife });
             _visibleDevices.Add(new SmartThingsHub());
             _visibleDevices.Add(new Sonos());
             _visibleDevices.Add(new TuyaClient());

@@ -1,9 +1,12 @@
 using System;
+using TuyaCategory = AlveMex.Data.TuyaCategory;
 
+namespace AlveMex.Communication
+{
 /// <summary>
 /// Wraps a Tuya variable definition and tracks when it was last updated.
 /// </summary>
-internal sealed class TuyaDeviceVariable : VariableBase
+internal sealed class TuyaDeviceVariable : BaseDeviceVariable
 {
     private DateTime lastUpdated;
 
@@ -17,20 +20,20 @@ internal sealed class TuyaDeviceVariable : VariableBase
     internal DateTime GetLastUpdated() => this.lastUpdated;
     internal void SetLastUpdated(DateTime value) => this.lastUpdated = value;
 
-    public AlveMex.Data.TuyaVariable GetVariable() => base.wecAoNa() as AlveMex.Data.TuyaVariable;
+    public AlveMex.Data.TuyaVariable GetVariable() => base.Data as AlveMex.Data.TuyaVariable;
 
     /// <summary>
-    /// ThingStatus variables are reported invalid; every other category counts as valid, including
-    /// unknown ones.
+    /// Scene variables report no status; every other category does, including unknown ones.
     /// </summary>
-    public override bool IsValid()
+    public override bool providesStatus()
     {
         var category = this.GetCategory();
-        if (category == TuyaCategory.ThingStatus)
+        if (category == TuyaCategory.scene)
         {
             return false;
         }
 
         return true;
     }
+}
 }

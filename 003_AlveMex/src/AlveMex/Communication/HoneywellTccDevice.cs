@@ -1,7 +1,12 @@
 using System;
 using AlveMex.Data;
 
-internal sealed class HoneywellTccDevice : VariableBase
+namespace AlveMex.Communication
+{
+/// <summary>
+/// One value (Attribute) of the thermostat DeviceID names, on a Total Connect Comfort account.
+/// </summary>
+internal sealed class HoneywellTccDevice : BaseDeviceVariable
 {
 	public String DeviceId()
 	{
@@ -17,10 +22,11 @@ internal sealed class HoneywellTccDevice : VariableBase
 	public AlveMex.Data.HoneywellTccVariable Variable()
 	{
 		// Returns null rather than throwing if the wrapped variable is another type.
-		return (base.GetVariable() as AlveMex.Data.HoneywellTccVariable);
+		return (base.Data as AlveMex.Data.HoneywellTccVariable);
 	}
 
 	public HoneywellTccDevice(AlveMex.Data.HoneywellTccVariable variable) : base(variable)
 	{
 	}
+}
 }

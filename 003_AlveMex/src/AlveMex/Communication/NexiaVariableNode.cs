@@ -1,9 +1,11 @@
 using System;
 
+namespace AlveMex.Communication
+{
 /// <summary>
 /// Variable node for a Nexia device attribute; all getters read the underlying data object.
 /// </summary>
-internal sealed class NexiaVariableNode : VariableBase
+internal sealed class NexiaVariableNode : BaseDeviceVariable
 {
   public NexiaVariableNode(AlveMex.Data.NexiaVariable variable) :
     base (variable)
@@ -37,6 +39,7 @@ internal sealed class NexiaVariableNode : VariableBase
 
   public AlveMex.Data.NexiaVariable GetVariable()
   {
-    return VariableData() as AlveMex.Data.NexiaVariable;
+    return Data as AlveMex.Data.NexiaVariable;
   }
+}
 }
