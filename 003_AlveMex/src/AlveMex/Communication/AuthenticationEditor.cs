@@ -22,6 +22,12 @@ namespace AlveMex.Communication
             _signIn = signIn;
         }
 
+        /// <summary>
+        /// The sign-in objects carry no XML attributes, which the page takes for hidden: every
+        /// entry of them is shown.
+        /// </summary>
+        public override bool IsVisible(string propertyName, bool visible) => true;
+
         public override async Task<bool> Save(CancellationToken cancellationToken)
         {
             await _signIn(cancellationToken);

@@ -86,15 +86,12 @@ namespace AlveMex.Communication
                 string path = device is HoneywellTccIntlZone ? "temperatureZone/" : "domesticHotWater/";
                 device.LoadSchedule(await Call(HttpMethod.Get, EmeaPath + path + device.ObjectId + "/schedule", null, cancellationToken) as JObject);
             }
-
-            foreach (var device in _devices.Values)
-                device.UpdateVariables();
         }
 
         /// <summary>
         /// Copies one location's status into the devices of its systems: the system mode (with its
         /// end and whether it is permanent) into each, a zone's temperature and setpoint, the hot
-        /// water's state, and each one's hold mode and end.
+        /// water's state, and each one's hold mode and end; then their variables show it.
         /// </summary>
         internal void LoadStatus(JObject status)
         {
@@ -131,6 +128,9 @@ namespace AlveMex.Communication
                         dhw.HoldTimeUntil = (DateTime?)dhwStatus["stateStatus"]?["until"];
                     }
                 }
+
+                foreach (var device in _devices.Values.Where(x => x.SystemId == systemId))
+                    device.UpdateVariables();
             }
         }
 

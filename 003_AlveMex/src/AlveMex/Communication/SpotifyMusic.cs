@@ -39,7 +39,11 @@ namespace AlveMex.Communication
             _http = HttpClientManager.Get();
         }
 
-        protected override bool CanConnect => NetworkInformation.IsNetworkAvailable;
+        /// <summary>
+        /// The source connects once at its start, which asks for no sign-in: without one it
+        /// stays unconnected.
+        /// </summary>
+        protected override bool CanConnect => NetworkInformation.IsNetworkAvailable && !RequiresAuthorization();
 
         public override bool CanSyncDeviceObjects => false;
 
