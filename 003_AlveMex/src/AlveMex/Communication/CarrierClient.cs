@@ -75,23 +75,14 @@ namespace AlveMex.Communication
         {
             form["client_id"] = ClientID;
             form["scope"] = "openid offline_access";
-            var json = await _http.SendJsonAsync(HttpMethod.Post, SsoUrl + "/oauth2/default/v1/token", form, null, cancellationToken);
+            var json = await _http.RequestTokensAsync(SsoUrl + "/oauth2/default/v1/token", form, null, () => RefreshToken = null, cancellationToken);
             _accessToken = (string)json["access_token"];
             RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
         }
 
         protected override async Task Connect(CancellationToken cancellationToken)
         {
-            try
-            {
-                await RequestTokens(new Dictionary<string, string> { ["grant_type"] = "refresh_token", ["refresh_token"] = RefreshToken }, cancellationToken);
-            }
-            catch (DeviceException ex) when (ex.HttpStatusCode == 400 || ex.HttpStatusCode == 401)
-            {
-                // A refused refresh token asks for the sign-in again.
-                RefreshToken = null;
-                throw;
-            }
+            await RequestTokens(new Dictionary<string, string> { ["grant_type"] = "refresh_token", ["refresh_token"] = RefreshToken }, cancellationToken);
             await Refresh(cancellationToken);
         }
 

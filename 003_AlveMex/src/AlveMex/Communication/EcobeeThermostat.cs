@@ -68,18 +68,9 @@ namespace AlveMex.Communication
         async Task RequestTokens(Dictionary<string, string> form, CancellationToken cancellationToken)
         {
             form["client_id"] = ClientID;
-            try
-            {
-                var json = await _http.SendJsonAsync(HttpMethod.Post, ApiUrl + "/token", form, null, cancellationToken);
-                AccessToken = (string)json["access_token"];
-                RefreshToken = (string)json["refresh_token"];
-            }
-            catch (DeviceException ex) when (ex.HttpStatusCode == 400 || ex.HttpStatusCode == 401)
-            {
-                // A refused refresh token asks for the sign-in again.
-                RefreshToken = null;
-                throw;
-            }
+            var json = await _http.RequestTokensAsync(ApiUrl + "/token", form, null, () => RefreshToken = null, cancellationToken);
+            AccessToken = (string)json["access_token"];
+            RefreshToken = (string)json["refresh_token"];
         }
 
         Task<JToken> Call(HttpMethod method, string pathAndQuery, JObject body, CancellationToken cancellationToken)

@@ -61,18 +61,9 @@ namespace AlveMex.Communication
         {
             form["scope"] = Scope;
             var headers = new Dictionary<string, string> { ["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(ClientID + ":" + ClientSecret)) };
-            try
-            {
-                var json = await _http.SendJsonAsync(HttpMethod.Post, ApiUrl + "/Auth/OAuth/Token", form, headers, cancellationToken);
-                _accessToken = (string)json["access_token"];
-                RefreshToken = (string)json["refresh_token"];
-            }
-            catch (DeviceException ex) when (ex.HttpStatusCode == 400 || ex.HttpStatusCode == 401)
-            {
-                // Refused credentials or refresh token ask for the sign-in again.
-                RefreshToken = null;
-                throw;
-            }
+            var json = await _http.RequestTokensAsync(ApiUrl + "/Auth/OAuth/Token", form, headers, () => RefreshToken = null, cancellationToken);
+            _accessToken = (string)json["access_token"];
+            RefreshToken = (string)json["refresh_token"];
         }
 
         protected Task<JToken> Call(HttpMethod method, string path, JObject body, CancellationToken cancellationToken)

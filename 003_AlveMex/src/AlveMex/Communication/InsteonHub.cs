@@ -65,18 +65,9 @@ namespace AlveMex.Communication
         async Task RequestTokens(Dictionary<string, string> form, CancellationToken cancellationToken)
         {
             form["client_id"] = ApiKey;
-            try
-            {
-                var json = await _http.SendJsonAsync(HttpMethod.Post, ApiUrl + "/api/v2/oauth2/token", form, null, cancellationToken);
-                _accessToken = (string)json["access_token"];
-                RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
-            }
-            catch (DeviceException ex) when (ex.HttpStatusCode == 400 || ex.HttpStatusCode == 401)
-            {
-                // Refused credentials or refresh token ask for the sign-in again.
-                RefreshToken = null;
-                throw;
-            }
+            var json = await _http.RequestTokensAsync(ApiUrl + "/api/v2/oauth2/token", form, null, () => RefreshToken = null, cancellationToken);
+            _accessToken = (string)json["access_token"];
+            RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
         }
 
         Task<JToken> Call(HttpMethod method, string path, JObject body, CancellationToken cancellationToken)

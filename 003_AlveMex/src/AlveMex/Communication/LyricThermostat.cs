@@ -73,18 +73,9 @@ namespace AlveMex.Communication
         async Task RequestTokens(Dictionary<string, string> form, CancellationToken cancellationToken)
         {
             var headers = new Dictionary<string, string> { ["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(ClientID + ":" + ClientSecret)) };
-            try
-            {
-                var json = await _http.SendJsonAsync(HttpMethod.Post, ApiUrl + "/oauth2/token", form, headers, cancellationToken);
-                _accessToken = (string)json["access_token"];
-                RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
-            }
-            catch (DeviceException ex) when (ex.HttpStatusCode == 400 || ex.HttpStatusCode == 401)
-            {
-                // A refused code or refresh token asks for the sign-in again.
-                RefreshToken = null;
-                throw;
-            }
+            var json = await _http.RequestTokensAsync(ApiUrl + "/oauth2/token", form, headers, () => RefreshToken = null, cancellationToken);
+            _accessToken = (string)json["access_token"];
+            RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
         }
 
         async Task<JToken> Call(HttpMethod method, string path, string locationId, JObject body, CancellationToken cancellationToken)

@@ -68,18 +68,9 @@ namespace AlveMex.Communication
         async Task RequestTokens(Dictionary<string, string> form, CancellationToken cancellationToken)
         {
             var headers = new Dictionary<string, string> { ["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(ClientID + ":" + ClientSecret)) };
-            try
-            {
-                var json = await _http.SendJsonAsync(HttpMethod.Post, AccountsUrl + "/api/token", form, headers, cancellationToken);
-                Token = (string)json["access_token"];
-                RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
-            }
-            catch (DeviceException ex) when (ex.HttpStatusCode == 400 || ex.HttpStatusCode == 401)
-            {
-                // A refused code or refresh token asks for the sign-in again.
-                RefreshToken = null;
-                throw;
-            }
+            var json = await _http.RequestTokensAsync(AccountsUrl + "/api/token", form, headers, () => RefreshToken = null, cancellationToken);
+            Token = (string)json["access_token"];
+            RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
         }
 
         protected override async Task Connect(CancellationToken cancellationToken)

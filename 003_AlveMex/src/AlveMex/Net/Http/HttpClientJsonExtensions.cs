@@ -42,6 +42,23 @@ namespace AlveMex.Net.Http
             }
         }
 
+        /// <summary>
+        /// Posts a form to an OAuth token endpoint. A refused grant (400, 401) first calls refused
+        /// (the source forgets its refresh token, so it asks for the sign-in again), then throws.
+        /// </summary>
+        public static async Task<JToken> RequestTokensAsync(this HttpClient http, string url, IDictionary<string, string> form, IDictionary<string, string> headers, System.Action refused, CancellationToken cancellationToken)
+        {
+            try
+            {
+                return await http.SendJsonAsync(HttpMethod.Post, url, form, headers, cancellationToken);
+            }
+            catch (DeviceException ex) when (ex.HttpStatusCode == 400 || ex.HttpStatusCode == 401)
+            {
+                refused();
+                throw;
+            }
+        }
+
         static string GetMessage(string text)
         {
             if (string.IsNullOrWhiteSpace(text))
