@@ -42,7 +42,7 @@ namespace AlveMex.Communication
             _http = HttpClientManager.Get();
         }
 
-        protected override bool CanConnect => NetworkInformation.IsNetworkAvailable && !string.IsNullOrEmpty(Data.Username);
+        protected override bool CanConnect => NetworkInformation.IsNetworkAvailable;
 
         public override bool CanMerge(BaseDeviceSource source) => false;
 
@@ -112,7 +112,9 @@ namespace AlveMex.Communication
 
         protected override async Task Connect(CancellationToken cancellationToken)
         {
-            await Login(cancellationToken);
+            // Without an account only the devices with local access are driven.
+            if (!string.IsNullOrEmpty(Data.Username))
+                await Login(cancellationToken);
             await Refresh(cancellationToken);
         }
 
@@ -163,7 +165,7 @@ namespace AlveMex.Communication
 
         async Task Refresh(CancellationToken cancellationToken)
         {
-            var things = await CallCloud(HttpMethod.Get, "/v2/device/thing?num=0", null, "Bearer " + _accessToken, cancellationToken);
+            var things = _accessToken == null ? null : await CallCloud(HttpMethod.Get, "/v2/device/thing?num=0", null, "Bearer " + _accessToken, cancellationToken);
             foreach (var item in (things?["thingList"] as JArray)?.Select(x => x["itemData"] as JObject).Where(x => x?["deviceid"] != null) ?? Enumerable.Empty<JObject>())
             {
                 string id = (string)item["deviceid"];
