@@ -22,6 +22,11 @@ namespace AlveMex.Communication
             _client = client;
         }
 
+        /// <summary>
+        /// LifxAuth carries no XML attributes, which the page takes for hidden: its entry is shown.
+        /// </summary>
+        public override bool IsVisible(string propertyName, bool visible) => true;
+
         public override async Task<bool> Save(CancellationToken cancellationToken)
         {
             if (string.IsNullOrWhiteSpace(Auth.AccessToken))
