@@ -18,7 +18,7 @@ namespace AlveMex.Tests
     /// </summary>
     public class FtpSignInTests
     {
-        // The user "alice" (password "secret") in the folder of argv[1], TLS with the certificate and key of argv[2], on a free port it prints.
+        // The user "alice" (password "secret") in the folder of argv[1], TLS required with the certificate and key of argv[2], on a free port it prints.
         private const string Server = @"
 import sys
 from pyftpdlib.authorizers import DummyAuthorizer
@@ -27,6 +27,7 @@ from pyftpdlib.servers import FTPServer
 TLS_FTPHandler.authorizer = DummyAuthorizer()
 TLS_FTPHandler.authorizer.add_user('alice', 'secret', sys.argv[1])
 TLS_FTPHandler.certfile = sys.argv[2]
+TLS_FTPHandler.tls_control_required = TLS_FTPHandler.tls_data_required = True
 server = FTPServer(('127.0.0.1', 0), TLS_FTPHandler)
 print(server.address[1], flush=True)
 server.serve_forever()
