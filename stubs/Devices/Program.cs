@@ -42,6 +42,7 @@ namespace AlveMex.Devices
                     await OnvifCamera.RunAsync(port, args.Length > 2 ? args[2] : "Front Door", stop.Token);
                     return 0;
                 case "mediaserver": await MediaServer.RunAsync(port, args.Length > 2 ? int.Parse(args[2]) : 1900, stop.Token); return 0;
+                case "heos": await HeosSpeaker.RunAsync(port, stop.Token); return 0;
                 default:
                     Console.Error.WriteLine("unknown mode: " + args[0]);
                     return 2;

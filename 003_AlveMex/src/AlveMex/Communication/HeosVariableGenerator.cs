@@ -1,98 +1,108 @@
 using AlveMex.Data;
 
-namespace AlveMex.Communication
+namespace AlveMex.Communication;
+
+/// <summary>
+/// Builds one HeosVariable per device feature, keyed by device id (the player's pid) and attribute.
+/// Shuffle, mute, repeat, playback status, supported commands and power go through the remapping
+/// helpers, and the rest are returned bare.
+/// </summary>
+internal sealed class HeosVariableGenerator : MediaPlayerVariableGenerator
 {
-    /// <summary>
-    /// Builds the variables of a HEOS player; the device id is the player id (pid) and each
-    /// variable reads one attribute the player reports.
-    /// </summary>
-    class HeosVariableGenerator : MediaPlayerVariableGenerator
+    public HeosVariableGenerator()
     {
-        private AlveMex.Data.HeosVariable CreateHeosVariable(Device device, HeosAttribute attribute)
-        {
-            return new AlveMex.Data.HeosVariable { Identifier = device.Id, Attribute = attribute };
-        }
+    }
 
-        protected override AlveMex.Data.RemappedVariable CreateMuteVariable(Device device)
-        {
-            // The player reports mute as "true"/"false".
-            return CreateRemappedMuteVariable(CreateHeosVariable(device, HeosAttribute.mute));
-        }
+    protected override Data.BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
+    {
+        Data.HeosVariable variable = new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.shuffle };
+        // Shuffle is exposed as a toggle ("on"/"off" as Enabled/Disabled).
+        return CreateRemappedShuffleVariable(variable);
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device)
-        {
-            return CreateHeosVariable(device, HeosAttribute.volume);
-        }
+    protected override Data.RemappedVariable CreateMuteVariable(Device device)
+    {
+        Data.HeosVariable variable = new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.mute };
+        // The player reports mute as "true"/"false".
+        return CreateRemappedMuteVariable(variable);
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
-        {
-            return CreateRemappedPlaybackStatusVariable(CreateHeosVariable(device, HeosAttribute.playback));
-        }
+    protected override Data.BaseDeviceVariable CreateVolumeVariable(Device device)
+    {
+        return new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.volume };
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateMediaCommandVariable(Device device)
-        {
-            // Play, pause, stop, next and previous all go through the playback attribute.
-            return CreateRemappedPlaybackStatusVariable(CreateHeosVariable(device, HeosAttribute.playback));
-        }
+    protected override Data.BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
+    {
+        Data.HeosVariable variable = new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.repeat };
+        // Repeat is exposed as a mode ("all", "one" or "off").
+        return CreateRemappedRepeatVariable(variable);
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
-        {
-            // The player lists its playback actions and play modes itself (see HeosPlayer).
-            return CreateRemappedSupportedPlaybackRepeatModesVariable(
-                CreateHeosVariable(device, HeosAttribute.playback_actions),
-                CreateHeosVariable(device, HeosAttribute.play_modes));
-        }
+    protected override Data.BaseDeviceVariable CreatePlaybackStatusVariable(Device device)
+    {
+        Data.HeosVariable variable = new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.playback };
+        return CreateRemappedPlaybackStatusVariable(variable);
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackShuffleVariable(Device device)
-        {
-            // Shuffle is reported as "on"/"off".
-            return CreateRemappedShuffleVariable(CreateHeosVariable(device, HeosAttribute.shuffle));
-        }
+    protected override Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
+    {
+        return new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.album };
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackRepeatModeVariable(Device device)
-        {
-            // Repeat is reported as "all", "one" or "off" (the "on_" prefix is dropped).
-            return CreateRemappedRepeatVariable(CreateHeosVariable(device, HeosAttribute.repeat));
-        }
+    protected override Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
+    {
+        return new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.albumart_url };
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreatePlaybackTimeVariable(Device device)
-        {
-            return CreateHeosVariable(device, HeosAttribute.track_time);
-        }
+    protected override Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
+    {
+        return new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.artist };
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataDurationVariable(Device device)
-        {
-            return CreateHeosVariable(device, HeosAttribute.track_duration);
-        }
+    protected override Data.BaseDeviceVariable CreateAudioTrackDataDurationVariable(Device device)
+    {
+        return new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.track_duration };
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
-        {
-            return CreateHeosVariable(device, HeosAttribute.track);
-        }
+    protected override Data.BaseDeviceVariable CreatePlaybackTimeVariable(Device device)
+    {
+        return new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.track_time };
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumVariable(Device device)
-        {
-            return CreateHeosVariable(device, HeosAttribute.album);
-        }
+    protected override Data.BaseDeviceVariable CreateAudioTrackDataTitleVariable(Device device)
+    {
+        return new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.track };
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataArtistVariable(Device device)
-        {
-            return CreateHeosVariable(device, HeosAttribute.artist);
-        }
+    protected override Data.BaseDeviceVariable CreateAudioTrackDataStationVariable(Device device)
+    {
+        return new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.station };
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataAlbumArtUriVariable(Device device)
-        {
-            return CreateHeosVariable(device, HeosAttribute.albumart_url);
-        }
+    protected override Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
+    {
+        return new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.source };
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataStationVariable(Device device)
-        {
-            return CreateHeosVariable(device, HeosAttribute.station);
-        }
+    protected override Data.BaseDeviceVariable CreateMediaCommandVariable(Device device)
+    {
+        // Media commands are built exactly like the playback status, as a new instance on each call.
+        return CreatePlaybackStatusVariable(device);
+    }
 
-        protected override AlveMex.Data.BaseDeviceVariable CreateAudioTrackDataSourceVariable(Device device)
-        {
-            return CreateHeosVariable(device, HeosAttribute.source);
-        }
+    protected override Data.BaseDeviceVariable CreateSupportedMediaCommandsVariable(Device device)
+    {
+        Data.HeosVariable up = new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.playback_actions };
+        Data.HeosVariable down = new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.play_modes };
+        // Separate playback-action and play-mode variables, with null as the third argument.
+        return CreateRemappedSupportedPlaybackRepeatModesVariable(up, down, null);
+    }
+
+    protected override Data.RemappedVariable CreateSwitchVariable(Device device)
+    {
+        Data.HeosVariable variable = new Data.HeosVariable { Identifier = device.Id, Attribute = HeosAttribute.power };
+        // The power attribute is wrapped as a switch ("standby" shows as Off).
+        return CreateRemappedSwitchPowerVariable(variable);
     }
 }
