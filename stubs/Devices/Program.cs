@@ -43,6 +43,7 @@ namespace AlveMex.Devices
                     return 0;
                 case "mediaserver": await MediaServer.RunAsync(port, args.Length > 2 ? int.Parse(args[2]) : 1900, stop.Token); return 0;
                 case "heos": await HeosSpeaker.RunAsync(port, stop.Token); return 0;
+                case "denon": await DenonReceiver.RunAsync(port, stop.Token); return 0;
                 default:
                     Console.Error.WriteLine("unknown mode: " + args[0]);
                     return 2;

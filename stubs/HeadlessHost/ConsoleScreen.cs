@@ -405,7 +405,16 @@ namespace AlveMex.HeadlessHost
         static void EnablePlatform(Element element)
         {
             if (element is VisualElement visualElement && !visualElement.IsPlatformEnabled)
+            {
                 visualElement.IsPlatformEnabled = true;
+                // A grid's platform list reports the rows it shows (here all of them) as its items change.
+                if (element is Xamarin.Forms.Extended.GridView grid)
+                    grid.PropertyChanged += (s, e) =>
+                    {
+                        if (e.PropertyName == nameof(grid.ItemsSource) && grid.ItemsSource?.Count > 0)
+                            grid.SendScroll(new Xamarin.Forms.Extended.ScrollEventArgs(0, grid.ItemsSource.Count, grid.ItemsSource.Count));
+                    };
+            }
             foreach (var child in element.LogicalChildren)
                 EnablePlatform(child);
         }

@@ -54,7 +54,13 @@ namespace AlveMex.Communication
             { "VIRTUAL", "Virtual" },
         };
 
-        static readonly string[] NetSources = { "NET", "NETWORK", "SERVER", "IRADIO", "FAVORITES", "USB/IPOD", "USB", "BT", "SPOTIFY", "PANDORA", "SIRIUSXM", "FLICKR", "LASTFM", "NAPSTER" };
+        static readonly string[] NetSources = { "NET", "NETWORK", "SERVER", "IRADIO", "FAVORITES", "USB/IPOD", "USB", "USB2", "IPD", "BT", "SPOTIFY", "PANDORA", "SIRIUSXM", "FLICKR", "LASTFM", "NAPSTER", "RHAPSODY" };
+
+        /// <summary>
+        /// The order a zone lists the receiver's inputs in (HDRADIO goes in after TUNER); inputs not
+        /// named here follow in the receiver's order.
+        /// </summary>
+        internal static readonly string[] InputOrder = { "PHONO", "CD", "DVD", "BD", "TV", "SAT/CBL", "MPLAY", "TUNER", "GAME", "V.AUX", "AUX1", "AUX2", "NET", "SERVER", "IRADIO", "FAVORITES", "SPOTIFY", "PANDORA", "SIRIUSXM", "NAPSTER", "LASTFM", "BT", "USB/IPOD", "USB" };
         static readonly string[] TunerSources = { "TUNER", "HDRADIO" };
 
         readonly HttpClient _http;
@@ -62,6 +68,27 @@ namespace AlveMex.Communication
         readonly string[] _zoneSources = new string[3];
         readonly DMNetAudioStatus _netAudio = new DMNetAudioStatus();
         readonly DMTunerStatus _tuner = new DMTunerStatus();
+        readonly DMHDRadioStatus _hdRadio = new DMHDRadioStatus();
+        readonly NetAudioSource[] _zones;
+
+        internal DMNetAudioStatus NetAudio => _netAudio;
+        internal DMTunerStatus Tuner => _tuner;
+        internal DMHDRadioStatus HDRadio => _hdRadio;
+
+        /// <summary>
+        /// The inputs the receiver uses, by input code, with the names given to them (read at
+        /// connect).
+        /// </summary>
+        internal Dictionary<string, string> Inputs { get; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// NET is left out of a zone's inputs when the receiver lists its network sources one by one.
+        /// </summary>
+        internal bool HidesNet => Inputs.Keys.Any(x => x != "NET" && IsNetSource(x));
+
+        internal bool IsNetSource(string source) => NetSources.Contains(source?.ToUpper());
+        internal bool IsTunerSource(string source) => source == "TUNER";
+        internal bool IsHDRadioSource(string source) => source == "HDRADIO";
 
         public new AlveMex.Data.DMReceiver Data => base.Data as AlveMex.Data.DMReceiver;
 
@@ -74,6 +101,18 @@ namespace AlveMex.Communication
         public DMReceiver(AlveMex.Data.DMReceiver data) : base(data, new DMReceiverVariableGenerator())
         {
             _http = HttpClientManager.Get();
+            _zones = new[] { new NetAudioSource(this, "1"), new NetAudioSource(this, "2"), new NetAudioSource(this, "3") };
+        }
+
+        internal override IEnumerable<IMediaServer> GetMediaServers() => _zones;
+
+        internal override IEnumerable<IMediaRenderer> GetMediaRenderers() => _zones;
+
+        protected override void OnConnected(EventArgs e)
+        {
+            base.OnConnected(e);
+            foreach (var zone in _zones)
+                zone.RaiseSourceChanged(e);
         }
 
         Uri BaseUri => new Uri(Data.URI);
@@ -95,6 +134,15 @@ namespace AlveMex.Communication
         {
             _netAudio.SetBaseUri(BaseUri);
             await Query(new[] { "GetAllZonePowerStatus" }, cancellationToken);
+
+            // An input the receiver doesn't use is listed with use 0; a renamed one under its new name.
+            XPathNavigator sources = await Query(new[] { "GetDeletedSource", "GetRenameSource" }, cancellationToken);
+            Inputs.Clear();
+            foreach (XPathNavigator input in sources.Select("/rx/cmd[1]/functiondelete/list[use='1']"))
+            {
+                string name = input.SelectValue("name/text()");
+                Inputs[input.SelectValue("FuncName/text()")] = sources.SelectValue($"/rx/cmd[2]/functionrename/list[name='{name}']/rename/text()")?.Trim() ?? name;
+            }
         }
 
         protected override async Task DoWork(CancellationToken cancellationToken)
@@ -121,6 +169,8 @@ namespace AlveMex.Communication
                 if (mute != null)
                     Set($"zone{zone}_mute", mute.Equals("on", StringComparison.OrdinalIgnoreCase) ? "true" : "false");
                 _zoneSources[zone - 1] = status.SelectValue($"/rx/cmd[4]/zone{zone}/source/text()");
+                if (_zoneSources[zone - 1] != null)
+                    _zones[zone - 1].SetSourceKey(_zoneSources[zone - 1]);
                 Set($"zone{zone}_source", _zoneSources[zone - 1]);
             }
 
@@ -132,7 +182,10 @@ namespace AlveMex.Communication
             if (wantsNet)
                 _netAudio.LoadData(status, $"/rx/cmd[{index++}]");
             if (wantsTuner)
+            {
                 _tuner.LoadData(status, $"/rx/cmd[{index}]");
+                _hdRadio.LoadData(status, $"/rx/cmd[{index}]");
+            }
 
             UpdateVariables();
             await Task.Delay(1000, cancellationToken);
@@ -144,7 +197,13 @@ namespace AlveMex.Communication
                 _values[attribute] = value;
         }
 
-        void UpdateVariables()
+        internal void SetValue(DMReceiverAttribute attribute, string value)
+        {
+            _values[attribute] = value;
+            UpdateVariables();
+        }
+
+        internal void UpdateVariables()
         {
             foreach (var variable in Variables.OfType<DMReceiverVariable>())
             {
@@ -306,13 +365,79 @@ namespace AlveMex.Communication
             }
         }
 
-        async Task SendCommand(string command, CancellationToken cancellationToken)
+        Task SendCommand(string command, CancellationToken cancellationToken)
         {
-            var uri = new Uri(BaseUri, "/goform/formiPhoneAppDirect.xml?" + Uri.EscapeDataString(command));
-            using (var response = await _http.GetAsync(uri, cancellationToken))
+            return SendRequest("/goform/formiPhoneAppDirect.xml?" + Uri.EscapeDataString(command), cancellationToken);
+        }
+
+        internal async Task SendRequest(string pathAndQuery, CancellationToken cancellationToken)
+        {
+            using (var response = await _http.GetAsync(new Uri(BaseUri, pathAndQuery), cancellationToken))
             {
                 response.EnsureSuccessStatusCode();
             }
+        }
+
+        internal async Task PostRequest(string path, string body, CancellationToken cancellationToken)
+        {
+            using (var content = new StringContent(body, Encoding.UTF8, "text/xml"))
+            using (var response = await _http.PostAsync(new Uri(BaseUri, path), content, cancellationToken))
+            {
+                response.EnsureSuccessStatusCode();
+            }
+        }
+
+        internal Task PowerOn(CancellationToken cancellationToken) => SendCommand("PWON", cancellationToken);
+
+        internal async Task RefreshNetAudio(CancellationToken cancellationToken)
+        {
+            _netAudio.LoadData(await Query(new[] { "GetNetAudioStatus" }, cancellationToken), "/rx/cmd[1]");
+        }
+
+        internal async Task RefreshZones(CancellationToken cancellationToken)
+        {
+            XPathNavigator status = await Query(new[] { "GetAllZoneSource" }, cancellationToken);
+            for (int zone = 1; zone <= 3; zone++)
+            {
+                _zoneSources[zone - 1] = status.SelectValue($"/rx/cmd[1]/zone{zone}/source/text()");
+                if (_zoneSources[zone - 1] != null)
+                    _zones[zone - 1].SetSourceKey(_zoneSources[zone - 1]);
+            }
+        }
+
+        /// <summary>
+        /// Refreshes until the value is the one expected, at most the given number of times; throws
+        /// when it never is.
+        /// </summary>
+        internal async Task RetryUntil(Func<string> getValue, string expected, Func<Task> refresh, int attempts, CancellationToken cancellationToken)
+        {
+            for (int attempt = 0; getValue() != expected; attempt++)
+            {
+                if (attempt == attempts)
+                    throw new TimeoutException(expected + " not reached");
+                if (attempt > 0)
+                    await Task.Delay(250, cancellationToken);
+                await refresh();
+            }
+        }
+
+        /// <summary>
+        /// The text or type of a line (0 to 6) of the network browser's page.
+        /// </summary>
+        internal string GetBrowserLine(int line, string part)
+        {
+            return _netAudio.GetType().GetProperty($"network_browser_line{line + 1}_{part}")?.GetValue(_netAudio) as string;
+        }
+
+        /// <summary>
+        /// The tuner's presets by number, with their names.
+        /// </summary>
+        internal async Task<Dictionary<string, string>> GetTunerPresets(CancellationToken cancellationToken)
+        {
+            var presets = new Dictionary<string, string>();
+            foreach (XPathNavigator preset in (await Query(new[] { "GetTunerPresetList" }, cancellationToken)).Select("/rx/cmd[1]/presetlist/preset"))
+                presets[preset.SelectValue("number/text()")] = preset.SelectValue("name/text()");
+            return presets;
         }
 
         async Task<XPathNavigator> Query(IEnumerable<string> commands, CancellationToken cancellationToken)

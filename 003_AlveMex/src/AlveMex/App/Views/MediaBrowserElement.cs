@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using AlveMex.App.Icons;
 using AlveMex.Upnp;
 using Xamarin.Forms;
@@ -68,10 +70,42 @@ namespace AlveMex.App.Views
         /// </summary>
         internal ImageSource GetBrowserItemImage(IMediaObject mediaObject)
         {
+            // A symbol that has no glyph in the icon fonts (a receiver's input: Music, Server ...)
+            // shows no icon.
+            if (!FontIconFactory.TryGetFontIcon(mediaObject.FontIcon.ToString(), out _, out _))
+                return null;
             if (!string.IsNullOrEmpty(mediaObject.IconUri))
                 return FontIconFactory.GetPlaceholderIconSource(mediaObject.IconUri, mediaObject.FontIcon);
 
             return FontIconFactory.GetFontIconSource(mediaObject.FontIcon);
+        }
+
+        /// <summary>
+        /// The server fills in the items on screen that it listed as placeholders (a receiver's
+        /// list, read a page at a time); those that changed are shown again.
+        /// </summary>
+        protected override async Task UpdateDataAfterScroll(int firstVisibleItem, int visibleItemCount, CancellationToken cancellationToken)
+        {
+            var server = Handler?.Server;
+            var children = Handler?.Children;
+            if (server == null || children == null)
+                return;
+            await server.UpdateMediaItemsOnScroll(children, firstVisibleItem, visibleItemCount, cancellationToken);
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                bool changed = false;
+                foreach (var item in ItemsSource)
+                {
+                    if (item is MediaBrowserItem browserItem && browserItem.Text != browserItem.MediaObject.Title)
+                    {
+                        browserItem.Text = browserItem.MediaObject.Title;
+                        browserItem.Icon = GetBrowserItemImage(browserItem.MediaObject);
+                        changed = true;
+                    }
+                }
+                if (changed)
+                    UpdateViewItems();
+            });
         }
 
         /// <summary>

@@ -6,9 +6,15 @@ using System.Threading.Tasks;
 using AlveMex.Data;
 using AlveMex.Upnp;
 
-internal sealed class NetAudioSource : IActionContext, IMediaServer
+namespace AlveMex.Communication;
+
+/// <summary>
+/// One zone ("1" to "3") of a Denon or Marantz receiver as media server and renderer: its inputs, and the
+/// receiver's network sources and tuner presets browsed on the receiver's own list.
+/// </summary>
+internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 {
-	private AvReceiver device;
+	private DMReceiver device;
 
 	private string sourceName;
 
@@ -73,13 +79,13 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		"HDRADIO"
 	};
 
-	public event EventHandler NameChanged;
+	public event EventHandler Connected;
 
-	public event EventHandler Refreshed;
+	public event EventHandler SelectionReset;
 
-	public event EventHandler<ChangeEventArgs> Changed;
+	public event EventHandler<ServerChangedEventArgs> ServerChanged;
 
-	public bool IsLocked
+	public bool IsEventBrowser
 	{
 		get
 		{
@@ -87,7 +93,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		}
 	}
 
-	public bool IsActive
+	public bool ResetContainerOnConnected
 	{
 		get
 		{
@@ -95,23 +101,23 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		}
 	}
 
-	public NetAudioSource(AvReceiver device, string name)
+	public NetAudioSource(DMReceiver device, string name)
 	{
 		SetDevice(device);
 		SetSourceName(name);
 	}
 
-	public bool HasMultipleInputs(string a)
+	public bool CanGoBack(string a)
 	{
 		// True only for network sources browsed deeper than level one.
-		if (GetDevice().fkk(GetSourceKey()) && GetCurrentIndex() > 1)
+		if (GetDevice().IsNetSource(GetSourceKey()) && GetCurrentIndex() > 1)
 		{
 			return true;
 		}
 		return false;
 	}
 
-	public bool CanBrowse()
+	public bool CanReuseMediaItems()
 	{
 		return false;
 	}
@@ -126,44 +132,45 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		return null;
 	}
 
-	public string Id
+	public string Name
 	{
 		get
 		{
-			return GetDevice().Id + "." + GetSourceName();
+			return GetDevice().Name + "." + GetSourceName();
 		}
 	}
 
-	public bool IsDeviceOnline
+	public bool IsConnected
 	{
 		get
 		{
-			return GetDevice().IsDeviceOnline;
+			return GetDevice().IsConnected;
 		}
 	}
 
 	public int GetLastPageIndex()
 	{
-		// Clamped so an empty or unreported page count gives 0, not -1.
-		return Math.Max(GetDevice().fkf().fic() - 1, 0);
+		// The top line's index: the cursor's list position less its line on the page. Clamped so an
+		// empty or unreported list gives 0, not -1.
+		return Math.Max(GetDevice().NetAudio.network_browser_listposition - GetDevice().NetAudio.network_browser_cursor - 1, 0);
 	}
 
 	public int GetItemCount()
 	{
-		return GetDevice().fkf().fia();
+		return GetDevice().NetAudio.network_browser_listmax;
 	}
 
 	public int GetCurrentIndex()
 	{
-		return GetDevice().fkf().fid();
+		return GetDevice().NetAudio.network_browser_layer;
 	}
 
-	public AvReceiver GetDevice()
+	public DMReceiver GetDevice()
 	{
 		return device;
 	}
 
-	private void SetDevice(AvReceiver a)
+	private void SetDevice(DMReceiver a)
 	{
 		device = a;
 	}
@@ -393,7 +400,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		SetPrimaryLine(ComputePrimaryLine());
 		SetResumeText(ComputeResumeText());
 		SetTrackSubtitle(ComputeTrackSubtitle());
-		SetLogoUrl(GetDevice().bhh);
+		SetLogoUrl(GetDevice().Data.Logo);
 		SetPowerFlag(ComputePowerFlag());
 		SetShuffleOptions(ComputeShuffleOptions());
 		SetPlayMode(ComputePlayMode());
@@ -401,7 +408,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		SetPowerMode(ComputePowerMode());
 		SetMediaType(ComputeMediaType());
 		SetShuffleMode(ComputeShuffleMode());
-		SetSourceIcon(GetDevice().i(GetSourceKey()));
+		SetSourceIcon(GetSourceIconSymbol(GetSourceKey()).ToString());
 		SetDetailLine(ComputeDetailLine());
 		SetVolumePercent(ComputeVolumePercent());
 	}
@@ -424,29 +431,29 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 
 	private string ComputeDetailLine()
 	{
-		if (GetDevice().fkk(GetSourceKey()))
+		if (GetDevice().IsNetSource(GetSourceKey()))
 		{
-			return GetDevice().fkf().D();
+			return GetDevice().NetAudio.network_player_album;
 		}
-		if (GetDevice().fkp(GetSourceKey()))
+		if (GetDevice().IsHDRadioSource(GetSourceKey()))
 		{
-			return string.Format("{0} {1} {2}", GetDevice().fkd().e(), GetDevice().fkd().d(), GetDevice().fkd().h());
+			return string.Format("{0} {1} {2}", GetDevice().HDRadio.hdradio_band, GetDevice().HDRadio.hdradio_frequency, GetDevice().HDRadio.hdradio_frequency_unit);
 		}
-		if (GetDevice().fky(GetSourceKey()))
+		if (GetDevice().IsTunerSource(GetSourceKey()))
 		{
-			return string.Format("{0} {1}", GetDevice().fke().c(), GetDevice().fke().b());
+			return string.Format("{0} {1}", GetDevice().Tuner.tuner_frequency, GetDevice().Tuner.tuner_frequency_unit);
 		}
 		return string.Empty;
 	}
 
 	internal string ComputeShuffleMode()
 	{
-		return GetDevice().fkf().C()?.ToLower() ?? string.Empty;
+		return GetDevice().NetAudio.network_player_shuffle?.ToLower() ?? string.Empty;
 	}
 
 	internal string ComputeMediaType()
 	{
-		return GetDevice().fkf().B()?.ToLower() ?? string.Empty;
+		return GetDevice().NetAudio.network_player_repeat?.ToLower() ?? string.Empty;
 	}
 
 	private string ComputePowerMode()
@@ -464,7 +471,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 
 	private string ComputeTransportControls()
 	{
-		if (GetDevice().fkk(GetSourceKey()))
+		if (GetDevice().IsNetSource(GetSourceKey()))
 		{
 			switch (GetSourceKey())
 			{
@@ -492,11 +499,11 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 				return string.Empty;
 			}
 		}
-		if (GetDevice().fkp(GetSourceKey()))
+		if (GetDevice().IsHDRadioSource(GetSourceKey()))
 		{
 			return "next, previous";
 		}
-		if (GetDevice().fky(GetSourceKey()))
+		if (GetDevice().IsTunerSource(GetSourceKey()))
 		{
 			return "next, previous";
 		}
@@ -505,9 +512,9 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 
 	private string ComputePlayMode()
 	{
-		if (GetDevice().fkk(GetSourceKey()))
+		if (GetDevice().IsNetSource(GetSourceKey()))
 		{
-			return GetDevice().fkf().z()?.ToLower() ?? string.Empty;
+			return GetDevice().NetAudio.network_player_playback?.ToLower() ?? string.Empty;
 		}
 		return string.Empty;
 	}
@@ -584,7 +591,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 
 	private string ComputeShuffleOptions()
 	{
-		if (GetDevice().fkk(GetSourceKey()))
+		if (GetDevice().IsNetSource(GetSourceKey()))
 		{
 			switch (GetSourceKey())
 			{
@@ -633,14 +640,14 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 
 	private string ComputeTrackSubtitle()
 	{
-		if (GetDevice().fkk(GetSourceKey()))
+		if (GetDevice().IsNetSource(GetSourceKey()))
 		{
-			return GetDevice().fkf().x();
+			return GetDevice().NetAudio.network_player_artist;
 		}
-		if (GetDevice().fkp(GetSourceKey()))
+		if (GetDevice().IsHDRadioSource(GetSourceKey()))
 		{
-			string text = GetDevice().fkd().b();
-			string text2 = GetDevice().fkd().l();
+			string text = GetDevice().HDRadio.hdradio_artist;
+			string text2 = GetDevice().HDRadio.hdradio_title;
 			if (!string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(text2))
 			{
 				return string.Format("{0} - {1}", text, text2);
@@ -660,14 +667,14 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 
 	private string ComputeResumeText()
 	{
-		if (GetDevice().fkk(GetSourceKey()))
+		if (GetDevice().IsNetSource(GetSourceKey()))
 		{
 			// A "yes" flag gives the device text and null gives null. Any other value gives an
 			// empty string.
-			switch (GetDevice().fkf().u())
+			switch (GetDevice().NetAudio.network_player_albumart)
 			{
 			case "yes":
-				return GetDevice().fkf().w();
+				return GetDevice().NetAudio.network_player_albumart_url;
 			default:
 				return string.Empty;
 			case null:
@@ -680,15 +687,15 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 
 	private string ComputePrimaryLine()
 	{
-		if (GetDevice().fkk(GetSourceKey()))
+		if (GetDevice().IsNetSource(GetSourceKey()))
 		{
-			return GetDevice().fkf().t();
+			return GetDevice().NetAudio.network_player_track;
 		}
-		if (GetDevice().fkp(GetSourceKey()))
+		if (GetDevice().IsHDRadioSource(GetSourceKey()))
 		{
 			return string.Empty;
 		}
-		if (GetDevice().fky(GetSourceKey()))
+		if (GetDevice().IsTunerSource(GetSourceKey()))
 		{
 			return string.Empty;
 		}
@@ -697,17 +704,17 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 
 	public void RaiseSourceChanged(EventArgs a)
 	{
-		NameChanged?.Invoke(this, a);
+		Connected?.Invoke(this, a);
 	}
 
 	public void RaiseNameChanged(string a)
 	{
-		Changed?.Invoke(this, new ChangeEventArgs(ChangeKind.Updated, a));
+		ServerChanged?.Invoke(this, new ServerChangedEventArgs(ServerAction.OpenContainer, a));
 	}
 
 	private async Task ScrollToLineAsync(int line, CancellationToken token)
 	{
-		int offset = GetDevice().fkf().a();
+		int offset = GetDevice().NetAudio.network_browser_cursor;
 		// Adds the device-reported offset to the last page index to get the line the cursor is on
 		// now. Direction 1 scrolls toward lower lines and 0 toward higher ones.
 		int current = GetLastPageIndex() + offset;
@@ -721,7 +728,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		if (distance > 0)
 		{
 			string value = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<tx><cmd id=\"1\">SetNetAudioLineScroll</cmd><direction>" + direction + "</direction><value>" + distance + "</value></tx>";
-			await GetDevice().a(this, "/goform/AppCommand.xml", value, token);
+			await GetDevice().PostRequest("/goform/AppCommand.xml", value, token);
 		}
 	}
 
@@ -764,11 +771,11 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		return false;
 	}
 
-	public void OnItemsCollected(MediaBrowserItemCollection a)
+	public void UpdateMediaItems(MediaBrowserItemCollection a)
 	{
 	}
 
-	public async Task LoadPageAsync(MediaBrowserItemCollection items, int start, int count, CancellationToken token)
+	public async Task UpdateMediaItemsOnScroll(MediaBrowserItemCollection items, int start, int count, CancellationToken token)
 	{
 		// The device lists its entries seven lines at a time. Start is rounded down to a page
 		// boundary, and count grows by the same amount so the requested range is still covered.
@@ -780,7 +787,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		string currentSource = GetSourceKey();
 		// Returns without any device traffic for non-network sources, or when every slot in the
 		// range already holds a real title and not the placeholder.
-		if (!GetDevice().fkk(currentSource) || !HasPendingItems(items, start, count))
+		if (!GetDevice().IsNetSource(currentSource) || !HasPendingItems(items, start, count))
 		{
 			return;
 		}
@@ -811,7 +818,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 					continue;
 				}
 				await ScrollToLineAsync(index, token);
-				await GetDevice().b(this, token);
+				await GetDevice().RefreshNetAudio(token);
 				attemptCount++;
 			}
 			if (!isComplete())
@@ -828,8 +835,8 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 			index = GetLastPageIndex();
 			for (int i = 0; i < linesPerPage; i++)
 			{
-				string title = GetDevice().fkn(i);
-				string itemType = GetDevice().b(i);
+				string title = GetDevice().GetBrowserLine(i, "text");
+				string itemType = GetDevice().GetBrowserLine(i, "type");
 				// The slot is the device's top line plus the row offset. The ResourceUri keeps
 				// this absolute line so PlayMediaAsync can scroll back to it.
 				index = GetLastPageIndex() + i;
@@ -854,22 +861,22 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 	{
 		// Only when net audio does not report "true" does it power the device on, send NS92 and
 		// poll up to five times for readiness.
-		if (GetDevice().fkf().b() != "true")
+		if (GetDevice().NetAudio.network_browser_isopen != "true")
 		{
-			await GetDevice().g(token);
-			await GetDevice().a(this, "/goform/formiPhoneAppDirect.xml?NS92", token);
+			await GetDevice().PowerOn(token);
+			await GetDevice().SendRequest("/goform/formiPhoneAppDirect.xml?NS92", token);
 			await RetryAsync(GetNetAudioReady, "true", 5, token);
 		}
 	}
 
 	private async Task RetryAsync(Func<string> getValue, string expected, int attempts, CancellationToken token)
 	{
-		await GetDevice().a(getValue, expected, () => GetDevice().b(this, token), attempts, token);
+		await GetDevice().RetryUntil(getValue, expected, () => GetDevice().RefreshNetAudio(token), attempts, token);
 	}
 
 	private async Task RetryValueAsync(Func<string> getValue, string expected, int attempts, CancellationToken token)
 	{
-		await GetDevice().a(getValue, expected, () => GetDevice().a(this, token), attempts, token);
+		await GetDevice().RetryUntil(getValue, expected, () => GetDevice().RefreshZones(token), attempts, token);
 	}
 
 	private async Task WaitForIndexAsync(int index, int previousCount, CancellationToken token)
@@ -887,7 +894,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 				await Task.Delay(200, token);
 			}
 			attemptCount++;
-			await GetDevice().b(this, token);
+			await GetDevice().RefreshNetAudio(token);
 		}
 	}
 
@@ -895,33 +902,33 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 	{
 		string text = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<tx><cmd id=\"1\">SetNetAudio</cmd><value>stop</value></tx>";
 		// The stop command is sent twice before the input changes.
-		await GetDevice().a(this, "/goform/AppCommand.xml", text, token);
-		await GetDevice().a(this, "/goform/AppCommand.xml", text, token);
+		await GetDevice().PostRequest("/goform/AppCommand.xml", text, token);
+		await GetDevice().PostRequest("/goform/AppCommand.xml", text, token);
 		await SelectZoneInputAsync(source, token);
-		await GetDevice().b(this, token);
+		await GetDevice().RefreshNetAudio(token);
 	}
 
-	public async Task<MediaBrowserItemCollection> BrowseAsync(string id, CancellationToken token)
+	public async Task<MediaBrowserItemCollection> CreateMediaItems(string id, CancellationToken token)
 	{
 		MediaBrowserItemCollection mediaBrowserItemCollection = MediaBrowserItemCollection.Create();
 		string[] items = id.Split('.');
 		string text = items[0];
-		if (GetDevice().fky(text) || GetDevice().fkp(text))
+		if (GetDevice().IsTunerSource(text) || GetDevice().IsHDRadioSource(text))
 		{
 			string current = GetSourceKey();
 			// The whole id is compared here rather than the prefix, so a tuner id with extra
 			// segments does not trigger an input switch.
-			if ((GetDevice().fky(id) || GetDevice().fkp(id)) && id != current)
+			if ((GetDevice().IsTunerSource(id) || GetDevice().IsHDRadioSource(id)) && id != current)
 			{
 				await SelectZoneInputAsync(id, token);
 			}
-			foreach (KeyValuePair<string, string> item in await GetDevice().fkq(token))
+			foreach (KeyValuePair<string, string> item in await GetDevice().GetTunerPresets(token))
 			{
 				mediaBrowserItemCollection.Items.Add(CreatePresetItem("tunerPreset", item.Key, item.Value));
 			}
 			return mediaBrowserItemCollection;
 		}
-		if (GetDevice().fkk(text))
+		if (GetDevice().IsNetSource(text))
 		{
 			string currentPlayer = GetSourceKey();
 			if (text != currentPlayer)
@@ -954,13 +961,13 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 				{
 					int target = GetCurrentIndex() + 1;
 					await ScrollToLineAsync(int.Parse(items[2]), token);
-					await GetDevice().a(this, "/goform/formiPhoneAppNetAudioCommand.xml?CurRight", token);
+					await GetDevice().SendRequest("/goform/formiPhoneAppNetAudioCommand.xml?CurRight", token);
 					await WaitForIndexAsync(target, previousCount, token);
 				}
 				else if (level < GetCurrentIndex())
 				{
 					int target = GetCurrentIndex() - 1;
-					await GetDevice().a(this, "/goform/formiPhoneAppDirect.xml?NS92", token);
+					await GetDevice().SendRequest("/goform/formiPhoneAppDirect.xml?NS92", token);
 					await WaitForIndexAsync(target, previousCount, token);
 				}
 			}
@@ -975,9 +982,9 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 			// 14.
 			position -= position % 7;
 			mediaBrowserItemCollection.InitialPosition = position;
-			mediaBrowserItemCollection.CustomTitle = GetDevice().fkf().F();
-			GetDevice().a(GetItemCount());
-			GetDevice().b(GetDevice().fkf().F());
+			mediaBrowserItemCollection.CustomTitle = GetDevice().NetAudio.network_title;
+			// The receiver's variables show the list's entry count and title.
+			GetDevice().UpdateVariables();
 		}
 		return mediaBrowserItemCollection;
 	}
@@ -1013,7 +1020,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		return a.Split('.')[0];
 	}
 
-	public async Task<IMediaObject> GetMediaObjectAsync(string id, CancellationToken token)
+	public async Task<IMediaObject> GetMediaObject(string id, CancellationToken token)
 	{
 		// "*" stands for the current source, which matches the refresh id raised from
 		// LoadPageAsync.
@@ -1023,7 +1030,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		}
 		string currentPlayer = GetSourceKey();
 		string text = GetSourcePrefix(id);
-		if (GetDevice().fkk(text))
+		if (GetDevice().IsNetSource(text))
 		{
 			// A source that is not current reports its root depth without contacting the device.
 			if (text != currentPlayer)
@@ -1045,81 +1052,56 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 
 	private async Task SelectZoneInputAsync(string input, CancellationToken token)
 	{
-		ZoneFunction inputFunction;
-		ZoneFunction iconFunction;
+		DMReceiverAttribute inputFunction;
 		string command;
 		switch (GetSourceName())
 		{
 		// Zone 1 uses the SI prefix. Zones 2 and 3 use Z2 and Z3 followed by the input code.
 		case "1":
-			inputFunction = ZoneFunction.MainZoneInput;
-			iconFunction = ZoneFunction.MainZoneInputIcon;
+			inputFunction = DMReceiverAttribute.zone1_source;
 			command = "SI" + input;
 			break;
 		case "2":
-			inputFunction = ZoneFunction.Zone2Input;
-			iconFunction = ZoneFunction.Zone2InputIcon;
+			inputFunction = DMReceiverAttribute.zone2_source;
 			command = "Z2" + input;
 			break;
 		case "3":
-			inputFunction = ZoneFunction.Zone3Input;
-			iconFunction = ZoneFunction.Zone3InputIcon;
+			inputFunction = DMReceiverAttribute.zone3_source;
 			command = "Z3" + input;
 			break;
 		default:
 			// Only source names "1", "2" and "3" map to zones. Any other name throws.
 			throw new NotSupportedException();
 		}
-		// The zone settings are updated before the command is confirmed so the UI switches at
-		// once. If sending fails or the source key never matches within 15 polls, the catch puts
-		// back the previous input and icon.
-		GetDevice().fkc();
-		foreach (ZoneSetting item in GetDevice().fgq())
-		{
-			if (item.a() == inputFunction)
-			{
-				item.d(input);
-			}
-			else if (item.a() == iconFunction)
-			{
-				item.d(GetDevice().i(input));
-			}
-		}
+		// The zone's input is updated before the command is confirmed so the UI switches at once.
+		// If sending fails or the source key never matches within 15 polls, the catch puts back
+		// the previous input.
+		GetDevice().SetValue(inputFunction, input);
 		try
 		{
-			await GetDevice().a(this, string.Format("/goform/formiPhoneAppDirect.xml?{0}", command), token);
+			await GetDevice().SendRequest(string.Format("/goform/formiPhoneAppDirect.xml?{0}", command), token);
 			await RetryValueAsync(ReadSourceKey, input, 15, token);
 		}
 		catch
 		{
-			foreach (ZoneSetting item2 in GetDevice().fgq())
-			{
-				if (item2.a() == inputFunction)
-				{
-					item2.d(GetSourceKey());
-				}
-				else if (item2.a() == iconFunction)
-				{
-					item2.d(GetSourceIcon());
-				}
-			}
+			GetDevice().SetValue(inputFunction, GetSourceKey());
 		}
 	}
 
-	public async Task PlayMediaAsync(string serverId, IActionContext context, IMediaObject container, IMediaObject item, int index)
+	public async Task InvokeMediaBrowserCommand(string serverId, IMediaServer context, IMediaObject container, IMediaObject item, int index)
 	{
-		CancellationToken cancellationToken = GetDevice().fgo();
+		CancellationToken cancellationToken = GetDevice().CurrentCancellationToken;
 		string resourceUri = item.ResourceUri;
 		if (resourceUri.StartsWith("tunerPreset:"))
 		{
 			string value = resourceUri.Replace("tunerPreset:", "");
-			if (GetDevice().c())
+			if (GetDevice().IsHDRadioSource(GetSourceKey()))
 			{
-				await GetDevice().a(this, string.Format("/goform/formiPhoneAppDirect.xml?TPHD{0}", value), cancellationToken);
+				await GetDevice().SendRequest(string.Format("/goform/formiPhoneAppDirect.xml?TPHD{0}", value), cancellationToken);
 			}
 			else
 			{
-				await GetDevice().a(this, string.Format("/goform/formiPhoneAppDirect.xml?TPAN{0}", value), cancellationToken);
+				await GetDevice().SendRequest(string.Format("/goform/formiPhoneAppDirect.xml?TPAN{0}", value), cancellationToken);
 			}
 		}
 		else if (resourceUri.StartsWith("netusbList:"))
@@ -1129,7 +1111,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 			int line = int.Parse(resourceUri.Replace("netusbList:", ""));
 			await EnsurePoweredOnAsync(cancellationToken);
 			await ScrollToLineAsync(line, cancellationToken);
-			await GetDevice().a(this, "/goform/formiPhoneAppNetAudioCommand.xml?CurRight", cancellationToken);
+			await GetDevice().SendRequest("/goform/formiPhoneAppNetAudioCommand.xml?CurRight", cancellationToken);
 		}
 		else
 		{
@@ -1137,7 +1119,8 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 			// this zone.
 			await SelectZoneInputAsync(resourceUri, cancellationToken);
 		}
-		GetDevice().fkh();
+		// The receiver's status after the command.
+		await GetDevice().RefreshNetAudio(cancellationToken);
 	}
 
 	private void AddSourceItem(MediaBrowserItemCollection a, string b, string c)
@@ -1152,7 +1135,7 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		{
 			mediaObject.MediaType = MediaType.Container;
 			mediaObject.Id = c;
-			mediaObject.Server = Id;
+			mediaObject.Server = Name;
 		}
 		else
 		{
@@ -1161,25 +1144,25 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		a.Items.Add(mediaObject);
 	}
 
-	public Task<MediaBrowserItemCollection> GetSourceListAsync(CancellationToken a)
+	public Task<MediaBrowserItemCollection> GetSources(CancellationToken a)
 	{
-		// NET is hidden only when fkg is true. FLICKR and IPD are never listed here.
-		string[] array = (GetDevice().fkg() ? new string[3] { "FLICKR", "IPD", "NET" } : new string[2] { "FLICKR", "IPD" });
+		// NET is hidden only when the receiver lists its network sources one by one (HidesNet). FLICKR and IPD are never listed here.
+		string[] array = (GetDevice().HidesNet ? new string[3] { "FLICKR", "IPD", "NET" } : new string[2] { "FLICKR", "IPD" });
 		MediaBrowserItemCollection mediaBrowserItemCollection = MediaBrowserItemCollection.Create();
-		List<string> list = Enumerable.ToList((IEnumerable<string>)AvReceiver.bgr);
+		List<string> list = Enumerable.ToList((IEnumerable<string>)DMReceiver.InputOrder);
 		// HDRADIO is inserted at position 8 of the known-input order. The list must hold at least
 		// 8 entries, or Insert throws.
 		list.Insert(8, "HDRADIO");
 		foreach (string item in list)
 		{
-			if (GetDevice().fka().ContainsKey(item) && !Enumerable.Contains(array, item))
+			if (GetDevice().Inputs.ContainsKey(item) && !Enumerable.Contains(array, item))
 			{
-				AddSourceItem(mediaBrowserItemCollection, GetDevice().fka()[item], item);
+				AddSourceItem(mediaBrowserItemCollection, GetDevice().Inputs[item], item);
 			}
 		}
 		// Inputs the device reports that are not in the known order are appended afterwards in the
 		// device's own order, minus the excluded ones.
-		foreach (KeyValuePair<string, string> item2 in GetDevice().fka())
+		foreach (KeyValuePair<string, string> item2 in GetDevice().Inputs)
 		{
 			if (!list.Contains(item2.Key) && !Enumerable.Contains(array, item2.Key))
 			{
@@ -1189,36 +1172,36 @@ internal sealed class NetAudioSource : IActionContext, IMediaServer
 		return Task.FromResult(mediaBrowserItemCollection);
 	}
 
-	public string GetActionLabel(IActionContext a, string b)
+	public string GetDefaultItemClickCommand(IMediaServer a, string b)
 	{
 		return "PlayNow";
 	}
 
-	public ItemSelection ResolveSourceInfo(ItemSelection a)
+	public NowPlayingInfo GetNowPlaying(NowPlayingInfo a)
 	{
-		if (GetDevice().fkk(GetSourceKey()))
+		if (GetDevice().IsNetSource(GetSourceKey()))
 		{
-			return new ItemSelection(Id, GetSourceKey());
+			return new NowPlayingInfo(Name, GetSourceKey());
 		}
-		if (GetDevice().fky(GetSourceKey()))
+		if (GetDevice().IsTunerSource(GetSourceKey()))
 		{
-			return new ItemSelection(Id, GetSourceKey());
+			return new NowPlayingInfo(Name, GetSourceKey());
 		}
-		if (GetDevice().fkp(GetSourceKey()))
+		if (GetDevice().IsHDRadioSource(GetSourceKey()))
 		{
-			return new ItemSelection(Id, GetSourceKey());
+			return new NowPlayingInfo(Name, GetSourceKey());
 		}
 		return a;
 	}
 
 	private string GetNetAudioReady()
 	{
-		return GetDevice().fkf().b();
+		return GetDevice().NetAudio.network_browser_isopen;
 	}
 
 	private string GetCurrentIndexText()
 	{
-		return GetDevice().fkf().fid().ToString();
+		return GetDevice().NetAudio.network_browser_layer.ToString();
 	}
 
 	private string ReadSourceKey()
