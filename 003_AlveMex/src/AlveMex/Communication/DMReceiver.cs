@@ -172,6 +172,9 @@ namespace AlveMex.Communication
                 if (_zoneSources[zone - 1] != null)
                     _zones[zone - 1].SetSourceKey(_zoneSources[zone - 1]);
                 Set($"zone{zone}_source", _zoneSources[zone - 1]);
+                // The zone's player state: power ("ON"/"OFF") and mute ("on"/"off") as the receiver reports them.
+                _zones[zone - 1].SetStandbyState(power?.ToUpper());
+                _zones[zone - 1].SetPowerStatus(mute);
             }
 
             string surround = status.SelectValue("/rx/cmd[5]/surround/text()");
@@ -186,6 +189,8 @@ namespace AlveMex.Communication
                 _tuner.LoadData(status, $"/rx/cmd[{index}]");
                 _hdRadio.LoadData(status, $"/rx/cmd[{index}]");
             }
+            foreach (var zone in _zones)
+                zone.RefreshState();
 
             UpdateVariables();
             await Task.Delay(1000, cancellationToken);
@@ -224,30 +229,31 @@ namespace AlveMex.Communication
         }
 
         /// <summary>
-        /// A zone's player shows the zone's power, volume, mute and source, and the network player
-        /// while the zone listens to a network source.
+        /// A zone's player shows the zone's state as its NetAudioSource computes it (the network
+        /// player or tuner while the zone listens to one), with the zone's volume and source.
         /// </summary>
         string GetPlayerValue(string name)
         {
             int zone = name[4] - '0';
             string field = name.Substring("zoneN_player_".Length);
             bool net = NetSources.Contains(_zoneSources[zone - 1]?.ToUpper());
+            var player = _zones[zone - 1];
 
             switch (field)
             {
-                case "power": return Get($"zone{zone}_power");
+                case "power": return player.GetPowerMode();
                 case "volume": return Get($"zone{zone}_volume");
-                case "mute": return Get($"zone{zone}_mute");
+                case "mute": return player.GetPowerFlag();
                 case "source": return net ? _netAudio.network_player_source : Get($"zone{zone}_source");
-                case "track": return net ? _netAudio.network_player_track : string.Empty;
-                case "artist": return net ? _netAudio.network_player_artist : string.Empty;
-                case "album": return net ? _netAudio.network_player_album : string.Empty;
-                case "albumart_url": return net ? _netAudio.network_player_albumart_url : string.Empty;
-                case "playback": return net ? _netAudio.network_player_playback : string.Empty;
-                case "repeat": return net ? _netAudio.network_player_repeat : string.Empty;
-                case "shuffle": return net ? _netAudio.network_player_shuffle : string.Empty;
-                case "playback_actions": return net ? "stop, pause, play, next, previous" : string.Empty;
-                case "play_modes": return net ? "shuffle,repeat,repeatone" : string.Empty;
+                case "track": return player.GetPrimaryLine();
+                case "artist": return player.GetTrackSubtitle();
+                case "album": return player.GetDetailLine();
+                case "albumart_url": return player.GetResumeText();
+                case "playback": return player.GetPlayMode();
+                case "repeat": return player.GetMediaType();
+                case "shuffle": return player.GetShuffleMode();
+                case "playback_actions": return player.GetTransportControls();
+                case "play_modes": return player.GetShuffleOptions();
                 default: return null;
             }
         }
