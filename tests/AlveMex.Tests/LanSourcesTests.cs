@@ -19,7 +19,7 @@ namespace AlveMex.Tests
     /// </summary>
     public class LanSourcesTests
     {
-        static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

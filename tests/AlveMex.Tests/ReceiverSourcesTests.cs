@@ -1,9 +1,6 @@
 extern alias StandIns;
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using AlveMex.App.Views;
@@ -55,7 +52,7 @@ namespace AlveMex.Tests
             }
         }
 
-        private static async Task<(AppRun Run, MediaBrowserElement Browser)> StartDenon(int port, CancellationToken stop)
+        private static async Task<(AppRun Run, MediaBrowserElement Browser)> StartDenon(int port)
         {
             var receiver = new Data.DMReceiver { Name = "Denon", URI = "http://127.0.0.1:" + port };
             receiver.Devices.Add(new Data.Device { Id = "1", Name = "Denon.Main", DisplayName = "Main Zone", Capabilities = "AudioTrackData\rMediaPlayback" });
@@ -78,10 +75,10 @@ namespace AlveMex.Tests
         [Fact]
         public async Task ADenonZonesMediaBrowserListsANetworkSourceAndPlaysTheEntryChosen()
         {
-            int port = LanPort();
+            int port = LanSourcesTests.FreePort();
             using var stop = new CancellationTokenSource();
             var device = Devices.DenonReceiver.RunAsync(port, stop.Token);
-            var (run, browser) = await StartDenon(port, stop.Token);
+            var (run, browser) = await StartDenon(port);
             await using (run)
             {
                 // The zone's inputs by the names given on the receiver; the unused one is left out.
@@ -103,10 +100,10 @@ namespace AlveMex.Tests
         [Fact]
         public async Task ADenonFolderEntryOpensTheFoldersListOnTheReceiver()
         {
-            int port = LanPort();
+            int port = LanSourcesTests.FreePort();
             using var stop = new CancellationTokenSource();
             var device = Devices.DenonReceiver.RunAsync(port, stop.Token);
-            var (run, browser) = await StartDenon(port, stop.Token);
+            var (run, browser) = await StartDenon(port);
             await using (run)
             {
                 Assert.True(await AppRun.Until(() => Lists(run, browser, "Media Server"), 8000), "inputs" + run.Screen);
@@ -118,15 +115,6 @@ namespace AlveMex.Tests
             }
             stop.Cancel();
             await device;
-        }
-
-        private static int LanPort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
     }
 }

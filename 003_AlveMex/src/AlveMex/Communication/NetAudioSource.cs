@@ -1146,7 +1146,8 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 
 	public Task<MediaBrowserItemCollection> GetSources(CancellationToken a)
 	{
-		// NET is hidden only when the receiver lists its network sources one by one (HidesNet). FLICKR and IPD are never listed here.
+		// NET is hidden only when the receiver lists its network sources one by one (HidesNet).
+		// FLICKR and IPD are never listed here.
 		string[] array = (GetDevice().HidesNet ? new string[3] { "FLICKR", "IPD", "NET" } : new string[2] { "FLICKR", "IPD" });
 		MediaBrowserItemCollection mediaBrowserItemCollection = MediaBrowserItemCollection.Create();
 		List<string> list = Enumerable.ToList((IEnumerable<string>)DMReceiver.InputOrder);
