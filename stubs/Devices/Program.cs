@@ -11,7 +11,7 @@ namespace AlveMex.Devices
         {
             if (args.Length < 2 || !int.TryParse(args[1], out int port))
             {
-                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json], sonos [ssdpPort], hubitat [appId] [token], harmony, homeseer [user] [password], wemo [ssdpPort], knx [group=value ...], rtsp, cast [mdnsPort], onvif [name], mediaserver [ssdpPort]");
+                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json], sonos [ssdpPort], hubitat [appId] [token], harmony, homeseer [user] [password], wemo [ssdpPort], knx [group=value ...], rtsp, cast [mdnsPort], onvif [name], mediaserver [ssdpPort], heos, denon");
                 return 2;
             }
 
