@@ -23,6 +23,7 @@ namespace AlveMex.HeadlessHost
         readonly TextWriter _output;
         readonly Queue<Dialog> _dialogs = new Queue<Dialog>();
         readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+        readonly ConditionalWeakTable<Xamarin.Forms.Extended.MediaElement, Playback> _playbacks = new ConditionalWeakTable<Xamarin.Forms.Extended.MediaElement, Playback>();
         List<Page> _shownPages = new List<Page>();
         Page _laidOutRoot;
 
@@ -290,6 +291,11 @@ namespace AlveMex.HeadlessHost
                 WriteLine(webView == null ? "No web view on this page" : "The web view has no address");
                 return;
             }
+            Load(webView, url);
+        }
+
+        void Load(WebView webView, string url)
+        {
             while (url != null)
             {
                 var source = new UrlWebViewSource { Url = url };
@@ -322,12 +328,18 @@ namespace AlveMex.HeadlessHost
                     _loop.Invoke(() =>
                     {
                         if (result == WebNavigationResult.Success)
+                        {
+                            _settingSource = true;
                             ((IElementController)webView).SetValueFromRenderer(WebView.SourceProperty, source);
+                            _settingSource = false;
+                        }
                         ((IWebViewController)webView).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, result));
                     });
                 url = next;
             }
         }
+
+        bool _settingSource;
 
         static readonly HttpClient s_browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(30) };
 
@@ -402,11 +414,41 @@ namespace AlveMex.HeadlessHost
         /// Marks the element and all below it as having a platform view, as renderers do; only
         /// then does a page show its alerts and do layouts measure.
         /// </summary>
-        static void EnablePlatform(Element element)
+        void EnablePlatform(Element element)
         {
             if (element is VisualElement visualElement && !visualElement.IsPlatformEnabled)
             {
                 visualElement.IsPlatformEnabled = true;
+                // A web view loads its source, and each source the app sets, as Browse does.
+                if (element is WebView webView)
+                {
+                    Action load = () =>
+                    {
+                        if (!_settingSource && webView.Source is UrlWebViewSource source && !string.IsNullOrEmpty(source.Url))
+                        {
+                            var url = source.Url;
+                            Task.Run(() => Load(webView, url));
+                        }
+                    };
+                    webView.PropertyChanged += (s, e) =>
+                    {
+                        if (e.PropertyName == WebView.SourceProperty.PropertyName)
+                            load();
+                    };
+                    load();
+                }
+                // As the phone's renderer: a refresh subscribes the frames of a frame source (RTSP) and starts it.
+                if (element is Xamarin.Forms.Extended.MediaElement media)
+                {
+                    media.RefreshRequested += (s, e) => Play(media);
+                    media.StopRequested += (s, e) =>
+                    {
+                        if (_playbacks.TryGetValue(media, out Playback playback))
+                            playback.Source.FrameReceived -= playback.OnFrame;
+                        media.TransportState = Xamarin.Forms.Extended.MediaTransportState.Stopped;
+                    };
+                    media.OnRendererLoaded();
+                }
                 // A grid's platform list reports the rows it shows (here all of them) as its items change.
                 if (element is Xamarin.Forms.Extended.GridView grid)
                     grid.PropertyChanged += (s, e) =>
@@ -417,6 +459,19 @@ namespace AlveMex.HeadlessHost
             }
             foreach (var child in element.LogicalChildren)
                 EnablePlatform(child);
+        }
+
+        void Play(Xamarin.Forms.Extended.MediaElement media)
+        {
+            if (_playbacks.TryGetValue(media, out Playback old))
+                old.Source.FrameReceived -= old.OnFrame;
+            if (!(media.Source is Xamarin.Forms.Extended.MediaFrameSource source))
+                return;
+            var playback = new Playback { Source = source };
+            _playbacks.AddOrUpdate(media, playback);
+            source.FrameReceived += playback.OnFrame;
+            source.Play();
+            media.TransportState = Xamarin.Forms.Extended.MediaTransportState.Playing;
         }
 
         List<Node> ScreenNodes(List<Page> chain)
@@ -471,6 +526,30 @@ namespace AlveMex.HeadlessHost
                     break;
                 case WebView webView:
                     node.Value = (webView.Source as UrlWebViewSource)?.Url;
+                    break;
+                case Xamarin.Forms.Extended.MediaElement media:
+                    node.Value = media.TransportState + (_playbacks.TryGetValue(media, out Playback playback) ? ", " + playback.Frames + " frames received, the last " + playback.LastSize + " bytes" : "");
+                    break;
+                case Xamarin.Forms.Extended.ColorPicker colorPicker:
+                    // As its renderer: the colour (#RRGGBB) comes from the renderer, which then reports it.
+                    var color = colorPicker.Color;
+                    node.Value = $"#{(byte)(color.R * 255):X2}{(byte)(color.G * 255):X2}{(byte)(color.B * 255):X2}";
+                    node.Set = value =>
+                    {
+                        if (value.Length != 7 || value[0] != '#' || !int.TryParse(value.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out _))
+                            throw new FormatException();
+                        ((IElementController)colorPicker).SetValueFromRenderer(Xamarin.Forms.Extended.ColorPicker.ColorProperty, Color.FromHex(value));
+                        colorPicker.SendColorChangedByRenderer();
+                    };
+                    break;
+                case Xamarin.Forms.Extended.ColorTemperaturePicker temperaturePicker:
+                    // The temperature in kelvin, likewise.
+                    node.Value = temperaturePicker.Temperature.ToString(CultureInfo.InvariantCulture);
+                    node.Set = value =>
+                    {
+                        ((IElementController)temperaturePicker).SetValueFromRenderer(Xamarin.Forms.Extended.ColorTemperaturePicker.TemperatureProperty, int.Parse(value, NumberStyles.Integer, CultureInfo.InvariantCulture));
+                        temperaturePicker.SendTemperatureChangedByRenderer();
+                    };
                     break;
                 case Picker picker:
                     node.Text = picker.Title;
@@ -735,6 +814,22 @@ namespace AlveMex.HeadlessHost
         {
             public string Prompt;
             public Func<string, bool> TryAnswer;
+        }
+
+        /// <summary>
+        /// What a media element's frame source has sent it.
+        /// </summary>
+        class Playback
+        {
+            public Xamarin.Forms.Extended.MediaFrameSource Source;
+            public int Frames;
+            public int LastSize;
+
+            public void OnFrame(object sender, Xamarin.Forms.Extended.VideoFrame frame)
+            {
+                LastSize = frame.FrameSegment.Count;
+                Interlocked.Increment(ref Frames);
+            }
         }
 
         class Node
