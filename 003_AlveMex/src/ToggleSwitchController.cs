@@ -11,5 +11,11 @@ internal sealed class ToggleSwitchController : ViewController
 		// accent.
 		AddProperty("Foreground", new ColorPropertyController(Switch.OnColorProperty, Theme.AccentColor));
 		AddProperty("IsChecked", new BooleanPropertyController(Switch.IsToggledProperty));
+
+		// A toggle from the renderer is written to the variable IsChecked is bound to, as a
+		// slider's value is.
+		var control = (ExtendedSwitch)View;
+		control.Checked += (s, e) => Properties["IsChecked"].SetVariable("true", true);
+		control.Unchecked += (s, e) => Properties["IsChecked"].SetVariable("false", true);
 	}
 }

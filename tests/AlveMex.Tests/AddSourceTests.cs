@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -20,54 +19,66 @@ namespace AlveMex.Tests
     public class AddSourceTests
     {
         /// <summary>
-        /// A Hubitat hub's Maker API app 1 on a free port of 127.0.0.1: 401 without the token "t1",
-        /// else one lamp.
+        /// Answers each request on 127.0.0.1 at the port with the handler, each in its own task (a
+        /// websocket stays with its handler).
         /// </summary>
-        private static HttpListener StartHub(out int port)
+        internal static HttpListener Listen(int port, Func<HttpListenerContext, Task> handle)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var hub = new HttpListener();
-            hub.Prefixes.Add($"http://127.0.0.1:{port}/");
-            hub.Start();
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
             _ = Task.Run(async () =>
             {
                 try
                 {
                     while (true)
                     {
-                        var context = await hub.GetContextAsync();
-                        bool allowed = context.Request.QueryString["access_token"] == "t1";
-                        context.Response.StatusCode = allowed ? 200 : 401;
-                        string answer = !allowed ? "{\"error\":true}"
-                            : context.Request.Url.AbsolutePath.EndsWith("/all") ? "[{\"id\":\"1\",\"label\":\"Lamp\",\"capabilities\":[\"Switch\"]}]" : "[]";
-                        await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(answer));
-                        context.Response.Close();
+                        var context = await listener.GetContextAsync();
+                        _ = handle(context);
                     }
                 }
                 catch (Exception)
                 {
                 }
             });
-            return hub;
+            return listener;
         }
 
         /// <summary>
-        /// Add Device with the hub's settings already entered: the source editor opens and is saved.
+        /// A Hubitat hub's Maker API app 1 on a free port of 127.0.0.1: 401 without the token "t1",
+        /// else one lamp.
         /// </summary>
-        private static async Task AddHub(AppRun run, int port, string token)
+        private static HttpListener StartHub(out int port)
+        {
+            port = LanSourcesTests.FreePort();
+            return Listen(port, async context =>
+            {
+                bool allowed = context.Request.QueryString["access_token"] == "t1";
+                context.Response.StatusCode = allowed ? 200 : 401;
+                string answer = !allowed ? "{\"error\":true}"
+                    : context.Request.Url.AbsolutePath.EndsWith("/all") ? "[{\"id\":\"1\",\"label\":\"Lamp\",\"capabilities\":[\"Switch\"]}]" : "[]";
+                await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(answer));
+                context.Response.Close();
+            });
+        }
+
+        /// <summary>
+        /// Add Device with the source's settings already entered: the source editor opens and is
+        /// saved.
+        /// </summary>
+        internal static async Task AddWithEditor(AppRun run, Data.ISourceInfo source)
         {
             Task adding = null;
-            run.OnMainLoop(() => adding = new AddDevicePage(null).AutomaticallyAddDevices(
-                new Data.HubitatHub { Host = "127.0.0.1:" + port, AppId = "1", AccessToken = token }));
+            run.OnMainLoop(() => adding = new AddDevicePage(null).AutomaticallyAddDevices(source));
             ObjectEditorPage editor = null;
             Assert.True(await AppRun.Until(() => (editor = AlveMex.App.App.Current.DetailPage.Navigation.ModalStack.Concat(AlveMex.App.App.Current.DetailPage.Navigation.NavigationStack)
                 .OfType<ObjectEditorPage>().LastOrDefault()) != null), "source editor" + run.Screen);
             run.OnMainLoop(() => ((IMenuItemController)editor.ToolbarItems.Single(t => t.Text == "Save")).Activate());
             await adding.WaitAsync(TimeSpan.FromSeconds(10));
         }
+
+        private static Task AddHub(AppRun run, int port, string token) =>
+            AddWithEditor(run, new Data.HubitatHub { Host = "127.0.0.1:" + port, AppId = "1", AccessToken = token });
 
         [Fact]
         public async Task AFailingHubSavesNothingAndShowsItsErrorAndAddingAHubAgainReplacesIt()

@@ -48,6 +48,7 @@ namespace AlveMex.App
             CommService = new DeviceService(manager);
             CommService.AuthorizationRequested += manager.OnAuthorizationRequested;
             CommService.AddDialogRequested(manager.OnDialogRequested);
+            CommService.AddChanged(manager.OnDeviceSettingsChanged);
 
             MainPage = new MainPage();
         }

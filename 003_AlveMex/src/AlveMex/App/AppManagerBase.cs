@@ -385,6 +385,15 @@ namespace AlveMex.App
         }
 
         /// <summary>
+        /// DeviceService.OnDeviceSettingsChanged: a source changed its own settings (an address, a
+        /// key it was given), so Devices.xml is saved on the main thread for the next start.
+        /// </summary>
+        internal void OnDeviceSettingsChanged(object sender, EventArgs e)
+        {
+            Device.BeginInvokeOnMainThread(SaveDevicesFileForNormal);
+        }
+
+        /// <summary>
         /// Asks for the settings password when the project sets one.
         /// </summary>
         public async Task<bool> AuthorizeSettingsAccess()

@@ -130,6 +130,24 @@ namespace AlveMex.Communication
             return new DMReceiverVariable(data as AlveMex.Data.DMReceiverVariable);
         }
 
+        /// <summary>
+        /// A player for each zone the receiver reports power for, with its volume in dB and its
+        /// media browser.
+        /// </summary>
+        internal override async Task<IEnumerable<AlveMex.Data.Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
+        {
+            XPathNavigator power = await Query(new[] { "GetAllZonePowerStatus" }, cancellationToken);
+            var devices = new List<AlveMex.Data.Device>();
+            foreach (int zone in Enumerable.Range(1, 3).Where(x => power.SelectValue($"/rx/cmd[1]/zone{x}/text()") != null))
+            {
+                var builder = MediaPlayerVariableGenerator.CreateZoneBuilder(zone.ToString(), zone == 1 ? "Main Zone" : "Zone " + zone);
+                builder.IsAudioVolumeDecibel = true;
+                builder.IsMediaBrowser = true;
+                devices.Add(builder.Build());
+            }
+            return devices;
+        }
+
         protected override async Task Connect(CancellationToken cancellationToken)
         {
             _netAudio.SetBaseUri(BaseUri);

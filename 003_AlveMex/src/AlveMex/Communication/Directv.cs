@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using AlveMex.AutoGen.Objects;
 using AlveMex.Net.Connectivity;
 using AlveMex.Net.Http;
 using Newtonsoft.Json.Linq;
@@ -55,6 +56,22 @@ namespace AlveMex.Communication
         }
 
         string GetAddress(string identifier) => !string.IsNullOrEmpty(identifier) ? identifier : Data.DefaultRoom;
+
+        /// <summary>
+        /// The receiver at DefaultRoom, its variables addressed by that address.
+        /// </summary>
+        internal override Task<IEnumerable<AlveMex.Data.Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
+        {
+            var builder = new DeviceBuilder(Data.DefaultRoom)
+            {
+                Name = Data.DisplayName,
+                IsSwitch = true,
+                IsMediaControl = true,
+                IsTvChannel = true
+            };
+
+            return Task.FromResult<IEnumerable<AlveMex.Data.Device>>(new[] { builder.Build() });
+        }
 
         public override void FinishedLoadingAllVariables()
         {

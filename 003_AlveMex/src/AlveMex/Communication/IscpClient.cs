@@ -90,11 +90,6 @@ namespace AlveMex.Communication
             _commandStates.Clear();
             SentNetQuestions = false;
             await _socket.Connect(Data.HostName, ConnectPort, cancellationToken);
-        }
-
-        protected override async Task PrepareWorker(CancellationToken cancellationToken)
-        {
-            await base.PrepareWorker(cancellationToken);
 
             _readCancellation = new CancellationTokenSource();
             _ = ReadLoop(_readCancellation.Token);
@@ -107,6 +102,29 @@ namespace AlveMex.Communication
             {
                 // Older models have no description; only the main zone is used then.
             }
+        }
+
+        /// <summary>
+        /// A player for each zone the description enables, by its name there, with its media
+        /// browser, play time, and tone but on zone 4.
+        /// </summary>
+        internal override Task<IEnumerable<AlveMex.Data.Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
+        {
+            var devices = new List<AlveMex.Data.Device>();
+            foreach (var zone in _zones.Values.Where(x => x.Enable))
+            {
+                var builder = MediaPlayerVariableGenerator.CreateZoneBuilder(zone.Id.ToString(), zone.RoomName ?? "Zone " + zone.Id);
+                builder.IsAudioBass = builder.IsAudioTreble = zone.Id != IscpZone.Zone4Id;
+                builder.IsMediaBrowser = true;
+                builder.IsMediaPlaybackTime = true;
+                devices.Add(builder.Build());
+            }
+            return Task.FromResult<IEnumerable<AlveMex.Data.Device>>(devices);
+        }
+
+        protected override async Task PrepareWorker(CancellationToken cancellationToken)
+        {
+            await base.PrepareWorker(cancellationToken);
 
             foreach (var zone in _zones.Values.Where(x => x.Enable))
             {

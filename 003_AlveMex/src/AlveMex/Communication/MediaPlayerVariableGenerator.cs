@@ -65,5 +65,28 @@ namespace AlveMex.Communication
 
             return variable;
         }
+
+        /// <summary>
+        /// A receiver zone as a player (power, volume, mute, input, media commands, track data,
+        /// playback with repeat and shuffle), with the sound mode on the main zone "1"; the caller
+        /// sets what else its receiver has.
+        /// </summary>
+        internal static AutoGen.Objects.DeviceBuilder CreateZoneBuilder(string id, string name)
+        {
+            return new AutoGen.Objects.DeviceBuilder(id)
+            {
+                Name = name,
+                IsSwitch = true,
+                IsAudioVolume = true,
+                IsAudioMute = true,
+                IsAudioSoundMode = id == "1",
+                IsMediaInputSource = true,
+                IsMediaControl = true,
+                IsAudioTrackData = true,
+                IsMediaPlayback = true,
+                IsMediaPlaybackRepeat = true,
+                IsMediaPlaybackShuffle = true
+            };
+        }
     }
 }

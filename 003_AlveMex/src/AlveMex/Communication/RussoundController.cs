@@ -50,6 +50,8 @@ namespace AlveMex.Communication
             _socket = new StreamSocket();
         }
 
+        public override bool CanSyncDeviceObjects => false;
+
         public override bool CanMerge(BaseDeviceSource source)
         {
             return HostName == ((RussoundController)source).HostName;

@@ -28,9 +28,12 @@ namespace AlveMex.Communication
         public UpnpMediaServer1(AlveMex.Data.UpnpMediaServer1 data) : base(data, new DefaultVariableGenerator())
         {
             FriendlyName = data.DisplayName;
+            UpnpLocations.AddLocationChangedHandler(LocationUDN, OnLocationChanged);
         }
 
-        Uri Location => UpnpLocations.GetLocationUri(!string.IsNullOrEmpty(Data.RootUDN) ? Data.RootUDN : Data.UDN);
+        string LocationUDN => !string.IsNullOrEmpty(Data.RootUDN) ? Data.RootUDN : Data.UDN;
+
+        Uri Location => UpnpLocations.GetLocationUri(LocationUDN);
 
         protected override bool CanConnect => NetworkInformation.IsAccessible(Location);
 
@@ -39,6 +42,19 @@ namespace AlveMex.Communication
         public override bool CanMerge(BaseDeviceSource source) => Data.UDN == ((UpnpMediaServer1)source).Data.UDN;
 
         internal override IEnumerable<IMediaServer> GetMediaServers() => new[] { this };
+
+        public override void Dispose()
+        {
+            UpnpLocations.RemoveLocationChangedHandler(LocationUDN, OnLocationChanged);
+        }
+
+        /// <summary>
+        /// The server answered from a (new) address: the connect is tried again at once.
+        /// </summary>
+        void OnLocationChanged(object sender, Uri location)
+        {
+            CancelCurrentTask();
+        }
 
         protected override async Task Connect(CancellationToken cancellationToken)
         {

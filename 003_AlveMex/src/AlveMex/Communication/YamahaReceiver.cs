@@ -80,6 +80,32 @@ namespace AlveMex.Communication
             _isLegacy = status.Descendants("Vol").Any() && !status.Descendants("Volume").Any();
         }
 
+        /// <summary>
+        /// A player for each zone that answers its Config question (a zone the receiver lacks is
+        /// refused), by the zone name it gives, with its volume in dB and its tone.
+        /// </summary>
+        internal override async Task<IEnumerable<AlveMex.Data.Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
+        {
+            var devices = new List<AlveMex.Data.Device>();
+            for (int i = 0; i < Zones.Length; i++)
+            {
+                XElement config;
+                try
+                {
+                    config = await Send(YamahaReceiverCommands.GetZoneConfigCommand(Zones[i]), cancellationToken);
+                }
+                catch (Exception) when (!cancellationToken.IsCancellationRequested)
+                {
+                    continue;
+                }
+                var builder = MediaPlayerVariableGenerator.CreateZoneBuilder((i + 1).ToString(), config.Descendants("Name").Elements("Zone").FirstOrDefault()?.Value ?? Zones[i].Replace('_', ' '));
+                builder.IsAudioVolumeDecibel = true;
+                builder.IsAudioBass = builder.IsAudioTreble = true;
+                devices.Add(builder.Build());
+            }
+            return devices;
+        }
+
         protected override async Task DoWork(CancellationToken cancellationToken)
         {
             var attributes = Variables.OfType<YamahaReceiverVariable>().Select(x => x.Attribute.ToString()).ToArray();

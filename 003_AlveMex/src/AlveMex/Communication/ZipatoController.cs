@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using AlveMex.AutoGen.Objects;
 using AlveMex.Data;
 using AlveMex.Net.Connectivity;
 using AlveMex.Net.Http;
@@ -50,6 +51,11 @@ namespace AlveMex.Communication
         /// Attribute uuid by endpoint uuid and attribute name.
         /// </summary>
         readonly Dictionary<string, string> _attributes = new Dictionary<string, string>();
+
+        /// <summary>
+        /// Endpoint name by endpoint uuid.
+        /// </summary>
+        readonly Dictionary<string, string> _endpoints = new Dictionary<string, string>();
 
         public new AlveMex.Data.ZipatoClient Data => base.Data as AlveMex.Data.ZipatoClient;
 
@@ -207,6 +213,7 @@ namespace AlveMex.Communication
         async Task LoadAttributes(CancellationToken cancellationToken)
         {
             _attributes.Clear();
+            _endpoints.Clear();
             var attributes = await Send(HttpMethod.Get, "attributes/full?endpoint=true&definition=true", null, cancellationToken) as JArray;
             foreach (JObject attribute in attributes?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
             {
@@ -214,8 +221,40 @@ namespace AlveMex.Communication
                 string endpoint = (string)attribute["endpoint"]?["uuid"];
                 string name = (string)attribute["definition"]?["name"] ?? (string)attribute["name"];
                 if (uuid != null && endpoint != null && name != null)
+                {
                     _attributes[Key(endpoint, name)] = uuid;
+                    _endpoints[endpoint] = (string)attribute["endpoint"]["name"] ?? endpoint;
+                }
             }
+        }
+
+        /// <summary>
+        /// One device per endpoint, its capabilities from the attribute names the generator reads.
+        /// </summary>
+        internal override Task<IEnumerable<AlveMex.Data.Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
+        {
+            var devices = new List<AlveMex.Data.Device>();
+            foreach (var endpoint in _endpoints)
+            {
+                bool Has(string name) => _attributes.ContainsKey(Key(endpoint.Key, name));
+                devices.Add(new DeviceBuilder(endpoint.Key)
+                {
+                    Name = endpoint.Value,
+                    IsSwitch = Has("STATE") || Has("LEVEL"),
+                    IsSwitchLevel = Has("LEVEL") || Has("POSITION"),
+                    IsWindowShade = Has("POSITION"),
+                    IsColorControl = Has("RGB"),
+                    IsColorTemperature = Has("TEMPERATURE"),
+                    IsRelativeHumidityMeasurement = Has("HUMIDITY"),
+                    IsIlluminanceMeasurement = Has("LUMINANCE"),
+                    IsTemperatureMeasurement = Has(ZipatoTemperatureAttributes.TemperatureC) || Has(ZipatoTemperatureAttributes.ActualTemp),
+                    IsThermostatCoolingSetpoint = Has(ZipatoTemperatureAttributes.CoolingTarget),
+                    IsThermostatHeatingSetpoint = Has(ZipatoTemperatureAttributes.HeatingTarget),
+                    IsThermostatMode = Has("DISABLED"),
+                    IsSecuritySystem = Has("MODE")
+                }.Build());
+            }
+            return Task.FromResult<IEnumerable<AlveMex.Data.Device>>(devices);
         }
 
         static string Key(string endpoint, string attribute) => endpoint + "/" + attribute;
