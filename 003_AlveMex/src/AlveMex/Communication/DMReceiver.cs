@@ -164,7 +164,10 @@ namespace AlveMex.Communication
                 string power = status.SelectValue($"/rx/cmd[1]/zone{zone}/text()");
                 if (power != null)
                     Set($"zone{zone}_power", power.Equals("ON", StringComparison.OrdinalIgnoreCase) ? "on" : "standby");
-                Set($"zone{zone}_volume", status.SelectValue($"/rx/cmd[2]/zone{zone}/volume/text()"));
+                string volume = status.SelectValue($"/rx/cmd[2]/zone{zone}/volume/text()");
+                Set($"zone{zone}_volume", volume);
+                if (volume != null)
+                    _zones[zone - 1].SetVolumeLevel(double.Parse(volume, CultureInfo.InvariantCulture));
                 string mute = status.SelectValue($"/rx/cmd[3]/zone{zone}/text()");
                 if (mute != null)
                     Set($"zone{zone}_mute", mute.Equals("on", StringComparison.OrdinalIgnoreCase) ? "true" : "false");
@@ -230,7 +233,7 @@ namespace AlveMex.Communication
 
         /// <summary>
         /// A zone's player shows the zone's state as its NetAudioSource computes it (the network
-        /// player or tuner while the zone listens to one), with the zone's volume and source.
+        /// player or tuner while the zone listens to one), with the zone's volume in percent and its source.
         /// </summary>
         string GetPlayerValue(string name)
         {
@@ -242,7 +245,7 @@ namespace AlveMex.Communication
             switch (field)
             {
                 case "power": return player.GetPowerMode();
-                case "volume": return Get($"zone{zone}_volume");
+                case "volume": return player.GetVolumePercent();
                 case "mute": return player.GetPowerFlag();
                 case "source": return net ? _netAudio.network_player_source : Get($"zone{zone}_source");
                 case "track": return player.GetPrimaryLine();
@@ -292,7 +295,14 @@ namespace AlveMex.Communication
                     await SendCommand((prefix ?? "ZM") + (value == "on" ? "ON" : "OFF"), cancellationToken);
                     break;
                 case "volume":
-                    await SendCommand((prefix ?? "MV") + ToReceiverVolume(value, zone == 1), cancellationToken);
+                    string decibel = value;
+                    if (name.Contains("_player_"))
+                    {
+                        // The player's volume is a percent of the 98 dB from -80 dB up (as its NetAudioSource computes it).
+                        _zones[zone - 1].SetVolumeLevel(double.Parse(value.Replace(',', '.'), CultureInfo.InvariantCulture) * 98d / 100d - 80d);
+                        decibel = _zones[zone - 1].GetVolumeLevel().ToString(CultureInfo.InvariantCulture);
+                    }
+                    await SendCommand((prefix ?? "MV") + ToReceiverVolume(decibel, zone == 1), cancellationToken);
                     break;
                 case "mute":
                     await SendCommand((prefix ?? "") + "MU" + (value == "true" ? "ON" : "OFF"), cancellationToken);

@@ -101,7 +101,7 @@ namespace AlveMex.Communication
         }
 
         /// <summary>
-        /// Volume is read in the decibel-valued attribute, which is separate from the one
+        /// Volume is the zone's percent, an attribute separate from the decibel one
         /// CreateVolumeDecibelVariable uses.
         /// </summary>
         protected override AlveMex.Data.BaseDeviceVariable CreateVolumeVariable(Device device)
