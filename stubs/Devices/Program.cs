@@ -11,7 +11,7 @@ namespace AlveMex.Devices
         {
             if (args.Length < 2 || !int.TryParse(args[1], out int port))
             {
-                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json], sonos [ssdpPort], hubitat [appId] [token], harmony, homeseer [user] [password], wemo [ssdpPort], knx [group=value ...], rtsp, cast [mdnsPort], onvif [name], mediaserver [ssdpPort], heos, denon");
+                Console.Error.WriteLine("usage: Devices <mode> <port>   modes: mqtt, homeassistant [token] [states.json], sonos [ssdpPort], hubitat [appId] [token], harmony, homeseer [user] [password], wemo [ssdpPort], knx [group=value ...], rtsp, cast [mdnsPort], onvif [name], mediaserver [ssdpPort], heos, denon, webos [wakePort]");
                 return 2;
             }
 
@@ -44,6 +44,7 @@ namespace AlveMex.Devices
                 case "mediaserver": await MediaServer.RunAsync(port, args.Length > 2 ? int.Parse(args[2]) : 1900, stop.Token); return 0;
                 case "heos": await HeosSpeaker.RunAsync(port, stop.Token); return 0;
                 case "denon": await DenonReceiver.RunAsync(port, stop.Token); return 0;
+                case "webos": await WebOSTV.RunAsync(port, args.Length > 2 ? int.Parse(args[2]) : 7, stop.Token); return 0;
                 default:
                     Console.Error.WriteLine("unknown mode: " + args[0]);
                     return 2;

@@ -24,6 +24,9 @@ namespace AlveMex.HeadlessHost
             // Searches (SSDP M-SEARCH, ONVIF probe) go to this machine unless the preferences name another address.
             if (Xamarin.Essentials.Preferences.Get("SsdpAddress", (string)null) == null)
                 AlveMex.Settings.AppSettings.SsdpAddress = "127.0.0.1";
+            // So do wake-on-LAN packets.
+            if (Xamarin.Essentials.Preferences.Get("WakeOnLanAddress", (string)null) == null)
+                AlveMex.Settings.AppSettings.WakeOnLanAddress = "127.0.0.1";
             // So do mDNS queries (the preference the Zeroconf stand-in reads).
             if (Xamarin.Essentials.Preferences.Get("MdnsAddress", (string)null) == null)
                 Xamarin.Essentials.Preferences.Set("MdnsAddress", "127.0.0.1");

@@ -440,6 +440,11 @@ namespace AlveMex.Communication
         }
 
         /// <summary>
+        /// A write the source sends without a connection (e.g. the wake-up of a device that is off).
+        /// </summary>
+        protected virtual bool CanSetVariableWithoutConnection(BaseDeviceVariable variable, string value) => false;
+
+        /// <summary>
         /// This function runs SetVariableFromView in a thread safe manner (context specific).
         /// e.g. HomeKit implementation blocks all calls to SetVariableFromView because we can only make one request to HomeKit at a time.
         /// </summary>
@@ -455,7 +460,7 @@ namespace AlveMex.Communication
                 // A failed connect here drops the command silently with no exception. Queued write
                 // requests are told to re-raise their value so the view shows the device value
                 // again.
-                if (!_connected)
+                if (!_connected && !CanSetVariableWithoutConnection(variable, value))
                 {
                     // It's not ok to wait for _currentConnectTask as that would mean
                     // that the user would have to wait some seconds for the command

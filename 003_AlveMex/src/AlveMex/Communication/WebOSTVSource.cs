@@ -95,6 +95,11 @@ namespace AlveMex.Communication
         {
             await ConnectSockets(true, cancellationToken);
             SetVariables("Switch", "On");
+
+            // The inputs the TV lists, by the app id InputSource shows and launches.
+            JObject inputs = await Request("ssap://tv/getExternalInputList", null, cancellationToken);
+            foreach (var variable in Variables.OfType<WebOSTVVariable>().Where(x => x.Attribute == "SupportedInputSources"))
+                variable.SetVariable(inputs["devices"]?.Select(x => (string)x["appId"]).ToArray());
         }
 
         protected override async Task Disconnect(CancellationToken cancellationToken)
@@ -140,6 +145,15 @@ namespace AlveMex.Communication
             }
 
             await Task.Delay(3000, cancellationToken);
+        }
+
+        /// <summary>
+        /// Power on is the wake packet, sent while the TV is off and so not connected.
+        /// </summary>
+        protected override bool CanSetVariableWithoutConnection(BaseDeviceVariable variable, string value)
+        {
+            string attribute = ((WebOSTVVariable)variable).Attribute;
+            return attribute == "Switch" && value == "On" || attribute == "MediaCommand" && (value == "PowerOn" || value == "PowerToggle");
         }
 
         protected override async Task SetVariableFromView(BaseDeviceVariable variable, string value, CancellationToken cancellationToken)

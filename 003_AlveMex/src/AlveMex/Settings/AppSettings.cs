@@ -26,6 +26,8 @@ namespace AlveMex.Settings
 		private const string BusinessEditionKey = "BusinessEdition";
 		private const string SsdpAddressKey = "SsdpAddress";
 		private const string SsdpPortKey = "SsdpPort";
+		private const string WakeOnLanAddressKey = "WakeOnLanAddress";
+		private const string WakeOnLanPortKey = "WakeOnLanPort";
 		private const string FtpServerKey = "FtpServer";
 
 		/// <summary>
@@ -180,6 +182,29 @@ namespace AlveMex.Settings
 			get
 			{
 				return Preferences.Get(SsdpPortKey, int.Parse(AlveMex.Net.Upnp.UpnpDiscovery.MulticastPort));
+			}
+		}
+
+		/// <summary>
+		/// Where a wake-on-LAN packet given no address is sent; the limited broadcast address when nothing has been stored.
+		/// </summary>
+		public static string WakeOnLanAddress
+		{
+			get
+			{
+				return Preferences.Get(WakeOnLanAddressKey, AlveMex.Net.Udp.WakeOnLan.BroadcastAddress.ToString());
+			}
+			set
+			{
+				Preferences.Set(WakeOnLanAddressKey, value);
+			}
+		}
+
+		public static int WakeOnLanPort
+		{
+			get
+			{
+				return Preferences.Get(WakeOnLanPortKey, AlveMex.Net.Udp.WakeOnLan.Port);
 			}
 		}
 

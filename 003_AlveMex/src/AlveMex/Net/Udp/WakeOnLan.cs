@@ -12,7 +12,9 @@ internal static class WakeOnLan
     /// <summary>
     /// 4294967295 is 0xFFFFFFFF, the limited broadcast address 255.255.255.255.
     /// </summary>
-    private static readonly IPAddress BroadcastAddress = new IPAddress(4294967295L);
+    internal static readonly IPAddress BroadcastAddress = new IPAddress(4294967295L);
+
+    internal const int Port = 7;
 
     public static async Task Send(string macAddress, string address, int? port)
     {
@@ -22,8 +24,8 @@ internal static class WakeOnLan
 
     public static async Task SendMagicPacket(byte[] magicPacket, string address, int? port)
     {
-        var ipAddress = address != null ? IPAddress.Parse(address) : BroadcastAddress;
-        var targetPort = port.HasValue ? port.Value : 7;
+        var ipAddress = IPAddress.Parse(address ?? AlveMex.Settings.AppSettings.WakeOnLanAddress);
+        var targetPort = port.HasValue ? port.Value : AlveMex.Settings.AppSettings.WakeOnLanPort;
 
         using (var client = new UdpClient())
         {
