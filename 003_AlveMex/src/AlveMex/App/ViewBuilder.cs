@@ -227,6 +227,10 @@ namespace AlveMex.App
             SetNullable(page, PageAttachedProperties.IsNavigationBarVisibleProperty, data.IsNavigationBarVisible.ToBoolean());
             SetNullable(page, PageAttachedProperties.IsSafeAreaEnabledProperty, data.IsSafeAreaEnabled.ToBoolean());
 
+            // The app-bar buttons are the page's tool bar items, the secondary ones in its overflow menu.
+            AddToolbarItems(page, data.PrimaryCommands, ToolbarItemOrder.Primary);
+            AddToolbarItems(page, data.SecondaryCommands, ToolbarItemOrder.Secondary);
+
             // A page shown in a tab takes the tab's title and icon.
             if (tab != null)
             {
@@ -235,6 +239,18 @@ namespace AlveMex.App
                 if (!string.IsNullOrEmpty(tab.Icon))
                     page.IconImageSource = ImageSourceCreator.CreateProjectIcon(tab.Icon);
                 AddTriggers(controller, tab.Triggers);
+            }
+        }
+
+        private void AddToolbarItems(Page page, IEnumerable<Data.AppBarButton> buttons, ToolbarItemOrder order)
+        {
+            foreach (var button in buttons ?? Enumerable.Empty<Data.AppBarButton>())
+            {
+                var controller = new AppBarButtonController();
+                Register(controller, button);
+                SetDefaults(controller, button);
+                controller.ToolbarItem.Order = order;
+                page.ToolbarItems.Add(controller.ToolbarItem);
             }
         }
 
