@@ -184,7 +184,6 @@ namespace AlveMex.Communication
                 request.Content = new StringContent(body.ToString(Newtonsoft.Json.Formatting.None), Encoding.UTF8, "application/json");
                 await Send(request, cancellationToken);
             }
-            GetDevice(objectKey.StartsWith("shared.") ? "device." + objectKey.Substring(7) : objectKey)?.LoadObjectData(objectKey, data);
         }
 
         /// <summary>
