@@ -3,9 +3,10 @@
 // the session sign-in with the account's e-mail and password and two-step verification (the code is printed on this
 // console), the session's user id and transport URL, app_launch with a structure, a thermostat (device. and shared.),
 // a temperature sensor (kryptonite.) and a camera (quartz.), /v5/put merging a change into an object, and the camera
-// sign-in (a cookie) with its cue points.
+// sign-in (a cookie) with its cue points (its images, get_image, are not served here).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
@@ -128,7 +129,7 @@ namespace AlveMex.Devices
                 return CloudReply.Text("no such camera", 404);
             if (request.Path == "/get_cuepoint")
             {
-                long start = long.Parse(request.Arg("start_time")), end = long.Parse(request.Arg("end_time"));
+                long start = (long)double.Parse(request.Arg("start_time"), CultureInfo.InvariantCulture), end = (long)double.Parse(request.Arg("end_time"), CultureInfo.InvariantCulture);
                 var points = new JsonArray();
                 for (long time = start - start % 3600 + 1800, n = 0; time < end; time += 3600, n++)
                     if (time >= start)

@@ -1,7 +1,7 @@
-// Stand-in for Netatmo's cloud (api.netatmo.com) and the camera address its home data names (prodvpn-eu-1.netatmo.net):
-// the OAuth authorize page and token endpoint, the energy home (a thermostat and a radiator valve in two rooms, with a
-// weekly schedule) with its status, a weather station with an outdoor module, the security home with a camera, and the
-// thermostat commands setroomthermpoint and setthermmode, which change the rooms kept in memory.
+// Stand-in for Netatmo's cloud (api.netatmo.com): the OAuth authorize page and token endpoint, the energy home (a
+// thermostat and a radiator valve in two rooms, with a weekly schedule) with its status, a weather station with an
+// outdoor module, the security home with a camera (its vpn_url, the camera's own address, is not answered: no video is
+// served here), and the thermostat commands setroomthermpoint and setthermmode, which change the rooms kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,12 +34,10 @@ namespace AlveMex.Devices
         /// <summary>The home's mode: schedule, away or hg (frost guard).</summary>
         string thermMode = "schedule";
 
-        public override string[] Hosts => new[] { "api.netatmo.com", VpnHost };
+        public override string[] Hosts => new[] { "api.netatmo.com" };
 
         public override Task<CloudReply> Handle(CloudRequest request)
         {
-            if (request.Host == VpnHost)
-                return Task.FromResult(Camera(request));
             if (request.Method == "GET" && request.Path == "/oauth2/authorize")
                 return Task.FromResult(Authorize(request));
             if (request.Method == "POST" && request.Path == "/oauth2/token")
@@ -205,13 +203,5 @@ namespace AlveMex.Devices
                 }),
             }),
         };
-
-        /// <summary>The camera's own address: its live playlist (the stream is not served here).</summary>
-        CloudReply Camera(CloudRequest request)
-        {
-            if (request.Path.EndsWith("/live/index.m3u8"))
-                return CloudReply.Text("#EXTM3U\n#EXT-X-VERSION:3\n#EXT-X-TARGETDURATION:2\n#EXT-X-MEDIA-SEQUENCE:0\n", 200, "application/vnd.apple.mpegurl");
-            return null;
-        }
     }
 }
