@@ -112,6 +112,8 @@ namespace AlveMex.Tests
             Assert.True(await cloud.CloudSays("POST https://home.nest.com/api/0.1/user/5100123/app_launch -> 200"), cloud.CloudOutput);
 
             await PageFollowsCommand(cloud, project, "21°", "18.5°", "Heat to 22", "POST https://frontdoor.transport.home.nest.com/v5/put -> 200 shared.09AA01AC1713045T {\"target_change_pending\":true,\"target_temperature\":22", "22°");
+            // The put's answer is not read back into the thermostat as a whole object.
+            Assert.DoesNotContain("Toast:", cloud.HostOutput);
         }
 
         [Fact]
