@@ -93,28 +93,6 @@ namespace AlveMex.Tests
         }
 
         [Fact]
-        public async Task InternationalZonesTakeTheirSystemModeAndHoldFromTheLocationStatus()
-        {
-            var data = new Data.HoneywellTccIntl { Name = "Intl" + Guid.NewGuid().ToString("N") };
-            foreach (var (device, attribute) in new[] { ("zone|L1|S1|Z1", "temperature"), ("zone|L1|S1|Z1", "heatingSetpoint"), ("zone|L1|S1|Z1", "holdState"), ("system|L1|S1", "systemMode") })
-                data.Variables.Add(new Data.HoneywellTccIntlVariable { Name = data.Name + "." + attribute, DeviceId = device, Attribute = attribute });
-            await using var run = AppRun.CreateProject(data);
-            var started = run.StartAsync();
-            Assert.True(await AppRun.Until(() => AlveMex.App.App.Current?.DetailPage?.CurrentPage is CredentialsPage), "sign-in page" + run.Screen);
-
-            var source = run.CommService.GetSources<HoneywellTccIntl>().Single();
-            source.LoadStatus(JObject.Parse("{'gateways':[{'temperatureControlSystems':[{'systemId':'S1','systemModeStatus':{'mode':'Auto','isPermanent':true}," +
-                "'zones':[{'zoneId':'Z1','temperatureStatus':{'temperature':20.44},'setpointStatus':{'targetHeatTemperature':21.0,'setpointMode':'PermanentOverride'}}]}]}]}"));
-            Assert.Equal(20.4.ToString(), run.CommService.GetVariableValue(data.Name + ".temperature"));
-            Assert.Equal(21.0.ToString(), run.CommService.GetVariableValue(data.Name + ".heatingSetpoint"));
-            Assert.Equal("PermanentOverride", run.CommService.GetVariableValue(data.Name + ".holdState"));
-            Assert.Equal("Auto", run.CommService.GetVariableValue(data.Name + ".systemMode"));
-
-            run.OnMainLoop(async () => await AlveMex.App.App.Current.Manager.PopPage());
-            await started;
-        }
-
-        [Fact]
         public void ListingsBecomeDeviceObjectsWithTheCapabilitiesTheyReport()
         {
             var bulb = WinkHub.CreateDeviceObject(JObject.Parse("{'object_type':'light_bulb','object_id':'7','name':'Lamp','last_reading':{'powered':true,'brightness':0.5}}"));

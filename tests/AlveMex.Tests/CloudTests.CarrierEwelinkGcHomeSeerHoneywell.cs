@@ -29,5 +29,91 @@ namespace AlveMex.Tests
             Assert.True(await cloud.ShowsAsync("ExtendedLabel \"70"), cloud.HostOutput);
             Directory.Delete(project.ProjectPath, true);
         }
+
+        [Fact]
+        public async Task TotalConnectComfortSignsInListsItsThermostatsAndSetsAHeatSetpoint()
+        {
+            var project = Project(new[] { "Downstairs.Temperature", "Downstairs.HeatingSetpoint" }, "Warmer", "Downstairs.HeatingSetpoint", "70");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Honeywell", "2", "tap Save");
+            Assert.True(await cloud.ShowsAsync("CredentialsPage"), cloud.HostOutput);
+            cloud.Type("set 5 alvemex@example.com", "set 7 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: Invalid username or password"), cloud.HostOutput);
+            cloud.Type("OK", "set 7 secret", "tap Save");
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Upstairs\""), cloud.CloudOutput);
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"71"), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"68", cloud.HostOutput);
+            cloud.Type("tap Warmer");
+            Assert.True(await cloud.CloudSays("111 thermostat {\"heatSetpoint\":{\"value\":70.0,\"status\":\"Temporary\"}}"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"70"), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
+        public async Task TotalConnectComfortThermostatSignsInAtTheStartAndSetsItsFan()
+        {
+            var source = new Data.HoneywellTccThermostat { Name = "Hall", DeviceID = "112" };
+            source.Variables.Add(new Data.HoneywellTccThermostatVariable { Name = "Hall.Temperature", Attribute = Data.HoneywellTccThermostatAttribute.indoor_temperature });
+            source.Variables.Add(new Data.HoneywellTccThermostatVariable { Name = "Hall.Fan", Attribute = Data.HoneywellTccThermostatAttribute.fan_mode });
+            var project = Project(new[] { "Hall.Temperature", "Hall.Fan" }, "Fan on", "Hall.Fan", "On", source);
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            // The host reads its first line once the start is done, which waits for this sign-in, or after 30 s.
+            Assert.True(await cloud.ShowsAsync("CredentialsPage \"Honeywell TCC Thermostat\"", 45000), cloud.HostOutput);
+            cloud.Type("set 5 alvemex@example.com", "set 7 secret", "tap Save");
+            Assert.True(await cloud.CloudSays("GET https://tccna.honeywell.com/WebApi/api/locations -> 200"), cloud.CloudOutput);
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"69"), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"Auto\"", cloud.HostOutput);
+            cloud.Type("tap \"Fan on\"");
+            Assert.True(await cloud.CloudSays("112 fan {\"mode\":\"On\"}"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
+        public async Task TotalConnectComfortIntlSignsInListsItsZonesAndHoldsASetpoint()
+        {
+            var project = Project(new[] { "Living.Temperature", "Living.HeatingSetpoint" }, "Warmer", "Living.HeatingSetpoint", "22.5");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Honeywell", "3", "tap Save");
+            Assert.True(await cloud.ShowsAsync("CredentialsPage"), cloud.HostOutput);
+            cloud.Type("set 5 alvemex@example.com", "set 7 secret", "tap Save");
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"HotWater\""), cloud.CloudOutput);
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Living\""));
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"20.5"), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"21", cloud.HostOutput);
+            cloud.Type("tap Warmer");
+            Assert.True(await cloud.CloudSays("temperatureZone 3432521 {\"HeatSetpointValue\":22.5,\"SetpointMode\":\"PermanentOverride\""), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"22.5"), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
+        public async Task LyricSignsInOnItsPageListsItsThermostatAndSetsAHeatSetpoint()
+        {
+            var project = Project(new[] { "Hallway.Temperature", "Hallway.HeatingSetpoint" }, "Warmer", "Hallway.HeatingSetpoint", "71");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Honeywell", "1", "browse http://oauth-redirect.example/oauth/lyric?code=wrong");
+            Assert.True(await cloud.HostSays("Toast: Invalid username or password"), cloud.HostOutput);
+            cloud.Type("tap Honeywell", "1", "browse");
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Hallway\""), cloud.CloudOutput);
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"70"), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"68", cloud.HostOutput);
+            cloud.Type("tap Warmer");
+            Assert.True(await cloud.CloudSays("LCC-00D02DB6B5C1 {\"mode\":\"Heat\",\"autoChangeoverActive\":false,\"heatSetpoint\":71.0,"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"71"), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
     }
 }
