@@ -19,7 +19,7 @@ namespace AlveMex.Devices
             public DateTime LastChange = DateTime.UtcNow;
         }
 
-        static readonly object gate = new object();
+        internal static readonly object gate = new object();
         static readonly List<HsDevice> devices = new List<HsDevice>
         {
             new HsDevice { Ref = 101, Name = "Lamp", Value = 0, Status = "Off", Image = "/images/HomeSeer/status/off.gif" },
@@ -51,7 +51,7 @@ namespace AlveMex.Devices
             return Http.Reply(context.Response, 200, answer.ToJsonString(), "application/json");
         }
 
-        static JsonObject Answer(System.Collections.Specialized.NameValueCollection query)
+        internal static JsonObject Answer(System.Collections.Specialized.NameValueCollection query)
         {
             int.TryParse(query["ref"], out int reference);
             var device = devices.FirstOrDefault(d => d.Ref == reference);
