@@ -115,5 +115,52 @@ namespace AlveMex.Tests
             Assert.True(await cloud.ShowsAsync("ExtendedLabel \"71"), cloud.HostOutput);
             Directory.Delete(project.ProjectPath, true);
         }
+
+        [Fact]
+        public async Task EwelinkSignsInInItsRegionListsItsSwitchesAndSwitchesOne()
+        {
+            var project = Project(new[] { "HallLamp.Switch", "Kitchen2.Switch" }, "Hall on", "HallLamp.Switch", "On");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap eWeLink", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: Wrong account or password"), cloud.HostOutput);
+            // The account is in another region than the default: the sign-in is sent again there.
+            Assert.True(await cloud.CloudSays("POST https://us-apia.coolkit.cc/v2/user/login -> 200 error 10004"), cloud.CloudOutput);
+            cloud.Type("OK", "tap eWeLink", "set 5 alvemex@example.com", "set 7 secret", "tap Save");
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Kitchen2\""), cloud.CloudOutput);
+            Assert.Contains("Name=\"HallLamp\"", File.ReadAllText(Path.Combine(project.ProjectPath, "Devices.xml")));
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
+            Assert.DoesNotContain("ExtendedLabel \"On\"", cloud.HostOutput);
+            cloud.Type("tap \"Hall on\"");
+            Assert.True(await cloud.CloudSays("POST https://eu-apia.coolkit.cc/v2/device/thing/status -> 200 1000a1b2c3 {\"switch\":\"on\"}"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
+        public async Task HomeSeerThroughMyHSShowsItsDevicesAndSetsOne()
+        {
+            // Without a host name the source goes through MyHS; its devices are variables of their own.
+            var source = new Data.HomeSeerClient { Name = "HomeSeer", Username = "alvemex@example.com", Password = "secret", EnableMyHS = true, RefreshRate = 1000 };
+            source.Variables.Add(new Data.HomeSeerVariable { Name = "HomeSeer.Lamp", Identifier = 101, Attribute = "label" });
+            source.Variables.Add(new Data.HomeSeerVariable { Name = "HomeSeer.Temperature", Identifier = 102, Attribute = "label" });
+            source.Variables.Add(new Data.HomeSeerVariable { Name = "HomeSeer.LampValue", Identifier = 101, Attribute = "value" });
+            var project = Project(new[] { "HomeSeer.Lamp", "HomeSeer.Temperature" }, "Lamp on", "HomeSeer.LampValue", "100", source);
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"21.5 C\"", cloud.HostOutput);
+            cloud.Type("tap \"Lamp on\"");
+            Assert.True(await cloud.CloudSays("GET https://connected2.homeseer.com/JSON -> 200 controldevicebyvalue ref 101 value 100"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+
+            // Add Device offers it with the same entries; a wrong password is refused there.
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap HomeSeer", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: HomeSeer: error, invalid user or password"), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
     }
 }
