@@ -61,7 +61,10 @@ namespace AlveMex.Devices
                 {
                     var change = request.Json.AsObject();
                     if (parts.Length == 3 && change["mode"] != null)
-                        status["mode"] = config["mode"] = (string)change["mode"];
+                    {
+                        status["mode"] = (string)change["mode"];
+                        config["mode"] = (string)change["mode"];
+                    }
                     else if (parts.Length == 5 && parts[3] == "zones" && Zone(status, parts[4]) is JsonObject zone)
                     {
                         // A setpoint or an activity holds the zone; hold "off" goes back to the program.
