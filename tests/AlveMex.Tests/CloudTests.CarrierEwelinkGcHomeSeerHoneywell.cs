@@ -5,28 +5,41 @@ using Data = AlveMex.Data;
 
 namespace AlveMex.Tests
 {
-    /// <summary>Carrier, eWeLink, Global Caché's IR database, HomeSeer's remote access, Total Connect Comfort and Lyric.</summary>
+    /// <summary>Carrier, eWeLink, HomeSeer's remote access, Total Connect Comfort and Lyric.</summary>
     public partial class CloudTests
     {
+        /// <summary>The user and password page: a wrong password shows the vendor's error, then the right one is saved.</summary>
+        static async Task SignInOnCredentialsPage(CloudRun cloud, string error)
+        {
+            Assert.True(await cloud.ShowsAsync("CredentialsPage"), cloud.HostOutput);
+            cloud.Type("set 5 alvemex@example.com", "set 7 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: " + error), cloud.HostOutput);
+            cloud.Type("OK", "set 7 secret", "tap Save");
+        }
+
+        /// <summary>The page "Lights" shows the two values; its button's command reaches the stand-in and the page shows the new value.</summary>
+        static async Task PageFollowsItsCommand(CloudRun cloud, string first, string second, string button, string command, string after)
+        {
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + first), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"" + second, cloud.HostOutput);
+            cloud.Type("tap \"" + button + "\"");
+            Assert.True(await cloud.CloudSays(command), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + after), cloud.HostOutput);
+        }
+
         [Fact]
         public async Task CarrierSignsInListsItsZonesAndHoldsANewSetpoint()
         {
-            var project = Project(new[] { "LivingRoom.Temperature", "LivingRoom.HeatingSetpoint" }, "Warmer", "LivingRoom.HeatingSetpoint", "70");
+            var project = Project(new[] { "LivingRoom.Temperature", "LivingRoom.HeatingSetpoint" }, "Warmer", "LivingRoom.HeatingSetpoint", "72");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
             cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap \"Bryant Evolution Connex\"", "set 5 alvemex@example.com", "tap Save");
-            Assert.True(await cloud.ShowsAsync("CredentialsPage"), cloud.HostOutput);
-            cloud.Type("set 5 alvemex@example.com", "set 7 wrong", "tap Save");
-            Assert.True(await cloud.HostSays("Alert: Invalid username or password"), cloud.HostOutput);
-            cloud.Type("OK", "set 7 secret", "tap Save");
+            await SignInOnCredentialsPage(cloud, "Invalid username or password");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"LivingRoom\""), cloud.CloudOutput);
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Bedroom\""));
 
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"68"), cloud.HostOutput);
-            cloud.Type("tap Warmer");
-            Assert.True(await cloud.CloudSays("config/zones/1 {\"htsp\":70.0,\"hold\":\"on\"}"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"70"), cloud.HostOutput);
+            await PageFollowsItsCommand(cloud, "70°", "68", "Warmer", "config/zones/1 {\"htsp\":72.0,\"hold\":\"on\"}", "72");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -37,18 +50,10 @@ namespace AlveMex.Tests
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
             cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Honeywell", "2", "tap Save");
-            Assert.True(await cloud.ShowsAsync("CredentialsPage"), cloud.HostOutput);
-            cloud.Type("set 5 alvemex@example.com", "set 7 wrong", "tap Save");
-            Assert.True(await cloud.HostSays("Alert: Invalid username or password"), cloud.HostOutput);
-            cloud.Type("OK", "set 7 secret", "tap Save");
+            await SignInOnCredentialsPage(cloud, "Invalid username or password");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Upstairs\""), cloud.CloudOutput);
 
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"71"), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"68", cloud.HostOutput);
-            cloud.Type("tap Warmer");
-            Assert.True(await cloud.CloudSays("111 thermostat {\"heatSetpoint\":{\"value\":70.0,\"status\":\"Temporary\"}}"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"70"), cloud.HostOutput);
+            await PageFollowsItsCommand(cloud, "71", "68", "Warmer", "111 thermostat {\"heatSetpoint\":{\"value\":70.0,\"status\":\"Temporary\"}}", "70");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -66,12 +71,7 @@ namespace AlveMex.Tests
             cloud.Type("set 5 alvemex@example.com", "set 7 secret", "tap Save");
             Assert.True(await cloud.CloudSays("GET https://tccna.honeywell.com/WebApi/api/locations -> 200"), cloud.CloudOutput);
 
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"69"), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"Auto\"", cloud.HostOutput);
-            cloud.Type("tap \"Fan on\"");
-            Assert.True(await cloud.CloudSays("112 fan {\"mode\":\"On\"}"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            await PageFollowsItsCommand(cloud, "69", "Auto\"", "Fan on", "112 fan {\"mode\":\"On\"}", "On\"");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -82,17 +82,11 @@ namespace AlveMex.Tests
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
             cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Honeywell", "3", "tap Save");
-            Assert.True(await cloud.ShowsAsync("CredentialsPage"), cloud.HostOutput);
-            cloud.Type("set 5 alvemex@example.com", "set 7 secret", "tap Save");
+            await SignInOnCredentialsPage(cloud, "Invalid username or password");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"HotWater\""), cloud.CloudOutput);
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Living\""));
 
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"20.5"), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"21", cloud.HostOutput);
-            cloud.Type("tap Warmer");
-            Assert.True(await cloud.CloudSays("temperatureZone 3432521 {\"HeatSetpointValue\":22.5,\"SetpointMode\":\"PermanentOverride\""), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"22.5"), cloud.HostOutput);
+            await PageFollowsItsCommand(cloud, "20.5", "21", "Warmer", "temperatureZone 3432521 {\"HeatSetpointValue\":22.5,\"SetpointMode\":\"PermanentOverride\"", "22.5");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -107,12 +101,7 @@ namespace AlveMex.Tests
             cloud.Type("tap Honeywell", "1", "browse");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Hallway\""), cloud.CloudOutput);
 
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"70"), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"68", cloud.HostOutput);
-            cloud.Type("tap Warmer");
-            Assert.True(await cloud.CloudSays("LCC-00D02DB6B5C1 {\"mode\":\"Heat\",\"autoChangeoverActive\":false,\"heatSetpoint\":71.0,"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"71"), cloud.HostOutput);
+            await PageFollowsItsCommand(cloud, "70", "68", "Warmer", "LCC-00D02DB6B5C1 {\"mode\":\"Heat\",\"autoChangeoverActive\":false,\"heatSetpoint\":71.0,", "71");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -130,12 +119,8 @@ namespace AlveMex.Tests
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Kitchen2\""), cloud.CloudOutput);
             Assert.Contains("Name=\"HallLamp\"", File.ReadAllText(Path.Combine(project.ProjectPath, "Devices.xml")));
 
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
-            Assert.DoesNotContain("ExtendedLabel \"On\"", cloud.HostOutput);
-            cloud.Type("tap \"Hall on\"");
-            Assert.True(await cloud.CloudSays("POST https://eu-apia.coolkit.cc/v2/device/thing/status -> 200 1000a1b2c3 {\"switch\":\"on\"}"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            // Both are off: "On" shows only after the command.
+            await PageFollowsItsCommand(cloud, "Off\"", "Off\"", "Hall on", "POST https://eu-apia.coolkit.cc/v2/device/thing/status -> 200 1000a1b2c3 {\"switch\":\"on\"}", "On\"");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -150,12 +135,7 @@ namespace AlveMex.Tests
             var project = Project(new[] { "HomeSeer.Lamp", "HomeSeer.Temperature" }, "Lamp on", "HomeSeer.LampValue", "100", source);
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"21.5 C\"", cloud.HostOutput);
-            cloud.Type("tap \"Lamp on\"");
-            Assert.True(await cloud.CloudSays("GET https://connected2.homeseer.com/JSON -> 200 controldevicebyvalue ref 101 value 100"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            await PageFollowsItsCommand(cloud, "Off\"", "21.5 C\"", "Lamp on", "GET https://connected2.homeseer.com/JSON -> 200 controldevicebyvalue ref 101 value 100", "On\"");
 
             // Add Device offers it with the same entries; a wrong password is refused there.
             cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap HomeSeer", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");
