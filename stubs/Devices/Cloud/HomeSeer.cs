@@ -16,12 +16,17 @@ namespace AlveMex.Devices
             if (request.Path != "/JSON")
                 return Task.FromResult<CloudReply>(null);
             var query = HttpUtility.ParseQueryString(request.Query ?? "");
+            CloudReply reply;
             if (!SignsIn(query["user"], query["pass"]))
-                return Task.FromResult(CloudReply.Json(new JsonObject { ["Response"] = "error, invalid user or password" }));
+            {
+                reply = CloudReply.Json(new JsonObject { ["Response"] = "error, invalid user or password" });
+                reply.Note = "refused: " + query["user"];
+                return Task.FromResult(reply);
+            }
             JsonObject answer;
             lock (HomeSeerServer.gate)
                 answer = HomeSeerServer.Answer(query);
-            var reply = CloudReply.Json(answer);
+            reply = CloudReply.Json(answer);
             reply.Note = query["request"] + (query["ref"] != null ? " ref " + query["ref"] : "") + (query["value"] != null ? " value " + query["value"] : "") + (query["label"] != null ? " label " + query["label"] : "");
             return Task.FromResult(reply);
         }
