@@ -13,6 +13,7 @@ namespace AlveMex.Devices
     sealed class GlobalCache : CloudVendor
     {
         const string Account = "remoteuser";
+        readonly HashSet<string> signedOut = new HashSet<string>();
 
         // brand → type → models (id, name, NEC address)
         static readonly Dictionary<string, Dictionary<string, (string Id, string Name, int Address)[]>> brands = new Dictionary<string, Dictionary<string, (string, string, int)[]>>
@@ -46,10 +47,15 @@ namespace AlveMex.Devices
                     return Task.FromResult(CloudReply.Json(new JsonObject { ["Status"] = "failed", ["Message"] = "Invalid email or password." }));
                 return Task.FromResult(CloudReply.Json(new JsonObject { ["Status"] = "success", ["Account"] = new JsonObject { ["Email"] = Account, ["ApiKey"] = Issue("key-") } }));
             }
-            if (!Valid(request.Arg("apikey")))
-                return Task.FromResult(CloudReply.Json(new JsonObject { ["Message"] = "Invalid API key." }, 401));
+            lock (Gate)
+                if (!Valid(request.Arg("apikey")) || signedOut.Contains(request.Arg("apikey")))
+                    return Task.FromResult(CloudReply.Json(new JsonObject { ["Message"] = "Invalid API key." }, 401));
             if (request.Method == "POST" && path.EndsWith("/account/logout"))
+            {
+                lock (Gate)
+                    signedOut.Add(request.Arg("apikey"));
                 return Task.FromResult(CloudReply.Json(new JsonObject { ["Status"] = "success" }));
+            }
             string[] parts = path.Trim('/').Split('/').Select(Unescape).ToArray();
             if (request.Method != "GET" || parts[0] != "api")
                 return Task.FromResult<CloudReply>(null);
