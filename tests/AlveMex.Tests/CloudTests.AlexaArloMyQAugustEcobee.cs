@@ -9,6 +9,30 @@ namespace AlveMex.Tests
     public partial class CloudTests
     {
         [Fact]
+        public async Task ArloSignsInAtTheStartHearsItsEventStreamAndTurnsTheCameraOff()
+        {
+            var source = new Data.ArloClient { Name = "Arlo" };
+            source.Devices.Add(new Data.Device { Id = "4R0SD17BA1B2C", Name = "HomeBase", DisplayName = "Home Base", Capabilities = "Alarm" });
+            source.Devices.Add(new Data.Device { Id = "5A5178S0A1B2C", Name = "FrontYard", DisplayName = "Front Yard", Capabilities = "Battery\rMotionSensor\rSoundSensor\rSwitch" });
+            var project = Project(new[] { "FrontYard.Switch", "FrontYard.Battery" }, "Camera off", "FrontYard.Switch", "Off", source);
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("set 5 alvemex@example.com", "set 7 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: The username or password is incorrect.", 45000), cloud.HostOutput);
+            cloud.Type("OK", "set 7 secret", "tap Save");
+            // The first pass asks the base station for its cameras, modes and siren; the answers come on the stream.
+            Assert.True(await cloud.CloudSays("GET https://arlo.netgear.com/hmsweb/client/subscribe -> 200"), cloud.CloudOutput);
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"76%\""), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"On\"", cloud.HostOutput);
+            cloud.Type("tap \"Camera off\"");
+            Assert.True(await cloud.CloudSays("cameras/5A5178S0A1B2C {\"privacyActive\":true}"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
         public async Task EcobeeSignsInOnItsPageListsItsThermostatAndSetsItsMode()
         {
             var project = Project(new[] { "Hallway.ThermostatMode", "Hallway.Temperature" }, "Cool", "Hallway.ThermostatMode", "Cool");
