@@ -218,9 +218,38 @@ namespace AlveMex.HeadlessHost
         {
         }
 
-        public override Task ConvertTextToAudio(string text, string filePath, CancellationToken cancellationToken)
+        /// <summary>
+        /// There is no speech engine: the text is written as a WAV file (16 kHz, 16-bit mono, as the
+        /// voice service takes it) of one 80 ms tone a letter, its pitch following the letter, and
+        /// silence for the rest, so the audio's length follows the text.
+        /// </summary>
+        public override async Task ConvertTextToAudio(string text, string filePath, CancellationToken cancellationToken)
         {
-            throw new NotSupportedException("There is no speech engine on this machine.");
+            const int rate = 16000, samplesPerLetter = rate * 80 / 1000;
+            var samples = new MemoryStream();
+            var writer = new BinaryWriter(samples);
+            foreach (char letter in text)
+                for (int i = 0; i < samplesPerLetter; i++)
+                    writer.Write(char.IsLetterOrDigit(letter) ? (short)(8000 * Math.Sin(2 * Math.PI * (200 + 10 * (char.ToLowerInvariant(letter) % 64)) * i / rate)) : (short)0);
+            using (var file = File.Create(filePath))
+            using (var wav = new BinaryWriter(file))
+            {
+                wav.Write("RIFF".ToCharArray());
+                wav.Write(36 + (int)samples.Length);
+                wav.Write("WAVEfmt ".ToCharArray());
+                wav.Write(16);
+                wav.Write((short)1);
+                wav.Write((short)1);
+                wav.Write(rate);
+                wav.Write(rate * 2);
+                wav.Write((short)2);
+                wav.Write((short)16);
+                wav.Write("data".ToCharArray());
+                wav.Write((int)samples.Length);
+                wav.Flush();
+                samples.Position = 0;
+                await samples.CopyToAsync(file, cancellationToken);
+            }
         }
 
         /// <summary>

@@ -9,6 +9,25 @@ namespace AlveMex.Tests
     public partial class CloudTests
     {
         [Fact]
+        public async Task AlexaSignsInAtTheStartAndSendsAVoiceCommandWhoseSpokenAnswerIsPlayed()
+        {
+            // On the phone an Alexa source's devices (its voice commands) come with the project; the id is the command.
+            var source = new Data.AlexaVoiceService { Name = "Alexa" };
+            source.Devices.Add(new Data.Device { Id = "what time is it", Name = "Time", DisplayName = "what time is it", Capabilities = "Scene" });
+            var project = Project(new[] { "Time.Scene" }, "Ask", "Time.Scene", "", source);
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("browse");
+            Assert.True(await cloud.CloudSays("POST https://api.amazon.com/auth/o2/token -> 200", 45000), cloud.CloudOutput);
+            cloud.Type("menu", "tap Lights", "tap Ask");
+            // The command's text is spoken into a WAV (80 ms a letter: 1.2 s), sent with the Recognize event, and the Speak audio played.
+            Assert.True(await cloud.CloudSays("POST https://avs-alexa-na.amazon.com/v20160207/events -> 200 Recognize: 38444 bytes of audio (1.2 s) -> Speak"), cloud.CloudOutput);
+            var played = Regex.Match(cloud.CloudOutput, "-> Speak \".*\" \\((\\d+) bytes\\)").Groups[1].Value;
+            Assert.True(await cloud.HostSays("Audio played: " + played + " bytes"), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
         public async Task ArloSignsInAtTheStartHearsItsEventStreamAndTurnsTheCameraOff()
         {
             var source = new Data.ArloClient { Name = "Arlo" };
