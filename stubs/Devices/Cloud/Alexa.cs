@@ -1,7 +1,7 @@
 // Stand-in for the Alexa Voice Service: Login with Amazon (the sign-in page on www.amazon.com, the token endpoint on
 // api.amazon.com) and the events endpoint of avs-alexa-*.amazon.com. A Recognize event (a multipart body: the event's
 // JSON and the spoken audio, a WAV) is answered as the service does, multipart: a SpeechSynthesizer.Speak directive
-// and the audio of the reply, a WAV (16 kHz, 16-bit mono) as long as its text takes to say.
+// and the audio of the reply (16 kHz, 16-bit mono samples), as long as its text takes to say.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,7 +48,7 @@ namespace AlveMex.Devices
                 ["directive"] = new JsonObject
                 {
                     ["header"] = new JsonObject { ["namespace"] = "SpeechSynthesizer", ["name"] = "Speak", ["messageId"] = Guid.NewGuid().ToString(), ["dialogRequestId"] = (string)header["dialogRequestId"] },
-                    ["payload"] = new JsonObject { ["url"] = "cid:speak-1", ["format"] = "AUDIO_MPEG", ["token"] = Guid.NewGuid().ToString("N") },
+                    ["payload"] = new JsonObject { ["url"] = "cid:speak-1", ["token"] = Guid.NewGuid().ToString("N") },
                 },
             }.ToJsonString());
             Write($"\r\n--{boundary}\r\nContent-Type: application/octet-stream\r\nContent-ID: <speak-1>\r\n\r\n");
@@ -92,26 +92,7 @@ namespace AlveMex.Devices
             return parts;
         }
 
-        /// <summary>A WAV as long as the text takes to say (80 ms a character); what it says is the directive's business.</summary>
-        static byte[] Speech(string text)
-        {
-            const int perLetter = Rate * 80 / 1000;
-            var wav = new MemoryStream();
-            var writer = new BinaryWriter(wav);
-            writer.Write(Encoding.ASCII.GetBytes("RIFF"));
-            writer.Write(36 + text.Length * perLetter * 2);
-            writer.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            writer.Write(16);
-            writer.Write((short)1);
-            writer.Write((short)1);
-            writer.Write(Rate);
-            writer.Write(Rate * 2);
-            writer.Write((short)2);
-            writer.Write((short)16);
-            writer.Write(Encoding.ASCII.GetBytes("data"));
-            writer.Write(text.Length * perLetter * 2);
-            writer.Write(new byte[text.Length * perLetter * 2]);
-            return wav.ToArray();
-        }
+        /// <summary>The reply's audio: as long as its text takes to say (80 ms a character, 16 kHz 16-bit mono samples); what it says is the directive's business.</summary>
+        static byte[] Speech(string text) => new byte[text.Length * Rate * 80 / 1000 * 2];
     }
 }
