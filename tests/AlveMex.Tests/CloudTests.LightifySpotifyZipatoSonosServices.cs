@@ -1,0 +1,62 @@
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Security.Cryptography.X509Certificates;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace AlveMex.Tests
+{
+    /// <summary>Lightify, Zipato, and the Sonos music services that reach a vendor host (Spotify, YouTube Music, Sonos Radio).</summary>
+    public partial class CloudTests
+    {
+        /// <summary>
+        /// The sign-in page a user opens in a browser (the address the host prints): fetched through the stand-in, whose
+        /// answer is the redirect back to the app with the code the user types.
+        /// </summary>
+        private static async Task<string> CodeFromSignInPage(CloudRun cloud, string url)
+        {
+            string proxy = Regex.Match(cloud.CloudOutput, @"cloud proxy on (\S+)").Groups[1].Value;
+            var ca = X509Certificate2.CreateFromPem(File.ReadAllText(Regex.Match(cloud.CloudOutput, @"ca certificate: (\S+)").Groups[1].Value));
+            using var handler = new HttpClientHandler { Proxy = new WebProxy(proxy), AllowAutoRedirect = false };
+            handler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) =>
+            {
+                chain.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+                chain.ChainPolicy.CustomTrustStore.Add(ca);
+                chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                return chain.Build(certificate);
+            };
+            using var client = new HttpClient(handler);
+            using var response = await client.GetAsync(url);
+            return Regex.Match(response.Headers.Location.Query, "code=([^&]+)").Groups[1].Value;
+        }
+
+        [Fact]
+        public async Task LightifyTakesTheCodeTypedListsItsLightsAndSwitchesOne()
+        {
+            var project = Project(new[] { "DeskLamp.Switch", "DeskLamp.Level" }, "Desk on", "DeskLamp.Switch", "On");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            // The code page asks for the code of the sign-in page it opened; a wrong one is refused by the token endpoint.
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap \"Osram Lightify\"", "tap Save", "OK");
+            Assert.True(await cloud.HostSays("Open https://na.lightify-api.com/oauth2/authorize?"), cloud.HostOutput);
+            cloud.Type("set 4 code-wrong", "tap OK");
+            Assert.True(await cloud.HostSays("Toast: Response status code does not indicate success: 400 (BadRequest)."), cloud.HostOutput);
+            int mark = cloud.Mark;
+            cloud.Type("OK", "tap \"Osram Lightify\"", "tap Save", "OK");
+            Assert.True(await cloud.HostSays("Open https://", from: mark), cloud.HostOutput);
+            string url = Regex.Match(cloud.HostOutput.Substring(mark), @"Open (\S+)").Groups[1].Value;
+            cloud.Type("set 4 " + await CodeFromSignInPage(cloud, url), "tap OK");
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""), cloud.CloudOutput);
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"40%\"", cloud.HostOutput);
+            cloud.Type("tap \"Desk on\"");
+            Assert.True(await cloud.CloudSays("PATCH https://na.lightify-api.com/v4/devices/84182600000a0001 -> 200 84182600000a0001 {\"onOff\":\"on\"}"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+    }
+}
