@@ -5,6 +5,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
+using Data = AlveMex.Data;
 
 namespace AlveMex.Tests
 {
@@ -55,6 +56,33 @@ namespace AlveMex.Tests
             Assert.Contains("ExtendedLabel \"40%\"", cloud.HostOutput);
             cloud.Type("tap \"Desk on\"");
             Assert.True(await cloud.CloudSays("PATCH https://na.lightify-api.com/v4/devices/84182600000a0001 -> 200 84182600000a0001 {\"onOff\":\"on\"}"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
+        public async Task ZipatoAsksForItsAccountAtItsStartReadsItsBoxAndSwitchesALamp()
+        {
+            // The box and its endpoints as Add Device saves them.
+            var zipato = new Data.ZipatoClient { Name = "Zipato", SerialNumber = "ZB0000A1B2C3", Version = Data.ZipatoVersion.V3 };
+            zipato.Devices.Add(new Data.Device { Id = "e-lamp", Name = "LivingRoomLamp", Capabilities = "Switch" });
+            zipato.Devices.Add(new Data.Device { Id = "e-sensor", Name = "HallSensor", Capabilities = "TemperatureMeasurement" });
+            var project = Project(new[] { "LivingRoomLamp.Switch", "HallSensor.Temperature" }, "Lamp on", "LivingRoomLamp.Switch", "On", zipato);
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            // The host reads its first line once the project's start (here waiting for the sign-in page) ends or 30 s passed.
+            cloud.Type("show");
+            Assert.True(await cloud.HostSays("CredentialsPage \"Zipato\"", 45000), cloud.HostOutput);
+            cloud.Type("set 5 alvemex@example.com", "set 7 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: Wrong username or password"), cloud.HostOutput);
+            cloud.Type("OK", "set 7 secret", "tap Save");
+            Assert.True(await cloud.CloudSays("GET https://my3.zipato.com/zipato-web/v2/attributes/full -> 200"), cloud.CloudOutput);
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"21.5°\"", cloud.HostOutput);
+            cloud.Type("tap \"Lamp on\"");
+            Assert.True(await cloud.CloudSays("-> 200 Living Room Lamp STATE=true"), cloud.CloudOutput);
             Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
             Directory.Delete(project.ProjectPath, true);
         }
