@@ -1,4 +1,6 @@
 // Stand-in for a Sonos player: SSDP answers, UPnP description, SOAP control (AVTransport, RenderingControl, MusicServices, SystemProperties), GENA events and /status/accounts on 127.0.0.1.
+// Its music services are TuneIn (answered here) and Spotify, YouTube Music and Sonos Radio, whose SecureUri and manifest
+// name their vendors' hosts (the cloud mode answers them), each with an account of the household.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,7 +59,13 @@ namespace AlveMex.Devices
                     await Http.Reply(response, 200, Description());
                     break;
                 case "GET" when path == "/status/accounts":
-                    await Http.Reply(response, 200, "<ZPSupportInfo type=\"User\"><Accounts LastUpdateDevice=\"\" Version=\"1\" NextSerialNum=\"1\"></Accounts></ZPSupportInfo>");
+                    // Type is the service id * 256 + 7. Spotify's and YouTube Music's accounts are linked (they hold a key;
+                    // YouTube Music's is the cloud mode's default password), Sonos Radio's is anonymous.
+                    await Http.Reply(response, 200, "<ZPSupportInfo type=\"User\"><Accounts LastUpdateDevice=\"\" Version=\"4\" NextSerialNum=\"4\">" +
+                        "<Account Type=\"3079\" SerialNum=\"1\"><UN>alvemex</UN><MD>1</MD><NN>alvemex</NN><OADevID></OADevID><Key>linked</Key></Account>" +
+                        "<Account Type=\"72711\" SerialNum=\"2\"><UN></UN><MD>1</MD><NN>alvemex</NN><OADevID>RINCON_000E58A0B1C201400</OADevID><Key>secret</Key></Account>" +
+                        "<Account Type=\"77575\" SerialNum=\"3\"><UN></UN><MD>1</MD><NN>Sonos Radio</NN><OADevID>RINCON_000E58A0B1C201400</OADevID><Key></Key></Account>" +
+                        "</Accounts></ZPSupportInfo>");
                     break;
                 case "SUBSCRIBE":
                 case "UNSUBSCRIBE":
@@ -210,8 +218,11 @@ namespace AlveMex.Devices
                     case "SetMute": mute = Arg("DesiredMute") == "1" || Arg("DesiredMute") == "true"; changed = true; break;
                     case "ListAvailableServices":
                         output.Add(("AvailableServiceDescriptorList",
-                            $"<Services><Service Capabilities=\"0\" Id=\"254\" Name=\"TuneIn\" Version=\"1.1\" Uri=\"http://127.0.0.1:{port}/smapi\" SecureUri=\"http://127.0.0.1:{port}/smapi\" ContainerType=\"MService\"><Policy Auth=\"Anonymous\" PollInterval=\"0\"/><Presentation/></Service></Services>"));
-                        output.Add(("AvailableServiceTypeList", "65031"));
+                            $"<Services><Service Capabilities=\"0\" Id=\"254\" Name=\"TuneIn\" Version=\"1.1\" Uri=\"http://127.0.0.1:{port}/smapi\" SecureUri=\"http://127.0.0.1:{port}/smapi\" ContainerType=\"MService\"><Policy Auth=\"Anonymous\" PollInterval=\"0\"/><Presentation/></Service>" +
+                            "<Service Capabilities=\"2563\" Id=\"12\" Name=\"Spotify\" Version=\"1.1\" Uri=\"https://spotify-v5.ws.sonos.com/smapi\" SecureUri=\"https://spotify-v5.ws.sonos.com/smapi\" ContainerType=\"MService\"><Policy Auth=\"AppLink\" PollInterval=\"0\"/><Presentation/></Service>" +
+                            "<Service Capabilities=\"3072\" Id=\"284\" Name=\"YouTube Music\" Version=\"1.1\" Uri=\"https://music.googleapis.com/v1:sendRequest\" SecureUri=\"https://music.googleapis.com/v1:sendRequest\" ContainerType=\"MService\"><Policy Auth=\"AppLink\" PollInterval=\"0\"/><Presentation/></Service>" +
+                            "<Service Capabilities=\"0\" Id=\"303\" Name=\"Sonos Radio\" Version=\"1.1\" Uri=\"https://sali.sonos.radio/smapi\" SecureUri=\"https://sali.sonos.radio/smapi\" ContainerType=\"MService\"><Policy Auth=\"Anonymous\" PollInterval=\"0\"/><Manifest Uri=\"https://sali.sonos.radio/manifest\" Version=\"1\"/><Presentation/></Service></Services>"));
+                        output.Add(("AvailableServiceTypeList", "65031,3079,72711,77575"));
                         output.Add(("AvailableServiceListVersion", "RINCON_000E58A0B1C201400:1"));
                         break;
                     case "GetSessionId": output.Add(("SessionId", "session-" + Arg("Username"))); break;

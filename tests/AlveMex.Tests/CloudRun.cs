@@ -21,7 +21,8 @@ namespace AlveMex.Tests
 
         public string CloudOutput { get { lock (_cloudOutput) return _cloudOutput.ToString(); } }
 
-        public static async Task<CloudRun> StartAsync(string projectPath, string user = "alvemex@example.com", string password = "secret")
+        /// <param name="preferences">The host's preferences.json (JSON), e.g. the SSDP port of a LAN mode it also reaches.</param>
+        public static async Task<CloudRun> StartAsync(string projectPath, string user = "alvemex@example.com", string password = "secret", string preferences = null)
         {
             var run = new CloudRun();
             int port = LanSourcesTests.FreePort();
@@ -31,6 +32,8 @@ namespace AlveMex.Tests
             int at = output.IndexOf("ca certificate: ") + "ca certificate: ".Length;
             string caFile = output.Substring(at, output.IndexOf('\n', at) - at).Trim();
             run._appData = Directory.CreateTempSubdirectory("alvemex-appdata").FullName;
+            if (preferences != null)
+                File.WriteAllText(Path.Combine(run._appData, "preferences.json"), preferences);
             run._host = Start("HeadlessHost.dll", "\"" + projectPath + "\"", run._hostOutput, psi =>
             {
                 psi.Environment["HTTPS_PROXY"] = psi.Environment["HTTP_PROXY"] = $"http://127.0.0.1:{port}";

@@ -1,11 +1,16 @@
+extern alias StandIns;
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using Data = AlveMex.Data;
+using Devices = StandIns::AlveMex.Devices;
 
 namespace AlveMex.Tests
 {
@@ -86,5 +91,90 @@ namespace AlveMex.Tests
             Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
             Directory.Delete(project.ProjectPath, true);
         }
+
+        /// <summary>
+        /// A Sonos player (stubs/Devices sonos, its SSDP port in the host's preferences), a page "Player" with its volume and
+        /// a page "Music" with its transport URI and a media browser of its music services, run through the cloud stand-in.
+        /// </summary>
+        private static async Task BrowseOnSonos(Func<CloudRun, Task> browse)
+        {
+            int port = LanSourcesTests.FreePort(), ssdpPort = LanSourcesTests.FreePort();
+            using var stop = new CancellationTokenSource();
+            var player = Devices.SonosPlayer.RunAsync(port, stop.Token, ssdpPort);
+            try
+            {
+                var sonos = new Data.Sonos { Name = "Sonos" };
+                sonos.Variables.Add(new Data.SonosVariable { Name = "Sonos.Uri", Id = Devices.SonosPlayer.Udn, Attribute = Data.SonosAttribute.av_transport_uri });
+                sonos.Variables.Add(new Data.SonosVariable { Name = "Sonos.Volume", Id = Devices.SonosPlayer.Udn, Attribute = Data.SonosAttribute.volume });
+                var project = AppRun.CreateProject(sonos);
+                AppTests.WritePages(project, null, ("Player", new Data.Label { Text = "{Binding Sonos.Volume}" }),
+                    ("Music", new Data.StackPanel { Items = new List<Data.BaseControl1> { new Data.Label { Text = "{Binding Sonos.Uri}" }, new Data.MediaBrowser { Renderer = "Living Room" } } }));
+                await using (var cloud = await CloudRun.StartAsync(project.ProjectPath, preferences: $"{{\"SsdpPort\": \"{ssdpPort}\", \"SsdpAddress\": \"127.0.0.1\"}}"))
+                {
+                    // The browser finds its renderer by the room name, known once the player is connected (its volume shown).
+                    cloud.Type("menu", "tap Player");
+                    Assert.True(await cloud.ShowsAsync("ExtendedLabel \"20"), cloud.HostOutput);
+                    cloud.Type("menu", "tap Music");
+                    await browse(cloud);
+                }
+                Directory.Delete(project.ProjectPath, true);
+            }
+            finally
+            {
+                stop.Cancel();
+                await player;
+            }
+        }
+
+        /// <summary>Chooses the media browser's entry (once it is listed) until the stand-in got the request it leads to.</summary>
+        private static async Task Choose(CloudRun cloud, string entry, string request)
+        {
+            for (int i = 0; i < 15 && !cloud.CloudOutput.Contains(request); i++)
+            {
+                cloud.Type($"set \"3\" \"{entry}\"");
+                await cloud.CloudSays(request, 1000);
+            }
+            Assert.True(cloud.CloudOutput.Contains(request), cloud.CloudOutput + cloud.HostOutput);
+        }
+
+        [Fact]
+        public async Task SonosRadioListsItsViewsAndAStationPlaysOnThePlayer() => await BrowseOnSonos(async cloud =>
+        {
+            await Choose(cloud, "Sonos Radio", "GET https://sali.sonos.radio/browse/v1 -> 200");
+            await Choose(cloud, "Sonos Stations", "POST https://sali.sonos.radio/smapi -> 200 getMetadata view:stations");
+            cloud.Type("set \"3\" \"Hit Radio\"");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"x-sonosapi-stream:station%3Ahits?sid=303&sn=3\""), cloud.HostOutput);
+        });
+
+        [Fact]
+        public async Task YouTubeMusicTakesATokenForItsAccountsKeyAndATrackPlaysOnThePlayer() => await BrowseOnSonos(async cloud =>
+        {
+            await Choose(cloud, "YouTube Music", "POST https://music.googleapis.com/v1:sendRequest -> 200 getMetadata root");
+            Assert.Contains("POST https://music.googleapis.com/v1:sendRequest -> 200 token given", cloud.CloudOutput);
+            await Choose(cloud, "Your Likes", "-> 200 getMetadata FEmusic_liked");
+            cloud.Type("set \"3\" \"Blue Hour\"");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"x-sonos-youtube music:yt%3Atrack%3Aa1?sid=284&sn=2\""), cloud.HostOutput);
+        });
+
+        /// <summary>
+        /// The household's Spotify account has no SpotifyMusic source yet: browsing it makes one, which signs in on
+        /// Spotify's page (a wrong code is refused), and the service's requests carry that account.
+        /// </summary>
+        [Fact]
+        public async Task SpotifyOnASonosPlayerSignsInItsSpotifySourceAndBrowsesWithItsAccount() => await BrowseOnSonos(async cloud =>
+        {
+            cloud.Type("set \"3\" \"Spotify\"");
+            Assert.True(await cloud.ShowsAsync("OAuthPage \"Spotify (alvemex)\""), cloud.HostOutput);
+            cloud.Type("browse http://oauth-redirect.example/oauth/spotify?code=wrong");
+            Assert.True(await cloud.HostSays("Toast: Invalid username or password"), cloud.HostOutput);
+            cloud.Type("set \"3\" \"Spotify\"");
+            Assert.True(await cloud.ShowsAsync("OAuthPage \"Spotify (alvemex)\""), cloud.HostOutput);
+            cloud.Type("browse");
+            Assert.True(await cloud.CloudSays("POST https://spotify-v5.ws.sonos.com/smapi -> 200 getMetadata root for alvemex"), cloud.CloudOutput);
+            Assert.Contains("GET https://api.spotify.com/v1/me -> 200", cloud.CloudOutput);
+            await Choose(cloud, "Morning Mix", "getMetadata spotify:playlist:0001 for alvemex");
+            cloud.Type("set \"3\" \"Open Road\"");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"x-sonos-spotify:spotify%3Atrack%3A0002?sid=12&sn=1\""), cloud.HostOutput);
+        });
     }
 }

@@ -478,11 +478,15 @@ namespace AlveMex.Communication
         }
 
         /// <summary>
-        /// The player's media comes from the music services (GetMediaServers of the source).
+        /// The player's media comes from the music services (GetMediaServers of the source): each
+        /// is a folder that opens its service at its root.
         /// </summary>
-        public Task<MediaBrowserItemCollection> GetSources(CancellationToken cancellationToken)
+        public async Task<MediaBrowserItemCollection> GetSources(CancellationToken cancellationToken)
         {
-            return Task.FromResult(MediaBrowserItemCollection.Create());
+            var sources = MediaBrowserItemCollection.Create();
+            foreach (SonosMusicService service in await GetSubscribedServices(cancellationToken))
+                sources.Items.Add(new MediaObject { Id = "root", Server = service.Name, Title = service.ServiceName, MediaType = MediaType.Container, FontIcon = AlveMex.Data.FontSymbol.Folder });
+            return sources;
         }
 
         public NowPlayingInfo GetNowPlaying(NowPlayingInfo info) => info;

@@ -30,9 +30,9 @@ namespace AlveMex.Communication
 
         public string Token { get; private set; }
 
-        public string AccountName { get { return GetSetting(nameof(AccountName)); } private set { SetSetting(nameof(AccountName), value); } }
+        public string AccountName { get { return GetSetting(nameof(AccountName)); } internal set { SetSetting(nameof(AccountName), value); } }
 
-        public string AccountNumber { get { return GetSetting(nameof(AccountNumber)); } private set { SetSetting(nameof(AccountNumber), value); } }
+        public string AccountNumber { get { return GetSetting(nameof(AccountNumber)); } internal set { SetSetting(nameof(AccountNumber), value); } }
 
         public SpotifyMusic(AlveMex.Data.SpotifyMusic data) : base(data, new DefaultVariableGenerator())
         {
