@@ -482,15 +482,15 @@ namespace AlveMex.App
             }
             catch (Exception e)
             {
+                // Cancelled and timed out browses and HiddenException end quietly; any other error
+                // shows its message. It is told before going back, whose browse cancels this one.
+                if (!cancellationToken.IsCancellationRequested && !(e is HiddenException) && !(e is TaskCanceledException) && !(e is OperationCanceledException))
+                    App.Current.Manager.ShowToast(e.Message);
                 // Going back to the server that was used before the failed switch;
                 // updateServerOnError is false there so a second failure cannot loop.
                 if (updateServerOnError)
                     SetServer(targetServerOnError, ContainerID, false, true, false);
                 OnSelectionReset(EventArgs.Empty);
-                // Cancelled and timed out browses and HiddenException end quietly; any other error
-                // shows its message.
-                if (!cancellationToken.IsCancellationRequested && !(e is HiddenException) && !(e is TaskCanceledException) && !(e is OperationCanceledException))
-                    App.Current.Manager.ShowToast(e.Message);
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     BrowsingTerminated?.Invoke(this, EventArgs.Empty);
