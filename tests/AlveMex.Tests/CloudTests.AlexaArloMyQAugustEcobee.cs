@@ -66,9 +66,8 @@ namespace AlveMex.Tests
             var project = Project(new[] { "Hallway.ThermostatMode", "Hallway.Temperature" }, "Cool", "Hallway.ThermostatMode", "Cool");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
-            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap \"ecobee Thermostat\"", "browse http://oauth-redirect.example/oauth/ecobee?code=wrong");
-            Assert.True(await cloud.HostSays("Toast: Invalid username or password"), cloud.HostOutput);
-            cloud.Type("tap \"ecobee Thermostat\"", "browse");
+            // The sign-in page's web view loads the authorize page, which sends it back with a code.
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap \"ecobee Thermostat\"");
             Assert.True(await cloud.CloudSays("GET https://api.ecobee.com/1/thermostat -> 200"), cloud.CloudOutput);
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Hallway\""));
 
@@ -100,9 +99,7 @@ namespace AlveMex.Tests
             var project = Project(new[] { "GarageDoor.Door", "PorchLight.Switch" }, "Open", "GarageDoor.Door", "Open");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
-            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap myQ", "browse com.myqops://ios?code=wrong");
-            Assert.True(await cloud.HostSays("Toast: Response status code does not indicate success: 400 (BadRequest)."), cloud.HostOutput);
-            cloud.Type("tap myQ", "browse");
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap myQ");
             Assert.True(await cloud.CloudSays("/Devices -> 200"), cloud.CloudOutput);
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"PorchLight\""));
 

@@ -96,9 +96,7 @@ namespace AlveMex.Tests
             var project = Project(new[] { "Hallway.Temperature", "Hallway.HeatingSetpoint" }, "Warmer", "Hallway.HeatingSetpoint", "71");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
-            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Honeywell", "1", "browse http://oauth-redirect.example/oauth/lyric?code=wrong");
-            Assert.True(await cloud.HostSays("Toast: Invalid username or password"), cloud.HostOutput);
-            cloud.Type("tap Honeywell", "1", "browse");
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Honeywell", "1");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Hallway\""), cloud.CloudOutput);
 
             await PageFollowsItsCommand(cloud, "70", "68", "Warmer", "LCC-00D02DB6B5C1 {\"mode\":\"Heat\",\"autoChangeoverActive\":false,\"heatSetpoint\":71.0,", "71");

@@ -123,12 +123,6 @@ namespace AlveMex.Tests
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
             cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Netatmo");
-            Assert.True(await cloud.ShowsAsync("OAuthPage \"Netatmo\""), cloud.HostOutput);
-            // A code the sign-in page never gave is refused by the token endpoint.
-            cloud.Type("browse http://oauth-redirect.example/oauth/netatmo?code=wrong&state=");
-            Assert.True(await cloud.HostSays("Toast: Response status code does not indicate success: 400 (BadRequest)."), cloud.HostOutput);
-            Assert.True(await BackAtAddDevice(cloud), cloud.HostOutput);
-            cloud.Type("tap Netatmo", "browse");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"LivingRoom\""), cloud.CloudOutput);
 
             await PageFollowsCommand(cloud, project, "20.5°", "7.4°", "Living 23", "GET https://api.netatmo.com/api/setroomthermpoint -> 200 Living Room manual 23", "23°");

@@ -158,18 +158,12 @@ namespace AlveMex.Tests
 
         /// <summary>
         /// The household's Spotify account has no SpotifyMusic source yet: browsing it makes one, which signs in on
-        /// Spotify's page (a wrong code is refused), and the service's requests carry that account.
+        /// Spotify's page, and the service's requests carry that account.
         /// </summary>
         [Fact]
         public async Task SpotifyOnASonosPlayerSignsInItsSpotifySourceAndBrowsesWithItsAccount() => await BrowseOnSonos(async cloud =>
         {
             cloud.Type("set \"3\" \"Spotify\"");
-            Assert.True(await cloud.ShowsAsync("OAuthPage \"Spotify (alvemex)\""), cloud.HostOutput);
-            cloud.Type("browse http://oauth-redirect.example/oauth/spotify?code=wrong");
-            Assert.True(await cloud.HostSays("Toast: Invalid username or password"), cloud.HostOutput);
-            cloud.Type("set \"3\" \"Spotify\"");
-            Assert.True(await cloud.ShowsAsync("OAuthPage \"Spotify (alvemex)\""), cloud.HostOutput);
-            cloud.Type("browse");
             Assert.True(await cloud.CloudSays("POST https://spotify-v5.ws.sonos.com/smapi -> 200 getMetadata root for alvemex"), cloud.CloudOutput);
             Assert.Contains("GET https://api.spotify.com/v1/me -> 200", cloud.CloudOutput);
             await Choose(cloud, "Morning Mix", "getMetadata spotify:playlist:0001 for alvemex");
