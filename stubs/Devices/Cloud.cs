@@ -87,7 +87,8 @@ namespace AlveMex.Devices
                             continue;
                         }
                         request.Scheme = tunnelHost != null ? "https" : "http";
-                        var uri = Uri.TryCreate(request.Target, UriKind.Absolute, out var absolute) ? absolute
+                        // A target of the origin form ("/path") is no absolute URI, though Unix reads it as a file path.
+                        var uri = !request.Target.StartsWith("/") && Uri.TryCreate(request.Target, UriKind.Absolute, out var absolute) ? absolute
                             : new Uri($"{request.Scheme}://{tunnelHost ?? request.Header("Host") ?? "localhost"}{request.Target}");
                         request.Host = tunnelHost ?? uri.Host;
                         request.Path = uri.AbsolutePath;

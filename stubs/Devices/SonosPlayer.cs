@@ -1,4 +1,4 @@
-// Stand-in for a Sonos player: SSDP answers, UPnP description, SOAP control (AVTransport, RenderingControl, MusicServices, SystemProperties), GENA events and /status/accounts on 127.0.0.1.
+// Stand-in for a Sonos player: SSDP answers, UPnP description, SOAP control (AVTransport, RenderingControl, MusicServices, SystemProperties), GENA events and /status/accounts (a Pandora account, whose service is browsed on Pandora's host) on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,7 +57,9 @@ namespace AlveMex.Devices
                     await Http.Reply(response, 200, Description());
                     break;
                 case "GET" when path == "/status/accounts":
-                    await Http.Reply(response, 200, "<ZPSupportInfo type=\"User\"><Accounts LastUpdateDevice=\"\" Version=\"1\" NextSerialNum=\"1\"></Accounts></ZPSupportInfo>");
+                    // A Pandora account (service 236: type 236 * 256 + 7), browsed on the service's host with a session id.
+                    await Http.Reply(response, 200, "<ZPSupportInfo type=\"User\"><Accounts LastUpdateDevice=\"\" Version=\"1\" NextSerialNum=\"3\">" +
+                        "<Account Type=\"60423\" SerialNum=\"2\" Deleted=\"0\"><UN>alvemex@example.com</UN><NN>Pandora</NN><OADevID></OADevID><Key></Key></Account></Accounts></ZPSupportInfo>");
                     break;
                 case "SUBSCRIBE":
                 case "UNSUBSCRIBE":
@@ -131,15 +133,24 @@ namespace AlveMex.Devices
             }
         }
 
+        /// <summary>
+        /// The playing track; on a music service's radio station (x-sonosapi-radio:<station>?sid=…&sn=…) a track of the
+        /// service (its sid and sn) whose track id (r:tiid) names the station and the track.
+        /// </summary>
         static string TrackMetaData()
         {
             XNamespace didl = "urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/";
             XNamespace dc = "http://purl.org/dc/elements/1.1/";
             XNamespace upnp = "urn:schemas-upnp-org:metadata-1-0/upnp/";
+            XNamespace r = "urn:schemas-rinconnetworks-com:metadata-1-0/";
+            bool radio = transportUri.StartsWith("x-sonosapi-radio:");
+            string station = radio ? transportUri.Substring(17).Split('?')[0] : null;
             return new XElement(didl + "DIDL-Lite",
-                new XAttribute(XNamespace.Xmlns + "dc", dc.NamespaceName), new XAttribute(XNamespace.Xmlns + "upnp", upnp.NamespaceName),
+                new XAttribute(XNamespace.Xmlns + "dc", dc.NamespaceName), new XAttribute(XNamespace.Xmlns + "upnp", upnp.NamespaceName), new XAttribute(XNamespace.Xmlns + "r", r.NamespaceName),
                 new XElement(didl + "item", new XAttribute("id", "-1"), new XAttribute("parentID", "-1"), new XAttribute("restricted", "true"),
-                    new XElement(didl + "res", new XAttribute("protocolInfo", "http-get:*:audio/mpeg:*"), new XAttribute("duration", "0:03:30"), $"http://127.0.0.1:{port}/track{track}.mp3"),
+                    new XElement(didl + "res", new XAttribute("protocolInfo", "http-get:*:audio/mpeg:*"), new XAttribute("duration", "0:03:30"),
+                        radio ? $"x-sonos-http:track{track}.mp4?{transportUri.Split('?').Last()}" : $"http://127.0.0.1:{port}/track{track}.mp3"),
+                    radio ? new XElement(r + "tiid", station + "-" + track) : null,
                     new XElement(dc + "title", titles[track - 1]),
                     new XElement(dc + "creator", "The Stand-ins"),
                     new XElement(upnp + "album", "Local Album"),
@@ -210,7 +221,8 @@ namespace AlveMex.Devices
                     case "SetMute": mute = Arg("DesiredMute") == "1" || Arg("DesiredMute") == "true"; changed = true; break;
                     case "ListAvailableServices":
                         output.Add(("AvailableServiceDescriptorList",
-                            $"<Services><Service Capabilities=\"0\" Id=\"254\" Name=\"TuneIn\" Version=\"1.1\" Uri=\"http://127.0.0.1:{port}/smapi\" SecureUri=\"http://127.0.0.1:{port}/smapi\" ContainerType=\"MService\"><Policy Auth=\"Anonymous\" PollInterval=\"0\"/><Presentation/></Service></Services>"));
+                            $"<Services><Service Capabilities=\"0\" Id=\"254\" Name=\"TuneIn\" Version=\"1.1\" Uri=\"http://127.0.0.1:{port}/smapi\" SecureUri=\"http://127.0.0.1:{port}/smapi\" ContainerType=\"MService\"><Policy Auth=\"Anonymous\" PollInterval=\"0\"/><Presentation/></Service>" +
+                            "<Service Capabilities=\"0\" Id=\"236\" Name=\"Pandora\" Version=\"1.1\" Uri=\"https://tuner.pandora.com/services/sonos/smapi\" SecureUri=\"https://tuner.pandora.com/services/sonos/smapi\" ContainerType=\"MService\"><Policy Auth=\"UserId\" PollInterval=\"0\"/><Presentation/></Service></Services>"));
                         output.Add(("AvailableServiceTypeList", "65031"));
                         output.Add(("AvailableServiceListVersion", "RINCON_000E58A0B1C201400:1"));
                         break;

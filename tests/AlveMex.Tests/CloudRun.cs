@@ -14,16 +14,27 @@ namespace AlveMex.Tests
     internal sealed class CloudRun : IAsyncDisposable
     {
         private readonly StringBuilder _hostOutput = new StringBuilder(), _cloudOutput = new StringBuilder();
-        private Process _cloud, _host;
+        private readonly StringBuilder _deviceOutput = new StringBuilder();
+        private Process _cloud, _host, _device;
         private string _appData;
 
         public string HostOutput { get { lock (_hostOutput) return _hostOutput.ToString(); } }
 
         public string CloudOutput { get { lock (_cloudOutput) return _cloudOutput.ToString(); } }
 
-        public static async Task<CloudRun> StartAsync(string projectPath, string user = "alvemex@example.com", string password = "secret")
+        public string DeviceOutput { get { lock (_deviceOutput) return _deviceOutput.ToString(); } }
+
+        /// <param name="device">The arguments of a stubs/Devices mode that runs beside (its own process; its first line printed
+        /// before the host starts).</param>
+        /// <param name="preferences">The host's preferences.json (e.g. the SSDP port of that device).</param>
+        public static async Task<CloudRun> StartAsync(string projectPath, string user = "alvemex@example.com", string password = "secret", string device = null, string preferences = null)
         {
             var run = new CloudRun();
+            if (device != null)
+            {
+                run._device = Start("AlveMex.Devices.dll", device, run._deviceOutput, null);
+                Assert(await AppRun.Until(() => { lock (run._deviceOutput) return run._deviceOutput.Length > 0; }), "the device did not start");
+            }
             int port = LanSourcesTests.FreePort();
             run._cloud = Start("AlveMex.Devices.dll", $"cloud {port} {user} {password}", run._cloudOutput, null);
             Assert(await run.CloudSays("ca certificate: "), "the cloud stand-in did not start: " + run.CloudOutput);
@@ -31,6 +42,8 @@ namespace AlveMex.Tests
             int at = output.IndexOf("ca certificate: ") + "ca certificate: ".Length;
             string caFile = output.Substring(at, output.IndexOf('\n', at) - at).Trim();
             run._appData = Directory.CreateTempSubdirectory("alvemex-appdata").FullName;
+            if (preferences != null)
+                File.WriteAllText(Path.Combine(run._appData, "preferences.json"), preferences);
             run._host = Start("HeadlessHost.dll", "\"" + projectPath + "\"", run._hostOutput, psi =>
             {
                 psi.Environment["HTTPS_PROXY"] = psi.Environment["HTTP_PROXY"] = $"http://127.0.0.1:{port}";
@@ -106,7 +119,7 @@ namespace AlveMex.Tests
 
         public async ValueTask DisposeAsync()
         {
-            foreach (var process in new[] { _host, _cloud })
+            foreach (var process in new[] { _host, _cloud, _device })
             {
                 try
                 {
