@@ -51,5 +51,90 @@ namespace AlveMex.Tests
             Assert.True(await cloud.ShowsAsync("ExtendedLabel \"like\""), cloud.HostOutput);
             Directory.Delete(project.ProjectPath, true);
         }
+            [Fact]
+        public async Task SmartThingsHubSignsInWithItsTokenListsItsDevicesAndSwitchesOne()
+        {
+            var project = Project(new[] { "DeskLamp.Switch", "DeskLamp.Level" }, "Desk on", "DeskLamp.Switch", "On");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            // The token is an entry of the new source: a wrong one ends Add Device with the API's error.
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap SmartThings", "set 5 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: Invalid access token"), cloud.HostOutput);
+            cloud.Type("OK", "tap SmartThings", "set 5 secret", "tap Save");
+            Assert.True(await cloud.CloudSays("GET https://api.smartthings.com/v1/scenes -> 200"), cloud.CloudOutput);
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""));
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"50%\"", cloud.HostOutput);
+            cloud.Type("tap \"Desk on\"");
+            Assert.True(await cloud.CloudSays("d-light switch.on"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
+        public async Task WinkSignsInWithItsPasswordListsItsDevicesAndSwitchesOne()
+        {
+            var project = Project(new[] { "DeskLamp.Switch", "DeskLamp.Level" }, "Desk on", "DeskLamp.Switch", "On");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Wink", "tap Save", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: Response status code does not indicate success: 400 (BadRequest)."), cloud.HostOutput);
+            cloud.Type("OK", "set 7 secret", "tap Save");
+            Assert.True(await cloud.CloudSays("GET https://api.wink.com/users/me/scenes -> 200"), cloud.CloudOutput);
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""));
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"50%\"", cloud.HostOutput);
+            cloud.Type("tap \"Desk on\"");
+            Assert.True(await cloud.CloudSays("/light_bulbs/101/desired_state {\"powered\":true}"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
+        public async Task TuyaSignsInWithItsAccountListsItsDevicesAndSwitchesOne()
+        {
+            var project = Project(new[] { "DeskLamp.Switch", "DeskLamp.Level" }, "Desk on", "DeskLamp.Switch", "On");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Tuya", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: Get accesstoken failed. Username or password error!"), cloud.HostOutput);
+            cloud.Type("OK", "tap Tuya", "set 5 alvemex@example.com", "set 7 secret", "tap Save");
+            // The token names the EU region, where the devices are then asked for.
+            Assert.True(await cloud.CloudSays("POST https://px1.tuyaeu.com/homeassistant/skill -> 200"), cloud.CloudOutput);
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""));
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"50%\"", cloud.HostOutput);
+            cloud.Type("tap \"Desk on\"");
+            Assert.True(await cloud.CloudSays("tuya-light-1 turnOnOff 1"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
+
+        [Fact]
+        public async Task NexiaSignsInWithItsActivationCodeListsItsThermostatAndSetsItsHeat()
+        {
+            var project = Project(new[] { "MainFloor.Temperature", "MainFloor.HeatingSetpoint" }, "Heat 70", "MainFloor.HeatingSetpoint", "70");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Nexia", "tap Save", "set 5 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: Invalid activation code"), cloud.HostOutput);
+            cloud.Type("OK", "set 5 secret", "tap Save");
+            Assert.True(await cloud.CloudSays("GET https://www.mynexia.com/mobile/houses/2581 -> 200"), cloud.CloudOutput);
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"MainFloor\""));
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"71"), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"68", cloud.HostOutput);
+            cloud.Type("tap \"Heat 70\"");
+            Assert.True(await cloud.CloudSays("/mobile/xxl_zones/83/setpoints/heat \"70\""), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"70"), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
     }
 }
