@@ -160,5 +160,27 @@ namespace AlveMex.Tests
             Assert.True(await cloud.ShowsAsync("ExtendedLabel \"70"), cloud.HostOutput);
             Directory.Delete(project.ProjectPath, true);
         }
+
+        [Fact]
+        public async Task VeraFindsItsControllerThroughRemoteAccessListsItsDevicesAndSwitchesOneThroughTheRelay()
+        {
+            var project = Project(new[] { "DeskLamp.Switch", "DeskLamp.Level" }, "Desk on", "DeskLamp.Switch", "On");
+            await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
+
+            // A wrong password: the UI7 sign-in answers 404, the app ignores a locator's failure and so finds no controller.
+            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Vera", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");
+            Assert.True(await cloud.HostSays("Alert: No controller was found for this account."), cloud.HostOutput);
+            cloud.Type("OK", "set 7 secret", "tap Save");
+            Assert.True(await cloud.CloudSays("GET https://vera-us-oem-device11.mios.com/device/device/device/45001234 -> 200"), cloud.CloudOutput);
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""));
+
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"50%\"", cloud.HostOutput);
+            cloud.Type("tap \"Desk on\"");
+            Assert.True(await cloud.CloudSays("device 3 status=1"), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            Directory.Delete(project.ProjectPath, true);
+        }
     }
 }
