@@ -56,21 +56,10 @@ namespace AlveMex.Tests
         {
             var project = Project(new[] { "DeskLamp.Switch", "DeskLamp.Level" }, "Desk on", "DeskLamp.Switch", "On");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
-
             // The token is an entry of the new source: a wrong one ends Add Device with the API's error.
-            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap SmartThings", "set 5 wrong", "tap Save");
-            Assert.True(await cloud.HostSays("Alert: Invalid access token"), cloud.HostOutput);
-            cloud.Type("OK", "tap SmartThings", "set 5 secret", "tap Save");
-            Assert.True(await cloud.CloudSays("GET https://api.smartthings.com/v1/scenes -> 200"), cloud.CloudOutput);
-            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""));
-
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"50%\"", cloud.HostOutput);
-            cloud.Type("tap \"Desk on\"");
-            Assert.True(await cloud.CloudSays("d-light switch.on"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
-            Directory.Delete(project.ProjectPath, true);
+            await SignsIn(cloud, new[] { "menu", "tap Settings", "tap \"Add Device\"", "tap SmartThings", "set 5 wrong", "tap Save" }, "Alert: Invalid access token",
+                new[] { "OK", "tap SmartThings", "set 5 secret", "tap Save" }, "GET https://api.smartthings.com/v1/scenes -> 200");
+            await ShowsAndCommands(cloud, project, "DeskLamp", "Off", "50%", "Desk on", "d-light switch.on", "On");
         }
 
         [Fact]
@@ -102,20 +91,9 @@ namespace AlveMex.Tests
         {
             var project = Project(new[] { "DeskLamp.Switch", "DeskLamp.Level" }, "Desk on", "DeskLamp.Switch", "On");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
-
-            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Wink", "tap Save", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");
-            Assert.True(await cloud.HostSays("Alert: Response status code does not indicate success: 400 (BadRequest)."), cloud.HostOutput);
-            cloud.Type("OK", "set 7 secret", "tap Save");
-            Assert.True(await cloud.CloudSays("GET https://api.wink.com/users/me/scenes -> 200"), cloud.CloudOutput);
-            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""));
-
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"50%\"", cloud.HostOutput);
-            cloud.Type("tap \"Desk on\"");
-            Assert.True(await cloud.CloudSays("/light_bulbs/101/desired_state {\"powered\":true}"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
-            Directory.Delete(project.ProjectPath, true);
+            await SignsIn(cloud, new[] { "menu", "tap Settings", "tap \"Add Device\"", "tap Wink", "tap Save", "set 5 alvemex@example.com", "set 7 wrong", "tap Save" },
+                "Alert: Response status code does not indicate success: 400 (BadRequest).", new[] { "OK", "set 7 secret", "tap Save" }, "GET https://api.wink.com/users/me/scenes -> 200");
+            await ShowsAndCommands(cloud, project, "DeskLamp", "Off", "50%", "Desk on", "/light_bulbs/101/desired_state {\"powered\":true}", "On");
         }
 
         [Fact]
@@ -123,21 +101,11 @@ namespace AlveMex.Tests
         {
             var project = Project(new[] { "DeskLamp.Switch", "DeskLamp.Level" }, "Desk on", "DeskLamp.Switch", "On");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
-
-            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Tuya", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");
-            Assert.True(await cloud.HostSays("Alert: Get accesstoken failed. Username or password error!"), cloud.HostOutput);
-            cloud.Type("OK", "tap Tuya", "set 5 alvemex@example.com", "set 7 secret", "tap Save");
             // The token names the EU region, where the devices are then asked for.
-            Assert.True(await cloud.CloudSays("POST https://px1.tuyaeu.com/homeassistant/skill -> 200"), cloud.CloudOutput);
-            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""));
-
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"50%\"", cloud.HostOutput);
-            cloud.Type("tap \"Desk on\"");
-            Assert.True(await cloud.CloudSays("tuya-light-1 turnOnOff 1"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
-            Directory.Delete(project.ProjectPath, true);
+            await SignsIn(cloud, new[] { "menu", "tap Settings", "tap \"Add Device\"", "tap Tuya", "set 5 alvemex@example.com", "set 7 wrong", "tap Save" },
+                "Alert: Get accesstoken failed. Username or password error!", new[] { "OK", "tap Tuya", "set 5 alvemex@example.com", "set 7 secret", "tap Save" },
+                "POST https://px1.tuyaeu.com/homeassistant/skill -> 200");
+            await ShowsAndCommands(cloud, project, "DeskLamp", "Off", "50%", "Desk on", "tuya-light-1 turnOnOff 1", "On");
         }
 
         [Fact]
@@ -145,20 +113,9 @@ namespace AlveMex.Tests
         {
             var project = Project(new[] { "MainFloor.Temperature", "MainFloor.HeatingSetpoint" }, "Heat 70", "MainFloor.HeatingSetpoint", "70");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
-
-            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Nexia", "tap Save", "set 5 wrong", "tap Save");
-            Assert.True(await cloud.HostSays("Alert: Invalid activation code"), cloud.HostOutput);
-            cloud.Type("OK", "set 5 secret", "tap Save");
-            Assert.True(await cloud.CloudSays("GET https://www.mynexia.com/mobile/houses/2581 -> 200"), cloud.CloudOutput);
-            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"MainFloor\""));
-
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"71"), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"68", cloud.HostOutput);
-            cloud.Type("tap \"Heat 70\"");
-            Assert.True(await cloud.CloudSays("/mobile/xxl_zones/83/setpoints/heat \"70\""), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"70"), cloud.HostOutput);
-            Directory.Delete(project.ProjectPath, true);
+            await SignsIn(cloud, new[] { "menu", "tap Settings", "tap \"Add Device\"", "tap Nexia", "tap Save", "set 5 wrong", "tap Save" }, "Alert: Invalid activation code",
+                new[] { "OK", "set 5 secret", "tap Save" }, "GET https://www.mynexia.com/mobile/houses/2581 -> 200");
+            await ShowsAndCommands(cloud, project, "MainFloor", "71", "68", "Heat 70", "/mobile/xxl_zones/83/setpoints/heat \"70\"", "70");
         }
 
         [Fact]
@@ -166,20 +123,35 @@ namespace AlveMex.Tests
         {
             var project = Project(new[] { "DeskLamp.Switch", "DeskLamp.Level" }, "Desk on", "DeskLamp.Switch", "On");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
-
             // A wrong password: the UI7 sign-in answers 404, the app ignores a locator's failure and so finds no controller.
-            cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Vera", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");
-            Assert.True(await cloud.HostSays("Alert: No controller was found for this account."), cloud.HostOutput);
-            cloud.Type("OK", "set 7 secret", "tap Save");
-            Assert.True(await cloud.CloudSays("GET https://vera-us-oem-device11.mios.com/device/device/device/45001234 -> 200"), cloud.CloudOutput);
-            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""));
+            await SignsIn(cloud, new[] { "menu", "tap Settings", "tap \"Add Device\"", "tap Vera", "set 5 alvemex@example.com", "set 7 wrong", "tap Save" },
+                "Alert: No controller was found for this account.", new[] { "OK", "set 7 secret", "tap Save" },
+                "GET https://vera-us-oem-device11.mios.com/device/device/device/45001234 -> 200");
+            await ShowsAndCommands(cloud, project, "DeskLamp", "Off", "50%", "Desk on", "device 3 status=1", "On");
+        }
 
+        /// <summary>The sign-in typed wrong (the alert it shows) and then right (the request that lists the devices).</summary>
+        static async Task SignsIn(CloudRun cloud, string[] wrong, string alert, string[] right, string listed)
+        {
+            cloud.Type(wrong);
+            Assert.True(await cloud.HostSays(alert), cloud.HostOutput);
+            cloud.Type(right);
+            Assert.True(await cloud.CloudSays(listed), cloud.CloudOutput);
+        }
+
+        /// <summary>
+        /// The device saved; the page "Lights" shows its two values; the button's command reaches the stand-in (its note) and
+        /// the page shows the value that follows.
+        /// </summary>
+        static async Task ShowsAndCommands(CloudRun cloud, AppRun project, string device, string first, string second, string button, string note, string after)
+        {
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"" + device + "\""));
             cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"50%\"", cloud.HostOutput);
-            cloud.Type("tap \"Desk on\"");
-            Assert.True(await cloud.CloudSays("device 3 status=1"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + first), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"" + second, cloud.HostOutput);
+            cloud.Type("tap \"" + button + "\"");
+            Assert.True(await cloud.CloudSays(note), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + after), cloud.HostOutput);
             Directory.Delete(project.ProjectPath, true);
         }
     }
