@@ -1,6 +1,10 @@
 // Stand-in for Nexia's cloud (www.mynexia.com/mobile): a phone's activation (the activation code is the cloud mode's
-// password) gives its mobile id and API key; the session lists one house, whose devices (a thermostat with one zone) and
-// automations are read from its page; the hrefs of the zone's actions set its setpoints, mode and fan mode.
+// password) gives its mobile id and API key (the same at every start); the session lists one house, whose devices (a
+// thermostat with one zone) and automations are read from its page; the hrefs of the zone's actions set its setpoints,
+// mode and fan mode.
+using System;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
@@ -22,7 +26,10 @@ namespace AlveMex.Devices
                     ["update_thermostat_mode"] = new JsonObject { ["href"] = Api + "/xxl_zones/83/zone_mode" },
                     ["update_thermostat_fan_mode"] = new JsonObject { ["href"] = Api + "/xxl_thermostats/31/fan_mode" } } }),
         };
-        string mobileId, apiKey;
+        const string MobileId = "5120";
+
+        // The phone's key, the same for the account at every start of the stand-in (a saved source goes on working).
+        string ApiKey => "key-" + Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(User + ":" + Password))).Substring(0, 16).ToLowerInvariant();
 
         public override string[] Hosts => new[] { "www.mynexia.com" };
 
@@ -32,16 +39,11 @@ namespace AlveMex.Devices
             {
                 if ((string)request.Json?["activation_code"] != Password)
                     return Task.FromResult(CloudReply.Json(new JsonObject { ["success"] = false, ["error"] = "Invalid activation code" }, 400));
-                lock (Gate)
-                {
-                    mobileId = "5120";
-                    apiKey = Issue("key-");
-                    return Task.FromResult(CloudReply.Json(new JsonObject { ["success"] = true, ["result"] = new JsonObject { ["mobile_id"] = mobileId, ["api_key"] = apiKey } }));
-                }
+                return Task.FromResult(CloudReply.Json(new JsonObject { ["success"] = true, ["result"] = new JsonObject { ["mobile_id"] = MobileId, ["api_key"] = ApiKey } }));
             }
             lock (Gate)
             {
-                if (apiKey == null || request.Header("X-MobileId") != mobileId || request.Header("X-ApiKey") != apiKey)
+                if (request.Header("X-MobileId") != MobileId || request.Header("X-ApiKey") != ApiKey)
                     return Task.FromResult(CloudReply.Json(new JsonObject { ["success"] = false, ["error"] = "Login is invalid" }, 401));
                 switch (request.Method + " " + request.Path)
                 {
