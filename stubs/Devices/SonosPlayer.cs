@@ -1,6 +1,6 @@
 // Stand-in for a Sonos player: SSDP answers, UPnP description, SOAP control (AVTransport, RenderingControl, MusicServices, SystemProperties), GENA events and /status/accounts on 127.0.0.1.
-// Its music services are TuneIn (answered here) and Spotify, YouTube Music and Sonos Radio, whose SecureUri and manifest
-// name their vendors' hosts (the cloud mode answers them), each with an account of the household.
+// Its music services are TuneIn (answered here) and Spotify, YouTube Music, Sonos Radio and Pandora, whose SecureUri and
+// manifest name their vendors' hosts (the cloud mode answers them), each with an account of the household.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,11 +60,13 @@ namespace AlveMex.Devices
                     break;
                 case "GET" when path == "/status/accounts":
                     // Type is the service id * 256 + 7. Spotify's and YouTube Music's accounts are linked (they hold a key;
-                    // YouTube Music's is the cloud mode's default password), Sonos Radio's is anonymous.
-                    await Http.Reply(response, 200, "<ZPSupportInfo type=\"User\"><Accounts LastUpdateDevice=\"\" Version=\"4\" NextSerialNum=\"4\">" +
+                    // YouTube Music's is the cloud mode's default password), Sonos Radio's is anonymous; Pandora's
+                    // (service 236) is browsed on the service's host with a session id.
+                    await Http.Reply(response, 200, "<ZPSupportInfo type=\"User\"><Accounts LastUpdateDevice=\"\" Version=\"4\" NextSerialNum=\"5\">" +
                         "<Account Type=\"3079\" SerialNum=\"1\"><UN>alvemex</UN><MD>1</MD><NN>alvemex</NN><OADevID></OADevID><Key>linked</Key></Account>" +
                         "<Account Type=\"72711\" SerialNum=\"2\"><UN></UN><MD>1</MD><NN>alvemex</NN><OADevID>RINCON_000E58A0B1C201400</OADevID><Key>secret</Key></Account>" +
                         "<Account Type=\"77575\" SerialNum=\"3\"><UN></UN><MD>1</MD><NN>Sonos Radio</NN><OADevID>RINCON_000E58A0B1C201400</OADevID><Key></Key></Account>" +
+                        "<Account Type=\"60423\" SerialNum=\"4\"><UN>alvemex@example.com</UN><MD>1</MD><NN>Pandora</NN><OADevID></OADevID><Key></Key></Account>" +
                         "</Accounts></ZPSupportInfo>");
                     break;
                 case "SUBSCRIBE":
@@ -139,15 +141,24 @@ namespace AlveMex.Devices
             }
         }
 
+        /// <summary>
+        /// The playing track; on a music service's radio station (x-sonosapi-radio:<station>?sid=…&sn=…) a track of the
+        /// service (its sid and sn) whose track id (r:tiid) names the station and the track.
+        /// </summary>
         static string TrackMetaData()
         {
             XNamespace didl = "urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/";
             XNamespace dc = "http://purl.org/dc/elements/1.1/";
             XNamespace upnp = "urn:schemas-upnp-org:metadata-1-0/upnp/";
+            XNamespace r = "urn:schemas-rinconnetworks-com:metadata-1-0/";
+            bool radio = transportUri.StartsWith("x-sonosapi-radio:");
+            string station = radio ? transportUri.Substring(17).Split('?')[0] : null;
             return new XElement(didl + "DIDL-Lite",
-                new XAttribute(XNamespace.Xmlns + "dc", dc.NamespaceName), new XAttribute(XNamespace.Xmlns + "upnp", upnp.NamespaceName),
+                new XAttribute(XNamespace.Xmlns + "dc", dc.NamespaceName), new XAttribute(XNamespace.Xmlns + "upnp", upnp.NamespaceName), new XAttribute(XNamespace.Xmlns + "r", r.NamespaceName),
                 new XElement(didl + "item", new XAttribute("id", "-1"), new XAttribute("parentID", "-1"), new XAttribute("restricted", "true"),
-                    new XElement(didl + "res", new XAttribute("protocolInfo", "http-get:*:audio/mpeg:*"), new XAttribute("duration", "0:03:30"), $"http://127.0.0.1:{port}/track{track}.mp3"),
+                    new XElement(didl + "res", new XAttribute("protocolInfo", "http-get:*:audio/mpeg:*"), new XAttribute("duration", "0:03:30"),
+                        radio ? $"x-sonos-http:track{track}.mp4?{transportUri.Split('?').Last()}" : $"http://127.0.0.1:{port}/track{track}.mp3"),
+                    radio ? new XElement(r + "tiid", station + "-" + track) : null,
                     new XElement(dc + "title", titles[track - 1]),
                     new XElement(dc + "creator", "The Stand-ins"),
                     new XElement(upnp + "album", "Local Album"),
@@ -221,8 +232,9 @@ namespace AlveMex.Devices
                             $"<Services><Service Capabilities=\"0\" Id=\"254\" Name=\"TuneIn\" Version=\"1.1\" Uri=\"http://127.0.0.1:{port}/smapi\" SecureUri=\"http://127.0.0.1:{port}/smapi\" ContainerType=\"MService\"><Policy Auth=\"Anonymous\" PollInterval=\"0\"/><Presentation/></Service>" +
                             "<Service Capabilities=\"2563\" Id=\"12\" Name=\"Spotify\" Version=\"1.1\" Uri=\"https://spotify-v5.ws.sonos.com/smapi\" SecureUri=\"https://spotify-v5.ws.sonos.com/smapi\" ContainerType=\"MService\"><Policy Auth=\"AppLink\" PollInterval=\"0\"/><Presentation/></Service>" +
                             "<Service Capabilities=\"3072\" Id=\"284\" Name=\"YouTube Music\" Version=\"1.1\" Uri=\"https://music.googleapis.com/v1:sendRequest\" SecureUri=\"https://music.googleapis.com/v1:sendRequest\" ContainerType=\"MService\"><Policy Auth=\"AppLink\" PollInterval=\"0\"/><Presentation/></Service>" +
-                            "<Service Capabilities=\"0\" Id=\"303\" Name=\"Sonos Radio\" Version=\"1.1\" Uri=\"https://sali.sonos.radio/smapi\" SecureUri=\"https://sali.sonos.radio/smapi\" ContainerType=\"MService\"><Policy Auth=\"Anonymous\" PollInterval=\"0\"/><Manifest Uri=\"https://sali.sonos.radio/manifest\" Version=\"1\"/><Presentation/></Service></Services>"));
-                        output.Add(("AvailableServiceTypeList", "65031,3079,72711,77575"));
+                            "<Service Capabilities=\"0\" Id=\"303\" Name=\"Sonos Radio\" Version=\"1.1\" Uri=\"https://sali.sonos.radio/smapi\" SecureUri=\"https://sali.sonos.radio/smapi\" ContainerType=\"MService\"><Policy Auth=\"Anonymous\" PollInterval=\"0\"/><Manifest Uri=\"https://sali.sonos.radio/manifest\" Version=\"1\"/><Presentation/></Service>" +
+                            "<Service Capabilities=\"0\" Id=\"236\" Name=\"Pandora\" Version=\"1.1\" Uri=\"https://tuner.pandora.com/services/sonos/smapi\" SecureUri=\"https://tuner.pandora.com/services/sonos/smapi\" ContainerType=\"MService\"><Policy Auth=\"UserId\" PollInterval=\"0\"/><Presentation/></Service></Services>"));
+                        output.Add(("AvailableServiceTypeList", "65031,3079,72711,77575,60423"));
                         output.Add(("AvailableServiceListVersion", "RINCON_000E58A0B1C201400:1"));
                         break;
                     case "GetSessionId": output.Add(("SessionId", "session-" + Arg("Username"))); break;
