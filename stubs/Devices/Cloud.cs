@@ -26,6 +26,9 @@ namespace AlveMex.Devices
         static readonly ConcurrentDictionary<string, X509Certificate2> certificates = new ConcurrentDictionary<string, X509Certificate2>();
         static CloudVendor[] vendors;
 
+        /// <summary>The proxy's own port, for answers that name this machine as a LAN address.</summary>
+        internal static int Port;
+
         /// <summary>
         /// Serves the proxy on 127.0.0.1:port; every vendor signs in with the user and password (a token where the vendor
         /// takes one).
@@ -47,6 +50,7 @@ namespace AlveMex.Devices
             foreach (var vendor in vendors)
                 vendor.SetAccount(user, password);
 
+            Port = port;
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Console.WriteLine($"cloud proxy on http://127.0.0.1:{port} (user {user}, password {password})");

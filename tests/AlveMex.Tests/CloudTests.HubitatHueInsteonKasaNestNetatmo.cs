@@ -44,20 +44,20 @@ namespace AlveMex.Tests
         }
 
         [Fact]
-        public async Task HueDiscoveryNamesTheBridgeWhoseLinkButtonIsAskedFor()
+        public async Task HueDiscoveryNamesTheBridgeWhoseLinkButtonGivesAUsernameItsLightsAreListedAndOneIsSwitched()
         {
-            var project = Project(new string[0], "None", "None.Switch", "On");
+            var project = Project(new[] { "HallLight.Switch", "HallLight.Level" }, "Hall on", "HallLight.Switch", "On");
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
-            // The bridge discovery answered is on the LAN (127.0.0.1), where no bridge answers its link request.
+            // The bridge the discovery names is the cloud mode itself (127.0.0.1:<its port>), which the app asks directly.
             cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap \"Philips Hue\"");
             Assert.True(await cloud.HostSays("Alert: Please press the link button on the bridge & then click OK."), cloud.HostOutput);
             Assert.True(await cloud.CloudSays("GET https://discovery.meethue.com/ -> 200"), cloud.CloudOutput);
             cloud.Type("OK");
-            Assert.True(await cloud.HostSays("Alert: Hue Error: "), cloud.HostOutput);
-            cloud.Type("OK");
-            Assert.True(await cloud.HostSays("Alert: Failed to find any new devices."), cloud.HostOutput);
-            Directory.Delete(project.ProjectPath, true);
+            Assert.True(await cloud.CloudSays("POST http://127.0.0.1/api -> 200 linked alvemex#any"), cloud.CloudOutput);
+            Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"LivingRoom\""), cloud.CloudOutput);
+
+            await PageFollowsCommand(cloud, project, "Off", "50%", "Hall on", "/lights/1/state -> 200 Hall Light {\"on\":true}", "On");
         }
 
         [Fact]
