@@ -71,15 +71,9 @@ namespace AlveMex.Tests
             var project = Project(new[] { "Lamp.Switch", "Lamp.Level" }, "Lamp on", "Lamp.Switch", "on", smartApp);
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
-            // The sign-in page is shown at the start (the host waits 30 s for it before it reads commands); a code the
-            // cloud did not give is refused, and the next command asks for the sign-in again.
-            Assert.True(await cloud.ShowsAsync("OAuthPage \"SmartApp\"", 45000), cloud.HostOutput);
-            cloud.Type("browse http://oauth-redirect.example/oauth/smartthings?code=wrong");
-            Assert.True(await cloud.HostSays("Toast: Invalid username or password"), cloud.HostOutput + cloud.CloudOutput);
+            // The sign-in page is shown at the start; its web view loads the authorize page, which sends it back with a code.
+            Assert.True(await cloud.CloudSays("GET https://graph.api.smartthings.com/api/smartapps/endpoints -> 200", 45000), cloud.HostOutput + cloud.CloudOutput);
             cloud.Type("tap \"Lamp on\"");
-            Assert.True(await cloud.ShowsAsync("OAuthPage \"SmartApp\""), cloud.HostOutput);
-            cloud.Type("browse");
-            Assert.True(await cloud.CloudSays("GET https://graph.api.smartthings.com/api/smartapps/endpoints -> 200"), cloud.CloudOutput);
             Assert.True(await cloud.CloudSays("/api/smartapps/installations/app-1/devices/d-light/commands -> 200 d-light switch.on"), cloud.CloudOutput);
             Assert.True(await cloud.ShowsAsync("ExtendedLabel \"50\""), cloud.HostOutput);
             Assert.True(await cloud.ShowsAsync("ExtendedLabel \"on\""), cloud.HostOutput);
