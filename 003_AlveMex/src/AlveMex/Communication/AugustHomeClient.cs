@@ -82,6 +82,7 @@ namespace AlveMex.Communication
             {
                 installId = Guid.NewGuid().ToString();
                 SetSetting("InstallId", installId);
+                Settings.DeviceSettings.Save();
             }
 
             string sessionToken = null;

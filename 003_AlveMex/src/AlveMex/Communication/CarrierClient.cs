@@ -78,6 +78,7 @@ namespace AlveMex.Communication
             var json = await _http.RequestTokensAsync(SsoUrl + "/oauth2/default/v1/token", form, null, () => RefreshToken = null, cancellationToken);
             _accessToken = (string)json["access_token"];
             RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
+            Settings.DeviceSettings.Save();
         }
 
         protected override async Task Connect(CancellationToken cancellationToken)

@@ -71,6 +71,7 @@ namespace AlveMex.Communication
             var json = await _http.RequestTokensAsync(ApiUrl + "/token", form, null, () => RefreshToken = null, cancellationToken);
             AccessToken = (string)json["access_token"];
             RefreshToken = (string)json["refresh_token"];
+            Settings.DeviceSettings.Save();
         }
 
         Task<JToken> Call(HttpMethod method, string pathAndQuery, JObject body, CancellationToken cancellationToken)

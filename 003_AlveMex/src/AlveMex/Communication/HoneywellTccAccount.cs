@@ -64,6 +64,7 @@ namespace AlveMex.Communication
             var json = await _http.RequestTokensAsync(ApiUrl + "/Auth/OAuth/Token", form, headers, () => RefreshToken = null, cancellationToken);
             _accessToken = (string)json["access_token"];
             RefreshToken = (string)json["refresh_token"];
+            Settings.DeviceSettings.Save();
         }
 
         protected Task<JToken> Call(HttpMethod method, string path, JObject body, CancellationToken cancellationToken)

@@ -68,6 +68,7 @@ namespace AlveMex.Communication
             var json = await _http.RequestTokensAsync(ApiUrl + "/api/v2/oauth2/token", form, null, () => RefreshToken = null, cancellationToken);
             _accessToken = (string)json["access_token"];
             RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
+            Settings.DeviceSettings.Save();
         }
 
         Task<JToken> Call(HttpMethod method, string path, JObject body, CancellationToken cancellationToken)

@@ -73,6 +73,7 @@ namespace AlveMex.Communication
             {
                 terminalId = Guid.NewGuid().ToString();
                 SetSetting("TerminalUUID", terminalId);
+                Settings.DeviceSettings.Save();
             }
 
             var login = await Call(CloudUrl, new JObject

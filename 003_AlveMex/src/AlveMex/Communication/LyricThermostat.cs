@@ -76,6 +76,7 @@ namespace AlveMex.Communication
             var json = await _http.RequestTokensAsync(ApiUrl + "/oauth2/token", form, headers, () => RefreshToken = null, cancellationToken);
             _accessToken = (string)json["access_token"];
             RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
+            Settings.DeviceSettings.Save();
         }
 
         async Task<JToken> Call(HttpMethod method, string path, string locationId, JObject body, CancellationToken cancellationToken)

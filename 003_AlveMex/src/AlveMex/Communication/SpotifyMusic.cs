@@ -71,6 +71,7 @@ namespace AlveMex.Communication
             var json = await _http.RequestTokensAsync(AccountsUrl + "/api/token", form, headers, () => RefreshToken = null, cancellationToken);
             Token = (string)json["access_token"];
             RefreshToken = (string)json["refresh_token"] ?? RefreshToken;
+            Settings.DeviceSettings.Save();
         }
 
         protected override async Task Connect(CancellationToken cancellationToken)

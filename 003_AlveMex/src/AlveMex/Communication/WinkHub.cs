@@ -89,6 +89,7 @@ namespace AlveMex.Communication
             if (string.IsNullOrEmpty(token))
                 throw new Exception("Invalid user name or password.");
             AccessToken = token;
+            Settings.DeviceSettings.Save();
             var me = await Send(HttpMethod.Get, "users/me", null, cancellationToken) as JObject;
             Data.UserId = (string)me?["data"]?["user_id"] ?? Data.UserId;
             deviceService.OnDeviceSettingsChanged(EventArgs.Empty);
