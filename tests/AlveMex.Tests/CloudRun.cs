@@ -16,7 +16,8 @@ namespace AlveMex.Tests
         private readonly StringBuilder _hostOutput = new StringBuilder(), _cloudOutput = new StringBuilder();
         private readonly StringBuilder _deviceOutput = new StringBuilder();
         private Process _cloud, _host, _device;
-        private string _appData;
+        private string _appData, _hostArguments;
+        private Action<ProcessStartInfo> _hostEnvironment;
 
         public string HostOutput { get { lock (_hostOutput) return _hostOutput.ToString(); } }
 
@@ -44,14 +45,24 @@ namespace AlveMex.Tests
             run._appData = Directory.CreateTempSubdirectory("alvemex-appdata").FullName;
             if (preferences != null)
                 File.WriteAllText(Path.Combine(run._appData, "preferences.json"), preferences);
-            run._host = Start("HeadlessHost.dll", "\"" + projectPath + "\"", run._hostOutput, psi =>
+            run._hostArguments = "\"" + projectPath + "\"";
+            run._hostEnvironment = psi =>
             {
                 psi.Environment["HTTPS_PROXY"] = psi.Environment["HTTP_PROXY"] = $"http://127.0.0.1:{port}";
                 psi.Environment["NO_PROXY"] = "127.0.0.1,localhost";
                 psi.Environment["SSL_CERT_FILE"] = caFile;
                 psi.Environment["ESSENTIALS_APPDATA"] = run._appData;
-            });
+            };
+            run._host = Start("HeadlessHost.dll", run._hostArguments, run._hostOutput, run._hostEnvironment);
             return run;
+        }
+
+        /// <summary>Types `quit` and starts the host again on the same project, app-data folder and environment (the next start).</summary>
+        public async Task RestartHostAsync()
+        {
+            Type("quit");
+            await _host.WaitForExitAsync();
+            _host = Start("HeadlessHost.dll", _hostArguments, _hostOutput, _hostEnvironment);
         }
 
         private static void Assert(bool condition, string message)
