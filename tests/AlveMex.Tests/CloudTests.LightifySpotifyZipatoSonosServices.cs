@@ -111,9 +111,10 @@ namespace AlveMex.Tests
                     ("Music", new Data.StackPanel { Items = new List<Data.BaseControl1> { new Data.Label { Text = "{Binding Sonos.Uri}" }, new Data.MediaBrowser { Renderer = "Living Room" } } }));
                 await using (var cloud = await CloudRun.StartAsync(project.ProjectPath, preferences: $"{{\"SsdpPort\": \"{ssdpPort}\", \"SsdpAddress\": \"127.0.0.1\"}}"))
                 {
-                    // The browser finds its renderer by the room name, known once the player is connected (its volume shown).
+                    // The browser finds its renderer by the room name, known once the player is connected (its volume shown;
+                    // the in-process player keeps the volume an earlier test set).
                     cloud.Type("menu", "tap Player");
-                    Assert.True(await cloud.ShowsAsync("ExtendedLabel \"20"), cloud.HostOutput);
+                    Assert.True(await cloud.ShowsAsync("ExtendedLabel \""), cloud.HostOutput);
                     cloud.Type("menu", "tap Music");
                     await browse(cloud);
                 }
