@@ -98,33 +98,23 @@ namespace AlveMex.Tests
         /// </summary>
         private static async Task BrowseOnSonos(Func<CloudRun, Task> browse)
         {
-            int port = LanSourcesTests.FreePort(), ssdpPort = LanSourcesTests.FreePort();
-            using var stop = new CancellationTokenSource();
-            var player = Devices.SonosPlayer.RunAsync(port, stop.Token, ssdpPort);
-            try
+            int ssdpPort = LanSourcesTests.FreePort();
+            var sonos = new Data.Sonos { Name = "Sonos" };
+            sonos.Variables.Add(new Data.SonosVariable { Name = "Sonos.Uri", Id = Devices.SonosPlayer.Udn, Attribute = Data.SonosAttribute.av_transport_uri });
+            sonos.Variables.Add(new Data.SonosVariable { Name = "Sonos.Volume", Id = Devices.SonosPlayer.Udn, Attribute = Data.SonosAttribute.volume });
+            var project = AppRun.CreateProject(sonos);
+            AppTests.WritePages(project, null, ("Player", new Data.Label { Text = "{Binding Sonos.Volume}" }),
+                ("Music", new Data.StackPanel { Items = new List<Data.BaseControl1> { new Data.Label { Text = "{Binding Sonos.Uri}" }, new Data.MediaBrowser { Renderer = "Living Room" } } }));
+            await using (var cloud = await CloudRun.StartAsync(project.ProjectPath, device: $"sonos {LanSourcesTests.FreePort()} {ssdpPort}",
+                preferences: $"{{\"SsdpPort\": \"{ssdpPort}\", \"SsdpAddress\": \"127.0.0.1\"}}"))
             {
-                var sonos = new Data.Sonos { Name = "Sonos" };
-                sonos.Variables.Add(new Data.SonosVariable { Name = "Sonos.Uri", Id = Devices.SonosPlayer.Udn, Attribute = Data.SonosAttribute.av_transport_uri });
-                sonos.Variables.Add(new Data.SonosVariable { Name = "Sonos.Volume", Id = Devices.SonosPlayer.Udn, Attribute = Data.SonosAttribute.volume });
-                var project = AppRun.CreateProject(sonos);
-                AppTests.WritePages(project, null, ("Player", new Data.Label { Text = "{Binding Sonos.Volume}" }),
-                    ("Music", new Data.StackPanel { Items = new List<Data.BaseControl1> { new Data.Label { Text = "{Binding Sonos.Uri}" }, new Data.MediaBrowser { Renderer = "Living Room" } } }));
-                await using (var cloud = await CloudRun.StartAsync(project.ProjectPath, preferences: $"{{\"SsdpPort\": \"{ssdpPort}\", \"SsdpAddress\": \"127.0.0.1\"}}"))
-                {
-                    // The browser finds its renderer by the room name, known once the player is connected (its volume shown;
-                    // the in-process player keeps the volume an earlier test set).
-                    cloud.Type("menu", "tap Player");
-                    Assert.True(await cloud.ShowsAsync("ExtendedLabel \""), cloud.HostOutput);
-                    cloud.Type("menu", "tap Music");
-                    await browse(cloud);
-                }
-                Directory.Delete(project.ProjectPath, true);
+                // The browser finds its renderer by the room name, known once the player is connected (its volume shown).
+                cloud.Type("menu", "tap Player");
+                Assert.True(await cloud.ShowsAsync("ExtendedLabel \"20"), cloud.HostOutput);
+                cloud.Type("menu", "tap Music");
+                await browse(cloud);
             }
-            finally
-            {
-                stop.Cancel();
-                await player;
-            }
+            Directory.Delete(project.ProjectPath, true);
         }
 
         /// <summary>Chooses the media browser's entry (once it is listed) until the stand-in got the request it leads to.</summary>
