@@ -8,20 +8,6 @@ namespace AlveMex.Tests
 {
     public partial class CloudTests
     {
-        /// <summary>
-        /// The page "Lights" shows two values from the stand-in; its button's command reaches the stand-in (it prints
-        /// <paramref name="done"/>) and the page follows.
-        /// </summary>
-        static async Task PageFollowsCommand(CloudRun cloud, string shown, string alsoShown, string button, string done, string after)
-        {
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + shown + "\""), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"" + alsoShown + "\"", cloud.HostOutput);
-            cloud.Type("tap \"" + button + "\"");
-            Assert.True(await cloud.CloudSays(done), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + after + "\""), cloud.HostOutput);
-        }
-
         [Fact]
         public async Task AlexaSignsInAtTheStartAndSendsAVoiceCommandWhoseSpokenAnswerIsPlayed()
         {
@@ -56,7 +42,7 @@ namespace AlveMex.Tests
             // The first pass asks the base station for its cameras, modes and siren; the answers come on the stream.
             Assert.True(await cloud.CloudSays("GET https://arlo.netgear.com/hmsweb/client/subscribe -> 200"), cloud.CloudOutput);
 
-            await PageFollowsCommand(cloud, "76%", "On", "Camera off", "cameras/5A5178S0A1B2C {\"privacyActive\":true}", "Off");
+            await PageFollowsCommand(cloud, "76%\"", "On\"", "Camera off", "cameras/5A5178S0A1B2C {\"privacyActive\":true}", "Off\"");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -71,7 +57,7 @@ namespace AlveMex.Tests
             Assert.True(await cloud.CloudSays("GET https://api.ecobee.com/1/thermostat -> 200"), cloud.CloudOutput);
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Hallway\""));
 
-            await PageFollowsCommand(cloud, "Heat", "71.2°", "Cool", "{\"hvacMode\":\"cool\"}", "Cool");
+            await PageFollowsCommand(cloud, "Heat\"", "71.2°\"", "Cool", "{\"hvacMode\":\"cool\"}", "Cool\"");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -89,7 +75,7 @@ namespace AlveMex.Tests
             cloud.Type("OK", "set 9 " + code, "tap Save");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"FrontDoor\""));
 
-            await PageFollowsCommand(cloud, "Locked", "87%", "Unlock", "-> 200 Front Door unlocked", "Unlocked");
+            await PageFollowsCommand(cloud, "Locked\"", "87%\"", "Unlock", "-> 200 Front Door unlocked", "Unlocked\"");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -103,7 +89,7 @@ namespace AlveMex.Tests
             Assert.True(await cloud.CloudSays("/Devices -> 200"), cloud.CloudOutput);
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"PorchLight\""));
 
-            await PageFollowsCommand(cloud, "Closed", "Off", "Open", "-> 202 Garage Door open", "Opening");
+            await PageFollowsCommand(cloud, "Closed\"", "Off\"", "Open", "-> 202 Garage Door open", "Opening\"");
             Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Open\"", 30000), cloud.HostOutput);
             Directory.Delete(project.ProjectPath, true);
         }
@@ -120,7 +106,7 @@ namespace AlveMex.Tests
             // The host reads its input once the start is done (it waits for the sign-in up to 30 s).
             cloud.Type("browse");
             Assert.True(await cloud.CloudSays("/Devices -> 200", 45000), cloud.CloudOutput);
-            await PageFollowsCommand(cloud, "Closed", "Off", "Light on", "-> 202 Porch Light on", "On");
+            await PageFollowsCommand(cloud, "Closed\"", "Off\"", "Light on", "-> 202 Porch Light on", "On\"");
             Directory.Delete(project.ProjectPath, true);
         }
     }

@@ -17,17 +17,6 @@ namespace AlveMex.Tests
             cloud.Type("OK", "set 7 secret", "tap Save");
         }
 
-        /// <summary>The page "Lights" shows the two values; its button's command reaches the stand-in and the page shows the new value.</summary>
-        static async Task PageFollowsItsCommand(CloudRun cloud, string first, string second, string button, string command, string after)
-        {
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + first), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"" + second, cloud.HostOutput);
-            cloud.Type("tap \"" + button + "\"");
-            Assert.True(await cloud.CloudSays(command), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + after), cloud.HostOutput);
-        }
-
         [Fact]
         public async Task CarrierSignsInListsItsZonesAndHoldsANewSetpoint()
         {
@@ -39,7 +28,7 @@ namespace AlveMex.Tests
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"LivingRoom\""), cloud.CloudOutput);
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Bedroom\""));
 
-            await PageFollowsItsCommand(cloud, "70°", "68", "Warmer", "config/zones/1 {\"htsp\":72.0,\"hold\":\"on\"}", "72");
+            await PageFollowsCommand(cloud, "70°", "68", "Warmer", "config/zones/1 {\"htsp\":72.0,\"hold\":\"on\"}", "72");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -53,7 +42,7 @@ namespace AlveMex.Tests
             await SignInOnCredentialsPage(cloud, "Invalid username or password");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Upstairs\""), cloud.CloudOutput);
 
-            await PageFollowsItsCommand(cloud, "71", "68", "Warmer", "111 thermostat {\"heatSetpoint\":{\"value\":70.0,\"status\":\"Temporary\"}}", "70");
+            await PageFollowsCommand(cloud, "71", "68", "Warmer", "111 thermostat {\"heatSetpoint\":{\"value\":70.0,\"status\":\"Temporary\"}}", "70");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -71,7 +60,7 @@ namespace AlveMex.Tests
             cloud.Type("set 5 alvemex@example.com", "set 7 secret", "tap Save");
             Assert.True(await cloud.CloudSays("GET https://tccna.honeywell.com/WebApi/api/locations -> 200"), cloud.CloudOutput);
 
-            await PageFollowsItsCommand(cloud, "69", "Auto\"", "Fan on", "112 fan {\"mode\":\"On\"}", "On\"");
+            await PageFollowsCommand(cloud, "69", "Auto\"", "Fan on", "112 fan {\"mode\":\"On\"}", "On\"");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -86,7 +75,7 @@ namespace AlveMex.Tests
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"HotWater\""), cloud.CloudOutput);
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Living\""));
 
-            await PageFollowsItsCommand(cloud, "20.5", "21", "Warmer", "temperatureZone 3432521 {\"HeatSetpointValue\":22.5,\"SetpointMode\":\"PermanentOverride\"", "22.5");
+            await PageFollowsCommand(cloud, "20.5", "21", "Warmer", "temperatureZone 3432521 {\"HeatSetpointValue\":22.5,\"SetpointMode\":\"PermanentOverride\"", "22.5");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -99,7 +88,7 @@ namespace AlveMex.Tests
             cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Honeywell", "1");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Hallway\""), cloud.CloudOutput);
 
-            await PageFollowsItsCommand(cloud, "70", "68", "Warmer", "LCC-00D02DB6B5C1 {\"mode\":\"Heat\",\"autoChangeoverActive\":false,\"heatSetpoint\":71.0,", "71");
+            await PageFollowsCommand(cloud, "70", "68", "Warmer", "LCC-00D02DB6B5C1 {\"mode\":\"Heat\",\"autoChangeoverActive\":false,\"heatSetpoint\":71.0,", "71");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -118,7 +107,7 @@ namespace AlveMex.Tests
             Assert.Contains("Name=\"HallLamp\"", File.ReadAllText(Path.Combine(project.ProjectPath, "Devices.xml")));
 
             // Both are off: "On" shows only after the command.
-            await PageFollowsItsCommand(cloud, "Off\"", "Off\"", "Hall on", "POST https://eu-apia.coolkit.cc/v2/device/thing/status -> 200 1000a1b2c3 {\"switch\":\"on\"}", "On\"");
+            await PageFollowsCommand(cloud, "Off\"", "Off\"", "Hall on", "POST https://eu-apia.coolkit.cc/v2/device/thing/status -> 200 1000a1b2c3 {\"switch\":\"on\"}", "On\"");
             Directory.Delete(project.ProjectPath, true);
         }
 
@@ -133,7 +122,7 @@ namespace AlveMex.Tests
             var project = Project(new[] { "HomeSeer.Lamp", "HomeSeer.Temperature" }, "Lamp on", "HomeSeer.LampValue", "100", source);
             await using var cloud = await CloudRun.StartAsync(project.ProjectPath);
 
-            await PageFollowsItsCommand(cloud, "Off\"", "21.5 C\"", "Lamp on", "GET https://connected2.homeseer.com/JSON -> 200 controldevicebyvalue ref 101 value 100", "On\"");
+            await PageFollowsCommand(cloud, "Off\"", "21.5 C\"", "Lamp on", "GET https://connected2.homeseer.com/JSON -> 200 controldevicebyvalue ref 101 value 100", "On\"");
 
             // Add Device offers it with the same entries; a wrong password is refused there.
             cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap HomeSeer", "set 5 alvemex@example.com", "set 7 wrong", "tap Save");

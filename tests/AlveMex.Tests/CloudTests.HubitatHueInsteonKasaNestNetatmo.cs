@@ -11,18 +11,10 @@ namespace AlveMex.Tests
         /// <summary>Waits until Add Device lists its kinds again (after a failed add).</summary>
         static Task<bool> BackAtAddDevice(CloudRun cloud) => cloud.ShowsAsync("AddDevicePage");
 
-        /// <summary>
-        /// The page "Lights" shows two values from the stand-in; its button's command reaches the stand-in (what it
-        /// prints) and the page follows.
-        /// </summary>
+        /// <summary>The page "Lights" shows the two whole values, follows the command, and the project goes.</summary>
         static async Task PageFollowsCommand(CloudRun cloud, AppRun project, string first, string second, string button, string command, string after)
         {
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + first + "\""), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"" + second + "\"", cloud.HostOutput);
-            cloud.Type("tap \"" + button + "\"");
-            Assert.True(await cloud.CloudSays(command), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + after + "\""), cloud.HostOutput);
+            await PageFollowsCommand(cloud, first + "\"", second + "\"", button, command, after + "\"");
             Directory.Delete(project.ProjectPath, true);
         }
 

@@ -140,12 +140,7 @@ namespace AlveMex.Tests
         static async Task ShowsAndCommands(CloudRun cloud, AppRun project, string device, string first, string second, string button, string note, string after)
         {
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"" + device + "\""));
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + first), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"" + second, cloud.HostOutput);
-            cloud.Type("tap \"" + button + "\"");
-            Assert.True(await cloud.CloudSays(note), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + after), cloud.HostOutput);
+            await PageFollowsCommand(cloud, first, second, button, note, after);
             Directory.Delete(project.ProjectPath, true);
         }
     }

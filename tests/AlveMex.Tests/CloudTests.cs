@@ -28,6 +28,21 @@ namespace AlveMex.Tests
             return run;
         }
 
+        /// <summary>
+        /// The page "Lights" shows two values from the stand-in (labels that begin with the texts; end a text with a quote
+        /// for the whole label); its button's command reaches the stand-in (it prints <paramref name="command"/>) and the
+        /// page shows the value that follows.
+        /// </summary>
+        internal static async Task PageFollowsCommand(CloudRun cloud, string first, string second, string button, string command, string after)
+        {
+            cloud.Type("menu", "tap Lights");
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + first), cloud.HostOutput);
+            Assert.Contains("ExtendedLabel \"" + second, cloud.HostOutput);
+            cloud.Type("tap \"" + button + "\"");
+            Assert.True(await cloud.CloudSays(command), cloud.CloudOutput);
+            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"" + after), cloud.HostOutput);
+        }
+
         [Fact]
         public async Task LifxSignsInWithItsTokenListsItsLightsAndSwitchesOne()
         {
@@ -40,12 +55,7 @@ namespace AlveMex.Tests
             Assert.True(await cloud.CloudSays("GET https://api.lifx.com/v1/scenes -> 200"), cloud.CloudOutput);
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"DeskLamp\""));
 
-            cloud.Type("menu", "tap Lights");
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"Off\""), cloud.HostOutput);
-            Assert.Contains("ExtendedLabel \"50%\"", cloud.HostOutput);
-            cloud.Type("tap \"Desk on\"");
-            Assert.True(await cloud.CloudSays("id:d073d5000001 {\"power\":\"on\"}"), cloud.CloudOutput);
-            Assert.True(await cloud.ShowsAsync("ExtendedLabel \"On\""), cloud.HostOutput);
+            await PageFollowsCommand(cloud, "Off\"", "50%\"", "Desk on", "id:d073d5000001 {\"power\":\"on\"}", "On\"");
             Directory.Delete(project.ProjectPath, true);
         }
     }
