@@ -63,6 +63,8 @@ namespace AlveMex.Devices
         static readonly XNamespace SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
         static readonly HttpClient http = new HttpClient();
         readonly object gate = new object();
+        // the last NOTIFY sending; the next waits for it
+        Task sending = Task.CompletedTask;
         // event path -> subscriptions (sid, callback)
         readonly Dictionary<string, List<(string Sid, string Callback)>> subscriptions = new Dictionary<string, List<(string, string)>>();
 
@@ -125,17 +127,34 @@ namespace AlveMex.Devices
             context.Response.Close();
         }
 
-        /// <summary>Sends the properties to the subscribers of the path whose callback is on 127.0.0.1.</summary>
+        /// <summary>
+        /// Sends the properties to the subscribers of the path whose callback is on 127.0.0.1. As a device does, one
+        /// NOTIFY at a time, in the order of the calls, each on a connection of its own (Connection: close): an event
+        /// receiver may answer one request a connection and close it.
+        /// </summary>
         public async Task Notify(string path, params XElement[] properties)
         {
             if (properties.Length == 0)
                 return;
-            List<(string Sid, string Callback)> targets;
-            lock (gate)
-                targets = subscriptions.TryGetValue(path, out var list) ? list.ToList() : new List<(string, string)>();
             XNamespace e = "urn:schemas-upnp-org:event-1-0";
             string body = new XElement(e + "propertyset", new XAttribute(XNamespace.Xmlns + "e", e.NamespaceName),
                 properties.Select(p => new XElement(e + "property", p))).ToString(SaveOptions.DisableFormatting);
+            List<(string Sid, string Callback)> targets;
+            Task previous;
+            var sent = new TaskCompletionSource();
+            lock (gate)
+            {
+                targets = subscriptions.TryGetValue(path, out var list) ? list.ToList() : new List<(string, string)>();
+                previous = sending;
+                sending = sent.Task;
+            }
+            await previous;
+            try { await Send(path, body, targets); }
+            finally { sent.SetResult(); }
+        }
+
+        async Task Send(string path, string body, List<(string Sid, string Callback)> targets)
+        {
             foreach (var target in targets)
             {
                 if (!Uri.TryCreate(target.Callback, UriKind.Absolute, out var callback) || callback.Host != "127.0.0.1")
@@ -149,6 +168,7 @@ namespace AlveMex.Devices
                     notify.Headers.TryAddWithoutValidation("NT", "upnp:event");
                     notify.Headers.TryAddWithoutValidation("NTS", "upnp:propchange");
                     notify.Headers.TryAddWithoutValidation("SID", target.Sid);
+                    notify.Headers.ConnectionClose = true;
                     using var reply = await http.SendAsync(notify);
                     Console.WriteLine($"notify {path} -> {target.Callback}: {(int)reply.StatusCode}");
                 }
