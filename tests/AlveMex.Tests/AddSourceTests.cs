@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -102,6 +104,35 @@ namespace AlveMex.Tests
             Assert.Equal("Hubitat", added.Name);
             Assert.Equal("Lamp", Assert.Single(added.Data.Devices).Name);
             Assert.Single(XDocument.Load(devicesFile).Descendants("HubitatHub"));
+        }
+
+        /// <summary>
+        /// Issue 23: the start page's slider, bound to a dimmer's level before Add Device adds the hub (`stubs/Devices
+        /// hubitat`), shows the hub's level and follows a change made at the hub.
+        /// </summary>
+        [Fact]
+        public async Task ASliderBuiltBeforeAddDeviceShowsTheAddedDimmersLevelAndFollowsIt()
+        {
+            int port = LanSourcesTests.FreePort();
+            var project = AppRun.CreateProject();
+            AppTests.WritePages(project, null, ("Lights", new Data.StackPanel { Items = new List<Data.BaseControl1>
+            {
+                new Data.Label { Text = "{Binding Lamp.Level}" },
+                new Data.Slider { Minimum = "0", Maximum = "100", Value = "{Binding Lamp.Level}" },
+            } }));
+            await using (var cloud = await CloudRun.StartAsync(project.ProjectPath, device: $"hubitat {port}"))
+            {
+                Assert.True(await cloud.ShowsAsync("ExtendedSlider = 0"), cloud.HostOutput);
+                cloud.Type("menu", "tap Settings", "tap \"Add Device\"", "tap Hubitat", $"set 5 127.0.0.1:{port}", "set 7 1", "set 9 alvemex", "tap Save");
+                Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Lamp\""), cloud.HostOutput);
+                cloud.Type("menu", "tap Lights");
+                Assert.True(await cloud.ShowsAsync("ExtendedSlider = 100"), cloud.HostOutput);
+
+                using var http = new HttpClient();
+                await http.GetStringAsync($"http://127.0.0.1:{port}/apps/api/1/devices/1/setLevel/45?access_token=alvemex");
+                Assert.True(await cloud.ShowsAsync("ExtendedSlider = 45"), cloud.HostOutput);
+            }
+            Directory.Delete(project.ProjectPath, true);
         }
 
         [Fact]

@@ -97,7 +97,13 @@ namespace AlveMex.App.Interactivity
         {
             if (e.Name == VariableName)
             {
-                Device.BeginInvokeOnMainThread(() => VariableChanged?.Invoke(this, e.Value));
+                // A variable added after the subscription (Add Device) that turns out to be an
+                // attribute-state one is watched through its ".Value" member from then on, as
+                // Subscribe does; raising invokes a snapshot of the handlers, so switching is safe.
+                if (_forceValueVariable && sender is AttributeStateVariable)
+                    Device.BeginInvokeOnMainThread(() => { if (e.Name == VariableName) { Switch(RequestedVariableName); VariableChanged?.Invoke(this, VariableValue); } });
+                else
+                    Device.BeginInvokeOnMainThread(() => VariableChanged?.Invoke(this, e.Value));
             }
         }
 
