@@ -48,6 +48,7 @@ namespace AlveMex.Tests
             Assert.True(await cloud.HostSays("Open https://na.lightify-api.com/oauth2/authorize?"), cloud.HostOutput);
             cloud.Type("set 4 code-wrong", "tap OK");
             Assert.True(await cloud.HostSays("Toast: Response status code does not indicate success: 400 (BadRequest)."), cloud.HostOutput);
+            Assert.True(await cloud.HostSays("Alert: Unauthorized"), cloud.HostOutput);
             int mark = cloud.Mark;
             cloud.Type("OK", "tap \"Osram Lightify\"", "tap Save", "OK");
             Assert.True(await cloud.HostSays("Open https://", from: mark), cloud.HostOutput);
