@@ -120,6 +120,18 @@ namespace AlveMex.Tests
         }
 
         /// <summary>
+        /// The text of a file the app writes, read between its writes (a read while the app holds it open is tried again).
+        /// </summary>
+        public static string ReadFile(string path)
+        {
+            for (int tries = 1; ; tries++)
+            {
+                try { return File.ReadAllText(path); }
+                catch (IOException) when (tries < 100) { System.Threading.Thread.Sleep(20); }
+            }
+        }
+
+        /// <summary>
         /// Waits until the condition holds, at most the limit; returns whether it held.
         /// </summary>
         public static async Task<bool> Until(Func<bool> condition, int milliseconds = 3000)

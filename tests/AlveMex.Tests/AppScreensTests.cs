@@ -146,8 +146,8 @@ namespace AlveMex.Tests
             await starting;
 
             string devices = Path.Combine(run.ProjectPath, Data.Devices.FileName);
-            Assert.True(await AppRun.Until(() => File.ReadAllText(devices).Contains("DisplayName=\"Kitchen Radio\"")), File.ReadAllText(devices) + run.Screen);
-            Assert.Contains("ZipCode=\"10115\"", File.ReadAllText(devices));
+            Assert.True(await AppRun.Until(() => AppRun.ReadFile(devices).Contains("DisplayName=\"Kitchen Radio\"")), AppRun.ReadFile(devices) + run.Screen);
+            Assert.Contains("ZipCode=\"10115\"", AppRun.ReadFile(devices));
         }
 
         [Fact]
@@ -162,7 +162,7 @@ namespace AlveMex.Tests
             Type(run, "menu\ntap Settings\ntap Background Image\ntap Beach\nSet As Background\n");
 
             string settings = Path.Combine(run.ProjectPath, Data.AppSettings.FileName);
-            Assert.True(await AppRun.Until(() => File.Exists(settings) && File.ReadAllText(settings).Contains("<BackgroundImage>Beach.png</BackgroundImage>")), run.Screen);
+            Assert.True(await AppRun.Until(() => File.Exists(settings) && AppRun.ReadFile(settings).Contains("<BackgroundImage>Beach.png</BackgroundImage>")), run.Screen);
             Task reload = null;
             run.OnMainLoop(() => reload = run.Manager.ReloadCurrentProject(false));
             await reload;

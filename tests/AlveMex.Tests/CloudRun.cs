@@ -103,11 +103,7 @@ namespace AlveMex.Tests
         public Task<bool> HostSays(string text, int milliseconds = 15000, int from = 0) => AppRun.Until(() => HostOutput.IndexOf(text, from, StringComparison.Ordinal) >= 0, milliseconds);
 
         /// <summary>Waits until the project's Devices.xml holds the text (it is read between the app's writes).</summary>
-        public static Task<bool> Saved(string projectPath, string text) => AppRun.Until(() =>
-        {
-            try { return File.ReadAllText(Path.Combine(projectPath, "Devices.xml")).Contains(text); }
-            catch (IOException) { return false; }
-        }, 10000);
+        public static Task<bool> Saved(string projectPath, string text) => AppRun.Until(() => AppRun.ReadFile(Path.Combine(projectPath, "Devices.xml")).Contains(text), 10000);
 
         public Task<bool> CloudSays(string text, int milliseconds = 15000) => AppRun.Until(() => CloudOutput.Contains(text), milliseconds);
 

@@ -104,7 +104,7 @@ namespace AlveMex.Tests
             Assert.True(await cloud.CloudSays("POST https://us-apia.coolkit.cc/v2/user/login -> 200 error 10004"), cloud.CloudOutput);
             cloud.Type("OK", "tap eWeLink", "set 5 alvemex@example.com", "set 7 secret", "tap Save");
             Assert.True(await CloudRun.Saved(project.ProjectPath, "Name=\"Kitchen2\""), cloud.CloudOutput);
-            Assert.Contains("Name=\"HallLamp\"", File.ReadAllText(Path.Combine(project.ProjectPath, "Devices.xml")));
+            Assert.Contains("Name=\"HallLamp\"", AppRun.ReadFile(Path.Combine(project.ProjectPath, "Devices.xml")));
 
             // Both are off: "On" shows only after the command.
             await PageFollowsCommand(cloud, "Off\"", "Off\"", "Hall on", "POST https://eu-apia.coolkit.cc/v2/device/thing/status -> 200 1000a1b2c3 {\"switch\":\"on\"}", "On\"");

@@ -50,7 +50,7 @@ namespace AlveMex.Tests
             Assert.DoesNotContain("k1", File.ReadAllText(devicesFile));
             await run.StartAsync();
 
-            Assert.True(await AppRun.Until(() => File.ReadAllText(devicesFile).Contains("ClientKey=\"k1\""), 8000), File.ReadAllText(devicesFile) + run.Screen);
+            Assert.True(await AppRun.Until(() => AppRun.ReadFile(devicesFile).Contains("ClientKey=\"k1\""), 8000), AppRun.ReadFile(devicesFile) + run.Screen);
         }
 
         [Fact]

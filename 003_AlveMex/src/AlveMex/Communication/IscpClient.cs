@@ -136,9 +136,13 @@ namespace AlveMex.Communication
             }
             await SendMessage("LMDQSTN", cancellationToken);
             await SendNetQuestions(true, cancellationToken);
+        }
 
+        protected override void OnConnected(EventArgs e)
+        {
+            base.OnConnected(e);
             foreach (var zone in _zones.Values)
-                zone.OnConnected(EventArgs.Empty);
+                zone.OnConnected(e);
         }
 
         protected override Task Disconnect(CancellationToken cancellationToken)

@@ -151,8 +151,13 @@ namespace AlveMex.Communication
                 GetDevice(variable.GetActualID())?.Variables.Add(variable);
 
             await LoadObjects(cancellationToken);
+        }
+
+        protected override void OnConnected(EventArgs e)
+        {
+            base.OnConnected(e);
             foreach (var device in _devices.Values)
-                device.OnConnected(EventArgs.Empty);
+                device.OnConnected(e);
         }
 
         protected override async Task DoWork(CancellationToken cancellationToken)

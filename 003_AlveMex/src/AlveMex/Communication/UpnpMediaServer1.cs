@@ -69,7 +69,6 @@ namespace AlveMex.Communication
 
             _contentDirectory = new ContentDirectoryService(device);
             await _contentDirectory.Connect(_baseUri, cancellationToken);
-            Connected?.Invoke(this, EventArgs.Empty);
         }
 
         protected override async Task Disconnect(CancellationToken cancellationToken)
@@ -84,7 +83,6 @@ namespace AlveMex.Communication
         }
 
         #region Object browser
-        public event EventHandler Connected;
         public event EventHandler<ServerChangedEventArgs> ServerChanged;
         public event EventHandler SelectionReset;
 
