@@ -21,6 +21,7 @@ namespace AlveMex.Devices
         // object id -> (parent id, title, container); the root "0" holds the folder "1" with two tracks.
         static readonly (string Id, string Parent, string Title, bool Container)[] objects =
         {
+            ("0", "-1", "Root", true),
             ("1", "0", "Music", true),
             ("11", "1", "First Track", false),
             ("12", "1", "Second Track", false),
