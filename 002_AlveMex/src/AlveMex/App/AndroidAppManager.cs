@@ -39,7 +39,7 @@ namespace AlveMex.App
             System.Net.ServicePointManager.Expect100Continue = false;
             System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicy) =>
             {
-                return true;
+                return sslPolicy == SslPolicyErrors.None;
             };
 
             ShortcutHelper = new ShortcutHelper();
