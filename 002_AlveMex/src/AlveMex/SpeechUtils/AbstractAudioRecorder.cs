@@ -289,7 +289,7 @@ namespace AlveMex.SpeechUtils
                     return null;
                 }
 
-                mConsumedLength = mRecordedLength;
+                mConsumedLength += audio.Length;
 
                 mConsumedSessionId.Set(mRecordedSessionId.Get()); //hey we're going to consume this section so we don't want
                                                                   //the pointers to shift on us.
