@@ -141,7 +141,7 @@ namespace ModernHttpClient
 
         protected async override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            var javaUri = request.RequestUri.GetComponents(UriComponents.AbsoluteUri, UriFormat.Unescaped);
+            var javaUri = request.RequestUri.AbsoluteUri;
             var url = new Java.Net.URL(javaUri);
             RequestBody requestBody = null;
             if (request.Content != null)
@@ -225,8 +225,8 @@ namespace ModernHttpClient
             var respHeaders = response.Headers();
             foreach (var k in respHeaders.Names())
             {
-                ret.Headers.TryAddWithoutValidation(k, respHeaders.Get(k));
-                ret.Content.Headers.TryAddWithoutValidation(k, respHeaders.Get(k));
+                ret.Headers.TryAddWithoutValidation(k, respHeaders.Values(k));
+                ret.Content.Headers.TryAddWithoutValidation(k, respHeaders.Values(k));
             }
 
 
