@@ -1,6 +1,7 @@
 namespace AlveMex.App.Interactivity
 {
     using System;
+    using System.Globalization;
     using System.Threading;
     using System.Threading.Tasks;
     using AlveMex.App.PropertyControllers;
@@ -141,12 +142,12 @@ namespace AlveMex.App.Interactivity
             {
                 double valueDouble;
 
-                if (value != null && double.TryParse(value, out valueDouble))
+                if (value != null && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out valueDouble))
                 {
                     var newValue = valueDouble + increment;
 
-                    // Parsing and formatting use the current culture.
-                    return newValue.ToString();
+                    // Parsing and formatting use the invariant culture.
+                    return newValue.ToString(CultureInfo.InvariantCulture);
                 }
                 else
                 {
