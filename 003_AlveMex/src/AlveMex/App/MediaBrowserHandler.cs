@@ -597,8 +597,11 @@ namespace AlveMex.App
             // message as a toast.
             if (Renderer == null)
                 throw new NullReferenceException("Renderer is null");
-            // With no key or no entry clickInfo stays null, and GetNowPlaying gets null.
-            _clickHistory.TryGetValue(_rendererKey, out NowPlayingInfo clickInfo);
+            // With no key or no entry clickInfo stays default (Server and Container null), and
+            // GetNowPlaying gets that.
+            NowPlayingInfo clickInfo = default;
+            if (_rendererKey != null)
+                _clickHistory.TryGetValue(_rendererKey, out clickInfo);
             var lastNowPlaying = Renderer.GetNowPlaying(clickInfo);
             SetServer(lastNowPlaying.Server, lastNowPlaying.Container, true, true, true);
         }
@@ -610,7 +613,9 @@ namespace AlveMex.App
         {
             if (Renderer == null)
                 throw new NullReferenceException("Renderer is null");
-            _clickHistory.TryGetValue(_rendererKey, out NowPlayingInfo clickInfo);
+            NowPlayingInfo clickInfo = default;
+            if (_rendererKey != null)
+                _clickHistory.TryGetValue(_rendererKey, out clickInfo);
             SetServer(clickInfo.Server, clickInfo.Container, true, true, true);
         }
 
