@@ -202,16 +202,19 @@ namespace AlveMex.App
 
         bool _startingSource;
 
+        RtspMediaSource _startingRtspSource;
+
         async void RefreshRtsp(RtspMediaSource rtspSource)
         {
-            // Refresh, source updates and resume can all call this. The flag stops a second RTSP
-            // start while one is still awaited, and finally clears it even on failure.
-            if (_startingSource)
+            // Refresh, source updates and resume can all call this. The flag stops a second start
+            // of the same RTSP source while one is still awaited, and finally clears it even on failure.
+            if (_startingSource && _startingRtspSource == rtspSource)
                 return;
 
             try
             {
                 _startingSource = true;
+                _startingRtspSource = rtspSource;
                 // Playback is stopped before the source restarts, so the view refreshes against a
                 // freshly started stream.
                 Stop();
@@ -233,7 +236,11 @@ namespace AlveMex.App
             }
             finally
             {
-                _startingSource = false;
+                if (_startingRtspSource == rtspSource)
+                {
+                    _startingSource = false;
+                    _startingRtspSource = null;
+                }
             }
         }
 
