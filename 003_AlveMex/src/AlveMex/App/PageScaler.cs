@@ -46,8 +46,7 @@ namespace AlveMex.App
         /// <summary>
         /// The switch matches the runtime type name, not the type, so a subclass of a listed
         /// control gets no control-specific scaling. It still has its width, height and margin
-        /// scaled below. "Icon" and "Image" are matched by literal name because their classes are
-        /// IconElement and ImageElement.
+        /// scaled below. "Image" is matched by literal name although its class is ImageElement.
         /// </summary>
         public void Scale(BaseControl1 value)
         {
@@ -56,7 +55,7 @@ namespace AlveMex.App
                 case nameof(Button):
                     ScaleControl((Button)value);
                     break;
-                case "Icon":
+                case nameof(IconElement):
                     ScaleControl((IconElement)value);
                     break;
                 case nameof(Canvas):
