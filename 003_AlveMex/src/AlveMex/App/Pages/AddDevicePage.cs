@@ -271,6 +271,7 @@ namespace AlveMex.App.Pages
             // The token is taken from the progress page so that cancelling there stops discovery.
             var token = getSources.CancellationToken;
             await App.Current.Manager.PushPage(getSources);
+            bool popped = false;
             try
             {
                 AddSourcesResult result = await DeviceManager.AutomaticallyAddDevices(sourceInfo, token);
@@ -314,9 +315,10 @@ namespace AlveMex.App.Pages
                     {
                         newSource.Start(cancelToken);
                     }
-                    // The progress page is popped here, and then popped again in finally. On
+                    // The progress page is popped here, and finally does not pop it again. On
                     // success this happens before the no-devices check throws.
                     await App.Current.Manager.PopPage();
+                    popped = true;
 
                     // With no new devices, the source's own error is preferred over the generic
                     // message.
@@ -348,7 +350,8 @@ namespace AlveMex.App.Pages
             }
             finally
             {
-                await App.Current.Manager.PopPage();
+                if (!popped)
+                    await App.Current.Manager.PopPage();
             }
         }
 
