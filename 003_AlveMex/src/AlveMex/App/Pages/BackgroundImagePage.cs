@@ -289,9 +289,9 @@ namespace AlveMex.App.Pages
         {
             var image = e as BackgroundImage;
             var file = image.FileName;
-            // Only the two built-in files are applied at once; everything else, including the
-            // default entry with its null file name, goes to the action sheet for custom images.
-            if (file == "Background.png" || file == "GatewayArch.png")
+            // The default entry (null file name) and the two built-in files are applied at once;
+            // everything else goes to the action sheet for custom images.
+            if (file == null || file == "Background.png" || file == "GatewayArch.png")
             {
                 OnImageSelected(file);
                 return;
