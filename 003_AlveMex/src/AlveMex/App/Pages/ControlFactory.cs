@@ -90,7 +90,7 @@ namespace AlveMex.App.Pages
         /// </summary>
         internal static ExtendedLabel CreateSectionLabel(string text)
         {
-            var label = CreateLabel(text, 24);
+            var label = CreateLabel(text, 24, 1);
             label.Margin = new Thickness(0, GetHeightInDevicePixels(21), 0, 0);
             label.HeightRequest = GetHeightInDevicePixels(30);
             return label;
@@ -102,7 +102,7 @@ namespace AlveMex.App.Pages
         /// </summary>
         internal static View CreateSectionLabel2(string text)
         {
-            var label = CreateLabel(text, 17);
+            var label = CreateLabel(text, 17, 1);
             label.Margin = new Thickness(0, GetHeightInDevicePixels(24), 0, 0);
             label.HeightRequest = GetHeightInDevicePixels(33);
             return label;
