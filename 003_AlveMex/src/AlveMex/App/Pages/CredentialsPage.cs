@@ -30,6 +30,7 @@ namespace AlveMex.App.Pages
 
         private StackLayout _stackPanel;
         private readonly CancellationTokenSource _cts;
+        private bool _saving;
 
         /// <summary>
         /// The token source is created last, after the UI is built. Until CancelRequests runs, the
@@ -111,6 +112,9 @@ namespace AlveMex.App.Pages
         /// </summary>
         protected async void OnSaveButtonClick()
         {
+            if (_saving)
+                return;
+            _saving = true;
             // The values are captured before the call, so Username and Password hold the last
             // attempt even when it fails.
             Username = _usernameView.Text;
@@ -131,6 +135,10 @@ namespace AlveMex.App.Pages
                 // on after an error.
                 App.Current.Manager.SetIsBusy(false);
                 await App.Current.Manager.DisplayAlert(null, ex.Message, null, "OK");
+            }
+            finally
+            {
+                _saving = false;
             }
         }
     }
