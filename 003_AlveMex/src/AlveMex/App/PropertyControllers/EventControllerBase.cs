@@ -56,11 +56,12 @@ namespace AlveMex.App.PropertyControllers
 				_cts = null;
 			}
 			_cts = CancellationTokenSource.CreateLinkedTokenSource(App.Current.SleepCancellationToken);
+			var token = _cts.Token;
 			// ToArray snapshots the filtered triggers so conditions are evaluated once before any
 			// action runs.
 			foreach (var eventTrigger in _eventTriggers.Where(x => x.Conditions == null || ConditionEvaluator.AreConditionsTrue(_viewController, x.Conditions)).ToArray())
 			{
-				await RunActions(eventTrigger, _cts.Token);
+				await RunActions(eventTrigger, token);
 			}
 		}
 
