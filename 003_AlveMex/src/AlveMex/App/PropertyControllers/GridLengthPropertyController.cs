@@ -36,7 +36,7 @@ namespace AlveMex.App.PropertyControllers
 				case GridUnitType.Auto:
 					return "Auto";
 				case GridUnitType.Star:
-					return value.Value == 1 ? "*" : value.Value + "*";
+					return value.Value == 1 ? "*" : value.Value.ToString(CultureInfo.InvariantCulture) + "*";
 				default:
 					return "*";
 			}
