@@ -17,9 +17,9 @@ namespace AlveMex.App.PropertyControllers
         {
             var t = (Thickness)value;
 
-            // Writes the stored sides as they are, without dividing by the app scale, unlike the
-            // other scaled controllers.
-            return string.Format("{0},{1},{2},{3}", t.Left, t.Top, t.Right, t.Bottom);
+            // Writes the stored sides divided by the app scale, like the other scaled controllers.
+            var scale = AlveMex.App.App.Current.Scale;
+            return string.Format("{0},{1},{2},{3}", t.Left / scale, t.Top / scale, t.Right / scale, t.Bottom / scale);
         }
 
         protected override object Convert(object value)
