@@ -42,6 +42,11 @@ namespace AlveMex.App
                 _cancellationTokenSource.Dispose();
                 _cancellationTokenSource = null;
             }
+            if (_rtspClient != null)
+            {
+                DisposeClient(_rtspClient);
+                _rtspClient = null;
+            }
         }
 
         /// <summary>
@@ -100,7 +105,9 @@ namespace AlveMex.App
                 {
                     _isPlaying = true;
                     var token = _cancellationTokenSource.Token;
-                    Task.Run(() => { return WorkerTask(_rtspClient, token); });
+                    var rtspClient = _rtspClient;
+                    _rtspClient = null;
+                    Task.Run(() => { return WorkerTask(rtspClient, token); });
                 }
             }
         }
