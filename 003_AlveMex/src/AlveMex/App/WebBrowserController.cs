@@ -36,9 +36,6 @@ namespace AlveMex.App
             AddProperty("Url", new StringPropertyController(WebBrowser.UrlProperty));
             AddProperty("Html", new StringPropertyController(WebBrowser.HtmlProperty));
 
-            App app = (App)App.Current;
-            app.Resuming += WebBrowser_Resuming;
-            app.Sleeping += WebBrowser_Sleeping;            
             // Navigated writes redirect targets back into Url, so the property handler must
             // compare against _currentUrl to avoid restarting on its own echo.
             _view.Navigated += _view_Navigated;
@@ -271,6 +268,12 @@ namespace AlveMex.App
         {
             base.OnLoaded(e);
 
+            App app = (App)App.Current;
+            app.Resuming -= WebBrowser_Resuming;
+            app.Resuming += WebBrowser_Resuming;
+            app.Sleeping -= WebBrowser_Sleeping;
+            app.Sleeping += WebBrowser_Sleeping;
+
             // Automatically start if autoRefresh is true, or if Url or Html property was set BEFORE this control was loaded (i.e. indirect binding using variables).
             // If the Url/Html property is set after the control was loaded, we will start refresh via the property setter event handler
             if (AutoRefresh || _initialized == false)
@@ -283,6 +286,10 @@ namespace AlveMex.App
         protected override void OnUnloaded(EventArgs e)
         {
             base.OnUnloaded(e);
+
+            App app = (App)App.Current;
+            app.Resuming -= WebBrowser_Resuming;
+            app.Sleeping -= WebBrowser_Sleeping;
 
             Stop();
         }
