@@ -194,6 +194,7 @@ namespace AlveMex.Communication
                                         // the same audio stream is sent again to that host.
                                         Endpoint = (string)JToken.Parse(jsonResponse)?["directive"]?["payload"]?["endpoint"];
                                         DeviceSettings.Save();
+                                        if (audioInputStream.CanSeek) audioInputStream.Position = 0;
                                         return await Recognize(audioInputStream, cancellationToken);
                                     case "Speak":
                                         recognizerResponse.HasSpeakDirective = true;
