@@ -140,7 +140,7 @@ namespace AlveMex.Communication
                     _delayedSetCTS = new CancellationTokenSource();
                     // The pending value is applied locally at once, so the view follows the user's
                     // input while the real send is still waiting.
-                    ValueVariable.ApplyPendingChange(value);
+                    ValueVariable?.ApplyPendingChange(value);
                     DelayedSet(value, _delayedSetCTS.Token);
                     break;
                 default:
@@ -175,8 +175,11 @@ namespace AlveMex.Communication
                 }
                 // This is reached only after a send that was not cancelled during the delay. By
                 // then a newer edit may have replaced the field, in which case that newer source
-                // gets cancelled here.
-                ResetDelayedSetCTS();
+                // is left alone here.
+                if (_delayedSetCTS != null && _delayedSetCTS.Token == cancellationToken)
+                {
+                    ResetDelayedSetCTS();
+                }
             }
             catch
             {
