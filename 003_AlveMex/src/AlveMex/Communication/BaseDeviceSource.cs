@@ -562,7 +562,8 @@ namespace AlveMex.Communication
             // The completion source is replaced before taking the lock, so WaitForConnectTask and
             // SetVariableInternal always observe the latest attempt. A caller that waited on the
             // lock finds _connected already true and just completes.
-            _currentConnectTask = new TaskCompletionSource<bool>();
+            var connectTask = new TaskCompletionSource<bool>();
+            _currentConnectTask = connectTask;
 
             await _lockSemaphore.WaitAsync(); // avoid running more then one instance of this function
             try
@@ -580,11 +581,11 @@ namespace AlveMex.Communication
                     OnConnected(EventArgs.Empty);
                 }
 
-                _currentConnectTask.SetResult(true);
+                connectTask.SetResult(true);
             }
             catch (Exception ex)
             {
-                _currentConnectTask.SetException(ex);
+                connectTask.SetException(ex);
                 throw;
             }
             finally
