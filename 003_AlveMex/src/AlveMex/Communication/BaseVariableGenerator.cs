@@ -406,11 +406,11 @@ namespace AlveMex.Communication
 								AddVariable(device, "CarbonMonoxide", CreateCarbonMonoxideVariable(device), true);
 								break;
 
-							// Uses the same attribute name as the detector case above. A device
-							// listing both capabilities gets two sets of variables named
-							// "<Device>.CarbonMonoxide".
+							// Uses the same attribute name as the detector case above, unless the
+							// device also lists the detector capability, in which case the level
+							// is named "<Device>.CarbonMonoxideLevel".
 							case CapabilityStrings.CarbonMonoxideMeasurement:
-								AddVariable(device, "CarbonMonoxide", CreateCarbonMonoxideLevelVariable(device));
+								AddVariable(device, capabilitiesArray.Contains(CapabilityStrings.CarbonMonoxideDetector) ? "CarbonMonoxideLevel" : "CarbonMonoxide", CreateCarbonMonoxideLevelVariable(device));
 								break;
 
 							case CapabilityStrings.ColorControl:
