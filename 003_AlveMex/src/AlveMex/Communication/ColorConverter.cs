@@ -65,7 +65,7 @@ namespace AlveMex.Communication
 
             // h * 6 picks one of six hue sectors. f is the lowest channel, p falls across the
             // sector and q rises across it.
-            double _h = h * 6;
+            double _h = h == 1 ? 0 : h * 6;
             var i = (int)Math.Floor(_h);
             var f = v * (1 - s);
             var p = v * (1 - (s * (_h - i)));
