@@ -206,8 +206,10 @@ namespace AlveMex.Communication
 			{
 				using (XmlReader reader = XmlReader.Create(new StringReader(data), settings))
 				{
-					while (reader.Read())
+					bool skipRead = false;
+					while (skipRead || reader.Read())
 					{
+						skipRead = false;
 						if (reader.NodeType == XmlNodeType.Element)
 						{
 							string xmlElementName = reader.Name;
@@ -236,6 +238,7 @@ namespace AlveMex.Communication
 									// instead of a value attribute. ReadInnerXml also moves the
 									// reader past that element.
 									value = reader.ReadInnerXml();
+									skipRead = true;
 								}
 
 								RefreshVariables(joinType, id, value);
