@@ -43,9 +43,12 @@ namespace AlveMex.Communication
                     {
                         if (!currentRoots.Contains(announcement.UDN))
                         {
-                            if (_ignoredUdns.Contains(announcement.UDN))
+                            lock (_ignoredUdns)
                             {
-                                return;
+                                if (_ignoredUdns.Contains(announcement.UDN))
+                                {
+                                    return;
+                                }
                             }
 
                             var rootData = await UpnpLocations.GetRootData(announcement, linkedToken);
@@ -58,7 +61,10 @@ namespace AlveMex.Communication
                                     DisplayName = rootDevice.FriendlyName,
                                     UDN = announcement.UDN
                                 };
-                                sources.Add(source);
+                                lock (sources)
+                                {
+                                    sources.Add(source);
+                                }
 
                                 // After the first supported device is found, the search is cut
                                 // short to five seconds from that point. Without a match it can
@@ -70,7 +76,10 @@ namespace AlveMex.Communication
                                 // Devices are only ignored once their description has been read
                                 // and found unsupported. Fetch failures are not recorded, so they
                                 // are retried on the next search.
-                                _ignoredUdns.Add(announcement.UDN);
+                                lock (_ignoredUdns)
+                                {
+                                    _ignoredUdns.Add(announcement.UDN);
+                                }
                             }
                         }
                     }
@@ -82,7 +91,10 @@ namespace AlveMex.Communication
 
                 browser.DeviceAdded -= processFoundDevice;
 
-                return sources;
+                lock (sources)
+                {
+                    return sources.ToList();
+                }
             }
         }
 
