@@ -724,8 +724,8 @@ namespace AlveMex.Communication
 
             for (int i = 1; i <= count; i++)
             {
-                // Every item gets the same id, built from the top timestamp plus one.
-                long itemTimestamp = topTimestamp + 1;
+                // Each item gets its own id, built from the top timestamp plus its index.
+                long itemTimestamp = topTimestamp + i;
 
                 collection.Items.Add(
                     new MediaObject
