@@ -267,12 +267,13 @@ namespace AlveMex.Communication
                                 {
                                     var isSensor = false;
                                     var deviceId = $"{moduleAddress}:{i}";
+                                    var readCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
                                     await SendCommand($"get_IR,{deviceId}\r");
                                     try
                                     {
                                         // Each IR port is queried in turn; on no reply within 1 s
                                         // or a malformed one, the port is taken as an IR output.
-                                        var message = await _socket.InputStream.ReadMessages(MessageSeparator, cancellationToken).TimeoutAfter(1000);
+                                        var message = await _socket.InputStream.ReadMessages(MessageSeparator, readCts.Token).TimeoutAfter(1000);
                                         var irInfoParts = message[0].Trim().Split(',');
                                         if (irInfoParts.Length == 3)
                                         {
@@ -283,7 +284,8 @@ namespace AlveMex.Communication
                                             }
                                         }
                                     }                                    
-                                    catch { }
+                                    catch { readCts.Cancel(); }
+                                    finally { readCts.Dispose(); }
                                     if (isSensor)
                                     {
                                         connectors.Add(new GCConnector(GCConnectorType.Sensor, deviceId));
