@@ -419,6 +419,26 @@ namespace AlveMex.Communication
                     {
                         await MediaChannel.QueueUpdateAsync(jump: -1);
                     }
+                    else if (value == "RepeatAll")
+                    {
+                        await MediaChannel.QueueUpdateAsync(repeatMode: "REPEAT_ALL");
+                    }
+                    else if (value == "RepeatOff")
+                    {
+                        await MediaChannel.QueueUpdateAsync(repeatMode: "REPEAT_OFF");
+                    }
+                    else if (value == "RepeatOne")
+                    {
+                        await MediaChannel.QueueUpdateAsync(repeatMode: "REPEAT_SINGLE");
+                    }
+                    else if (value == "ShuffleOff")
+                    {
+                        await MediaChannel.QueueUpdateAsync(shuffle: false);
+                    }
+                    else if (value == "ShuffleOn")
+                    {
+                        await MediaChannel.QueueUpdateAsync(shuffle: true);
+                    }
                     else
                     {
                         throw new NotSupportedException();
