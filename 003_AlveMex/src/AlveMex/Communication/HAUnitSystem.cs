@@ -36,6 +36,8 @@ namespace AlveMex.Communication
             {
                 this.WindSpeed = this.Length + "/h";
             }
+
+            this.Loaded = true;
         }
 
         public void UpdateClockOffset(DateTime timeFired)
