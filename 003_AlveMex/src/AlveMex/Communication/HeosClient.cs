@@ -28,6 +28,7 @@ namespace AlveMex.Communication
         /// Requests waiting for a reply, matched by command name.
         /// </summary>
         ConcurrentBag<HeosResponse> ResponseListeners;
+        readonly object ResponseListenersLock = new object();
         Dictionary<String, HeosPlayer> Players;
         new public AlveMex.Data.HeosClient Data => base.Data as AlveMex.Data.HeosClient;
         public String UDN { get => String.Empty; set { } }
@@ -337,7 +338,10 @@ namespace AlveMex.Communication
         internal async Task<HeosResponse> SendRequest(String uri, int timeout, CancellationToken cancellationToken)
         {
             HeosResponse listener = new HeosResponse(uri);
-            this.ResponseListeners.Add(listener);
+            lock (this.ResponseListenersLock)
+            {
+                this.ResponseListeners.Add(listener);
+            }
             try
             {
                 // Requests are sent with a single LF terminator.
@@ -358,8 +362,11 @@ namespace AlveMex.Communication
             }
             finally
             {
-                // TryTake removes an arbitrary item from the bag, not necessarily this listener.
-                this.ResponseListeners.TryTake(out listener);
+                // The bag is rebuilt without this listener, since TryTake would remove an arbitrary item.
+                lock (this.ResponseListenersLock)
+                {
+                    this.ResponseListeners = new ConcurrentBag<HeosResponse>(this.ResponseListeners.Where(x => !ReferenceEquals(x, listener)));
+                }
             }
         }
 
