@@ -269,11 +269,26 @@ namespace AlveMex.Communication
                _waitForQueueChangeTCS = new TaskCompletionSource<bool>();
                var waitForQueueChangeScb = _waitForQueueChangeTCS.Task;
 
-               await Owner.SendRequest($"heos://browse/add_to_queue?pid={Id}&sid={containerSid}&cid={containerCid}&aid=3", ct);
+               using (ct.Register(() => _waitForQueueChangeTCS?.TrySetCanceled()))
+               {
+                  await Owner.SendRequest($"heos://browse/add_to_queue?pid={Id}&sid={containerSid}&cid={containerCid}&aid=3", ct);
 
-               // play_queue is sent only after event/player_queue_changed has arrived. Until then
-               // this call does not return.
-               await waitForQueueChangeScb;
+                  // play_queue is sent only after event/player_queue_changed has arrived and the
+                  // queue is no longer empty. Until then, or until cancellation, this call does
+                  // not return.
+                  while (true)
+                  {
+                     await waitForQueueChangeScb;
+                     _waitForQueueChangeTCS = new TaskCompletionSource<bool>();
+                     waitForQueueChangeScb = _waitForQueueChangeTCS.Task;
+                     var queueResponse = await Owner.SendRequest($"heos://player/get_queue?pid={Id}", ct);
+                     if ((queueResponse.Payload as JArray)?.Count > 0)
+                     {
+                        break;
+                     }
+                  }
+                  _waitForQueueChangeTCS = null;
+               }
                await Owner.SendRequest($"heos://player/play_queue?pid={Id}&qid={track}", ct);
             }
             else
@@ -466,12 +481,14 @@ namespace AlveMex.Communication
                break;
 
             case "event/player_queue_changed":
-               // Completes the wait in InvokeMediaBrowserCommand only once, then clears it. The
-               // queue view is refreshed on every change either way.
-               if (_waitForQueueChangeTCS != null)
+               // Clears the wait of InvokeMediaBrowserCommand, then completes it, so a wait that
+               // its continuation arms at once is kept. The queue view is refreshed on every
+               // change either way.
+               var waitForQueueChangeTCS = _waitForQueueChangeTCS;
+               if (waitForQueueChangeTCS != null)
                {
-                  _waitForQueueChangeTCS.TrySetResult(true);
                   _waitForQueueChangeTCS = null;
+                  waitForQueueChangeTCS.TrySetResult(true);
                }
                OnUpdated(QueueID);
                break;
