@@ -57,12 +57,12 @@ namespace AlveMex.Communication {
         }
         /// <summary>
         /// Two sources are the same hub if their internal URLs match ignoring trailing slashes, or
-        /// if their uuids match.
+        /// if they share a non-empty uuid.
         /// </summary>
         public override bool CanMerge(BaseDeviceSource source) {
             var data1 = this.Data;
             var data2 = ((HomeAssistant)source).Data;
-            return data1.InternalUrl?.TrimEnd('/') == data2.InternalUrl?.TrimEnd('/') || data1.Uuid == data2.Uuid;
+            return data1.InternalUrl?.TrimEnd('/') == data2.InternalUrl?.TrimEnd('/') || (!string.IsNullOrEmpty(data1.Uuid) && data1.Uuid == data2.Uuid);
         }
         protected override async Task Connect(CancellationToken cancellationToken) {
             _webSocketTasks.Clear();
