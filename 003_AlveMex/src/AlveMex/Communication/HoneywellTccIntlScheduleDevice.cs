@@ -107,8 +107,9 @@ namespace AlveMex.Communication {
                     mode = "TemporaryOverride";
                     value = requestedValue;
 
-                    Schedule.RefreshCurrent(this.ConvertToLocalTime(DateTime.UtcNow));
-                    timeUntil = this.ConvertToUtcTime(Schedule.CurrentPeriodEnd);
+                    Schedule activeSchedule = this.SystemMode == "DayOff" ? this.SaturdaySchedule : this.Schedule;
+                    activeSchedule.RefreshCurrent(this.ConvertToLocalTime(DateTime.UtcNow));
+                    timeUntil = this.ConvertToUtcTime(activeSchedule.CurrentPeriodEnd);
                     break;
                 }
                 default: {
