@@ -320,9 +320,9 @@ namespace AlveMex.Communication
                     throw;
 
                 // The new host is saved and the settings change is announced before the retry. The
-                // retry uses the existing _baseAddress, which is only rebuilt from HostName in
-                // PrepareConnect.
+                // base address is rebuilt from the new host so the retry targets it.
                 Data.HostName = bridge.HostName;
+                _baseAddress = new Uri(string.Format("http://{0}/api/{1}/", HostName, UserName));
                 deviceService.OnDeviceSettingsChanged(EventArgs.Empty);
                 return await HttpSend(method, uri, content, cancellationToken);
             }
