@@ -110,7 +110,7 @@ namespace AlveMex.Communication
         public string GetVideoUrl()
         {
             var port = Port != 0 ? Port : 80;
-            var host = string.Format("{0}://{1}:{2}", Protocol.ToLower(), HostName, port);
+            var host = string.Format("{0}://{1}:{2}", (Protocol ?? "http").ToLower(), HostName, port);
             return string.Format("{0}/{1}", host, VideoURI.TrimStart('/'));
         }
 
