@@ -23,9 +23,9 @@ namespace AlveMex.Communication
             var url = camera?.VideoURI;
             // Only addresses starting with "http" or "rtsp" (which also covers "https") are split;
             // anything else is stored as entered.
-            if (url != null && (url.ToLower().StartsWith("http") || url.ToLower().StartsWith("rtsp")))
+            if (url != null && (url.ToLower().StartsWith("http") || url.ToLower().StartsWith("rtsp"))
+                && Uri.TryCreate(url, UriKind.Absolute, out var uri))
             {
-                var uri = new Uri(url);
 
                 camera.Protocol = uri.Scheme.ToUpper();
                 camera.HostName = uri.Host;
