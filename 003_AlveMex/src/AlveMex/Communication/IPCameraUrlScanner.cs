@@ -88,13 +88,16 @@ namespace AlveMex.Communication
                 urlFormat = urlFormat.Replace("[height]", "240");
                 var result = await TestUrl(new Uri(_baseAddress, urlFormat), cancellationToken);
                 if (result != null)
+                {
+                    this.ScanIndex++;
                     return result;
+                }
 
                 // To prevent this from taking forever, bail out after 60 seconds
                 if (DateTime.Now.Subtract(startTime).TotalSeconds >= 60)
                     throw new TimeoutException();
 
-                // Advances only after a failed path. A successful return leaves ScanIndex on the
+                // Advances after a failed path. A successful return also moves ScanIndex past the
                 // path that worked.
                 this.ScanIndex++;
             }
