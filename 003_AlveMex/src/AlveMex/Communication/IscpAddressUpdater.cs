@@ -64,12 +64,14 @@ namespace AlveMex.Communication
 		{
 			lock (RunLock)
 			{
-				if (RunCompletionSource == null)
+				var completionSource = RunCompletionSource;
+				if (completionSource == null)
 				{
-					RunCompletionSource = new TaskCompletionSource<bool>();
+					completionSource = new TaskCompletionSource<bool>();
+					RunCompletionSource = completionSource;
 					Search(manufacturer, cancellationToken);
 				}
-				return RunCompletionSource.Task;
+				return completionSource.Task;
 			}
 		}
 	}
