@@ -112,7 +112,7 @@ namespace AlveMex.Communication
                 case "85":
                     return dtsX ? "DTS Neural:X THX Cinema" : "Neo:6 THX Cinema";
                 case "86":
-                    return "{plIIName} Game";
+                    return $"{dolbyOrPro} Game";
                 case "87":
                     return "Neural Surr*3";
                 case "88":
