@@ -806,10 +806,10 @@ namespace AlveMex.Communication
         public string GetDefaultItemClickCommand(IMediaServer server, string containerId) => "PlayNow";
 
         /// <summary>
-        /// Output has the form m:ss, so "00:05:56" becomes "5:56". A value that does not parse
-        /// gives an empty string.
+        /// Output has the form m:ss, so "00:05:56" becomes "5:56", or h:mm:ss from one hour up,
+        /// so "01:05:56" becomes "1:05:56". A value that does not parse gives an empty string.
         /// </summary>
-        private static string GetFormattedTime(string time) => TimeSpan.TryParseExact(time, "hh\\:mm\\:ss", null, out var ts) ? ts.ToString("m\\:ss") : String.Empty;
+        private static string GetFormattedTime(string time) => TimeSpan.TryParseExact(time, "hh\\:mm\\:ss", null, out var ts) ? (ts.Hours > 0 ? ts.ToString("h\\:mm\\:ss") : ts.ToString("m\\:ss")) : String.Empty;
 
         private async Task<XDocument> GetNetListInfo(CancellationToken cancellationToken)
         {
