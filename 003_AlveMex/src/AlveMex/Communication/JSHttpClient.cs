@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Net;
 using System.Threading.Tasks;
 using System.Globalization;
@@ -290,7 +291,11 @@ namespace AlveMex.Communication
                             // text.
                             if (contentType == null)
                                 contentType = "application/x-www-form-urlencoded";
-                            msg.Content = new StringContent(data as string, Encoding.UTF8, contentType);
+                            var mediaType = MediaTypeHeaderValue.Parse(contentType);
+                            if (mediaType.CharSet == null)
+                                mediaType.CharSet = Encoding.UTF8.WebName;
+                            msg.Content = new StringContent(data as string, Encoding.UTF8);
+                            msg.Content.Headers.ContentType = mediaType;
                         }
                         else if (data is Array)
                         {
@@ -303,6 +308,8 @@ namespace AlveMex.Communication
                                 byteData[i] = Convert.ToByte(array.GetValue(i));
                             }
                             msg.Content = new ByteArrayContent(byteData);
+                            if (contentType != null)
+                                msg.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
                         }
                     }
 
