@@ -120,12 +120,12 @@ namespace AlveMex.Communication
                         var userInfoParts = mqttUri.UserInfo.Split(new char[] { ':' });
                         if (userInfoParts.Length == 2)
                         {
-                            username = userInfoParts[0];
-                            password = userInfoParts[1];
+                            username = Uri.UnescapeDataString(userInfoParts[0]);
+                            password = Uri.UnescapeDataString(userInfoParts[1]);
                         }
                         else if (userInfoParts.Length == 1)
                         {
-                            username = userInfoParts[0];
+                            username = Uri.UnescapeDataString(userInfoParts[0]);
                             password = string.Empty;
                         }
                     }
