@@ -167,7 +167,11 @@ namespace AlveMex.Communication
                 _currentReceiveTask = receiveTask(readTimeout, encoding);
             }
 
-            var result = await _currentReceiveTask.WithCancellation(this.Plugin.CancellationToken);
+            var pending = _currentReceiveTask;
+            if (readTimeout > 0 && await Task.WhenAny(pending, Task.Delay(readTimeout, this.Plugin.CancellationToken)) != pending && !this.Plugin.CancellationToken.IsCancellationRequested)
+                throw CreateJavaScriptException(new TimeoutException());
+
+            var result = await pending.WithCancellation(this.Plugin.CancellationToken);
             _currentReceiveTask = null;
             return result;
         }
