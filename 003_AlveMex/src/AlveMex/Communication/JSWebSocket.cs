@@ -108,7 +108,8 @@ namespace AlveMex.Communication
             {
                 // Closing is skipped for states where a close handshake cannot be sent; the socket
                 // is disposed in every case, so state reads None afterwards.
-                if (_socket.State != WebSocketState.Closed &&
+                if (_socket != null &&
+                    _socket.State != WebSocketState.Closed &&
                     _socket.State != WebSocketState.Aborted &&
                     _socket.State != WebSocketState.Connecting)
                 {
