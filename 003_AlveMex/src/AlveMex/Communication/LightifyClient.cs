@@ -354,7 +354,7 @@ namespace AlveMex.Communication
                 group.Id = (string) jGroup["id"];
                 group.Name = (string) jGroup["name"];
                 group.Scenes = new Dictionary<string, string>();
-                group.Devices = jGroup["devices"]?.ToObject<string[]>();
+                group.Devices = jGroup["devices"]?.ToObject<string[]>() ?? new string[0];
 
                 JArray jScenes = jGroup["scenes"] as JArray;
                 if (jScenes != null)
