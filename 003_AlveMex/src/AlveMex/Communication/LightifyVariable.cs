@@ -18,7 +18,7 @@ namespace AlveMex.Communication
 
         public override bool providesStatus()
         {
-            if (this.Category == "scene")
+            if (this.Category == "scene" || this.Attribute == "scene")
             {
                 return false;
             }
