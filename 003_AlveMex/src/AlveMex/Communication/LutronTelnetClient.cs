@@ -114,13 +114,19 @@ namespace AlveMex.Communication
                 try { listener.Stop(); } catch { }
             }
 
-            await Socket.Connect(HostName, Port, cancellationToken);
+            try
+            {
+                await Socket.Connect(HostName, Port, cancellationToken);
 
-            //Wait for 'login' prompt
-            await Socket.InputStream.ReadUntilContains("login: ", cancellationToken);
-
-            //stop sending acknowledgment for 'ident' service
-            sendAckForIdent = false;
+                //Wait for 'login' prompt
+                await Socket.InputStream.ReadUntilContains("login: ", cancellationToken);
+            }
+            finally
+            {
+                //stop sending acknowledgment for 'ident' service
+                sendAckForIdent = false;
+                try { listener.Stop(); } catch { }
+            }
 
             //Send the login
             await Socket.OutputStream.WriteMessage(String.Format("{0}\r\n", Login), cancellationToken);
