@@ -36,9 +36,9 @@ namespace AlveMex.Communication
         public override bool CanMerge(BaseDeviceSource source)
         {
             var onvif = (Onvif)source;
-            // Identity is the Urn when this source has one, otherwise an equal internal address.
+            // Identity is the Urn when both sources have one, otherwise an equal internal address.
             // The cast throws if the source is not an ONVIF source.
-            return (!string.IsNullOrEmpty(Urn) && Urn == onvif.Urn) || InternalUrl == onvif.InternalUrl;
+            return !string.IsNullOrEmpty(Urn) && !string.IsNullOrEmpty(onvif.Urn) ? Urn == onvif.Urn : InternalUrl == onvif.InternalUrl;
         }
 
         internal override BaseDeviceVariable CreateVariable(AlveMex.Data.BaseDeviceVariable data) =>
