@@ -525,18 +525,18 @@ namespace AlveMex.Communication
         /// </summary>
         private void ExecutePluginFunction(Action action, CancellationToken cancellationToken)
         {
-            if (_pluginCancellationTokenSource is not null)
+            var previousTokenSource = Interlocked.Exchange(ref _pluginCancellationTokenSource, null);
+            if (previousTokenSource is not null)
             {
                 // Cancelling before taking the lock is what lets a blocked sleep in the running
                 // call wake up and release the lock.
-                _pluginCancellationTokenSource.Cancel();
-                _pluginCancellationTokenSource.Dispose();
+                previousTokenSource.Cancel();
+                previousTokenSource.Dispose();
             }
 
             lock (_lock)
             {
-                _pluginCancellationTokenSource = new();
-                var cts1 = _pluginCancellationTokenSource.Token;
+                var cts1 = (_pluginCancellationTokenSource = new()).Token;
                 using (var cts2 = CancellationTokenSource.CreateLinkedTokenSource(cts1, cancellationToken))
                 {
                     _plugin.CancellationToken = cts2.Token;
