@@ -43,7 +43,8 @@ namespace AlveMex.Communication
 
         public override async Task SetVariableFromView(String value)
         {
-            double.TryParse(value, out Double oValue);
+            if (!double.TryParse(value, out Double oValue))
+                return;
             // Inverse of the scaling above, rounded to InputDecimalPlaces. Example: 127.5 on
             // 0..255 back to 0..100 gives 50.
             Double num = Math.Round(((oValue - this.Data.OutputLow) / (this.Data.OutputHigh - this.Data.OutputLow)) * (this.Data.InputHigh - this.Data.InputLow) + this.Data.InputLow, this.Data.InputDecimalPlaces);
