@@ -18,9 +18,12 @@ namespace AlveMex.Communication
         public ScenePropertyVariable(AlveMex.Data.ScenePropertyVariable variableData)
             : base(variableData)
         {
-            // Subscribes before taking the first value. Unlike Dispose, this line does not check
+            // Subscribes before taking the first value. Like Dispose, this checks
             // Scene for null first.
-            this.Scene.PropertyChanged += this.OnScenePropertyChanged;
+            if (this.Scene != null)
+            {
+                this.Scene.PropertyChanged += this.OnScenePropertyChanged;
+            }
             this.SetPropertyVariable();
         }
 
