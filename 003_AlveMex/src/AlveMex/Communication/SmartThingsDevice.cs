@@ -380,6 +380,8 @@ namespace AlveMex.Communication
       {
         case "Mute":
           return new Tuple<string, string>("audioMute", "mute");
+        case "Unmute":
+          return new Tuple<string, string>("audioMute", "unmute");
         case "ChannelUp":
         case "ChannelDown":
           // Lower-cases only the first letter to get the command name, e.g. "ChannelUp" becomes
