@@ -846,7 +846,7 @@ namespace AlveMex.Communication
 
             return Task.FromResult("<DIDL-Lite xmlns:dc=\"http://purl.org/dc/elements/1.1/\" xmlns:upnp=\"urn:schemas-upnp-org:metadata-1-0/upnp/\" xmlns:r=\"urn:schemas-rinconnetworks-com:metadata-1-0/\" xmlns=\"urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/\">\r\n" +
                                 "                                    <item id=\"" + GetRandomIdPrefix()+WebUtility.UrlEncode(item.Id) + "\" restricted=\"true\">\r\n" +
-                                "                                        <dc:title>"+ item.Title + "</dc:title>\r\n" +
+                                "                                        <dc:title>"+ WebUtility.HtmlEncode(item.Title) + "</dc:title>\r\n" +
                                 "                                        <desc id=\"cdudn\" nameSpace=\"urn:schemas-rinconnetworks-com:metadata-1-0/\">" + sn + "</desc>\r\n" +
                                 "                                    </item>\r\n" +
                                 "                                </DIDL-Lite>");
