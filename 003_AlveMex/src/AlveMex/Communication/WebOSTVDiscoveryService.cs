@@ -118,10 +118,11 @@ namespace AlveMex.Communication
                     }
                     catch
                     {
-                        // The failing TV is remembered as ignored, then the error ends the whole
-                        // discovery.
+                        // The failing TV is remembered as ignored and skipped; only a cancellation
+                        // by the caller ends the whole discovery.
                         _ignoredUdns.Add(device.UDN);
-                        throw;
+                        if (cancellationToken1.IsCancellationRequested)
+                            throw;
                     }
                     finally
                     {
