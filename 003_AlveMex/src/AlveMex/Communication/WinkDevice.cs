@@ -108,7 +108,7 @@ namespace AlveMex.Communication
                 {
                     // Units always come from the reading object, even when the temperature itself
                     // comes from desired state; without units the value is treated as Fahrenheit.
-                    string units = ((string)status["units"])?.ToUpper();
+                    string units = ((string)status?["units"])?.ToUpper();
                     var token = jObject[variable.Attribute];
                     if (token != null)
                     {
