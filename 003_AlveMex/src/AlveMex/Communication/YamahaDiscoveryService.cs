@@ -58,9 +58,12 @@ namespace AlveMex.Communication
                     try
                     {
 
-                        if (currentYamahaUdns.Contains(announcement.UDN) || _ignoredUdns.Contains(announcement.UDN))
+                        lock (_ignoredUdns)
                         {
-                            return;
+                            if (currentYamahaUdns.Contains(announcement.UDN) || _ignoredUdns.Contains(announcement.UDN))
+                            {
+                                return;
+                            }
                         }
 
                         using (var info = await Http.GetAsync(announcement.Location, linkedToken))
@@ -94,7 +97,7 @@ namespace AlveMex.Communication
                                     digitalRenderer.DisplayName = friendlyName;
                                     digitalRenderer.URI = xURLBase?.Value;
                                     digitalRenderer.UDN = announcement.UDN;
-                                    devices.Add(digitalRenderer);
+                                    lock (devices) { devices.Add(digitalRenderer); }
                                     // After the first match the search ends 2 seconds later
                                     // instead of running the full timeout.
                                     cts.CancelAfter(2000);
@@ -105,14 +108,14 @@ namespace AlveMex.Communication
                                     digitalRenderer.DisplayName = friendlyName;
                                     digitalRenderer.URI = xURLBase?.Value;
                                     digitalRenderer.UDN = announcement.UDN;
-                                    devices.Add(digitalRenderer);
+                                    lock (devices) { devices.Add(digitalRenderer); }
                                     cts.CancelAfter(2000);
                                 }
                                 else
                                 {
                                     // Remembered on the instance so later searches skip this
                                     // device without fetching its description again.
-                                    _ignoredUdns.Add(announcement.UDN);
+                                    lock (_ignoredUdns) { _ignoredUdns.Add(announcement.UDN); }
                                 }
                             }
                             else
@@ -137,7 +140,7 @@ namespace AlveMex.Communication
                                     receiver.DisplayName = "Yamaha " + modelNameEl;
                                     receiver.URI = presentationUrlEl;
                                     receiver.UDN = announcement.UDN;
-                                    devices.Add(receiver);
+                                    lock (devices) { devices.Add(receiver); }
                                     cts.CancelAfter(2000);
                                 }
                             }
@@ -155,7 +158,7 @@ namespace AlveMex.Communication
                 await browser.Search(linkedToken, 60);
                 browser.DeviceAdded -= handler;
 
-                return devices;
+                lock (devices) { return devices.ToList(); }
             }
         }
 
