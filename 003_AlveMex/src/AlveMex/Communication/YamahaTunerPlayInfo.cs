@@ -31,7 +31,7 @@ namespace AlveMex.Communication
         public void LoadData(string tunerSource, string data, bool hasHdRadio, bool useLegacy)
         {
             var document = XDocument.Parse(data);
-            var playInfo = document.Root.Element(tunerSource).Element("Play_Info");
+            var playInfo = document.Root.Element(tunerSource)?.Element("Play_Info");
             var tuning = playInfo?.Element("Tuning");
 
             if (useLegacy)
