@@ -22,6 +22,11 @@ namespace AlveMex.Design
             }
 		}
 
+		private static class SerializerCache<T>
+		{
+			internal static readonly XmlSerializer Instance = new XmlSerializer(typeof(T), new Type[] { typeof(T) });
+		}
+
 		/// <summary>
 		/// Serializes o as T, so o must be assignable to T. The output has no XML declaration and
 		/// no indentation.
@@ -32,7 +37,7 @@ namespace AlveMex.Design
 			// An empty prefix and namespace suppress the xsi and xsd namespace attributes on the
 			// root element.
 			ns.Add("", "");
-			XmlSerializer xmlSerializer = new XmlSerializer(typeof(T), new Type[] { typeof(T) });
+			XmlSerializer xmlSerializer = SerializerCache<T>.Instance;
 
 			var xmlWriterSettings = new XmlWriterSettings
 			{
