@@ -40,7 +40,7 @@ namespace AlveMex.Objects
 			var startOfWeek = StartOfWeek(currentTime, FirstDayOfWeek);
 			var minutesIntoWeek = currentTime.Subtract(startOfWeek).TotalMinutes;
 
-			var currentIndex = 0;
+			var currentIndex = Periods.Length - 1;
 			var nextIndex = 0;
 
 			for (var i = 0; i < Periods.Length; i++)
@@ -63,7 +63,10 @@ namespace AlveMex.Objects
 			// Wraps to next week. For example, with periods at 0 and 1440 and Tuesday 10:00 under
 			// a Monday start, minutesIntoWeek is 2040, so the period ends at the following Monday
 			// 00:00.
-			if (nextIndex == 0)
+			// Before the first period of the week, the last period began in the previous week.
+			if (Periods[0].MOffset > minutesIntoWeek)
+				currentDateTime = currentDateTime.AddDays(-7);
+			else if (nextIndex == 0)
 				nextDateTime = nextDateTime.AddDays(7);
 
 			CurrentPeriodName = currentAlarm.Name;
