@@ -77,6 +77,11 @@ namespace AlveMex.Settings
 		{
 			lock (Lock)
 			{
+				if (!IsLoaded)
+				{
+					Load();
+				}
+
 				if (Values.ContainsKey(originalName))
 				{
 					var value = Values[originalName];
