@@ -61,6 +61,8 @@ namespace AlveMex
 				throw new InvalidOperationException();
 
 			var buffer = new byte[1024];
+			var decoder = Encoding.UTF8.GetDecoder();
+			var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
 			StringBuilder messageBuilder = new StringBuilder();
 
 			var message = string.Empty;
@@ -75,9 +77,9 @@ namespace AlveMex
 					throw new IOException();
 				}
 
-				// Each chunk is decoded on its own, so a multi-byte character split across two
-				// reads does not decode as one character.
-				var s = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+				// The decoder keeps state between reads, so a multi-byte character split across two
+				// reads decodes as one character.
+				var s = new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
 				messageBuilder.Append(s);
 
 				message = messageBuilder.ToString();
