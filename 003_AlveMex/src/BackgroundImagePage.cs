@@ -97,7 +97,8 @@ internal sealed class BackgroundImagePage : ContentPage
         // is not one of the entries below.
         if (!string.IsNullOrEmpty(selectedBackgroundImage))
         {
-            // FileName is left null, so this entry never matches a built-in name on click.
+            // FileName is left null, so choosing this entry raises the selection with null: the
+            // default applies.
             BackgroundImage selectedImage = new BackgroundImage { FileName = null };
 
             switch (selectedBackgroundImage)
@@ -255,9 +256,9 @@ internal sealed class BackgroundImagePage : ContentPage
         BackgroundImage selectedItem = item as BackgroundImage;
         string fileName = selectedItem.FileName;
 
-        // Only the two built-in files are applied straight away; every other entry, including the
-        // "Default (...)" entry at the top, opens the options sheet.
-        if (fileName == "Background.png" || fileName == "GatewayArch.png")
+        // The "Default (...)" entry at the top (null file name) and the two built-in files are
+        // applied straight away; every other entry opens the options sheet.
+        if (fileName == null || fileName == "Background.png" || fileName == "GatewayArch.png")
         {
             OnItemSelected(fileName);
             return;
