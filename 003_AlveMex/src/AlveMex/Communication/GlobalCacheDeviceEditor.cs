@@ -192,6 +192,7 @@ sealed class GlobalCacheDeviceEditor : DefaultEditor
                 _Device.DeviceType = DeviceTypeEnum.GlobalCache.ToString();
                 _Device.TileTemplate = DeviceTypeEnum.GlobalCache.ToString() + "Tile.xaml";
                 _Device.DetailsTemplate = DeviceTypeEnum.GlobalCache.ToString() + "Details.xaml";
+                _Device.DeviceTypeEnum = DeviceTypeEnum.GlobalCache;
                 _Device.Icon = _IrDb.GetTypeSymbol(GetClientDevice().DeviceType).ToString();
                 break;
 
