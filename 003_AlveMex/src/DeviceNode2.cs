@@ -311,9 +311,9 @@ internal sealed class DeviceNode2
                     {
                         knxDataType = KnxDataType.CONTROL_LIGHT_ONLY_RGB;
                     }
-                    else
+                    else if (this.GetAlias() != null)
                     {
-                        // A null alias is not guarded on this path, unlike the lux check above.
+                        // A null alias skips this path and stays Invalid, like the lux check above.
                         if (this.GetAlias().StartsWith("Red"))
                         {
                             knxDataType = KnxDataType.CONTROL_LIGHT_ONLY_RGB_RED;
