@@ -9,7 +9,7 @@ internal sealed class DeviceRecord
     private Dictionary<String, String> _values;
 
     /// <summary>
-    /// The payload drops any leading 'S' or '[' and trailing ']' characters, e.g. "S[abc]" gives
+    /// The payload drops one leading 'S', one leading '[' and one trailing ']' character, e.g. "S[abc]" gives
     /// "abc".
     /// </summary>
     public DeviceRecord(String line)
@@ -19,7 +19,11 @@ internal sealed class DeviceRecord
          _values = new Dictionary<string, string>();
 
         SetRawLine(line);
-        SetPayload(line.TrimStart('S', '[').TrimEnd(']'));
+        String payload = line;
+        if (payload.StartsWith("S", StringComparison.Ordinal)) payload = payload.Substring(1);
+        if (payload.StartsWith("[", StringComparison.Ordinal)) payload = payload.Substring(1);
+        if (payload.EndsWith("]", StringComparison.Ordinal)) payload = payload.Substring(0, payload.Length - 1);
+        SetPayload(payload);
     }
     public String GetRawLine()
     {
