@@ -133,7 +133,7 @@ class DeviceState
 
                 // Units always come from last_reading, even for desired_state keys, and default to
                 // Fahrenheit when absent.
-                string units = ((string)lastReadingObj["units"])?.ToUpper();
+                string units = ((string)lastReadingObj?["units"])?.ToUpper();
                 JToken tmpToken = dataObj[attribute.GetKey()];
                 if (tmpToken == null)
                 {
