@@ -782,6 +782,11 @@ internal abstract class DeviceVariableBuilder
 
         foreach (var device in context.AecAoNa().Devices)
         {
+            if (device == null)
+            {
+                continue;
+            }
+
             string deviceType = device.GetType().Name;
 
             // Every non-null device gets these nine entries, including scenes and groups. Each one
