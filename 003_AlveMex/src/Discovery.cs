@@ -47,21 +47,26 @@ internal static class MdnsResolver
                         {
                             var result = await client.ReceiveAsync();
                             var remoteHost = result.RemoteEndPoint.Address;
-                            var message = new Message(result.Buffer);
-                            // Replies are keyed by sender address plus the first label of the
-                            // first PTR target. One host can then keep a separate entry for each
-                            // advertised instance, and a later reply for the same key replaces the
-                            // earlier one.
-                            var instance = message.GetPointerRecords().FirstOrDefault()?.DomainName.Split('.')[0] ?? string.Empty;
-                            var messageKey = remoteHost + (string.IsNullOrEmpty(instance) ? "" : ": " + instance);
-                            // Queries, including our own looped-back one, are ignored. Replies
-                            // that land after the deadline are also dropped, so the final snapshot
-                            // does not grow while it is being read.
-                            if (message.Header.IsResponse() && !mqToken.IsCancellationRequested)
+                            try
                             {
-                                lock (replies)
-                                    replies[messageKey] = message;
+                                var message = new Message(result.Buffer);
+                                // Replies are keyed by sender address plus the first label of the
+                                // first PTR target. One host can then keep a separate entry for each
+                                // advertised instance, and a later reply for the same key replaces the
+                                // earlier one.
+                                var instance = message.GetPointerRecords().FirstOrDefault()?.DomainName.Split('.')[0] ?? string.Empty;
+                                var messageKey = remoteHost + (string.IsNullOrEmpty(instance) ? "" : ": " + instance);
+                                // Queries, including our own looped-back one, are ignored. Replies
+                                // that land after the deadline are also dropped, so the final snapshot
+                                // does not grow while it is being read.
+                                if (message.Header.IsResponse() && !mqToken.IsCancellationRequested)
+                                {
+                                    lock (replies)
+                                        replies[messageKey] = message;
+                                }
                             }
+                            catch (Exception)
+                            { }
                         }
                     }
                     catch (Exception)
