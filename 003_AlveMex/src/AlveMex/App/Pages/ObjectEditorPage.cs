@@ -1255,7 +1255,7 @@ internal sealed class ObjectEditorPage : BasePage, IEditorPresenter, IMoveItemDe
         // The entry is looked up by name. It is only present when the name property exists, so
         // FirstOrDefault can return null when ShowNameEditor is true but the type has no Name
         // property.
-        if (this.ShowNameEditor && nameFieldGroup.GetProperty() != null && this.Editor != null)
+        if (this.ShowNameEditor && nameFieldGroup?.GetProperty() != null && this.Editor != null)
         {
             nameFieldGroup.GetProperty().SetValue(EditObject, this.nameEditor.Text);
         }
@@ -1293,12 +1293,12 @@ internal sealed class ObjectEditorPage : BasePage, IEditorPresenter, IMoveItemDe
     {
         // Name is validated before any busy state or save, so a bad name only shows an alert and
         // leaves the page open.
-        if (this.ShowNameEditor && string.IsNullOrEmpty((this.nameEditor as Entry).Text))
+        if (this.ShowNameEditor && this.nameEditor != null && string.IsNullOrEmpty((this.nameEditor as Entry).Text))
         {
             await App.Current.Manager.DisplayAlert(null, "The Name property cannot be empty.  Please enter a valid name.", null, "OK");
             return;
         }
-        else if (this.ShowNameEditor && !this.Editor.ValidateName((this.nameEditor as Entry).Text))
+        else if (this.ShowNameEditor && this.nameEditor != null && !this.Editor.ValidateName((this.nameEditor as Entry).Text))
         {
             var text = $"The name '{(this.nameEditor as Entry).Text}' is already being used.  Please enter a unique name.";
             await App.Current.Manager.DisplayAlert(null, text, null, "OK");
