@@ -16,11 +16,12 @@ internal sealed class IPCameraDeviceSource : DeviceEditor
         IPCamera camera = Source() as IPCamera;
         string url = camera?.VideoURI;
 
-        // The prefix test ignores case, but the Uri constructor still throws for a prefixed string
-        // that is not an absolute URI.
-        if (url != null && (url.ToLower().StartsWith("http") || url.ToLower().StartsWith("rtsp")))
+        // The prefix test ignores case; a prefixed string that is not an absolute URI is saved
+        // as entered.
+        Uri uri;
+        if (url != null && (url.ToLower().StartsWith("http") || url.ToLower().StartsWith("rtsp"))
+            && Uri.TryCreate(url, UriKind.Absolute, out uri))
         {
-            Uri uri = new Uri(url, UriKind.Absolute);
 
             camera.Protocol = uri.Scheme.ToUpper();
             camera.HostName = uri.Host;
