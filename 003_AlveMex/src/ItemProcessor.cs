@@ -41,6 +41,7 @@ internal abstract class ItemProcessor
 
 		// Linked to the app's sleep token, so going to sleep also cancels the running steps.
 		CancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(AlveMex.App.App.Current.SleepCancellationToken);
+		CancellationToken cancellationToken = CancellationTokenSource.Token;
 
 		// Filtered into an array once per run, so later AddItem calls cannot alter the list being
 		// walked.
@@ -48,7 +49,12 @@ internal abstract class ItemProcessor
 
 		foreach (Item watchAction in watchActions)
 		{
-			await NotifyHandlersAsync(watchAction, CancellationTokenSource.Token);
+			if (cancellationToken.IsCancellationRequested)
+			{
+				break;
+			}
+
+			await NotifyHandlersAsync(watchAction, cancellationToken);
 		}
 	}
 
