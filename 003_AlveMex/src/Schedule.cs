@@ -63,7 +63,7 @@ internal sealed class Schedule
         DateTime startOfWeek = GetStartOfWeek(date, GetWeekStart());
         double minutes = date.Subtract(startOfWeek).TotalMinutes;
 
-        int currentIndex = 0;
+        int currentIndex = slots.Length - 1;
         int nextIndex = 0;
         for (int i = 0; i < slots.Length; i++)
         {
@@ -79,9 +79,14 @@ internal sealed class Schedule
         SchedulePeriod next = slots[nextIndex];
         DateTime start = startOfWeek.AddMinutes(current.GetMinuteOfWeek());
         DateTime end = startOfWeek.AddMinutes(next.GetMinuteOfWeek());
-        // When nextIndex is 0, the period runs into the next week. Example: slots at minutes 0 and
+        // When the date is before the first slot, the last slot of the previous week applies.
+        // Otherwise, when nextIndex is 0, the period runs into the next week. Example: slots at minutes 0 and
         // 3000 and a date at minute 5000 give start at 3000 and end at minute 0 plus 7 days.
-        if (nextIndex == 0)
+        if (slots[0].GetMinuteOfWeek() > minutes)
+        {
+            start = start.AddDays(-7);
+        }
+        else if (nextIndex == 0)
         {
             end = end.AddDays(7);
         }
