@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 internal static class StateMapper
 {
@@ -67,7 +68,7 @@ internal static class StateMapper
         int iVal;
         double dVal;
 
-        if (Double.TryParse(value, out dVal))
+        if (Double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dVal))
         {
             var scale = 10;
             var res = (double)scale * dVal / step;
