@@ -31,7 +31,7 @@ internal static class StringExtensions2
 
     public static T XMLStringToModel<T>(this string s)
     {
-        XmlSerializer serializer = new XmlSerializer(typeof(T), new Type[] { typeof(T) });
+        XmlSerializer serializer = new XmlSerializer(typeof(T));
         using (StringReader reader = new StringReader(s))
         {
             return (T)serializer.Deserialize(reader);
