@@ -37,9 +37,8 @@ namespace System.Collections.Generic
             // Add the item to the end of the observable list.
             collection.Add(newItem);
 
-            // IndexOf finds the first equal element, which may be an earlier duplicate rather than
-            // the one just added.
-            int count = collection.IndexOf(newItem);
+            // The item just added sits at the last index, even when an equal element precedes it.
+            int count = collection.Count - 1;
             // A -1 here means the item belongs at the end, where Add already put it, so no move is
             // needed.
             int newIndex = IndexOfIntoSortedPosition<T>(collection, newItem);
