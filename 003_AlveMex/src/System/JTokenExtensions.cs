@@ -22,7 +22,8 @@ namespace System
 				case JTokenType.Float:
 					return (double)attribute;
 				case JTokenType.Integer:
-					return (int)attribute;
+					var longValue = (long)attribute;
+					return longValue >= int.MinValue && longValue <= int.MaxValue ? (object)(int)longValue : longValue;
 				case JTokenType.String:
 					return (string)attribute;
 				case JTokenType.Date:
