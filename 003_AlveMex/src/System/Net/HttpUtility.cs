@@ -59,7 +59,7 @@ namespace System.Net
 			}
 
 			return pairs
-				.Select(o => o.Split('='))
+				.Select(o => o.Split(new[] { '=' }, 2))
 				.Where(items => items.Count() == 2)
 				.ToSafeDictionary(pair => WebUtility.UrlDecode(pair[0]), pair => WebUtility.UrlDecode(pair[1]));
 		}
