@@ -84,7 +84,7 @@ namespace System.Net.Mqtt.Sdk.Bindings
 				var secureStream = new SslStream(_stream, true, (sender, cert, chain, sslPolicy) => ServerValidationCallback(sender, cert, chain, sslPolicy));
 				// address is the name checked against the server certificate, and revocation is
 				// not checked.
-				await secureStream.AuthenticateAsClientAsync(address, null, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
+				await secureStream.AuthenticateAsClientAsync(address, null, SslProtocols.Tls12, false);
 				_stream = secureStream;
 			}
 		}
