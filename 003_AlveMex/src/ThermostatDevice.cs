@@ -263,7 +263,11 @@ internal sealed class ThermostatDevice : DeviceBase4
 		if (room != null && moduleId != null)
 		{
 			name = room.Name();
-			room.RoomSetpoints().TryGetValue(moduleId, out setpoint);
+			if (!room.RoomSetpoints().TryGetValue(moduleId, out setpoint))
+			{
+				setpoint = GetFallbackTemperature();
+				return false;
+			}
 			return true;
 		}
 		name = string.Empty;
