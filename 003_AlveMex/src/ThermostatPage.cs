@@ -141,7 +141,7 @@ sealed class ThermostatPage : ControlFactoryBase
         // The step is the text of a number, so each press moves the setpoint by it. In a metric
         // region, 21 becomes 21.5 or 20.5. Otherwise, 70 becomes 71 or 69.
         var step = UseMetricSystem() ? ".5" : "1";
-        var leftButton = CreateSetpointButton(FontSymbol.MINUSCIRCLE, variable, step, "+=");
+        var leftButton = CreateSetpointButton(FontSymbol.PLUSCIRCLE, variable, step, "+=");
         leftButton.IconSize = "28";
         leftButton.Width = "62";
         leftButton.Height = "62";
@@ -159,7 +159,7 @@ sealed class ThermostatPage : ControlFactoryBase
         label.VerticalAlignment = "Center";
         label.TextAlignment = "Center";
         BindingHelper.SetWidth(label, 66);
-        var rightButton = CreateSetpointButton(FontSymbol.PLUSCIRCLE, variable, step, "-=");
+        var rightButton = CreateSetpointButton(FontSymbol.MINUSCIRCLE, variable, step, "-=");
         rightButton.IconSize = "28";
         rightButton.Width = "62";
         rightButton.Height = "62";
