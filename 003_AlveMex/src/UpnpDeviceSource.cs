@@ -41,13 +41,15 @@ internal sealed class UpnpDeviceSource : SourceProvider
 						source.DisplayName = rootDevice.FriendlyName;
 						source.UDN = e.GetUDN ();
 
-						list.Add (source);
+						lock (list)
+							list.Add (source);
 
 						// The search stops 5 s after the latest accepted device, so it need not
 						// run the full 60.
 						all.CancelAfter (5000);
 					} else
-						HassioSupervisorUDNs.Add (e.GetUDN ());
+						lock (HassioSupervisorUDNs)
+							HassioSupervisorUDNs.Add (e.GetUDN ());
 				} catch {
 				}
 			}
@@ -58,7 +60,8 @@ internal sealed class UpnpDeviceSource : SourceProvider
 
 			provider.DeviceFound -= DeviceFound;
 
-			return list;
+			lock (list)
+				return new System.Collections.Generic.List<AlveMex.Data.BaseDeviceSource> (list);
 		}
 	}
 
