@@ -92,7 +92,7 @@ internal sealed class WebSocketClient : SocketBase
         {
             // A close frame is sent only from states that allow one. Connecting, closed or aborted
             // sockets are just disposed.
-            if (socket.State != WebSocketState.Closed && socket.State != WebSocketState.Aborted && socket.State != WebSocketState.Connecting)
+            if (socket != null && socket.State != WebSocketState.Closed && socket.State != WebSocketState.Aborted && socket.State != WebSocketState.Connecting)
             {
                 // Sends the close frame without waiting for the peer's reply, bounded to 1000 ms.
                 TaskExtensions.WaitAndUnwrap(TaskExtensions.WithTimeout(socket.CloseOutputAsync((WebSocketCloseStatus)code, reason, CancellationToken.None), 1000));
@@ -198,7 +198,7 @@ internal sealed class WebSocketClient : SocketBase
         {
             pendingReceive = ReceiveFrameAsync(encoding, token);
         }
-        object result = await System.Threading.TaskExtensions2.WithCancellation<object>(pendingReceive, base.GetExecutionContext().GetCancellationToken());
+        object result = await System.Threading.TaskExtensions2.WithCancellation<object>(pendingReceive, token);
         // Cleared only after a result arrives, so an unfinished read stays available for the next
         // call.
         pendingReceive = null;
