@@ -87,9 +87,9 @@ internal static class ZipArchiveExtensions
     }
     private static void AddFile(this ZipArchive archive, String root, String file)
     {
-        // Replace strips every occurrence of root, not just the prefix, so a path that repeats the
-        // root text loses it again further on.
-        var entryName = file.Replace(root, "").TrimStart(Path.DirectorySeparatorChar);
+        // Only the leading root is removed, so a path that repeats the root text keeps it further
+        // on.
+        var entryName = file.Substring(root.Length).TrimStart(Path.DirectorySeparatorChar);
         archive.CreateEntryFromFile(file, entryName);
     }
 }
