@@ -171,12 +171,12 @@ sealed class ZonePlayer : AvTransportService {
 
                 // Keeps only the text before the last comma, so "Show,abc" gives "Show". Without a
                 // comma the whole value is used.
-                int separatorIndex = mediaObject.RadioShowMd.LastIndexOf(',');
+                int separatorIndex = mediaObject.RadioShowMd?.LastIndexOf(',') ?? -1;
 
                 if (separatorIndex > -1)
                     radioShow = mediaObject.RadioShowMd.Substring(0, separatorIndex);
                 else
-                    radioShow = mediaObject.RadioShowMd;
+                    radioShow = mediaObject.RadioShowMd ?? string.Empty;
 
                 album = mediaObject.StreamContent;
                 artist = radioShow;
