@@ -64,6 +64,9 @@ namespace AlveMex.Data
 					{
 						_device.PropertyChanged += OnDevicePropertyChanged;
 					}
+					OnPropertyChanged(nameof(DisplayName));
+					OnPropertyChanged(nameof(Icon));
+					OnPropertyChanged(nameof(IconSource));
 				}
 			}
 		}
