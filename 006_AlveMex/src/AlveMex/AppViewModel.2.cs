@@ -339,6 +339,9 @@ namespace AlveMex
 
         public void PasteGroup(GroupCollection parent, Group group)
         {
+            // Pasted or loaded collections may have no Groups list yet.
+            if (parent.Groups == null)
+                parent.Groups = new ExtendedObservableCollection<Group>();
             group.Name = CreateName(group.Name, GetGroupNames());
             ResolveGroupDevices(group);
             parent.Groups.Add(group);
