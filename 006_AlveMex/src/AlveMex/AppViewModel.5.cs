@@ -72,9 +72,9 @@ namespace AlveMex
 			Device newDevice = new Device();
 			if (ShowEditorDialog<Device>(newDevice, Controls.App.CreateEditor(selectedDevice, newDevice), DeviceNames, true))
 			{
-				// Display names are gathered from every source, not only the selected one, so the
+				// Device names are gathered from every source, not only the selected one, so the
 				// generated name is unique across the whole project.
-				List<string> names = Devices.Current.Sources.SelectMany((BaseDeviceSource p) => p.Devices).Select((Device p) => p.DisplayName).ToList();
+				List<string> names = Devices.Current.Sources.SelectMany((BaseDeviceSource p) => p.Devices).Select((Device p) => p.Name).ToList();
 				// GenerateName keeps trying candidates built from the display name until the
 				// predicate accepts one, meaning one not already in the list.
 				newDevice.Name = DesignerExtensions.GenerateName(newDevice.DisplayName, (string c) => !names.Contains(c));
