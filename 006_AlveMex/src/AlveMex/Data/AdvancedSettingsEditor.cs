@@ -156,11 +156,13 @@ namespace AlveMex.Data
         public bool AutoSave => false;
 
         /// <summary>
-        /// This overload ignores the property name and returns the caller's default; the
-        /// single-argument overload is the one that maps SettingsPassword.
+        /// This overload maps SettingsPassword to a password editor and returns the caller's
+        /// default for every other property.
         /// </summary>
         public EditorType GetEditorType(string propertyName, EditorType defaultEditorType)
         {
+            if (propertyName == "SettingsPassword")
+                return EditorType.PasswordBox;
             return defaultEditorType;
         }
 
