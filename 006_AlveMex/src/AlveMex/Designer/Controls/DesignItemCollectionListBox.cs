@@ -83,7 +83,7 @@ internal class DesignItemCollectionListBox : ListBox
         {
             // Clipboard access can throw when another process holds it, so the error is shown and
             // paste is disabled.
-            return Clipboard.ContainsData (ClipboardFormat);
+            return _property != null && Clipboard.ContainsData (ClipboardFormat);
         }
         catch (Exception ex)
         {
