@@ -29,9 +29,9 @@ namespace AlveMex.Designer
         {
             var tag = target.Tag;
 
-            // Dropping onto a navigation page inserts into the same MenuItems list, so drags never
-            // move entries between lists.
-            if (target.DataContext is NavigationPage)
+            // Dropping onto a navigation page or menu entry inserts into the same MenuItems list, so
+            // drags never move entries between lists.
+            if (target.DataContext is NavigationPage || target.DataContext is NavigationItem)
             {
                 return AppViewModel.Current.StartPage.MenuItems;
             }
