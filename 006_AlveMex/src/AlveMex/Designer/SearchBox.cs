@@ -44,7 +44,9 @@ namespace AlveMex.Designer
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            this.OnSelectionChanged(e);   
+            // The template binds the inner SelectedItem to this control's, so this control raises
+            // its own SelectionChanged; the inner event stops here so each selection is seen once.
+            e.Handled = true;
         }
 
         private void SearchButton_Click(object sender, RoutedEventArgs e)
