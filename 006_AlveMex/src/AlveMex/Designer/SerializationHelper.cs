@@ -42,13 +42,19 @@ namespace AlveMex.Designer
                 typeof(T),
             });
 
-            // FileMode.Create truncates an existing file, so a failed write can leave the old
-            // project file emptied.
-            using (var fileStream = new FileStream(path, FileMode.Create))
+            // The project is written to a temporary file first and only then moved over the
+            // existing file, so a failed write leaves the old project file intact.
+            var tempPath = path + ".tmp";
+            using (var fileStream = new FileStream(tempPath, FileMode.Create))
             using (var xmlWriter = XmlWriter.Create(fileStream, CreateXmlWriterSettings()))
             {
                 serializer.Serialize(xmlWriter, o);
             }
+
+            if (File.Exists(path))
+                File.Replace(tempPath, path, null);
+            else
+                File.Move(tempPath, path);
         }
 
         public static T Deserialize<T>(this XmlSerializer serializer, string path)
