@@ -215,7 +215,14 @@ namespace AlveMex.Forms.Platform.Windows
 
 		public async void LoadApp2()
 		{
-			LoadApp();
+			try
+			{
+				await LoadApp();
+			}
+			catch (Exception ex)
+			{
+				LogMessage(ex.ToString());
+			}
 			try
             {
 				await AuthorizeDevices();
@@ -237,7 +244,7 @@ namespace AlveMex.Forms.Platform.Windows
 			}
 		}
 
-		private async void LoadApp()
+		private async Task LoadApp()
 		{
 			var page = GetPage();
 			page.IsNavigationPaneOpen = false;
