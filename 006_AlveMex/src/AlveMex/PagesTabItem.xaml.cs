@@ -138,7 +138,10 @@ namespace AlveMex
                 if (pageReference != null)
                 {
                     // MainPage.xaml is the one page that can never be deleted.
-                    return pageReference.FileName != "MainPage.xaml";
+                    if (pageReference.FileName == "MainPage.xaml")
+                    {
+                        return false;
+                    }
                 }
             }
 
@@ -1041,6 +1044,10 @@ namespace AlveMex
             if (e.Key == Key.Enter)
             {
                 var container = ViewTree.Selection.FirstOrDefault();
+                if (container == null)
+                {
+                    return;
+                }
                 // Enter toggles expansion for nodes with children and opens leaf nodes.
                 if (container.HasItems)
                 {
