@@ -137,9 +137,15 @@ namespace AlveMex
                         // Detached during the load so the designer's change notification does not
                         // rewrite the editor text that is being loaded.
                         ViewModel.DesignChanged -= HandleDesignChanged;
-                        ViewModel.UpdateResources();
-                        XamlDesignService.Load(reader);
-                        ViewModel.DesignChanged += HandleDesignChanged;
+                        try
+                        {
+                            ViewModel.UpdateResources();
+                            XamlDesignService.Load(reader);
+                        }
+                        finally
+                        {
+                            ViewModel.DesignChanged += HandleDesignChanged;
+                        }
                     }
                 }
                 catch (Exception e)
