@@ -46,13 +46,19 @@ namespace App.Converters
             return (AppViewModel)DataContext;
         }
 
+        private bool armingCreateTool;
+
         /// <summary>
         /// Any tool change inside the designer, including a switch back to the pointer, clears
-        /// every ribbon toggle so the ribbon never shows a stale tool as active.
+        /// every ribbon toggle so the ribbon never shows a stale tool as active. A change made
+        /// while a ribbon toggle arms its own create tool keeps that toggle checked.
         /// </summary>
         private void CurrentToolChanged(object a, EventArgs e)
         {
-            ToggleViewGroup(null);
+            if (!armingCreateTool)
+            {
+                ToggleViewGroup(null);
+            }
         }
 
         public void BackstageSelectLoadTab()
@@ -79,7 +85,15 @@ namespace App.Converters
                 {
                     if (DesignerHost.IsRootContentSet())
                     {
-                        DesignerHost.UseCreateTool((Type)item.Tag);
+                        armingCreateTool = true;
+                        try
+                        {
+                            DesignerHost.UseCreateTool((Type)item.Tag);
+                        }
+                        finally
+                        {
+                            armingCreateTool = false;
+                        }
                     }
                     else
                     {
@@ -109,7 +123,15 @@ namespace App.Converters
                 {
                     if (DesignerHost.IsRootContentSet())
                     {
-                        DesignerHost.UseCreateTool((Type)item.Tag);
+                        armingCreateTool = true;
+                        try
+                        {
+                            DesignerHost.UseCreateTool((Type)item.Tag);
+                        }
+                        finally
+                        {
+                            armingCreateTool = false;
+                        }
                     }
                     else
                     {
