@@ -151,6 +151,7 @@ namespace App.Converters{
 							if(item is Tab)
 								container.Add(item) ;
 						}
+					AppModel.IsFileDirty = true ;
 				}
 			}
 			catch (Exception ex)
