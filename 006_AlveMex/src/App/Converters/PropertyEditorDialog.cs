@@ -120,6 +120,7 @@ namespace App.Converters {
                     return;
                 case 3:
                     this.designItemList = ((DesignItemListBox)(target));
+                    this.designItemList.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.DesignItemList_SelectionChanged);
                     return;
                 case 4:
                     this.propertyGridView = ((ICSharpCode.WpfDesign.Designer.PropertyGrid.CompactPropertyGridView)(target));
