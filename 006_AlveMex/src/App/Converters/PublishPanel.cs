@@ -95,7 +95,7 @@ public sealed partial class PublishPanel : UserControl
     private void OnHyperlinkRequestNavigate(object sender, RequestNavigateEventArgs e)
     {
         // Hands the link to the shell, which opens it in the default handler.
-        Process.Start(e.Uri.ToString());
+        Process.Start(new ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
     }
 
     private void OnFeedbackClick(object sender, RoutedEventArgs e)
