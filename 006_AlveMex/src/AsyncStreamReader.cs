@@ -27,8 +27,12 @@ static class AsyncStreamReader
         player.Source = Windows.Media.Core.MediaSource.CreateFromStream(ramStream, "audio/wav");
         player.MediaEnded += (s, a) =>
         {
-            // SetResult throws if cancellation has already completed the task.
-            completionSource.SetResult(true);
+            // TrySetResult is used because cancellation may already have completed the task.
+            completionSource.TrySetResult(true);
+        };
+        player.MediaFailed += (s, a) =>
+        {
+            completionSource.TrySetResult(false);
         };
 
         using (cancellationToken.Register(() =>
