@@ -24,7 +24,7 @@ namespace AlveMex.Controls
             IsMoveToPointEnabled = true;
             // The binding source is this control, so the path is resolved against its own Thumb
             // property.
-            SetBinding(CustomThumbProperty, new Binding("Thumb.FullPath")
+            SetBinding(CustomThumbProperty, new Binding("Thumb")
             {
                 Source = this
             });
