@@ -48,7 +48,7 @@ namespace Xamarin.Forms.Extended
                 // seconds is over one hour and gives 1:02:05, while 125 seconds gives 2:05.
                 if (UsingTimeSpan(_minFormat) || UsingTimeSpan(_maxFormat))
                 {
-                    var format = nativeValue > (60 * 60) ? @"h\:mm\:ss" : @"m\:ss";
+                    var format = nativeValue >= (60 * 60) ? @"h\:mm\:ss" : @"m\:ss";
                     var timeSpan = TimeSpan.FromSeconds(nativeValue);
                     return timeSpan.ToString(format);
                 }
@@ -273,7 +273,7 @@ namespace Xamarin.Forms.Extended
                     {
                         // The order keeps Minimum below Maximum at every step, since the base
                         // Slider rejects a Minimum that is not below Maximum.
-                        if (max <= 0)
+                        if (min < Maximum)
                         {
                             // we have to set both in this order to avoid crash
                             Minimum = min;
