@@ -94,7 +94,7 @@ namespace AlveMex.Forms.Platform.Android
 
         void UpdateImageColor()
         {
-            if (Element.Source is not null)
+            if (Element?.Source is not null)
             {
                 // Default colour means untinted, so any earlier filter is removed rather than left
                 // behind.
