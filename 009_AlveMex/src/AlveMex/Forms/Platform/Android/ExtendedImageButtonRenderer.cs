@@ -110,6 +110,11 @@ namespace AlveMex.Forms.Platform.Android
 
                 SetNativeControl(button);
             }
+            if (e.NewElement == null)
+            {
+                return;
+            }
+
             UpdateAspect();
             UpdateDrawable();
             UpdateImageColor();
