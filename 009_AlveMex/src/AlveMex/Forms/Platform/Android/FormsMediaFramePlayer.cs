@@ -108,6 +108,8 @@ namespace AlveMex.Forms.Platform.Android {
                         _frames.Take(cancellationToken);
                     }
                 }
+            } catch (Exception) when (!cancellationToken.IsCancellationRequested) {
+                Device.BeginInvokeOnMainThread(() => ErrorReceived?.Invoke(this, MediaError.Unknown));
             } catch {
                 //Even when it's canceled the exception occurs, it doesn't toast anything
             }
