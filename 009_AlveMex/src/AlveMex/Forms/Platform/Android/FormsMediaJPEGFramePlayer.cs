@@ -208,10 +208,11 @@ namespace AlveMex.Forms.Platform.Android {
             // the event itself runs later on the main thread.
             if (!_prepared) {
                 _prepared = true;
+                var preparedTcs = _preparedTcs;
 
                 Device.BeginInvokeOnMainThread(() => {
                     Prepared?.Invoke(this, EventArgs.Empty);
-                    _preparedTcs.TrySetResult(true);
+                    preparedTcs?.TrySetResult(true);
                 });
             }
         }
