@@ -244,8 +244,8 @@ namespace Xamarin.Forms.Platform.Android.FastRenderers
                     e.NewElement.PropertyChanged += OnElementPropertyChanged;
 
                     // The colour switcher is created lazily so it captures TextColors only on
-                    // first use; it is rebuilt for every new element.
-                    _textColorSwitcher = new Lazy<TextColorSwitcher>(delegate
+                    // first use; it is created once and reused for every new element.
+                    _textColorSwitcher = _textColorSwitcher ?? new Lazy<TextColorSwitcher>(delegate
                     {
                         return new TextColorSwitcher(TextColors, true);
                     });
@@ -258,6 +258,7 @@ namespace Xamarin.Forms.Platform.Android.FastRenderers
                     UpdateTextDecorations();
                     UpdateTextColor();
                     UpdateInputTransparent();
+                    UpdateIsChecked();
                     UpdateText();
                     this.SetElevation(e.NewElement);
                 }
