@@ -221,10 +221,13 @@ namespace Xamarin.Forms.Platform.Android.FastRenderers
 
                     e.NewElement.PropertyChanged += OnElementPropertyChanged;
 
-                    // The switcher is rebuilt for each new element from the view's current
-                    // TextColors, so clearing the element's text colour falls back to the native
-                    // default; until this runs, UpdateTextColor does nothing.
-                    _textColorSwitcher = new Lazy<TextColorSwitcher>(() => new TextColorSwitcher(TextColors, true));
+                    // The switcher is created once and keeps the view's original TextColors, so
+                    // clearing the element's text colour falls back to the native default; until
+                    // this runs, UpdateTextColor does nothing.
+                    if (_textColorSwitcher == null)
+                    {
+                        _textColorSwitcher = new Lazy<TextColorSwitcher>(() => new TextColorSwitcher(TextColors, true));
+                    }
 
                     // UpdateText comes after the colour update so that the icon drawable it
                     // creates gets its monochrome tint from the colour already applied.
