@@ -276,7 +276,7 @@ namespace AlveMex.Forms.Platform.WPF
 
 		private void OnIconPaddingChanged(DependencyPropertyChangedEventArgs e)
 		{
-			UpdateLayout();
+			OnIconSourceChanged(e);
 		}
 
 		private void OnIconSpacingChanged(DependencyPropertyChangedEventArgs e)
