@@ -51,6 +51,7 @@ internal static class ResourceTemplates
     public static ItemsPanelTemplate LoadItemsPanel(Orientation orientation, string afterTabHook, string anchorPosition)
     {
         var template = @"<ItemsPanelTemplate xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""
+                 xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml""
                  xmlns:d=""http://schemas.microsoft.com/expression/blend/2006""
                  xmlns:forms=""clr-namespace:Xamarin.Forms.Platform.WPF;assembly=Xamarin.Forms.Platform.WPF"">
             <Canvas  forms:AttachedProperties.ActualWidthBinding = ""{Binding ActualWidth, RelativeSource={RelativeSource Self}}""
