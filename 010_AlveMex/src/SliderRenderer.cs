@@ -60,13 +60,13 @@ internal sealed class SliderRenderer : ViewRenderer<ExtendedSlider, NativeSlider
     }
 
     /// <summary>
-    /// Key codes 35 to 40 cover the WPF Key values from End through Down, so navigation keys report
+    /// The WPF Key values from End through Down cover End, Home and the arrows, so navigation keys report
     /// the value once released.
     /// </summary>
     void SliderValueChanged(object sender, KeyEventArgs e)
     {
         var key = (int)e.Key;
-        if (key >= 35 && key <= 40)
+        if (key >= (int)Key.End && key <= (int)Key.Down)
         {
             Element.SendValueChangedByRenderer();
         }
