@@ -18,7 +18,7 @@ internal sealed class TabbedPageRenderer : MultiPageRenderer<Xamarin.Forms.Tabbe
         // so resolves against the DataContext.
         control.SetBinding(
             System.Windows.Controls.Primitives.Selector.SelectedItemProperty,
-            new Binding { Path = new System.Windows.PropertyPath("SelectedIndex"), Mode = BindingMode.TwoWay });
+            new Binding { Path = new System.Windows.PropertyPath("CurrentPage"), Mode = BindingMode.TwoWay });
         control.SetBinding(ItemsControl.ItemsSourceProperty, new Binding { Path = new System.Windows.PropertyPath("Children") });
 
         return control;
