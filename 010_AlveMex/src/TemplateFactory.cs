@@ -19,7 +19,9 @@ internal static class TemplateFactory
         }
         else
         {
-            template = "<StackPanel></StackPanel>";
+            template = "<ItemsPanelTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\">" +
+                       "<StackPanel/>" +
+                       "</ItemsPanelTemplate>";
         }
 
         return (ItemsPanelTemplate)XamlReader.Parse(template);
