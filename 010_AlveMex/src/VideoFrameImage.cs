@@ -488,7 +488,11 @@ sealed partial class VideoFrameImage : System.Windows.Controls.Image, IImageLayo
                 }
             }
         }
-        catch { }
+        catch
+        {
+            // Ends the decoder too, so no further samples are queued.
+            try { blockingCollection.CompleteAdding(); } catch { }
+        }
         finally
         {
             SafeRelease(processor);
@@ -542,7 +546,11 @@ sealed partial class VideoFrameImage : System.Windows.Controls.Image, IImageLayo
                 }
             }
         }
-        catch { }
+        catch
+        {
+            // Ends the decoder too, so no further samples are queued.
+            try { blockingCollection.CompleteAdding(); } catch { }
+        }
         finally
         {
             SafeRelease(surfacePtr);
