@@ -51,7 +51,7 @@ namespace AlveMex.PortableDevices
             {
                 // The destination is looked up from the device root, using the path the picker
                 // returned.
-                StorageFolder folder = await StorageDevice.FromId(deviceID).GetFolderAsync(destinationDirectory);
+                StorageFolder folder = await StorageDevice.FromId(deviceID).GetFolderAsync(destinationDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar));
                 StorageFile sourceFile = await StorageFile.GetFileFromPathAsync(fileName);
                 // If a file with the same name is already in the destination, it is replaced.
                 await sourceFile.CopyAsync(folder, sourceFile.Name, NameCollisionOption.ReplaceExisting);
