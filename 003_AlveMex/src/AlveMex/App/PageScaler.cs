@@ -46,7 +46,7 @@ namespace AlveMex.App
         /// <summary>
         /// The switch matches the runtime type name, not the type, so a subclass of a listed
         /// control gets no control-specific scaling. It still has its width, height and margin
-        /// scaled below. "Image" is matched by literal name although its class is ImageElement.
+        /// scaled below.
         /// </summary>
         public void Scale(BaseControl1 value)
         {
@@ -79,7 +79,7 @@ namespace AlveMex.App
                 case nameof(ImageButton):
                     ScaleControl((ImageButton)value);
                     break;
-                case "Image":
+                case nameof(ImageElement):
                     ScaleControl((ImageElement)value);
                     break;                
                 case nameof(Label):
