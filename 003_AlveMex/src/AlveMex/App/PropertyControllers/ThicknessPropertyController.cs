@@ -1,6 +1,7 @@
 namespace AlveMex.App.PropertyControllers
 {
     using System;
+    using System.Globalization;
     using Xamarin.Forms;
 
     /// <summary>
@@ -19,7 +20,7 @@ namespace AlveMex.App.PropertyControllers
 
             // Writes the stored sides divided by the app scale, like the other scaled controllers.
             var scale = AlveMex.App.App.Current.Scale;
-            return string.Format("{0},{1},{2},{3}", t.Left / scale, t.Top / scale, t.Right / scale, t.Bottom / scale);
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", t.Left / scale, t.Top / scale, t.Right / scale, t.Bottom / scale);
         }
 
         protected override object Convert(object value)
