@@ -53,6 +53,11 @@ namespace AlveMex.Settings
 		{
 			lock (Lock)
 			{
+				if (!IsLoaded)
+				{
+					Load();
+				}
+
 				if (Values.ContainsKey(originalName))
 				{
 					var valueCopy = Values[originalName].ToDictionary(x => x.Key, y => y.Value);
