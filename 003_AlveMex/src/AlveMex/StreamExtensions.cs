@@ -101,6 +101,8 @@ namespace AlveMex
 		public static async Task<string> ReadUntilContains(this Stream stream, string until, CancellationToken cancellationToken)
 		{
 			var buffer = new byte[1024];
+			var decoder = Encoding.UTF8.GetDecoder();
+			var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
 			StringBuilder messageBuilder = new StringBuilder();
 
 			string message = string.Empty;
@@ -115,7 +117,7 @@ namespace AlveMex
 					throw new IOException();
 				}
 
-				var s = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+				var s = new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
 				messageBuilder.Append(s);
 
 				message = messageBuilder.ToString();
@@ -131,6 +133,8 @@ namespace AlveMex
 		public static async Task<string> ReadUntil(this Stream stream, string until, CancellationToken cancellationToken)
 		{
 			var buffer = new byte[1024];
+			var decoder = Encoding.UTF8.GetDecoder();
+			var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
 			StringBuilder messageBuilder = new StringBuilder();
 
 			string message = string.Empty;
@@ -145,7 +149,7 @@ namespace AlveMex
 					throw new IOException();
 				}
 
-				var s = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+				var s = new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
 				messageBuilder.Append(s);
 
 				message = messageBuilder.ToString();
