@@ -130,6 +130,8 @@ namespace AlveMex.Communication
         async Task ReadLoop(CancellationToken cancellationToken)
         {
             var buffer = new byte[4096];
+            var decoder = TextEncoding.GetDecoder();
+            var chars = new char[TextEncoding.GetMaxCharCount(buffer.Length)];
             var text = new StringBuilder();
             string separator = Unescape(Data.StatusEndOfLine);
             try
@@ -139,7 +141,7 @@ namespace AlveMex.Communication
                     int read = await _socket.InputStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken);
                     if (read == 0)
                         break;
-                    text.Append(TextEncoding.GetString(buffer, 0, read));
+                    text.Append(chars, 0, decoder.GetChars(buffer, 0, read, chars, 0));
 
                     string received = text.ToString();
                     int index;
