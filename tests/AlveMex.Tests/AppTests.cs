@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -187,6 +188,48 @@ namespace AlveMex.Tests
 
             Assert.True("On" == run.CommService.GetVariableValue("Virtual1.Lamp"), output + run.Screen);
             Assert.Contains("ExtendedLabel \"On\"", output.ToString());
+        }
+
+        [Fact]
+        public async Task AnIncrementButtonAddsToADecimalValueUnderACommaCulture()
+        {
+            var device = new Data.VirtualDevice { Name = "Virtual1" };
+            device.Variables.Add(new Data.VirtualDeviceVariable { Name = "Virtual1.Level", DefaultValue = "2.5" });
+            await using var run = AppRun.CreateProject(device);
+            WritePages(run, null, ("Lights", new Data.StackPanel
+            {
+                Items = new List<Data.BaseControl1>
+                {
+                    new Data.Button
+                    {
+                        Text = "Up",
+                        Triggers = new List<Data.TriggerBase>
+                        {
+                            new Data.EventTrigger { Event = "Clicked", Actions = new List<Data.ActionBase> { new Data.DataAction { Binding = "{Binding Virtual1.Level}", Operator = "+=", Value = "1" } } },
+                        },
+                    },
+                },
+            }));
+            await run.StartAsync();
+            Assert.True(await AppRun.Until(() => OnLoop(run, () => Shown?.Title) == "Lights"), "shown: " + OnLoop(run, () => Shown?.Title) + run.Screen);
+
+            // A phone whose culture writes decimals with a comma and groups with a point.
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            var loop = OnLoop(run, () => (MainLoop)SynchronizationContext.Current);
+            var culture = OnLoop(run, () => { var was = CultureInfo.CurrentCulture; CultureInfo.CurrentCulture = comma; return was; });
+            try
+            {
+                var output = new StringWriter();
+                new ConsoleScreen(loop, new StringReader("tap Up\n"), output).Run(Task.CompletedTask);
+                Assert.True(await AppRun.Until(() => run.CommService.GetVariableValue("Virtual1.Level") != "2.5"), output + run.Screen);
+                Assert.Equal("3.5", run.CommService.GetVariableValue("Virtual1.Level"));
+            }
+            finally
+            {
+                OnLoop(run, () => CultureInfo.CurrentCulture = culture);
+            }
         }
     }
 }
