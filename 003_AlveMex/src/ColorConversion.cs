@@ -73,7 +73,7 @@ internal static class ColorConversion
     }
 
     // HSV contains values scaled from 0..1
-    double h = H * 6d;
+    double h = H == 1 ? 0 : H * 6d;
     double floor = System.Math.Floor(h);
     // p, q and t are the falling and rising channel values inside the sector; for example H=0.25
     // gives h=1.5, sector 1, and fraction 0.5.
