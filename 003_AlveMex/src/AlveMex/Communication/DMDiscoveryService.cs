@@ -46,7 +46,9 @@ namespace AlveMex.Communication
                         {
                             // Receivers already configured are skipped before any network fetch.
                             // Non-matching devices are remembered so they are not fetched again.
-                            if (!currentDMs.Contains(announcement.UDN) && !_ignoredUdns.Contains(announcement.UDN))
+                            bool ignored;
+                            lock (_ignoredUdns) ignored = _ignoredUdns.Contains(announcement.UDN);
+                            if (!currentDMs.Contains(announcement.UDN) && !ignored)
                             {
                                 var upnpData = await UpnpLocations.GetRootData(announcement, linkedToken);
                                 var rootDevice = upnpData.RootDevice;
@@ -62,7 +64,7 @@ namespace AlveMex.Communication
                                         // A failed validation only skips adding the receiver. The
                                         // HEOS check and the early stop below still run.
                                         if (await IsValidReceiver(url, linkedToken))
-                                            devices.Add(rootDevice.Udn, new AlveMex.Data.DMReceiver {
+                                            lock (devices) devices.Add(rootDevice.Udn, new AlveMex.Data.DMReceiver {
                                                 DisplayName = rootDevice.FriendlyName,
                                                 URI = url,
                                                 UDN = rootDevice.Udn,
@@ -77,7 +79,7 @@ namespace AlveMex.Communication
                                         // suffix keeps its key apart from the receiver's.
                                         if (!Devices.Current.Sources.OfType<AlveMex.Data.HeosClient>().Any() &&
                                             Enumerable.Any(rootDevice.Flatten(x => x.Devices), x => x.DeviceType == "urn:schemas-denon-com:device:ACT-Denon:1"))
-                                                devices.Add(rootDevice.Udn + ":HEOS", new AlveMex.Data.HeosClient { HostName = host });
+                                                lock (devices) devices.Add(rootDevice.Udn + ":HEOS", new AlveMex.Data.HeosClient { HostName = host });
 
                                         // After the first Denon or Marantz hit, the search waits 2
                                         // more seconds for others and then stops.
@@ -87,7 +89,7 @@ namespace AlveMex.Communication
                                 }
                                 else
                                 {
-                                    _ignoredUdns.Add(announcement.UDN);
+                                    lock (_ignoredUdns) _ignoredUdns.Add(announcement.UDN);
                                 }
                             }
                         }
@@ -124,7 +126,7 @@ namespace AlveMex.Communication
                     }
                 }
                 
-                return devices.Values;
+                lock (devices) return devices.Values.ToList();
             }
         }
 
