@@ -74,13 +74,15 @@ namespace AlveMex.Communication
                         {
                             // The handler is async void, so any exception has to be caught inside
                             // it. A failed root-data fetch just drops that single announcement.
-                            if (!currentIdentifiers.Contains(announcement.UDN) && !_ignoredUdns.Contains(announcement.UDN))
+                            bool ignored;
+                            lock (_ignoredUdns) ignored = _ignoredUdns.Contains(announcement.UDN);
+                            if (!currentIdentifiers.Contains(announcement.UDN) && !ignored)
                             {
                                 var rootData = await UpnpLocations.GetRootData(announcement, linkedToken);
                                 if (rootData.RootDevice.DeviceType == "urn:myharmony-com:device:harmony:1")
                                 {
                                     nothingFound = false;
-                                    harmonyResponses.Add(new Tuple<SearchResponseMessage, string>(announcement, rootData.RootDevice.FriendlyName));
+                                    lock (harmonyResponses) harmonyResponses.Add(new Tuple<SearchResponseMessage, string>(announcement, rootData.RootDevice.FriendlyName));
                                     // Each confirmed hub pushes the cutoff to 5 seconds after that
                                     // hub, so the UPnP search ends shortly after the last
                                     // response.
@@ -88,7 +90,7 @@ namespace AlveMex.Communication
                                 }
                                 else
                                 {
-                                    _ignoredUdns.Add(announcement.UDN);
+                                    lock (_ignoredUdns) _ignoredUdns.Add(announcement.UDN);
                                 }
                             }
                         }
@@ -101,7 +103,9 @@ namespace AlveMex.Communication
                     browser.DeviceAdded -= handler;
                     // Remote IDs are fetched only after the search ends, and with the caller's
                     // token, because the linked token may already be cancelled by the timer.
-                    foreach (var harmonyResponse in harmonyResponses)
+                    List<Tuple<SearchResponseMessage, string>> responses;
+                    lock (harmonyResponses) responses = harmonyResponses.ToList();
+                    foreach (var harmonyResponse in responses)
                     {
                         var searchResponse = harmonyResponse.Item1;
                         var remoteId = await HarmonyHub.GetRemoteId(searchResponse.Location.Host, cancellationToken);
