@@ -78,9 +78,12 @@ internal sealed class HueDiscoveryService : IDiscoveryService
                         {
                             // Devices already judged not to be a bridge are skipped. The list
                             // lives on this instance, so it carries over between searches.
-                            if (this.nonHueDevices.Contains(args.UDN))
+                            lock (this.nonHueDevices)
                             {
-                                return;
+                                if (this.nonHueDevices.Contains(args.UDN))
+                                {
+                                    return;
+                                }
                             }
 
                             var description = await UpnpLocations.GetRootData(args, token);
@@ -103,14 +106,14 @@ internal sealed class HueDiscoveryService : IDiscoveryService
                                 // catch below swallows it, so that device is neither added nor
                                 // recorded as non-Hue.
                                 bridge.BridgeID = device.SerialNumber.Insert(6, "fffe");
-                                bridges.Add(bridge);
+                                lock (bridges) bridges.Add(bridge);
                                 // Each new bridge restarts a 5-second limit, so the search ends 5
                                 // seconds after the most recent find.
                                 timeoutSource.CancelAfter(5000);
                             }
                             else
                             {
-                                this.nonHueDevices.Add(args.UDN);
+                                lock (this.nonHueDevices) this.nonHueDevices.Add(args.UDN);
                             }
                         }
                         catch { }
@@ -125,7 +128,7 @@ internal sealed class HueDiscoveryService : IDiscoveryService
             catch { }
         }
 
-        return bridges;
+        lock (bridges) return bridges.ToList();
     }
 
     public Task<string> SendRequestAsync(HttpMethod method, string url, CancellationToken cancellationToken)
