@@ -48,7 +48,9 @@ namespace AlveMex.Communication
           {
             // UDNs found to be some other device type are remembered, so their description is not
             // fetched again on later searches.
-            if (!_ignoredUdns.Contains(announcement.UDN))
+            bool ignored;
+            lock (_ignoredUdns) ignored = _ignoredUdns.Contains(announcement.UDN);
+            if (!ignored)
             {
               var upnpRoot = await UpnpLocations.GetRootData(announcement, linkedToken);
               var upnp = upnpRoot.RootDevice;
@@ -70,14 +72,14 @@ namespace AlveMex.Communication
                 deviceBuilder.IsMediaGroup = true;
                 deviceBuilder.TODO_LikeButton = true;
 
-                devices.Add(deviceBuilder.Build());
+                lock (devices) devices.Add(deviceBuilder.Build());
 
                 // After the first match, the search gets 5 more seconds for other speakers instead
                 // of the full 60-second timeout. Each further match restarts the 5 seconds.
                 cts.CancelAfter(5000);
               }
               else
-                _ignoredUdns.Add(announcement.UDN);
+                lock (_ignoredUdns) _ignoredUdns.Add(announcement.UDN);
             }
           }
           catch { }
@@ -87,7 +89,7 @@ namespace AlveMex.Communication
         await browser.Search(linkedToken, 60);
         browser.DeviceAdded -= handler;
 
-        return devices.ToArray();
+        lock (devices) return devices.ToArray();
       }
     }
     
