@@ -75,7 +75,9 @@ namespace AlveMex.Communication
                         // A UDN that turned out not to be a Wemo device is skipped on later
                         // searches, so its root description is not fetched again for the life of
                         // this service.
-                        if (!_ignoredUdns.Contains(announcement.UDN))
+                        bool ignored;
+                        lock (_ignoredUdns) ignored = _ignoredUdns.Contains(announcement.UDN);
+                        if (!ignored)
                         {
                             var isWemoDevice = false;
                             var upnpData = await UpnpLocations.GetRootData(announcement, linkedToken);
@@ -90,7 +92,7 @@ namespace AlveMex.Communication
                                     UDN = rootDevice.Udn
                                 };
 
-                                sources.Add(source);
+                                lock (sources) sources.Add(source);
 
                                 isWemoDevice = true;
                             }
@@ -133,7 +135,7 @@ namespace AlveMex.Communication
                                             break;
                                     }
 
-                                    wemoClientDevices.Add(device.Build());
+                                    lock (wemoClientDevices) wemoClientDevices.Add(device.Build());
 
                                     isWemoDevice = true;
                                 }
@@ -152,7 +154,7 @@ namespace AlveMex.Communication
                             }
                             else
                             {
-                                _ignoredUdns.Add(announcement.UDN);
+                                lock (_ignoredUdns) _ignoredUdns.Add(announcement.UDN);
                             }
                         }
                     }
@@ -165,7 +167,7 @@ namespace AlveMex.Communication
                 await browser.Search(linkedToken, 60);
                 browser.DeviceAdded -= handler;
 
-                return new WemoDevicesFound(wemoClientDevices.ToArray(), sources.ToArray());
+                lock (wemoClientDevices) lock (sources) return new WemoDevicesFound(wemoClientDevices.ToArray(), sources.ToArray());
             }
         }
 
