@@ -56,8 +56,8 @@ static class UrlUtilities
         {
             return null;
         }
-        // Pairs without exactly one '=' are dropped, so "a=b=c" and "flag" vanish. Decoding after
-        // the split keeps an encoded %3D or %26 inside its value.
-        return collection.Select(r => r.Split('=')).Where(r => r.Count() == 2).ToSafeDictionary(r => WebUtility.UrlDecode(r[0]), r => WebUtility.UrlDecode(r[1]));
+        // Pairs are split at the first '=', so "a=b=c" gives "b=c"; a pair without '=', like "flag",
+        // is dropped. Decoding after the split keeps an encoded %3D or %26 inside its value.
+        return collection.Select(r => r.Split(new[] { '=' }, 2)).Where(r => r.Count() == 2).ToSafeDictionary(r => WebUtility.UrlDecode(r[0]), r => WebUtility.UrlDecode(r[1]));
     }
 }
