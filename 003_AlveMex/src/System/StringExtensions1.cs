@@ -35,7 +35,7 @@ namespace System
 
 		public static T DeserializeXml<T>(this string value)
 		{
-			var serializer = new XmlSerializer(typeof(T), new Type[] { typeof(T) });
+			var serializer = new XmlSerializer(typeof(T));
 			using (var reader = new StringReader(value)) {
 				return (T)serializer.Deserialize(reader);
 			}
