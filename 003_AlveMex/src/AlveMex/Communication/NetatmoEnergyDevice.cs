@@ -176,9 +176,8 @@ namespace AlveMex.Communication
         }
 
         /// <summary>
-        /// Returns false with the plain setpoint as the temperature when the zone or the room id is
-        /// missing. When the zone exists but has no entry for this room, temp becomes 0 from
-        /// TryGetValue while the method still returns true.
+        /// Returns false with the plain setpoint as the temperature when the zone, the room id or
+        /// the zone's entry for this room is missing.
         /// </summary>
         private bool TryGetZoneData(int zoneId, out string name, out double temp)
         {
@@ -188,7 +187,11 @@ namespace AlveMex.Communication
             if (z != null && roomId != null)
             {
                 name = z.Name;
-                z.RoomTemperatures.TryGetValue(roomId, out temp);
+                if (!z.RoomTemperatures.TryGetValue(roomId, out temp))
+                {
+                    temp = SetpointTemperature;
+                    return false;
+                }
                 return true;
             }
             else
