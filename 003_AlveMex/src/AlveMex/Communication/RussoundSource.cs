@@ -21,7 +21,10 @@ namespace AlveMex.Communication
             Identifier = identifier;
             // Number drops the "S[" and "]" wrapping, so "S[3]" gives "3". It is compared with a
             // zone's currentSource value.
-            Number = identifier.TrimStart('S', '[').TrimEnd(']');
+            Number = identifier;
+            if (Number.StartsWith("S", StringComparison.Ordinal)) Number = Number.Substring(1);
+            if (Number.StartsWith("[", StringComparison.Ordinal)) Number = Number.Substring(1);
+            if (Number.EndsWith("]", StringComparison.Ordinal)) Number = Number.Substring(0, Number.Length - 1);
         }
 
         public string[] GetAttributes()
