@@ -145,7 +145,7 @@ namespace AlveMex.Data
 
 		public static void Load(Stream stream)
 		{
-			var deserializer = new XmlSerializer(typeof(Project), new Type[] { typeof(Project) });
+			var deserializer = new XmlSerializer(typeof(Project));
 
 			var value = (Project)deserializer.Deserialize(stream);
 			if (value.PublishSettings == null)
