@@ -33,7 +33,7 @@ namespace AlveMex.Data
 
         public static void Load(Stream stream)
         {
-            var deserializer = new XmlSerializer(typeof(Devices), new Type[] { typeof(Devices) });
+            var deserializer = new XmlSerializer(typeof(Devices));
 
             var value = (Devices)deserializer.Deserialize(stream);
 
