@@ -24,7 +24,7 @@ namespace AlveMex.Data
 
 		public static void Load(Stream stream)
 		{
-			var deserializer = new XmlSerializer(typeof(Rooms), new Type[] { typeof(Rooms) });
+			var deserializer = new XmlSerializer(typeof(Rooms));
 
 			var value = (Rooms)deserializer.Deserialize(stream);
 
