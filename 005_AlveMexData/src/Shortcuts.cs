@@ -31,11 +31,7 @@ namespace AlveMex.Data
 
         public static void Load(Stream stream)
         {
-            var s = new XmlSerializer(typeof(Shortcuts), new Type[] 
-            {
-                typeof(Shortcuts),
-
-            });
+            var s = new XmlSerializer(typeof(Shortcuts));
 
             Current = (Shortcuts)s.Deserialize(stream);
         }
