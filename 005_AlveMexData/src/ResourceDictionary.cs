@@ -22,10 +22,7 @@ namespace AlveMex.Data
 
         public static void Load(Stream stream)
         {
-            var s = new XmlSerializer(typeof(ResourceDictionary), new Type[] 
-            {
-                typeof(ResourceDictionary),
-            });
+            var s = new XmlSerializer(typeof(ResourceDictionary));
 
             Current = (ResourceDictionary)s.Deserialize(stream);
         }
