@@ -33,10 +33,7 @@ namespace AlveMex.Data
         public static VoiceCommands Load(Stream stream)
         {
 
-            var s = new XmlSerializer(typeof(VoiceCommands), new Type[] 
-            {
-                typeof(VoiceCommands),
-            });
+            var s = new XmlSerializer(typeof(VoiceCommands));
 
             var instance = (VoiceCommands)s.Deserialize(stream);
 
