@@ -32,10 +32,7 @@ namespace AlveMex.Data
 
         public static void Load(Stream stream)
         {
-            var s = new XmlSerializer(typeof(Scenes), new Type[] 
-        {
-            typeof(Scenes),
-        });
+            var s = new XmlSerializer(typeof(Scenes));
 
             Current = (Scenes)s.Deserialize(stream);
 
