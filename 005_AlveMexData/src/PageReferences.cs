@@ -77,7 +77,7 @@ namespace AlveMex.Data
 
 		public static void Load(Stream stream)
 		{
-			var deserializer = new XmlSerializer(typeof(PageReferences), new Type[] { typeof(PageReferences) });
+			var deserializer = new XmlSerializer(typeof(PageReferences));
 
 			var value = (PageReferences)deserializer.Deserialize(stream);
 
