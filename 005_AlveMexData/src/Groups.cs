@@ -28,7 +28,7 @@ namespace AlveMex.Data
 
 		public static void Load(Stream stream)
 		{
-			var deserializer = new XmlSerializer(typeof(Groups), new Type[] { typeof(Groups) });
+			var deserializer = new XmlSerializer(typeof(Groups));
 
 			var value = (Groups)deserializer.Deserialize(stream);
 
