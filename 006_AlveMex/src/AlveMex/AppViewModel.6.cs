@@ -284,11 +284,17 @@ namespace AlveMex
         /// <summary>Writes one project file; an existing file is replaced.</summary>
         public void WriteXmlFile(XmlSerializer serializer, string path, object value)
         {
-            using (var stream = new FileStream(path, FileMode.Create))
+            // Written to a temporary file first, so a failed write leaves the old file intact.
+            var tempPath = path + ".tmp";
+            using (var stream = new FileStream(tempPath, FileMode.Create))
             using (var writer = XmlWriter.Create(stream, Designer.SerializationHelper.CreateXmlWriterSettings()))
             {
                 serializer.Serialize(writer, value);
             }
+            if (File.Exists(path))
+                File.Replace(tempPath, path, null);
+            else
+                File.Move(tempPath, path);
         }
 
         public void QuickPublish()
