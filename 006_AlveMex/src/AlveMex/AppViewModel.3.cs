@@ -878,18 +878,21 @@ namespace AlveMex
         }
         /// <summary>
         /// A page is written only when its file already exists, so this never creates new page
-        /// files; the existing file is truncated and replaced by the designer output.
+        /// files; the designer output is written to a temporary file and then replaces the
+        /// existing file, so a failed write leaves the old page intact.
         /// </summary>
         public void SavePage(string pageName)
         {
             string pagePath = this.GetPagePath(pageName);
             if (File.Exists(pagePath))
             {
-                using (Stream stream = new FileStream(pagePath, FileMode.Create))
+                string tempPath = pagePath + ".tmp";
+                using (Stream stream = new FileStream(tempPath, FileMode.Create))
                 using (XmlWriter writer = XmlWriter.Create(stream, Designer.SerializationHelper.CreateXmlWriterSettings()))
                 {
                     XamlDesignService.Save(writer);
                 }
+                File.Replace(tempPath, pagePath, null);
             }
         }
         private void ShutdownServices()
