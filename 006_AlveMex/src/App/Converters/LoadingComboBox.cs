@@ -74,9 +74,10 @@ namespace App.Converters
 
         /// <summary>
         /// Two overloads share one name. The delegate type of each subscription picks which one is
-        /// bound.
+        /// bound. The template binds the inner SelectedItem to this control's, so this control
+        /// raises its own SelectionChanged; the inner event stops here so each selection is seen once.
         /// </summary>
-        private void RefreshButton_Click(Object sender, SelectionChangedEventArgs e) => OnSelectionChanged(e);
+        private void RefreshButton_Click(Object sender, SelectionChangedEventArgs e) => e.Handled = true;
         private void RefreshButton_Click(Object sender, RoutedEventArgs e) => OnActionRequested(EventArgs.Empty);
 
         protected void OnActionRequested(EventArgs e) { refresh?.Invoke(this, e); }
