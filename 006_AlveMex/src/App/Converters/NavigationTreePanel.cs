@@ -180,6 +180,7 @@ namespace App.Converters
                                     sourceContainer.Add(item);
                                 }
                             }
+                            GetViewModel().IsFileDirty = true;
                         }
                     }
                 }
