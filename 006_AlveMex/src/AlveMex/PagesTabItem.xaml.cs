@@ -743,6 +743,7 @@ namespace AlveMex
 		                                // Group devices are added as copied, with no renaming.
 		                                group.Devices.Add(groupDevice);
 		                            }
+		                            ViewModel.IsFileDirty = true;
 		                        }
 		                    }
 		                }
