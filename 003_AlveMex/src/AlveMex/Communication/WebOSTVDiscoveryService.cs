@@ -50,8 +50,11 @@ namespace AlveMex.Communication
                             return;
 
                         // Skip it if we've discovered and it's not an WebOS TV
-                        if (_ignoredUdns.Contains(udn))
-                            return;
+                        lock (_ignoredUdns)
+                        {
+                            if (_ignoredUdns.Contains(udn))
+                                return;
+                        }
 
                         var root = await UpnpLocations.GetRootData(announcement, cancellationToken);
                         const string modelName = "LG Smart TV";
@@ -60,6 +63,7 @@ namespace AlveMex.Communication
                         if (root.RootDevice.ModelName == modelName)
                         {
                             // Discovered a new device
+                            lock (devices)
                             devices[udn] = new AlveMex.Data.WebOSTV
                             {
                                 DisplayName = modelName,
@@ -74,7 +78,7 @@ namespace AlveMex.Communication
                         else
                         {
                             // ignore all replies from non WebOSTVs
-                            _ignoredUdns.Add(udn);
+                            lock (_ignoredUdns) { _ignoredUdns.Add(udn); }
                         }
                     }
                     catch
@@ -93,7 +97,9 @@ namespace AlveMex.Communication
                 var validatedDevices = new List<AlveMex.Data.WebOSTV>();
                 
                 // Check each discovered TV by connecting to it
-                foreach (AlveMex.Data.WebOSTV device in devices.Values)
+                List<AlveMex.Data.BaseDeviceSource> found;
+                lock (devices) { found = new List<AlveMex.Data.BaseDeviceSource>(devices.Values); }
+                foreach (AlveMex.Data.WebOSTV device in found)
                 {
                     // Connects a copy so the discovered entry stays unchanged and does not hold
                     // sockets.
@@ -120,7 +126,7 @@ namespace AlveMex.Communication
                     {
                         // The failing TV is remembered as ignored and skipped; only a cancellation
                         // by the caller ends the whole discovery.
-                        _ignoredUdns.Add(device.UDN);
+                        lock (_ignoredUdns) { _ignoredUdns.Add(device.UDN); }
                         if (cancellationToken1.IsCancellationRequested)
                             throw;
                     }
