@@ -150,5 +150,42 @@ plugin.OnChangeRequest = function (device, attribute, value) {
             // The new value is the one the script's answer reports (a plugin source shows no requested value of its own).
             Assert.True(await AppRun.Until(() => service.GetVariableValue("Lamp.Switch") == "Off"), "answered change: " + service.GetVariableValue("Lamp.Switch"));
         }
+
+        [Fact]
+        public async Task PluginPostsATextBodyWithAContentTypeThatNamesItsCharset()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using var server = new HttpListener();
+            server.Prefixes.Add($"http://127.0.0.1:{port}/");
+            server.Start();
+            string received = null;
+            _ = Task.Run(async () =>
+            {
+                var context = await server.GetContextAsync();
+                received = context.Request.ContentType;
+                var answer = System.Text.Encoding.UTF8.GetBytes("On");
+                context.Response.OutputStream.Write(answer, 0, answer.Length);
+                context.Response.Close();
+            });
+
+            var source = new Data.Plugin { Name = "Plug", FileName = "post.plugin" };
+            source.Devices.Add(new Data.Device { Id = "1", Name = "Lamp", DisplayName = "Lamp", Capabilities = "Switch" });
+            await using var run = AppRun.CreateProject(source);
+            File.WriteAllText(Path.Combine(run.ScriptsPath, "post.plugin"), @"
+plugin.Name = 'Poster';
+plugin.PollingInterval = -1;
+plugin.OnPoll = function () {
+    var r = new HTTPClient().post('http://127.0.0.1:" + port + @"/state', '{""on"":true}', { headers: { 'Content-Type': 'application/json; charset=utf-8' } });
+    plugin.Devices['1'].Switch = r.data;
+};
+");
+            await run.StartAsync();
+            var service = run.CommService;
+            Assert.True(await AppRun.Until(() => service.GetVariableValue("Lamp.Switch") == "On"), "answer of the post: " + service.GetVariableValue("Lamp.Switch") + run.Screen);
+            Assert.Equal("application/json; charset=utf-8", received);
+        }
     }
 }
