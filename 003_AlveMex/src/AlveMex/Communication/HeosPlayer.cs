@@ -464,9 +464,9 @@ namespace AlveMex.Communication
                         // by more than a second, such as after a seek.
                         if (Math.Abs(TrackTime.TotalSeconds - prev.TotalSeconds) > 1)
                         {
-                           UpdateVariableValues(HeosAttribute.track_time, TrackTime.ToString("m\\:ss"));
+                           UpdateVariableValues(HeosAttribute.track_time, TrackTime.ToString(TrackTime.Hours > 0 ? "h\\:mm\\:ss" : "m\\:ss"));
                         }
-                        UpdateVariableValues(HeosAttribute.track_duration, TrackDuration.ToString("m\\:ss"));
+                        UpdateVariableValues(HeosAttribute.track_duration, TrackDuration.ToString(TrackDuration.Hours > 0 ? "h\\:mm\\:ss" : "m\\:ss"));
                      }
                      else
                      {
@@ -621,7 +621,7 @@ namespace AlveMex.Communication
          if (Playback == "play" && TrackTime < TrackDuration)
          {
             TrackTime = TrackTime.Add(TimeSpan.FromSeconds(1d));
-            UpdateVariableValues(HeosAttribute.track_time, TrackTime.ToString("m\\:ss"));
+            UpdateVariableValues(HeosAttribute.track_time, TrackTime.ToString(TrackTime.Hours > 0 ? "h\\:mm\\:ss" : "m\\:ss"));
          }
       }
 
