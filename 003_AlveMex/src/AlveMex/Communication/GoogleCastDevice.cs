@@ -169,12 +169,12 @@ namespace AlveMex.Communication
         }
 
         /// <summary>
-        /// Durations above one hour get an hour field: 125 gives "2:05" and 3725 gives "1:02:05".
+        /// Durations from one hour up get an hour field: 125 gives "2:05" and 3725 gives "1:02:05".
         /// </summary>
         private string ConvertSecondsToString(double seconds)
         {
             var timespan = TimeSpan.FromSeconds(seconds);
-            if (seconds > 3600)
+            if (seconds >= 3600)
             {
                 return timespan.ToString(@"h\:mm\:ss");
             }
