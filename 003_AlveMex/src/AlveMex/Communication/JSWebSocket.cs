@@ -227,7 +227,7 @@ namespace AlveMex.Communication
             if (_currentReceiveTask == null)
                 _currentReceiveTask = receiveTask(encoding, cancellationToken);
 
-            var result = await _currentReceiveTask.WithCancellation(Plugin.CancellationToken);
+            var result = await _currentReceiveTask.WithCancellation(cancellationToken);
             // Cleared only after a completed result, so a cancelled or timed-out wait leaves the
             // pending task for the next call.
             _currentReceiveTask = null;
