@@ -883,13 +883,13 @@ internal abstract class DeviceVariableBuilder
                             Add(device, "CarbonDioxide", CreateCarbonDioxide(device));
                             break;
                         case "CarbonMonoxideDetector":
-                            // This name is also used by CarbonMonoxideMeasurement below. A device
-                            // that lists both capabilities gets two sets of variables with the
-                            // same "CarbonMonoxide" names.
+                            // This name is also used by CarbonMonoxideMeasurement below, unless
+                            // the device lists both capabilities: then the level is named
+                            // "CarbonMonoxideLevel".
                             Add(device, "CarbonMonoxide", CreateCarbonMonoxideDetection(device), true);
                             break;
                         case "CarbonMonoxideMeasurement":
-                            Add(device, "CarbonMonoxide", CreateCarbonMonoxide(device));
+                            Add(device, Array.IndexOf(capabilitiesArray, "CarbonMonoxideDetector") >= 0 ? "CarbonMonoxideLevel" : "CarbonMonoxide", CreateCarbonMonoxide(device));
                             break;
                         case "ColorControl":
                             Add(device, "Color", CreateColor(device));
