@@ -66,7 +66,7 @@ namespace AlveMex.Data
         {
             // The stream's root element must be AppSettings, the serializer's default name for
             // this type.
-            var serializer = new XmlSerializer(typeof(AppSettings), new []{typeof(AppSettings)});
+            var serializer = new XmlSerializer(typeof(AppSettings));
             // Current is assigned only after Deserialize returns, so a stream that fails to parse
             // throws and leaves the previous settings in place.
             Current = (AppSettings)serializer.Deserialize(stream);
