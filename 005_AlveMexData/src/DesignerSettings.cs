@@ -104,8 +104,7 @@ namespace AlveMex.Data
         #region methods
         public static void Load(Stream stream)
         {
-            // The extra type array only repeats the root type.
-            var xmlSerializer = new XmlSerializer(typeof(DesignerSettings), new[] { typeof(DesignerSettings) });
+            var xmlSerializer = new XmlSerializer(typeof(DesignerSettings));
             var current = (DesignerSettings)xmlSerializer.Deserialize(stream);
 
             // Files without a PublishSettings element still get a fresh instance from the
