@@ -21,9 +21,7 @@ namespace AlveMex.Designer
 
             // The serializer is built from the runtime type, so a derived object is written with
             // its own root element rather than a base one.
-            var serializer = new XmlSerializer(type, new Type[] {
-                type,
-            });
+            var serializer = new XmlSerializer(type);
 
             using (var writer = new StringWriter())
             {
@@ -38,9 +36,7 @@ namespace AlveMex.Designer
         {
             var path = Path.Combine(directory, fileName);
 
-            var serializer = new XmlSerializer(typeof(T), new Type[] {
-                typeof(T),
-            });
+            var serializer = new XmlSerializer(typeof(T));
 
             // The project is written to a temporary file first and only then moved over the
             // existing file, so a failed write leaves the old project file intact.
