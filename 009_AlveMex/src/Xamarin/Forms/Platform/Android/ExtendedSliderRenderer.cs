@@ -103,6 +103,8 @@ namespace Xamarin.Forms.Platform.Android
             UpdateOrientation();
 
             Slider model = e.NewElement;
+            if (model == null)
+                return;
 
             // Minimum and maximum are read before Value is set, because the setter maps with them.
             _min = model.Minimum;
