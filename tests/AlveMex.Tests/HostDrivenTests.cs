@@ -55,6 +55,28 @@ namespace AlveMex.Tests
         }
 
         [Fact]
+        public async Task ATimeSliderMovedToOneHourWritesOneHour()
+        {
+            var device = new Data.VirtualDevice { Name = "Virtual1" };
+            device.Variables.Add(new Data.VirtualDeviceVariable { Name = "Virtual1.Position" });
+            await using var run = AppRun.CreateProject(device);
+            AppTests.WritePages(run, null, ("Controls", new Data.Slider { Minimum = "0:00", Maximum = "2:00:00", Value = "{Binding Virtual1.Position}" }));
+            await run.StartAsync();
+            Assert.True(await AppRun.Until(() => AppTests.OnLoop(run, () => Shown?.Title) == "Controls"), "shown" + run.Screen);
+
+            // As the phone's renderer: the seek bar is dragged to 3600 seconds.
+            run.OnMainLoop(() =>
+            {
+                var slider = AppTests.Views(Shown).OfType<ExtendedSlider>().Single();
+                ((IElementController)slider).SetValueFromRenderer(Slider.ValueProperty, 3600.0);
+                slider.SendValueChangedByRenderer();
+            });
+
+            await AppRun.Until(() => run.CommService.GetVariableValue("Virtual1.Position") != null);
+            Assert.Equal("1:00:00", run.CommService.GetVariableValue("Virtual1.Position"));
+        }
+
+        [Fact]
         public async Task AnAlvemexLinkOpensItsPage()
         {
             await using var run = AppRun.CreateProject();
