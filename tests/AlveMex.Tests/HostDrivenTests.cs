@@ -77,6 +77,26 @@ namespace AlveMex.Tests
         }
 
         [Fact]
+        public async Task ASliderTakesANewLowerRangeFromItsVariables()
+        {
+            var device = new Data.VirtualDevice { Name = "Virtual1" };
+            device.Variables.Add(new Data.VirtualDeviceVariable { Name = "Virtual1.Min", DefaultValue = "50" });
+            device.Variables.Add(new Data.VirtualDeviceVariable { Name = "Virtual1.Max", DefaultValue = "100" });
+            await using var run = AppRun.CreateProject(device);
+            AppTests.WritePages(run, null, ("Controls", new Data.Slider { Minimum = "{Binding Virtual1.Min}", Maximum = "{Binding Virtual1.Max}" }));
+            await run.StartAsync();
+            (double, double) Range() => AppTests.OnLoop(run, () => AppTests.Views(Shown).OfType<ExtendedSlider>().Select(s => (s.Minimum, s.Maximum)).SingleOrDefault());
+            Assert.True(await AppRun.Until(() => Range() == (50, 100)), "shown" + run.Screen);
+
+            // The range moves from 50..100 to 0..10.
+            await run.CommService.SetVariableValueAsync("Virtual1.Max", "10", true);
+            await run.CommService.SetVariableValueAsync("Virtual1.Min", "0", true);
+
+            await AppRun.Until(() => Range() == (0, 10));
+            Assert.Equal((0d, 10d), Range());
+        }
+
+        [Fact]
         public async Task AnAlvemexLinkOpensItsPage()
         {
             await using var run = AppRun.CreateProject();
