@@ -61,6 +61,8 @@ namespace AlveMex
 				throw new InvalidOperationException();
 
 			var buffer = new byte[1024];
+			var decoder = Encoding.UTF8.GetDecoder();
+			var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
 			StringBuilder messageBuilder = new StringBuilder();
 
 			var message = string.Empty;
@@ -75,9 +77,9 @@ namespace AlveMex
 					throw new IOException();
 				}
 
-				// Each chunk is decoded on its own, so a multi-byte character split across two
-				// reads does not decode as one character.
-				var s = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+				// The decoder keeps state between reads, so a multi-byte character split across two
+				// reads decodes as one character.
+				var s = new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
 				messageBuilder.Append(s);
 
 				message = messageBuilder.ToString();
@@ -99,6 +101,8 @@ namespace AlveMex
 		public static async Task<string> ReadUntilContains(this Stream stream, string until, CancellationToken cancellationToken)
 		{
 			var buffer = new byte[1024];
+			var decoder = Encoding.UTF8.GetDecoder();
+			var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
 			StringBuilder messageBuilder = new StringBuilder();
 
 			string message = string.Empty;
@@ -113,7 +117,7 @@ namespace AlveMex
 					throw new IOException();
 				}
 
-				var s = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+				var s = new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
 				messageBuilder.Append(s);
 
 				message = messageBuilder.ToString();
@@ -129,6 +133,8 @@ namespace AlveMex
 		public static async Task<string> ReadUntil(this Stream stream, string until, CancellationToken cancellationToken)
 		{
 			var buffer = new byte[1024];
+			var decoder = Encoding.UTF8.GetDecoder();
+			var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
 			StringBuilder messageBuilder = new StringBuilder();
 
 			string message = string.Empty;
@@ -143,7 +149,7 @@ namespace AlveMex
 					throw new IOException();
 				}
 
-				var s = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+				var s = new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
 				messageBuilder.Append(s);
 
 				message = messageBuilder.ToString();

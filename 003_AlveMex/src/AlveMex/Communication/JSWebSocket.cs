@@ -108,7 +108,8 @@ namespace AlveMex.Communication
             {
                 // Closing is skipped for states where a close handshake cannot be sent; the socket
                 // is disposed in every case, so state reads None afterwards.
-                if (_socket.State != WebSocketState.Closed &&
+                if (_socket != null &&
+                    _socket.State != WebSocketState.Closed &&
                     _socket.State != WebSocketState.Aborted &&
                     _socket.State != WebSocketState.Connecting)
                 {
@@ -226,7 +227,7 @@ namespace AlveMex.Communication
             if (_currentReceiveTask == null)
                 _currentReceiveTask = receiveTask(encoding, cancellationToken);
 
-            var result = await _currentReceiveTask.WithCancellation(Plugin.CancellationToken);
+            var result = await _currentReceiveTask.WithCancellation(cancellationToken);
             // Cleared only after a completed result, so a cancelled or timed-out wait leaves the
             // pending task for the next call.
             _currentReceiveTask = null;

@@ -21,9 +21,7 @@ namespace AlveMex.Designer
 
             // The serializer is built from the runtime type, so a derived object is written with
             // its own root element rather than a base one.
-            var serializer = new XmlSerializer(type, new Type[] {
-                type,
-            });
+            var serializer = new XmlSerializer(type);
 
             using (var writer = new StringWriter())
             {
@@ -38,17 +36,21 @@ namespace AlveMex.Designer
         {
             var path = Path.Combine(directory, fileName);
 
-            var serializer = new XmlSerializer(typeof(T), new Type[] {
-                typeof(T),
-            });
+            var serializer = new XmlSerializer(typeof(T));
 
-            // FileMode.Create truncates an existing file, so a failed write can leave the old
-            // project file emptied.
-            using (var fileStream = new FileStream(path, FileMode.Create))
+            // The project is written to a temporary file first and only then moved over the
+            // existing file, so a failed write leaves the old project file intact.
+            var tempPath = path + ".tmp";
+            using (var fileStream = new FileStream(tempPath, FileMode.Create))
             using (var xmlWriter = XmlWriter.Create(fileStream, CreateXmlWriterSettings()))
             {
                 serializer.Serialize(xmlWriter, o);
             }
+
+            if (File.Exists(path))
+                File.Replace(tempPath, path, null);
+            else
+                File.Move(tempPath, path);
         }
 
         public static T Deserialize<T>(this XmlSerializer serializer, string path)
