@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace AlveMex.Communication
 {
 /// <summary>
-/// The SSDP search of DeviceService (split from DeviceService.2.cs): sends the M-SEARCH to
+/// The SSDP search of DeviceService: sends the M-SEARCH to
 /// AppSettings.SsdpAddress (the multicast group unless set) from every host address once per run start.
 /// </summary>
 internal sealed partial class DeviceService
