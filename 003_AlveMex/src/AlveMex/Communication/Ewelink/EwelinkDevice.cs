@@ -9,11 +9,11 @@ namespace AlveMex.Communication;
 /// </summary>
 internal abstract class EwelinkDevice
 {
-    private readonly string _name;
+    private readonly string _deviceId;
 
-    private readonly string _type;
+    private readonly string _deviceKey;
 
-    private readonly EwelinkUiid _parent;
+    private readonly EwelinkUiid _uiid;
 
     private string _valueOne;
 
@@ -23,25 +23,25 @@ internal abstract class EwelinkDevice
 
     private readonly List<EwelinkVariable> _items;
 
-    protected EwelinkDevice(string name, string type, EwelinkUiid parent)
+    protected EwelinkDevice(string deviceId, string deviceKey, EwelinkUiid uiid)
     {
-        _name = name;
-        _type = type;
-        _parent = parent;
+        _deviceId = deviceId;
+        _deviceKey = deviceKey;
+        _uiid = uiid;
         _items = new List<EwelinkVariable>();
     }
 
     /// <summary>
     /// The device id.
     /// </summary>
-    public string DeviceId => _name;
+    public string DeviceId => _deviceId;
 
     /// <summary>
     /// The device's key, which encrypts its data on the local network.
     /// </summary>
-    public string DeviceKey => _type;
+    public string DeviceKey => _deviceKey;
 
-    public EwelinkUiid Uiid => _parent;
+    public EwelinkUiid Uiid => _uiid;
 
     public string Name { get; set; }
 
@@ -88,7 +88,7 @@ internal abstract class EwelinkDevice
 
     protected string CreateDeviceObjectId()
     {
-        // The uiid is written as its integer value, for example "Name,Type,2".
+        // The uiid is written as its integer value, for example "Id,Key,2".
         return string.Format("{0},{1},{2}", DeviceId, DeviceKey, (int)Uiid);
     }
 

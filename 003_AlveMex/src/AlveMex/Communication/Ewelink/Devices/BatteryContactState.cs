@@ -12,7 +12,7 @@ internal sealed class BatteryContactState : EwelinkDevice
     private String _battery;
     private String _contact;
     private DateTime? _lastContact;
-    public BatteryContactState(String identifier, String name, EwelinkUiid context) : base(identifier, name, context)
+    public BatteryContactState(String deviceId, String deviceKey, EwelinkUiid uiid) : base(deviceId, deviceKey, uiid)
     {
     }
     internal override IEnumerable<Data.Device> CreateDeviceObjects()

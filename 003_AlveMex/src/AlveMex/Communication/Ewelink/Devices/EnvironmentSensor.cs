@@ -10,7 +10,7 @@ namespace AlveMex.Communication
 internal sealed class EnvironmentSensor : EwelinkDevice
 {
     private string temperature, humidity, dust, light, noise;
-    public EnvironmentSensor(string address, string dataType, EwelinkUiid parent) : base(address, dataType, parent) { }
+    public EnvironmentSensor(string deviceId, string deviceKey, EwelinkUiid uiid) : base(deviceId, deviceKey, uiid) { }
     /// <summary>
     /// Returns null when the parent has no source.
     /// </summary>

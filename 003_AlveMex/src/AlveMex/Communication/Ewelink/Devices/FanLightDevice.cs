@@ -30,8 +30,8 @@ internal sealed class FanLightDevice : EwelinkDevice
     /// </summary>
     private bool usesFanLightFormat;
 
-    public FanLightDevice(string id, string name, EwelinkUiid context)
-      : base(id, name, context)
+    public FanLightDevice(string deviceId, string deviceKey, EwelinkUiid uiid)
+      : base(deviceId, deviceKey, uiid)
     {
     }
 

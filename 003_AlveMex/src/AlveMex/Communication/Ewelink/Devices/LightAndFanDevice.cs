@@ -19,8 +19,8 @@ internal sealed class LightAndFanDevice : EwelinkDevice
     private string fanSwitchValue;
     private int powerLevel;
 
-    public LightAndFanDevice(string uuid, string name, EwelinkUiid context)
-        : base(uuid, name, context)
+    public LightAndFanDevice(string deviceId, string deviceKey, EwelinkUiid uiid)
+        : base(deviceId, deviceKey, uiid)
     {
     }
 

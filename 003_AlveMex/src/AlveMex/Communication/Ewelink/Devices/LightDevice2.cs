@@ -15,7 +15,7 @@ namespace AlveMex.Communication
 /// </summary>
 internal sealed class LightDevice2 : EwelinkDevice
 {
-    public LightDevice2(string type, string variableData, EwelinkUiid context) : base(type, variableData, context)
+    public LightDevice2(string deviceId, string deviceKey, EwelinkUiid uiid) : base(deviceId, deviceKey, uiid)
     {
     }
 

@@ -15,7 +15,7 @@ internal sealed class LightStateVariable : EwelinkDevice
     private string switchState;
     private string color;
 
-    public LightStateVariable(string id, string name, EwelinkUiid context) : base(id, name, context)
+    public LightStateVariable(string deviceId, string deviceKey, EwelinkUiid uiid) : base(deviceId, deviceKey, uiid)
     {
     }
 

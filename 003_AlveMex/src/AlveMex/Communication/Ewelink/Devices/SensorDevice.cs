@@ -10,7 +10,7 @@ internal sealed class SensorDevice : EwelinkDevice
 {
 	string _battery, _humidity, _temperature;
 
-	public SensorDevice(string deviceName, string uuid, EwelinkUiid context) : base(deviceName, uuid, context) { }
+	public SensorDevice(string deviceId, string deviceKey, EwelinkUiid uiid) : base(deviceId, deviceKey, uiid) { }
 
     internal override IEnumerable<Data.Device> CreateDeviceObjects()
     {

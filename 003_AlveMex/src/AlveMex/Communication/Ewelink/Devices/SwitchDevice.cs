@@ -15,8 +15,8 @@ internal sealed class SwitchDevice : EwelinkDevice
     private string switchState;
 
     // Constructors
-    public SwitchDevice(string id, string address, EwelinkUiid context)
-        : base(id, address, context)
+    public SwitchDevice(string deviceId, string deviceKey, EwelinkUiid uiid)
+        : base(deviceId, deviceKey, uiid)
     {
     }
 

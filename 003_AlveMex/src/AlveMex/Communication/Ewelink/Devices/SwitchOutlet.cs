@@ -15,8 +15,8 @@ sealed class SwitchOutlet : EwelinkDevice
     private readonly Dictionary<int, string> switchStates;
 
 
-    public SwitchOutlet(string name, string identity, EwelinkUiid context, int number)
-        : base(name, identity, context)
+    public SwitchOutlet(string deviceId, string deviceKey, EwelinkUiid uiid, int number)
+        : base(deviceId, deviceKey, uiid)
     {
         this.number = number;
         this.switchStates = new Dictionary<int, string>();
