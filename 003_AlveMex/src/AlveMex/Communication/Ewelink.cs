@@ -74,7 +74,7 @@ namespace AlveMex.Communication
                 case EwelinkUiid.Sensors:
                     return new EnvironmentSensor(id, key, uiid);
                 case EwelinkUiid.SledBulb:
-                    return new LightDevice2(id, key, uiid);
+                    return new SledBulbDevice(id, key, uiid);
                 case EwelinkUiid.Diffuser:
                     return new LightAndFanDevice(id, key, uiid);
                 case EwelinkUiid.FanLight:

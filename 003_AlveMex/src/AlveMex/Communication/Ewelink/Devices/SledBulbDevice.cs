@@ -13,9 +13,9 @@ namespace AlveMex.Communication
 /// Light driven through five channel values: channels 0 and 1 hold the two white channels, and
 /// channels 2 to 4 hold red, green and blue.
 /// </summary>
-internal sealed class LightDevice2 : EwelinkDevice
+internal sealed class SledBulbDevice : EwelinkDevice
 {
-    public LightDevice2(string deviceId, string deviceKey, EwelinkUiid uiid) : base(deviceId, deviceKey, uiid)
+    public SledBulbDevice(string deviceId, string deviceKey, EwelinkUiid uiid) : base(deviceId, deviceKey, uiid)
     {
     }
 
