@@ -11,21 +11,21 @@ namespace AlveMex.Communication
 {
 sealed class SwitchOutlet : EwelinkDevice
 {
-    private readonly int number;
+    private readonly int outletCount;
     private readonly Dictionary<int, string> switchStates;
 
 
-    public SwitchOutlet(string deviceId, string deviceKey, EwelinkUiid uiid, int number)
+    public SwitchOutlet(string deviceId, string deviceKey, EwelinkUiid uiid, int outletCount)
         : base(deviceId, deviceKey, uiid)
     {
-        this.number = number;
+        this.outletCount = outletCount;
         this.switchStates = new Dictionary<int, string>();
     }
 
 
-    internal int GetName()
+    internal int GetOutletCount()
     {
-        return number;
+        return outletCount;
     }
 
 
@@ -46,7 +46,7 @@ sealed class SwitchOutlet : EwelinkDevice
     /// </summary>
     internal override IEnumerable<Data.Device> CreateDeviceObjects()
     {
-        for (int outlet = 0; outlet < number; outlet++)
+        for (int outlet = 0; outlet < outletCount; outlet++)
         {
             var builder = new DeviceBuilder(CreateDeviceObjectId(outlet));
             builder.Name = Name + " " + (outlet + 1);
