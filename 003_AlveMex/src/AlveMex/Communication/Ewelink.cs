@@ -80,7 +80,7 @@ namespace AlveMex.Communication
                 case EwelinkUiid.FanLight:
                     return new FanLightDevice(id, key, uiid);
                 case EwelinkUiid.LedStrip:
-                    return new LightStateVariable(id, key, uiid);
+                    return new LedStripDevice(id, key, uiid);
                 case EwelinkUiid.Doors:
                     return new BatteryContactState(id, key, uiid);
                 case EwelinkUiid.ZigbeeTemperatureHumidity:

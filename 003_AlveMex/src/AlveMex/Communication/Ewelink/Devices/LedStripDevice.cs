@@ -9,13 +9,13 @@ namespace AlveMex.Communication
 /// Light state. Commands become JSON messages, and replies and applied values update cached
 /// brightness, switch state and hex color, which UpdateVariables copies into the properties.
 /// </summary>
-internal sealed class LightStateVariable : EwelinkDevice
+internal sealed class LedStripDevice : EwelinkDevice
 {
     private int brightness;
     private string switchState;
     private string color;
 
-    public LightStateVariable(string deviceId, string deviceKey, EwelinkUiid uiid) : base(deviceId, deviceKey, uiid)
+    public LedStripDevice(string deviceId, string deviceKey, EwelinkUiid uiid) : base(deviceId, deviceKey, uiid)
     {
     }
 
