@@ -29,44 +29,44 @@ internal sealed partial class DeviceService
             AlveMex.Data.BaseDeviceSource source = ((IInternalVariable)variable).Handler.Data;
             if (source is AlveMex.Data.YamahaMusicCast)
             {
-                string value = "Main";
+                string zoneName = "Main";
                 // Ids outside 1 to 4 keep the default "Main".
                 switch (device.GetIdAsInt())
                 {
                     case 1:
-                        value = "Main";
+                        zoneName = "Main";
                         break;
                     case 2:
-                        value = "Zone2";
+                        zoneName = "Zone2";
                         break;
                     case 3:
-                        value = "Zone3";
+                        zoneName = "Zone3";
                         break;
                     case 4:
-                        value = "Zone4";
+                        zoneName = "Zone4";
                         break;
                 }
-                return source.Name + "." + value;
+                return source.Name + "." + zoneName;
             }
             if (source is AlveMex.Data.YamahaReceiver)
             {
-                string value2 = "Main";
+                string zoneName = "Main";
                 switch (device.GetIdAsInt())
                 {
                     case 1:
-                        value2 = "Main";
+                        zoneName = "Main";
                         break;
                     case 2:
-                        value2 = "Zone2";
+                        zoneName = "Zone2";
                         break;
                     case 3:
-                        value2 = "Zone3";
+                        zoneName = "Zone3";
                         break;
                     case 4:
-                        value2 = "Zone4";
+                        zoneName = "Zone4";
                         break;
                 }
-                return source.Name + "." + value2;
+                return source.Name + "." + zoneName;
             }
             if (source is AlveMex.Data.IscpClient)
             {
@@ -78,21 +78,21 @@ internal sealed partial class DeviceService
             }
             if (source is AlveMex.Data.DMReceiver)
             {
-                string value3 = "1";
+                string zoneNumber = "1";
                 // Ids outside 1 to 3 keep the default "1".
                 switch (device.GetIdAsInt())
                 {
                     case 1:
-                        value3 = "1";
+                        zoneNumber = "1";
                         break;
                     case 2:
-                        value3 = "2";
+                        zoneNumber = "2";
                         break;
                     case 3:
-                        value3 = "3";
+                        zoneNumber = "3";
                         break;
                 }
-                return source.Name + "." + value3;
+                return source.Name + "." + zoneNumber;
             }
             if (source is AlveMex.Data.ArloClient || source is AlveMex.Data.NetatmoClient)
             {
@@ -136,16 +136,16 @@ internal sealed partial class DeviceService
         {
             id = this.GetPrimaryElementContext(id, elementName) ?? id;
         }
-        foreach (BaseDeviceSource sourceX in this.sources)
+        foreach (BaseDeviceSource source in this.sources)
         {
-            IEnumerable<IMediaServer> sourceList = sourceX.GetMediaServers();
+            IEnumerable<IMediaServer> sourceList = source.GetMediaServers();
             if (sourceList != null)
             {
-                foreach (IMediaServer item2 in sourceList)
+                foreach (IMediaServer server in sourceList)
                 {
-                    if (item2.Name == id)
+                    if (server.Name == id)
                     {
-                        return item2;
+                        return server;
                     }
                 }
             }
@@ -160,16 +160,16 @@ internal sealed partial class DeviceService
         {
             id = this.GetPrimaryElementContext(id, elementName) ?? id;
         }
-        foreach (BaseDeviceSource sourceX in this.sources)
+        foreach (BaseDeviceSource source in this.sources)
         {
-            IEnumerable<IMediaRenderer> sourceList = sourceX.GetMediaRenderers();
+            IEnumerable<IMediaRenderer> sourceList = source.GetMediaRenderers();
             if (sourceList != null)
             {
-                foreach (IMediaRenderer item2 in sourceList)
+                foreach (IMediaRenderer renderer in sourceList)
                 {
-                    if (item2.Name == id)
+                    if (renderer.Name == id)
                     {
-                        return item2;
+                        return renderer;
                     }
                 }
             }
