@@ -332,14 +332,9 @@ internal sealed class HubitatDevice
         }
         if (secondCommand == null)
         {
-            string[] array = new string[1];
-            array[0] = command;
-            return array;
+            return new string[] { command };
         }
-        string[] array2 = new string[2];
-        array2[0] = command;
-        array2[1] = secondCommand;
-        return array2;
+        return new string[] { command, secondCommand };
     }
 
     /// <summary>
@@ -576,16 +571,14 @@ internal sealed class HubitatDevice
             {
                 if (value is double)
                 {
-                    double num = (double)value;
-                    this.saturation = num;
+                    this.saturation = (double)value;
                     flag = true;
                 }
             }
         }
         else if (value is double)
         {
-            double num2 = (double)value;
-            this.hue = num2;
+            this.hue = (double)value;
             flag = true;
         }
         // A matching node gets the raw value, while after a hue or saturation change the color
