@@ -500,19 +500,19 @@ internal sealed class HubitatDevice
         {
             foreach (JToken current in jArray)
             {
-                string text = (string)current["name"];
-                JToken jToken = current["currentValue"];
-                if (text == "trackData")
+                string attributeName = (string)current["name"];
+                JToken currentValue = current["currentValue"];
+                if (attributeName == "trackData")
                 {
-                    this.ApplyTrackData((jToken != null) ? jToken.ToString() : null);
+                    this.ApplyTrackData((currentValue != null) ? currentValue.ToString() : null);
                 }
-                else if (jToken != null && (jToken.Type == JTokenType.Integer || jToken.Type == JTokenType.Float))
+                else if (currentValue != null && (currentValue.Type == JTokenType.Integer || currentValue.Type == JTokenType.Float))
                 {
-                    this.UpdateValue(text, (double)jToken);
+                    this.UpdateValue(attributeName, (double)currentValue);
                 }
                 else
                 {
-                    this.UpdateValue(text, (jToken != null) ? jToken.ToString() : null);
+                    this.UpdateValue(attributeName, (currentValue != null) ? currentValue.ToString() : null);
                 }
             }
         }
@@ -520,14 +520,14 @@ internal sealed class HubitatDevice
             var jarr = jObject["commands"] as JArray;
             if (jarr != null)
             {
-                bool b;
+                bool pauseAvailable;
                 // Availability means that the hub listed a "pause" command; it drives the
                 // pause/stop choice for WindowShade. With no commands array the previous
                 // availability is kept.
-                b = (from command in jarr
+                pauseAvailable = (from command in jarr
                      where ((command != null) ? command.ToString() : null) == "pause"
                      select command).Any<JToken>();
-                this.SetAvailable(b);
+                this.SetAvailable(pauseAvailable);
             }
             // The device counts as updated and loaded even when the JSON had no attributes array.
             this.SetLastUpdated(DateTime.Now);
@@ -554,7 +554,7 @@ internal sealed class HubitatDevice
 
     private void UpdateValue(string attribute, object value)
     {
-        bool flag = false;
+        bool colorChanged = false;
         if (attribute == "deviceTemperatureUnit")
         {
             this.temperatureUnit = ((value != null) ? value.ToString() : null);
@@ -572,14 +572,14 @@ internal sealed class HubitatDevice
                 if (value is double)
                 {
                     this.saturation = (double)value;
-                    flag = true;
+                    colorChanged = true;
                 }
             }
         }
         else if (value is double)
         {
             this.hue = (double)value;
-            flag = true;
+            colorChanged = true;
         }
         // A matching node gets the raw value, while after a hue or saturation change the color
         // node is rebuilt from both values. Timestamp nodes are left alone.
@@ -591,7 +591,7 @@ internal sealed class HubitatDevice
             {
                 dev.SetVariable((value != null) ? value.ToString() : null);
             }
-            else if (flag && this.IsColorAttribute(dev))
+            else if (colorChanged && this.IsColorAttribute(dev))
             {
                 dev.SetVariable(this.GetColorHex());
             }
@@ -613,40 +613,40 @@ internal sealed class HubitatDevice
         {
             foreach (JProperty current in jObject.Properties())
             {
-                string text = current.Name;
-                if (text != null)
+                string propertyName = current.Name;
+                if (propertyName != null)
                 {
                     // "name" and "title" both fill the title; whichever comes later in the JSON
                     // wins.
-                    if (text == "name" || text == "title")
+                    if (propertyName == "name" || propertyName == "title")
                     {
                         this.SetTrackValue("AudioTrackData.Title", (current.Value != null) ? current.Value.ToString() : null);
                     }
                     else
                     {
-                        if (text == "artist")
+                        if (propertyName == "artist")
                         {
                             this.SetTrackValue("AudioTrackData.Artist", (current.Value != null) ? current.Value.ToString() : null);
                             continue;
                         }
-                        if (text == "album")
+                        if (propertyName == "album")
                         {
                             this.SetTrackValue("AudioTrackData.Album", (current.Value != null) ? current.Value.ToString() : null);
                             continue;
                         }
-                        if (text == "albumArtUrl")
+                        if (propertyName == "albumArtUrl")
                         {
                             this.SetTrackValue("AudioTrackData.AlbumArtUri", (current.Value != null) ? current.Value.ToString() : null);
                             continue;
                         }
-                        if (text == "station")
+                        if (propertyName == "station")
                         {
                             this.SetTrackValue("AudioTrackData.Station", (current.Value != null) ? current.Value.ToString() : null);
                             continue;
                         }
                         // Unknown keys are skipped; "audioSource" and "mediaSource" both fill the
                         // source.
-                        if (!(text == "audioSource") && !(text == "mediaSource"))
+                        if (!(propertyName == "audioSource") && !(propertyName == "mediaSource"))
                         {
                             continue;
                         }
@@ -677,10 +677,10 @@ internal sealed class HubitatDevice
     {
         foreach (var dev in this.GetAttributes())
         {
-            string text = dev.GetAttribute();
-            if (!string.IsNullOrEmpty(text))
+            string attribute = dev.GetAttribute();
+            if (!string.IsNullOrEmpty(attribute))
             {
-                if (!(text == "thermostatSetpoint") && !(text == "coolingSetpoint") && !(text == "heatingSetpoint") && !(text == "temperature"))
+                if (!(attribute == "thermostatSetpoint") && !(attribute == "coolingSetpoint") && !(attribute == "heatingSetpoint") && !(attribute == "temperature"))
                 {
                     continue;
                 }
