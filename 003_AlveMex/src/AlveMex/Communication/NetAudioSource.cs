@@ -107,7 +107,7 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		SetSourceName(name);
 	}
 
-	public bool CanGoBack(string a)
+	public bool CanGoBack(string containerId)
 	{
 		// True only for network sources browsed deeper than level one.
 		if (GetDevice().IsNetSource(GetSourceKey()) && GetCurrentIndex() > 1)
@@ -170,9 +170,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return device;
 	}
 
-	private void SetDevice(DMReceiver a)
+	private void SetDevice(DMReceiver value)
 	{
-		device = a;
+		device = value;
 	}
 
 	public string GetSourceName()
@@ -180,9 +180,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return sourceName;
 	}
 
-	private void SetSourceName(string a)
+	private void SetSourceName(string value)
 	{
-		sourceName = a;
+		sourceName = value;
 	}
 
 	public string GetSecondaryName()
@@ -190,9 +190,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return secondaryName;
 	}
 
-	public void SetSecondaryName(string a)
+	public void SetSecondaryName(string value)
 	{
-		secondaryName = a;
+		secondaryName = value;
 	}
 
 	public bool HasSecondaryName()
@@ -205,9 +205,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return powerStatus;
 	}
 
-	public void SetPowerStatus(string a)
+	public void SetPowerStatus(string value)
 	{
-		powerStatus = a;
+		powerStatus = value;
 	}
 
 	public double GetVolumeLevel()
@@ -215,9 +215,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return volumeLevel;
 	}
 
-	public void SetVolumeLevel(double a)
+	public void SetVolumeLevel(double value)
 	{
-		volumeLevel = a;
+		volumeLevel = value;
 	}
 
 	public string GetSourceKey()
@@ -225,14 +225,14 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return sourceKey;
 	}
 
-	public void SetSourceKey(string a)
+	public void SetSourceKey(string value)
 	{
 		// The timestamp moves only on a real change, which BrowseAsync's 25-second rule relies on.
-		if (sourceKey != a)
+		if (sourceKey != value)
 		{
 			sourceChangedAt = DateTime.Now;
 		}
-		sourceKey = a;
+		sourceKey = value;
 	}
 
 	public string GetStandbyState()
@@ -240,9 +240,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return standbyState;
 	}
 
-	public void SetStandbyState(string a)
+	public void SetStandbyState(string value)
 	{
-		standbyState = a;
+		standbyState = value;
 	}
 
 	public string GetSecondaryTitle()
@@ -250,9 +250,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return secondaryTitle;
 	}
 
-	public void SetSecondaryTitle(string a)
+	public void SetSecondaryTitle(string value)
 	{
-		secondaryTitle = a;
+		secondaryTitle = value;
 	}
 
 	public string GetPrimaryLine()
@@ -260,9 +260,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return primaryLine;
 	}
 
-	public void SetPrimaryLine(string a)
+	public void SetPrimaryLine(string value)
 	{
-		primaryLine = a;
+		primaryLine = value;
 	}
 
 	public string GetResumeText()
@@ -270,9 +270,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return resumeText;
 	}
 
-	public void SetResumeText(string a)
+	public void SetResumeText(string value)
 	{
-		resumeText = a;
+		resumeText = value;
 	}
 
 	public string GetTrackSubtitle()
@@ -280,9 +280,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return trackSubtitle;
 	}
 
-	public void SetTrackSubtitle(string a)
+	public void SetTrackSubtitle(string value)
 	{
-		trackSubtitle = a;
+		trackSubtitle = value;
 	}
 
 	public string GetLogoUrl()
@@ -290,9 +290,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return logoUrl;
 	}
 
-	public void SetLogoUrl(string a)
+	public void SetLogoUrl(string value)
 	{
-		logoUrl = a;
+		logoUrl = value;
 	}
 
 	public string GetPowerFlag()
@@ -300,9 +300,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return powerFlag;
 	}
 
-	public void SetPowerFlag(string a)
+	public void SetPowerFlag(string value)
 	{
-		powerFlag = a;
+		powerFlag = value;
 	}
 
 	public string GetShuffleOptions()
@@ -310,9 +310,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return shuffleOptions;
 	}
 
-	public void SetShuffleOptions(string a)
+	public void SetShuffleOptions(string value)
 	{
-		shuffleOptions = a;
+		shuffleOptions = value;
 	}
 
 	public string GetPlayMode()
@@ -320,9 +320,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return playMode;
 	}
 
-	public void SetPlayMode(string a)
+	public void SetPlayMode(string value)
 	{
-		playMode = a;
+		playMode = value;
 	}
 
 	public string GetTransportControls()
@@ -330,9 +330,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return transportControls;
 	}
 
-	public void SetTransportControls(string a)
+	public void SetTransportControls(string value)
 	{
-		transportControls = a;
+		transportControls = value;
 	}
 
 	public string GetPowerMode()
@@ -340,9 +340,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return powerMode;
 	}
 
-	public void SetPowerMode(string a)
+	public void SetPowerMode(string value)
 	{
-		powerMode = a;
+		powerMode = value;
 	}
 
 	public string GetMediaType()
@@ -350,9 +350,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return mediaType;
 	}
 
-	public void SetMediaType(string a)
+	public void SetMediaType(string value)
 	{
-		mediaType = a;
+		mediaType = value;
 	}
 
 	public string GetShuffleMode()
@@ -360,9 +360,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return shuffleMode;
 	}
 
-	public void SetShuffleMode(string a)
+	public void SetShuffleMode(string value)
 	{
-		shuffleMode = a;
+		shuffleMode = value;
 	}
 
 	public string GetSourceIcon()
@@ -370,9 +370,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return sourceIcon;
 	}
 
-	public void SetSourceIcon(string a)
+	public void SetSourceIcon(string value)
 	{
-		sourceIcon = a;
+		sourceIcon = value;
 	}
 
 	public string GetDetailLine()
@@ -380,9 +380,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return detailLine;
 	}
 
-	public void SetDetailLine(string a)
+	public void SetDetailLine(string value)
 	{
-		detailLine = a;
+		detailLine = value;
 	}
 
 	public string GetVolumePercent()
@@ -390,9 +390,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return volumePercent;
 	}
 
-	public void SetVolumePercent(string a)
+	public void SetVolumePercent(string value)
 	{
-		volumePercent = a;
+		volumePercent = value;
 	}
 
 	public void RefreshState()
@@ -423,10 +423,10 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return ((int)(100.0 * (level + 80.0) / 98.0)).ToString();
 	}
 
-	private int ParseLeadingNumber(string a)
+	private int ParseLeadingNumber(string text)
 	{
 		// Throws if the text before the first dot is not an integer. A null argument throws too.
-		return int.Parse(a.Split('.')[0]);
+		return int.Parse(text.Split('.')[0]);
 	}
 
 	private string ComputeDetailLine()
@@ -519,9 +519,9 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return string.Empty;
 	}
 
-	private FontSymbol GetSourceIconSymbol(string a)
+	private FontSymbol GetSourceIconSymbol(string source)
 	{
-		switch (a)
+		switch (source)
 		{
 		case "PHONO":
 			return FontSymbol.Turntable;
@@ -702,14 +702,14 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return string.Empty;
 	}
 
-	public void RaiseSourceChanged(EventArgs a)
+	public void RaiseSourceChanged(EventArgs args)
 	{
-		Connected?.Invoke(this, a);
+		Connected?.Invoke(this, args);
 	}
 
-	public void RaiseNameChanged(string a)
+	public void RaiseNameChanged(string container)
 	{
-		ServerChanged?.Invoke(this, new ServerChangedEventArgs(ServerAction.OpenContainer, a));
+		ServerChanged?.Invoke(this, new ServerChangedEventArgs(ServerAction.OpenContainer, container));
 	}
 
 	private async Task ScrollToLineAsync(int line, CancellationToken token)
@@ -732,38 +732,38 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		}
 	}
 
-	private void ApplyItemType(IMediaObject a, string b)
+	private void ApplyItemType(IMediaObject item, string itemType)
 	{
-		switch (b)
+		switch (itemType)
 		{
 		case "0":
-			a.MediaType = MediaType.Container;
-			a.FontIcon = FontSymbol.Folder;
+			item.MediaType = MediaType.Container;
+			item.FontIcon = FontSymbol.Folder;
 			break;
 		case "1":
-			a.MediaType = MediaType.AudioTrack;
-			a.FontIcon = FontSymbol.Music;
+			item.MediaType = MediaType.AudioTrack;
+			item.FontIcon = FontSymbol.Music;
 			break;
 		case "2":
-			a.MediaType = MediaType.AudioTrack;
-			a.FontIcon = FontSymbol.Music;
+			item.MediaType = MediaType.AudioTrack;
+			item.FontIcon = FontSymbol.Music;
 			break;
 		case "3":
-			a.MediaType = MediaType.Image;
-			a.FontIcon = FontSymbol.Photo;
+			item.MediaType = MediaType.Image;
+			item.FontIcon = FontSymbol.Photo;
 			break;
 		default:
-			a.MediaType = MediaType.Unknown;
-			a.FontIcon = FontSymbol.Headphones;
+			item.MediaType = MediaType.Unknown;
+			item.FontIcon = FontSymbol.Headphones;
 			break;
 		}
 	}
 
-	private bool HasPendingItems(MediaBrowserItemCollection a, int b, int c)
+	private bool HasPendingItems(MediaBrowserItemCollection items, int start, int count)
 	{
-		for (int i = b; i < b + c; i++)
+		for (int i = start; i < start + count; i++)
 		{
-			if (i < a.Items.Count && a.Items[i].Title == "Loading...")
+			if (i < items.Items.Count && items.Items[i].Title == "Loading...")
 			{
 				return true;
 			}
@@ -771,7 +771,7 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return false;
 	}
 
-	public void UpdateMediaItems(MediaBrowserItemCollection a)
+	public void UpdateMediaItems(MediaBrowserItemCollection items)
 	{
 	}
 
@@ -989,35 +989,35 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return mediaBrowserItemCollection;
 	}
 
-	private IMediaObject CreatePresetItem(string a, string b, string c)
+	private IMediaObject CreatePresetItem(string kind, string id, string title)
 	{
 		MediaObject mediaObject = new MediaObject();
-		mediaObject.Title = c;
-		mediaObject.Id = b;
-		mediaObject.ResourceUri = string.Format("{0}:{1}", a, b);
+		mediaObject.Title = title;
+		mediaObject.Id = id;
+		mediaObject.ResourceUri = string.Format("{0}:{1}", kind, id);
 		mediaObject.MediaType = MediaType.AudioTrack;
 		mediaObject.FontIcon = FontSymbol.Antenna;
 		return mediaObject;
 	}
 
-	private IMediaObject CreatePlaceholderItem(string a, string b, string c)
+	private IMediaObject CreatePlaceholderItem(string player, string index, string label)
 	{
 		return new MediaObject
 		{
 			Title = "Loading...",
-			Id = $"{a}.{GetCurrentIndex() + 1}.{b}",
-			ParentId = $"{a}.{GetCurrentIndex()}",
+			Id = $"{player}.{GetCurrentIndex() + 1}.{index}",
+			ParentId = $"{player}.{GetCurrentIndex()}",
 			MediaType = MediaType.Unknown
 		};
 	}
 
-	private string GetSourcePrefix(string a)
+	private string GetSourcePrefix(string id)
 	{
-		if (a == null)
+		if (id == null)
 		{
 			return null;
 		}
-		return a.Split('.')[0];
+		return id.Split('.')[0];
 	}
 
 	public async Task<IMediaObject> GetMediaObject(string id, CancellationToken token)
@@ -1123,28 +1123,28 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		await GetDevice().RefreshNetAudio(cancellationToken);
 	}
 
-	private void AddSourceItem(MediaBrowserItemCollection a, string b, string c)
+	private void AddSourceItem(MediaBrowserItemCollection collection, string title, string source)
 	{
 		MediaObject mediaObject = new MediaObject();
-		mediaObject.Title = b;
-		mediaObject.ResourceUri = c;
-		mediaObject.FontIcon = GetSourceIconSymbol(c);
+		mediaObject.Title = title;
+		mediaObject.ResourceUri = source;
+		mediaObject.FontIcon = GetSourceIconSymbol(source);
 		// Only browsable sources get an Id and server, so the browser can open them. Other inputs
 		// are plain playable items whose ResourceUri is the input code.
-		if (Enumerable.Contains(BrowsableSources, c))
+		if (Enumerable.Contains(BrowsableSources, source))
 		{
 			mediaObject.MediaType = MediaType.Container;
-			mediaObject.Id = c;
+			mediaObject.Id = source;
 			mediaObject.Server = Name;
 		}
 		else
 		{
 			mediaObject.MediaType = MediaType.AudioTrack;
 		}
-		a.Items.Add(mediaObject);
+		collection.Items.Add(mediaObject);
 	}
 
-	public Task<MediaBrowserItemCollection> GetSources(CancellationToken a)
+	public Task<MediaBrowserItemCollection> GetSources(CancellationToken cancellationToken)
 	{
 		// NET is hidden only when the receiver lists its network sources one by one (HidesNet).
 		// FLICKR and IPD are never listed here.
@@ -1178,7 +1178,7 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return "PlayNow";
 	}
 
-	public NowPlayingInfo GetNowPlaying(NowPlayingInfo a)
+	public NowPlayingInfo GetNowPlaying(NowPlayingInfo info)
 	{
 		if (GetDevice().IsNetSource(GetSourceKey()))
 		{
@@ -1192,7 +1192,7 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		{
 			return new NowPlayingInfo(Name, GetSourceKey());
 		}
-		return a;
+		return info;
 	}
 
 	private string GetNetAudioReady()
