@@ -21,7 +21,7 @@ internal sealed class WeMoLink : BaseDeviceSource
 	/// <summary>
 	/// Creates a device instance.
 	/// </summary>
-	public WeMoLink(AlveMex.Data.WeMoLink Device) : base(Device, new WeMoLinkVariableGenerator())
+	public WeMoLink(AlveMex.Data.WeMoLink data) : base(data, new WeMoLinkVariableGenerator())
 	{
 		// Change notifications are keyed by UDN; Dispose unsubscribes with a new delegate over the
 		// same method, which compares equal to this one.
@@ -89,10 +89,10 @@ internal sealed class WeMoLink : BaseDeviceSource
 		return GetWeMoLinkData().UDN;
 	}
 
-	public override bool CanMerge(BaseDeviceSource d)
+	public override bool CanMerge(BaseDeviceSource source)
 	{
 		// The cast throws if the other source is not a WeMoLink.
-		return GetUdn() == ((WeMoLink)d).GetUdn();
+		return GetUdn() == ((WeMoLink)source).GetUdn();
 	}
 
 	#region IDisposable implementation
@@ -103,15 +103,15 @@ internal sealed class WeMoLink : BaseDeviceSource
 	}
 	#endregion
 
-	private void HandleDidChange(object h, System.Uri E)
+	private void HandleDidChange(object sender, System.Uri location)
 	{
 		CancelCurrentTask();
 	}
 
-	private async Task ReadDescriptionAsync(System.Uri e, System.Threading.CancellationToken a)
+	private async Task ReadDescriptionAsync(System.Uri location, System.Threading.CancellationToken cancellationToken)
 	{
 		// Load device information:
-		AlveMex.Net.Upnp.Data.Root desc = await UpnpLocations.GetRootData(e, a);
+		AlveMex.Net.Upnp.Data.Root desc = await UpnpLocations.GetRootData(location, cancellationToken);
 		// Create subscriber:
 		SetSubscription(new BelkinBridgeService(desc.RootDevice));
 		GetSubscription().StatusChangeReceived += new EventHandler<StateEvent>(UpnpSubscriptions_DidReceiveNotification);
@@ -128,77 +128,77 @@ internal sealed class WeMoLink : BaseDeviceSource
 		SetDeviceUri(UpnpLocations.GetLocationUri(GetUdn()));
 	}
 
-	protected override async Task Connect(CancellationToken T)
+	protected override async Task Connect(CancellationToken cancellationToken)
 	{
 		// Load device description if neccessary:
 		if (!descriptionLoaded)
-			await ReadDescriptionAsync(GetDeviceUri(), T);
+			await ReadDescriptionAsync(GetDeviceUri(), cancellationToken);
 		// Read rules from gateway:
 		GetSubscription().UpdateBaseUri(GetDeviceUri().GetBaseUri());
-		SetDeviceTree(await GetSubscription().GetDeviceList(T));
+		SetDeviceTree(await GetSubscription().GetDeviceList(cancellationToken));
 		// Pushes the freshly read values to the remote variables straight away.
 		RefreshState(GetDeviceTree());
 	}
 
-	protected override async Task DoWork (CancellationToken a)
+	protected override async Task DoWork (CancellationToken cancellationToken)
 	{
 		// The subscription renews its lease itself (UpnpServiceBase), so the worker only waits.
-		await base.DoWork(a);
+		await base.DoWork(cancellationToken);
 	}
 
-	protected override async Task Disconnect(CancellationToken a)
+	protected override async Task Disconnect(CancellationToken cancellationToken)
 	{
 		if (GetSubscription() != null)
-			await GetSubscription().Disconnect(a);
+			await GetSubscription().Disconnect(cancellationToken);
 	}
 
-	internal override BaseDeviceVariable CreateVariable(AlveMex.Data.BaseDeviceVariable Local)
+	internal override BaseDeviceVariable CreateVariable(AlveMex.Data.BaseDeviceVariable data)
 	{
-		return new WeMoLinkVariable(Local as AlveMex.Data.WeMoLinkVariable);
+		return new WeMoLinkVariable(data as AlveMex.Data.WeMoLinkVariable);
 	}
 
-	private void UpnpSubscriptions_DidReceiveNotification(object h, StateEvent E)
+	private void UpnpSubscriptions_DidReceiveNotification(object sender, StateEvent e)
 	{
-		UpdateRemote(E.DeviceID, E.CapabilityId, E.Value);
+		UpdateRemote(e.DeviceID, e.CapabilityId, e.Value);
 	}
 
-	protected override async Task PrepareWorker(CancellationToken a)
+	protected override async Task PrepareWorker(CancellationToken cancellationToken)
 	{
-		await base.PrepareWorker(a);
+		await base.PrepareWorker(cancellationToken);
 		// Subscribing needs the subscription made by Connect, so this throws if no
 		// description was ever loaded.
-		await GetSubscription().Connect(GetDeviceUri().GetBaseUri(), a);
+		await GetSubscription().Connect(GetDeviceUri().GetBaseUri(), cancellationToken);
 		if (GetDeviceTree() != null)
 			RefreshState(GetDeviceTree());
 	}
 
-	private void RefreshState(DeviceList s)
+	private void RefreshState(DeviceList deviceList)
 	{
-		foreach (ItemContainer g in s.GetGroups()) {
+		foreach (ItemContainer group in deviceList.GetGroups()) {
 			// Groups are refreshed before their members, so where they differ the member's own
 			// value is the one that ends up shown.
-			RefreshState((DeviceInfo)g);	// [group]
-			foreach (DeviceInfo r in g.Children) {
-				RefreshState(r);	// [rule in group]
+			RefreshState((DeviceInfo)group);	// [group]
+			foreach (DeviceInfo member in group.Children) {
+				RefreshState(member);	// [rule in group]
 			}
 		}
-		foreach (DeviceInfo l in s.GetDevices()) {
-			RefreshState(l);	// [ungrouped]
+		foreach (DeviceInfo device in deviceList.GetDevices()) {
+			RefreshState(device);	// [ungrouped]
 		}
 	}
 
-	private void RefreshState(DeviceInfo e)
+	private void RefreshState(DeviceInfo device)
 	{
 		// Capability IDs and values are parallel arrays; if the lengths differ the pairs cannot be
 		// trusted, so nothing is updated.
-		if (e.Capabilities().Length == e.CapabilityValues().Length) {
-			int n = e.Capabilities().Length;
+		if (device.Capabilities().Length == device.CapabilityValues().Length) {
+			int n = device.Capabilities().Length;
 
 			for (int i = 0; i < n; i++) {
-				string cid = e.Capabilities()[i];
-				string cval = e.CapabilityValues()[i];
+				string cid = device.Capabilities()[i];
+				string cval = device.CapabilityValues()[i];
 
-				UpdateRemote(e.UniqueID(), cid, cval);
+				UpdateRemote(device.UniqueID(), cid, cval);
 			}
 		} else {
 			DeviceService.Current.DisplayToast("Invalid capability id & value set");
@@ -218,30 +218,30 @@ internal sealed class WeMoLink : BaseDeviceSource
 		}
 	}
 
-	private void UpdateRemote(string uid, AlveMex.Data.WeMoLinkAttribute ct, string cval) {
+	private void UpdateRemote(string uid, AlveMex.Data.WeMoLinkAttribute attribute, string cval) {
 		// More than one variable can match the same ID and attribute, and every match gets the
 		// value.
-		foreach (var d in Variables.Cast<WeMoLinkVariable>().Where(d => d.GetIdentifier() == uid && d.GetAttribute() == ct)) {
+		foreach (var d in Variables.Cast<WeMoLinkVariable>().Where(d => d.GetIdentifier() == uid && d.GetAttribute() == attribute)) {
 			d.SetVariable(cval);
 		}
 	}
 
-	private void UpdateRemoteAdj(string uid, AlveMex.Data.WeMoLinkAttribute ct, string cval)
+	private void UpdateRemoteAdj(string uid, AlveMex.Data.WeMoLinkAttribute attribute, string cval)
 	{
 		int dlvl;
 		// A level from 1 to 255 marks the device as on as well; zero or a value that does not
 		// parse leaves the switch state alone.
-		if (ct == AlveMex.Data.WeMoLinkAttribute.brightness && int.TryParse(cval, out dlvl) && dlvl > 0 && dlvl <= 255) {
+		if (attribute == AlveMex.Data.WeMoLinkAttribute.brightness && int.TryParse(cval, out dlvl) && dlvl > 0 && dlvl <= 255) {
 			// A brightness above zero also switches the device on.
 			UpdateRemote(uid, AlveMex.Data.WeMoLinkAttribute.power, "1");
 		}
-		UpdateRemote(uid, ct, cval);
+		UpdateRemote(uid, attribute, cval);
 	}
 
 
-	protected override async Task SetVariableFromView(BaseDeviceVariable var, string val, CancellationToken a)
+	protected override async Task SetVariableFromView(BaseDeviceVariable variable, string value, CancellationToken cancellationToken)
 	{
-		WeMoLinkVariable item = (WeMoLinkVariable)var;
+		WeMoLinkVariable item = (WeMoLinkVariable)variable;
 		// The bridge needs to be told whether the ID names a group or a single bulb.
 		string gval = item.GetCategory() == AlveMex.Data.WeMoLinkCategory.group ? "YES" : "NO";
 		AlveMex.Data.WeMoLinkAttribute wht = item.GetAttribute();
@@ -249,18 +249,18 @@ internal sealed class WeMoLink : BaseDeviceSource
 		switch (wht) {
 		case AlveMex.Data.WeMoLinkAttribute.power:
 			// State:
-			await GetSubscription().SetDeviceStatus(gval, item.GetIdentifier(), "10006", val, a);
+			await GetSubscription().SetDeviceStatus(gval, item.GetIdentifier(), "10006", value, cancellationToken);
 			break;
 		case AlveMex.Data.WeMoLinkAttribute.brightness:
 			// Brightness:
-			await GetSubscription().SetDeviceStatus(gval, item.GetIdentifier(), "10008", val, a);
+			await GetSubscription().SetDeviceStatus(gval, item.GetIdentifier(), "10008", value, cancellationToken);
 			break;
 		default:
 			throw new NotSupportedException();
 		}
 		// The remote is updated locally from the value just sent rather than waiting for a
 		// notification.
-		UpdateRemoteAdj(item.GetIdentifier(), item.GetAttribute(), val);
+		UpdateRemoteAdj(item.GetIdentifier(), item.GetAttribute(), value);
 		if (item.GetCategory() == AlveMex.Data.WeMoLinkCategory.group) {
 			// Apply value to group members:
 			ItemContainer grp = GetDeviceTree().GetGroups().Where(gs => gs.UniqueID() == item.GetIdentifier()).FirstOrDefault();
@@ -268,24 +268,24 @@ internal sealed class WeMoLink : BaseDeviceSource
 				foreach (DeviceInfo r in grp.Children) {
 					// Group members get the same value locally, because a group command changes
 					// them all.
-					UpdateRemoteAdj(r.UniqueID(), item.GetAttribute(), val);
+					UpdateRemoteAdj(r.UniqueID(), item.GetAttribute(), value);
 				}
 			}
 		}
 	}
 
-	internal override Task<IEnumerable<Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource Plugin, BaseDeviceSource device, CancellationToken a)
+	internal override Task<IEnumerable<Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
 	{
 		System.Collections.Generic.List<Device> lst = new List<Device>();
-		AlveMex.Data.WeMoLink h = Plugin as AlveMex.Data.WeMoLink;
-		DeviceList hst = (device as WeMoLink).GetDeviceTree();
+		AlveMex.Data.WeMoLink data = sourceData as AlveMex.Data.WeMoLink;
+		DeviceList hst = (source as WeMoLink).GetDeviceTree();
 
 		foreach (DeviceInfo r in hst.GetDevices()) {
 			// Only items with the on/off capability are listed; the dim capability alone is not
 			// enough.
 			if (r.Capabilities().Contains("10006")) {
 				DeviceBuilder swd = new DeviceBuilder(r.UniqueID());
-				WemoDeviceLocals(h, swd, r, AlveMex.Data.WeMoLinkCategory.device);
+				WemoDeviceLocals(data, swd, r, AlveMex.Data.WeMoLinkCategory.device);
 				lst.Add(swd.Build());
 			}
 		}
@@ -293,7 +293,7 @@ internal sealed class WeMoLink : BaseDeviceSource
 		foreach (ItemContainer g in hst.GetGroups()) {
 			if (g.Capabilities().Contains("10006")) {
 				GroupBuilder grp = new GroupBuilder(g.UniqueID());
-				WemoDeviceLocals(h, grp, g, AlveMex.Data.WeMoLinkCategory.group);
+				WemoDeviceLocals(data, grp, g, AlveMex.Data.WeMoLinkCategory.group);
 				grp.MembersNew = new System.Collections.Generic.List<string>();
 
 				foreach (DeviceInfo r in g.Children) {
@@ -302,7 +302,7 @@ internal sealed class WeMoLink : BaseDeviceSource
 						// members without on/off are left out of both.
 						grp.MembersNew.Add(r.UniqueID());
 						DeviceBuilder swd = new DeviceBuilder(r.UniqueID());
-						WemoDeviceLocals(h, swd, r, AlveMex.Data.WeMoLinkCategory.device);
+						WemoDeviceLocals(data, swd, r, AlveMex.Data.WeMoLinkCategory.device);
 						lst.Add(swd.Build());
 					}
 				}
@@ -313,16 +313,16 @@ internal sealed class WeMoLink : BaseDeviceSource
 		return Task.FromResult<IEnumerable<Device>>(lst);
 	}
 
-	void WemoDeviceLocals(AlveMex.Data.WeMoLink h, AutoGenObject dev, DeviceInfo r, AlveMex.Data.WeMoLinkCategory c)
+	void WemoDeviceLocals(AlveMex.Data.WeMoLink data, AutoGenObject dev, DeviceInfo device, AlveMex.Data.WeMoLinkCategory category)
 	{
-		dev.Name = r.Name();
+		dev.Name = device.Name();
 		dev.SwitchType = SwitchType.Remote;
 		dev.IsSwitch = true;
 
 		// Dimming is offered only when the brightness capability is present.
-		bool f = Enumerable.Contains(r.Capabilities(), "10008");
+		bool dimmable = Enumerable.Contains(device.Capabilities(), "10008");
 
-		if (f) {
+		if (dimmable) {
 			dev.IsSwitchLevel = true;
 		}
 	}
