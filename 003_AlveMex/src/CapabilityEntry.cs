@@ -18,9 +18,9 @@ internal sealed class CapabilityEntry
 		return name;
 	}
 
-	internal void SetName(string a)
+	internal void SetName(string name)
 	{
-		name = a;
+		this.name = name;
 	}
 
 	internal string GetValue()
@@ -28,9 +28,9 @@ internal sealed class CapabilityEntry
 		return value;
 	}
 
-	internal void SetValue(string a)
+	internal void SetValue(string value)
 	{
-		value = a;
+		this.value = value;
 	}
 
 	internal string[] GetValues()
@@ -38,9 +38,9 @@ internal sealed class CapabilityEntry
 		return values;
 	}
 
-	internal void SetValues(string[] a)
+	internal void SetValues(string[] values)
 	{
-		values = a;
+		this.values = values;
 	}
 	#endregion
 }

@@ -18,12 +18,12 @@ internal sealed class JSXml
 	/// <summary>
 	/// Parses XML string.
 	/// </summary>
-	public object parse (string a)
+	public object parse (string xml)
 	{
 		// Any parse failure is rethrown as a script exception whose object carries only a
 		// "message" property, so scripts can catch it like a native error.
 		try {
-			XElement root = XDocument.Parse (a).Root;
+			XElement root = XDocument.Parse (xml).Root;
 			return (XmlToDynamic.Convert (root));
 		} catch (Exception ex) {
 			// The error object must be extensible, or Put would not add the "message" property.

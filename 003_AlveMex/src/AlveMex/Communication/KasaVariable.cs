@@ -8,7 +8,7 @@ namespace AlveMex.Communication
 /// </summary>
 sealed class KasaVariable : BaseDeviceVariable
 {
-    public KasaVariable(AlveMex.Data.KasaVariable a) : base(a)
+    public KasaVariable(AlveMex.Data.KasaVariable data) : base(data)
     {
 
     }
