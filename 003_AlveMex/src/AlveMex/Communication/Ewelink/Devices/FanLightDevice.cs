@@ -121,33 +121,33 @@ internal sealed class FanLightDevice : EwelinkDevice
     {
       string light = this.lightState;
       string fan = this.fanState;
-      string str1;
-      string str2;
+      string outlet2;
+      string outlet3;
       // Speed bits on outlets 2 and 3: 1 is off/off, 2 is on/off, 3 is off/on. An unknown speed
       // also gives off/off, the same as Low.
       switch (this.fanSpeed)
       {
         case 1:
-          str1 = "off";
-          str2 = "off";
+          outlet2 = "off";
+          outlet3 = "off";
           break;
         case 2:
-          str1 = "on";
-          str2 = "off";
+          outlet2 = "on";
+          outlet3 = "off";
           break;
         case 3:
-          str1 = "off";
-          str2 = "on";
+          outlet2 = "off";
+          outlet3 = "on";
           break;
         default:
-          str1 = "off";
-          str2 = "off";
+          outlet2 = "off";
+          outlet3 = "off";
           break;
       }
       if (outlet == 0)
       {
         if (propertyName == "switch")
-          return this.BuildSwitches(value, fan, str1, str2);
+          return this.BuildSwitches(value, fan, outlet2, outlet3);
         throw new NotSupportedException();
       }
       if (outlet == 1)
@@ -155,10 +155,10 @@ internal sealed class FanLightDevice : EwelinkDevice
         switch (propertyName)
         {
           case "switch":
-            return this.BuildSwitches(light, value, str1, str2);
+            return this.BuildSwitches(light, value, outlet2, outlet3);
           case "fanSpeed":
             if (value == "Off")
-              return this.BuildSwitches(light, "off", str1, str2);
+              return this.BuildSwitches(light, "off", outlet2, outlet3);
             break;
           default:
             throw new NotSupportedException();
@@ -207,42 +207,42 @@ internal sealed class FanLightDevice : EwelinkDevice
     internal override void LoadState(JObject json)
     {
       base.LoadState(json);
-      JToken jtoken1;
+      JToken switchesToken;
       // A "switches" array returns early, so light, fan or speed keys in the same message are
       // ignored and the format flag is left alone.
-      if (json.TryGetValue("switches", out jtoken1) && jtoken1 is JArray jarray)
+      if (json.TryGetValue("switches", out switchesToken) && switchesToken is JArray switches)
       {
-        Dictionary<int, string> dictionary = new Dictionary<int, string>();
-        foreach (JToken jtoken2 in jarray)
+        Dictionary<int, string> outletStates = new Dictionary<int, string>();
+        foreach (JToken entry in switches)
         {
-          int index = (int) jtoken2["outlet"];
-          string str = (string) jtoken2["switch"];
+          int index = (int) entry["outlet"];
+          string state = (string) entry["switch"];
           // A later entry for the same outlet overwrites an earlier one.
-          dictionary[index] = str;
+          outletStates[index] = state;
         }
         string light;
-        if (dictionary.TryGetValue(0, out light))
+        if (outletStates.TryGetValue(0, out light))
           this.lightState = light;
         string fan;
-        if (dictionary.TryGetValue(1, out fan))
+        if (outletStates.TryGetValue(1, out fan))
           this.fanState = fan;
-        string str1;
-        string str2;
+        string outlet2;
+        string outlet3;
         // Speed changes only when both bit outlets are present and form a known pair; on/on keeps
         // the previous speed.
-        if (dictionary.TryGetValue(2, out str1) && dictionary.TryGetValue(3, out str2))
+        if (outletStates.TryGetValue(2, out outlet2) && outletStates.TryGetValue(3, out outlet3))
         {
-          if (str1 == "off" && str2 == "off")
+          if (outlet2 == "off" && outlet3 == "off")
           {
             this.fanSpeed = 1;
             return;
           }
-          if (str1 == "on" && str2 == "off")
+          if (outlet2 == "on" && outlet3 == "off")
           {
             this.fanSpeed = 2;
             return;
           }
-          if (str1 == "off" && str2 == "on")
+          if (outlet2 == "off" && outlet3 == "on")
           {
             this.fanSpeed = 3;
             return;
@@ -250,24 +250,24 @@ internal sealed class FanLightDevice : EwelinkDevice
         }
         return;
       }
-      JToken jtoken3;
-      if (json.TryGetValue("light", out jtoken3))
+      JToken lightToken;
+      if (json.TryGetValue("light", out lightToken))
       {
         this.usesFanLightFormat = true;
-        this.lightState = (string) jtoken3;
+        this.lightState = (string) lightToken;
       }
-      JToken jtoken4;
-      if (json.TryGetValue("fan", out jtoken4))
+      JToken fanToken;
+      if (json.TryGetValue("fan", out fanToken))
       {
         this.usesFanLightFormat = true;
-        this.fanState = (string) jtoken4;
+        this.fanState = (string) fanToken;
       }
-      JToken jtoken5;
-      if (!json.TryGetValue("speed", out jtoken5))
+      JToken speedToken;
+      if (!json.TryGetValue("speed", out speedToken))
         return;
       this.usesFanLightFormat = true;
       // Expected to be 1 to 3. Any other number leaves UpdateVariables showing no speed label.
-      this.fanSpeed = (int) jtoken5;
+      this.fanSpeed = (int) speedToken;
     }
 
     /// <summary>
