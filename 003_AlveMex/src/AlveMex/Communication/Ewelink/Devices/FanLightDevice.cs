@@ -67,7 +67,7 @@ internal sealed class FanLightDevice : EwelinkDevice
         if (propertyName == "switch")
           return new JObject()
           {
-            ["light"] = (JToken) value
+            ["light"] = value
           };
         throw new NotSupportedException();
       }
@@ -78,13 +78,13 @@ internal sealed class FanLightDevice : EwelinkDevice
           case "switch":
             return new JObject()
             {
-              ["fan"] = (JToken) value
+              ["fan"] = value
             };
           case "fanSpeed":
             if (value == "Off")
               return new JObject()
               {
-                ["fan"] = (JToken) "off"
+                ["fan"] = "off"
               };
             break;
           default:
@@ -93,20 +93,20 @@ internal sealed class FanLightDevice : EwelinkDevice
         if (value == "Low")
           return new JObject()
           {
-            ["fan"] = (JToken) "on",
-            ["speed"] = (JToken) 1
+            ["fan"] = "on",
+            ["speed"] = 1
           };
         if (value == "Medium")
           return new JObject()
           {
-            ["fan"] = (JToken) "on",
-            ["speed"] = (JToken) 2
+            ["fan"] = "on",
+            ["speed"] = 2
           };
         if (value == "High")
           return new JObject()
           {
-            ["fan"] = (JToken) "on",
-            ["speed"] = (JToken) 3
+            ["fan"] = "on",
+            ["speed"] = 3
           };
         throw new NotSupportedException();
       }
@@ -178,29 +178,29 @@ internal sealed class FanLightDevice : EwelinkDevice
     private JObject BuildSwitches(string outlet0, string outlet1, string outlet2, string outlet3)
     {
       JArray jarray = new JArray();
-      jarray.Add((JToken) new JObject()
+      jarray.Add(new JObject()
       {
-        ["switch"] = (JToken) outlet0,
-        ["outlet"] = (JToken) 0
+        ["switch"] = outlet0,
+        ["outlet"] = 0
       });
-      jarray.Add((JToken) new JObject()
+      jarray.Add(new JObject()
       {
-        ["switch"] = (JToken) outlet1,
-        ["outlet"] = (JToken) 1
+        ["switch"] = outlet1,
+        ["outlet"] = 1
       });
-      jarray.Add((JToken) new JObject()
+      jarray.Add(new JObject()
       {
-        ["switch"] = (JToken) outlet2,
-        ["outlet"] = (JToken) 2
+        ["switch"] = outlet2,
+        ["outlet"] = 2
       });
-      jarray.Add((JToken) new JObject()
+      jarray.Add(new JObject()
       {
-        ["switch"] = (JToken) outlet3,
-        ["outlet"] = (JToken) 3
+        ["switch"] = outlet3,
+        ["outlet"] = 3
       });
       return new JObject()
       {
-        ["switches"] = (JToken) jarray
+        ["switches"] = jarray
       };
     }
 
