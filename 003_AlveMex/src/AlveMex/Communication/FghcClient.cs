@@ -689,9 +689,9 @@ namespace AlveMex.Communication
                 
                 if (result != null && result.Type == JTokenType.Object)
                 {
-                    string value2 = (string)result["result"];
+                    string innerResult = (string)result["result"];
 
-                    if (!string.IsNullOrEmpty(value2) && value2 != "0")
+                    if (!string.IsNullOrEmpty(innerResult) && innerResult != "0")
                     {
                         shouldUpdateLocalViews = false;
                     }

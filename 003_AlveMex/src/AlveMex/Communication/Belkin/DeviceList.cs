@@ -45,62 +45,62 @@ internal sealed class DeviceList
         DeviceList deviceList = new DeviceList();
         // Only the first DeviceList whose DeviceListType is "Paired" is used; if none exists this
         // yields null and the next line throws.
-        XElement xelement = XDocument.Parse(xml).Element("DeviceLists").Elements("DeviceList").Where((XElement list) => list.Element("DeviceListType") != null && list.Element("DeviceListType").Value == "Paired").FirstOrDefault<XElement>();
+        XElement pairedList = XDocument.Parse(xml).Element("DeviceLists").Elements("DeviceList").Where((XElement list) => list.Element("DeviceListType") != null && list.Element("DeviceListType").Value == "Paired").FirstOrDefault<XElement>();
         // A missing DeviceInfos or GroupInfos section leaves that list empty rather than failing.
-        XElement deviceInfos = xelement.Element("DeviceInfos");
+        XElement deviceInfos = pairedList.Element("DeviceInfos");
         if (deviceInfos != null)
         {
-            foreach (XElement item in deviceInfos.Elements("DeviceInfo"))
+            foreach (XElement deviceInfo in deviceInfos.Elements("DeviceInfo"))
             {
                 DeviceInfo device = new DeviceInfo();
                 // Any missing child element makes .Value throw, so one malformed device aborts the
                 // whole parse.
-                device.SetDeviceId(item.Element("DeviceID").Value);
-                device.SetFriendlyName(item.Element("FriendlyName").Value);
+                device.SetDeviceId(deviceInfo.Element("DeviceID").Value);
+                device.SetFriendlyName(deviceInfo.Element("FriendlyName").Value);
                 // Split keeps empty entries, so "1,,3" gives three items and an empty element
                 // gives one empty string.
-                device.SetCapabilityIds(item.Element("CapabilityIDs").Value.Split(new char[]
+                device.SetCapabilityIds(deviceInfo.Element("CapabilityIDs").Value.Split(new char[]
                 {
                     ','
                 }));
                 // State values are kept as a parallel array to the capability IDs; nothing here
                 // checks the two counts match.
-                device.SetCurrentState(item.Element("CurrentState").Value.Split(new char[]
+                device.SetCurrentState(deviceInfo.Element("CurrentState").Value.Split(new char[]
                 {
                     ','
                 }));
                 deviceList.GetDevices().Add(device);
             }
         }
-        XElement groupInfos = xelement.Element("GroupInfos");
+        XElement groupInfos = pairedList.Element("GroupInfos");
         if (groupInfos != null)
         {
-            foreach (XElement item2 in groupInfos.Elements("GroupInfo"))
+            foreach (XElement groupInfo in groupInfos.Elements("GroupInfo"))
             {
                 ItemContainer group = new ItemContainer();
-                group.SetGroupId(item2.Element("GroupID").Value);
-                group.SetGroupName(item2.Element("GroupName").Value);
-                group.SetCapabilityIds(item2.Element("GroupCapabilityIDs").Value.Split(new char[]
+                group.SetGroupId(groupInfo.Element("GroupID").Value);
+                group.SetGroupName(groupInfo.Element("GroupName").Value);
+                group.SetCapabilityIds(groupInfo.Element("GroupCapabilityIDs").Value.Split(new char[]
                 {
                     ','
                 }));
-                group.SetCapabilityValues(item2.Element("GroupCapabilityValues").Value.Split(new char[]
+                group.SetCapabilityValues(groupInfo.Element("GroupCapabilityValues").Value.Split(new char[]
                 {
                     ','
                 }));
                 group.Children = new List<DeviceInfo>();
                 // Unlike the top-level sections, a group without DeviceInfos is not tolerated and
                 // throws here.
-                foreach (XElement item3 in item2.Element("DeviceInfos").Elements("DeviceInfo"))
+                foreach (XElement memberInfo in groupInfo.Element("DeviceInfos").Elements("DeviceInfo"))
                 {
                     DeviceInfo member = new DeviceInfo();
-                    member.SetDeviceId(item3.Element("DeviceID").Value);
-                    member.SetFriendlyName(item3.Element("FriendlyName").Value);
-                    member.SetCapabilityIds(item3.Element("CapabilityIDs").Value.Split(new char[]
+                    member.SetDeviceId(memberInfo.Element("DeviceID").Value);
+                    member.SetFriendlyName(memberInfo.Element("FriendlyName").Value);
+                    member.SetCapabilityIds(memberInfo.Element("CapabilityIDs").Value.Split(new char[]
                     {
                         ','
                     }));
-                    member.SetCurrentState(item3.Element("CurrentState").Value.Split(new char[]
+                    member.SetCurrentState(memberInfo.Element("CurrentState").Value.Split(new char[]
                     {
                         ','
                     }));
