@@ -646,19 +646,19 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		}
 		if (GetDevice().IsHDRadioSource(GetSourceKey()))
 		{
-			string text = GetDevice().HDRadio.hdradio_artist;
-			string text2 = GetDevice().HDRadio.hdradio_title;
-			if (!string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(text2))
+			string artist = GetDevice().HDRadio.hdradio_artist;
+			string title = GetDevice().HDRadio.hdradio_title;
+			if (!string.IsNullOrEmpty(artist) && !string.IsNullOrEmpty(title))
 			{
-				return string.Format("{0} - {1}", text, text2);
+				return string.Format("{0} - {1}", artist, title);
 			}
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(artist))
 			{
-				return text;
+				return artist;
 			}
-			if (!string.IsNullOrEmpty(text2))
+			if (!string.IsNullOrEmpty(title))
 			{
-				return text2;
+				return title;
 			}
 			return string.Empty;
 		}
@@ -1148,26 +1148,26 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 	{
 		// NET is hidden only when the receiver lists its network sources one by one (HidesNet).
 		// FLICKR and IPD are never listed here.
-		string[] array = (GetDevice().HidesNet ? new string[3] { "FLICKR", "IPD", "NET" } : new string[2] { "FLICKR", "IPD" });
+		string[] excluded = (GetDevice().HidesNet ? new string[3] { "FLICKR", "IPD", "NET" } : new string[2] { "FLICKR", "IPD" });
 		MediaBrowserItemCollection mediaBrowserItemCollection = MediaBrowserItemCollection.Create();
-		List<string> list = Enumerable.ToList((IEnumerable<string>)DMReceiver.InputOrder);
+		List<string> knownOrder = Enumerable.ToList((IEnumerable<string>)DMReceiver.InputOrder);
 		// HDRADIO is inserted at position 8 of the known-input order. The list must hold at least
 		// 8 entries, or Insert throws.
-		list.Insert(8, "HDRADIO");
-		foreach (string item in list)
+		knownOrder.Insert(8, "HDRADIO");
+		foreach (string key in knownOrder)
 		{
-			if (GetDevice().Inputs.ContainsKey(item) && !Enumerable.Contains(array, item))
+			if (GetDevice().Inputs.ContainsKey(key) && !Enumerable.Contains(excluded, key))
 			{
-				AddSourceItem(mediaBrowserItemCollection, GetDevice().Inputs[item], item);
+				AddSourceItem(mediaBrowserItemCollection, GetDevice().Inputs[key], key);
 			}
 		}
 		// Inputs the device reports that are not in the known order are appended afterwards in the
 		// device's own order, minus the excluded ones.
-		foreach (KeyValuePair<string, string> item2 in GetDevice().Inputs)
+		foreach (KeyValuePair<string, string> input in GetDevice().Inputs)
 		{
-			if (!list.Contains(item2.Key) && !Enumerable.Contains(array, item2.Key))
+			if (!knownOrder.Contains(input.Key) && !Enumerable.Contains(excluded, input.Key))
 			{
-				AddSourceItem(mediaBrowserItemCollection, item2.Value, item2.Key);
+				AddSourceItem(mediaBrowserItemCollection, input.Value, input.Key);
 			}
 		}
 		return Task.FromResult(mediaBrowserItemCollection);
