@@ -30,19 +30,19 @@ internal sealed class WeMoLink : BaseDeviceSource
 	#endregion
 
 	#region Properties
-	private BelkinBridgeService mUpnpSubscriptions;
-	private DeviceList home;
+	private BelkinBridgeService subscription;
+	private DeviceList deviceTree;
 	private System.Uri controlUri;
 	private bool descriptionLoaded;
 
 	private BelkinBridgeService GetSubscription()
 	{
-		return mUpnpSubscriptions;
+		return subscription;
 	}
 
 	private void SetSubscription(BelkinBridgeService value)
 	{
-		mUpnpSubscriptions = value;
+		subscription = value;
 	}
 
 	public AlveMex.Data.WeMoLink GetWeMoLinkData()
@@ -52,12 +52,12 @@ internal sealed class WeMoLink : BaseDeviceSource
 
 	internal DeviceList GetDeviceTree()
 	{
-		return home;
+		return deviceTree;
 	}
 
 	private void SetDeviceTree(DeviceList value)
 	{
-		home = value;
+		deviceTree = value;
 	}
 
 	internal System.Uri GetDeviceUri()
@@ -228,10 +228,10 @@ internal sealed class WeMoLink : BaseDeviceSource
 
 	private void UpdateRemoteAdj(string uid, AlveMex.Data.WeMoLinkAttribute attribute, string cval)
 	{
-		int dlvl;
+		int level;
 		// A level from 1 to 255 marks the device as on as well; zero or a value that does not
 		// parse leaves the switch state alone.
-		if (attribute == AlveMex.Data.WeMoLinkAttribute.brightness && int.TryParse(cval, out dlvl) && dlvl > 0 && dlvl <= 255) {
+		if (attribute == AlveMex.Data.WeMoLinkAttribute.brightness && int.TryParse(cval, out level) && level > 0 && level <= 255) {
 			// A brightness above zero also switches the device on.
 			UpdateRemote(uid, AlveMex.Data.WeMoLinkAttribute.power, "1");
 		}
@@ -243,17 +243,17 @@ internal sealed class WeMoLink : BaseDeviceSource
 	{
 		WeMoLinkVariable item = (WeMoLinkVariable)variable;
 		// The bridge needs to be told whether the ID names a group or a single bulb.
-		string gval = item.GetCategory() == AlveMex.Data.WeMoLinkCategory.group ? "YES" : "NO";
-		AlveMex.Data.WeMoLinkAttribute wht = item.GetAttribute();
+		string isGroupAction = item.GetCategory() == AlveMex.Data.WeMoLinkCategory.group ? "YES" : "NO";
+		AlveMex.Data.WeMoLinkAttribute attribute = item.GetAttribute();
 
-		switch (wht) {
+		switch (attribute) {
 		case AlveMex.Data.WeMoLinkAttribute.power:
 			// State:
-			await GetSubscription().SetDeviceStatus(gval, item.GetIdentifier(), "10006", value, cancellationToken);
+			await GetSubscription().SetDeviceStatus(isGroupAction, item.GetIdentifier(), "10006", value, cancellationToken);
 			break;
 		case AlveMex.Data.WeMoLinkAttribute.brightness:
 			// Brightness:
-			await GetSubscription().SetDeviceStatus(gval, item.GetIdentifier(), "10008", value, cancellationToken);
+			await GetSubscription().SetDeviceStatus(isGroupAction, item.GetIdentifier(), "10008", value, cancellationToken);
 			break;
 		default:
 			throw new NotSupportedException();
@@ -276,21 +276,21 @@ internal sealed class WeMoLink : BaseDeviceSource
 
 	internal override Task<IEnumerable<Device>> GetAutoGenObjects(AlveMex.Data.BaseDeviceSource sourceData, BaseDeviceSource source, CancellationToken cancellationToken)
 	{
-		System.Collections.Generic.List<Device> lst = new List<Device>();
+		System.Collections.Generic.List<Device> devices = new List<Device>();
 		AlveMex.Data.WeMoLink data = sourceData as AlveMex.Data.WeMoLink;
-		DeviceList hst = (source as WeMoLink).GetDeviceTree();
+		DeviceList sourceTree = (source as WeMoLink).GetDeviceTree();
 
-		foreach (DeviceInfo r in hst.GetDevices()) {
+		foreach (DeviceInfo r in sourceTree.GetDevices()) {
 			// Only items with the on/off capability are listed; the dim capability alone is not
 			// enough.
 			if (r.Capabilities().Contains("10006")) {
 				DeviceBuilder swd = new DeviceBuilder(r.UniqueID());
 				WemoDeviceLocals(data, swd, r, AlveMex.Data.WeMoLinkCategory.device);
-				lst.Add(swd.Build());
+				devices.Add(swd.Build());
 			}
 		}
 
-		foreach (ItemContainer g in hst.GetGroups()) {
+		foreach (ItemContainer g in sourceTree.GetGroups()) {
 			if (g.Capabilities().Contains("10006")) {
 				GroupBuilder grp = new GroupBuilder(g.UniqueID());
 				WemoDeviceLocals(data, grp, g, AlveMex.Data.WeMoLinkCategory.group);
@@ -303,14 +303,14 @@ internal sealed class WeMoLink : BaseDeviceSource
 						grp.MembersNew.Add(r.UniqueID());
 						DeviceBuilder swd = new DeviceBuilder(r.UniqueID());
 						WemoDeviceLocals(data, swd, r, AlveMex.Data.WeMoLinkCategory.device);
-						lst.Add(swd.Build());
+						devices.Add(swd.Build());
 					}
 				}
-				lst.Add(grp.Build());
+				devices.Add(grp.Build());
 			}
 		}
 
-		return Task.FromResult<IEnumerable<Device>>(lst);
+		return Task.FromResult<IEnumerable<Device>>(devices);
 	}
 
 	void WemoDeviceLocals(AlveMex.Data.WeMoLink data, AutoGenObject dev, DeviceInfo device, AlveMex.Data.WeMoLinkCategory category)
