@@ -16,8 +16,6 @@ namespace AlveMex.Communication
 {
 internal sealed partial class DeviceService
 {
-    private const MobileOS AppendSortedPlatform = (MobileOS)6;
-
     private List<BaseDeviceSource> sources;
 
     private Dictionary<string, VariableReference> refDic;
@@ -257,9 +255,9 @@ internal sealed partial class DeviceService
     public void AddNewDevice(BaseDeviceSource s)
     {
         this.RegisterDevice(s);
-        // On platform value 6 the source is appended and then moved into place; on all others it
+        // On Windows 10 the source is appended and then moved into place; on all others it
         // is inserted directly at its sorted position.
-        if (this.Platform == AppendSortedPlatform)
+        if (this.Platform == MobileOS.Windows10)
         {
             System.Collections.Generic.CollectionExtensions.AddAndMoveIntoSortedPosition<AlveMex.Data.BaseDeviceSource>(Devices.Current.Sources, s.Data);
             return;
