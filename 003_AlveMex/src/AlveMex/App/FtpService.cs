@@ -103,7 +103,7 @@ namespace AlveMex.App
                         {
                             dynamic statusCode = response.StatusCode;
 
-                            if (statusCode is Enum && (int)statusCode == 530)
+                            if (statusCode is Enum && (int)statusCode == (int)FtpStatusCode.NotLoggedIn)
                             {
                                 throw new Exception("Username or password is incorrect.");
                             }
@@ -239,7 +239,7 @@ namespace AlveMex.App
                         {
                             dynamic statusCode = response.StatusCode;
 
-                            if (statusCode is Enum && (int)statusCode == 550)
+                            if (statusCode is Enum && (int)statusCode == (int)FtpStatusCode.ActionNotTakenFileUnavailable)
                             {
                                 throw new Exception("Couldn't find user account.");
                             }
