@@ -10,9 +10,9 @@ namespace AlveMex.App.Pages
     /// </summary>
     class GetAvailableSourcesPage : ContentPage
     {
-        public CancellationToken CancellationToken => _tcs.Token;
+        public CancellationToken CancellationToken => _cts.Token;
 
-        private readonly CancellationTokenSource _tcs = new CancellationTokenSource();
+        private readonly CancellationTokenSource _cts = new CancellationTokenSource();
 
         /// <summary>
         /// The app bar is hidden and the background is transparent, so only the spinner and label
@@ -57,10 +57,10 @@ namespace AlveMex.App.Pages
         private void CancelSearch()
         {
             // The guard keeps a second back press from cancelling or disposing twice.
-            if (!_tcs.IsCancellationRequested)
+            if (!_cts.IsCancellationRequested)
             {
-                _tcs.Cancel();
-                _tcs.Dispose();
+                _cts.Cancel();
+                _cts.Dispose();
             }
         }
 
