@@ -1150,7 +1150,7 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		// FLICKR and IPD are never listed here.
 		string[] excluded = (GetDevice().HidesNet ? new string[3] { "FLICKR", "IPD", "NET" } : new string[2] { "FLICKR", "IPD" });
 		MediaBrowserItemCollection mediaBrowserItemCollection = MediaBrowserItemCollection.Create();
-		List<string> knownOrder = Enumerable.ToList((IEnumerable<string>)DMReceiver.InputOrder);
+		List<string> knownOrder = Enumerable.ToList(DMReceiver.InputOrder);
 		// HDRADIO is inserted at position 8 of the known-input order. The list must hold at least
 		// 8 entries, or Insert throws.
 		knownOrder.Insert(8, "HDRADIO");

@@ -35,7 +35,7 @@ namespace AlveMex.App.Interactivity
             ConditionsOperator = conditionsOperator;
             // Subscribing before Initialize lets a state change raised during initialization reach
             // the handler.
-            foreach (SceneTrigger sceneTrigger in (IEnumerable<SceneTrigger>)Conditions)
+            foreach (SceneTrigger sceneTrigger in Conditions)
             {
                 sceneTrigger.IsActiveChanged += OnIsActiveChanged;
                 sceneTrigger.Initialize();
@@ -54,7 +54,7 @@ namespace AlveMex.App.Interactivity
         {
             if (Conditions != null)
             {
-                foreach (SceneTrigger sceneTrigger in (IEnumerable<SceneTrigger>)Conditions)
+                foreach (SceneTrigger sceneTrigger in Conditions)
                 {
                     sceneTrigger.IsActiveChanged -= OnIsActiveChanged;
                     sceneTrigger.Dispose();
@@ -88,7 +88,7 @@ namespace AlveMex.App.Interactivity
         {
             try
             {
-                foreach (ActionBase action in (IEnumerable<ActionBase>)Actions)
+                foreach (ActionBase action in Actions)
                 {
                     // Checked before each action so cancellation between actions stops the rest of
                     // the list.
