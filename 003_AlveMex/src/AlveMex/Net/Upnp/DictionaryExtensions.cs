@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace AlveMex.Net.Upnp
 {
-  static class DictinonaryExtensions
+  static class DictionaryExtensions
   {
     /// <summary>
     /// A missing key gives default(TValue). A present but unparsable int or uint gives 0, and an
