@@ -213,7 +213,7 @@ internal sealed class WeMoLink : BaseDeviceSource
 		case "10008":	// brightness
 			// A brightness value may carry a second field after a colon; only the level before it
 			// is used, so "128:0" yields "128".
-			UpdateRemote(uid, AlveMex.Data.WeMoLinkAttribute.brightness, cval.Split((char)':')[0]);
+			UpdateRemote(uid, AlveMex.Data.WeMoLinkAttribute.brightness, cval.Split(':')[0]);
 			break;
 		}
 	}
