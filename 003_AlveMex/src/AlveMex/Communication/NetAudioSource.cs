@@ -900,10 +900,10 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 
 	private async Task SwitchSourceAsync(string source, CancellationToken token)
 	{
-		string text = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<tx><cmd id=\"1\">SetNetAudio</cmd><value>stop</value></tx>";
+		string stopCommand = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<tx><cmd id=\"1\">SetNetAudio</cmd><value>stop</value></tx>";
 		// The stop command is sent twice before the input changes.
-		await GetDevice().PostRequest("/goform/AppCommand.xml", text, token);
-		await GetDevice().PostRequest("/goform/AppCommand.xml", text, token);
+		await GetDevice().PostRequest("/goform/AppCommand.xml", stopCommand, token);
+		await GetDevice().PostRequest("/goform/AppCommand.xml", stopCommand, token);
 		await SelectZoneInputAsync(source, token);
 		await GetDevice().RefreshNetAudio(token);
 	}
@@ -912,8 +912,8 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 	{
 		MediaBrowserItemCollection mediaBrowserItemCollection = MediaBrowserItemCollection.Create();
 		string[] items = id.Split('.');
-		string text = items[0];
-		if (GetDevice().IsTunerSource(text) || GetDevice().IsHDRadioSource(text))
+		string sourcePrefix = items[0];
+		if (GetDevice().IsTunerSource(sourcePrefix) || GetDevice().IsHDRadioSource(sourcePrefix))
 		{
 			string current = GetSourceKey();
 			// The whole id is compared here rather than the prefix, so a tuner id with extra
@@ -928,30 +928,30 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 			}
 			return mediaBrowserItemCollection;
 		}
-		if (GetDevice().IsNetSource(text))
+		if (GetDevice().IsNetSource(sourcePrefix))
 		{
 			string currentPlayer = GetSourceKey();
-			if (text != currentPlayer)
+			if (sourcePrefix != currentPlayer)
 			{
 				// A switch away from NET is skipped if NET was selected less than 25 seconds ago.
 				// In that case the requested source is assumed to be taking over, and no new
 				// switch command is sent.
 				if (currentPlayer != "NET" || DateTime.Now.Subtract(sourceChangedAt).TotalSeconds > 25.0)
 				{
-					await SwitchSourceAsync(text, token);
+					await SwitchSourceAsync(sourcePrefix, token);
 				}
-				currentPlayer = text;
+				currentPlayer = sourcePrefix;
 				// After changing source the list always starts at its root, so any deeper path
 				// segments in the id are dropped.
 				items = new string[1]
 				{
-					text
+					sourcePrefix
 				};
 			}
 			await EnsurePoweredOnAsync(token);
 			// Id segments are source.level.line. Level equal to the current index plus 1 opens a
 			// line. Any lower level goes back one step only, not straight to that level.
-			if (text == currentPlayer && items.Length >= 2)
+			if (sourcePrefix == currentPlayer && items.Length >= 2)
 			{
 				int level = int.Parse(items[1]);
 				int previousCount = GetItemCount();
@@ -1029,16 +1029,16 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 			id = GetSourceKey();
 		}
 		string currentPlayer = GetSourceKey();
-		string text = GetSourcePrefix(id);
-		if (GetDevice().IsNetSource(text))
+		string sourcePrefix = GetSourcePrefix(id);
+		if (GetDevice().IsNetSource(sourcePrefix))
 		{
 			// A source that is not current reports its root depth without contacting the device.
-			if (text != currentPlayer)
+			if (sourcePrefix != currentPlayer)
 			{
 				return new MediaObject
 				{
-					ParentId = $"{text}.{0}",
-					Id = $"{text}.{1}"
+					ParentId = $"{sourcePrefix}.{0}",
+					Id = $"{sourcePrefix}.{1}"
 				};
 			}
 			await EnsurePoweredOnAsync(token);
