@@ -252,41 +252,41 @@ internal sealed partial class DeviceService
         get { return this.appManager; }
     }
 
-    public void AddNewDevice(BaseDeviceSource s)
+    public void AddNewDevice(BaseDeviceSource source)
     {
-        this.RegisterDevice(s);
+        this.RegisterDevice(source);
         // On Windows 10 the source is appended and then moved into place; on all others it
         // is inserted directly at its sorted position.
         if (this.Platform == MobileOS.Windows10)
         {
-            System.Collections.Generic.CollectionExtensions.AddAndMoveIntoSortedPosition<AlveMex.Data.BaseDeviceSource>(Devices.Current.Sources, s.Data);
+            System.Collections.Generic.CollectionExtensions.AddAndMoveIntoSortedPosition<AlveMex.Data.BaseDeviceSource>(Devices.Current.Sources, source.Data);
             return;
         }
-        System.Collections.Generic.CollectionExtensions.InsertIntoSortedPosition<AlveMex.Data.BaseDeviceSource>(Devices.Current.Sources, s.Data);
+        System.Collections.Generic.CollectionExtensions.InsertIntoSortedPosition<AlveMex.Data.BaseDeviceSource>(Devices.Current.Sources, source.Data);
     }
 
-    public void RegisterDevice(BaseDeviceSource s)
+    public void RegisterDevice(BaseDeviceSource source)
     {
-        ((BindableBase)s.Data).PropertyChanged += new PropertyChangedEventHandler(this.OnSourcePropertyChanged);
-        this.sources.Add(s);
-        this.CreateVariables(s);
+        ((BindableBase)source.Data).PropertyChanged += new PropertyChangedEventHandler(this.OnSourcePropertyChanged);
+        this.sources.Add(source);
+        this.CreateVariables(source);
     }
 
-    private void CreateVariables(BaseDeviceSource s)
+    private void CreateVariables(BaseDeviceSource source)
     {
-        AlveMex.Data.BaseDeviceSource source = s.Data;
+        AlveMex.Data.BaseDeviceSource sourceData = source.Data;
         // The system source must already be registered; ResetState adds it first, before any
         // device is created.
         InternalSource systemSource = System.Linq.Enumerable.FirstOrDefault<BaseDeviceSource>(System.Linq.Enumerable.Where<BaseDeviceSource>(this.sources, (BaseDeviceSource x) => x is InternalSource)) as InternalSource;
-        s.Variables = new List<BaseDeviceVariable>();
-        foreach (AlveMex.Data.BaseDeviceVariable variable in source.Variables)
+        source.Variables = new List<BaseDeviceVariable>();
+        foreach (AlveMex.Data.BaseDeviceVariable variable in sourceData.Variables)
         {
-            this.AddVariable(s, variable);
+            this.AddVariable(source, variable);
         }
-        if (DeviceService.DeviceObjectsSupported && s.Data.Devices != null)
+        if (DeviceService.DeviceObjectsSupported && source.Data.Devices != null)
         {
             // A source without a variable generator gives no variables.
-            IEnumerable<AlveMex.Data.BaseDeviceVariable> deviceVariables = s.CreateDeviceObjectVariables() ?? System.Linq.Enumerable.Empty<AlveMex.Data.BaseDeviceVariable>();
+            IEnumerable<AlveMex.Data.BaseDeviceVariable> deviceVariables = source.CreateDeviceObjectVariables() ?? System.Linq.Enumerable.Empty<AlveMex.Data.BaseDeviceVariable>();
             IEnumerable<AlveMex.Data.InternalVariable> allInternalVariables = System.Linq.Enumerable.OfType<AlveMex.Data.InternalVariable>(deviceVariables);
             // Except also removes duplicate entries, so each normal variable is added at most
             // once.
@@ -295,27 +295,27 @@ internal sealed partial class DeviceService
             IEnumerable<AlveMex.Data.InternalVariable> attributeVariables = System.Linq.Enumerable.Except<AlveMex.Data.InternalVariable>(allInternalVariables, attributeStateVariables);
             foreach (AlveMex.Data.BaseDeviceVariable normalVariable in normalVariables)
             {
-                this.AddVariable(s, normalVariable);
+                this.AddVariable(source, normalVariable);
             }
             foreach (AlveMex.Data.InternalVariable attributeVariable in attributeVariables)
             {
-                (this.AddVariable(systemSource, attributeVariable) as IInternalVariable).Handler = s;
+                (this.AddVariable(systemSource, attributeVariable) as IInternalVariable).Handler = source;
             }
             foreach (AlveMex.Data.AttributeStateVariable availabilityVariable in attributeStateVariables)
             {
-                (this.AddVariable(systemSource, availabilityVariable) as IInternalVariable).Handler = s;
+                (this.AddVariable(systemSource, availabilityVariable) as IInternalVariable).Handler = source;
             }
         }
         // Access sources get an extra "<Id>.Access" variable, empty at start, in the system
         // source.
-        if (s is ICameraConnection)
+        if (source is ICameraConnection)
         {
-            (this.AddVariable(systemSource, new AlveMex.Data.LocalVariable(s.Name + ".Access", "")) as IInternalVariable).Handler = s;
+            (this.AddVariable(systemSource, new AlveMex.Data.LocalVariable(source.Name + ".Access", "")) as IInternalVariable).Handler = source;
         }
         // A failing first update shows a toast and does not undo the variables already added.
         try
         {
-            s.FinishedLoadingAllVariables();
+            source.FinishedLoadingAllVariables();
         }
         catch (Exception e)
         {
@@ -344,77 +344,77 @@ internal sealed partial class DeviceService
         }
     }
 
-    public void ReloadSourceVariables(BaseDeviceSource s)
+    public void ReloadSourceVariables(BaseDeviceSource source)
     {
-        this.RemoveVariables(s);
-        this.CreateVariables(s);
+        this.RemoveVariables(source);
+        this.CreateVariables(source);
     }
 
     /// <summary>
     /// Variables are cleared before the source is dropped so the system source can still be
     /// searched for its handler variables.
     /// </summary>
-    public void RemoveSource(BaseDeviceSource s)
+    public void RemoveSource(BaseDeviceSource source)
     {
-        this.RemoveVariables(s);
-        ((BindableBase)s.Data).PropertyChanged -= new PropertyChangedEventHandler(this.OnSourcePropertyChanged);
-        this.sources.Remove(s);
-        Devices.Current.Sources.Remove(s.Data);
-        DeviceSettings.ClearForDevice(s.Name);
-        s.Dispose();
+        this.RemoveVariables(source);
+        ((BindableBase)source.Data).PropertyChanged -= new PropertyChangedEventHandler(this.OnSourcePropertyChanged);
+        this.sources.Remove(source);
+        Devices.Current.Sources.Remove(source.Data);
+        DeviceSettings.ClearForDevice(source.Name);
+        source.Dispose();
     }
 
-    private void RemoveVariables(BaseDeviceSource s)
+    private void RemoveVariables(BaseDeviceSource source)
     {
         InternalSource systemSource = System.Linq.Enumerable.FirstOrDefault<BaseDeviceSource>(System.Linq.Enumerable.Where<BaseDeviceSource>(this.sources, (BaseDeviceSource x) => x is InternalSource)) as InternalSource;
-        this.ClearVariables(s, s.Variables);
+        this.ClearVariables(source, source.Variables);
         // Attribute, availability and access variables of this device live in the system source
         // with Handler set to it; they must be cleared there too. Materialised with ToArray before
         // ClearVariables edits the list.
-        IInternalVariable[] array = System.Linq.Enumerable.ToArray<IInternalVariable>(from v in System.Linq.Enumerable.OfType<IInternalVariable>(systemSource.Variables)
-                                                                                      where v.Handler == s
+        IInternalVariable[] handledVariables = System.Linq.Enumerable.ToArray<IInternalVariable>(from v in System.Linq.Enumerable.OfType<IInternalVariable>(systemSource.Variables)
+                                                                                      where v.Handler == source
                                                                                       select v);
-        this.ClearVariables(systemSource, array);
+        this.ClearVariables(systemSource, handledVariables);
     }
 
-    private void ClearVariables(BaseDeviceSource s, IEnumerable<BaseDeviceVariable> tokenList)
+    private void ClearVariables(BaseDeviceSource source, IEnumerable<BaseDeviceVariable> variables)
     {
         // Copies first because the loop removes tokens from the same list it may have been given.
-        IEnumerable<BaseDeviceVariable> enumerable = System.Linq.Enumerable.ToArray(tokenList);
-        foreach (BaseDeviceVariable token in enumerable)
+        IEnumerable<BaseDeviceVariable> copy = System.Linq.Enumerable.ToArray(variables);
+        foreach (BaseDeviceVariable variable in copy)
         {
-            VariableReference item;
-            if (token.Name != null && this.refDic.TryGetValue(token.Name, out item))
+            VariableReference reference;
+            if (variable.Name != null && this.refDic.TryGetValue(variable.Name, out reference))
             {
                 // The reference is kept and only emptied, so subscribers and links on the name
                 // survive a ReplaceDevice and pick up the new variable.
-                item.UpdateVariable(null);
+                reference.UpdateVariable(null);
             }
-            s.Variables.Remove(token);
-            token.Dispose();
+            source.Variables.Remove(variable);
+            variable.Dispose();
         }
     }
 
-    public BaseDeviceVariable AddVariable(BaseDeviceSource s, AlveMex.Data.BaseDeviceVariable v)
+    public BaseDeviceVariable AddVariable(BaseDeviceSource source, AlveMex.Data.BaseDeviceVariable variableData)
     {
-        BaseDeviceVariable value = s.CreateVariable(v);
-        value.Initialize(s);
-        s.Variables.Add(value);
-        if (value.Name != null)
+        BaseDeviceVariable variable = source.CreateVariable(variableData);
+        variable.Initialize(source);
+        source.Variables.Add(variable);
+        if (variable.Name != null)
         {
             // GetReference creates the reference if a subscriber asked for the name first, so
             // handlers attached before the variable existed start seeing it here.
-            VariableReference removeRef = this.GetReference(value.Name);
-            removeRef.UpdateVariable(value);
+            VariableReference reference = this.GetReference(variable.Name);
+            reference.UpdateVariable(variable);
             // Each referenced variable's reference is pointed at this one, so reading the
             // referenced name follows through to this variable.
-            foreach (BaseDeviceVariable item in value.GetChildVariables())
+            foreach (BaseDeviceVariable child in variable.GetChildVariables())
             {
-                if (item?.Name != null)
-                this.GetReference(item.Name).AddIndirectReference(removeRef);
+                if (child?.Name != null)
+                this.GetReference(child.Name).AddIndirectReference(reference);
             }
         }
-        return value;
+        return variable;
     }
 
     /// <summary>
