@@ -111,7 +111,7 @@ static class PageCreator
         return newPage;
     }
 
-    internal static Page CreateErrorPage(string p)
+    internal static Page CreateErrorPage(string message)
     {
         ContentPage page = new ContentPage()
         {
@@ -124,7 +124,7 @@ static class PageCreator
         {
             Content = new ExtendedLabel
             {
-                Text = p,
+                Text = message,
                 TextColor = Theme.ForegroundColor,
                 FontSize = 15,
                 TextWrapping = TextWrapping.Wrap,

@@ -1173,7 +1173,7 @@ internal sealed class NetAudioSource : IMediaServer, IMediaRenderer
 		return Task.FromResult(mediaBrowserItemCollection);
 	}
 
-	public string GetDefaultItemClickCommand(IMediaServer a, string b)
+	public string GetDefaultItemClickCommand(IMediaServer server, string containerId)
 	{
 		return "PlayNow";
 	}

@@ -128,17 +128,17 @@ internal sealed class SledBulbDevice : EwelinkDevice
     /// Reads a device report. When "zyx_mode" is absent, the mode is inferred from which channels
     /// are present.
     /// </summary>
-    internal override void LoadState(JObject j)
+    internal override void LoadState(JObject json)
     {
-        base.LoadState(j);
+        base.LoadState(json);
 
         int mode;
 
-        if (j.TryGetValue("zyx_mode", out JToken mode2))
-            mode = (int)mode2;
-        else if (j.ContainsKey("channel0"))
+        if (json.TryGetValue("zyx_mode", out JToken modeToken))
+            mode = (int)modeToken;
+        else if (json.ContainsKey("channel0"))
             mode = 1;
-        else if (j.ContainsKey("channel2"))
+        else if (json.ContainsKey("channel2"))
             mode = 2;
         else
             mode = -1;
@@ -146,8 +146,8 @@ internal sealed class SledBulbDevice : EwelinkDevice
         switch (mode)
         {
             case 1:
-                int v0 = (int)j["channel0"];
-                int v1 = (int)j["channel1"];
+                int v0 = (int)json["channel0"];
+                int v1 = (int)json["channel1"];
 
                 // Mode is judged from which channel is zero, so a report with both channels at
                 // zero reads as mode 1. A report that matches no case keeps the previous mode.
@@ -169,15 +169,15 @@ internal sealed class SledBulbDevice : EwelinkDevice
                 _color = "#FFFFFF";
                 break;
             case 2:
-                int r = (int)j["channel2"];
-                int g = (int)j["channel3"];
-                int b = (int)j["channel4"];
+                int r = (int)json["channel2"];
+                int g = (int)json["channel3"];
+                int b = (int)json["channel4"];
 
                 _color = ColorConverter.RGBToHex(r, g, b);
                 break;
         }
         
-        if (j.TryGetValue("state", out var stateObj))
+        if (json.TryGetValue("state", out var stateObj))
         {
             _switch = (string)stateObj;
         }
