@@ -107,7 +107,7 @@ namespace AlveMex.Tests
         }
 
         /// <summary>
-        /// Issue 23: the start page's slider, bound to a dimmer's level before Add Device adds the hub (`stubs/Devices
+        /// The start page's slider, bound to a dimmer's level before Add Device adds the hub (`stubs/Devices
         /// hubitat`), shows the hub's level and follows a change made at the hub.
         /// </summary>
         [Fact]

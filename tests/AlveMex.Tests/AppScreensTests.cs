@@ -16,7 +16,7 @@ using Data = AlveMex.Data;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// The app's screens of issue 14: the controls of a page, the media browser, groups, a source's
+    /// The app's screens: the controls of a page, the media browser, groups, a source's
     /// editor, the background image, the opening of a project; each on a project the app opens as
     /// the host opens it.
     /// </summary>

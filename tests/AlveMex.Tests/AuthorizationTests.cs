@@ -13,7 +13,7 @@ using Data = AlveMex.Data;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// Device-account sign-in (app job 15): a source that needs it asks through the app at the start.
+    /// Device-account sign-in: a source that needs it asks through the app at the start.
     /// </summary>
     public class AuthorizationTests
     {

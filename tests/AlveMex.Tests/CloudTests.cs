@@ -7,7 +7,7 @@ using Data = AlveMex.Data;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// Each cloud kind run from the README's start against `stubs/Devices cloud` (issue 19): its sign-in as the app asks
+    /// Each cloud kind run from the README's start against `stubs/Devices cloud`: its sign-in as the app asks
     /// for it, its devices listed, a page bound to its variables, one command. One file a group of kinds.
     /// </summary>
     public partial class CloudTests

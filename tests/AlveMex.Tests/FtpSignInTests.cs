@@ -13,7 +13,7 @@ using Xunit;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// The business edition's FTP sign-in (issue 14) against Debian's FTP server (python3-pyftpdlib,
+    /// The business edition's FTP sign-in against Debian's FTP server (python3-pyftpdlib,
     /// TLS through python3-openssl) on 127.0.0.1.
     /// </summary>
     public class FtpSignInTests

@@ -11,7 +11,7 @@ using Data = AlveMex.Data;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// Jobs the phone drives through its renderers, web view and intents (issue 15), each done
+    /// Jobs the phone drives through its renderers, web view and intents, each done
     /// here as the platform does it and left to the app's own code.
     /// </summary>
     public class HostDrivenTests

@@ -14,7 +14,7 @@ using Data = AlveMex.Data;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// The LAN device jobs of issue 12 on the devices of stubs/Devices: KNX through a KNXnet/IP
+    /// LAN device jobs on the devices of stubs/Devices: KNX through a KNXnet/IP
     /// gateway, Google Cast found by mDNS, and an RTSP camera's frames reaching a video control.
     /// </summary>
     public class KnxCastTests

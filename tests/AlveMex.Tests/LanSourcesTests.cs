@@ -14,7 +14,7 @@ using Devices = StandIns::AlveMex.Devices;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// The LAN sources (issue 12): a project whose first source can't be created, and the Harmony,
+    /// The LAN sources: a project whose first source can't be created, and the Harmony,
     /// HomeSeer, WeMo and UPnP root device sources against their stubs/Devices modes, run here.
     /// </summary>
     public class LanSourcesTests

@@ -13,7 +13,7 @@ using Devices = StandIns::AlveMex.Devices;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// The receivers of issue 11: a HEOS player's variables through the first commit's HEOS
+    /// The receivers: a HEOS player's variables through the HEOS variable
     /// generator, and a Denon/Marantz zone's media browser (NetAudioSource), against the heos and
     /// denon modes of stubs/Devices run here.
     /// </summary>

@@ -18,7 +18,7 @@ using Devices = StandIns::AlveMex.Devices;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// Issue 20: a Denon/Marantz zone's percent volume, a webOS TV's power on by wake-on-LAN, and
+    /// A Denon/Marantz zone's percent volume, a webOS TV's power on by wake-on-LAN, and
     /// a page's app-bar buttons.
     /// </summary>
     public class ReceiverTvAppBarTests

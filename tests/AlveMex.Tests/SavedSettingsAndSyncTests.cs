@@ -15,7 +15,7 @@ using Data = AlveMex.Data;
 namespace AlveMex.Tests
 {
     /// <summary>
-    /// Issue 20: a setting a source learns is saved in Devices.xml, Add Device of a DIRECTV box
+    /// A setting a source learns is saved in Devices.xml, Add Device of a DIRECTV box
     /// adds its receiver, and a switch the user sets writes the variable its IsChecked is bound to.
     /// </summary>
     public class SavedSettingsAndSyncTests
