@@ -9,7 +9,7 @@ namespace App.Converters
 {
     /// <summary>
     /// Lists the design items of a collection (its ItemsSource, e.g. a DesignItemProperty's CollectionElements)
-    /// and edits it: bbw adds, bbx removes, bby moves up, bbz moves down.
+    /// and edits it: adds an item, removes the selected ones, moves the selected one up or down.
     /// </summary>
     public class DesignItemListBox : ListBox
     {
@@ -21,7 +21,7 @@ namespace App.Converters
         private IList<DesignItem> DesignItems => ItemsSource as IList<DesignItem>;
 
         /// <summary>Adds a new element of the collection's element type and selects it.</summary>
-        internal void bbw()
+        internal void AddItem()
         {
             // The collection property holding the items: an item's parent property, or for an empty list the dialog's PropertyNode.
             var property = DesignItems?.FirstOrDefault()?.ParentProperty ?? (Window.GetWindow(this) as PropertyEditorDialog)?.PropertyNode;
@@ -37,7 +37,7 @@ namespace App.Converters
         }
 
         /// <summary>Removes the selected items.</summary>
-        internal void bbx()
+        internal void RemoveSelectedItems()
         {
             if (DesignItems == null)
                 return;
@@ -47,13 +47,13 @@ namespace App.Converters
         }
 
         /// <summary>Moves the selected item one place up.</summary>
-        internal void bby()
+        internal void MoveSelectedItemUp()
         {
             Move(-1);
         }
 
         /// <summary>Moves the selected item one place down.</summary>
-        internal void bbz()
+        internal void MoveSelectedItemDown()
         {
             Move(1);
         }

@@ -74,19 +74,19 @@ namespace App.Converters {
         }
 
         private void firstButton_Click(object sender, RoutedEventArgs e) {
-            designItemList.bbw();
+            designItemList.AddItem();
         }
 
         private void secondButton_Click(object sender, RoutedEventArgs e) {
-            designItemList.bbx();
+            designItemList.RemoveSelectedItems();
         }
 
         private void thirdButton_Click(object sender, RoutedEventArgs e) {
-            designItemList.bby();
+            designItemList.MoveSelectedItemUp();
         }
 
         private void fourthButton_Click(object sender, RoutedEventArgs e) {
-            designItemList.bbz();
+            designItemList.MoveSelectedItemDown();
         }
 
         private void DesignItemList_SelectionChanged(object sender, SelectionChangedEventArgs e) {
