@@ -1096,7 +1096,7 @@ namespace AlveMex
 
         /// <summary>
         /// A new device object of the source: picked from the devices the source reports, or edited
-        /// with the source's device editor (RefreshMethod in AppViewModel.5.cs).
+        /// with the source's device editor (RefreshMethod in AppViewModel.AsyncActions.cs).
         /// </summary>
         public void CreateNewDeviceObject(BaseDeviceSource source)
         {
