@@ -66,12 +66,12 @@ namespace App.Converters
             BackstageTabs.SelectedItem = HomeBackstageTab;
         }
 
-        private void DesingerTool(object a, RoutedEventArgs e)
+        private void DesignerTool(object a, RoutedEventArgs e)
         {
             System.Console.WriteLine(@"DesignerTool");
         }
 
-        private void DesingerToolName(object a, RoutedEventArgs e)
+        private void ToolboxItemClick(object a, RoutedEventArgs e)
         {
             Fluent.ToggleButton item = (Fluent.ToggleButton)e.Source;
             // A checked toggle arms its element type (held in Tag) as the create tool. If the
@@ -112,7 +112,7 @@ namespace App.Converters
                 DesignerHost.SwitchToPointerTool();
             }
         }
-        private void DesingerMenuName(object a, RoutedEventArgs e)
+        private void ToolboxItemClick1(object a, RoutedEventArgs e)
         {
             Fluent.MenuItem item = (Fluent.MenuItem)e.Source;
             // Same rules as the toggle handler, for the checkable items under the More drop-down.
