@@ -1,4 +1,4 @@
-// Stand-in for the OnvifDiscovery package (its DiscoveryDevice model is 003_AlveMex/src/Onvif/Models): a WS-Discovery probe over UDP.
+// Stand-in for the OnvifDiscovery package (its DiscoveryDevice model is AlveMex/src/Onvif/Models): a WS-Discovery probe over UDP.
 using System;
 using System.Collections.Generic;
 using System.Linq;
