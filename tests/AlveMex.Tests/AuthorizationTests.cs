@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using AlveMex.App.Pages;
@@ -21,10 +20,7 @@ namespace AlveMex.Tests
         public async Task OAuthSourceAsksAtStartAndSignsInWithTheEnteredCode()
         {
             // The source's account service on a free port of 127.0.0.1: it trades a code for tokens.
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = LanSourcesTests.FreePort();
             using var service = new HttpListener();
             service.Prefixes.Add($"http://127.0.0.1:{port}/");
             service.Start();

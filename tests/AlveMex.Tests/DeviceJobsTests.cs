@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using MQTTnet;
@@ -58,10 +57,7 @@ namespace AlveMex.Tests
         public async Task MqttSourceTakesSubscribedValuesAndPublishesSetValues()
         {
             // A free port on 127.0.0.1 for the broker (IPv4 loopback only).
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = LanSourcesTests.FreePort();
             var broker = new MqttServerFactory().CreateMqttServer(new MqttServerOptionsBuilder()
                 .WithDefaultEndpoint()
                 .WithDefaultEndpointBoundIPAddress(IPAddress.Loopback)
@@ -154,10 +150,7 @@ plugin.OnChangeRequest = function (device, attribute, value) {
         [Fact]
         public async Task PluginPostsATextBodyWithAContentTypeThatNamesItsCharset()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = LanSourcesTests.FreePort();
             using var server = new HttpListener();
             server.Prefixes.Add($"http://127.0.0.1:{port}/");
             server.Start();
