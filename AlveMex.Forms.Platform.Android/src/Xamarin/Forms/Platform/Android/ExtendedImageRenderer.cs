@@ -103,10 +103,10 @@ namespace Xamarin.Forms.Platform.Android
             var source = Element.Source as Drawable;
             Control.SetImageDrawable(source);
 
-            if (oldDrawable != null)
+            if (oldDrawable != null && oldDrawable != source && !Element.KeepOldSourceOnUpdate)
             {
-                // The old bitmap is recycled and disposed after the swap, so it must not be drawn
-                // or shared anywhere else.
+                // The old bitmap is recycled and disposed after the swap (unless it is set again or
+                // KeepOldSourceOnUpdate is set), so it must not be drawn or shared anywhere else.
                 var bitmap = oldDrawable.Bitmap;
                 bitmap.Recycle();
                 oldDrawable.Dispose();
