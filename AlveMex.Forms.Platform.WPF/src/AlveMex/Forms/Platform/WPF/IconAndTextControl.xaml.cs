@@ -333,6 +333,15 @@ namespace AlveMex.Forms.Platform.WPF
 			// lone part.
 			if (LabelText.Visibility == Visibility.Visible && IconContainer.Visibility == Visibility.Visible)
 			{
+				// The stack shows its children in order: Bottom puts the label before the icon,
+				// every other position puts it back after the icon.
+				var labelFirst = IconPosition == Xamarin.Forms.Extended.IconPosition.Bottom;
+				if ((ContentStack.Children.IndexOf(LabelText) == 0) != labelFirst)
+				{
+					ContentStack.Children.Remove(LabelText);
+					ContentStack.Children.Insert(labelFirst ? 0 : 1, LabelText);
+				}
+
 				switch (IconPosition)
 				{
 					case Xamarin.Forms.Extended.IconPosition.Left:
@@ -356,7 +365,7 @@ namespace AlveMex.Forms.Platform.WPF
 					case Xamarin.Forms.Extended.IconPosition.Bottom:
 						ContentStack.Orientation = System.Windows.Controls.Orientation.Vertical;
 						ContentStack.FlowDirection = System.Windows.FlowDirection.LeftToRight;
-						LabelText.Margin = new Thickness(0, Spacing, 0, 0);
+						LabelText.Margin = new Thickness(0, 0, 0, Spacing);
 						break;
 				}
 			}
