@@ -158,6 +158,17 @@ namespace AlveMex.Tests
         }
 
         [Fact]
+        public async Task AStartPageWithoutIdleDimLeavesTheScreenUndimmedWhenIdle()
+        {
+            // AppRun's start page leaves IdleDim at its default, False.
+            await using var run = AppRun.CreateProject();
+            await run.StartAsync();
+
+            Assert.True(await AppRun.Until(() => run.CommService.GetVariableValue("App.IsIdle") == "True"), "App.IsIdle after the idle timeout" + run.Screen);
+            Assert.False(OnLoop(run, () => (bool)typeof(AlveMex.App.App).GetField("_idleDimEnabled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AlveMex.App.App.Current)));
+        }
+
+        [Fact]
         public async Task TappingAButtonSetsTheVariableItsLabelShows()
         {
             var device = new Data.VirtualDevice { Name = "Virtual1" };

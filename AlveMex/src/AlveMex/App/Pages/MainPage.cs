@@ -60,7 +60,7 @@ namespace AlveMex.App.Pages
                     // The idle timeout is in seconds and the timer takes milliseconds, so 30
                     // becomes 30000.
                     App.Current.IdleTimerChange(navData.IdleTimeout * 1000);
-                    App.Current.IdleDimEnable(navData.IdleDim == BooleanEnum.False);
+                    App.Current.IdleDimEnable(navData.IdleDim == BooleanEnum.True);
                     App.Current.UpdateAppIsIdle(false);
 
                     // On WPF the controller is set but no menu or root page is chosen, and the
