@@ -1706,7 +1706,7 @@ static class LegacyMigration
 
         navigationPage.IsAppBarVisible = project.HideTitleBar ? AlveMex.Data.BarVisible.False : AlveMex.Data.BarVisible.True;
         navigationPage.IsStatusBarVisible = project.HideStatusBar ? AlveMex.Data.BarVisible.False : AlveMex.Data.BarVisible.True;
-        navigationPage.IsSafeAreaEnabled = project.UseSafeArea ? AlveMex.Data.BarVisible.False : AlveMex.Data.BarVisible.True;
+        navigationPage.IsSafeAreaEnabled = project.UseSafeArea ? AlveMex.Data.BarVisible.True : AlveMex.Data.BarVisible.False;
         navigationPage.IsGroupsVisible = AlveMex.Data.BooleanEnum.True;
 
         System.Collections.ObjectModel.ObservableCollection<AlveMex.Data.Tab> homeTabs = null;

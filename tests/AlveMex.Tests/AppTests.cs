@@ -169,6 +169,27 @@ namespace AlveMex.Tests
         }
 
         [Fact]
+        public async Task ALegacyProjectUsingTheSafeAreaKeepsItOnTheNavigationPage()
+        {
+            await using var run = AppRun.CreateProject();
+            // Page groups in Project.xml and no Pages.xml: the start upgrades the project and writes MainPage.xaml.
+            Write(Path.Combine(run.ProjectPath, Data.Project.FileName), new Data.Project { PageGroups = new ObservableCollection<Data.PageGroup>(), UseSafeArea = true }, null);
+            var project = Data.Project.Current;
+            try
+            {
+                await run.StartAsync();
+
+                var page = (Data.NavigationPage)new XmlSerializer(typeof(Data.NavigationPage)).Deserialize(new StringReader(AppRun.ReadFile(Path.Combine(run.ProjectPath, "Pages", Data.Constants.StartPage))));
+                Assert.Equal(Data.BarVisible.True, page.IsSafeAreaEnabled);
+            }
+            finally
+            {
+                // Project.xml's project stays current after the run; the next test's project has none.
+                typeof(Data.Project).GetProperty(nameof(Data.Project.Current)).SetValue(null, project);
+            }
+        }
+
+        [Fact]
         public async Task TappingAButtonSetsTheVariableItsLabelShows()
         {
             var device = new Data.VirtualDevice { Name = "Virtual1" };
