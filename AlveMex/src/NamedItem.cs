@@ -5,5 +5,6 @@ internal sealed class NamedItem : NamedItemBase
 {
     public NamedItem(string name) : base(name)
     {
+        SetName(name);
     }
 }
