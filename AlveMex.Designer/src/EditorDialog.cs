@@ -588,7 +588,7 @@ internal sealed class EditorDialog : ToolWindowBase, IEditorPresenter
 
 		if (result.GetValueOrDefault() == applyResult && result.HasValue)
 		{
-			property.SetValue(GetEditObject(), editor.GetEditObject());
+			property.SetValue(GetEditObject(), value);
 		}
 	}
 
