@@ -36,7 +36,7 @@ namespace App.Converters
             // unchanged, so only a confirmed edit is stored.
             if (dlg.ShowEditor(new string[0]) == true)
             {
-                node.Value = dlg.GetEditObject();
+                node.Value = editObject;
             }
         }
     }
