@@ -171,5 +171,18 @@ namespace AlveMex.Tests
                 await player;
             }
         }
+
+        /// <summary>
+        /// A UPnP service description: a state variable's allowed values are read as their texts.
+        /// </summary>
+        [Fact]
+        public void UpnpServiceDescriptionReadsTheAllowedValues()
+        {
+            var xml = "<scpd xmlns=\"urn:schemas-upnp-org:service-1-0\"><serviceStateTable><stateVariable sendEvents=\"no\"><name>PlayMode</name><dataType>string</dataType>"
+                + "<allowedValueList><allowedValue>NORMAL</allowedValue><allowedValue>SHUFFLE</allowedValue></allowedValueList></stateVariable></serviceStateTable></scpd>";
+            var scpd = (Net.Upnp.Data.Scpd)new XmlSerializer(typeof(Net.Upnp.Data.Scpd), null, null, null, "urn:schemas-upnp-org:service-1-0").Deserialize(new StringReader(xml));
+
+            Assert.Equal("NORMAL SHUFFLE", string.Join(" ", scpd.StateVariables[0].AllowedValues));
+        }
     }
 }

@@ -44,7 +44,7 @@ namespace AlveMex.Net.Upnp.Data
         /// </summary>
         [XmlArray("allowedValueList")]
         [XmlArrayItem("allowedValue")]
-        public List<Argument> AllowedValues { get; set; }
+        public List<string> AllowedValues { get; set; }
 
         /// <summary>
         /// Ranges of allowed values.
