@@ -176,5 +176,15 @@ namespace AlveMex.Tests
 
             Assert.Equal("18", Scenes.Current.Items.Single().Triggers.Single().Value);
         }
+
+        [Fact]
+        public void OldDeviceBrowserPageKeepsItsBackground()
+        {
+            var xml = "<Page xmlns=\"http://schemas.thealvemex.com/winfx/2015/xaml\"><DeviceBrowser><DeviceBrowser.Appearance><DeviceBrowserAppearance><DeviceBrowserAppearance.Background>"
+                + "<ThemeColor Theme=\"Custom\" Custom=\"#FF102030\" /></DeviceBrowserAppearance.Background></DeviceBrowserAppearance></DeviceBrowser.Appearance></DeviceBrowser></Page>";
+            var page = (Data.Legacy.AlveMexPage)new XmlSerializer(typeof(Data.Legacy.AlveMexPage)).Deserialize(new StringReader(xml));
+
+            Assert.Equal("#FF102030", ((Data.Legacy.DeviceBrowser)page.Content).Appearance.Value?.Background.Value.Custom);
+        }
     }
 }

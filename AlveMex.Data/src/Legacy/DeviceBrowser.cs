@@ -17,9 +17,9 @@ namespace AlveMex.Data.Legacy
         [XmlElement("DeviceBrowser.Visibility")]
         public override VisibilityProperty Visibility { get; set; }
         /// <summary>
-        /// Uses the PageBrowser appearance type rather than DeviceBrowserAppearance.
+        /// Holds a DeviceBrowserAppearance (the background).
         /// </summary>
         [XmlElement("DeviceBrowser.Appearance")]
-        public PageBrowserAppearanceProperty Appearance { get; set; }
+        public DeviceBrowserAppearanceProperty Appearance { get; set; }
     }
 }
