@@ -15,9 +15,9 @@ public sealed class BindingEditor : PropertyEditorBase
     {
         IsReadOnly = true;
         BrowseClick += OnBrowseClick;
-        // "ats" is the path on the property node's data context; the converter receives this
+        // "Value" is the path on the property node's data context; the converter receives this
         // editor as well as the value.
-        SetBinding(ValueProperty, new Binding("ats")
+        SetBinding(ValueProperty, new Binding("Value")
         {
             Mode = BindingMode.TwoWay,
             Converter = new BindingValueConverter(this)
