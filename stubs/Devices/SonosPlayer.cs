@@ -212,7 +212,8 @@ namespace AlveMex.Devices
                         output.Add(("TrackDuration", "0:03:30"));
                         output.Add(("TrackMetaData", TrackMetaData()));
                         output.Add(("TrackURI", $"http://127.0.0.1:{port}/track{track}.mp3"));
-                        output.Add(("RelTime", transportState == "STOPPED" ? "0:00:00" : "0:00:42"));
+                        // A playing position carries a seven-digit fraction of a second, as some renderers write it.
+                        output.Add(("RelTime", transportState == "STOPPED" ? "0:00:00" : "0:00:42.5000000"));
                         output.Add(("AbsTime", "NOT_IMPLEMENTED"));
                         output.Add(("RelCount", 2147483647));
                         output.Add(("AbsCount", 2147483647));

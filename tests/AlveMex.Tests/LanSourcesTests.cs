@@ -184,5 +184,38 @@ namespace AlveMex.Tests
 
             Assert.Equal("NORMAL SHUFFLE", string.Join(" ", scpd.StateVariables[0].AllowedValues));
         }
+
+        /// <summary>
+        /// The root device's renderer plays, and its position, which the stand-in reports with a
+        /// seven-digit fraction of a second ("0:00:42.5000000"), shows as 0:42 and on.
+        /// </summary>
+        [Fact]
+        public async Task UpnpRootDeviceShowsAPlayingPositionWithAFractionOfASecond()
+        {
+            int port = FreePort(), ssdpPort = FreePort();
+            using var stop = new CancellationTokenSource();
+            var player = Devices.SonosPlayer.RunAsync(port, stop.Token, ssdpPort);
+            Xamarin.Essentials.Preferences.Set("SsdpPort", ssdpPort);
+            try
+            {
+                var source = new Data.UpnpRootDevice { Name = "Player", UDN = Devices.SonosPlayer.Udn };
+                source.Variables.Add(new Data.UpnpDeviceVariable { Name = "Player.State", Id = Devices.SonosPlayer.Udn + "_MR", Attribute = Data.UpnpDeviceAttribute.transport_state });
+                source.Variables.Add(new Data.UpnpDeviceVariable { Name = "Player.Position", Id = Devices.SonosPlayer.Udn + "_MR", Attribute = Data.UpnpDeviceAttribute.relative_time_position });
+                await using var run = AppRun.CreateProject(source);
+                await run.StartAsync();
+                var service = run.CommService;
+
+                Assert.True(await AppRun.Until(() => service.GetVariableValue("Player.State") == "stop", 10000), "initial event: " + service.GetVariableValue("Player.State") + run.Screen);
+                await service.SetVariableValueAsync("Player.State", "play", true);
+                Assert.True(await AppRun.Until(() => service.GetVariableValue("Player.State") == "play"), "playing: " + service.GetVariableValue("Player.State"));
+                Assert.True(await AppRun.Until(() => System.Text.RegularExpressions.Regex.IsMatch(service.GetVariableValue("Player.Position") ?? "", "^0:4[2-9]$"), 5000), "position: " + service.GetVariableValue("Player.Position"));
+            }
+            finally
+            {
+                Xamarin.Essentials.Preferences.Set("SsdpPort", 1900);
+                stop.Cancel();
+                await player;
+            }
+        }
     }
 }

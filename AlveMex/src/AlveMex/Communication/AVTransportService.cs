@@ -518,13 +518,13 @@ namespace AlveMex.Communication
 
             if (tokens.Length == 3)
             {
-                // The fraction digits are passed as milliseconds. For example, "0:01:05.5" gives 5
-                // ms, not 500 ms.
+                // The fraction digits are read as a decimal fraction cut to milliseconds. For
+                // example, "0:01:05.5" gives 500 ms and "0:01:05.1234567" gives 123 ms.
                 string[] secTokens = tokens[2].Split('.');
                 int hour = int.Parse(tokens[0]);
                 int minute = int.Parse(tokens[1]);
                 int second = int.Parse(secTokens[0]);
-                int fraction = (secTokens.Length == 2 ? int.Parse(secTokens[1]) : 0);
+                int fraction = (secTokens.Length == 2 ? int.Parse(secTokens[1].PadRight(3, '0').Substring(0, 3)) : 0);
                 // Any other token count, or a part that is not a number, throws; the loop's catch
                 // then ends the updater.
                 timeSpan = new TimeSpan(0, hour, minute, second, fraction);
