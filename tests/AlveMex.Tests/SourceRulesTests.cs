@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -155,6 +156,28 @@ namespace AlveMex.Tests
             Assert.True(await AppRun.Until(() => service.GetVariableValue("Virtual.Input") == "B"), "action ran");
             Assert.Equal("20", service.GetVariableValue("Virtual.Shown"));
             Assert.True(await AppRun.Until(() => service.GetVariableValue("Virtual.Volume") == "20"), "follows the new selection: " + service.GetVariableValue("Virtual.Volume"));
+        }
+
+        /// <summary>
+        /// A value cleared (as a source does when its device goes away) while a requested change is still
+        /// pending is cleared at once, and no revert brings the old value back.
+        /// </summary>
+        [Fact]
+        public async Task AResetWhileAChangeIsPendingClearsTheValue()
+        {
+            var device = new Data.VirtualDevice { Name = "Virtual" };
+            device.Variables.Add(new Data.VirtualDeviceVariable { Name = "Virtual.Level", DefaultValue = "10" });
+            await using var run = AppRun.CreateProject(device);
+            await run.StartAsync();
+            var service = run.CommService;
+            Assert.True(await AppRun.Until(() => service.GetVariableValue("Virtual.Level") == "10"), "default: " + service.GetVariableValue("Virtual.Level"));
+
+            var level = service.GetSources().SelectMany(s => s.Variables).Single(v => v.Name == "Virtual.Level");
+            run.OnMainLoop(() => level.ApplyPendingChange("40"));
+            Assert.Equal("40", service.GetVariableValue("Virtual.Level"));
+            run.OnMainLoop(() => level.ResetVariable());
+            Assert.Null(service.GetVariableValue("Virtual.Level"));
+            Assert.False(level.PendingChange);
         }
 
         [Fact]

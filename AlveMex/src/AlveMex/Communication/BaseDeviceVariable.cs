@@ -171,7 +171,7 @@ namespace AlveMex.Communication
 		/// </summary>
 		public void ResetVariable()
 		{
-			SetVariablePrivate(null, null);
+			SetVariablePrivate2(null, null);
 			StopWaitingForChange();
 		}
 
