@@ -107,6 +107,32 @@ namespace AlveMex.Tests
         }
 
         /// <summary>
+        /// An existing hub whose save fails (the hub refuses its token) runs again when its editor is then
+        /// cancelled.
+        /// </summary>
+        [Fact]
+        public async Task AHubWhoseSaveFailsRunsAgainWhenItsEditorIsCancelled()
+        {
+            using var listener = StartHub(out int port);
+            var data = new Data.HubitatHub { Name = "Hubitat", Host = "127.0.0.1:" + port, AppId = "1", AccessToken = "wrong" };
+            await using var run = AppRun.CreateProject(data);
+            await run.StartAsync();
+            var hub = Assert.Single(run.CommService.GetSources().OfType<HubitatHub>());
+            Assert.True(await AppRun.Until(() => hub.IsRunning), "running at start");
+
+            run.OnMainLoop(() => run.Manager.ShowEditor(new ExistingSourceEditor(hub), new Data.EditorOptions()));
+            ObjectEditorPage editor = null;
+            Assert.True(await AppRun.Until(() => (editor = AlveMex.App.App.Current.DetailPage.Navigation.ModalStack.Concat(AlveMex.App.App.Current.DetailPage.Navigation.NavigationStack)
+                .OfType<ObjectEditorPage>().LastOrDefault()) != null), "source editor" + run.Screen);
+            run.OnMainLoop(() => ((IMenuItemController)editor.ToolbarItems.Single(t => t.Text == "Save")).Activate());
+            Assert.True(await AppRun.Until(() => run.Screen.Contains("401"), 10000), "the refused save" + run.Screen);
+            Assert.False(hub.IsRunning);
+
+            run.OnMainLoop(() => editor.Cancel());
+            Assert.True(await AppRun.Until(() => hub.IsRunning), "running after the cancel" + run.Screen);
+        }
+
+        /// <summary>
         /// The start page's slider, bound to a dimmer's level before Add Device adds the hub (`stubs/Devices
         /// hubitat`), shows the hub's level and follows a change made at the hub.
         /// </summary>
