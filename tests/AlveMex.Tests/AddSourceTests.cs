@@ -133,6 +133,31 @@ namespace AlveMex.Tests
         }
 
         /// <summary>
+        /// A hub's illuminance sensor gets the hub's attribute name "illuminance" under a Turkish culture too,
+        /// whose lowercase of "I" is a dotless i.
+        /// </summary>
+        [Fact]
+        public async Task AHubsIlluminanceAttributeIsNamedAsTheHubNamesItUnderATurkishCulture()
+        {
+            var data = new Data.HubitatHub { Host = "127.0.0.1:" + LanSourcesTests.FreePort(), AppId = "1", AccessToken = "t1" };
+            data.Devices.Add(new Data.Device { Id = "4", Name = "Hall", DisplayName = "Hall", Capabilities = "IlluminanceMeasurement" });
+            await using var run = AppRun.CreateProject(data);
+            await run.StartAsync();
+            var hub = Assert.Single(run.CommService.GetSources().OfType<HubitatHub>());
+
+            Data.BaseDeviceVariable[] variables = null;
+            run.OnMainLoop(() =>
+            {
+                var culture = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("tr-TR");
+                try { variables = hub.CreateDeviceObjectVariables().ToArray(); }
+                finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            });
+            var illuminance = variables.OfType<Data.HubitatVariable>().Single(v => v.Capability == "IlluminanceMeasurement");
+            Assert.Equal("illuminance", illuminance.Attribute);
+        }
+
+        /// <summary>
         /// The start page's slider, bound to a dimmer's level before Add Device adds the hub (`stubs/Devices
         /// hubitat`), shows the hub's level and follows a change made at the hub.
         /// </summary>

@@ -150,8 +150,8 @@ namespace AlveMex.Communication
 
         /// <summary>
         /// Lowercases only the first character, e.g. "CoolingSetpoint" becomes "coolingSetpoint". A
-        /// null or empty string is returned unchanged, so a null attribute stays null. char.ToLower
-        /// follows the current culture.
+        /// null or empty string is returned unchanged, so a null attribute stays null. The letter is
+        /// lowercased in the invariant culture, so "Illuminance" gives "illuminance" under any culture.
         /// </summary>
         private string ConvertToCamelCase(string value)
         {
@@ -159,7 +159,7 @@ namespace AlveMex.Communication
             {
                 return value;
             }
-            return $"{char.ToLower(value[0])}{value.Substring(1)}";
+            return $"{char.ToLowerInvariant(value[0])}{value.Substring(1)}";
         }
         
         /// <summary>
