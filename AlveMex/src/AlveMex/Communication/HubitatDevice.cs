@@ -323,7 +323,7 @@ internal sealed class HubitatDevice
                 command = string.Concat(new object[]
                 {
                     "set",
-                    char.ToUpper(attribute[0]),
+                    char.ToUpperInvariant(attribute[0]),
                     attribute.Substring(1),
                     "/",
                     value
