@@ -77,14 +77,14 @@ namespace AlveMex.Communication
         }
 
         /// <summary>
-        /// Restarts the stopped source after a non-cancel result, or after a cancel that follows a
-        /// failed save (the source is then disconnected), except on iOS. Because this is async
-        /// void, the caller cannot observe errors from Restart.
+        /// Restarts the stopped source after a save, or after a cancel that follows a failed save
+        /// (the source is then disconnected), except on iOS; a deleted source stays stopped.
+        /// Because this is async void, the caller cannot observe errors from Restart.
         /// </summary>
         public override async void OnClose(EditorResult result)
         {
             Presenter = null;
-            if ((result != EditorResult.None || !Source.IsConnected) && !Source.IsRunning &&
+            if (result != EditorResult.Delete && (result != EditorResult.None || !Source.IsConnected) && !Source.IsRunning &&
                 DeviceService.Current.Platform != MobileOS.iOS)
                 await Source.Restart(DeviceService.Current.StopCancellationToken);
         }
