@@ -103,7 +103,7 @@ internal class DeviceEditor : EditorBase
     public override async void OnClose(EditorResult result)
     {
         SetPresenter(null);
-        if ((result != EditorResult.Cancelled || !base.a().EecAoNb()) && !base.a().k() && DeviceHub.GetInstance().GetPlatform() != MobileOS.Android)
+        if (result != EditorResult.Delete && (result != EditorResult.Cancelled || !base.a().EecAoNb()) && !base.a().k() && DeviceHub.GetInstance().GetPlatform() != MobileOS.Android)
         {
             await base.a().j(DeviceHub.GetInstance().GetCancellationToken());
         }
