@@ -667,10 +667,10 @@ namespace AlveMex.Communication
                     else
                     {
                         // Generic attribute: "set" plus the attribute with its first letter
-                        // upper-cased, e.g. attribute "volume" with value "30" gives
+                        // upper-cased in the invariant culture, e.g. attribute "volume" with value "30" gives
                         // setVolume&arg1=30. An empty attribute is handled above and never reaches
                         // here, so attribute[0] exists.
-                        action = string.Format("set{0}&arg1={1}", char.ToUpper(attribute[0]) + attribute.Substring(1), value);
+                        action = string.Format("set{0}&arg1={1}", char.ToUpperInvariant(attribute[0]) + attribute.Substring(1), value);
                     }
                     break;
             }
