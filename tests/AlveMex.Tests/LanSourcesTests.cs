@@ -15,7 +15,7 @@ namespace AlveMex.Tests
 {
     /// <summary>
     /// The LAN sources: a project whose first source can't be created, and the Harmony,
-    /// HomeSeer, WeMo and UPnP root device sources against their stubs/Devices modes, run here.
+    /// HomeSeer, Home Assistant, WeMo and UPnP root device sources against their stubs/Devices modes, run here.
     /// </summary>
     public class LanSourcesTests
     {
@@ -107,6 +107,37 @@ namespace AlveMex.Tests
             {
                 stop.Cancel();
                 await server;
+            }
+        }
+
+        /// <summary>
+        /// A TV media player of a Home Assistant hub (signed in on its page at the start) whose media_channel is "News One (101)".
+        /// </summary>
+        [Fact]
+        public async Task HomeAssistantTvShowsItsChannelNumberAndItsChannelName()
+        {
+            int port = FreePort();
+            string states = Path.GetTempFileName();
+            File.WriteAllText(states, "[{\"entity_id\":\"media_player.tv\",\"state\":\"playing\",\"attributes\":{\"device_class\":\"tv\",\"media_channel\":\"News One (101)\"}}]");
+            using var stop = new CancellationTokenSource();
+            var hub = Devices.HomeAssistantHub.RunAsync(port, "alvemex", states, stop.Token);
+            try
+            {
+                // A new name: no token of an earlier run (which this hub did not give) is kept for it.
+                var source = new Data.HomeAssistant { Name = "HomeAssistant" + Guid.NewGuid().ToString("N"), InternalUrl = "ws://127.0.0.1:" + port };
+                source.Devices.Add(new Data.Device { Id = "media_player.tv", Name = "TV", Capabilities = "TvChannel" });
+                await using var run = AppRun.CreateProject(source);
+                await run.StartAsync();
+                var service = run.CommService;
+
+                Assert.True(await AppRun.Until(() => service.GetVariableValue("TV.TvChannel.Number") == "101", 8000), "number: " + service.GetVariableValue("TV.TvChannel.Number") + run.Screen);
+                Assert.Equal("News One", service.GetVariableValue("TV.TvChannel.Name"));
+            }
+            finally
+            {
+                stop.Cancel();
+                await hub;
+                File.Delete(states);
             }
         }
 

@@ -601,12 +601,12 @@ internal sealed class HomeAssistantVariableGenerator : BaseVariableGenerator
 
     protected override AlveMex.Data.BaseDeviceVariable CreateTvChannelNameVariable(Device device)
     {
-        return CreateVariable(device.Id, "tvChannel");
+        return CreateVariable(device.Id, "tvChannelName");
     }
 
     protected override AlveMex.Data.BaseDeviceVariable CreateTvChannelNumberVariable(Device device)
     {
-        return CreateVariable(device.Id, "tvChannelName");
+        return CreateVariable(device.Id, "tvChannel");
     }
 
     protected override AlveMex.Data.BaseDeviceVariable CreateTvChannelProgramTitleVariable(Device device)
