@@ -111,6 +111,21 @@ namespace AlveMex.Tests
         }
 
         [Fact]
+        public async Task AKasaDeviceIdNamesAnOutletOnlyWithANumberAfterItsColon()
+        {
+            var data = new Data.KasaClient { Name = "Kasa" };
+            data.Devices.Add(new Data.Device { Id = "8006F1:01", Name = "Outlet", Capabilities = "SwitchLevel" });
+            data.Devices.Add(new Data.Device { Id = "8006F1:ab", Name = "Plug", Capabilities = "SwitchLevel" });
+            await using var run = AppRun.CreateProject(data);
+            await run.StartAsync();
+            var outlet = Assert.IsType<KasaVariable>(run.CommService.GetVariable("Outlet.Level.Value"));
+            Assert.Equal(("8006F1", 1), (outlet.GetIdentifier(), outlet.GetChildIndex()));
+            // No outlet: the whole device.
+            var plug = Assert.IsType<KasaVariable>(run.CommService.GetVariable("Plug.Level.Value"));
+            Assert.Equal(("8006F1:ab", -1), (plug.GetIdentifier(), plug.GetChildIndex()));
+        }
+
+        [Fact]
         public void DeviceAnswersAreReadIntoTheAppsValues()
         {
             var lockState = JObject.Parse("{'battery':0.874,'LockStatus':{'status':'locked','doorState':'closed'}}");

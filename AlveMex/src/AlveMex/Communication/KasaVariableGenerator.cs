@@ -15,10 +15,10 @@ internal sealed class KasaVariableGenerator : BaseVariableGenerator
 
         var identifier = device.Id;
         // An id ending in ":NN", e.g. "ABC:02", is split into identifier "ABC" and child index 2.
-        if (device.Id.Length > 3 && device.Id[device.Id.Length - 3] == ':')
+        if (device.Id.Length > 3 && device.Id[device.Id.Length - 3] == ':' && int.TryParse(device.Id.Substring(device.Id.Length - 2, 2), out var index))
         {
             identifier = device.Id.Substring(0, device.Id.Length - 3);
-            int.TryParse(device.Id.Substring(device.Id.Length - 2, 2), out childIndex);
+            childIndex = index;
         }
 
         return new AlveMex.Data.KasaVariable
