@@ -142,6 +142,33 @@ namespace AlveMex.Tests
         }
 
         /// <summary>
+        /// An SSDP search that ends by its timeout, its token never cancelled, closes the socket it searched from.
+        /// </summary>
+        [Fact]
+        public async Task AnSsdpSearchEndedByItsTimeoutClosesItsSocket()
+        {
+            await using var run = AppRun.CreateProject();
+            await run.StartAsync();
+            int ssdpPort = FreePort();
+            using var group = new UdpClient(new IPEndPoint(IPAddress.Loopback, ssdpPort));
+            Xamarin.Essentials.Preferences.Set("SsdpPort", ssdpPort);
+            try
+            {
+                var search = new AlveMex.Net.Upnp.UpnpDiscovery().Search(CancellationToken.None, 1);
+                var request = await group.ReceiveAsync().WaitAsync(TimeSpan.FromSeconds(5));
+                Assert.StartsWith("M-SEARCH", System.Text.Encoding.UTF8.GetString(request.Buffer));
+                await search.WaitAsync(TimeSpan.FromSeconds(5));
+
+                // Its address and port are free again.
+                using var again = new UdpClient(request.RemoteEndPoint);
+            }
+            finally
+            {
+                Xamarin.Essentials.Preferences.Set("SsdpPort", 1900);
+            }
+        }
+
+        /// <summary>
         /// The switch is found by SSDP, its setup.xml (urn:Belkin:device-1-0) read, and its state
         /// comes only from its events.
         /// </summary>

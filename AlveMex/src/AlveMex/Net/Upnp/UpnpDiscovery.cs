@@ -45,6 +45,8 @@ namespace AlveMex.Net.Upnp
       // again.
       _currentUdns.Clear();
 
+      // The listeners of this search end with it, whether by its timeout or by cancellation.
+      using var search = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
       try
       {
         var target = new IPEndPoint(IPAddress.Parse(AlveMex.Settings.AppSettings.SsdpAddress), AlveMex.Settings.AppSettings.SsdpPort);
@@ -53,7 +55,7 @@ namespace AlveMex.Net.Upnp
 
         foreach (var address in addresses)
         {
-          SearchForDevices(address, target, cancellationToken);
+          SearchForDevices(address, target, search.Token);
         }
 
         // Listeners run until the timeout or cancellation; cancellation ends the search quietly
@@ -66,6 +68,7 @@ namespace AlveMex.Net.Upnp
       }
       finally
       {
+        search.Cancel();
         _currentUdns.Clear();
       }
     }
