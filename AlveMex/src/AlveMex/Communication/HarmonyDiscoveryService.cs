@@ -28,6 +28,8 @@ internal sealed class HarmonyDiscoveryService
     private readonly object _itemEnqueueElement = new object();
     public async Task Browse(CancellationToken token)
     {
+        // The sessions of this run end with it, whether by its wait or by cancellation.
+        using var run = CancellationTokenSource.CreateLinkedTokenSource(token);
         try
         {
             // Starting empty lets hubs seen in an earlier run be reported again.
@@ -36,16 +38,16 @@ internal sealed class HarmonyDiscoveryService
             IPAddress[] _localAddresses = NetworkInformation.HostAddresses;
             foreach (IPAddress _localAddress in _localAddresses)
             {
-                // One session per local address; sessions run in the background and stop only when
-                // the token is cancelled.
-                _startSession(_localAddress, token);
+                // One session per local address; sessions run in the background until this run
+                // ends.
+                _startSession(_localAddress, run.Token);
                 // The one-second gap staggers the sessions so each address starts sending at a
                 // different time.
                 await Task.Delay(1000, token);
             }
 
-            // After the last session starts, discovery stays open 25 seconds; with no cancellation
-            // the sessions keep running after this returns.
+            // After the last session starts, discovery stays open 25 seconds; the sessions end when
+            // this returns.
             await Task.Delay(TimeSpan.FromSeconds(25), token);
         }
         catch (TaskCanceledException)
@@ -53,6 +55,7 @@ internal sealed class HarmonyDiscoveryService
         }
         finally
         {
+            run.Cancel();
             // Cleared on exit too, whether the wait ended normally or was cancelled.
             _discoveredList.Clear();
         }
