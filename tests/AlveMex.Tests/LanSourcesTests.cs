@@ -201,10 +201,12 @@ namespace AlveMex.Tests
 
         /// <summary>
         /// A root device (the Sonos stand-in, which notifies only callbacks on 127.0.0.1): its
-        /// renderer's volume comes from the RenderingControl events.
+        /// renderer's volume comes from the RenderingControl events, and its playing position, which
+        /// the stand-in reports with a seven-digit fraction of a second ("0:00:42.5000000"), shows
+        /// as 0:42 and on.
         /// </summary>
         [Fact]
-        public async Task UpnpRootDeviceTakesItsRenderersVolumeFromAnEvent()
+        public async Task UpnpRootDeviceTakesItsRenderersVolumeFromAnEventAndShowsItsPlayingPosition()
         {
             int port = FreePort(), ssdpPort = FreePort();
             using var stop = new CancellationTokenSource();
@@ -214,6 +216,8 @@ namespace AlveMex.Tests
             {
                 var source = new Data.UpnpRootDevice { Name = "Player", UDN = Devices.SonosPlayer.Udn };
                 source.Variables.Add(new Data.UpnpDeviceVariable { Name = "Player.Volume", Id = Devices.SonosPlayer.Udn + "_MR", Attribute = Data.UpnpDeviceAttribute.volume });
+                source.Variables.Add(new Data.UpnpDeviceVariable { Name = "Player.State", Id = Devices.SonosPlayer.Udn + "_MR", Attribute = Data.UpnpDeviceAttribute.transport_state });
+                source.Variables.Add(new Data.UpnpDeviceVariable { Name = "Player.Position", Id = Devices.SonosPlayer.Udn + "_MR", Attribute = Data.UpnpDeviceAttribute.relative_time_position });
                 await using var run = AppRun.CreateProject(source);
                 await run.StartAsync();
                 var service = run.CommService;
@@ -221,6 +225,10 @@ namespace AlveMex.Tests
                 Assert.True(await AppRun.Until(() => service.GetVariableValue("Player.Volume") == "20", 10000), "initial event: " + service.GetVariableValue("Player.Volume") + run.Screen);
                 await service.SetVariableValueAsync("Player.Volume", "35", true);
                 Assert.True(await AppRun.Until(() => service.GetVariableValue("Player.Volume") == "35"), "event after the change: " + service.GetVariableValue("Player.Volume"));
+
+                await service.SetVariableValueAsync("Player.State", "play", true);
+                Assert.True(await AppRun.Until(() => service.GetVariableValue("Player.State") == "play"), "playing: " + service.GetVariableValue("Player.State"));
+                Assert.True(await AppRun.Until(() => System.Text.RegularExpressions.Regex.IsMatch(service.GetVariableValue("Player.Position") ?? "", "^0:4[2-9]$"), 5000), "position: " + service.GetVariableValue("Player.Position"));
             }
             finally
             {
@@ -241,39 +249,6 @@ namespace AlveMex.Tests
             var scpd = (Net.Upnp.Data.Scpd)new XmlSerializer(typeof(Net.Upnp.Data.Scpd), null, null, null, "urn:schemas-upnp-org:service-1-0").Deserialize(new StringReader(xml));
 
             Assert.Equal("NORMAL SHUFFLE", string.Join(" ", scpd.StateVariables[0].AllowedValues));
-        }
-
-        /// <summary>
-        /// The root device's renderer plays, and its position, which the stand-in reports with a
-        /// seven-digit fraction of a second ("0:00:42.5000000"), shows as 0:42 and on.
-        /// </summary>
-        [Fact]
-        public async Task UpnpRootDeviceShowsAPlayingPositionWithAFractionOfASecond()
-        {
-            int port = FreePort(), ssdpPort = FreePort();
-            using var stop = new CancellationTokenSource();
-            var player = Devices.SonosPlayer.RunAsync(port, stop.Token, ssdpPort);
-            Xamarin.Essentials.Preferences.Set("SsdpPort", ssdpPort);
-            try
-            {
-                var source = new Data.UpnpRootDevice { Name = "Player", UDN = Devices.SonosPlayer.Udn };
-                source.Variables.Add(new Data.UpnpDeviceVariable { Name = "Player.State", Id = Devices.SonosPlayer.Udn + "_MR", Attribute = Data.UpnpDeviceAttribute.transport_state });
-                source.Variables.Add(new Data.UpnpDeviceVariable { Name = "Player.Position", Id = Devices.SonosPlayer.Udn + "_MR", Attribute = Data.UpnpDeviceAttribute.relative_time_position });
-                await using var run = AppRun.CreateProject(source);
-                await run.StartAsync();
-                var service = run.CommService;
-
-                Assert.True(await AppRun.Until(() => service.GetVariableValue("Player.State") == "stop", 10000), "initial event: " + service.GetVariableValue("Player.State") + run.Screen);
-                await service.SetVariableValueAsync("Player.State", "play", true);
-                Assert.True(await AppRun.Until(() => service.GetVariableValue("Player.State") == "play"), "playing: " + service.GetVariableValue("Player.State"));
-                Assert.True(await AppRun.Until(() => System.Text.RegularExpressions.Regex.IsMatch(service.GetVariableValue("Player.Position") ?? "", "^0:4[2-9]$"), 5000), "position: " + service.GetVariableValue("Player.Position"));
-            }
-            finally
-            {
-                Xamarin.Essentials.Preferences.Set("SsdpPort", 1900);
-                stop.Cancel();
-                await player;
-            }
         }
     }
 }
