@@ -1818,9 +1818,9 @@ static class LegacyMigration
                     });
                 }
 
-                // The folder is found only when a folder's Name equals this group's Title. When
-                // found, the tab page is placed first in that folder.
-                var folder = AlveMex.Data.PageReferences.Current.References.OfType<AlveMex.Data.PageFolder>().Where(pageFolder => pageFolder.Name == visibleGroup.Title).FirstOrDefault();
+                // The folder made above for this group has the group's Name. The tab page is
+                // placed first in that folder.
+                var folder = AlveMex.Data.PageReferences.Current.References.OfType<AlveMex.Data.PageFolder>().Where(pageFolder => pageFolder.Name == visibleGroup.Name).FirstOrDefault();
 
                 if (folder != null)
                 {

@@ -190,6 +190,32 @@ namespace AlveMex.Tests
         }
 
         [Fact]
+        public async Task ALegacyGroupOfSeveralPagesPutsItsTabPageFirstInItsFolder()
+        {
+            await using var run = AppRun.CreateProject();
+            var group = new Data.PageGroup("Lights", "All Lights");
+            foreach (var name in new[] { "Hall", "Porch" })
+            {
+                group.Pages.Add(new Data.PageLink { Name = name, FileName = name + ".xaml" });
+                File.WriteAllText(Path.Combine(run.ProjectPath, "Pages", name + ".xaml"), "<Page xmlns=\"http://schemas.thealvemex.com/winfx/2015/xaml\" />");
+            }
+            Write(Path.Combine(run.ProjectPath, Data.Project.FileName), new Data.Project { PageGroups = new ObservableCollection<Data.PageGroup> { group } }, null);
+            var project = Data.Project.Current;
+            try
+            {
+                await run.StartAsync();
+
+                var references = (Data.PageReferences)new XmlSerializer(typeof(Data.PageReferences)).Deserialize(new StringReader(AppRun.ReadFile(Path.Combine(run.ProjectPath, Data.PageReferences.FileName))));
+                var folder = references.References.OfType<Data.PageFolder>().Single(f => f.Name == "Lights");
+                Assert.Equal(new[] { "AllLights.xaml", "Hall.xaml", "Porch.xaml" }, folder.Pages.OfType<Data.PageReference>().Select(p => p.FileName));
+            }
+            finally
+            {
+                typeof(Data.Project).GetProperty(nameof(Data.Project.Current)).SetValue(null, project);
+            }
+        }
+
+        [Fact]
         public async Task TappingAButtonSetsTheVariableItsLabelShows()
         {
             var device = new Data.VirtualDevice { Name = "Virtual1" };
