@@ -63,7 +63,11 @@ internal static partial class Direct3DDeviceHelper
 
                 D3DContext = d3d;
                 AdapterMonitor = FindAdapterMonitor();
-
+                GetAdapter(D3DContext, AdapterMonitor, out uint adapter);
+                var presentParameters = new DirectN._D3DPRESENT_PARAMETERS_ { BackBufferFormat = DirectN._D3DFORMAT.D3DFMT_UNKNOWN, SwapEffect = DirectN._D3DSWAPEFFECT.D3DSWAPEFFECT_DISCARD, Windowed = true };
+                // 0x26 is D3DCREATE_SOFTWARE_VERTEXPROCESSING | D3DCREATE_MULTITHREADED | D3DCREATE_FPU_PRESERVE.
+                D3DContext.CreateDeviceEx(adapter, DirectN._D3DDEVTYPE.D3DDEVTYPE_HAL, GetDesktopWindow(), 0x26, ref presentParameters, IntPtr.Zero, out DirectN.IDirect3DDevice9Ex device).ThrowOnError(true);
+                D3DDevice = device;
 
                 DXVA2CreateDirect3DDeviceManager9(out int resetToken, out IDirect3DDeviceManager9 manager);
                 D3DDeviceManager = manager;

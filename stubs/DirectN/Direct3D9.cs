@@ -1,4 +1,4 @@
-// Stand-in for DirectN: the Direct3D 9 interfaces, enums and HRESULT that the video renderer calls; Direct3D is not on this machine, so nothing here implements the interfaces.
+// Stand-in for DirectN: the Direct3D 9 interfaces, enums, present parameters and HRESULT that the video renderer calls; Direct3D is not on this machine, so nothing here implements the interfaces.
 using System;
 using System.Runtime.InteropServices;
 
@@ -29,8 +29,14 @@ namespace DirectN
         }
     }
 
+    public enum _D3DDEVTYPE
+    {
+        D3DDEVTYPE_HAL = 1,
+    }
+
     public enum _D3DFORMAT
     {
+        D3DFMT_UNKNOWN = 0,
         D3DFMT_X8R8G8B8 = 22,
     }
 
@@ -39,9 +45,21 @@ namespace DirectN
         D3DMULTISAMPLE_NONE = 0,
     }
 
+    public enum _D3DSWAPEFFECT
+    {
+        D3DSWAPEFFECT_DISCARD = 1,
+    }
+
     public enum _D3DTEXTUREFILTERTYPE
     {
         D3DTEXF_NONE = 0,
+    }
+
+    public struct _D3DPRESENT_PARAMETERS_
+    {
+        public _D3DFORMAT BackBufferFormat;
+        public _D3DSWAPEFFECT SwapEffect;
+        public bool Windowed;
     }
 
     public interface IDirect3D9
@@ -52,6 +70,7 @@ namespace DirectN
 
     public interface IDirect3D9Ex : IDirect3D9
     {
+        HRESULT CreateDeviceEx(uint Adapter, _D3DDEVTYPE DeviceType, IntPtr hFocusWindow, uint BehaviorFlags, ref _D3DPRESENT_PARAMETERS_ pPresentationParameters, IntPtr pFullscreenDisplayMode, out IDirect3DDevice9Ex ppReturnedDeviceInterface);
     }
 
     public interface IDirect3DSurface9
