@@ -3,7 +3,6 @@
 namespace AlveMex.Droid {
 	
 	
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "12.3.3.31")]
 	public partial class Resource {
 		
 		public partial class Style {
