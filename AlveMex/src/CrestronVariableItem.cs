@@ -16,7 +16,7 @@ internal sealed class CrestronVariableItem : VariableBase
     {
     }
 
-    public JoinType GetJoinType() => this.GetControllerVariable().JoinType;
+    public CrestronJoinType GetJoinType() => this.GetControllerVariable().JoinType;
 
     public int GetJoinNumber() => this.GetControllerVariable().JoinNumber;
 
