@@ -330,9 +330,9 @@ sealed class NexusCameraSource : DeviceNode, IActionContext, IMediaServer, IImag
             if (string.IsNullOrEmpty(Owner.Cookie))
                 await Owner.SignInAsync(cancellationToken);
 
-            // The source variable comes from the first device of the Nest client, not from this
-            // camera's uuid, and is null when no device is known.
-            Device device = Owner.NestClient?.Devices?.FirstOrDefault();
+            // The source variable comes from the Nest client's device whose id is this camera's
+            // uuid, and is null when no such device is known.
+            Device device = Owner.NestClient?.Devices?.FirstOrDefault(d => d.Id == GetName());
             string DeviceName = device != null ? device.Name + ".Stream" : null;
 
             // Days counts back from local midnight. Days 0 covers midnight to now. Days 2 covers

@@ -281,7 +281,7 @@ namespace AlveMex.Communication
                 {
                     await Client.RefreshNestCamCookie(cancellationToken);
                 }
-                var source = Client.Data?.Devices?.FirstOrDefault() is Device device ? device.Name + ".Stream" : null;
+                var source = Client.Data?.Devices?.FirstOrDefault(d => d.Id == Id) is Device device ? device.Name + ".Stream" : null;
                 // Today's window runs from midnight until now, and earlier days run from midnight
                 // to the next midnight. For example, offset 2 covers the whole day two days ago.
                 var endTime = offset == 0 ? DateTime.Now : today.Subtract(TimeSpan.FromDays(offset - 1));
