@@ -439,55 +439,64 @@ namespace AlveMex.Communication
 
                 while (_trackPositionUpdaterEnable)
                 {
-                    // Nothing happens until both a state and a duration are known.
-                    if (_transportState != null && _trackDuration != null && IsConnected)
+                    try
                     {
-                        if (localTransportState != _transportState ||
-                            localTrackDuration != _trackDuration ||
-                            _transportStateDirty)
+                        // Nothing happens until both a state and a duration are known.
+                        if (_transportState != null && _trackDuration != null && IsConnected)
                         {
-                            switch (_transportState)
+                            if (localTransportState != _transportState ||
+                                localTrackDuration != _trackDuration ||
+                                _transportStateDirty)
                             {
-                                case "no_media_present":
-                                case "stopped":
-                                    // Stopped or no-media states reset the position without
-                                    // calling the device.
-                                    _relTime = "0:00:00";
-                                    break;
-                                case "paused_playback":
-                                case "paused_recording":
-                                case "playing":
-                                case "recording":
-                                    await UpdatePositionInfo(cancellationToken);
-                                    break;
+                                switch (_transportState)
+                                {
+                                    case "no_media_present":
+                                    case "stopped":
+                                        // Stopped or no-media states reset the position without
+                                        // calling the device.
+                                        _relTime = "0:00:00";
+                                        break;
+                                    case "paused_playback":
+                                    case "paused_recording":
+                                    case "playing":
+                                    case "recording":
+                                        await UpdatePositionInfo(cancellationToken);
+                                        break;
+                                }
+
+                                duration = GetTimeSpan(_trackDuration);
+
+                                localTransportState = _transportState;
+                                localTrackDuration = _trackDuration;
+                                _transportStateDirty = false;
                             }
 
-                            duration = GetTimeSpan(_trackDuration);
+                            if (localRelTime != _relTime)
+                            {
+                                relTime = GetTimeSpan(_relTime);
+                                localRelTime = _relTime;
+                            }
 
-                            localTransportState = _transportState;
-                            localTrackDuration = _trackDuration;
-                            _transportStateDirty = false;
+                            // If the local count has run past the track length, the position is
+                            // fetched again; the new value is applied on the next tick.
+                            if (relTime.TotalSeconds > duration.TotalSeconds)
+                            {
+                                await UpdatePositionInfo(cancellationToken);
+                            }
+
+                            UpdateDurationVariables(relTime, duration);
+
+                            // Adds 1 second to match the 1000 ms delay. For example, 0:42 shows as
+                            // 0:43 one tick later.
+                            if (localTransportState == "playing" || localTransportState == "recording")
+                                relTime = relTime.Add(TimeSpan.FromSeconds(1));
                         }
-
-                        if (localRelTime != _relTime)
-                        {
-                            relTime = GetTimeSpan(_relTime);
-                            localRelTime = _relTime;
-                        }
-
-                        // If the local count has run past the track length, the position is
-                        // fetched again; the new value is applied on the next tick.
-                        if (relTime.TotalSeconds > duration.TotalSeconds)
-                        {
-                            await UpdatePositionInfo(cancellationToken);
-                        }
-
-                        UpdateDurationVariables(relTime, duration);
-
-                        // Adds 1 second to match the 1000 ms delay. For example, 0:42 shows as
-                        // 0:43 one tick later.
-                        if (localTransportState == "playing" || localTransportState == "recording")
-                            relTime = relTime.Add(TimeSpan.FromSeconds(1));
+                    }
+                    catch
+                    {
+                        // A failed request or a time that fails to parse ends only this tick; a state
+                        // not yet recorded is asked for again on the next. Cancellation ends the loop at
+                        // the delay.
                     }
                     await Task.Delay(1000, cancellationToken);
                 }
@@ -526,7 +535,7 @@ namespace AlveMex.Communication
                 int second = int.Parse(secTokens[0]);
                 int fraction = (secTokens.Length == 2 ? int.Parse(secTokens[1].PadRight(3, '0').Substring(0, 3)) : 0);
                 // Any other token count, or a part that is not a number, throws; the loop's catch
-                // then ends the updater.
+                // then ends only that tick.
                 timeSpan = new TimeSpan(0, hour, minute, second, fraction);
             }
             else
